@@ -1,0 +1,114 @@
+using FFmpeg.AutoGen;
+using CyvaRia.ConfigContants;
+using CyvaRia.Util.JsonHelper;
+using CyvaRia.Util.SDKHelper;
+using CyvaRia.Util.UtilHelpers;
+using CyvaRia.VMSRecIPCPortV2;
+using CyvaRia.VMSRecIPCPortV3;
+using CyvaRia.VMSRecIPCPortV3.Misc;
+using CyvaRia.VMSSDKPort;
+using CyvaRia.VMSSDKPort.VMSMainManager.Managers;
+using CyvaRia.VMSSDKPort.VMSMediaPlayer.ManagersV2;
+using CyvaRia.VMSSDKPort.VMSSDKMaster;
+using CyvaRia.VMSSDKPort.VMSSDKMaster.EventArgsV2;
+using CyvaRia.VMSSDKPort.VMSSystemVariables;
+using CynoNia.Define;
+using CynoNia.Defines;
+using CynoNia.Defines.CloudDefines;
+using CynoNia.Model.EventArgs;
+using CynoNia.Model.Wins;
+using CynoNia.Model.Wins.Utils;
+using CynoNia.SDK;
+using CynoNia.SDK.IVYSDKV2.Assembler.Stream.Play.Base;
+using CynoNia.SDK.IVYSDKV2.Assembler.Stream.Play.Base.APIs;
+using CynoNia.SDK.IVYSDKV2.Assembler.Stream.Play.Tasks.LoginTasks;
+using CynoNia.Service.EventArgs;
+using CynoNia.Service.ServiceManagers;
+using IVYFactoryDatabase.Shared.Models;
+using WeltaRia.Shared.Models;
+using IVYProto;
+using Microsoft.CSharp.RuntimeBinder;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using VMSDatabase.Controller;
+using VMSDatabase.Controller.CloudCtrlers;
+using VMSDatabase.Controller.Shared.Model;
+using VMSDatabase.Database.Models;
+using VMSDatabase.Shared.DataModels.Request;
+using VMSDatabase.Shared.DevDefine;
+using VMSDatabase.Shared.Model;
+using VMSDatabase.Shared.Model.Device;
+using VMSDatabase.Shared.Response.SDK;
+
+namespace CyvaRia.SDKHelper
+{
+  public partial class DeviceInfoManager
+  {
+    /// <summary>
+    /// Replaceable hook run on device logout; it starts null, so every caller must check for null
+    /// before invoking it.
+    /// </summary>
+    public static DeviceInfoManager.HandleLogoutExtendLogic HandleLogoutExtendLogicFun = (DeviceInfoManager.HandleLogoutExtendLogic) null;
+    /// <summary>
+    /// Hook that checks a device's ID against the cloud and may rewrite the passed DevBaseInfos in
+    /// place through ref.
+    /// </summary>
+    public static DeviceInfoManager.HandleCheckNewUIDFromCloud HandleCheckNewUIDFromCloudFun = (DeviceInfoManager.HandleCheckNewUIDFromCloud) null;
+    /// <summary>
+    /// Pre-login hook; its bool result is returned to the caller, and it may modify DevBaseInfos
+    /// through ref.
+    /// </summary>
+    public static DeviceInfoManager.HandleSpecialDeviceTaskBeforeLogin HandleSpecialDeviceTaskBeforeLoginFun = (DeviceInfoManager.HandleSpecialDeviceTaskBeforeLogin) null;
+    /// <summary>
+    /// Hook that saves device info; sDevOldUniqueKey carries the key the device had before any
+    /// change to its record.
+    /// </summary>
+    public static DeviceInfoManager.HandleUpdateDevInfoToDb HandleUpdateDevInfoToDbFun = (DeviceInfoManager.HandleUpdateDevInfoToDb) null;
+    public static DeviceInfoManager.HandlePlayDirectly HandlePlayDirectlyFun = (DeviceInfoManager.HandlePlayDirectly) null;
+    /// <summary>
+    /// Null until assigned, so callers cannot tell cloud mode from an unset hook unless they check
+    /// for null first.
+    /// </summary>
+    public static DeviceInfoManager.IsUsingCloudMode IsUsingCloudModeFun = (DeviceInfoManager.IsUsingCloudMode) null;
+    /// <summary>
+    /// Time stamp of the duplicate ID data currently cached; zero means nothing has been loaded
+    /// yet.
+    /// </summary>
+    private static ulong _nCurrentRepeatedUidDataTimeStamp = 0;
+    /// <summary>
+    /// DateTime.MinValue means the duplicate cache has never been refreshed.
+    /// </summary>
+    private static DateTime _objLocalRepeatedUidRefreshInterval = DateTime.MinValue;
+    private static CloudRepeatUidInfo _objDecodedCloudRepeatUidInfo = (CloudRepeatUidInfo) null;
+    /// <summary>
+    /// The duplicate record caches start null and must be created before use; the lookups below map
+    /// a MAC or ID to lists of indexes.
+    /// </summary>
+    private static ConcurrentDictionary<int, CloudRepeatMacOrUidRecords> _dicRepeatMacOrUidInfos = (ConcurrentDictionary<int, CloudRepeatMacOrUidRecords>) null;
+    private static ConcurrentDictionary<string, List<int>> _dicRepeatedMacToIndexs = (ConcurrentDictionary<string, List<int>>) null;
+    /// <summary>
+    /// Keyed by ID like the MAC map, but holds long indexes where the MAC map holds int.
+    /// </summary>
+    private static ConcurrentDictionary<string, List<long>> _dicRepeatedUidToIndexs = (ConcurrentDictionary<string, List<long>>) null;
+
+    public delegate void HandleLogoutExtendLogic(bool bIsNotifyLogoutUI, string sDevUniqueKey);
+
+    public delegate void HandleCheckNewUIDFromCloud(ref DevBaseInfos objDevBaseInfos);
+
+    public delegate bool HandleSpecialDeviceTaskBeforeLogin(ref DevBaseInfos objDevBaseInfos);
+
+    public delegate void HandleUpdateDevInfoToDb(
+      bool bIsUpdateAtAddDevToPlayList,
+      bool bIsCallAtGetDeviceInfo,
+      ref DevBaseInfos objDevBaseInfo,
+      string sDevOldUniqueKey);
+
+    public delegate void HandlePlayDirectly(VMSTaskType nOperateType, string sDevUniqueKey);
+
+    public delegate bool IsUsingCloudMode();
+  }
+}

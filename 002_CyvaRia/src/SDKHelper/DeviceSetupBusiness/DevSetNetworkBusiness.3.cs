@@ -1,0 +1,123 @@
+using CyvaRia.Defines;
+using CyvaRia.IVKSDK;
+using CyvaRia.SpecialNames.DeviceParaValueMap;
+using CynoNia.BusinessRules;
+using CynoNia.Defines.DeviceDefines;
+using CynoNia.Model.Wins;
+using CynoNia.SDK;
+using CynoNia.SDKHelp;
+using NetworkDefines = CynoNia.Defines.DeviceDefines;
+using Newtonsoft.Json;
+using System;
+using System.Data.SqlTypes;
+using System.Text;
+using StringHelper = CynoNia.Model.WinApi.StringHelper;
+
+namespace CyvaRia.SDKHelper.DeviceSetupBusiness
+{
+    public partial class DevSetNetworkBusiness
+    {
+        /// <summary>
+        /// Returns the final nResult; on any exception it logs and returns whatever nResult held at
+        /// that point, so callers should not treat the return alone as proof that every field was
+        /// filled.
+        /// </summary>
+        public static int HandleGetWirelessParams(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams,
+            ref NetworkWiFiConfigs objNetworkWiFiConfigs)
+        {
+            try
+            {
+                if (!SetupWindowHelper.CheckViewModule(in objDevParams, objNetworkWiFiConfigs))
+                {
+                    nResult = 267386882;
+                    return nResult;
+                }
+                DevBaseInfos objDevBaseInfo = null;
+                if (objDevParams.GetDevBaseInfos(ref objDevBaseInfo) == null)
+                {
+                    // nResult is returned unchanged here, so the caller's incoming value decides
+                    // what this early exit reports.
+                    return nResult;
+                }
+
+
+                byte[] buffer;
+                // The same channel command buffer is reused for the second query below.
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out buffer);
+                string strResp = "";
+                //发送查询无线配置命令
+                uint command = 30025;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
+                    ref strResp, 15000, true, false, LoginMode.MODEL_VALID);
+
+                dynamic strResp2;
+                DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
+                if (nResult != 0) { return nResult; }
+                // A response without authMode is treated as having no wireless settings: nResult
+                // is still 0, yet nothing is written to the configs object.
+                if (strResp2.authMode == null)
+                {
+                    return nResult;
+                }
+                if (strResp2.mode != null)
+                {
+                    objNetworkWiFiConfigs._nMode = (int)strResp2.mode;
+                }
+                if (strResp2.authMode != null)
+                {
+                    objNetworkWiFiConfigs._nWiFiAuthMode = (int)strResp2.authMode;
+                }
+                if (strResp2.encType != null)
+                {
+                    objNetworkWiFiConfigs._nWiFiEncryptType = (int)strResp2.encType;
+                }
+
+                string nonceKey = "";
+                byte[] data = null;
+                if (strResp2.password != null)
+                {
+                    nonceKey = (string)strResp2.password;
+                    data = StringHelper.FromBase64String(nonceKey);
+                    nonceKey = Encoding.UTF8.GetString(data);
+                    objNetworkWiFiConfigs._sWiFiWPAExPassword = nonceKey;
+                }
+
+                if (strResp2.ssid != null)
+                {
+                    nonceKey = (string)strResp2.ssid;
+                    data = StringHelper.FromBase64String(nonceKey);
+                    nonceKey = Encoding.UTF8.GetString(data);
+                    objNetworkWiFiConfigs._sWiFiSSID = nonceKey;
+                }
+
+                // For recorder-type devices outside models 1000 to 3000 and other than model 5094,
+                // a second query supplies the mode.
+                if (objDevBaseInfo._objDevFlagsFromVMS._nDevSDKType == DevSDKType.SDK_VER_NVR &&
+                    !objDevBaseInfo.IsModelBetween(1000, 3000, true) && objDevBaseInfo._objInfoInDb.Model != 5094)
+                {
+                    //如果是NVR相关设备，再发送一条命令查询网络模式
+                    command = 30060;
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
+                        ref strResp, 15000, true, false, LoginMode.MODEL_VALID);
+
+                    DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
+                    if (nResult != 0)
+                    {
+                        return nResult;
+                    }
+                    // netMode overwrites the mode taken from the first reply whenever it is
+                    // present.
+                    if (strResp2.netMode != null)
+                    {
+                        objNetworkWiFiConfigs._nMode = (int)strResp2.netMode;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex, true);
+            }
+            return nResult;
+        }
+    }
+}

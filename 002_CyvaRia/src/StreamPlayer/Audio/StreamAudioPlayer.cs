@@ -1,0 +1,25 @@
+using CyvaRia.Defines;
+using CynoNia.Defines;
+using CynoNia.Model.IVYClientLog;
+using CynoNia.Model.Tools.ThreadHelper;
+using CynoNia.Model.Wins;
+using CynoNia.SDK;
+using NAudio.Wave;
+using System.Collections.Concurrent;
+using System.Runtime.Versioning;
+using static CynoNia.Defines.Common_SDK;
+
+namespace CyvaRia.StreamPlayer.Audio
+{
+    //输出声音通道
+    public enum PCMPlayerChannel
+    {
+        Left,
+        Right,
+        Both
+    }
+    /// <summary>
+    /// Passed by ref, so the handler may replace the captured buffer.
+    /// </summary>
+    public delegate void WaveInDataAvailableFun(ref byte[] byteWaveInData);
+}

@@ -1,0 +1,85 @@
+namespace CynoNia.Defines
+{
+    public enum FactoryLoginType
+    {
+        IVYClient = 0,
+        NorvenixTest = 1,
+        NorvenixBase = 2,
+        AgentService = 3,
+        OfflineMode = 4,
+    }
+
+    public enum FVStringType
+    {
+        FVStringA = 0,
+        FVStringB,
+        FVStringC,
+        FVStringD,
+        FVStringE,
+        FVStringF,
+        FVStringG,
+        FVStringH,
+        FVStringI,
+        FVStringJ,
+        FVStringK,
+        FVStringL,
+        FVStringM,
+        FVStringN,
+        FVStringO,
+        FVStringP,
+        FVStringQ,
+        FVStringR,
+        FVStringS,
+        FVStringT,
+    }
+
+    public enum FactoryLoginTypeEx
+    {
+        TorroBex = 0,
+        BelsaTor = 1,
+    }
+    public enum HttpRequestType
+    {
+        GET = 0,
+        POST = 1
+    }
+
+    /// <summary>
+    /// 工厂生产辅助工具，运行方式
+    /// </summary>
+    public enum FactoryToolBarType
+    {
+        None = 0,
+        NormalNetDevicePublisher,
+        IMEINetDevicePublisher,
+        FinalAutoTest,
+        /// <summary>
+        /// Pinned at 4, which matches its implicit position; the members after it continue from 5.
+        /// </summary>
+        Aging = 4,
+        WiFiTest,
+        Maintain,
+        NightVision,
+        BatchUpgrade,
+        Query,
+        DeviceTool,
+        PublishFixer,
+        UploadUID,
+        AutoPublish,
+    }
+}
+
+namespace CynoNia.SDK
+{
+    /// <summary>
+    /// 工厂生产辅助工具，运行结果
+    /// </summary>
+    public enum FactoryToolExcuteResult
+    {
+        None = 0,
+        PublishFail,
+        AutoTestFail,
+        PublishSuccess,
+        AutoTestSuccess,
+    }
+}

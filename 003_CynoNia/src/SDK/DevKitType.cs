@@ -1,0 +1,18 @@
+namespace CynoNia.SDK
+{
+    public enum DevKitType
+    {
+
+        /// <summary>
+        /// KIT_NULL is the unset state; the low-power kinds start at 1000.
+        /// </summary>
+        KIT_NULL = 0,       // 初始化
+        KIT_WIFI = 1,       // 传统WiFi款
+        KIT_POE = 2,        // 传统POE款
+
+        KIT_OTHER = 100,    // 其他
+
+        DoorBell=1000,      //低功耗门铃款
+        LowPower = 1001,     //低功耗IPCam款
+    }
+}

@@ -1,0 +1,9 @@
+using WeltaRia.Defines;
+
+namespace WeltaRia.FactoryTable
+{
+    public class UIDTHTableValues : BaseTableValues<UIDTHTableValue>
+    {
+
+    }
+}

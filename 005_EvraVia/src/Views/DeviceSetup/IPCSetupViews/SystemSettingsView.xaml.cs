@@ -1,0 +1,460 @@
+using CyvaRia.SDKHelper;
+using CyvaRia.Business.DeviceOperate;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Threading;
+using CyvaRia.Animations.Localization;
+using CyvaRia.Defines;
+using CynoNia;
+using CynoNia.Defines;
+using CyvaRia.Model.SDKModels.IPEngineClient.JalvirexDecode;
+using CynoNia.DBModels;
+using CynoNia.Vert;
+using EvraVia;
+using CynoNia.SDK;
+using CynoNia.Model.TaskDispatcher;
+using CynoNia.Model.Wins;
+using CyvaRia.SDKHelper.DataFilter;
+using EvraVia.ViewsModule;
+using System.Diagnostics.CodeAnalysis;
+using EvraVia.ViewsModule.DeviceSetup;
+using EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews;
+using CyvaRia.SDKHelper.JalvirexDecode;
+using CyvaRia.Business.GoOnline;
+using EvraVia.Views.DeviceSetup.IpcNvrCommonViews;
+
+namespace EvraVia.Views.DeviceSetup.IPCSetupViews
+{
+    /// <summary>
+    /// SystemSettingsView.xaml 的交互逻辑
+    /// </summary>
+    public partial class SystemSettingsView : UserControl
+    {
+        /// <summary>
+        /// Holds the most recently constructed view. The static Handle* entry points act only
+        /// through this instance and do nothing while it is null.
+        /// </summary>
+        public static SystemSettingsView _objDeviceSettingsView = null;
+        private SetupViewDevParams _objDevParams;
+        private SetupViewCommonParams _objDevSetupParams;
+        private DeviceSetupModule _objDeviceSetupModule;
+
+        public SystemSettingsView()
+        {
+            try
+            {
+                this.InitializeComponent();
+
+                DevSetupWindow.GetSetupDevParams(out _objDevParams, out _objDevSetupParams);
+
+                _objDeviceSettingsView = this;
+
+
+                if ((this._objDeviceSetupModule = DeviceSetupModule.GetDeviceSetupModule()) != null)
+                {
+                    this.DataContext = this._objDeviceSetupModule;
+                }
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+        private void InitView(DeviceSetupMenu nSetupMenu)
+        {
+            try
+            {
+                // Null when DevSetupWindow supplied no setup params; the child views must not be
+                // initialised without them.
+                if (_objDevSetupParams == null) return;
+                if (!_objDevSetupParams._bIsInitedView)
+                {
+                    _objDevSetupParams._bIsInitedView = true;
+                }
+
+                // Only the child for the shown menu is initialised, and each child may replace the
+                // shared params through the ref argument.
+                switch (nSetupMenu)
+                {
+                    case DeviceSetupMenu.SystemSettingsOfBackup_Restore:
+                        this.BackupNRestoreGrid.InitView(_objDevParams, ref this._objDevSetupParams);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
+                        this.SystemUpgradeGrid.InitView(_objDevParams, ref this._objDevSetupParams);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+                        this.PatchInstallGrid.InitView(_objDevParams, ref this._objDevSetupParams);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+                        this.FactoryResetGrid.InitView(_objDevParams, ref this._objDevSetupParams);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
+                        this.RebootDeviceGrid.InitView(_objDevParams, ref this._objDevSetupParams);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                        this.SystemOnlineUpgradeGrid.InitView(_objDevParams, ref this._objDevSetupParams, false);
+                        break;
+                    default:
+                        break;
+                }
+
+
+
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+        private void UserControlLoaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (_objDevSetupParams == null) return;
+                _objDevSetupParams._bIsUserControlLoaded = true;
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+        private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
+        {
+            nShowPage = DeviceSetupMenu.None;
+
+            try
+            {
+                // The two bounds sit one step outside Backup_Restore and RebootDevice. This relies
+                // on all of this page's menus lying between those two values in the enum's order,
+                // so reordering the enum changes which pages count as this one.
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.SystemSettingsOfBackup_Restore - 1, DeviceSetupMenu.SystemSettingsOfRebootDevice + 1, out nShowPage);
+
+                // None means the menu currently shown belongs to another page.
+                if (nShowPage != DeviceSetupMenu.None) return true;
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+
+            return false;
+        }
+        public static void HandleSaveConfigs()
+        {
+            try
+            {
+                if (_objDeviceSettingsView == null) return;
+                _objDeviceSettingsView.DoSaveConfigs(true);
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+        public static void HandleClickSetupBtn()
+        {
+            try
+            {
+                if (_objDeviceSettingsView == null) return;
+                _objDeviceSettingsView.DoSaveConfigs(false);
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+        public void DoSaveConfigs(bool bIsClickAtSaveBtn)
+        {
+            try
+            {
+                // Checked as well as in the static callers because this method is public.
+                if (_objDeviceSettingsView == null) return;
+
+                DeviceSetupMenu nShowPage;
+
+                IsSelfSetupMenu(out nShowPage);
+
+                // The save or setup action was raised for another page, so this page ignores it.
+                if (nShowPage == DeviceSetupMenu.None) return;
+
+                if (bIsClickAtSaveBtn)
+                {
+                    this._objDevSetupParams._nOperateType = SetupOperateType.ApplyAndSave;
+
+
+                    // The reboot page reads its UI choices first and then runs with its own
+                    // operation type instead of ApplyAndSave.
+                    if (nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice)
+                    {
+                        this.RebootDeviceGrid.GetUICfgs();
+                        // HandleSettings reads this type to decide whether to wait for the device
+                        // to come back.
+                        this._objDevSetupParams._nOperateType = SetupOperateType.Custom_SystemSettingsOfResetNRebootDev; //附加配置
+                    }
+                }
+
+                this.HandleTaskManagePatcher(nShowPage);
+
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+        public static void HandleRefreshDeviceInfos()
+        {
+            try
+            {
+                if (_objDeviceSettingsView == null) return;
+                _objDeviceSettingsView.RefreshDeviceInfosSync();
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+        private void RefreshDeviceInfosSync()
+        {
+            try
+            {
+                DeviceSetupModule objDeviceSetupModule;
+                if ((objDeviceSetupModule = DeviceSetupModule.GetDeviceSetupModule()) == null) return;
+                // The close button is always shown on this page, but the save button is shown only
+                // for reboot.
+                objDeviceSetupModule._IsShowCloseBtn = true;
+
+                DeviceSetupMenu nShowPage;
+
+                IsSelfSetupMenu(out nShowPage);
+
+                if (nShowPage == DeviceSetupMenu.None) return;
+
+                objDeviceSetupModule._IsShowSaveBtn = nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice;
+
+                InitView(nShowPage);
+
+                if(nShowPage == DeviceSetupMenu.SystemSettingsOfOnlineUpgrade)
+                {
+                    // The online upgrade view has to reset its state display each time it is
+                    // entered.
+                    this.SystemOnlineUpgradeGrid.InitViewUI();//状态需初始化
+                }
+                else if(nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice)
+                {
+                    // The reboot page starts its job on entry with no operation type set, so
+                    // HandleSettings waits for a reconnect only if a child view changes the type
+                    // to ResetNRebootDev.
+                    this._objDevSetupParams._nOperateType = SetupOperateType.None;
+                    this.HandleTaskManagePatcher(DeviceSetupMenu.SystemSettingsOfRebootDevice);//一进来就执行
+                }
+
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+        private void HandleDeviceInfos(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                string sCloseReason = "";
+                // Refreshes only when the setup module allows it for this sender and change;
+                // otherwise nothing is reloaded.
+                if (!DeviceSetupModule.IsPermitToGetDevInfos(ref sCloseReason, ref _objDevSetupParams, this._objDevParams, sender, e)) return;
+                this.RefreshDeviceInfosSync();
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+        //业务执行层
+        private Int32 HandleSettings(CancellationToken ct, DeviceSetupMenu nSetupMenuName)
+        {
+            int nResult = 0;
+            string sNotification = "";
+            try
+            {
+                // Marks this run as a save so that removing the wait mask reports it as one.
+                this._objDevSetupParams._bIsSaveConfigs = true;
+
+                // When true, waiting is satisfied only after the device has first dropped and then
+                // reconnected, not by a link that is still up.
+                Boolean nWaitRebootSec1 = true;//批处理必须等到设备断开 再重连
+                bool bIsCustomResetNRebootDev = false;
+                // The first switch only decides whether the job restarts the device. Upgrade and
+                // reboot count only for their reset operation types, while patch, factory reset
+                // and online upgrade always count.
+                switch (nSetupMenuName)
+                {
+                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
+                        if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetAtUpgradeSuccessfully_SystemSettingsOfSystemUpgrade)
+                        {
+                            bIsCustomResetNRebootDev = true;
+                        }
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+
+                        bIsCustomResetNRebootDev = true;
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+
+                        bIsCustomResetNRebootDev = true;
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
+                        if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetNRebootDev_SystemSettingsOfRebootDevice)
+                        {
+                            bIsCustomResetNRebootDev = true;
+                        }
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                        bIsCustomResetNRebootDev = true;
+                        break;
+                    default:
+                        break;
+                }
+
+                switch (nSetupMenuName)
+                {
+                    case DeviceSetupMenu.SystemSettingsOfBackup_Restore:
+                        this.BackupNRestoreGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
+                        this.SystemUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+                        this.PatchInstallGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+                        this.FactoryResetGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
+                        this.RebootDeviceGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                        this.SystemOnlineUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
+                        break;
+                    default:
+                        break;
+                }
+                // Runs after the child job has been sent and before the wait, so the device is not
+                // picked up by the normal login cycle while it restarts.
+                if (bIsCustomResetNRebootDev)
+                {
+                    DevFlagsFromVMS objDevFlagsFromVMS = null;
+                    this._objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
+                    objDevFlagsFromVMS?.SetNextLoginIntervalAtReset();//跳过自动重连 还有 该方法不会进设备列表 还有IsSetting并不会提示 但它会停止设备刷新 
+                }
+
+                if (bIsCustomResetNRebootDev)
+                {
+                    if (nSetupMenuName == DeviceSetupMenu.SystemSettingsOfOnlineUpgrade)
+                    {
+                        // The post-upgrade job always runs, but its result replaces nResult only
+                        // when the upgrade itself succeeded, so the first failure is the one
+                        // reported.
+                        var run = DeviceSetupModule.PostJobAfterUpgradCmd(this._objDevParams);
+                        if (nResult == 0)
+                        {
+                            nResult = run;//升级成功时才报 后面会报错
+                        }
+                    }
+
+                    // A failed wait closes the whole setup window, because the device data it
+                    // shows can no longer be refreshed.
+                    if (!DeviceInfoManager.WaitDeviceReconnected(true, nWaitRebootSec1, _objDevParams._sDevUniqueKey, ref nResult, ref sNotification, ref _objDevParams._objDeviceInfo._objBaseInfos, 10))
+                    {
+                        DevSetupWindow.CloseSetupWindow();
+                    }
+                    else
+                    {
+                        // Reloads device info after the restart so that the views show post-reset
+                        // values.
+                        DeviceInfoManager.GetDeviceInfos(this._objDevParams._sDevUniqueKey, true, false, false);
+
+                        if (nSetupMenuName == DeviceSetupMenu.SystemSettingsOfPatchInstall)
+                        {
+                            PatchInstallGrid.RefreshPatchedFirmwareUI();
+                        }
+                    }
+
+                    // Checked whether or not the reconnect succeeded.
+                    if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetAtUpgradeSuccessfully_SystemSettingsOfSystemUpgrade)
+                    {
+                        this.SystemUpgradeGrid.RefreshUpgradeNoticeUI();
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+
+            // This is kept in a separate try block so that the mask is removed and the result
+            // reported even if the job threw.
+            try
+            {
+                IPCSetupContentView.RemoveWaitAWhileMask(this._objDevSetupParams._bIsSaveConfigs, nResult, 0);
+
+                // A notification text takes precedence over the error code, so a code is shown
+                // only when no text was set.
+                if (sNotification.Length > 0 || nResult != 0)
+                {
+                    // This thread is a worker thread, so the notification has to be raised on the
+                    // UI dispatcher.
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        if (sNotification.Length > 0)
+                        {
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevConfigSettings, sNotification, 0);
+                        }
+                        else if (nResult != 0)
+                        {
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.DevConfigSettings, nResult, 0);
+                        }
+                    });
+                }
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+            return nResult;
+        }
+
+        private void HandleTaskManagePatcher(DeviceSetupMenu nDeviceSetupMenu)
+        {
+            try
+            {
+                // No job is queued once the setup window is quitting.
+                if (_objDevSetupParams == null || SetupWindowHelperEx.CheckIfSetupQuited()) return;
+
+                // The target menu is recorded before queueing so that later steps can tell which
+                // page issued the job.
+                _objDevSetupParams._objDeviceSetupMenu = nDeviceSetupMenu;
+
+                // The mask is set before queueing. HandleSettings is the only place that removes
+                // it, so a job that is never run would leave it shown.
+                IPCSetupContentView.SetWaitAWhileMask(true, true, 0);
+
+                ThreadQueueDispatcher.PushDevSetupBusinessTask((Int32)nDeviceSetupMenu, HandleSettings);
+
+
+            }
+            catch (Exception exc)
+            {
+                ExceptionHelper.ExceptionParser(false, ref exc);
+            }
+        }
+
+
+
+    }
+}

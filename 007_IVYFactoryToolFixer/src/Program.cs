@@ -1,0 +1,42 @@
+namespace IVYFactoryToolFixer
+{
+    using CynoNia.Model.Wins;
+    using IVYFactoryToolFixer.Models;
+    using System;
+    using System.IO;
+
+    internal class Program
+    {
+        private static void Main(string[] args)
+        {
+            try
+            {
+                bool bIsAgent = true;
+                // The marker path is relative, so it resolves against the current working
+                // directory, not necessarily the executable's folder.
+                string csCheckReferFilePath = "./Is_VMS";
+                string csVMSName = string.Empty;
+                if (System.IO.File.Exists(csCheckReferFilePath))
+                {
+                    bIsAgent = false;
+                    // The whole file text, unchanged, becomes the VMS process name; surrounding
+                    // whitespace or a newline would make the kill and config lookup miss.
+                    csVMSName = System.IO.File.ReadAllText(csCheckReferFilePath);
+                }
+                if (bIsAgent)
+                {
+                    IVYFixerHelper.EnsureIVYAgentServiceConfigs();
+                    IVYFixerHelper.EnsureIVYFactoryToolConfigs();
+                }
+                else
+                {
+                    IVYFixerHelper.EnsureEvraViaConfigs(csVMSName);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex, true);
+            }
+        }
+    }
+}
