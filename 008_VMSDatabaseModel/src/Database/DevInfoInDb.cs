@@ -1,4 +1,3 @@
-using Com.Galvevik.Utils;
 using System;
 
 namespace VMSDatabase.Model.Database
