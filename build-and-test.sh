@@ -3,6 +3,7 @@
 set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+sh stubs/CameraSdk/build.sh || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build VMS.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 out=tests/VMS.Tests/bin/Debug/net48
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)

@@ -99,6 +99,8 @@ namespace CynoNia.Defines
         Dalnono = 7964,
         TopStudent = 7965,
         CYNOLIO = 6540,
+        NorreLix = 8001,
+        SolroRen = 8002,
     }
 
     /// <summary>
@@ -141,6 +143,7 @@ namespace CynoNia.Defines
         Ambient = 6,
         TopStudent = 7,
         CYNOLIO = 8, 
+        NorreLix = 9,
     }
 
     public enum RecordChanAbility

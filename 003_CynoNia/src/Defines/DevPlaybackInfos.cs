@@ -1,7 +1,6 @@
 using System;
 
 using CynoNia.SDK;
-using CynoNia.LogInfo.Wins;
 using CynoNia.Model.Wins;
 
 namespace CynoNia.Defines

@@ -2,7 +2,6 @@ using CynoNia.Defines.CloudDefines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using CynoNia.Utils;
 using System;
 using System.Windows;
 

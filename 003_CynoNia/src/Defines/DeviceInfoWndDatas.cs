@@ -1,5 +1,4 @@
 using CynoNia.Model.Wins;
-using CynoNia.Model.Server;
 using CynoNia.SDK;
 using System;
 using System.Windows;

@@ -7,6 +7,13 @@ namespace CynoNia.Defines
         NorvenixBase = 2,
         AgentService = 3,
         OfflineMode = 4,
+        NetworkServer,
+        FactoryLoginType_Null,
+        FactoryLoginType_Error,
+        IVY_UserDefine,
+        FACTORY_LOGIN_TYPE_SUPER_ADMIN,
+        NorvenixFactoryTool,
+        NorvenixAgeingTool,
     }
 
     public enum FVStringType
@@ -31,6 +38,24 @@ namespace CynoNia.Defines
         FVStringR,
         FVStringS,
         FVStringT,
+        // Hidden strings named by callers; which FVStringA..T each is is not known, so
+        // GetFVString hands back nothing for them.
+        TryConfiggurationDiddd,
+        FineTimeTryRequestt,
+        ToggleBaseTableCommue,
+        HighShareDatabaseAndReset,
+        DbConnections0,
+        DbConnections1,
+        DbConnections2,
+        DbConnections11,
+        DbConnections20,
+        DbConnections21,
+        AccessControl,
+        FV_SSL_KEY,
+        FV_SSL_CONTENT,
+        FV_SSL_CONTENT_TEST,
+        FV_SSL_PWD,
+        FV_SSL_PWD_TEST,
     }
 
     public enum FactoryLoginTypeEx
@@ -66,6 +91,9 @@ namespace CynoNia.Defines
         PublishFixer,
         UploadUID,
         AutoPublish,
+        TotalButtons,
+        DestoryAgeingUpper,
+        AgeingLongStation,
     }
 }
 

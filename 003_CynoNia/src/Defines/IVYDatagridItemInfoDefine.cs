@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 using System.Windows;
 using VMSDatabase.Model.Database;
-using VMSDatabase.Control;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.Devs;
 using CynoNia.SDK;
 using CynoNia.Model.Wins;
 

@@ -1,6 +1,4 @@
 using CynoNia.Model.Wins;
-using CynoNia.Model.Server;
-using CynoNia.P2P.Dll;
 using CynoNia.SDK;
 using System.Security.Policy;
 using System.Windows;

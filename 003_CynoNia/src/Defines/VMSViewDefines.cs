@@ -1,4 +1,3 @@
-using CynoNia.Model.Wins.ConfigModule;
 using CynoNia.Model.Wins;
 using System;
 using System.Windows.Media;

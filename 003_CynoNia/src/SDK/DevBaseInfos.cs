@@ -9,7 +9,6 @@ using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using VMSDatabase.Model.Database;
 using CynoNia.Model.Others;
-using CynoNia.Model.Language;
 
 using System.Reflection;
 using CynoNia.Model.Device;
@@ -267,7 +266,7 @@ namespace CynoNia.SDK
                     objDevBaseInfos._objBaseInfosFromDev == null ||
                     objDevBaseInfos._objDevFlagsFromVMS == null || 
                     objDevBaseInfos._objDevFlagsFromCloud == null ||
-                    StringHelper.IsEmpty(in objDevBaseInfos._objInfoInDb.DevMapUniqueKey)) 
+                    StringHelper.IsEmpty(objDevBaseInfos._objInfoInDb.DevMapUniqueKey)) 
                 {
                     return bIsSuccess;
                 }

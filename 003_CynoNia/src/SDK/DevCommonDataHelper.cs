@@ -1,7 +1,7 @@
 using CynoNia.Model.Wins;
 using System;
 using static CynoNia.Defines.CommonLibMainDefines;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 using static CynoNia.Defines.SDKDefines;
 using static CynoNia.Model.Wins.LocalConfigHelper;
 

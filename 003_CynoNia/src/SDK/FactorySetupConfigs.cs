@@ -2,7 +2,7 @@ using System;
 using VMSDatabase.Model.Database;
 using CynoNia.Defines;
 using static CynoNia.Defines.SDKDefines;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 using System.Windows;
 using static CynoNia.Defines.CommonLibMainDefines;
 

@@ -45,6 +45,7 @@ namespace CynoNia.SDK
         AlvoTraLanTao = 3,
         IVYTorveVex = 4,
         IVYJalteto = 5,
+        ObleRen = 6,
     }
 
     public enum DevUpgradeStatus

@@ -97,7 +97,7 @@ namespace WeltaRia.DataInterface
                         _sInputCmd = StringHelper.EncodeUrlToString(sInputCmd);
                         _s = nameof(IVYHttpHeaderType.REQSQL);
                         DordaNix.WriteDebugLog(
-                            (int)DebugLogType.Info, LogWriteFilter.LOG_WRITE_DEBUG_SQL_COMMAND, sInputCmd
+                            (int)DebugLogType.Info, LogWriteFilter._nToolDebugLog, sInputCmd
                             );
                         break;
                     case IVYHttpHeaderType.REQCMD:

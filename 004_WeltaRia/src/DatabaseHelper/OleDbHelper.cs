@@ -6,11 +6,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Threading;
 using CynoNia.Defines;
-using CynoNia.Model.CodeCourse;
-using CynoNia.Model.CSV;
-using CynoNia.Model.HTTPRequest;
 using CynoNia.Model.Log;
-using CynoNia.Model.NetworkConnect;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using WeltaRia.Defines;
@@ -266,7 +262,7 @@ namespace WeltaRia.DatabaseHelper
                     if (funUnlockQuery == null || !funUnlockQuery()) return false;
                 }
                 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.IVY_LW_ST_QuerySQL, sQuerySql);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nToolDebugLog, sQuerySql);
                 return objLocalOleDbHelper != null && objLocalOleDbHelper.QueryDataTableNameToValues(sQuerySql,
                     ref objTableColumnInfosNRowValues, out nConnectState, bIsNoLockNumToQueryAllRecords,
                     funUnlockQuery);

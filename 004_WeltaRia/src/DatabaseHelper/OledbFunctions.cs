@@ -52,11 +52,11 @@ namespace WeltaRia.DatabaseHelper
                 }
                 if (bIsNoLockNumToQueryAllRecords == false)
                 {
-                    if (sQuerySql.Contains("select*", StringComparison.OrdinalIgnoreCase))
+                    if (sQuerySql.IndexOf("select*", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         sQuerySql = sQuerySql.Replace("select*", TableQuerySqls._sQueryTop5000Values);
                     }
-                    else if (sQuerySql.Contains("select *", StringComparison.OrdinalIgnoreCase))
+                    else if (sQuerySql.IndexOf("select *", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         sQuerySql = sQuerySql.Replace("select *", TableQuerySqls._sQueryTop5000Values);
                     }

@@ -109,7 +109,7 @@ namespace WeltaRia.DatabaseHelper
                                             {
                                                 sDataName = dicTableColumnInfos[sColumnName]._DataType;
                                             }
-                                            if (sDataName.Contains("DateTime", StringComparison.CurrentCultureIgnoreCase))
+                                            if (sDataName.IndexOf("DateTime", StringComparison.CurrentCultureIgnoreCase) >= 0)
                                             {
                                                 string sColumnValue = TimeHelper.GetEnUSTimeString(reader.GetDateTime(i), "yyyy-MM-dd HH:mm:ss");
                                                 objOneRowValue._dicOneRowValues.TryAdd(sColumnName, sColumnValue);
@@ -180,8 +180,8 @@ namespace WeltaRia.DatabaseHelper
                 {
                     return false;
                 }
-                if (sSQLNeedToExcute.Contains("DELETE", StringComparison.OrdinalIgnoreCase)
-                    || sSQLNeedToExcute.Contains("DROP", StringComparison.OrdinalIgnoreCase))
+                if (sSQLNeedToExcute.IndexOf("DELETE", StringComparison.OrdinalIgnoreCase) >= 0
+                    || sSQLNeedToExcute.IndexOf("DROP", StringComparison.OrdinalIgnoreCase) >= 0)
                 {//禁止执行
                     return bRet;
                 }
@@ -208,7 +208,7 @@ namespace WeltaRia.DatabaseHelper
                                 bRet = true;
                             }
                             DordaNix.WriteDebugLog(0,
-                                LogWriteFilter.LOGWRITE_FILTER_DEBUG_SQLSERVER_DATABASE,
+                                LogWriteFilter._nToolDebugLog,
                                 "SQL执行结果: " + nRowsCount);
                         }
                     }
@@ -230,11 +230,11 @@ namespace WeltaRia.DatabaseHelper
                         {
                             string sDataSource = new SqlConnectionStringBuilder(sSqlClientConnectionToServiceSQLServer).DataSource;
                             DordaNix.WriteDebugLog(0,
-                                LogWriteFilter.LOGWRITE_FILTER_DEBUG_SQLSERVER_DATABASE,
+                                LogWriteFilter._nToolDebugLog,
                                 "###### DataTableExcuteNoQuery ######",
                                 sDataSource, bRet);
                             DordaNix.WriteDebugLog(0,
-                                LogWriteFilter.LOGWRITE_FILTER_DEBUG_SQLSERVER_DATABASE,
+                                LogWriteFilter._nToolDebugLog,
                                 "###### DataTableExcuteNoQuery ######",
                                 sSQLNeedToExcute.Substring(0, sSQLNeedToExcute.Length / 2), bRet);
                         }
@@ -271,7 +271,7 @@ namespace WeltaRia.DatabaseHelper
                     return false;
                 }
                 DordaNix.WriteDebugLog(0,
-                    LogWriteFilter.LOGWRITE_FILTER_DEBUG_SQLSERVER_DATABASE,
+                    LogWriteFilter._nToolDebugLog,
                     "###### BackupTableInfos ######", sProcedureName,
                     sTableName);
 

@@ -1,12 +1,7 @@
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using CynoNia.Defines;
-using CynoNia.Dples;
-using CynoNia.Model.CodeCourse;
-using CynoNia.Model.Cryptography;
-using CynoNia.Model.CSV;
 using CynoNia.Model.Log;
-using CynoNia.Model.NetworkConnect;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using WeltaRia.DatabaseHelper;
@@ -32,7 +27,8 @@ namespace WeltaRia.Defines
     {
         InputSNPublish = 0,
         LocalPairSNNoAuto,
-        CloudPairSNNoAuto
+        CloudPairSNNoAuto,
+        LocalPairSN
     }
 
     /// <summary>

@@ -398,7 +398,7 @@ namespace WeltaRia.Defines
             try
             {
                 // The login type is owned by CalreTix and only read here.
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.Offline);
+                return (CalreTix._nFactoryLoginType == FactoryLoginType.OfflineMode);
             }
             catch (Exception ex)
             {
@@ -425,7 +425,7 @@ namespace WeltaRia.Defines
         {
             try
             {
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.IVYService);
+                return (CalreTix._nFactoryLoginType == FactoryLoginType.AgentService);
             }
             catch (Exception ex)
             {
@@ -438,7 +438,7 @@ namespace WeltaRia.Defines
         {
             try
             {
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.IVYFactoryTool);
+                return (CalreTix._nFactoryLoginType == FactoryLoginType.IVYClient);
             }
             catch (Exception ex)
             {
@@ -467,9 +467,9 @@ namespace WeltaRia.Defines
         {
             try
             {
-                // True when the toolbar type is none of AgeingIPC, DestoryAgeingUpper and
+                // True when the toolbar type is none of Aging, DestoryAgeingUpper and
                 // AgeingLongStation.
-                bool bIsAgeingTool = !(_nFactoryToolBarType == FactoryToolBarType.AgeingIPC ||
+                bool bIsAgeingTool = !(_nFactoryToolBarType == FactoryToolBarType.Aging ||
                                     _nFactoryToolBarType == FactoryToolBarType.DestoryAgeingUpper ||
                                     _nFactoryToolBarType == FactoryToolBarType.AgeingLongStation);
 

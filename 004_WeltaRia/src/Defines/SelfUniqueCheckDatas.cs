@@ -27,12 +27,12 @@ namespace WeltaRia.Defines
                 if (!string.IsNullOrEmpty(sPCIPAddress) && !string.IsNullOrEmpty(SelfUniqueCheckKeyId))
                 {
                     // A blank report value 5 is left out, so no empty segment appears.
-                    sValue5 = sReportId5Value.IsEmptyOrSpace() ? "" : sReportId5Value+"|";
+                    sValue5 = StringHelper.IsEmptyOrSpace(sReportId5Value) ? "" : sReportId5Value+"|";
                     sDevUIDTTValue3 = sReportId3Value + "|" + sReportId4Value + "|" + sValue5 + DateTime.Now.ToString("yyyy-MM-dd__HH_mm_ss");                    
                     sSubmitLabelValue = string.Format("{0}|{1}|{2}", SelfUniqueCheckKeyId, SelfUniqueCheckValueId, sDevUIDTTValue3);
                 }                
             }
-            catch (Exception ex) { ex.ExceptionParser(); }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
             return sSubmitLabelValue;
         }
 
@@ -44,7 +44,7 @@ namespace WeltaRia.Defines
                 string sUploadedDatas = objUIDTTTableValue._sTT001Value + "|" + objUIDTTTableValue._sTT002Value + "|" + objUIDTTTableValue._sTT003Value;               
                 bIsValid = ParseFromUploadDatas(bIsNeedCheckUniqueKeyToValue, sUploadedDatas, sRemoteIpAddress);
             }
-            catch (Exception ex) { ex.ExceptionParser(); }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
             return bIsValid;
         }
 
@@ -53,7 +53,7 @@ namespace WeltaRia.Defines
             bool bIsValid = false;
             try
             {
-                if (sUploadedDatas.IsEmpty()) return bIsValid;                              
+                if (StringHelper.IsEmpty(sUploadedDatas)) return bIsValid;                              
                 string[] vArrays = sUploadedDatas.Split('|');
                 if (vArrays == null || vArrays.Length < 3) return bIsValid;
 
@@ -91,13 +91,13 @@ namespace WeltaRia.Defines
                     string sPCIPAddressValueTemp = sPCIPAddress;
                     // The remote address fills in only when no address was parsed or set before.
                     // Earlier values are never cleared here.
-                    if (sPCIPAddressValueTemp.IsEmpty() && !sRemoteIpAddress.IsEmpty()) sPCIPAddress = sRemoteIpAddress;
+                    if (StringHelper.IsEmpty(sPCIPAddressValueTemp) && !StringHelper.IsEmpty(sRemoteIpAddress)) sPCIPAddress = sRemoteIpAddress;
                     // The value id is checked only when the caller asks for it.
-                    bIsValid = SelfUniqueCheckKeyId.IsDevicePublishValidValue() &&
-                        (!bIsNeedCheckUniqueKeyToValue || SelfUniqueCheckValueId.IsDevicePublishValidValue());
+                    bIsValid = IVYBaseDefines.IsDevicePublishValidValue(SelfUniqueCheckKeyId) &&
+                        (!bIsNeedCheckUniqueKeyToValue || IVYBaseDefines.IsDevicePublishValidValue(SelfUniqueCheckValueId));
                 }
             }
-            catch (Exception ex) { ex.ExceptionParser(); }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
             return bIsValid;
         }
     }

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using System.Collections.Concurrent;
-using CynoNia.Model.Wins.SystemExInfo;
 using WeltaRia.DatabaseHelper;
 #endregion
 
@@ -95,7 +94,7 @@ namespace WeltaRia.FactoryTable
             try
             {
                 // Test and Base share one database, so any purpose maps to the same helper.
-                if(CalreTix._nFactoryLoginType == FactoryLoginType.Test || CalreTix._nFactoryLoginType == FactoryLoginType.Base)
+                if(CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixTest || CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixBase)
                 {
                     objOleDbHelper = _objNorvenixOleDbHelper;
                     result = objOleDbHelper.EnsureDatabaseConnection();
@@ -525,7 +524,7 @@ namespace WeltaRia.FactoryTable
                 CalreTix._nFactoryLoginType = nFactoryLoginType;
                 switch (nFactoryLoginType)
                 {
-                    case FactoryLoginType.Test:
+                    case FactoryLoginType.NorvenixTest:
                         {
                             //1、获取相关的连接字符串
                             if (true == StringHelper.IsEmpty(ref _sFactoryTestDbConnString))
@@ -546,7 +545,7 @@ namespace WeltaRia.FactoryTable
                             }
                         }
                         break;
-                    case FactoryLoginType.Base:
+                    case FactoryLoginType.NorvenixBase:
                         {
                             if (true == StringHelper.IsEmpty(ref _sFactoryBaseDbConnString))
                             {

@@ -1,16 +1,10 @@
 using System.Collections.Concurrent;
-using CynoNia.Model.CodeCourse;
-using CynoNia.Model.CSV;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using CynoNia.Csv;
 using WeltaRia.DatabaseHelper;
 using WeltaRia.Defines;
 using Newtonsoft.Json;
-using CynoNia.Model.Encrypt;
-using CynoNia.Model.Cryptography;
-using CynoNia.Model.IVYColorConsole;
 
 namespace WeltaRia.FactoryTable
 {

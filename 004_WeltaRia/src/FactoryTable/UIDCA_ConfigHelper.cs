@@ -334,99 +334,99 @@ namespace WeltaRia.FactoryTable
                             string sMapValue = objMap.Value;
                             sRealValue = StringHelper.IsEmpty(ref sMapValue) ? "-1" : ((StringHelper.Compare(objMap.Value, "null", true)) ? "-1" : objMap.Value);
 
-                            if (string.Compare(sColumnName, UIDCATableValue._sCA001ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            if (string.Compare(sColumnName, UIDCATableValue._sCA001, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA001Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA002ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA002, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA002Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._smodelnameColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._smodelname, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._smodelnameValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._soemcodeColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._soemcode, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._soemcodeValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._shorcurColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._shorcur, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._shorcurValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._svercurColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._svercur, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._svercurValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._shormiddleColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._shormiddle, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._shormiddleValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._shormaxColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._shormax, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._shormaxValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._svermiddleColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._svermiddle, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._svermiddleValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sverdownColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sverdown, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sverdownValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._svermostColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._svermost, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._svermostValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._shorstateColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._shorstate, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._shorstateValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sverstateColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sverstate, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sverstateValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA003ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA003, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA003Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sdayPowerValueColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sdayPowerValue, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sdayPowerValueValue = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA004ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA004, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA004Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA005ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA005, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA005Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA006ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA006, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA006Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA007ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA007, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA007Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA008ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA008, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA008Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA009ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA009, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA009Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA010ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA010, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA010Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA011ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA011, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA011Value = sRealValue;
                             }
-                            else if (string.Compare(sColumnName, UIDCATableValue._sCA012ColunmName, StringComparison.OrdinalIgnoreCase) == 0)
+                            else if (string.Compare(sColumnName, UIDCATableValue._sCA012, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 objUIDCAValue._sCA012Value = sRealValue;
                             }
@@ -472,30 +472,30 @@ namespace WeltaRia.FactoryTable
                     listColumnNameValueMapForInsertUsageOnly = new Dictionary<string, DatabaseHelper.ColumnNameNValue>();
                 }
 
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA001ColunmName, objQueryDepends._sCA001Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA002ColunmName, objQueryDepends._sCA002Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._smodelnameColunmName, objQueryDepends._smodelnameValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._soemcodeColunmName, objQueryDepends._soemcodeValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shorcurColunmName, objQueryDepends._shorcurValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svercurColunmName, objQueryDepends._svercurValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shormiddleColunmName, objQueryDepends._shormiddleValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shormaxColunmName, objQueryDepends._shormaxValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svermiddleColunmName, objQueryDepends._svermiddleValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sverdownColunmName, objQueryDepends._sverdownValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svermostColunmName, objQueryDepends._svermostValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shorstateColunmName, objQueryDepends._shorstateValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sverstateColunmName, objQueryDepends._sverstateValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA003ColunmName, objQueryDepends._sCA003Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sdayPowerValueColunmName, objQueryDepends._sdayPowerValueValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA004ColunmName, objQueryDepends._sCA004Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA005ColunmName, objQueryDepends._sCA005Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA006ColunmName, objQueryDepends._sCA006Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA007ColunmName, objQueryDepends._sCA007Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA008ColunmName, objQueryDepends._sCA008Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA009ColunmName, objQueryDepends._sCA009Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA010ColunmName, objQueryDepends._sCA010Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA011ColunmName, objQueryDepends._sCA011Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
-                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA012ColunmName, objQueryDepends._sCA012Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA001, objQueryDepends._sCA001Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA002, objQueryDepends._sCA002Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._smodelname, objQueryDepends._smodelnameValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._soemcode, objQueryDepends._soemcodeValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shorcur, objQueryDepends._shorcurValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svercur, objQueryDepends._svercurValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shormiddle, objQueryDepends._shormiddleValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shormax, objQueryDepends._shormaxValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svermiddle, objQueryDepends._svermiddleValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sverdown, objQueryDepends._sverdownValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._svermost, objQueryDepends._svermostValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._shorstate, objQueryDepends._shorstateValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sverstate, objQueryDepends._sverstateValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA003, objQueryDepends._sCA003Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sdayPowerValue, objQueryDepends._sdayPowerValueValue, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA004, objQueryDepends._sCA004Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA005, objQueryDepends._sCA005Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA006, objQueryDepends._sCA006Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA007, objQueryDepends._sCA007Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA008, objQueryDepends._sCA008Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA009, objQueryDepends._sCA009Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA010, objQueryDepends._sCA010Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA011, objQueryDepends._sCA011Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
+                DataHelper.GenerateExcuteSQLFromTableColumnValue(bIsUpdateSetPartSql, bIsDenyDepend, UIDCATableValue._sCA012, objQueryDepends._sCA012Value, ref sSqlEx, false, ref listColumnNameValueMapForInsertUsageOnly);
             }
             catch (Exception exp)
             {

@@ -448,7 +448,7 @@ namespace WeltaRia.FactoryTable {
                 int nTableSourceForQuery = 0x00;
 
                 //先检查MAC
-                if (TextCommonValidationRule.CheckMacRegex(false, this._sTA002Value)) {
+                if (TextCommonValidationRule.CheckMacRegex(false, this._sTA002Value, string.Empty, 12)) {
                     // Bit 0x02 marks a MAC that passes the MAC check; it is ORed so the UID check
                     // below can add its own bit independently.
                     nTableSourceForQuery |= 0x02;
@@ -457,7 +457,7 @@ namespace WeltaRia.FactoryTable {
                 //UID是以后才开始引入， 其他为了能及时检查MAC, 所以加入此机制
                 //再检查UID
                 if (StringHelper.GenSNFromUid(_sTA005Value, out string UIDPrefix_Or_MAC)
-                    && TextCommonValidationRule.CheckUIDRegex(UIDPrefix_Or_MAC)) {
+                    && TextCommonValidationRule.CheckUIDRegex(UIDPrefix_Or_MAC, 0, 0, false)) {
                         
                     // Bit 0x01 is set only when a prefix can be derived from the UID and that
                     // prefix passes the UID check, so a UID that is present but malformed leaves

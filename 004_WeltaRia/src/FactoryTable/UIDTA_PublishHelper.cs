@@ -720,7 +720,7 @@ namespace WeltaRia.FactoryTable
                             else if (string.Compare(sColumnName, "TA009", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA009Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA010", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA010Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA011", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA011Value = oneItem.Value; }
-                            else if (string.Compare(sColumnName, "TA012", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA012Value = oneItem.Value.GetEnUSDatabaseTimeString(); }
+                            else if (string.Compare(sColumnName, "TA012", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA012Value = TimeHelper.GetEnUSDatabaseTimeString(oneItem.Value, "yyyy-MM-dd HH:mm:ss"); }
                             else if (string.Compare(sColumnName, "TA013", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA013Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA014", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA014Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA015", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA015Value = oneItem.Value; }
@@ -729,7 +729,7 @@ namespace WeltaRia.FactoryTable
                             else if (string.Compare(sColumnName, "TA018", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA018Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA019", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA019Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA020", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA020Value = oneItem.Value; }
-                            else if (string.Compare(sColumnName, "TA021", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA021Value = oneItem.Value.GetEnUSDatabaseTimeString(); }
+                            else if (string.Compare(sColumnName, "TA021", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA021Value = TimeHelper.GetEnUSDatabaseTimeString(oneItem.Value, "yyyy-MM-dd HH:mm:ss"); }
                             else if (string.Compare(sColumnName, "TA022", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA022Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA023", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA023Value = oneItem.Value; }
                             else if (string.Compare(sColumnName, "TA024", StringComparison.OrdinalIgnoreCase) == 0) { objTableValue._sTA024Value = oneItem.Value; }

@@ -1,5 +1,4 @@
 using CynoNia.Model;
-using CynoNia.Model.Defines;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using WeltaRia.DatabaseHelper;
@@ -230,7 +229,7 @@ namespace WeltaRia.FactoryTable
                             else if (0 == string.Compare(sKey, "TD006", StringComparison.OrdinalIgnoreCase))
                                 item._sTD006Value = vItem.Value;
                             else if (0 == string.Compare(sKey, "TD007", StringComparison.OrdinalIgnoreCase))
-                                item._sTD007Value = TimeHelper.GetEnUSDatabaseTimeString(vItem.Value);
+                                item._sTD007Value = TimeHelper.GetEnUSDatabaseTimeString(vItem.Value, "yyyy-MM-dd HH:mm:ss");
                             else if (0 == string.Compare(sKey, "TD008", StringComparison.OrdinalIgnoreCase)) //20230223 增加TD008字段修改原因
                                 item._sTD008Value = vItem.Value;
                         }

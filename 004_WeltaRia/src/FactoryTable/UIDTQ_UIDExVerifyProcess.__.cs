@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Data;
-using CynoNia.Model.Interfaces;
 using CynoNia.Model.Wins;
 using WeltaRia.DatabaseHelper;
 using WeltaRia.DataInterface;

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using CynoNia.Model.Interfaces;
 using CynoNia.Model.Wins;
 using WeltaRia.DatabaseHelper;
 using WeltaRia.DataInterface;

@@ -1,7 +1,6 @@
 using System;
 using CynoNia.Model.Wins;
 using System.Collections.Generic;
-using ET.IVY.Communicates;
 using System.Collections.Concurrent;
 using CynoNia.Model.WinApi;
 using WeltaRia.Defines;
@@ -9,14 +8,7 @@ using System.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WeltaRia.DataInterface;
-using IVYConfigsHelper.Configs;
 using WeltaRia.DatabaseHelper;
-using WeltaRia.ApiHttp_BuildOrders_Table;
-using IVYConfigsHelper;
-using WeltaRia.DBClasses;
-using WeltaRia.ApiHttp_DataAuthorities_Table;
-using WeltaRia.ApiHttp_Configs_Table;
-using WeltaRia.ApiHttp_Common_Helper;
 
 
 

@@ -1,19 +1,11 @@
 using CynoNia.Model.Wins;
-using ET.IVY.Communicates;
 using System.Collections.Concurrent;
 using CynoNia.Model.WinApi;
 using WeltaRia.Defines;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WeltaRia.DataInterface;
-using IVYConfigsHelper.Configs;
 using WeltaRia.DatabaseHelper;
-using WeltaRia.ApiHttp_BuildOrders_Table;
-using IVYConfigsHelper;
-using WeltaRia.DBClasses;
-using WeltaRia.ApiHttp_DataAuthorities_Table;
-using WeltaRia.ApiHttp_Configs_Table;
-using WeltaRia.ApiHttp_Common_Helper;
 
 
 

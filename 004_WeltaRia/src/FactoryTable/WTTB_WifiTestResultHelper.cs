@@ -116,42 +116,42 @@ namespace WeltaRia.FactoryTable
                         sActualColName = itemKeyValuePair.Key;
                         try
                         {
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT001, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT001, true))
                             {
                                 objWTTBTableValue._sWT001Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT002, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT002, true))
                             {
                                 objWTTBTableValue._sWT002Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT003, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT003, true))
                             {
                                 objWTTBTableValue._sWT003Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT004, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT004, true))
                             {
                                 objWTTBTableValue._sWT004Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT005, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT005, true))
                             {
                                 objWTTBTableValue._sWT005Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT006, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT006, true))
                             {
                                 objWTTBTableValue._sWT006Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT007, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT007, true))
                             {
                                 objWTTBTableValue._sWT007Value = itemKeyValuePair.Value;
                                 continue;
                             }
-                            if (0 == string.Compare(sActualColName, _objTableColumnInfosNRowValues._sTable_WTTB_WT008, true))
+                            if (0 == string.Compare(sActualColName, WTTBTableValue._sWT008, true))
                             {
                                 objWTTBTableValue._sWT008Value = itemKeyValuePair.Value;
                                 continue;
@@ -191,56 +191,56 @@ namespace WeltaRia.FactoryTable
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT001Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT001Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT001 + sRel + "'" + objQueryDepends._sWT001Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT001 + sRel + "'" + objQueryDepends._sWT001Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT002Value && objQueryDepends._sWT002Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT002Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT002Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT002 + sRel + "'" + objQueryDepends._sWT002Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT002 + sRel + "'" + objQueryDepends._sWT002Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT003Value && objQueryDepends._sWT003Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT003Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT003Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT003 + sRel + "'" + objQueryDepends._sWT003Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT003 + sRel + "'" + objQueryDepends._sWT003Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT004Value && objQueryDepends._sWT004Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT004Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT004Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT004 + sRel + "'" + objQueryDepends._sWT004Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT004 + sRel + "'" + objQueryDepends._sWT004Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT005Value && objQueryDepends._sWT005Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT005Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT005Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT005 + sRel + "'" + objQueryDepends._sWT005Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT005 + sRel + "'" + objQueryDepends._sWT005Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT006Value && objQueryDepends._sWT006Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT006Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT006Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT006 + sRel + "'" + objQueryDepends._sWT006Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT006 + sRel + "'" + objQueryDepends._sWT006Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT007Value && objQueryDepends._sWT007Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT007Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT007Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT007 + sRel + "'" + objQueryDepends._sWT007Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT007 + sRel + "'" + objQueryDepends._sWT007Value.Replace("'", "''") + "'";
                 }
 
                 if (null != objQueryDepends._sWT008Value && objQueryDepends._sWT008Value.Length > 0)
                 {
                     if (null != sSqlEx && sSqlEx.Length > 0) sSqlEx += sAndWhereKeyWord;
                     if (objQueryDepends._sWT008Value == IVYSQLDefines._sSetEmptyValue) objQueryDepends._sWT008Value = "";
-                    sSqlEx += _objTableColumnInfosNRowValues._sTable_WTTB_WT008 + sRel + "'" + objQueryDepends._sWT008Value.Replace("'", "''") + "'";
+                    sSqlEx += WTTBTableValue._sWT008 + sRel + "'" + objQueryDepends._sWT008Value.Replace("'", "''") + "'";
                 }
             }
             catch (Exception ex)

@@ -1,11 +1,9 @@
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
-using CynoNia.Tools;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using static CynoNia.Defines.SolutionDefines.SolutionDefine;
 
 namespace CynoNia.Defines.CloudDefines
 {
@@ -13,7 +11,7 @@ namespace CynoNia.Defines.CloudDefines
     /// One cloud recording shown in the list. Only the two flags below raise change notifications,
     /// so only they update a bound view when changed.
     /// </summary>
-    public class CloudRecordInfos : RentaNia
+    public class CloudRecordInfos : IVYBaseMvvmModule
     {
         public int _nRecordTime { get; set; }
         public ulong _nRecordStartTime { get; set; }

@@ -184,9 +184,9 @@ namespace CynoNia.Model.Http
                     return sResult;
                 }
 
-                HttpMethod objHttpMethodType = (nHttpRequestType == HttpRequestType.Get) ? HttpMethod.Get : HttpMethod.Post;
+                HttpMethod objHttpMethodType = (nHttpRequestType == HttpRequestType.GET) ? HttpMethod.Get : HttpMethod.Post;
                 const bool bKeepAlive = true;
-                if (nHttpRequestType == HttpRequestType.Get &&
+                if (nHttpRequestType == HttpRequestType.GET &&
                     dicReqParameters != null &&
                     dicReqParameters.Count > 0)
                 {

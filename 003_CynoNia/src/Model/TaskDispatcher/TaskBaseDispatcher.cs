@@ -190,9 +190,10 @@ namespace CynoNia.Model.TaskDispatcher
                             objCancellationTokenSource = new CancellationTokenSource();
                         }
 
-                        // The token is read inside the lambda when the job runs, after the source
-                        // was replaced above, so the new job receives the fresh token.
-                        objTaskThreadPoolThread = Task.Factory.StartNew(() => fTaskFunction(_dicDeviceSetupMenuTaskPool[nDeviceSetupMenu]._objCancellationToken.Token, nDeviceSetupMenu));
+                        // The token is taken now, so a job that starts late still gets its own
+                        // token and is cancelled by the next start.
+                        CancellationToken objToken = objCancellationTokenSource.Token;
+                        objTaskThreadPoolThread = Task.Factory.StartNew(() => fTaskFunction(objToken, nDeviceSetupMenu));
                         bIsNeedReRunPTTThreadTaskPool = true;
                     }
                 }

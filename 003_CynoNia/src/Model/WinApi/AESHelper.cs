@@ -1,5 +1,4 @@
 using CynoNia.Defines;
-using CynoNia.Model.Xml;
 using CynoNia.Model.Wins;
 using System;
 using System.Security.Cryptography;

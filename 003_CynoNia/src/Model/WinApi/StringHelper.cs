@@ -20,7 +20,7 @@ namespace CynoNia.Model.WinApi
     using System.Xml;
     #endregion
 
-    public class StringHelper
+    public static class StringHelper
     {
         #region Variables
         /// <summary>
@@ -667,7 +667,7 @@ namespace CynoNia.Model.WinApi
             return false;
         }
 
-        public static bool Compare(string sSource, string sCompareSource, bool bIsIgnoreCase)
+        public static bool Compare(string sSource, string sCompareSource, bool bIsIgnoreCase = false)
         {
             bool bResult = false;
             try
@@ -714,7 +714,7 @@ namespace CynoNia.Model.WinApi
         /// Spaces are removed first, so "0A 1B" gives { 0x0A, 0x1B }. An odd length gets a trailing
         /// space so that the length halves evenly.
         /// </summary>
-        public static byte[] ParseHexToToByteString(string sHexContent)
+        public static byte[] ParseHexToToByteString(this string sHexContent)
         {
             byte[] bytesResult = null;
             try
@@ -914,7 +914,7 @@ namespace CynoNia.Model.WinApi
             return sNewString;
         }
 
-        public static string ToBase64String(byte[] byteString, int nIndex, int nLen)
+        public static string ToBase64String(this byte[] byteString, int nIndex, int nLen)
         {
             string sBase64String = null;
             try
@@ -929,7 +929,7 @@ namespace CynoNia.Model.WinApi
         }
 
 
-        public static string ToBase64String(byte[] byteString)
+        public static string ToBase64String(this byte[] byteString)
         {
             string sBase64String = null;
             try
@@ -1330,7 +1330,7 @@ namespace CynoNia.Model.WinApi
         /// code page, so the caller always gets bytes for non-null input. Null input makes GetBytes
         /// throw, and the result is null.
         /// </summary>
-        public static byte[] FromBase64String(string sBase64String)
+        public static byte[] FromBase64String(this string sBase64String)
         {
             bool bChangeFromUTF8 = true;
             byte[] buff = null;

@@ -224,11 +224,11 @@ namespace CynoNia.Model.Wins
                     String strContent = strCopyToFilePath ?? "";
                     File.AppendAllLines(sLogFile, new String[1] { strContent });
                 }
-                // At install time, or when the target has no config yet, the installer config
-                // replaces the target outright. No merge happens and the existing settings are not
-                // kept.
+                // A target without a config, or a call outside install, gets the installer config
+                // outright; at install an existing config keeps its settings and takes the
+                // installer's runtime section.
                 if (!File.Exists(strCopyToFilePath) ||
-                    bIsCallAtInstall)
+                    !bIsCallAtInstall)
                 {// this is not run IREC, new config.
                     // An empty installer config never overwrites the target. It only writes marker
                     // 5 to the log.
@@ -717,7 +717,7 @@ namespace CynoNia.Model.Wins
                 }
                 // The extension follows the configured record type, not the extension of the
                 // original file.
-                if (CalreTix._objRecordType == EVNERODefine_RECORD_TYPE.H264_AVI)
+                if (CalreTix._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
                 {
                     sFileNameNew += @".avi";
                 }
@@ -747,7 +747,7 @@ namespace CynoNia.Model.Wins
                 pSaveFileDialog.Filter = sFileFilter;
                 pSaveFileDialog.FilterIndex = 1;
                 pSaveFileDialog.RestoreDirectory = true;
-                if (EVNEROPublishDefines._bIsUseOtherLiveStyle)
+                if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
                     pSaveFileDialog.InitialDirectory = CalreTix._sAppPath;
                 }
@@ -782,7 +782,7 @@ namespace CynoNia.Model.Wins
                 OpenFileDialog pOpenFileDialog = new OpenFileDialog();
                 pOpenFileDialog.Title = LanguageDefines._objChooseFile.ToString();
                 pOpenFileDialog.RestoreDirectory = true;
-                if (EVNEROPublishDefines._bIsUseOtherLiveStyle)
+                if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
                     pOpenFileDialog.InitialDirectory = CalreTix._sAppPath;
                 }
@@ -846,12 +846,12 @@ namespace CynoNia.Model.Wins
                     {
                         pFolderBrowserDialog.SelectedPath = sLocalFileFullPath;
                     }
-                    else if (EVNEROPublishDefines._bIsUseOtherLiveStyle)
+                    else if (IVYPublishDefines._bIsUseOtherLiveStyle)
                     {
                         pFolderBrowserDialog.SelectedPath = CalreTix._sAppPath;
                     }
                 }
-                else if (EVNEROPublishDefines._bIsUseOtherLiveStyle)
+                else if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
                     pFolderBrowserDialog.SelectedPath = CalreTix._sAppPath;
                 }

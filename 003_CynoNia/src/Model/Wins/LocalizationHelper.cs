@@ -74,10 +74,10 @@ namespace CynoNia.Model.Wins
                         break;
                     case LocalLanguage.Language_Ar:
                         {
-                            // Arabic is used only when MidaVo.IsSupportAlabicLan reports support;
+                            // Arabic is used only when IVYCommonFunction.IsSupportAlabicLan reports support;
                             // otherwise English is chosen, so a request for Arabic can come back
                             // as English.
-                            bool bSupoortAlabic = MidaVo.IsSupportAlabicLan();
+                            bool bSupoortAlabic = IVYCommonFunction.IsSupportAlabicLan();
                             sLanAboutToSet = bSupoortAlabic ? LanguageString.Language_Ar : LanguageString.Language_En;
                         }
                         break;
@@ -156,7 +156,7 @@ namespace CynoNia.Model.Wins
                 {
                     // The same Arabic support check as the reverse mapping, so both directions
                     // agree on when Arabic falls back to English.
-                    bool bSupoortAlabic = MidaVo.IsSupportAlabicLan();
+                    bool bSupoortAlabic = IVYCommonFunction.IsSupportAlabicLan();
                     nLanType = bSupoortAlabic ? LocalLanguage.Language_Ar : LocalLanguage.Language_En;
                 }
                 else
@@ -211,7 +211,7 @@ namespace CynoNia.Model.Wins
                 // 获取当前所有资源列表
                 list = Application.Current.Resources.MergedDictionaries.ToList();
                 // 要切换的语言
-                sCultureTranslatePath = "/PelvaVo;Component/Resources/Localization/StringResources." + sLanAboutToSet + ".xaml";
+                sCultureTranslatePath = "/EvraVia;component/Resources/Localization/StringResources." + sLanAboutToSet + ".xaml";
                 // Matching is an exact, case-sensitive comparison against the dictionary's
                 // original Source string, so the path built here must be spelled exactly as in the
                 // merge.
@@ -237,7 +237,7 @@ namespace CynoNia.Model.Wins
                 while (oCurrentCulture == null && !string.IsNullOrEmpty(sLanAboutToSet))
                 {
                     sLanAboutToSet = CultureInfo.GetCultureInfo(sLanAboutToSet).Parent.Name;
-                    sCultureTranslatePath = "/PelvaVo;Component/Resources/Localization/StringResources." + sLanAboutToSet + ".xaml";
+                    sCultureTranslatePath = "/EvraVia;component/Resources/Localization/StringResources." + sLanAboutToSet + ".xaml";
                     oCurrentCulture = list.FirstOrDefault(d =>
                     {
                         string sSource = d.Source?.OriginalString;
@@ -258,7 +258,7 @@ namespace CynoNia.Model.Wins
                     // Last resort is the English dictionary; if even that is not merged the method
                     // returns with sLanRealSet empty and nothing changed.
                     sLanAboutToSet = LanguageString.Language_En;
-                    sCultureTranslatePath = "/PelvaVo;Component/Resources/Localization/StringResources.en.xaml";
+                    sCultureTranslatePath = "/EvraVia;component/Resources/Localization/StringResources.en.xaml";
                     oCurrentCulture = list.FirstOrDefault(d =>
                     {
                         string sSource = d.Source?.OriginalString;

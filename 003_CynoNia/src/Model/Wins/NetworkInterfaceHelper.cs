@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using CynoNia.Model.WinApi;
 //
 using CynoNia.Defines;
-using CynoNia.Model.Json;
 using CynoNia.Model.Log;
 using System.Threading;
 

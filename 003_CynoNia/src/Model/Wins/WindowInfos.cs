@@ -1,12 +1,6 @@
-using CynoNia.Model.Communication;
-using CynoNia.Model.Cts;
-using CynoNia.Model.Db;
 using CynoNia.Model.Log;
-using CynoNia.Model.Net;
-using CynoNia.Model.System;
 using CynoNia.Model.WinApi;
 using CynoNia.MVVM;
-using MyWindowsToken;
 using System;
 using System.Drawing;
 using System.Management;
@@ -34,6 +28,17 @@ namespace CynoNia.Model.Wins
         /// <returns></returns>
         [DllImport("Msi.dll", SetLastError = true)]
         public static extern int MsiQueryProductState(string szProduct);
+
+        /// <summary>
+        /// Install states MsiQueryProductState returns (Windows Installer values).
+        /// </summary>
+        public enum InstallState_Enum
+        {
+            /// <summary>
+            /// The product is installed for the current user.
+            /// </summary>
+            INSTALLSTATE_DEFAULT = 5,
+        }
 
         /// <summary>
         /// 判断是否有GPU图形处理器。
@@ -177,6 +182,23 @@ namespace CynoNia.Model.Wins
                 _bIsShow = value;
                 OnPropertyChanged("IsShown");
             } 
+        }
+
+        bool _bIsLoad;
+        /// <summary>
+        /// True once the bar's length was captured at load.
+        /// </summary>
+        public bool IsLoad
+        {
+            get
+            {
+                return _bIsLoad;
+            }
+            set
+            {
+                _bIsLoad = value;
+                OnPropertyChanged("IsLoad");
+            }
         }
 
         private System.Windows.GridLength _objGridLength;

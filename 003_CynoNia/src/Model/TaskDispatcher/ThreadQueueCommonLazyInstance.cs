@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using CynoNia.Defines;
+using CynoNia.Model.Wins;
+
+namespace CynoNia.Model.TaskDispatcher
+{
+    /// <summary>
+    /// A task queue with one worker thread, created on the first StartTask for the owner's field.
+    /// Tasks run one after another in the order queued; a callback that sets its out flag clears
+    /// the tasks still waiting.
+    /// </summary>
+    public class ThreadQueueCommonLazyInstance
+    {
+        #region define
+        private readonly ConcurrentQueue<ThreadQueueParams> _queueTasks = new ConcurrentQueue<ThreadQueueParams>();
+        private readonly ConcurrentDictionary<int, bool> _dicPendingWorkTypes = new ConcurrentDictionary<int, bool>();
+        private readonly AutoResetEvent _objTaskEvent = new AutoResetEvent(false);
+        private readonly Thread _objWorkThread;
+        private volatile bool _bIsStopped = false;
+        #endregion
+
+        private ThreadQueueCommonLazyInstance()
+        {
+            _objWorkThread = new Thread(HandleWorkThread) { IsBackground = true, Name = "ThreadQueueCommonLazyInstance" };
+            _objWorkThread.Start();
+        }
+
+        #region api
+        /// <summary>
+        /// Queues one task on objInstance, creating it when null. Without bIsAllowDuplicateTask a
+        /// work type that is still waiting is not queued again (returns false).
+        /// </summary>
+        public static bool StartTask(int nWorkType, ThreadCallBackFun1 funThreadCallBack1, ref ThreadQueueCommonLazyInstance objInstance,
+            ThreadCallBackType nThreadCallBackType = ThreadCallBackType.CallBackFun1, ThreadCallBackFun2 funThreadCallBack2 = null,
+            bool bIsAllowDuplicateTask = false)
+        {
+            try
+            {
+                if (objInstance == null || objInstance._bIsStopped)
+                {
+                    objInstance = new ThreadQueueCommonLazyInstance();
+                }
+                return objInstance.PushTask(new ThreadQueueParams
+                {
+                    _nThreadCallBackType = nThreadCallBackType,
+                    _nWorkType = nWorkType,
+                    _funThreadCallBack1 = funThreadCallBack1,
+                    _funThreadCallBack2 = funThreadCallBack2,
+                }, bIsAllowDuplicateTask);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// ResetTaskPool drops the waiting tasks; StopThread also ends the worker and releases the
+        /// instance.
+        /// </summary>
+        public static void ExecExternTask(ThreadExecType nThreadExecType, ref ThreadQueueCommonLazyInstance objInstance)
+        {
+            try
+            {
+                if (objInstance == null)
+                {
+                    return;
+                }
+                objInstance.ClearTasks();
+                if (nThreadExecType == ThreadExecType.StopThread)
+                {
+                    objInstance._bIsStopped = true;
+                    objInstance._objTaskEvent.Set();
+                    objInstance = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
+
+        #region worker
+        private bool PushTask(ThreadQueueParams objParams, bool bIsAllowDuplicateTask)
+        {
+            if (!bIsAllowDuplicateTask && !_dicPendingWorkTypes.TryAdd(objParams._nWorkType, true))
+            {
+                return false;
+            }
+            _queueTasks.Enqueue(objParams);
+            _objTaskEvent.Set();
+            return true;
+        }
+
+        private void ClearTasks()
+        {
+            while (_queueTasks.TryDequeue(out _))
+            {
+            }
+            _dicPendingWorkTypes.Clear();
+        }
+
+        private void HandleWorkThread()
+        {
+            while (!_bIsStopped && !CalreTix._bIsMainProcessQuitFlag)
+            {
+                try
+                {
+                    if (!_queueTasks.TryDequeue(out ThreadQueueParams objParams))
+                    {
+                        _objTaskEvent.WaitOne(10000);
+                        continue;
+                    }
+                    _dicPendingWorkTypes.TryRemove(objParams._nWorkType, out _);
+
+                    bool bIsNeedClearCurrentThreadTasks = false;
+                    if (objParams._funThreadCallBack1 != null)
+                    {
+                        objParams._funThreadCallBack1(out bIsNeedClearCurrentThreadTasks);
+                    }
+                    else if (objParams._funThreadCallBack2 != null)
+                    {
+                        objParams._funThreadCallBack2(CancellationToken.None, (DeviceSetupMenu)objParams._nWorkType);
+                    }
+                    if (bIsNeedClearCurrentThreadTasks)
+                    {
+                        ClearTasks();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.ExceptionParser(false, ref ex);
+                }
+            }
+        }
+        #endregion
+    }
+}

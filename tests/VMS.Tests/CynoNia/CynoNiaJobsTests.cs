@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using CynoNia.Defines;
+using CynoNia.Model.Http;
+using CynoNia.Model.Log;
+using CynoNia.Model.TaskDispatcher;
+using CynoNia.Model.WinApi;
+using CynoNia.Model.Wins;
+using Xunit;
+
+namespace VMS.Tests.CynoNiaJobs
+{
+    public class CynoNiaJobsTests
+    {
+        [Fact]
+        public void LogLineWrittenByDordaNixLandsInLogFile()
+        {
+            string sMarker = "log-check-" + Guid.NewGuid().ToString("N");
+            DordaNix.WriteLog(sMarker);
+
+            string sLogDir = Path.Combine(CalreTix._sAppPath, "Log");
+            Assert.Contains(Directory.GetFiles(sLogDir, "*.log"), sFile => File.ReadAllText(sFile).Contains(sMarker));
+        }
+
+        [Fact]
+        public void QueuedTaskRunsOnTaskQueueDispatcher()
+        {
+            var objDispatcher = new TaskQueueDispatcher(false, true, false);
+            var objRan = new ManualResetEventSlim(false);
+            int nRanWorkType = -1;
+
+            Assert.True(objDispatcher.HandleTaskQueuePatcher(7, (ct, nWorkType) => { nRanWorkType = nWorkType; objRan.Set(); return 0; }));
+
+            Assert.True(objRan.Wait(15000));
+            Assert.Equal(7, nRanWorkType);
+            objDispatcher.SetTaskOwnerDisposed();
+        }
+
+        [Fact]
+        public void NewerTaskReplacesOlderOnTaskUniqueDispatcher()
+        {
+            var objOlderStarted = new ManualResetEventSlim(false);
+            var objOlderCancelled = new ManualResetEventSlim(false);
+            var objNewerRan = new ManualResetEventSlim(false);
+            bool bNewerCancelled = true;
+
+            Assert.True(TaskUniqueDispatcher.HandleTaskPatcherInPool(DeviceSetupMenu.CameraName, (ct, nMenu) =>
+            {
+                objOlderStarted.Set();
+                if (ct.WaitHandle.WaitOne(15000))
+                {
+                    objOlderCancelled.Set();
+                }
+                return 0;
+            }));
+            Assert.True(objOlderStarted.Wait(15000));
+
+            Assert.True(TaskUniqueDispatcher.HandleTaskPatcherInPool(DeviceSetupMenu.CameraName, (ct, nMenu) =>
+            {
+                bNewerCancelled = ct.IsCancellationRequested;
+                objNewerRan.Set();
+                return 0;
+            }));
+
+            Assert.True(objOlderCancelled.Wait(15000));
+            Assert.True(objNewerRan.Wait(15000));
+            Assert.False(bNewerCancelled);
+        }
+
+        [Fact]
+        public void OlderTaskQueuedBeforeItStartsIsStillCancelled()
+        {
+            // Both jobs are queued on a one-at-a-time scheduler, so neither starts before the second call.
+            var objPair = new ConcurrentExclusiveSchedulerPair();
+            var objBothRan = new CountdownEvent(2);
+            bool bOlderCancelled = false;
+            bool bNewerCancelled = true;
+
+            Task.Factory.StartNew(() =>
+            {
+                TaskUniqueDispatcher.HandleTaskPatcherInPool(DeviceSetupMenu.DeviceTime, (ct, nMenu) => { bOlderCancelled = ct.IsCancellationRequested; objBothRan.Signal(); return 0; });
+                TaskUniqueDispatcher.HandleTaskPatcherInPool(DeviceSetupMenu.DeviceTime, (ct, nMenu) => { bNewerCancelled = ct.IsCancellationRequested; objBothRan.Signal(); return 0; });
+            }, CancellationToken.None, TaskCreationOptions.None, objPair.ExclusiveScheduler).Wait();
+
+            Assert.True(objBothRan.Wait(15000));
+            Assert.True(bOlderCancelled);
+            Assert.False(bNewerCancelled);
+        }
+
+        [Fact]
+        public void LocalSettingIsReadBackAfterStoreRestart()
+        {
+            string sConfigFile = Path.Combine(Path.GetTempPath(), "vms-cfg-" + Guid.NewGuid().ToString("N") + ".exe.config");
+            string sOldConfigFile = ConfigHelper._ConfigFilePath;
+            try
+            {
+                ConfigHelper._ConfigFilePath = sConfigFile;
+                LocalConfigHelper._LiveCruiseTime = 45;
+
+                // Restart: forget the cached value and reopen the store from its file.
+                CalreTix._nLiveCruiseTimeOut = 0;
+                ConfigHelper._ConfigFilePath = sConfigFile;
+
+                Assert.Equal(45, LocalConfigHelper._LiveCruiseTime);
+            }
+            finally
+            {
+                ConfigHelper._ConfigFilePath = sOldConfigFile;
+                File.Delete(sConfigFile);
+            }
+        }
+
+        [Fact]
+        public void CloudRuleEncryptDecryptRoundTrips()
+        {
+            byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");
+            byte[] byteInput = (byte[])byteOriginal.Clone();
+
+            byte[] byteEncrypted = AESHelper.EncryptAsCloudRule(ref byteInput, "test-key-0123");
+            Assert.NotNull(byteEncrypted);
+            Assert.NotEqual(byteOriginal, byteEncrypted);
+
+            Assert.True(AESHelper.DecryptAsCloudRule(ref byteEncrypted, "test-key-0123", out byte[] byteDecrypted));
+            Assert.Equal(byteOriginal, byteDecrypted);
+        }
+
+        [Fact]
+        public void HttpWebSockHelperGetsAndPostsToLocalListener()
+        {
+            var objPortFinder = new TcpListener(IPAddress.Loopback, 0);
+            objPortFinder.Start();
+            int nPort = ((IPEndPoint)objPortFinder.LocalEndpoint).Port;
+            objPortFinder.Stop();
+            string sUrl = "http://127.0.0.1:" + nPort + "/api/";
+
+            var objListener = new HttpListener();
+            objListener.Prefixes.Add(sUrl);
+            objListener.Start();
+            var listRequests = new List<string>();
+            Task objServer = Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    HttpListenerContext objContext = objListener.GetContext();
+                    string sBody = new StreamReader(objContext.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    string sLine = objContext.Request.HttpMethod + " " + objContext.Request.Url.Query + " " + sBody;
+                    lock (listRequests) { listRequests.Add(sLine); }
+                    byte[] byteReply = Encoding.UTF8.GetBytes("{\"echo\":\"" + objContext.Request.HttpMethod + "\"}");
+                    objContext.Response.ContentType = "application/json";
+                    objContext.Response.OutputStream.Write(byteReply, 0, byteReply.Length);
+                    objContext.Response.Close();
+                }
+            });
+            try
+            {
+                string sGet = HttpWebSockHelper.HttpRequestContent(false, HttpRequestType.GET, sUrl, null,
+                    new Dictionary<string, string> { { "id", "42" } }, Encoding.UTF8, null, out Exception objGetEx, out string sGetErr);
+                string sPost = HttpWebSockHelper.PostHttpRequestByJsonBody(false, HttpRequestType.POST, sUrl, "{\"name\":\"cam\"}",
+                    null, Encoding.UTF8, out Exception objPostEx, out string sPostErr);
+
+                Assert.True(objServer.Wait(15000));
+                Assert.Null(objGetEx);
+                Assert.Null(objPostEx);
+                Assert.Equal("{\"echo\":\"GET\"}", sGet);
+                Assert.Equal("{\"echo\":\"POST\"}", sPost);
+                Assert.Contains(listRequests, s => s.StartsWith("GET ") && s.Contains("id=42"));
+                Assert.Contains(listRequests, s => s.StartsWith("POST ") && s.Contains("{\"name\":\"cam\"}"));
+            }
+            finally
+            {
+                objListener.Stop();
+            }
+        }
+    }
+}
