@@ -55,6 +55,12 @@ namespace EvraVia
         private Cursor _objDragVideoCursor;
         private bool _bIsMaxmumStyle = false;
         static private long _nGroupIdInDragging = -1;
+        //主窗口句柄，以及各个栏(底部、左侧展开、标题、工具栏)加载时的显示长度
+        private IntPtr _nMainWndHandle;
+        private WindowInfos _ToolExBarWndInfos;
+        private WindowInfos _ExpandBarWndInfos;
+        private WindowInfos _TitleBarWndInfos;
+        private WindowInfos _ToolBarWndInfos;
         #endregion
 
         #region Construtor Of The Class
@@ -72,7 +78,7 @@ namespace EvraVia
                 // The static reference is set before the singleton check, so static helpers can
                 // reach this window even while a second instance is shutting down.
                 _objMainWindow = this;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.NoTranslate, "Welcome to VMS.");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Welcome to VMS.");
                 // The singleton check runs before the login popup, so a second instance never asks
                 // for a login.
                 if (!CheckSingletonApplication())
@@ -83,7 +89,7 @@ namespace EvraVia
 
                 MainWindowModule.PopupUserLoginWindow(null, false, false, false, false);
                 Microsoft.Win32.SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.NoTranslate, "VMS pre-init complete, now runs major task.");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS pre-init complete, now runs major task.");
             }
             catch (Exception e)
             {
@@ -504,7 +510,7 @@ namespace EvraVia
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter.NoTranslate, "VMS loading UI.");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS loading UI.");
                 if (!MainWindowModule.CheckMainModuleCanProceed(out MainWindowModule objMainWindowModule))
                 {
                     return;
@@ -522,7 +528,7 @@ namespace EvraVia
                 // The module becomes the DataContext only after it is marked loaded and the
                 // message bar is set collapsed, so bindings first see the final startup state.
                 DataContext = objMainWindowModule;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.NoTranslate, "VMS UI load completed.");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS UI load completed.");
 
                 DebugSdkCallInfoWnd.ShowDebugWnd();
             }

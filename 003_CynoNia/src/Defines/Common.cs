@@ -151,6 +151,8 @@ namespace CynoNia.Defines
         NoRecord = 0,  /**< 没有录制功能*/
         HasRecord = 1,  /**< 有录制功能*/
         HasOperatePrivilege = 2, /**< 本地录制需要设置权限*/
+        FirstOperateChan = 3,
+        CHAN_ABILITY_IRRELEVANT = 4,
     }
 
     /// <summary>
@@ -165,6 +167,10 @@ namespace CynoNia.Defines
         ScheduleAlarmRecord = ScheduleRecord | AlarmRecord,     //定时+报警
         ScheduleManualRecord = ScheduleRecord | ManualRecord,   //定时+手动
         ManualAlarmRecord = ManualRecord | AlarmRecord,         //手动+报警
+        SEARCH_TYPE_MOTION = (1 << 3),
+        SEARCH_TYPE_SMARTNMOTION = ScheduleRecord | SEARCH_TYPE_MOTION,
+        SEARCH_TYPE_ALARMNMOTION = AlarmRecord | SEARCH_TYPE_MOTION,
+        RecordEGPackage = (1 << 4),
     }
 
     public enum VMSLoginPrivilege
@@ -300,6 +306,8 @@ namespace CynoNia.Defines
         /// <summary>
         /// Pinned at 0x0FFFFFFF so it stays clear of the sequential values above.
         /// </summary>
+        PlayDirectlyAfterIPCConnSuccess,
+        VMS_TASK_INIT,
         DoNothingTask = 0x0FFFFFFF,
     }
 
@@ -331,6 +339,11 @@ namespace CynoNia.Defines
         _L_10Style ,
         _L_12Style ,
         _M_13Style ,
+        CRUISE_SPLIT_1,
+        CRUISE_SPLIT_2,
+        CRUISE_SPLIT_3,
+        CRUISE_WITH_HISTORY_1,
+        CRUISE_JUSTONE_FULL,
     }
     public enum VideoListFormat
     {
@@ -584,6 +597,15 @@ namespace CynoNia.Defines
         SwitchCodecMode,//切换编码格式H264/H265
 
         RemoveDevice,
+        _Start,
+        _Stop,
+        _StopAudio,
+        _StopTalk,
+        _StopRecord,
+        _ExIptCmd,
+        _StopIptCmd,
+        _SetIsNormFrame,
+        _SetIsPBKeyFrame,
     }
 
     /// <summary>
@@ -643,6 +665,10 @@ namespace CynoNia.Defines
         Hour8Mode,
         Hour12Mode,
         Hour24Mode,
+        /// <summary>
+        /// 3-hour blocks on the time ruler (8 a day).
+        /// </summary>
+        Hour3Mode,
     }
 
     public enum LogSpaceTabLevel
@@ -669,6 +695,12 @@ namespace CynoNia.Defines
         NVRPath,
         CloudPath,
         NonePath,
+        PLAYBACK_BY_FILE,
+        PLAYBACK_BY_EVENT,
+        RecordFilesUsingPositiveFilePath,
+        RecordFilesUsingTimeTicks,
+        RecordFilesUsingEventTimeTicks,
+        FishEyeResources,
     }
 
     public enum PlaybackStateUI
@@ -691,6 +723,7 @@ namespace CynoNia.Defines
         ThreadCallBegin,
         GuardDeviceLogin,
         SetDevCommandInFinal,
+        NOT_BEGIN_TO_CALL = -1,
     }
 
     public enum VMSD3DMode

@@ -61,6 +61,9 @@ namespace CynoNia.Defines
             RowColumn = 0,   // 按行列的.
             FreeBlock,       // 自由多块检测.
             X0ToX15Block,    // X0-X15检测.
+            Motion_Coordinate,
+            RowColumnNewMDetect,
+            ThreeBlockMDetect,
         }
 
         /// <summary>
@@ -109,6 +112,10 @@ namespace CynoNia.Defines
             MotionAlarmEnd = (1 << 19),   /**< Motion Alarm End*/
             HumanAlarmEnd = (1 << 20),    /**< PIR Alarm End*/
             CarAlarmEnd = (1 << 21),      /**< external Alarm End*/
+            MediaLossStart = (1 << 22),
+            MediaLossEnd = (1 << 23),
+            SeparatedMoveStart = (1 << 24),
+            SeparatedMoveEnd = (1 << 25),
         }
 
         /// <summary>
@@ -126,6 +133,11 @@ namespace CynoNia.Defines
             Contrast = 0x00000004,
             Saturation = 0x00000008,
             Sharpness = 0x00000010,
+            ColorAdjustType_Whitebalance = 0x00000020,
+            ColorAdjustType_Exposure = 0x00000040,
+            ColorAdjustType_Gain = 0x00000080,
+            ColorAdjustType_Gamma = 0x00000100,
+            ColorAdjustType_ResetAll = 0x00000200,
         };
 
         /// <summary>
@@ -230,6 +242,13 @@ namespace CynoNia.Defines
             /// colliding with it.
             /// </summary>
             OtherAlarm = 0x0FF,
+            /// <summary>
+            /// Local notices about cloud-storage offers; never sent to the cloud.
+            /// </summary>
+            ShowMsgAbout7DayStore,
+            ShowMsgAbout7DayStoreFree,
+            ShowMsgAbout30DayStore,
+            ShowMsgAbout30DayStoreFree,
         }
 
         public enum CloudRecordTypeInVMS

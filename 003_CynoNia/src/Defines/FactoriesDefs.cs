@@ -94,6 +94,10 @@ namespace CynoNia.Defines
         TotalButtons,
         DestoryAgeingUpper,
         AgeingLongStation,
+        /// <summary>
+        /// Tool bar always drawn with the Norvenix theme.
+        /// </summary>
+        DalreTor,
     }
 }
 

@@ -189,7 +189,9 @@ namespace CynoNia.Defines {
         NVRChannelOnlineUpgrade = 118,
         NVRReboot = 119,
         NVRAutoRestore = 120,
-        NVRSystemSet_End = 121
+        NVRSystemSet_End = 121,
+        SETUP_MENU_NVR_ALARM_CFG = 122,
+        SETUP_MENU_ALARM_SB = 123,
     }
 
     /// <summary>

@@ -87,6 +87,26 @@ namespace CynoNia.Defines
         }
 
         /// <summary>
+        /// A user name or password as logs may show it: the first character, the rest masked.
+        /// </summary>
+        public static string OutputUserNameInPublish(string sValue)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(sValue))
+                {
+                    return string.Empty;
+                }
+                return sValue.Substring(0, 1) + new string('*', sValue.Length - 1);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
         /// Arabic can be chosen only when its language dictionary is merged into the application.
         /// </summary>
         public static bool IsSupportAlabicLan()

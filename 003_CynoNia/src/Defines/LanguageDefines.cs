@@ -75,6 +75,12 @@ namespace CynoNia.Defines
         public static string _sSecs => GetLanguageResource("Secs", "Secs").ToString();
         public static string _sSplitColon => GetLanguageResource("SplitColon", ":").ToString();
 
+        public static object _objDiskState0 => GetLanguageResource("DiskState0", "DiskState0");
+        public static object _objDiskState1 => GetLanguageResource("DiskState1", "DiskState1");
+        public static object _objDiskState2 => GetLanguageResource("DiskState2", "DiskState2");
+        public static object _objDiskType0 => GetLanguageResource("DiskType0", "DiskType0");
+        public static object _objDiskType1 => GetLanguageResource("DiskType1", "DiskType1");
+        public static object _objDiskType2 => GetLanguageResource("DiskType2", "DiskType2");
         public static object _objAPIError => GetLanguageResource("APIError", "APIError");
         public static object _objAccount => GetLanguageResource("Account", "Account");
         public static object _objAccountDeny => GetLanguageResource("AccountDeny", "AccountDeny");

@@ -51,6 +51,24 @@ namespace CynoNia.SDK
         ALVOVIA_DEV_JALVIREX_IPC = 1000,
         ALVOVIA_DEV_JALVIREX_NVR = 1001,
         ALVOVIA_DEV_JALVIREX_BPI = 1002,
+        COMMON = 2000,
+        GHB700,
+        SDKDefinedType_MM,
+        IVY,
+        NVRTypeOne,
+        JalvirexHNVR,
+        IVY_DEV_A10,
+        IVY_DEV_A16,
+        SD778,
+        SD778_TypeTwo,
+        SD778_TypeThree,
+        SD778_TypeFour,
+        IPCAM_DOORBELL,
+        GBIPCAM,
+        NVRDoorBell,
+        VCA_DEV_TYPE_NORVENIX_NVR,
+        DEVTYPE_VGW,
+        XP2P,
     }
 
     /// <summary>
@@ -62,6 +80,13 @@ namespace CynoNia.SDK
         VMS_DEV_NVR = 1,
         VMS_DEV_BPI = 2,
         VMS_DEV_Other = 3,
+        _DVR = 4,
+        M_VMS_DEV_IMOU = 5,
+        PrimaryDevice = 6,
+        /// <summary>
+        /// No (or not yet known) device kind.
+        /// </summary>
+        NONE = -1,
     }
 
     /// <summary>
@@ -74,6 +99,12 @@ namespace CynoNia.SDK
         AlarmRecord = 2,
         ScheduleRecord = 3,
         AllRecord = 4,
+        /// <summary>
+        /// Recording started by motion detection.
+        /// </summary>
+        MotionDetectionRecord = 5,
+        RECORD_NOEND = 6,
+        OperateTemp = 7,
     }
 
     /// <summary>
@@ -88,6 +119,7 @@ namespace CynoNia.SDK
         LoginForPlay = 4,
         LoginForPublish = 5,
         LoginUsageOnlyToGetInfos = 6,
+        Module8080LoginModule8081SoapLogin = 7,
     }
 
     /// <summary>
@@ -98,6 +130,7 @@ namespace CynoNia.SDK
         Visitor = 0,
         Operator = 1,
         Admin = 2,
+        AuthenticateLevel = 3,
     }
 
     /// <summary>
@@ -110,6 +143,9 @@ namespace CynoNia.SDK
         LiveStream,
         Playback,
         PlaybackStream,
+        Opened,
+        Record,
+        InPlaybackDowloadFlag,
     }
 
     /// <summary>
@@ -129,6 +165,12 @@ namespace CynoNia.SDK
         ALVOVIA_STREAM_G711A = 2,
         ALVOVIA_STREAM_AAC = 3,
         ALVOVIA_STREAM_PCM = 4,
+        ALVOVIA_STREAMFMT_MAINTREAM = 5,
+        ALVOVIA_STREAMFMT_MAJORSTREAM = 6,
+        /// <summary>
+        /// Past the last format: no format chosen yet.
+        /// </summary>
+        ALVOVIA_STREAM_MAX = 7,
     }
 
     public enum ALVOVIA_STREAM_TYPE

@@ -14,5 +14,7 @@ namespace CynoNia.SDK
 
         DoorBell=1000,      //低功耗门铃款
         LowPower = 1001,     //低功耗IPCam款
+        DEV_KITTYPE_MXMODULE = 1002,
+        FirmwareNVR = 1003,
     }
 }

@@ -46,6 +46,7 @@ namespace CynoNia.SDK
         IVYTorveVex = 4,
         IVYJalteto = 5,
         ObleRen = 6,
+        SharedMemory = 7,
     }
 
     public enum DevUpgradeStatus
@@ -62,7 +63,28 @@ namespace CynoNia.SDK
     public enum DevSDKType
     {
         JalvirexDev = 0,
-        IVYDev = 1
+        IVYDev = 1,
+        /// <summary>
+        /// Jalvirex device reached by direct P2P.
+        /// </summary>
+        JalvirexDirectP2P = 2,
+        CGI,
+        DEV_SDK_TYPE_JSON,
+        GD28181,
+        HIKVision,
+        INONE,
+        INVR,
+        IVYIPC,
+        IVY_CGI_ABLE,
+        IVY_ONLY,
+        NotSpecial,
+        SDKType_Firemen,
+        SDKType_VMS,
+        SDK_DEV_EUAPRO,
+        SDK_DEV_NORVENIX,
+        SDK_V1,
+        SDK_V2,
+        SDK_VER_NVR,
     }
 
     /// <summary>

@@ -10,6 +10,10 @@ namespace CynoNia.SDK
         LoginForPlay = 1,
         LoginForPublish = 2,
         Live = 3,
+        /// <summary>
+        /// Publish login that needs the device's play login first.
+        /// </summary>
+        LoginForPlayPublish = 4,
     }
 
     /// <summary>

@@ -84,6 +84,11 @@ namespace CynoNia.SDK
     public class ALVOVIA_DEFINE
     {
         /// <summary>
+        /// Milliseconds an SDK playback command or record open may take (the code's general SDK timeout).
+        /// </summary>
+        public const int DEFAULT_CMD_TIMEOUT_MILLSECS = 15000;
+        public const int DEFAULT_OPEN_RECORD_TIMEOUT_MILLSECS = 15000;
+        /// <summary>
         /// 最大录像长度
         /// </summary>
         public const int MAX_LENGTH_OF_RECORD_JALVIREX = 256;

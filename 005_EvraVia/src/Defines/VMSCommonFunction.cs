@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Reflection;
 
 using CynoNia.Model.Wins;
-using CynoNia.Model.Config;
 using EvraVia.Model.Wins;
 
 using EvraVia.ViewsModule.WebModule;

@@ -1,13 +1,11 @@
 using System;
 
 using CynoNia.Defines;
-using CynoNia.Model.Config;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 
 using EvraVia.ViewsModule.WebModule.CloudBusiness;
-using CyvaRia.Model.CloudBase;
 
 namespace EvraVia.Defines
 {
@@ -183,7 +181,7 @@ namespace EvraVia.Defines
                 LocalConfigHelper._ShowDebugLog = LocalConfigHelper._ShowDebugLog;
                 if(LocalConfigHelper._IsUseOtherLiveStyle==true)
                 {
-                    DordaNix.WriteDebugLog(WriteLogLevel.DEBUG,LogWriteFilter.LogFilter_General,"Is Use Other Live Style true");
+                    DordaNix.WriteDebugLog(WriteLogLevel.DEBUG,LogWriteFilter._nLocalCfgDebugLog,"Is Use Other Live Style true");
                 }
                 IVYPublishDefines.RefreshPublishDefines();
                 _bIsInited = true;

@@ -4,31 +4,17 @@ using System.Collections.Generic;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.Config;
-using CynoNia.Model.Database.Helper;
-using CynoNia.Model.Database.DbEntity;
-using CyvaRia.Model.SDKBase;
-using CyvaRia.Model.SDKHelper;
 using CyvaRia.Model.FileRelated;
 using CyvaRia.SDKHelper;
 
 
-using EvraVia.ViewsModule.SerialModule;
-using EvraVia.ViewsModule.DevSettingsManageModule;
-using EvraVia.ViewsModule.DeviceSettingsModule;
-using EvraVia.ViewsModule.WirelessUpgrade;
 using EvraVia.ViewsModule.WebModule;
-using EvraVia.ViewsModule.EventHandle;
 
 using EvraVia.Model.Database;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule.WebModule.CloudBusiness;
-using IVYFactoryDatabase.Model.Database;
 using EvraVia.Views.DIYViews;
 using System.Collections.Concurrent;
-using EvraVia.Model.HardWare.HardwareSensorControllerHelper;
-using EvraVia.ViewsModule.WebModule.CommonApi;
-using EvraVia.ViewsModule.WebModule.DevConfigInfo;
 
 namespace EvraVia.Defines
 {

@@ -52,7 +52,7 @@ namespace IVYCommonHelper
                 else
                 {
                     objSolidColorBrush = IVYPublisherDefines.IsNorvenixToolMode() ? VMSViewDefines._objNorvenixThemeBrush :
-                    IVYPublisherDefines._nFactoryToolBarType == FactoryToolBarType.IVYIMEI ? VMSViewDefines._objIvyIMEIThemeBrush : VMSViewDefines._objIvyThemeBrush;
+                    IVYPublisherDefines._nFactoryToolBarType == FactoryToolBarType.IMEINetDevicePublisher ? VMSViewDefines._objIvyIMEIThemeBrush : VMSViewDefines._objIvyThemeBrush;
                 }
             }
             catch (Exception ex)
@@ -78,7 +78,7 @@ namespace IVYCommonHelper
                 else
                 {
                     objSolidColorBrush = IVYPublisherDefines.IsNorvenixToolMode() ? VMSViewDefines._objNorvenixThemeTransparentBrush :
-                    IVYPublisherDefines._nFactoryToolBarType == FactoryToolBarType.IVYIMEI ? VMSViewDefines._objIvyIMEIThemeTransparentBrush : VMSViewDefines._objIvyThemeTransparentBrush;
+                    IVYPublisherDefines._nFactoryToolBarType == FactoryToolBarType.IMEINetDevicePublisher ? VMSViewDefines._objIvyIMEIThemeTransparentBrush : VMSViewDefines._objIvyThemeTransparentBrush;
                 }
             }
             catch (Exception ex)

@@ -6,10 +6,8 @@ using CynoNia.Model.Wins;
 using VMSDatabase.Model.Database;
 using VMSDatabase.Model.DatabaseBusiness;
 using CynoNia.Model.WinApi;
-using VMSDatabase.Model.Defines;
 using System.IO;
 using CynoNia.Model.Log;
-using CyvaRia.Model.Language;
 
 namespace EvraVia.Model
 {
@@ -25,8 +23,8 @@ namespace EvraVia.Model
         /// <summary>
         /// Both login modes start as local database login.
         /// </summary>
-        public static DbLoginType _nDbLoginMode = DbLoginType.LocalDbLogin; //尚未登录过数据库
-        public static DbLoginType _nDbLastLoginMode = DbLoginType.LocalDbLogin; //上次登录的数据库类型
+        public static DbLoginType _nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL; //尚未登录过数据库
+        public static DbLoginType _nDbLastLoginMode = DbLoginType.LOGIN_TYPE_LOCAL; //上次登录的数据库类型
 
         /// <summary>
         /// All database paths are fixed under the Data folder of the application base directory.
@@ -297,7 +295,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckNEnsureDbSecurity())
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Create DataBase fail");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
                     }
                     #endregion
 
@@ -319,7 +317,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check Device table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
                     }
                     #endregion
                     #region 账号表
@@ -327,7 +325,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(AccountDatabaseHelper._sAccountTable, ref AccountDatabaseHelper._dicAccountColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check Account table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
                     }
                     #endregion
                     #region 日志表
@@ -335,7 +333,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(LogDatabaseHelper._sVMSLogTable, ref LogDatabaseHelper._dicVMSLogColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-Log table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
                     }
                     #endregion
                     #region 监控组表
@@ -343,7 +341,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(DevGroupDatabaseHelper._sGroupTable, ref DevGroupDatabaseHelper._dicGroupColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-Group table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
                     }
                     #endregion
                     #region 云消息
@@ -355,7 +353,7 @@ namespace EvraVia.Model
                         if (false == objDatabaseHelper.CheckOrCreateOneTable(CloudMsgDatabaseHelper._sCloudMsgTable, ref CloudMsgDatabaseHelper._dicCloudMsgColumnNames))
                         {
                             bNeedRecheck = true;
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-CloudMsg table fail.");
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
                         }
                     }
                     #endregion
@@ -365,7 +363,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckAllTables(ref _listTablesToCheck))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check ALL table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
                     }
                     #endregion
                     #endregion
@@ -416,7 +414,7 @@ namespace EvraVia.Model
                     // the store for rebuilding.
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckNEnsureDbSecurity())
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Create DataBase fail");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
                     }
                     #endregion
 
@@ -436,28 +434,28 @@ namespace EvraVia.Model
                     _listTablesToCheck.Add(DevDatabaseHelper._sDeviceTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check Device table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
                     }
                     #endregion
                     #region 账号表
                     _listTablesToCheck.Add(AccountDatabaseHelper._sAccountTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(AccountDatabaseHelper._sAccountTable, ref AccountDatabaseHelper._dicAccountColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check Account table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
                     }
                     #endregion
                     #region 日志表
                     _listTablesToCheck.Add(LogDatabaseHelper._sVMSLogTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(LogDatabaseHelper._sVMSLogTable, ref LogDatabaseHelper._dicVMSLogColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-Log table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
                     }
                     #endregion
                     #region 监控组表
                     _listTablesToCheck.Add(DevGroupDatabaseHelper._sGroupTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(DevGroupDatabaseHelper._sGroupTable, ref DevGroupDatabaseHelper._dicGroupColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-Group table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
                     }
                     #endregion
                     #region 云消息
@@ -466,14 +464,14 @@ namespace EvraVia.Model
                         _listTablesToCheck.Add(CloudMsgDatabaseHelper._sCloudMsgTable);
                         if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(CloudMsgDatabaseHelper._sCloudMsgTable, ref CloudMsgDatabaseHelper._dicCloudMsgColumnNames))
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check VMS-CloudMsg table fail.");
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
                         }
                     }
                     #endregion
 
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckAllTables(ref _listTablesToCheck))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Check ALL table fail.");
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
                     }
                     #endregion
                     #endregion

@@ -1,7 +1,5 @@
 using IVYAppSkin.Controls.Button;
-using IVYAppSkin.Controls.Panel;
 using CynoNia.Defines;
-using CynoNia.Model.InternalProc;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using System.Windows;
@@ -10,7 +8,6 @@ using System.Diagnostics;
 
 using EvraVia.Model.Wins;
 using System.Diagnostics.CodeAnalysis;
-using EvraVia.ClientModule;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Collections.Concurrent;
@@ -19,7 +16,6 @@ using EvraVia.Views.CloudMsg;
 using System.Threading.Tasks;
 using EvraVia.ViewsModule;
 using Newtonsoft.Json.Linq;
-using EvraVia.Views.WelcomeSplash;
 using EvraVia.Views.MainWindowSplitDesign;
 
 namespace EvraVia.Views

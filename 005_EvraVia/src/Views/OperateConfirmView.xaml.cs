@@ -92,7 +92,7 @@ namespace EvraVia.Views
                 // auto close.
                 Loaded += ConfirmWindow_Loaded;
                 Closed += ConfirmWindow_Closed;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.Operate, "Init:", objNotifyData.OperateType, objNotifyData.ProcStartCmd);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Init:", objNotifyData.OperateType, objNotifyData.ProcStartCmd);
             }
             catch (Exception ex)
             {
@@ -353,7 +353,7 @@ namespace EvraVia.Views
                 // This flag is public so the code that opened the window can tell a confirm from a
                 // plain close.
                 _bIsUserClickConfirm = true;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.Operate, "Excute:", _objNotifyData.OperateType, _objNotifyData.ProcStartCmd);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Excute:", _objNotifyData.OperateType, _objNotifyData.ProcStartCmd);
                 switch (_objNotifyData.OperateType)
                 {
                     case VMSTaskType.DeleteDevice:

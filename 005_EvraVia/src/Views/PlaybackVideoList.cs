@@ -17,6 +17,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 
 namespace EvraVia.Views
 {
@@ -301,7 +302,7 @@ namespace EvraVia.Views
                             _objMainWindowModule == null ||
                             _objMainWindowModule._ToolBarType != CynoNia.Defines.ToolBarType.PlaybackMode ||
                             !_objMainWindowModule._HasDecodedStream ||
-                            objLiveCtrlViewModule._AIDetectMode == CynoNia.Defines.AIDetectMode.Close ||
+                            objLiveCtrlViewModule._AIDetectMode == CynoNia.Defines.AIDetectMode.OFF ||
                             objPlaybackUICtrlModule._PlaybackPathTypeInPlaying ==
                             CynoNia.Defines.PlaybackPathType.CLOUD_VIDEO)
                         {
@@ -332,7 +333,7 @@ namespace EvraVia.Views
                             // one second to keep the loop from spinning.
                             if (bIsUsingAIModeUI)
                             {
-                                if (objLiveCtrlViewModule._AIDetectMode == CynoNia.Defines.AIDetectMode.Close)
+                                if (objLiveCtrlViewModule._AIDetectMode == CynoNia.Defines.AIDetectMode.OFF)
                                     System.Threading.Thread.Sleep(1000);
                             }
                             else

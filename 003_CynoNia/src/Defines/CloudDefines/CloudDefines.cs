@@ -631,4 +631,88 @@ namespace CynoNia.Defines.CloudDefines
             return nSolutionIndex;
         }
     }
+
+    /// <summary>
+    /// Cloud alarm push settings of a device (JSON, as the device reads and writes them).
+    /// </summary>
+    public class DevPushConfig
+    {
+        public int channel { get; set; }
+        public int isEnable { get; set; }
+        public int pushServer { get; set; }
+        public string server { get; set; }
+        public int port { get; set; }
+        public string securityServer { get; set; }
+        public int securityPort { get; set; }
+        public int supportRichMedia { get; set; }
+        public int richMediaEnable { get; set; }
+        public int richMediaType { get; set; }
+        public string jalvirexTag { get; set; }
+    }
+
+    /// <summary>
+    /// Cloud storage (recording upload) settings of a device (JSON, as the device reads and writes
+    /// them).
+    /// </summary>
+    public class DevStorageConfig
+    {
+        public int channel { get; set; }
+        public int isEnable { get; set; }
+        public int iProperty { get; set; }
+        public int isEnableAudio { get; set; }
+        public int isMainStream { get; set; }
+        public string szPublishToken { get; set; }
+        public string szGuid { get; set; }
+        public string szPortal { get; set; }
+        public string szSecurityPortal { get; set; }
+        public string szDevId { get; set; }
+        public string szStreamId { get; set; }
+        public string szAccessToken { get; set; }
+    }
+
+    /// <summary>
+    /// A device's cloud service state (JSON): status code (ERROR_CODE), free-offer activation code,
+    /// description and validity.
+    /// </summary>
+    public class DevCloudServiceInfo
+    {
+        public long status { get; set; }
+        public string activityCode { get; set; }
+        public string description { get; set; }
+        public string validity { get; set; }
+    }
+
+    /// <summary>
+    /// A device's cloud service state with each current service (JSON).
+    /// </summary>
+    public class DevCloudMultiServiceInfo
+    {
+        public long status { get; set; }
+        public string activityCode { get; set; }
+        public string description { get; set; }
+        public string validity { get; set; }
+        public string validPeriod { get; set; }
+        public List<DevCloudServiceInfo> currentServices { get; set; }
+    }
+
+    /// <summary>
+    /// One cloud storage or push grant of a device (JSON); grantStatus 1 = not yet activated.
+    /// </summary>
+    public class DevCloudAuthRecords
+    {
+        public string ipcMac { get; set; }
+        public string permissionCode { get; set; }
+        public string grantId { get; set; }
+        public int grantStatus { get; set; }
+        public string streamId { get; set; }
+        public string userTag { get; set; }
+    }
+
+    /// <summary>
+    /// Cloud recordings of a device (JSON); recordList is read as a JSON array.
+    /// </summary>
+    public class CloudRecordInfo
+    {
+        public object recordList { get; set; }
+    }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace CynoNia.Defines.DeviceDefines
@@ -104,6 +105,11 @@ namespace CynoNia.Defines.DeviceDefines
         public string IP { get; set; }
         public string Channel { get; set; }
         public string Log { get; set; }
+        /// <summary>
+        /// Log kind (IVYLogType) and the time it happened.
+        /// </summary>
+        public int Type { get; set; }
+        public DateTime StartTime { get; set; }
     }
 
     /// <summary>
@@ -134,7 +140,8 @@ namespace CynoNia.Defines.DeviceDefines
         public string DevPassword { get; set; }
         public string DevNewAccount { get; set; }
         public string DevNewPassword { get; set; }
-        public string Privilege { get; set; }
+        public int Number { get; set; }
+        public int Privilege { get; set; }
     }
 
     /// <summary>
@@ -226,5 +233,74 @@ namespace CynoNia.Defines.DeviceDefines
     public class IVYLightVisionModeConfig
     {
         public int lightVisionMode { get; set; }
+    }
+
+    /// <summary>
+    /// Encode settings sent for one stream (JSON): the stream, its encode type and that type's
+    /// parameters.
+    /// </summary>
+    public class VideoEncodeParamSetInfo
+    {
+        public int stream { get; set; }
+        public int type { get; set; }
+        public int resolution { get; set; }
+        public int frameRate { get; set; }
+        public int bitRate { get; set; }
+        public int gop { get; set; }
+        public int isVBR { get; set; }
+        public int lbrRatio { get; set; }
+    }
+
+    /// <summary>
+    /// Fill light switch of a camera that takes only on/off (JSON).
+    /// </summary>
+    public class FillLightConfig
+    {
+        public int isEnable { get; set; }
+        public int lightType { get; set; }
+    }
+
+    /// <summary>
+    /// Shown name of a device channel (JSON); devName is Base64.
+    /// </summary>
+    public class DevShowName
+    {
+        public int channel { get; set; }
+        public string devName { get; set; }
+    }
+
+    /// <summary>
+    /// One entry of a recorder's channel list: its index and the text shown.
+    /// </summary>
+    public class NVRChannelInfos
+    {
+        public int ChannelIndex { get; set; }
+        public string ShowChannel { get; set; }
+    }
+
+    /// <summary>
+    /// One device account privilege: its level and the text shown.
+    /// </summary>
+    public class PrivilegeInfos
+    {
+        public CynoNia.SDK.PrivilegeIndexValue PrivilegeIndex { get; set; }
+        public string Privilege { get; set; }
+    }
+
+    /// <summary>
+    /// Option lists of the video encode views (main and sub stream), list index first.
+    /// </summary>
+    public class StreamEncodeParams
+    {
+        public Dictionary<int, string> _dicStreamType = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicResolution = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicFrameRate = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicBitRate = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicBitRateMode = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicFrameInterval = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicSubStreamType = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicSubResolution = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicSubFrameRate = new Dictionary<int, string>();
+        public Dictionary<int, string> _dicSubBitRate = new Dictionary<int, string>();
     }
 }

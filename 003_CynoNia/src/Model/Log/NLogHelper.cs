@@ -124,5 +124,6 @@ namespace CynoNia.Model.Log
     public static class LogLevel
     {
         public const int IVY_INFO = 0;
+        public const int DEBUG = 1;
     }
 }

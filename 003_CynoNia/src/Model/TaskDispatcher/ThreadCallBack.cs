@@ -24,5 +24,14 @@ namespace CynoNia.Model.TaskDispatcher
     {
         ResetTaskPool = 0,
         StopThread,
+        ExecTask,
+    }
+
+    /// <summary>
+    /// Work types of tasks that run on their own queue (ThreadQueueCommonLazyInstance.StartTask).
+    /// </summary>
+    public static class ThreadCallBackThreadType
+    {
+        public const int ALONE = 0;
     }
 }

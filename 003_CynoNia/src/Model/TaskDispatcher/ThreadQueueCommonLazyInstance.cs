@@ -59,7 +59,7 @@ namespace CynoNia.Model.TaskDispatcher
 
         /// <summary>
         /// ResetTaskPool drops the waiting tasks; StopThread also ends the worker and releases the
-        /// instance.
+        /// instance; ExecTask wakes the worker to run the waiting tasks.
         /// </summary>
         public static void ExecExternTask(ThreadExecType nThreadExecType, ref ThreadQueueCommonLazyInstance objInstance)
         {
@@ -67,6 +67,12 @@ namespace CynoNia.Model.TaskDispatcher
             {
                 if (objInstance == null)
                 {
+                    return;
+                }
+                if (nThreadExecType == ThreadExecType.ExecTask)
+                {
+                    // The waiting tasks are run out now.
+                    objInstance._objTaskEvent.Set();
                     return;
                 }
                 objInstance.ClearTasks();

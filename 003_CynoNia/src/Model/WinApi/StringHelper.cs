@@ -736,6 +736,42 @@ namespace CynoNia.Model.WinApi
         /// <summary>
         /// Succeeds only when the input's text form parses as a non-empty JSON array.
         /// </summary>
+        /// <summary>
+        /// The JObject twin of ParseDynamicToJArray: true when objInput holds a non-empty JSON
+        /// object.
+        /// </summary>
+        public static bool ParseDynamicToJObject(dynamic objInput, out JObject objJObject)
+        {
+            bool bRet = false;
+            objJObject = null;
+            try
+            {
+                if (objInput == null)
+                {
+                    return bRet;
+                }
+
+                string sObject = objInput.ToString();
+                if (IsEmpty(sObject))
+                {
+                    return bRet;
+                }
+                objJObject = JsonConvert.DeserializeObject<JObject>(sObject);
+                if (objJObject == null || objJObject.Count <= 0)
+                {
+                    return bRet;
+                }
+
+                bRet = true;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ex);
+            }
+
+            return bRet;
+        }
+
         public static bool ParseDynamicToJArray(dynamic objInput, out JArray objJArray)
         {
             bool bRet = false;

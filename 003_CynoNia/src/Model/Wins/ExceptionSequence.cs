@@ -7,5 +7,7 @@ namespace CynoNia.Model.Wins
         /// </summary>
         Unparsed = 0,
         DLLMiss,
+        InvalidOption,
+        XExceptionBeforeCallingSDK,
     }
 }

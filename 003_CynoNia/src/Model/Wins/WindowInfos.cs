@@ -201,14 +201,15 @@ namespace CynoNia.Model.Wins
             }
         }
 
-        private System.Windows.GridLength _objGridLength;
+        // Held as object so the class loads where WPF's GridLength layout is unknown (Mono).
+        private object _objGridLength = default(System.Windows.GridLength);
 
         /// <summary>
         /// 状态栏的网格长度。
         /// </summary>
         public System.Windows.GridLength ObjGridLength
         {
-            get { return _objGridLength; }
+            get { return (System.Windows.GridLength)_objGridLength; }
             set
             {
                 _objGridLength = value;
@@ -264,7 +265,8 @@ namespace CynoNia.Model.Wins
                 NetworkInterface[] interfaces = NetworkInterface.GetAllNetworkInterfaces();
                 for (int nIndex = 0; nIndex < interfaces.Length; nIndex++)
                 {
-                    return BitConverter.ToString(interfaces[nIndex].GetPhysicalAddress().GetAddressBytes()).Replace("-","");
+                    string sMac = BitConverter.ToString(interfaces[nIndex].GetPhysicalAddress().GetAddressBytes()).Replace("-","");
+                    if (sMac.Length > 0) return sMac;
                 }
             }
             catch (Exception)

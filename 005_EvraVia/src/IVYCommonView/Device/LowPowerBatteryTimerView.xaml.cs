@@ -1,6 +1,5 @@
 using IVYAppSkin.Controls.Button;
 using CynoNia.Model.Wins;
-using CynoNia.Language;
 using System;
 using System.Windows;
 using System.Windows.Controls;

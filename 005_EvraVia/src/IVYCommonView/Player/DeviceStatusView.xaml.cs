@@ -4,12 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Config;
 using CynoNia.Model.VMSHelper;
-using CyvaRia.Model.SDKBase;
-using CyvaRia.Model.SDKHelper;
 using CynoNia.Defines;
-using CyvaRia.Model.MsvrBase;
 
 
 namespace IVYCommonView.Player

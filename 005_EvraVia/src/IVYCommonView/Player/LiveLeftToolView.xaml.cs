@@ -5,13 +5,10 @@ using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
-using CyvaRia.Model.SDKBase;
-using CyvaRia.Model.SDKHelper;
 using System.Drawing;
 
 
 using Image = System.Windows.Controls.Image;
-using EvraVia.Resources.Language;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;

@@ -4,8 +4,6 @@ using CynoNia.Model.Log;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
 using EvraVia.Model.FaceEntity;
-using EvraVia.SDK.FaceSDKUtils;
-using EvraVia.Util.FaceUtils;
 using EvraVia.Model.Wins;
 using System;
 using System.Collections.Generic;
@@ -181,7 +179,7 @@ namespace EvraVia.Model.AIDetect
 
                 if (string.IsNullOrWhiteSpace(sAppId) || string.IsNullOrWhiteSpace(is64CPU ? sSDKKey64 : sSDKKey32))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.MAIN_V_VMS_LOG, "AI Face string null");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nAIDetectDebugLog, "AI Face string null");
                     return;
                 }
                 int result = 0;
@@ -194,7 +192,7 @@ namespace EvraVia.Model.AIDetect
                 catch (Exception ex)
                 {
                     strSDKInfo = "Activate-AI-SDK Result:" + ex.Message;
-                    DordaNix.WriteDebugLog(result, LogWriteFilter.MAIN_V_VMS_LOG, strSDKInfo);
+                    DordaNix.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, strSDKInfo);
                     return;
                 }
                 int detectMode;
@@ -211,7 +209,7 @@ namespace EvraVia.Model.AIDetect
                 result = ASFFunctions.ASFInitEngine((uint)detectMode, detectFaceOrientPriority, detectFaceScaleVal, detectFaceMaxNum, combinedMask, ref _objVideoCommEngine);
 
                 strSDKInfo += "\nASF Init Engine Result:" + result;
-                DordaNix.WriteDebugLog(result, LogWriteFilter.MAIN_V_VMS_LOG, "ASF Init Engine Result:");
+                DordaNix.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, "ASF Init Engine Result:");
                 if (result != 0)
                 {
                     LiveCtrlViewModule objLiveCtrlModel;

@@ -1,6 +1,4 @@
 using CynoNia.Defines;
-using CynoNia.Model.AWS3;
-using CynoNia.Model.CloudRec;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule.DataBaseModule;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CynoNia.Defines;
-using CynoNia.Model.Database.DbEntity;
-using CynoNia.Model.Database.Helper;
 using CynoNia.Model.Wins;
 
 using VMSDatabase.Model.DatabaseBusiness;
@@ -25,7 +23,7 @@ namespace EvraVia.Model.Database
         {
             try
             {
-                if(VMSDbManager._nDbLoginMode == DbLoginType.LocalDatabase)
+                if(VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     return LogDatabaseHelper.GetVMSLogRecords(ref VMSDbManager._objLocalDbHelper);
                 }
@@ -46,7 +44,7 @@ namespace EvraVia.Model.Database
         {
             try
             {
-                if(VMSDbManager._nDbLoginMode == DbLoginType.LocalDatabase)
+                if(VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     return LogDatabaseHelper.GetVMSLogRecordsByTime(ref VMSDbManager._objLocalDbHelper,sSQLEx);
                 }
@@ -67,7 +65,7 @@ namespace EvraVia.Model.Database
         {
             try
             {
-                if(VMSDbManager._nDbLoginMode == DbLoginType.LocalDatabase)
+                if(VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     return LogDatabaseHelper.InsertNUpdateLogRecords(ref VMSDbManager._objLocalDbHelper,listLogInfos);
                 }
@@ -88,7 +86,7 @@ namespace EvraVia.Model.Database
         {
             try
             {
-                if(VMSDbManager._nDbLoginMode == DbLoginType.LocalDatabase)
+                if(VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     return LogDatabaseHelper.InsertNUpdateLogRecords(ref VMSDbManager._objLocalDbHelper,ref objLogInfosInDb);
                 }
@@ -109,7 +107,7 @@ namespace EvraVia.Model.Database
         {
             try
             {
-                if(VMSDbManager._nDbLoginMode == DbLoginType.LocalDatabase)
+                if(VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     return LogDatabaseHelper.DeleteOneVMSLogRecord(ref VMSDbManager._objLocalDbHelper,ref objLogInfosInDb);
                 }

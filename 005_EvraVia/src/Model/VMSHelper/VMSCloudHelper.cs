@@ -1,6 +1,5 @@
 using EvraVia.Model.WebJobs;
 using EvraVia.ViewsModule.WebModule;
-using IVYWebGotoParamEx = CyvaRia.Protocol.Defines.IVYWebGotoParamEx;
 using CloudMsgTypeInVMS = CynoNia.Defines.CloudDefines.CloudMsgTypeInVMS;
 using System;
 using System.Windows;
@@ -299,7 +298,7 @@ namespace EvraVia.Model.VMSHelper
 							bool bShowWaitProcNoUpperLimit = false;
 							// The helper child process must be running before a cloud page URL is
 							// opened through it.
-							ChildProcessManager.EnsureCommonChildProcess(PrivChildProcType.VMSMonitor_OP, CommonChildProcType.IVMS_OP_PROC, bShowWaitProcNoUpperLimit, out _);
+							ChildProcessManager.EnsureCommonChildProcess(PrivChildProcType.WebApp, CommonChildProcType.WebWnd, bShowWaitProcNoUpperLimit, out _);
 
 							var reqParam = new IVYWebCommonReq
 							{

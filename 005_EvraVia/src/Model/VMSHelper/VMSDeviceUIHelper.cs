@@ -13,6 +13,7 @@ using EvraVia.ViewsModule.DeviceManagerModule;
 using EvraVia.ViewsModule.DeviceSetup;
 using Newtonsoft.Json;
 using VMSDatabase.Model.Database;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Model.VMSHelper
 {
@@ -43,7 +44,7 @@ namespace EvraVia.Model.VMSHelper
 
                 // IPC devices go to the IPC advanced-menu firmware page. Every other VMS device
                 // type uses the NVR menu tree.
-                if (objDevFlags._nVMSDevType == CynoNia.SDK.VMSDevType.DEVICE_VMS_TYPE_IPC)
+                if (objDevFlags._nVMSDevType == CynoNia.SDK.VMSDevType.VMS_DEV_IPC)
                 {
                     DeviceSetupModule.SetJumpToIPCMenu(DeviceSetupMenu.DEVICE_SETUP_MENU_ADVANCE,
                         DeviceSetupMenu.DEVICE_SETUP_MENU_ADVANCE_FIRMWARE_UPDATE); // 设置设备升级菜单项 
@@ -232,7 +233,7 @@ namespace EvraVia.Model.VMSHelper
                 // IPC devices, and devices whose SDK-defined type is 1001, try the camera's own
                 // snapshot command first. Every other device goes straight to a video-frame
                 // capture.
-                if (objBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.DEVICE_VMS_TYPE_IPC ||
+                if (objBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC ||
                     (int)objBaseInfo._objDevFlagsFromVMS._nSDKDefinedDevType == 1001)
                 {
                     //先尝试设备截图

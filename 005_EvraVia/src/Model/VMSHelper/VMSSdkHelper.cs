@@ -298,7 +298,7 @@ namespace EvraVia.Model.VMSHelper
                 {
                     // Turning detection off stops face recognition and the detect workers for both
                     // the live list and the playback list.
-                    case CynoNia.Defines.AIDetectMode.None:
+                    case CynoNia.Defines.AIDetectMode.OFF:
                         {
                             //关掉人脸识别的处理
                             Model.AIDetect.AIFaceRecognizeHelper.SwitchOnOrOffAIFace(false);
@@ -310,7 +310,7 @@ namespace EvraVia.Model.VMSHelper
                     default:
                         {
                             //开人脸识别的处理
-                            if (nAIDetectMode == CynoNia.Defines.AIDetectMode.AIFaceRecognize) Model.AIDetect.AIFaceRecognizeHelper.SwitchOnOrOffAIFace(true);
+                            if (nAIDetectMode == CynoNia.Defines.AIDetectMode.AI_ARC_FACE) Model.AIDetect.AIFaceRecognizeHelper.SwitchOnOrOffAIFace(true);
                             //开AIDetect显示模型
                             EvraVia.Views.VideoListFormat.LiveVideoFreeGenList.StartDetectWorker();
                             EvraVia.Views.PlaybackVideoList.StartDetectWorker();

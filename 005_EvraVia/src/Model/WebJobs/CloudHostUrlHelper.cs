@@ -1,42 +1,22 @@
 using System;
 using System.Windows;
-using CynoNia.Utils;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.Defines;
-using CynoNia.Log;
 using CynoNia.SDK;
 
 using CyvaRia;
 using CyvaRia.Defines;
 
-using VMSDatabase.Database;
-using VMSDatabase.Database.Defines;
 using EvraVia;
 using EvraVia.Model;
 using EvraVia.Model.ViewDefines;
-using EvraVia.ViewsModule.BaseModule;
-using EvraVia.Model.ViewDefines.Configs;
-using EvraVia.Model.ViewDefines.Samples;
-using EvraVia.Model.ViewDefines.LiveView;
 using EvraVia.Model.ViewDefines.Playback;
-using EvraVia.Model.ViewDefines.Users;
-using EvraVia.Model.ViewDefines.Groups;
-using EvraVia.Model.ViewDefines.CloudMsg;
-using EvraVia.Model.ViewDefines.WebBrowser;
-using EvraVia.Model.ViewDefines.InitSetting;
-using EvraVia.Model.ViewDefines.ThreeSetting;
-using EvraVia.Model.ViewDefines.Facemasking;
-using EvraVia.Model.WebJobs.CloudAnswer;
-using EvraVia.Model.ViewDefines.Upgrade;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.Defines;
-using EvraVia.ViewsModule.DataFormat;
-using IVYDatabase = IVYFactoryDatabase.IVYDatabase;
-using IVYClientDatabase = IVYFactoryDatabase.IVYClientDatabase;
 using EvraVia.ViewsModule.WebModule.CloudBusiness;
 using EvraVia.ViewsModule.CloudMsgModle;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.Model.WebJobs
 {
@@ -231,7 +211,7 @@ namespace EvraVia.Model.WebJobs
         /// empty value.
         /// </summary>
         private static string GetCloudWebHost(bool bIsUseForWebBrowser, ref bool bIsUseSecurity, bool bIsNeedApiHostNotIEHost, 
-                                              out bool bIsUseForeignUrl, bool bCallAtSwitchLoginCloudZone = false, CloudDefines.LoginCloudType nSwitchLoginCloudType = CloudDefines.LoginCloudType.ForeignCloud)
+                                              out bool bIsUseForeignUrl, bool bCallAtSwitchLoginCloudZone = false, CloudDefines.LoginCloudType nSwitchLoginCloudType = CloudDefines.LoginCloudType.ForeignNet)
         {   
             string sHostUrl = string.Empty;
             bIsUseForeignUrl = true;
@@ -258,7 +238,7 @@ namespace EvraVia.Model.WebJobs
                 bIsUseForeignUrl = !_bHasAnalysisCloudZone && bIsUseForWebBrowser && !IsForeignLanguage() ? false : 
                                                                                     (bCallAtSwitchLoginCloudZone || !_bHasAnalysisCloudZone 
                                                                                                                  || _bHasAnalysisToUseForeignNet) 
-                                                                                                                ? (bCallAtSwitchLoginCloudZone ? nSwitchLoginCloudType==CloudDefines.LoginCloudType.ForeignCloud : true) : false;
+                                                                                                                ? (bCallAtSwitchLoginCloudZone ? nSwitchLoginCloudType==CloudDefines.LoginCloudType.ForeignNet : true) : false;
                 if (!bIsUseForeignUrl)
                 {
                     if (LocalConfigHelper._UseTestCloud)
@@ -321,11 +301,11 @@ namespace EvraVia.Model.WebJobs
         /// </summary>
         private static void GetApiRequestType(bool bIsUseGetApiNotPostApi, out HttpRequestType nHttpRequestType)
         {
-            nHttpRequestType = HttpRequestType._HttpReqPost;
+            nHttpRequestType = HttpRequestType.POST;
 
             try
             {
-                nHttpRequestType = bIsUseGetApiNotPostApi ? HttpRequestType._HttpReqGet : HttpRequestType._HttpReqPost;
+                nHttpRequestType = bIsUseGetApiNotPostApi ? HttpRequestType.GET : HttpRequestType.POST;
             }
             catch (Exception ex)
             {
@@ -340,7 +320,7 @@ namespace EvraVia.Model.WebJobs
         public static string GetCloudApiHostAtSwitchCloudZone(bool bIsUseSSLRequest, bool bIsUseGetApiNotPostApi, CloudDefines.LoginCloudType nSwitchLoginCloudType, string sHostApiEx, out HttpRequestType nHttpRequestType)
         {
             string sApiUrlHost = string.Empty;
-            nHttpRequestType = HttpRequestType._HttpReqPost;
+            nHttpRequestType = HttpRequestType.POST;
 
             try
             {
@@ -367,7 +347,7 @@ namespace EvraVia.Model.WebJobs
         public static string GetSmartAIApiHost(ref bool bIsUseSSLRequest, bool bIsUseGetApiNotPostApi, string sHostApiEx, out HttpRequestType nHttpRequestType)
         {
             string sApiUrlHost = string.Empty;
-            nHttpRequestType = HttpRequestType._HttpReqPost;
+            nHttpRequestType = HttpRequestType.POST;
 
             try
             {
@@ -395,7 +375,7 @@ namespace EvraVia.Model.WebJobs
         public static string GetCloudApiHost(ref bool bIsUseSSLRequest, bool bIsUseGetApiNotPostApi, string sHostApiEx, out HttpRequestType nHttpRequestType)
         {
             string sApiUrlHost = string.Empty;
-            nHttpRequestType = HttpRequestType._HttpReqPost;
+            nHttpRequestType = HttpRequestType.POST;
 
             try
             {
@@ -668,7 +648,7 @@ namespace EvraVia.Model.WebJobs
         public static string GetCloudMsgHost(bool bIsUseGetApiNotPostApi, string sHostApiEx, out HttpRequestType nHttpRequestType)
         {
             string sApiUrlHost = string.Empty;
-            nHttpRequestType = HttpRequestType._HttpReqPost;
+            nHttpRequestType = HttpRequestType.POST;
 
             try
             {

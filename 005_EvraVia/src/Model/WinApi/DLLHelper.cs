@@ -1,19 +1,13 @@
 using CyvaRia.Model.WinApi;
-using CyvaRia.Model.Views;
-using CyvaRia.ViewModel.Views;
 using CynoNia.Model.Wins;
 using System;
 using System.Windows;
 using CynoNia.Defines;
 using EvraVia.ViewsModule;
-using NativeMethods = EvraVia.Model.WinApi.NativeMethods;
 using Window = System.Windows.Window;
 using Bitmap = System.Drawing.Bitmap;
 using EvraVia.Model.Wins;
-using CyvaRia.Model.Language;
-using CyvaRia.Model.WinApi.WinPacket;
 using CynoNia.Model.WinApi;
-using CyvaRia.Model.Defines;
 using CynoNia.Model.Log;
 
 namespace EvraVia.Model.WinApi
@@ -53,7 +47,7 @@ namespace EvraVia.Model.WinApi
                     sVCredistCmd = "";
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._EN_LWF_VERBOSE | LogWriteFilter._EN_LWF_FLOW | LogWriteFilter._EN_LWF_DBG, "Ensure VCRedist:", sVCredistCmd);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCredistCmd);
                 #endregion
                 #endregion
             }

@@ -11,7 +11,6 @@ using CynoNia.Defines;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using EvraVia.Enums;
 using EvraVia.Model.VMSHelper;
 using EvraVia.SDK.FaceSDKModels;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
@@ -290,31 +289,31 @@ namespace EvraVia.Model.Wins
 
                 switch (nHourMode)
                 {
-                    case HourSelectionMode.HourMode24:
+                    case HourSelectionMode.Hour24Mode:
                         nMaxNumber = 24;
                         nReturnDate = 1;
                         break;
-                    case HourSelectionMode.HourMode12:
+                    case HourSelectionMode.Hour12Mode:
                         nMaxNumber = 12;
                         nReturnDate = 2;
                         break;
-                    case HourSelectionMode.HourMode6:
+                    case HourSelectionMode.Hour6Mode:
                         nMaxNumber = 6;
                         nReturnDate = 4;
                         break;
-                    case HourSelectionMode.HourMode4:
+                    case HourSelectionMode.Hour4Mode:
                         nMaxNumber = 4;
                         nReturnDate = 6;
                         break;
-                    case HourSelectionMode.HourMode3:
+                    case HourSelectionMode.Hour3Mode:
                         nMaxNumber = 3;
                         nReturnDate = 8;
                         break;
-                    case HourSelectionMode.HourMode2:
+                    case HourSelectionMode.Hour2Mode:
                         nMaxNumber = 2;
                         nReturnDate = 12;
                         break;
-                    case HourSelectionMode.HourMode1:
+                    case HourSelectionMode.Hour1Mode:
                         nMaxNumber = 1;
                         nReturnDate = 24;
                         break;

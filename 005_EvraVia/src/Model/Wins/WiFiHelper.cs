@@ -1,23 +1,12 @@
 using System;
-using CyvaRia.Client.Managers;
 using CyvaRia.Defines;
-using CyvaRia.Model.VMS.Structure;
 using CynoNia.Defines;
 using CynoNia.Model.Log;
-using CynoNia.Model.QRCodeHelper;
 using CynoNia.Model.Wins;
-using EvraVia.Adapters.Devices;
-using EvraVia.Communication.NVR;
 using EvraVia.Defines;
-using EvraVia.Enums;
-using EvraVia.Model.Devices;
-using EvraVia.Model.Localization;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Model.Wins;
-using EvraVia.View.Devices;
-using EvraVia.View.Windows;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.DIY;
 using NativeWifi;
 
 namespace EvraVia.Model.Wins

@@ -1,7 +1,7 @@
 using CynoNia.Model.Wins;
 using System;
 using System.Collections.Generic;
-using static CynoNia.Defines.CloudDefines;
+using CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.Views.CloudMsg
 {

@@ -2,7 +2,6 @@ using IVYAppSkin.Controls.Button;
 using CynoNia.Defines;
 using CynoNia.Defines.CloudDefines;
 using CynoNia.Model;
-using CynoNia.Model.BaseInfos.Wins;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.WinApi;
@@ -10,7 +9,6 @@ using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Model.WebJobs;
-using EvraVia.ShowInfos.Common;
 using EvraVia.Views.DIYViews.Calendar;
 using EvraVia.Views.MainWindowSplitDesign;
 using EvraVia.ViewsModule;
@@ -1292,7 +1290,7 @@ namespace EvraVia.Views.CloudMsg
                         }
 
                         DateTime objTimeStamp = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset((ulong)Convert.ToInt64(objCloudMsgInfoInDb.TimeStamp));
-                        DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, string.Format("@@@@New Msg{0}, time{1}", nMsgId, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss")));
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, time{1}", nMsgId, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss")));
                         objTimeStamp = objTimeStamp.Date;
                         if (!_dicDateToMsgId.ContainsKey(objTimeStamp))
                         {
@@ -1969,13 +1967,13 @@ namespace EvraVia.Views.CloudMsg
                         DateTime objTimeStamp = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(Convert.ToUInt32(objValue.TimeStamp));
                         if(objValue.IsDeleted || _dicMsgIdToCloudMessageInfos.ContainsKey(nKey))
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, string.Format("+++New Msg1{0}-{1}, time{2}, isDeleted{3}", nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg1{0}-{1}, time{2}, isDeleted{3}", nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
                             continue;
                         }
 
                         Interlocked.Increment(ref nRefreshTotalCount);
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, string.Format("+++New Msg2{0}-{1}, time{2}, isDeleted{3}",nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg2{0}-{1}, time{2}, isDeleted{3}",nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
                         this.UIForDispatchItem.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             bool bIsSelected = SelectAllMsgBtn.IsChecked.GetValueOrDefault();
@@ -2176,7 +2174,7 @@ namespace EvraVia.Views.CloudMsg
                     return;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, string.Format("###New Msg: {0}", sCloudMsg));
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("###New Msg: {0}", sCloudMsg));
                 if (!CloudHostUrlHelper._bHasAnalysisToUseForeignNet
                     || this._nLocalLanguage == LocalLanguage.kr_ko
                     || this._nLocalLanguage == LocalLanguage.zh_cn
@@ -2200,13 +2198,13 @@ namespace EvraVia.Views.CloudMsg
                     sCloudMsg = StringHelper.ToUTF8String(true, sCloudMsg, arrStrNames);
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, "== Push-CloudMsg ==", sCloudMsg);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, "== Push-CloudMsg ==", sCloudMsg);
                 VMSDatabase.Model.Database.CloudMsgInfoInDb objCloudMsgInfoInDb = null;
                 bool bOk = CloudMsgUIModule.SavePushCloudMsg(sCloudMsg, out objCloudMsgInfoInDb);
                 int nMsgType = objCloudMsgInfoInDb.MsgType;
                 if (nMsgType == 60)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.CloudMsg2, string.Format("@@@@New Msg{0}, nMsgType{1}", objCloudMsgInfoInDb.MsgId, nMsgType));
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, nMsgType{1}", objCloudMsgInfoInDb.MsgId, nMsgType));
                 }
 
                 if (!bOk)

@@ -12,24 +12,14 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using WinForms = System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
-using CynoNia.VMSSettings;
-using CynoNia.Model.VMSSettings;
 
-using ManagedWifi;
-using IVYWifiHelper;
 using EvraVia.Model.AIDetect;
 using System.Runtime.Remoting.Messaging;
 using CyvaRia.StreamPlayer;
-using VlcWrapper.NorvenixVMS.VlcWrapper;
-using DirectWPF;
 using static System.Net.WebRequestMethods;
-using CyvaRia.MediaSource;
-using CynoNia.Common;
 using CynoNia.Model.TaskDispatcher;
 using EvraVia.Views.VideoListFormat;
 using EvraVia.ViewsModule;
-using EvraVia.Views.Windows;
-using CynoNia.VlcPlayer;
 
 namespace EvraVia.Views.DIYViews
 {

@@ -20,7 +20,7 @@ namespace EvraVia.Views.DIYViews
         /// <summary>
         /// New spans are always placed using the full day layout.
         /// </summary>
-        private const HourSelectionMode _n24HourShowMode = HourSelectionMode.Hour24;
+        private const HourSelectionMode _n24HourShowMode = HourSelectionMode.Hour24Mode;
 
         internal Grid TimeSpanListGrid;
         internal TextBlock TimeSliderName;
@@ -166,7 +166,7 @@ namespace EvraVia.Views.DIYViews
 
         #region 实现时间滑杆上的时间段
 
-        public void CreateOneTimeSpan(DateTime objBeginTime, DateTime objEndTime, String sOwnerKeyName, TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.DefaultLightBlue)
+        public void CreateOneTimeSpan(DateTime objBeginTime, DateTime objEndTime, String sOwnerKeyName, TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.ScheduleTimeColor)
         {
             try
             {
@@ -204,36 +204,36 @@ namespace EvraVia.Views.DIYViews
                         // underneath stay visible.
                         switch (objTimeSliderColorStyle)
                         {
-                            case TimeSliderColorStyle.CloudNormalColor:
+                            case TimeSliderColorStyle.CloudNormalTimeColor:
                                 objNewTimeSpanBlock.Background = CloudNormalColorTimeSpan.Background;
                                 objNewTimeSpanBlock.Opacity = 0.5;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 1);
                                 break;
-                            case TimeSliderColorStyle.CloudMotionColor:
+                            case TimeSliderColorStyle.CloudMotionTimeColor:
                                 objNewTimeSpanBlock.Background = CloudMotionColorTimeSpan.Background;
                                 objNewTimeSpanBlock.Opacity = 0.5;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 2);
                                 break;
-                            case TimeSliderColorStyle.CloudSoundColor:
+                            case TimeSliderColorStyle.CloudSoundTimeColor:
                                 objNewTimeSpanBlock.Background = CloudSoundColorTimeSpan.Background;
                                 objNewTimeSpanBlock.Opacity = 0.5;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 2);
                                 break;
-                            case TimeSliderColorStyle.CloudHumanColor:
+                            case TimeSliderColorStyle.CloudHumanTimeColor:
                                 objNewTimeSpanBlock.Background = CloudHumanColorTimeSpan.Background;
                                 objNewTimeSpanBlock.Opacity = 0.5;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 3);
                                 break;
-                            case TimeSliderColorStyle.CloudOtherColor:
+                            case TimeSliderColorStyle.CloudOtherTimeColor:
                                 objNewTimeSpanBlock.Background = CloudOtherColorTimeSpan.Background;
                                 objNewTimeSpanBlock.Opacity = 0.5;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 0);
                                 break;
-                            case TimeSliderColorStyle.DefaultLightBlue:
+                            case TimeSliderColorStyle.ScheduleTimeColor:
                                 objNewTimeSpanBlock.Background = LightBlueColorTimeSpan.Background;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 0);
                                 break;
-                            case TimeSliderColorStyle.DefaultRed:
+                            case TimeSliderColorStyle.ManualTimeColor:
                                 objNewTimeSpanBlock.Background = RedColorTimeSpan.Background;
                                 Panel.SetZIndex(objNewTimeSpanBlock, 2);
                                 break;
@@ -440,7 +440,7 @@ namespace EvraVia.Views.DIYViews
                 // example, 00:00:00 gives 23:59:59 of the same day. Alarms are clipped to the
                 // range from objBeginTime to this value.
                 DateTime objDayEndTime = objBeginTime.AddDays(1).AddSeconds(-1);
-                TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.DefaultRed;
+                TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.ManualTimeColor;
                 foreach (KeyValuePair<DateTime, DateTime> kvp in listAlarmLogs)
                 {
                     try
@@ -484,7 +484,7 @@ namespace EvraVia.Views.DIYViews
                     return;
                 }
                 DateTime objDayEndTime = objBeginTime.AddDays(1).AddSeconds(-1); //注意本需求中只按照某1天的录像进行搜索,所以这里算出当天结束的时间
-                TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.DefaultLightBlue;
+                TimeSliderColorStyle objTimeSliderColorStyle = TimeSliderColorStyle.ScheduleTimeColor;
                 foreach (KeyValuePair<DateTime, DevPlaybackInfos> kvp in listRecordInfos)
                 {
                     try
@@ -499,20 +499,20 @@ namespace EvraVia.Views.DIYViews
                             {
                                 case (int)CloudRecordTypeInVMS.Normal:
                                 case (int)CloudRecordTypeInVMS.TimeLapse:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudNormalColor;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudNormalTimeColor;
                                     break;
                                 case (int)CloudRecordTypeInVMS.Motion:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudMotionColor;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudMotionTimeColor;
                                     break;
                                 case (int)CloudRecordTypeInVMS.Sound:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudSoundColor;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudSoundTimeColor;
                                     break;
                                 case (int)CloudRecordTypeInVMS.Human:
                                 case (int)CloudRecordTypeInVMS.PeopleMarked:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudHumanColor;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudHumanTimeColor;
                                     break;
                                 default:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudOtherColor;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.CloudOtherTimeColor;
                                     break;
                             }
                         }
@@ -523,14 +523,14 @@ namespace EvraVia.Views.DIYViews
                             switch (kvp.Value._nVMSRecordType)
                             {
                                 case RecordType.Emg:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.DefaultRed;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.ManualTimeColor;
                                     break;
                                 case RecordType.Normal:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.DefaultLightBlue;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.ScheduleTimeColor;
                                     break;
                                 case RecordType.Motion:
                                 default:
-                                    objTimeSliderColorStyle = TimeSliderColorStyle.DefaultGreen;
+                                    objTimeSliderColorStyle = TimeSliderColorStyle.AlarmTimeColor;
                                     break;
                             }
                         }

@@ -9,13 +9,10 @@ using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
 
 // User define.
-using CynoNia.Model.Common;
 using CyvaRia;
-using CynoNia.Model.DBModel;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Tools;
 using EvraVia.ViewsModule.DeviceUIModule;
 
 #endregion

@@ -1,5 +1,4 @@
 using CynoNia.Defines;
-using CynoNia.Model.ImageGrid;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
@@ -111,7 +110,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				// A non-IPC tile on channel 0 stands for the recorder itself. Its error state is
 				// handled through the channel parent views, so its own name text is not
 				// recoloured.
-				if (_nVMSDevType != VMSDevType.IPC && isOk && objDevKeysInPlayer._nDevChannel == 0)
+				if (_nVMSDevType != VMSDevType.VMS_DEV_IPC && isOk && objDevKeysInPlayer._nDevChannel == 0)
 				{
 					GetNVRChanParents();
 					return;
@@ -214,7 +213,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				// The recorder tile (non-IPC, channel 0) passes status to both its live and
 				// playback channel parents. During initialisation the parents are only resolved
 				// and are not refreshed.
-				if (CheckIfPlayerKeyInfoOK(out var objDevKeysInPlayer) && _nVMSDevType != VMSDevType.IPC && objDevKeysInPlayer._nDevChannel == 0)
+				if (CheckIfPlayerKeyInfoOK(out var objDevKeysInPlayer) && _nVMSDevType != VMSDevType.VMS_DEV_IPC && objDevKeysInPlayer._nDevChannel == 0)
 				{
 					if (GetNVRChanParents() && !bIsSetAsInit)
 					{
@@ -228,7 +227,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 						}
 					}
 				}
-				else if (VMSDevType.IPC == _nVMSDevType)
+				else if (VMSDevType.VMS_DEV_IPC == _nVMSDevType)
 				{
 					if (GetIPCPlaybackWnd())
 					{
@@ -254,7 +253,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				if (VMSDevType.IPC == _nVMSDevType)
+				if (VMSDevType.VMS_DEV_IPC == _nVMSDevType)
 				{
 					// Without VMS flags the IPC tile stays UI_ONLINE. Non-IPC tiles always show
 					// UI_OFFLINE here, whatever the status.
@@ -518,7 +517,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				string sThumbnailName = string.Empty;
 				// bIsIPC is overwritten from the device type, so the value the caller passed in is
 				// ignored.
-				bIsIPC = (VMSDevType.IPC == _nVMSDevType);
+				bIsIPC = (VMSDevType.VMS_DEV_IPC == _nVMSDevType);
 				_objDevInfoWndDatas._sThumbnailFullName = CyvaRia.Model.FileRelated.VMSFileHelper.GetThumbnailFileFullPath(bIsEnvironment: false, objDevInfoInDb.DevOperateUniqueKey, objDevInfoInDb.ProductName, objDevKeysInPlayer._nDevChannel, bIsIPC, out sThumbnailName);
 				if (!System.IO.Directory.Exists(_objDevInfoWndDatas._sCameraPath))
 				{
@@ -882,7 +881,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			try
 			{
 				VMSDatabase.Model.Database.DevInfoInDb db = null;
-				if (_objDevParams?.GetDevInfoInDb(ref db) != null && _nVMSDevType == VMSDevType.IPC)
+				if (_objDevParams?.GetDevInfoInDb(ref db) != null && _nVMSDevType == VMSDevType.VMS_DEV_IPC)
 				{
 					// Unlike RefreshDeviceName, this does not check for a null UI module or an
 					// empty name. The catch absorbs a null module.

@@ -5,9 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 using CynoNia.Defines;
-using CynoNia.DevAny;
 using CynoNia.SDK;
-using CynoNia.Global;
 
 using VMSDatabase.Model.Database;
 
@@ -18,7 +16,6 @@ using EvraVia.Defines;
 using EvraVia.Model.VMSHelper;
 using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Views.DeviceRelatedSet;
-using EvraVia.Views.SubDevices;
 
 using CynoNia.Model.Wins;
 

@@ -1,40 +1,16 @@
 using IVYAppSkin;
-using CyvaRia.CommonServer;
-using CyvaRia.NVR;
-using CyvaRia.QUICConnect;
-using CyvaRia.SDK;
-using CyvaRia.SDK.StreamSDK.StreamingCodecPacking;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.NotifyToUI;
-using CyvaRia.SDKHelper.SyncConequenceCtrl;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.LiveWndHelper;
-using CyvaRia.StreamPlayer.NetClientCompCtrl;
-using CyvaRia.StreamPlayer.Utils;
 using CynoNia;
 using CynoNia.Defines;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Utils;
 using WeltaRia;
-using WeltaRia.DatabaseCrypto;
 using WeltaRia.Defines;
-using WeltaRia.Model;
-using WeltaRia.Utils;
-using EvraVia.ClipMirroring;
-using EvraVia.CloudDrive;
-using EvraVia.DeviceCap;
-using EvraVia.DeviceMgr;
-using EvraVia.Models;
-using EvraVia.Utils;
 using EvraVia.Views.PlaybackDownload;
 using EvraVia.ViewsModule;
-using IVYPayment.Du;
-using IVYPayment.Du.BillPlan;
-using IVYPayment.Du.CouponsData;
-using IVYPayment.Model;
-using IVYPayment.PaymentHelper;
 using Newtonsoft.Json;
 using System;
 using System.Windows;
@@ -42,11 +18,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using static CyvaRia.SDK.StreamSDK.StreamingCodecPacking.SDKCodecParsedInfo;
 using static System.Net.Mime.MediaTypeNames;
 using static System.Windows.Forms.LinkLabel;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
-using MessageBox = CynoNia.UI.MessageBox;
 
 namespace EvraVia.Views.DeviceInfoRelated
 {
@@ -101,7 +75,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         // Breaks when _objDevParams is null, when GetDevBaseInfos returns null, or
                         // when the device is not a network camera; only a network camera gets its
                         // live encode flag reset and recording refreshed.
-                        if (_objDevParams?.GetDevBaseInfos(ref objDevBaseInfos) == null || _nVMSDevType != VMSDevType.VMS_DEV_NETWORK_CAMERA) break;
+                        if (_objDevParams?.GetDevBaseInfos(ref objDevBaseInfos) == null || _nVMSDevType != VMSDevType.VMS_DEV_IPC) break;
                         objDevBaseInfos.SetLiveNewEncodeFlag(objDtInfo._nDevChannel);
                         LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.RECORD_TYPE_LOCAL, false, true);
                         break;
@@ -117,7 +91,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                                 // The reconnect flag is set before logout so the later reconnect
                                 // path knows to resume playback for this device.
                                 SetDevNeedReconnectNPlayFlag();
-                                if (_nVMSDevType == VMSDevType.VMS_DEV_NETWORK_CAMERA)
+                                if (_nVMSDevType == VMSDevType.VMS_DEV_IPC)
                                     DeviceInfoManager.LogoutDevice(LoginMode.REMOTE_LOGIN_MODE, objDtInfo._sDevUniqueKey, true, false, false);
                             }
                         }

@@ -5,32 +5,21 @@ using System.Windows;
 
 using System.Windows.Controls;
 using CyvaRia.Defines;
-using CyvaRia.Defines.StreamPlayerDefines.VlcDefines;
-using CyvaRia.Interfaces;
-using CyvaRia.Logic.Commands.MainstreamPlayerCommands;
-using CyvaRia.Manager;
 using CyvaRia.Model.Device;
-using CyvaRia.SDK;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.DevWndHelper;
-using CynoNia.DataProcessDirect.Interfaces;
 
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.CSP.JsonData;
 using CynoNia.SDK;
-using EvraVia.WinModels;
 using Newtonsoft.Json;
 using Vlc.DotNet.Wpf;
 
 using VMSDatabase.Model.Database;
-using CynoNia.Model.Medias;
-using CyvaRia.Model.Global;
 using System.Drawing.Imaging;
 using EvraVia.ViewsModule.DeviceUIModule;
-using static CyvaRia.Module.GlobalVariableOperation;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 
 
@@ -177,7 +166,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 ///获取NVR播放窗口(单通道窗口)父类
-                if (_nVMSDevType == VMSDevType.VMSDEV_IPCAMER)
+                if (_nVMSDevType == VMSDevType.VMS_DEV_IPC)
                 {
                     HandleAlarmRecord();
                     return;

@@ -2,83 +2,49 @@ using IVYAppSkin.Controls;
 
 using CyvaRia.Defines;
 
-using CyvaRia.Model.ClientLog;
 
-using CyvaRia.Model.ConfigRelated;
 
-using CyvaRia.Model.Constant;
 
-using CyvaRia.Model.InterModuleMsgDefine;
 
-using CyvaRia.Service.Main.ClientLogService;
 
 using CynoNia.Defines;
 
-using CynoNia.Model.Commands;
 
-using CynoNia.Model.Constant;
 
-using CynoNia.Model.UI;
 
 using CynoNia.Model.Wins;
 
-using CynoNia.Service;
 
-using CynoNia.Variables;
 
-using EvraVia.Controller;
 
 using EvraVia.Model;
 
-using EvraVia.Model.DeviceRelated;
 
-using EvraVia.Model.LastViewRelated;
 
-using EvraVia.Model.OnlineUpgradeRelated;
 
-using EvraVia.Model.QRCodeRelated;
 
-using EvraVia.Model.QuickConfigRelated;
 
-using EvraVia.Model.Security;
 
-using EvraVia.Model.Setup;
 
-using EvraVia.SDKDemo;
 
-using EvraVia.Service.Localization;
 
-using EvraVia.Service.VMSBizHandlingService.VMSBizNotification;
 
-using EvraVia.Service.VMSBizHandlingService.VMSBizService;
 
-using EvraVia.Variables;
 
-using EvraVia.ViewForModel.DeviceInfoRelated;
 
-using EvraVia.ViewForModel.DeviceListRelated;
 
-using EvraVia.ViewForModel.RealTimePlayRelated;
 
-using EvraVia.ViewForModel.Setup;
 
 using EvraVia.ViewsModule.DeviceSetup;
 
-using EvraVia.Views.BaseWindow;
 
-using EvraVia.Views.CommonRelated;
 
-using EvraVia.Views.DeviceConfigRelated;
 
 using EvraVia.Views.DeviceInfoRelated;
 
-using EvraVia.Views.FeatureRelated.RealTimePlayRelated;
 
-using EvraVia.Views.FeatureRelated.RecPlayRelated;
 
-using EvraVia.Views.FeatureRelated.WebViewRelated;
 
-using IVYFactoryDatabase.Service;
 
 using Newtonsoft.Json;
 

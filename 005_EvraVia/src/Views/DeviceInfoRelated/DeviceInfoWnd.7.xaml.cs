@@ -1,20 +1,9 @@
 using IVYAppSkin;
-using CyvaRia.SDK.ClientSdkLibrary;
-using CyvaRia.SDK.ClientSdkLibrary.Media;
-using CyvaRia.SDK.RendererHWND;
 using CynoNia.Defines;
 using CynoNia.Model;
-using CynoNia.Model.ListObjLayout;
-using CynoNia.Model.Rules;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.UpdateClient;
-using CynoNia.Model.Wins.UpdateDev;
-using CynoNia.Model.WinUDP;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using CynoNia.UC;
-using CynoNia.UC.UCEventArgs;
-using EvraVia.Models.DeviceInfo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -24,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using VMSDatabase;
-using static CynoNia.Model.Winapi.WinAPIHelper;
 using static CynoNia.Model.Wins.ExceptionHelper;
 
 namespace EvraVia.Views.DeviceInfoRelated

@@ -17,22 +17,16 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 
 using static CynoNia.Model.WinApi.StringHelper;
-using static CyvaRia.ModelHelper.EventManager;
 
 using CyvaRia.StreamPlayer.DevWndHelper;
-using EvraVia.Views.AccessViews;
 using System.Windows.Threading;
-using EvraVia.Base;
 using CynoNia.Model.Log;
 using EvraVia.ViewsModule.WebModule;
 using CynoNia.Defines;
-using CyvaRia.CrossThreadDelegates;
 using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.ViewsModule;
-using EvraVia.Interfaces.WebFace;
 using static CyvaRia.Defines.SetupViewDevParams;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.Core;
 using CynoNia.SDK;
 using System.ComponentModel;
 using CynoNia.Model.WinApi;
@@ -42,21 +36,9 @@ using CynoNia.Model.Wins;
 using CynoNia.Model.TaskDispatcher;
 using Newtonsoft.Json.Linq;
 using VMSDatabase.Model.Database;
-using CyvaRia.ModelHelper;
-using static CynoNia.Model.WinApi.TripleDESHelper;
 using Vlc.DotNet.Wpf;
 using Vlc.DotNet.Core.Interops.Signatures;
-using CynoNia.Model.Hardware;
-using static CynoNia.Model.WinApi.DevHelper;
 using static CynoNia.Defines.IVYPublishDefines;
-using CynoNia.Model.Storages;
-using static CynoNia.Model.WinApi.ObjectHelper;
-using Core.Models;
-using Core.Devices;
-using CyvaRia.ModelHelper.PlaylistRelated;
-using CynoNia.SDK.ModelForExport.MobileConvert;
-using static CyvaRia.CrossThreadDelegates.PlayerCrossThreadDelegate;
-using static EvraVia.Base.VMSWindow;
 
 #endregion
 
@@ -75,11 +57,11 @@ namespace EvraVia.Views.DeviceInfoRelated
             {
                 // Channel list messages apply only to non-IPC devices whose parameters say the
                 // device is available.
-                if (_nVMSDevType == VMSDevType.IPC || StringHelper.IsEmpty(ref sMessage) || _objDevParams == null || !SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(ref _objDevParams, true, true, false))
+                if (_nVMSDevType == VMSDevType.VMS_DEV_IPC || StringHelper.IsEmpty(ref sMessage) || _objDevParams == null || !SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(ref _objDevParams, true, true, false))
                 {
                     return;
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter.NVR_Channel_List, "NVR Channel List:", sMessage);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nNVRStatusDebugLog, "NVR Channel List:", sMessage);
                 string sIPCListMsgMD5 = string.Empty;
                 string sNewIpcListMsg = string.Empty;
                 bool bHasMsgChange;
@@ -149,7 +131,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
 
-                bool isIPC = _nVMSDevType == VMSDevType.IPC;
+                bool isIPC = _nVMSDevType == VMSDevType.VMS_DEV_IPC;
                 int nResult = 1;
                 uint nSDKErrorCount = 0;
 
@@ -251,7 +233,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 bool bHasSDCard = false;
-                bool bIsIPC = _nVMSDevType == VMSDevType.IPC;
+                bool bIsIPC = _nVMSDevType == VMSDevType.VMS_DEV_IPC;
                 bool bHasCloudDeviceInfoAbility = false;
 
                 while (!DeviceInfoWndDatas.IsNeedQuitWorkerTask(ref _objDevInfoWndDatas) &&
@@ -435,7 +417,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 switch (_nRefreshDeviceInfoStep)
                 {
                     case RefreshDeviceInfoStep.DevAbility:
-                        if (_nVMSDevType == VMSDevType.IPC)
+                        if (_nVMSDevType == VMSDevType.VMS_DEV_IPC)
                         {
                             // Abilities are re-queried only for IPC; for other types this step
                             // sends nothing and returns success.

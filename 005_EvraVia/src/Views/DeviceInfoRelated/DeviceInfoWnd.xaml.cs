@@ -7,31 +7,16 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using CyvaRia.Controller.UserAccessModule;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.DeviceManageWorkItemHelper;
-using CyvaRia.SDKHelper.DeviceManagerModule;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.FileManagerModule;
-using CyvaRia.SDKHelper.VmsDatabase;
-using CyvaRia.SDKHelper.VmsDatabase.DeviceChannel;
 using CyvaRia.StreamPlayer.DevWndHelper;
 using CyvaRia.StreamPlayer.LiveWndHelper;
-using CyvaRia.Utils.Sorter;
-using CyvaRia.ViewsModule.DataBaseModule;
-using CyvaRia.ViewsModule.DeviceManagerModule;
-using CyvaRia.ViewsModule.DeviceRelatedSet;
 using CynoNia.Defines;
-using CynoNia.Model.GuardianTimers;
-using CynoNia.Model.LineAnalysis;
-using CynoNia.Model.SecretLib;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using CynoNia.Model.WinUI;
 using CynoNia.SDK;
-using CynoNia.SDK.DevParamsSucceed;
 using IVYCommonView.Player;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
@@ -40,8 +25,6 @@ using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Views.DeviceInfoRelated;
 using EvraVia.Views.DeviceRelatedSet;
 using EvraVia.Views.PlaybackDevList;
-using VMSDatabase.Controller.VmsDatabase;
-using VMSDatabase.Defines.DataValidator;
 using VMSDatabase.Model.Database;
 
 namespace EvraVia.Views.DeviceInfoRelated
@@ -86,7 +69,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         /// 设备通过SDK库定义的分类
         /// </summary>
         private SDKDefinedDevType _nSDKDefinedDevType;
-		private VMSDevType _nVMSDevType = VMSDevType.IPC;
+		private VMSDevType _nVMSDevType = VMSDevType.VMS_DEV_IPC;
         private DevBrandType _nDevBrandType;
         private DevKitType _nDevKitType;
 		private int _nExcuteMaxDelayMillsecs;
@@ -403,7 +386,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 _nDevBrandType = objDevFlagsFromVMS._nDevBrandType;
                 _nDevKitType = objDevFlagsFromVMS._nDevKitType;
                 //IPC设备
-                _objDevWndUIModule._IsIPCDevice = _nVMSDevType == VMSDevType.IPC;
+                _objDevWndUIModule._IsIPCDevice = _nVMSDevType == VMSDevType.VMS_DEV_IPC;
                 //电池设备电量显示界面(检查是否有显示逻辑)
                 _objDevWndUIModule._IsShowBatteryUI = objDevFlagsFromVMS.IsLowPowerDevice()
                     && objDevFlagsFromVMS._bHasGetBatteryValue;
@@ -411,7 +394,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 #region 用于失去控制权限时更替播放通道
                 // IPCs and low-power devices always play channel 0.
-                if (_nVMSDevType == VMSDevType.IPC
+                if (_nVMSDevType == VMSDevType.VMS_DEV_IPC
                         || objDevFlagsFromVMS.IsLowPowerDevice())
                 {
                     objDevKeysInPlayer._nDevChannel = 0;
@@ -434,7 +417,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 RefreshIPCNameByInfos();
                 HandleRefreshDeviceUI();
 
-                if (_nVMSDevType == VMSDevType.NVR
+                if (_nVMSDevType == VMSDevType.VMS_DEV_NVR
 					|| _nVMSDevType == VMSDevType.Site)
                 {
                     // Kept across reloads: the map is only created when it does not exist yet.
@@ -474,7 +457,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					{
 						// The guardian task is started here for IPCs and for the recorder itself
 						// (channel 0 or below), not for individual recorder channels.
-						if (_nVMSDevType == VMSDevType.IPC
+						if (_nVMSDevType == VMSDevType.VMS_DEV_IPC
 							|| objDevKeysInPlayer._nDevChannel <= 0)
 						{
 							StartDeviceDataAndUIGuardianTask(false);
@@ -495,7 +478,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             {
                 // Guardian playback applies only to connected IPC devices other than this kit
                 // type, and only until one asynchronous play call has run.
-                if (_nVMSDevType != VMSDevType.IPC
+                if (_nVMSDevType != VMSDevType.VMS_DEV_IPC
                     || _nDevKitType == DevKitType._720p_SD_EZVIZ
                     || !_bDevUIIsConnectedFlag
                     || _bAsyncPlayTaskHasCalled
@@ -895,7 +878,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			DevKeysInPlayer objDevKeysInPlayer = null;
 			try
             {
-				if (_nVMSDevType != VMSDevType.NVR
+				if (_nVMSDevType != VMSDevType.VMS_DEV_NVR
 					&& _nVMSDevType != VMSDevType.Site)
 				{
 					return;

@@ -29,6 +29,7 @@ using VMSDatabase.Model.Database;
 
 using LanguageDefinesInCommon = CynoNia.Defines.LanguageDefines;
 using CynoNia.Model.Log;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceInfoRelated
 {
@@ -601,7 +602,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter.VMS_LOGIN_DEBUG,
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
                     "SetNVRAllChanOffline", bIsAllChanOffLine, bNVRHasChildNoMatterOnline,
                     bIsEventNVROnline);
 
@@ -636,7 +637,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter.VMS_LOGIN_DEBUG,
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
                     "SetNVROffline", bIsNVROffLine);
 
                 // 这种分支就是该方法主要依据参数:bIsNVROffLine来决定UI的样式

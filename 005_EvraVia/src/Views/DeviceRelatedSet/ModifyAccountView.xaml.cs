@@ -99,7 +99,7 @@ namespace EvraVia.Views.DeviceRelatedSet
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter.Filter5, "Popup Wnd Open");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Popup Wnd Open");
                 Task.Factory.StartNew(() =>
                 {
                     try
@@ -191,7 +191,7 @@ namespace EvraVia.Views.DeviceRelatedSet
             {
                 _sDeviceUser = sUserInputDevUser;
                 _sDevicePassword = sUserInputDevPwd;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.Filter5, "Close Popup Wnd");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Close Popup Wnd");
                 // Set before closing so the auto-close loop ends without closing a second time.
                 _bIsWndExit = true;
                 Dispatcher.Invoke(new Action(() =>

@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using CyvaRia.Defines;
-using CyvaRia.Delegates;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule.DeviceSetup;
@@ -176,7 +175,7 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     // Any type other than IPC is treated as a recorder here, matching the panel
                     // choice in HandleLoaded.
-                    if (VMSDevType.IPC == _objDevSetupWindow._nVMSDevType)
+                    if (VMSDevType.VMS_DEV_IPC == _objDevSetupWindow._nVMSDevType)
                     {
                         IPCSetupContentView.SetWaitAWhileMask(true, true, 0);
                     }
@@ -216,7 +215,7 @@ namespace EvraVia.Views.DeviceSetup
             {
                 // The panel is chosen from the type read in InitView; if the flags could not be
                 // read, the default value picks the recorder panel unless it equals IPC.
-                if (VMSDevType.IPC == _nVMSDevType)
+                if (VMSDevType.VMS_DEV_IPC == _nVMSDevType)
                 {
                     SetupContentGrid.Children.Add(new IPCSetupContentView());
                 }

@@ -1,4 +1,3 @@
-using CyvaRia.ConstDefines;
 using CyvaRia.Defines;
 using CynoNia.Model.Wins;
 using System;

@@ -1,11 +1,8 @@
-using IVYAppSkin.Scaling;
 using CyvaRia.ChildProc;
 using CyvaRia.Model.Device;
 using CyvaRia.SDKHelper;
 using CyvaRia.StreamPlayer;
-using CyvaRia.StreamPlayer.Model;
 using CyvaRia.StreamPlayer.PlaybackWndHelper;
-using CynoNia.Browser;
 using CynoNia.Defines;
 using CynoNia.Model;
 using CynoNia.Model.Device;
@@ -18,7 +15,6 @@ using EvraVia.Model;
 using EvraVia.Model.Database;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Model.Wins;
-using EvraVia.ViewModule;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.ViewsModule.DeviceInfoModule;
@@ -30,8 +26,6 @@ using EvraVia.Views.DeviceRelatedSet;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.Views.NotificationDispatcher;
-using IVYVlc.Model.Multimedia.Vlc;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -41,9 +35,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using VMSDatabase.Model.Database;
-using static IVYAppSkin.Scaling.ScaleCore;
-using static EvraVia.Model.WebModule.WebGotoEx;
-using static EvraVia.ViewModule.ViewNavigateCommand;
 using static EvraVia.Views.AddDevice.AddDevContentView;
 
 namespace EvraVia.Views.MainWindowSplitDesign
@@ -376,7 +367,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 // Cleared first, so a return on the next line leaves no stale local-to-cloud
                 // entries from an earlier account.
                 DeviceInfosModule.ClearLocalToCloudDevs();
-                if (VMSDbManager._nDbLoginMode == DbLoginType.Local || UserAccessUniqueModule.CannotLoadDeviceFromLocalToCloud())
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL || UserAccessUniqueModule.CannotLoadDeviceFromLocalToCloud())
                     return;
 
                 List<DevInfoInDb> listLocalDevInfosInAccount = DevDatabaseManager.GetDeviceRecords(true);
@@ -802,7 +793,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 Dictionary<string, DevInfoInDb> dicCloudDevsInAccount = new Dictionary<string, DevInfoInDb>();
 
                 listLocalDevInfosInAccount = DevDatabaseManager.GetDeviceRecords(false);
-                if (nLoginType == DbLoginType.Cloud)
+                if (nLoginType == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     string sErrorMsg;
                     CloudBusinessModule.QueryAllCloudStorageNPushAuthRecords(out int nRet, out sErrorMsg);
@@ -843,7 +834,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                     try
                     {
                         if (objLocalDevInfoInDb == null || DeviceHelper.CheckIfDevIsNotSupportedByVMS(objLocalDevInfoInDb.DevType, objLocalDevInfoInDb.Uid)) continue;
-                        if (nLoginType == DbLoginType.Cloud)
+                        if (nLoginType == DbLoginType.LOGIN_TYPE_CLOUD)
                         {
                             // A device that the cloud no longer lists is removed from the local
                             // database and not shown.
@@ -865,7 +856,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                     catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
                 }
 
-                if (nLoginType == DbLoginType.Cloud)
+                if (nLoginType == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     foreach (KeyValuePair<string, DevInfoInDb> dicItem in dicCloudDevsInAccount)
                     {
@@ -1231,7 +1222,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
             bool ret = false;
             try
             {
-                if (VMSDbManager._nDbLoginMode != DbLoginType.Cloud) return true;
+                if (VMSDbManager._nDbLoginMode != DbLoginType.LOGIN_TYPE_CLOUD) return true;
 
                 DeviceInfo objDeviceInfo = DeviceInfosModule.FindDevice(sDevUniqueKey);
                 if (objDeviceInfo == null || objDeviceInfo._objBaseInfos == null) return true;

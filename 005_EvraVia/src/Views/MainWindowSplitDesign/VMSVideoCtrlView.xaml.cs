@@ -11,9 +11,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
-using CynoNia.Utils;
 using EvraVia.Model.WebJobs;
-using CyvaRia.DevClientJobs;
 
 namespace EvraVia.Views.MainWindowSplitDesign
 {

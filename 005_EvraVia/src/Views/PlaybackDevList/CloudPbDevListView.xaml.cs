@@ -1,7 +1,5 @@
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
-using EvraVia.ViewModels;
-using EvraVia.ViewModels.ExpandBar.Cloud.GetDataByCount;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;

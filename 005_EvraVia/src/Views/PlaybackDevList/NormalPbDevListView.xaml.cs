@@ -6,34 +6,17 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using CynoNia.Defines;
-using CynoNia.Model.AboutFile;
-using CynoNia.Model.AboutMultiLanguage;
-using CynoNia.Model.AboutXml;
-using CynoNia.Model.Defines;
-using CynoNia.Model.Devices;
-using CynoNia.Model.Events;
-using CynoNia.Model.Plays;
-using CynoNia.Model.Recordings;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.Wins.VMS;
 using CynoNia.SDK;
 
-using CyvaRia.Controls;
-using CyvaRia.DevInfo;
-using CyvaRia.Event;
-using CyvaRia.Model.Devices;
 using CyvaRia.SDKHelper;
-using CyvaRia.Plays;
-using CyvaRia.Recordings;
 
 using VMSDatabase.Model.Database;
 
-using EvraVia.Controls;
 using EvraVia.Model.Wins;
 using EvraVia.Properties;
 using EvraVia.Views.DeviceInfoRelated;
-using EvraVia.Views.InnerMessages;
 using System.Diagnostics.CodeAnalysis;
 
 namespace EvraVia.Views.PlaybackDevList

@@ -3,7 +3,6 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using EvraVia.Views.DeviceInfoRelated;
-using EvraVia.Windows.Defines;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -12,16 +12,13 @@ using IVYAppSkin.Controls.WndStyle;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
 using CynoNia.Defines;
-using CynoNia.Model.Defines;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using EvraVia.Model.Defines;
 using EvraVia.Model.ViewDefines.Playback;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.PlaybackDownload;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
 using CynoNia.Model.TaskDispatcher;
 

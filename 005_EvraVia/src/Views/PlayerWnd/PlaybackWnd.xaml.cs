@@ -1,4 +1,3 @@
-using EvraVia.ViewsModule.PlayerModule.Playback;
 
 using CynoNia.Defines;
 using CynoNia.Model.Log;
@@ -17,7 +16,6 @@ using CyvaRia.StreamPlayer.PlaybackWndHelper;
 using EvraVia.Views.MainWindowSplitDesign;
 using EvraVia.ViewsModule;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.ViewsModule.PlayerWndManager;
 using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Defines;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
@@ -280,7 +278,7 @@ namespace EvraVia.Views.PlayerWnd
                     {
                         DordaNix.WriteDebugLog(
                              1,
-                             LogWriteFilter.IVY_LOG_SRC_NORVENIX_VMS,
+                             LogWriteFilter._nPlaybackDebugLog,
                               "***Playback" + _objDevParams._nOperateChannel.ToString() + " Audio___" + (*pFrame).pts.ToString());
                     }
 
@@ -297,7 +295,7 @@ namespace EvraVia.Views.PlayerWnd
                     if (bIsTestLogUI)
                     {
                         DordaNix.WriteDebugLog(
-                            1, LogWriteFilter.IVY_LOG_SRC_NORVENIX_VMS,
+                            1, LogWriteFilter._nPlaybackDebugLog,
                             "_Playback_Video *** " + _objDevParams._nOperateChannel.ToString() +
                             "_key:" + (*pFrame).iKey.ToString() +
                             "_index:" + (*pFrame).index.ToString() +
@@ -617,7 +615,7 @@ namespace EvraVia.Views.PlayerWnd
         {
             try
             {
-                DordaNix.WriteDebugLog(1, LogWriteFilter.IVY_LOG_SRC_NORVENIX_VMS, "++++++ FFmpeg Stop AVStream Play Task");
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nPlaybackDebugLog, "++++++ FFmpeg Stop AVStream Play Task");
                 // Each play-sync queue runs its pending work once more so its loop can see the
                 // quit flags and return.
                 ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecOnce, ref _objVideoPlaySyncTask);
@@ -1076,7 +1074,7 @@ namespace EvraVia.Views.PlayerWnd
                 {
                     DordaNix.WriteDebugLog(
                     0,
-                    LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                    LogWriteFilter._nPlaybackDebugLog,
                     "Extend After Playback Close",
                     _objDevParams._nOperateChannel,
                     _nPlayerChan);
@@ -2296,7 +2294,7 @@ namespace EvraVia.Views.PlayerWnd
                 RefreshStreamWaittingUI(false, bShow2Times);
                 DordaNix.WriteDebugLog(
                           0,
-                          LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                          LogWriteFilter._nPlaybackDebugLog,
                           "InitPlayWnd",
                           _nPlayerChan);
             }
@@ -2365,7 +2363,7 @@ namespace EvraVia.Views.PlayerWnd
                 _objPlaybackWndModule._IsMouseEnter = bShowFocus;
                 DordaNix.WriteDebugLog(
                     0,
-                    LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                    LogWriteFilter._nPlaybackDebugLog,
                      "RefreshFocusStyle",
                      _nPlayerChan,
                      bShowFocus);
@@ -2609,7 +2607,7 @@ namespace EvraVia.Views.PlayerWnd
                 _objPlaybackState._bIsQuitPbFlag = bIsQuit;
                 DordaNix.WriteDebugLog(
                     0,
-                   LogWriteFilter.IVY_LOG_SRC_NORVENIX_VMS,
+                   LogWriteFilter._nPlaybackDebugLog,
                     "Set Playback-Quit Flag",
                     sCallerFunName,
                     _nPlayerChan,
@@ -2863,7 +2861,7 @@ namespace EvraVia.Views.PlayerWnd
                     DordaNix.WriteDebugLog(
                      0,
 
-                    LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                    LogWriteFilter._nPlaybackDebugLog,
                      "Playback Exit Reason 1",
                      _nPlayerChan);
                     return;
@@ -2874,7 +2872,7 @@ namespace EvraVia.Views.PlayerWnd
                     DordaNix.WriteDebugLog(
                      0,
 
-                     LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                     LogWriteFilter._nPlaybackDebugLog,
                      "Playback Exit Reason 2",
                      _nPlayerChan);
                     return;
@@ -2882,7 +2880,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 DordaNix.WriteDebugLog(
                     0,
-                     LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                     LogWriteFilter._nPlaybackDebugLog,
                      "Playback Exit Reason 3",
                      _nPlayerChan,
                      _threadPlaybackWorker.CancellationPending,
@@ -3120,7 +3118,7 @@ namespace EvraVia.Views.PlayerWnd
 #pragma warning disable CA2000 // Dispose objects before losing scope
                 DordaNix.WriteDebugLog(
                      0,
-                    LogWriteFilter.IVY_LOG_SRC_SYSTEM_MANAGER,
+                    LogWriteFilter._nPlaybackDebugLog,
                     "About To Play",
                     objBeginTime,
                     objEndTime,
@@ -3379,7 +3377,7 @@ namespace EvraVia.Views.PlayerWnd
                 }
                 DordaNix.WriteDebugLog(
                     0,
-                    LogWriteFilter.IVY_LOG_SRC_NORVENIX_VMS,
+                    LogWriteFilter._nPlaybackDebugLog,
                     sMainLogicLog,
                     "Chan:",
                     nChan,
@@ -3569,7 +3567,7 @@ namespace EvraVia.Views.PlayerWnd
 
                             bool bIsRewindPlayback, bIsNaturalPlaybackOrFalseBlackPlayback;
                             _nPlaySpeedRate = PlaybackUICtrlModule.GetPlaybackSpeedRate(out bIsRewindPlayback, out bIsNaturalPlaybackOrFalseBlackPlayback);
-                            DordaNix.WriteDebugLog(0, LogWriteFilter.IVY_LOG_SRC_PLAYBACK,
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                               "_Playback_Speed *** " + nStartChan.ToString(),
                                "_speed:" + this._nPlaySpeedRate.ToString());
 

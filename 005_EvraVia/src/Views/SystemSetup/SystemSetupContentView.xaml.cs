@@ -1,5 +1,4 @@
 using CynoNia.Model.Wins;
-using CynoNia.Resource.Controls;
 using EvraVia.Model.Wins;
 using System;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using VMSDatabase.Model.Database;
 using CynoNia.Model.WinApi;
-using EvraVia.ViewsModule.SetMoudle;
 
 namespace EvraVia.ViewsModule.DataBaseModule
 {

@@ -40,7 +40,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     ExceptionHelper.ExceptionParser(false, ref exc, true);
                 } } }
 
-        private DbLoginType _nLoginType = DbLoginType.Local;
+        private DbLoginType _nLoginType = DbLoginType.LOGIN_TYPE_LOCAL;
         public DbLoginType _LoginType { 
             get { return _nLoginType;} set {
                 try
@@ -73,7 +73,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
         public static DbLoginType GetLoginType()
         {
-            DbLoginType retDbLoginType = DbLoginType.Local;
+            DbLoginType retDbLoginType = DbLoginType.LOGIN_TYPE_LOCAL;
             try
             {
                 if (UserAccessModuleSingleton.Instance == null || UserAccessModuleSingleton.Instance._objUserAccessModule == null)
@@ -387,7 +387,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 IsAvailableAccountWithPCUid(ref bCanAutoLogin, ref bIsRememberedInfosExist);
 
-                if (VMSDbManager._nDbLoginMode == DbLoginType.Cloud)
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     AccountDatabaseManager.GetLocalAccountsOrderbyName();
                     bool bCanAutoLoginUseLocalDbMode = false;
@@ -916,7 +916,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
         {
             try
             {
-                if (VMSDbManager._nDbLoginMode == DbLoginType.Local)
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     LocalConfigHelper._LatestLocalLoginedAccount = sLoginedAccount;
                 }
@@ -946,7 +946,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 objAccountInfoInDb.IsAutoLogin = false;
                 UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.LoginOut);
-                if (VMSDbManager._nDbLoginMode == DbLoginType.Cloud)
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     int nResult;
                     string sErrorMsg;

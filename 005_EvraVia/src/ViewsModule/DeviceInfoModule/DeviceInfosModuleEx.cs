@@ -22,7 +22,6 @@ using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using CyvaRia;
-using CyvaRia.SDKHelper.SDKModule;
 using CyvaRia.ChildProc;
 using CyvaRia.Model.Device;
 using VMSDatabase.Model.Database;
@@ -264,7 +263,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
             try
             {
                 DordaNix.WriteDebugLog(0
-                    , LogWriteFilter.UIFlow
+                    , LogWriteFilter._nDevInfoDebugLog
                     , "GenSearchedDevToUIList begin");
 
                 // Capped at 128 and at the array length, so a count above either one reported by
@@ -294,14 +293,14 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                         switch (nSearchUIDevType)
                         {
                             case SearchUIDevType.IPC:
-                                bNeedToAdd = objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC;
+                                bNeedToAdd = objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC;
                                 break;
                             case SearchUIDevType.NVR:
-                                bNeedToAdd = objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.NVR;
+                                bNeedToAdd = objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_NVR;
                                 break;
                             default:
-                                bNeedToAdd = ((objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.NVR)
-                                    || (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC));
+                                bNeedToAdd = ((objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_NVR)
+                                    || (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC));
                                 break;
                         }
                         // Flags whether the device is already added, so the view can mark it.
@@ -346,7 +345,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                     }
                 }
                 DordaNix.WriteDebugLog(0
-                    , LogWriteFilter.UIFlow
+                    , LogWriteFilter._nDevInfoDebugLog
                     , "Add Searched Device To List end");
             }
             catch (Exception exception)

@@ -14,6 +14,7 @@ using VMSDatabase.Model.Database;
 using CyvaRia.ChildProc;
 using CyvaRia.Model.FileRelated;
 using EvraVia.Model.WebJobs;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.ViewsModule.DeviceManagerModule
 {
@@ -550,7 +551,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
 
                 // This log line is written whether the snapshot succeeded or not.
                 DordaNix.WriteDebugLog(0,
-                    LogWriteFilter.WRI_DEBUG_NORMAL,"NetSnapPicture:",tmpDevConfig.DevOperateUniqueKey);
+                    LogWriteFilter._nDevInfoDebugLog,"NetSnapPicture:",tmpDevConfig.DevOperateUniqueKey);
             }
             catch (Exception ex)
             {

@@ -1,12 +1,7 @@
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.DeviceCallBack;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.Logic;
-using CyvaRia.SDKHelper.RAWSDK;
-using CynoNia.DBHelper;
 using CynoNia.Defines;
-using CynoNia.Helper;
 using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;

@@ -1,9 +1,7 @@
-using EvraVia.SystemSetup.DBHelper;
 using CynoNia.Defines;
 using CynoNia.Model.Device;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using CyvaRia.Model.Database;
 using CyvaRia.Model.Device;
 using CyvaRia.StreamPlayer.DevWndHelper;
 using CyvaRia.StreamPlayer.LiveWndHelper;

@@ -1,7 +1,6 @@
 using CyvaRia.SDKHelper;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
-using EvraVia.Model.NorvenixCloud;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Views;
 using EvraVia.Views.DeviceInfoRelated;
@@ -10,9 +9,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;
 using CynoNia.Model.WinApi;
-using EvraVia.Model.SkinUpdater;
 using CynoNia.Defines;
 using CynoNia.SDK;
+using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace EvraVia.ViewsModule.DeviceUIModule

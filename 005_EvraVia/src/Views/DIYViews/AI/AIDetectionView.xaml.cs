@@ -1,5 +1,4 @@
 using CyvaRia.StreamPlayer.LiveWndHelper;
-using CynoNia.Common;
 using CynoNia.Defines;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
@@ -7,8 +6,8 @@ using CynoNia.Model.WinApi;
 using EvraVia.Model.AIDetect;
 using EvraVia.SDK.FaceSDKModels;
 using EvraVia.ViewsModule;
-using EvraVia.Views.VideoListFormat;
 using System;
+using EvraVia.Views.VideoListFormat;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

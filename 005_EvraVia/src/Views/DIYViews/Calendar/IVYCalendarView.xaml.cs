@@ -1,6 +1,4 @@
-using CynoNia.Model.DisplayWinModules;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.MVVM.ModuleBase;
 using EvraVia.Model.Wins;
 using System;
 using System.Collections.Concurrent;

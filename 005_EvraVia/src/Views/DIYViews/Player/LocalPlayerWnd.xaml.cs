@@ -7,12 +7,10 @@ using System.Windows.Controls.Primitives;
 using IVYAppSkin.Controls.Button;
 using IVYAppSkin.Controls.WndStyle;
 using CynoNia.Defines;
-using CynoNia.Model.Media;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule.DIYViewModule.Player;
-using VMSDatabase.Modules;
 
 namespace EvraVia.Views.DIYViews.Player
 {

@@ -3,7 +3,6 @@ using CynoNia;
 using CynoNia.Defines;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using EvraVia.Model.Camera;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.Views.DeviceSetup;
 using System;

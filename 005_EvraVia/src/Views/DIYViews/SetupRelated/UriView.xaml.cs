@@ -1,7 +1,6 @@
 using IVYAppSkin.Controls.WndStyle;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using EvraVia.Model.Camera;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
 using System;
 using System.ComponentModel;

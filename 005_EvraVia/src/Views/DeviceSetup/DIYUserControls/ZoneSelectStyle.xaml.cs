@@ -8,7 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using CynoNia.Model.Wins;
 using CynoNia.Defines;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.DIYUserControls
 {

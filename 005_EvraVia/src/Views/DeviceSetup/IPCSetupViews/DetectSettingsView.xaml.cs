@@ -17,7 +17,6 @@ using EvraVia.ViewsModule.DeviceSetup;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 
-using static EvraVia.Views.DeviceSetup.IPCSetupViews.IPCSetupContentView;
 using EvraVia.ViewsModule;
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 {

@@ -6,23 +6,16 @@ using System.Windows;
 using System.Windows.Controls;
 using CyvaRia;
 using CyvaRia.Defines;
-using CyvaRia.Model.LocalConfigMgr;
-using CyvaRia.Model.MouseMessageDispatcher;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CyvaRia.StreamPlayer.LiveWndHelper;
-using CyvaRia.VMSDatabase;
 using CynoNia.Defines;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
-using EvraVia.ViewsModule.Main;
 using CyvaRia.Model.Device;
 using Newtonsoft.Json.Linq;
-using CynoNia.Model.Commands;
-using CynoNia.Model.MessageDispatcher;
-using CyvaRia.VMSDatabase.Models;
 using PTZPointInfo = CynoNia.Defines.DeviceDefines.PTZPointInfo;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews

@@ -1,7 +1,6 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Model.TaskDispatcher;
-using CynoNia.Model.TranslateMng;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;

@@ -1,27 +1,19 @@
 using CyvaRia.SDKHelper;
-using CyvaRia.Business.DeviceOperate;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading;
-using CyvaRia.Animations.Localization;
 using CyvaRia.Defines;
 using CynoNia;
 using CynoNia.Defines;
-using CyvaRia.Model.SDKModels.IPEngineClient.JalvirexDecode;
-using CynoNia.DBModels;
-using CynoNia.Vert;
 using EvraVia;
 using CynoNia.SDK;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
-using CyvaRia.SDKHelper.DataFilter;
 using EvraVia.ViewsModule;
 using System.Diagnostics.CodeAnalysis;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews;
-using CyvaRia.SDKHelper.JalvirexDecode;
-using CyvaRia.Business.GoOnline;
 using EvraVia.Views.DeviceSetup.IpcNvrCommonViews;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews

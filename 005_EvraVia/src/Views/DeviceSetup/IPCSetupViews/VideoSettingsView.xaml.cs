@@ -5,11 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using CyvaRia.Defines;
 using CynoNia.Defines;
-using CynoNia.Helper;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using CynoNia.Model.TaskDispatcher;
-using EvraVia.ViewModels.DeviceSetup;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 

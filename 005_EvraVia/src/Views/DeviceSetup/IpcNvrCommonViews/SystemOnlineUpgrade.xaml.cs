@@ -1,11 +1,9 @@
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
-using CynoNia.Model.Database;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using EvraVia.ViewModules.WebModule.CloudBusiness;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 using Newtonsoft.Json;
@@ -15,9 +13,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using VMSDatabase.Model.Database;
-using static CynoNia.Defines.DeviceDefines;
-using static CynoNia.SDK.SDK_APP_DATA;
-using static VMSDatabase.Defines.VMSDeviceDefines.VMSDatabaseDefines;
+using CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
 {
@@ -74,7 +70,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
                 _objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
                 // A device reported as IPC never uses the recorder-channel path, whatever the
                 // caller passes; if the flags are missing the caller's value is used.
-                _bIsNVRChanOnlineUpgrade = objDevFlagsFromVMS != null && objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC ? false : bIsNVRChanOnlineUpgrade;
+                _bIsNVRChanOnlineUpgrade = objDevFlagsFromVMS != null && objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC ? false : bIsNVRChanOnlineUpgrade;
 
                 InitViewUI();
             }
@@ -157,7 +153,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
 
                 // If the VMS flags are null this throws and the finally block still shows the "no
                 // upgrade" item.
-                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC)
+                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC)
                 {
                     //分析IPC APP 或者是遵循APP逻辑的IPC
                     AnalysisIPCOrNVRChanUpgradeInfos(in objDevInfoInDb, in objDevFlagsFromVMS, ref bIsNewestVersion);
@@ -256,7 +252,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
                 if (nUpgradeType == 1)
                 {
                     //硬件判断
-                    if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC)
+                    if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC)
                     {
                         CurrentFirmwareText.Text = objDevInfoInDb?.HardwareVersion;
                         return;
@@ -268,7 +264,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
                     return;
                 }
 
-                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC)
+                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC)
                 {
                     CurrentFirmwareText.Text = objDevInfoInDb?.FirmwareVersion;
                     return;
@@ -396,7 +392,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
 
                 // The button is routed to the camera or recorder settings view by device type;
                 // missing VMS flags throw here.
-                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC)
+                if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC)
                 {
                     EvraVia.Views.DeviceSetup.IPCSetupViews.SystemSettingsView.HandleClickSetupBtn();
 

@@ -1,24 +1,16 @@
 #pragma warning disable CA1416
 using CyvaRia;
 using CyvaRia.Defines;
-using CyvaRia.Defines.Params.Setup;
-using CyvaRia.Manager;
-using CyvaRia.Mgs;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.Instances;
-using CyvaRia.Streams;
 using CynoNia;
 using CynoNia.Defines;
 using CynoNia.Model;
-using CynoNia.Model.Common;
 using CynoNia.Model.TaskDispatcher;
-using CynoNia.Model.VMS;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using EvraVia.Properties;
 using EvraVia.Views.DeviceSetup;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.BasicDataSource;
 using EvraVia.ViewsModule.DeviceSetup;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -13,7 +13,6 @@ using CynoNia.SDK;
 
 using CyvaRia.Defines;
 
-using EvraVia.Base.ViewModel;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 

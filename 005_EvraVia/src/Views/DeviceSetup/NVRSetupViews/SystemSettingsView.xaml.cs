@@ -15,6 +15,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
+    using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 
 
     /// <summary>

@@ -1,15 +1,9 @@
 using IVYAppSkin.Controls.Button;
-using IVYAppSkin.Controls.Window;
 using CyvaRia.StreamPlayer.LiveWndHelper;
 using CynoNia.Defines;
-using CynoNia.Model.Common;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using EvraVia.ApiResponseEventHelper;
-using EvraVia.Views.Configure.Common;
-using EvraVia.Views.Configure.Others.Debug;
-using EvraVia.Views.CustomControl.Common;
 using EvraVia.ViewsModule;
 using System;
 using System.Windows;
@@ -94,7 +88,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
                 // button, or an indeterminate null state, leaves the mode unchanged here.
                 if(bIsToggle != null && bIsToggle == false)
                 {
-                    objLiveCtrlViewModule._AIDetectMode = AIDetectMode.AIDetectMode_Normal;
+                    objLiveCtrlViewModule._AIDetectMode = AIDetectMode.OFF;
                 }
             }
             catch (Exception ex)

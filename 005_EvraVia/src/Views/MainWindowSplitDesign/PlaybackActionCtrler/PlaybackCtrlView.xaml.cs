@@ -4,17 +4,12 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics.CodeAnalysis;
-using CynoNia.DirectX.Shape;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Log;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
-using VMS.FactoryDatabase.Devices;
-using EvraVia.DeviceManager;
 using EvraVia.Model;
-using EvraVia.Popup;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.ViewsModule.PlayerWndManager;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
 

@@ -1,13 +1,9 @@
 using CynoNia.Defines;
-using CynoNia.Model.DevicesModel;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.Views.DIYViews.Player;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.ViewsModule.MainWindowModule;
-using EvraVia.ViewsModule.MainWindowSplitDesign.ExpandBarSplitDesign;
-using EvraVia.ViewsModule.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
 using System;
 using System.Windows;

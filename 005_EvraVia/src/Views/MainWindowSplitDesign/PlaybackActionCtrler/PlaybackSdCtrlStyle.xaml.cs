@@ -4,19 +4,13 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics.CodeAnalysis;
-using CynoNia.DirectX.Shape;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Log;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
-using VMS.FactoryDatabase.Devices;
-using EvraVia.DeviceManager;
 using EvraVia.Model;
-using EvraVia.Popup;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.ViewsModule.PlayerWndManager;
-using EvraVia.Views.MainWindowSplitDesign.FunctionOnMainWnd;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
 using System.Collections.Generic;
@@ -247,7 +241,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
 
                 PlaybackExpandView.SetSdRecordPlayIndex(nFirstFindPlayIndex);
 
-                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter.LOG_WRITE_FILTER_F_SYS_PRIMARY_BUSINESS, "About To Play-Index", nFirstFindPlayIndex);
+                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter._nPlaybackDebugLog, "About To Play-Index", nFirstFindPlayIndex);
             }
 
             catch (Exception objException)
@@ -335,7 +329,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 double nRate = _nPlaybackSetSeekPos / SdPlaybackPlayPercent.Maximum;
                 PlaybackWndManager.PlaybackSeekToTime(nRate);
 
-                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter.LOG_WRITE_FILTER_F_SYS_PRIMARY_BUSINESS, nRate);
+                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter._nPlaybackDebugLog, nRate);
             }
 
             catch (Exception objException)

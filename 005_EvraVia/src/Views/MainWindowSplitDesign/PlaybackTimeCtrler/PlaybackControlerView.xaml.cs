@@ -1,20 +1,16 @@
-using IVYAppSkin.Wins;
 using CynoNia.Defines;
 using CynoNia.Model;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CyvaRia.Enums;
 using EvraVia.Defines;
 using EvraVia.Model.Wins;
 using EvraVia.Views.DIYViews;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
-using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler.Cloud;
 using EvraVia.Views.PlaybackDownload;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
-using EvraVia.ViewsModule.PlayerWndManager;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -1465,7 +1461,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 			{
 				DordaNix.WriteDebugLog(
 					0,
-					LogWriteFilter.EvraVia,
+					LogWriteFilter._nPlaybackDebugLog,
 					"Search Playback Begin");
 
 				if (_objPlaybackElements == null ||
@@ -1476,7 +1472,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 					DordaNix.WriteDebugLog(
 						1,
-						LogWriteFilter.EvraVia,
+						LogWriteFilter._nPlaybackDebugLog,
 						"Search Playback params error");
 					return;
 				}
@@ -1488,7 +1484,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				{
 					DordaNix.WriteDebugLog(
 						1,
-						LogWriteFilter.EvraVia,
+						LogWriteFilter._nPlaybackDebugLog,
 						"Search Playback params error 1");
 					return;
 				}
@@ -1507,7 +1503,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 				DordaNix.WriteDebugLog(
 					0,
-					LogWriteFilter.EvraVia,
+					LogWriteFilter._nPlaybackDebugLog,
 					"Search Playback End");
 			}
 			catch (Exception objException)
@@ -1589,7 +1585,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 					DordaNix.WriteDebugLog(
 						0,
-						LogWriteFilter.EvraVia,
+						LogWriteFilter._nPlaybackDebugLog,
 						string.Format("###### Set Record Play Start Date{0}", _objFormostPlayingTime));
 				}
 			}
@@ -1680,7 +1676,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 					DordaNix.WriteDebugLog(
 						0,
-						LogWriteFilter.EvraVia,
+						LogWriteFilter._nPlaybackDebugLog,
 						string.Format("###### Set formost playing time{0}, {1}", _objFormostPlayingTime, nDateTimeSecs));
 				}
 
@@ -1722,7 +1718,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 					DordaNix.WriteDebugLog(
 						0,
-						LogWriteFilter.EvraVia,
+						LogWriteFilter._nPlaybackDebugLog,
 						"###### Calc Time Secs To Point At CALL.");
 
 					if (!objReaderWriterLockSlimWriter._bHasEnterLock)
@@ -1783,7 +1779,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 						DordaNix.WriteDebugLog(
 							0,
-							LogWriteFilter.EvraVia,
+							LogWriteFilter._nPlaybackDebugLog,
 							string.Format("###### Calc Point At To Timer Secs{0}", _objFormostPlayingTime));
 					}
 				}
@@ -1973,37 +1969,37 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				var nBlockSetting = 0;
 				switch (nHourSelectionMode)
 				{
-					case HourSelectionMode.HSM_Normal_All:
+					case HourSelectionMode.Hour24Mode:
 						{
 							nBlockSetting = 24;
 						}
 						break;
-					case HourSelectionMode.HSM_12_Hours:
+					case HourSelectionMode.Hour12Mode:
 						{
 							nBlockSetting = 12;
 						}
 						break;
-					case HourSelectionMode.HSM_6_Hours:
+					case HourSelectionMode.Hour6Mode:
 						{
 							nBlockSetting = 6;
 						}
 						break;
-					case HourSelectionMode.HSM_4_Hours:
+					case HourSelectionMode.Hour4Mode:
 						{
 							nBlockSetting = 4;
 						}
 						break;
-					case HourSelectionMode.HSM_3_Hours:
+					case HourSelectionMode.Hour3Mode:
 						{
 							nBlockSetting = 3;
 						}
 						break;
-					case HourSelectionMode.HSM_2_Hours:
+					case HourSelectionMode.Hour2Mode:
 						{
 							nBlockSetting = 2;
 						}
 						break;
-					case HourSelectionMode.HSM_1_Hour:
+					case HourSelectionMode.Hour1Mode:
 						{
 							nBlockSetting = 1;
 						}
@@ -2015,7 +2011,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				}
 
 				// One-hour mode does not refresh the multi-hour header.
-				if (nHourSelectionMode != HourSelectionMode.HSM_1_Hour)
+				if (nHourSelectionMode != HourSelectionMode.Hour1Mode)
 				{
 					PlaybackMHoursHeadView.ModifyTimeSpanInfos(
 						nHourSelectionMode, _objTimeContainerInfos.nBeginHour, _objTimeContainerInfos.nEndHour);
@@ -2094,39 +2090,39 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				
 				switch (nHourSelectionMode)
 				{
-					case HourSelectionMode.HSM_Normal_All:
+					case HourSelectionMode.Hour24Mode:
 						{
 							// Blocks are numbered from 1. For example, at hour 13 this mode gives
 							// block 14, and the 12-hour branch gives 13/2+1 = 7.
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_12_Hours:
+					case HourSelectionMode.Hour12Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour / 2 + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_6_Hours:
+					case HourSelectionMode.Hour6Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour / 4 + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_4_Hours:
+					case HourSelectionMode.Hour4Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour / 6 + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_3_Hours:
+					case HourSelectionMode.Hour3Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour / 8 + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_2_Hours:
+					case HourSelectionMode.Hour2Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = _objFormostPlayingTime.Hour / 12 + 1;
 						}
 						break;
-					case HourSelectionMode.HSM_1_Hour:
+					case HourSelectionMode.Hour1Mode:
 						{
 							_objTimeContainerInfos.nTimeSlideBlock = 1;
 						}
@@ -2164,11 +2160,11 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				// fall back to one-hour mode.
 				if (nIndex < 0)/*初始化为-1*/
 				{
-					nIndex = (int)HourSelectionMode.HSM_1_Hour;
+					nIndex = (int)HourSelectionMode.Hour1Mode;
 				}
-				else if (nIndex < 0 || nIndex > (int)HourSelectionMode.HSM_1_Hour)
+				else if (nIndex < 0 || nIndex > (int)HourSelectionMode.Hour1Mode)
 				{
-					nIndex = (int)HourSelectionMode.HSM_1_Hour;
+					nIndex = (int)HourSelectionMode.Hour1Mode;
 				}
 
 				objPlaybackUICtrlModule._PlaybackTimeSlideMode = (HourSelectionMode)nIndex;

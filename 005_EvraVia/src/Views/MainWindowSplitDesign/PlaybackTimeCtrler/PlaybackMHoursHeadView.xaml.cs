@@ -71,7 +71,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
                 {
                     // One-hour span with labels every 15 minutes on alternate columns; columns 2,
                     // 4, 6 and 8 are left blank to reduce crowding.
-                    case HourSelectionMode.HSMToQuarterHalfHour:
+                    case HourSelectionMode.Hour1Mode:
                         _objPlaybackMHoursHeadView.MHourIndex1Text.Text = sBeginHour1+":00";
                         _objPlaybackMHoursHeadView.MHourIndex2Text.Text = "";
                         _objPlaybackMHoursHeadView.MHourIndex3Text.Text = sBeginHour1 + ":15";
@@ -84,7 +84,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
                         break;
                     // Two-hour span with labels every 15 minutes, e.g. begin 10: 10:00, 10:15 …
                     // 11:45, then the end label.
-                    case HourSelectionMode.HSMToQuarterHour:
+                    case HourSelectionMode.Hour2Mode:
                         _objPlaybackMHoursHeadView.MHourIndex1Text.Text = sBeginHour1 + ":00";
                         _objPlaybackMHoursHeadView.MHourIndex2Text.Text = sBeginHour1 + ":15";
                         _objPlaybackMHoursHeadView.MHourIndex3Text.Text = sBeginHour1 + ":30";
@@ -96,7 +96,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
                         _objPlaybackMHoursHeadView.MHourIndex9Text.Text = sEndHour1 + ":00";
                         break;
                     // Four-hour span with labels every 30 minutes.
-                    case HourSelectionMode.HSMToHalfHour:
+                    case HourSelectionMode.Hour4Mode:
                         _objPlaybackMHoursHeadView.MHourIndex1Text.Text = sBeginHour1 + ":00";
                         _objPlaybackMHoursHeadView.MHourIndex2Text.Text = sBeginHour1 + ":30";
                         _objPlaybackMHoursHeadView.MHourIndex3Text.Text = sBeginHour2 + ":00";
@@ -109,7 +109,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
                         break;
                     // Six-hour span with labels every 45 minutes: 0:00, 0:45, 1:30, 2:15, 3:00,
                     // 3:45, 4:30, 5:15 relative to the begin hour.
-                    case HourSelectionMode.HSMToLargeInterval:
+                    case HourSelectionMode.Hour6Mode:
                         _objPlaybackMHoursHeadView.MHourIndex1Text.Text = sBeginHour1 + ":00";
                         _objPlaybackMHoursHeadView.MHourIndex2Text.Text = sBeginHour1 + ":45";
                         _objPlaybackMHoursHeadView.MHourIndex3Text.Text = sBeginHour2 + ":30";
@@ -121,7 +121,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
                         _objPlaybackMHoursHeadView.MHourIndex9Text.Text = sEndHour1 + ":00";
                         break;
                     // Eight-hour span with one label per hour.
-                    case HourSelectionMode.HSMToHourlyOne:
+                    case HourSelectionMode.Hour8Mode:
                         _objPlaybackMHoursHeadView.MHourIndex1Text.Text = sBeginHour1 + ":00";
                         _objPlaybackMHoursHeadView.MHourIndex2Text.Text = sBeginHour2 + ":00";
                         _objPlaybackMHoursHeadView.MHourIndex3Text.Text = sBeginHour3 + ":00";

@@ -10,15 +10,9 @@ using CynoNia;
 using CynoNia.Defines;
 using CyvaRia;
 
-using EvraVia.Dialogs;
 using EvraVia.ViewsModule;
-using EvraVia.Views.SoftwareStatus.SystemInfoViews;
 using EvraVia.Views.SystemSetup.BatchConfigSet;
 
-using CynoNia.Model.Dtos;
-using CynoNia.Model.Entities;
-using CynoNia.Model.Subs;
-using CynoNia.Model.Models;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 #pragma warning disable CA1031

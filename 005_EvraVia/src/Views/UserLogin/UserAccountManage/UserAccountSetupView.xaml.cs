@@ -107,7 +107,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                     this.DataContext = UserAccessModuleSingleton.Instance._objUserAccessModule;
                     // Local login shows the local account list and hides save/cancel, since saving
                     // here only applies to the cloud panels.
-                    if (UserAccessUniqueModule.GetLoginType() == DbLoginType.VMS_Login_Local)
+                    if (UserAccessUniqueModule.GetLoginType() == DbLoginType.LOGIN_TYPE_LOCAL)
                     {
                         AccountManagementSelector.IsChecked = true;
                         DialogHelper.RefreshUIVisibility(SaveOrCancelGrid, false, false, 0.4);
@@ -216,7 +216,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                 RefreshAllAccountInfos();
                 // Decides by VMSDbManager._nDbLoginMode, while HandleLoaded picks the selector by
                 // GetLoginType(); both must agree or the visible panel gets no data.
-                if (VMSDbManager._nDbLoginMode == DbLoginType.VMS_Login_Local)
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     LocalAccountSetupGrid.SetAccountsInDb(_bIsLogined, ref _objLoginedAccountInfoInDb, ref _dicAccountInfoInDb);
                 }

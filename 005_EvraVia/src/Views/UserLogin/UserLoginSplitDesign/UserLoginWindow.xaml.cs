@@ -16,6 +16,7 @@ using EvraVia.ViewsModule.UserLoginModule;
 using System.Windows.Input;
 using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.ViewsModule;
+using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 
 namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
 {
@@ -383,7 +384,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
             VMSLoginMode nVMSLoginMode = VMSLoginMode.Other;
             try
             {
-                if (VMSDbManager._nDbLoginMode == DbLoginType.VMSLocalDb)//本地登录
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)//本地登录
                 {
                     nVMSLoginMode = VMSLoginMode.Local;
                     _bIsLogined = UserAccessUniqueModule.LocalLoginCertification(_bIsAutoLogin, _bIsRemeberLogin, _sUserName, _sPassword, out _bIsLimitedToAccess, out _objLockTimeout);

@@ -1,16 +1,9 @@
 using CynoNia.Defines;
 using CynoNia.MVVM;
 using CynoNia.Model.Wins;
-using EvraVia.Language.Properties;
-using EvraVia.Model.PlaybackModule;
 using EvraVia.Model.Wins;
-using EvraVia.ViewsModule.DeviceViewMode;
 using EvraVia.ViewsModule.MainWindowSplitDesign;
-using EvraVia.ViewsModule.MainWindowSplitDesign.CloudPlaybackCtrler;
-using EvraVia.ViewsModule.PlaybackVideoList;
-using EvraVia.ViewsModule.RichMediaModule;
 using EvraVia.ViewsModule.WebModule;
-using EvraVia.ViewsModule.WndActionCtrler;
 using EvraVia.Views.MainWindowSplitDesign;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
 using System;
@@ -953,7 +946,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
             }
         }
 
-        private HourSelectionMode _nPlaybackTimeSlideMode = HourSelectionMode.SixHours;
+        private HourSelectionMode _nPlaybackTimeSlideMode = HourSelectionMode.Hour6Mode;
         public HourSelectionMode _PlaybackTimeSlideMode
         {
             get { return _nPlaybackTimeSlideMode; }

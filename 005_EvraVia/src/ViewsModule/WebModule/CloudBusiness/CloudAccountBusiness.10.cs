@@ -283,7 +283,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     sApiPath = "/gateway?service=share-device.delete-sharedCamera";
                 else if (bIsIvidKey == true)
                     sApiPath = "/gateway?service=iot_app.delete";
-                else if (objDevMInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == CynoNia.SDK.VMSDevType.devTypeIPC)
+                else if (objDevMInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == CynoNia.SDK.VMSDevType.VMS_DEV_IPC)
                     sApiPath = "/gateway?service=user_ipc_setting_v2_0.del";
                 else
                     sApiPath = "/gateway?service=user_nvr.del";
@@ -311,7 +311,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // An empty reply is treated as failure, and nResult is still 0 at that point.
                 if (StringHelper.IsEmpty(ref sRespContent))
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter.LogFilters_CloudCall, "Cloud-call VMS-DeleteBounded none response");
+                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "Cloud-call VMS-DeleteBounded none response");
                     return bResult;
                 }
 
@@ -323,14 +323,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // makes those replies fail the delete.
                 if (nResult != 0 && nResult != 20041 && nResult != 20046)
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter.LogFilters_CloudCall, "VMS-DeleteBounded error");
+                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded error");
                     return bResult;
                 }
 
                 //Success
                 bResult = true;
 
-                CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter.LogFilters_CloudCall, "VMS-DeleteBounded end");
+                CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded end");
             }
             catch (Exception outException)
             {

@@ -9,7 +9,6 @@ using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using EvraVia.Model.WebJobs;
 using VMSDatabase.Model.Database;
-using VMSDatabase.Model.Database.Optimize;
 using Newtonsoft.Json;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
@@ -74,7 +73,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // parse JSON.
                 if(StringHelper.IsEmpty(ref sRespContent))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.ManyJob_JsonExThree, "Cloud-call VMS-CloudLogin none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-CloudLogin none response");
                     return bResult;
                 }
                 dynamic dynamicContent = JsonConvert.DeserializeObject<dynamic>(sRespContent);
@@ -83,7 +82,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 CloudBusinessModule.AnalysisErrorCode(sRouteURI, ref dynamicContent, ref nResult, ref sErrorMsg);
                 if(nResult != 0 || dynamicContent.data == null)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.ManyJob_JsonExThree, "VMS-CloudLogin error");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin error");
                     return bResult;
                 }
                 dynamic objDynamicData = dynamicContent.data;
@@ -117,7 +116,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     objDstAccountInfo.NeedBind = objDynamicData.needBind;
                 }
                 bResult = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.ManyJob_JsonExThree, "VMS-CloudLogin end");
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin end");
             }
             catch(Exception ex)
             {

@@ -17,9 +17,8 @@ using VMSDatabase.Model.Database;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
-    public class CloudAccountBusiness
+    public partial class CloudAccountBusiness
     {
-		public static bool _bUserSupport24HStore = false;
 		public static bool QueryIfUserSupport24HStore(ref AccountInfoInDb objLoginedAccountInfo, out int nResult, out string sErrorMsg)
 		{
 			bool bIsSuccess = false;
@@ -53,7 +52,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				// tell it apart from an inaccessible cloud by the code alone.
 				if (StringHelper.IsEmpty(ref response))
 				{
-					DordaNix.WriteDebugLog(nResult, LogWriteFilter.DebugDataMgrSeesson, "Cloud-call VMS-QueryIfUserSupport24HStore none response");
+					DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfUserSupport24HStore none response");
 					return bIsSuccess;
 				}
 
@@ -63,7 +62,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				// the method returning false.
 				if (0 != nResult)
 				{
-					DordaNix.WriteDebugLog(nResult, LogWriteFilter.DebugDataMgrSeesson, "VMS-QueryIfUserSupport24HStore error");
+					DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore error");
 					return bIsSuccess;
 				}
 
@@ -76,7 +75,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 					CloudAccountBusiness._bUserSupport24HStore = (1 == Convert.ToInt32(((dynamic)responseJson).data.ToString()));
 				}
 				bIsSuccess = true;
-				DordaNix.WriteDebugLog(nResult, LogWriteFilter.DebugDataMgrSeesson, "VMS-QueryIfUserSupport24HStore end");
+				DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore end");
 			}
 			catch (Exception exp)
 			{

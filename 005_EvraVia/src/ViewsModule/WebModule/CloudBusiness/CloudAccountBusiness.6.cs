@@ -2,7 +2,6 @@ using CynoNia.Defines;
 using CynoNia.Model.Http;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
-using EvraVia.Logic;
 using EvraVia.Model;
 using EvraVia.Model.WebJobs;
 using EvraVia.ViewsModule.DataBaseModule;
@@ -64,7 +63,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     "application/x-www-form-urlencoded;charset=utf-8", out exHttp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sHttpResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.ModifyPwd,
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                         new object[] { "Cloud-call VMS-PAccount none response" });
                     return bRet;
                 }
@@ -72,7 +71,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 CloudBusinessModule.AnalysisErrorCode(url, ref jsonRetObj, ref nResult, ref sErrorMsg);
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.ModifyPwd,
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                            new object[] { "VMS-PAccount error" });
                     return bRet;
                 }
@@ -87,7 +86,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 currentAccount.Password = sNewPwd;
                 UserAccessUniqueModule.UpdateDbAfterCloudModifyPwd(ref currentAccount);
                 bRet = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.ModifyPwd,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                     new object[] { "VMS-PAccount end" });
             }
             catch (Exception exp)

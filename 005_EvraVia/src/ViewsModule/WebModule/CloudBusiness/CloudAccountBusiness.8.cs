@@ -4,7 +4,6 @@ using System.Linq;
 
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using VMSDatabase.Model.Enums;
 using VMSDatabase.Model.Database;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness

@@ -1,5 +1,4 @@
 using CynoNia.Defines;
-using CynoNia.Defines.GlobalDefinesNamespace;
 using CynoNia.Model.Http;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
@@ -12,7 +11,7 @@ using System.Text;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
-    public class CloudAccountBusiness
+    public partial class CloudAccountBusiness
     {
         #region ----------query zone----------
 
@@ -39,8 +38,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 bool bIsForceUseNoVerifySslCertificate = false;
                 var eCloudType = bIsUseForeignNet
-                    ? CloudDefines.LoginCloudType.ForeignCloudCn
-                    : CloudDefines.LoginCloudType.DomesticCMSCn;
+                    ? CloudDefines.LoginCloudType.ForeignNet
+                    : CloudDefines.LoginCloudType.ChinaNet;
                 var sBizUriPath = "/gateway?service=user.get_user_zone_info";
                 var sBizFullUrl = CloudHostUrlHelper.GetCloudApiHostAtSwitchCloudZone(
                     false,
@@ -71,7 +70,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResponseData))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.Cloud_VMS_QueryCloudZone, "Cloud-call VMS-QueryCloudZone none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryCloudZone none response");
                     return result;
                 }
 
@@ -82,7 +81,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 bool bRefreshScc = (nResult != 0);
                 if (bRefreshScc || (null == ((dynamic)jsonObj).data))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.Cloud_VMS_QueryCloudZone, "VMS-QueryCloudZone error");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryCloudZone error");
                     return result;
                 }
 

@@ -9,7 +9,6 @@ using EvraVia.Defines;
 using EvraVia.ViewsModule.DataBaseModule;
 
 using CynoNia.Defines;
-using CynoNia.Defines.Constant;
 using CynoNia.Defines.CloudDefines;
 
 using VMSDatabase.Model.Database;
@@ -148,7 +147,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref sGlobalThirdInfoJson))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteFilter_CloudBackup, "Cloud-call VMS-GetSSLSwitchStatus none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLSwitchStatus none response");
                     return bResult;
                 }
                 //2.DESERIALIZE THIRD INFOS//
@@ -239,7 +238,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref pResponseResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteFilter_CloudBackup, "Cloud-call VMS-GetSSLCertificateInfos none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLCertificateInfos none response");
                     return bResult;
                 }
 

@@ -9,6 +9,7 @@ using CynoNia.Model.Wins;
 using EvraVia.Model.WebJobs;
 using EvraVia.ViewsModule.DataBaseModule;
 using Newtonsoft.Json;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
@@ -79,7 +80,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     DordaNix.WriteDebugLog(
                         nResult,
-                        LogWriteFilter.Web,
+                        LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetPushSrvInfo none response");
                     return bRet;
                 }
@@ -94,7 +95,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     DordaNix.WriteDebugLog(
                         nResult,
-                        LogWriteFilter.Web,
+                        LogWriteFilter._nWebDebugLog,
                         "VMS-GetPushSrvInfo error");
                     return bRet;
                 }
@@ -138,7 +139,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 bRet = true;
                 DordaNix.WriteDebugLog(
                     nResult,
-                    LogWriteFilter.Web,
+                    LogWriteFilter._nWebDebugLog,
                     "VMS-GetPushSrvInfo end");
             }
             catch (Exception ex)
@@ -212,7 +213,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     DordaNix.WriteDebugLog(
                         nResult,
-                        LogWriteFilter.Web,
+                        LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvSignInfo none response");
                     return bRet;
                 }
@@ -299,7 +300,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     DordaNix.WriteDebugLog(
                         nResult,
-                        LogWriteFilter.Web,
+                        LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvInfo none response");
                     return bRet;
                 }
@@ -417,7 +418,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     DordaNix.WriteDebugLog(
                         nResult,
-                        LogWriteFilter.Web,
+                        LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvInfo none response");
                     return bRet;
                 }

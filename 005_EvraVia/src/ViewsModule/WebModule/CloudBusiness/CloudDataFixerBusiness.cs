@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using VMSDatabase.Model.Database;
+using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {

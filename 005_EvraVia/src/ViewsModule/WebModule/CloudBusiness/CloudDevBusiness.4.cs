@@ -7,13 +7,8 @@ using System.Collections.Concurrent;
 using EvraVia.Model.WebJobs;
 using CynoNia.Defines;
 using CynoNia.Defines.CloudDefines;
-using EvraVia.CloudApiDefine;
-using EvraVia.Model.Configs;
-using CynoNia.Model.Jsons;
 using CynoNia.SDK;
 using CynoNia.Model.Http;
-using CynoNia.Defines.CloudBusinessDefines;
-using CynoNia.Defines.Norvenix;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.Model.Log;
@@ -75,7 +70,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref strGetRslt))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.Ivy_CloudBusiness | LogWriteFilter.Normal_Ivy, "Cloud-call VMS-QueryAllCloudStorageNPushAuthRecords none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryAllCloudStorageNPushAuthRecords none response");
                     return bRet;
                 }
                 else
@@ -220,7 +215,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref strGetRslt))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.Ivy_CloudBusiness | LogWriteFilter.Normal_Ivy, "Cloud-call VMS-UpdateDevNameToCloud none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevNameToCloud none response");
                     return bRet;
                 }
                 else

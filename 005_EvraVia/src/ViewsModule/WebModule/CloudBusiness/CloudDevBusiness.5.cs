@@ -15,7 +15,7 @@ using EvraVia.Model.WebJobs;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
-    internal class CloudDevBusiness
+    internal partial class CloudDevBusiness
 
     {
         #region 查询设备是否为物联设备

@@ -1,10 +1,8 @@
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.IpcProductDefines;
 using CynoNia.Model.Http;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.Win;
 using CynoNia.Model.Wins;
 using Newtonsoft.Json;
 using System;
@@ -71,7 +69,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // false return rather than the code.
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-QueryDevPedestrianStatus none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
                     return bRet;
                 }
 
@@ -156,7 +154,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-QueryDevPedestrianStatus none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
                     return bRet;
                 }
 
@@ -217,7 +215,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-UpdateDevPedestrianLicense none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevPedestrianLicense none response");
                     return bRet;
                 }
 
@@ -280,7 +278,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
                     return bRet;
                 }
 
@@ -360,7 +358,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-QueryIfNVRHasNewUpgradeVersion none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfNVRHasNewUpgradeVersion none response");
                     return bRet;
                 }
 
@@ -514,7 +512,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult)) 
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_WRITE_FILTER_OTHERS, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
                     return bRet;
                 }
 

@@ -52,12 +52,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sService = string.Empty;
                 switch (objDevFlagsFromVMS._nVMSDevType)
                 {
-                    case VMSDevType.Camera:
+                    case VMSDevType.VMS_DEV_IPC:
                         {
                             sService = "/gateway?service=user_ipc_setting_v2_0.add";
                         }
                         break;
-                    case VMSDevType.NVR:
+                    case VMSDevType.VMS_DEV_NVR:
                         {
                             sService = "/gateway?service=user_nvr.add";
                         }
@@ -99,7 +99,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 switch (objDevFlagsFromVMS._nVMSDevType)
                 {
-                    case VMSDevType.Camera:
+                    case VMSDevType.VMS_DEV_IPC:
                         {
                             dicKeyValue4Bodys.Add("macAddr", objDevInfoInDb.Mac);
                             dicKeyValue4Bodys.Add("ipcUid", objDevInfoInDb.Uid);
@@ -121,7 +121,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                             dicKeyValue4Bodys.Add("appOemCode", IVYPublishDefines._sVMSOEMCodeForCloud);
                         }
                         break;
-                    case VMSDevType.NVR:
+                    case VMSDevType.VMS_DEV_NVR:
                         {
                             dicKeyValue4Bodys.Add("mac", objDevInfoInDb.Mac);
                             dicKeyValue4Bodys.Add("uid", objDevInfoInDb.Uid);
@@ -149,12 +149,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     dicKeyValue4Bodys.Add("ddns", objDevInfoInDb.IP);
                     switch (objDevFlagsFromVMS._nVMSDevType)
                     {
-                        case VMSDevType.Camera:
+                        case VMSDevType.VMS_DEV_IPC:
                             {
                                 dicKeyValue4Bodys.Add("ddnsPort", objDevInfoInDb.Port.ToString());
                             }
                             break;
-                        case VMSDevType.NVR:
+                        case VMSDevType.VMS_DEV_NVR:
                             {
                                 dicKeyValue4Bodys.Add("port", objDevInfoInDb.Port.ToString());
                             }
@@ -166,12 +166,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     dicKeyValue4Bodys.Add("ip", objDevInfoInDb.IP);
                     switch (objDevFlagsFromVMS._nVMSDevType)
                     {
-                        case VMSDevType.Camera:
+                        case VMSDevType.VMS_DEV_IPC:
                             {
                                 dicKeyValue4Bodys.Add("ipPort", objDevInfoInDb.Port.ToString());
                             }
                             break;
-                        case VMSDevType.NVR:
+                        case VMSDevType.VMS_DEV_NVR:
                             {
                                 dicKeyValue4Bodys.Add("port", objDevInfoInDb.Port.ToString());
                             }
@@ -214,7 +214,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // must check the return value, not only nResult.
                 if (StringHelper.IsEmpty(ref sRequstResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "Cloud-call VMS-UploadNewBoundedDevToAccount none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "Cloud-call VMS-UploadNewBoundedDevToAccount none response");
                     return bRes;
                 }
 
@@ -226,7 +226,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // when the error code is 0.
                 if (nResult != 0 || !(objApi2.data != null))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound error");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound error");
                     return bRes;
                 }
 
@@ -237,7 +237,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
                 
                 bRes = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound end");
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound end");
             }
             catch (Exception ex)
             {
@@ -269,7 +269,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 switch (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType)
                 {
-                    case VMSDevType.Camera:
+                    case VMSDevType.VMS_DEV_IPC:
                         {
                             sService = "/gateway?service=user_ipc_setting_v2_0.update";
                         }
@@ -301,7 +301,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 switch (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType)
                 {
-                    case VMSDevType.Camera:
+                    case VMSDevType.VMS_DEV_IPC:
                         {
                             // The update sends only identity and login fields. Product, version
                             // and capability fields are not part of this request.
@@ -326,7 +326,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     dicKeyValue4Bodys.Add("ddns", objDevBaseInfo._objInfoInDb.IP);
                     switch (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType)
                     {
-                        case VMSDevType.Camera:
+                        case VMSDevType.VMS_DEV_IPC:
                             {
                                 dicKeyValue4Bodys.Add("ddnsPort", objDevBaseInfo._objInfoInDb.Port.ToString());
                             }
@@ -343,7 +343,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     dicKeyValue4Bodys.Add("ip", objDevBaseInfo._objInfoInDb.IP);
                     switch (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType)
                     {
-                        case VMSDevType.Camera:
+                        case VMSDevType.VMS_DEV_IPC:
                             {
                                 dicKeyValue4Bodys.Add("ipPort", objDevBaseInfo._objInfoInDb.Port.ToString());
                             }
@@ -367,7 +367,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // An empty response leaves nResult at 0 but returns false.
                 if (StringHelper.IsEmpty(ref sRequstResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, "Cloud-call VMS-ModifyDevAccount none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ModifyDevAccount none response");
                     return bRes;
                 }
 
@@ -377,12 +377,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // success.
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, "VMS-ModifyDevAccount error");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount error");
                     return bRes;
                 }
 
                 bRes = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.CloudDevBusiness, "VMS-ModifyDevAccount end");
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount end");
             }
             catch (Exception ex)
             {

@@ -14,23 +14,14 @@ using CynoNia.SDK;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 using CynoNia.Model.Http;
-using CynoNia.Model.Files;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.WebCloud;
-using CynoNia.Defines.WebDataDefines.RegionAlarmDefines;
 using CynoNia.Model.TaskDispatcher;
-using CynoNia.Defines.WebDataDefines;
 
-using CyvaRia.ClientRelatedModule.SdkDomainModule.Methods;
 
-using EvraVia.ViewsModule.LoginModule;
-using EvraVia.ViewsModule.MainEntryModule;
-using EvraVia.ViewsModule.MainWindowModule;
 using EvraVia.Views.MainWindowSplitDesign;
-using EvraVia.ViewsModule.MainWindowModule.SubWindowControlsInfo;
-using EvraVia.Views.MainWindowSplitDesign.VMSExpandBarViewItems;
 
 using EvraVia.Model.WebJobs;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
@@ -91,7 +82,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-GetDevSmartAIIniteStatus none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIIniteStatus none response");
                     return isSucceeded;
                 }
 
@@ -344,7 +335,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-GetDevSmartAIStatus none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
 
@@ -422,7 +413,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-GetDevSmartAIStatus none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
 
@@ -495,7 +486,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-SetDevRTMPConfig none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
 
@@ -561,7 +552,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-SetDevRTMPConfig none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
 
@@ -630,7 +621,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-SetDevRTMPConfig none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
 
@@ -805,7 +796,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-WakeupLowPowerDeviceBusiness none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-WakeupLowPowerDeviceBusiness none response");
                     return isSucceeded;
                 }
 
@@ -866,7 +857,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
                     DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
-                                               LogWriteFilter.OtherFunLogOut, "Cloud-call VMS-ActivateDevCloudBusiness none response");
+                                               LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateDevCloudBusiness none response");
                     return isSucceeded;
                 }
 

@@ -1,6 +1,5 @@
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
-using EvraVia.Model.JsonTools;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,7 +11,6 @@ using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.Model.WebJobs;
 using CynoNia.Defines;
 using CynoNia.Model.Http;
-using EvraVia.Model.Cfg.RemoteCfg;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
@@ -123,7 +121,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     // lookup left in it, and the log line reports that value.
                     if (StringHelper.IsEmpty(ref sHttpResult))
                     {
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter.CommLog, "Cloud-call VMS-DevsLatestMsg none response");
+                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "Cloud-call VMS-DevsLatestMsg none response");
 
                         return false;
                     }
@@ -137,7 +135,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                         if (!bResult || d!.data == null)
                         {
-                            DordaNix.WriteDebugLog(nResult, LogWriteFilter.CommLog, "VMS-DevsLatestMsg error");
+                            DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg error");
                             return false;
                         }
                     }
@@ -194,7 +192,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                     bOk = true;
 
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.CommLog, "VMS-DevsLatestMsg end");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg end");
                 }
             }
             catch (Exception ex)

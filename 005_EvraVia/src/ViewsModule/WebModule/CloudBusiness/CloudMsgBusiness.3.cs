@@ -13,7 +13,6 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
     internal partial class CloudMsgBusiness
     {
-        private static ConcurrentDictionary<string, int> _dicModelIdToMsgType;
         private static void AnalysisCloudMsgToList(Int64 nStoredMaxMsgId, ref Int64 nMinMsgId,
             ref Int64 nMaxMsgId,
             ref JArray objMsgList, ref List<CloudMsgInfoInDb> listAccountRelatedLatestMsg, out int nCurrentQueryCount,

@@ -1,6 +1,4 @@
 using CynoNia;
-using CynoNia.Network;
-using EvraVia.DataBase;
 using System.Collections.Concurrent;
 using System.Reflection.Emit;
 using System.Windows.Media.Animation;
@@ -13,6 +11,6 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
         /// Static, so one map is shared by all instances; ConcurrentDictionary lets several threads
         /// read and write without locking.
         /// </summary>
-        static private ConcurrentDictionary<string, int> _dicModelIdToMsgType = new ConcurrentDictionary<string, int>();
+        static private ConcurrentDictionary<string, int> _dicModelIdToMsgType;
     }
 }

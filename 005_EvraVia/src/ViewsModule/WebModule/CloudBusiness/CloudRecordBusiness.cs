@@ -118,13 +118,13 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 /* 录像查询有关
                  */
                 Exception objExp;
-                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.HTTPREQUEST_GET,
+                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.GET,
                                                                 sRequestUrl, headerParam, formParam, 
                                                                 Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", 
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_FILTER_DEBUG_HTTP_PROCESS, "Cloud-call VMS-GetRecordDateList none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordDateList none response");
                     return bResult;
                 }
 
@@ -299,13 +299,13 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 bIsSignedIn = true;
 
                 Exception objExp;
-                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.HTTPREQUEST_GET,
+                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.GET,
                                                                 sRequestUrl, headerParam, formParam, 
                                                                 Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", 
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_FILTER_DEBUG_HTTP_PROCESS, "Cloud-call VMS-GetRecordList none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordList none response");
                     return bResult;
                 }
 
@@ -525,13 +525,13 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 };
 
                 Exception objExp;
-                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.HTTPREQUEST_GET,
+                string sResult = HttpWebSockHelper.HttpRequestContent(bIsHttps, HttpRequestType.GET,
                                                                 sRequestUrl, headerParam, formParam,
                                                                 Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", 
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LOG_FILTER_DEBUG_HTTP_PROCESS, "Cloud-call VMS-GetRecordPlayUrl none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordPlayUrl none response");
                     return bResult;
                 }
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using CyvaRia.Defines;
-using CyvaRia.Defines.DeviceDefines;
 
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;

@@ -15,7 +15,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 {

@@ -11,6 +11,7 @@ using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 {
     /// <summary>

@@ -5,8 +5,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using static CynoNia.Defines.DeviceDefines;
-using static CynoNia.SDK.SDK_APP_DATA;
+using CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 {

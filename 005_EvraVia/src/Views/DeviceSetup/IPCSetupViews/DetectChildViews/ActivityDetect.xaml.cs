@@ -5,6 +5,7 @@ using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 {

@@ -8,24 +8,16 @@ using System.Threading;
 using System.Windows.Threading;
 using IVYAppSkin.Controls.Button;
 using CyvaRia.Defines;
-using CyvaRia.SDK;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.Controls;
 using EvraVia.Defines;
-using EvraVia.Model.Models;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.Model.Wins;
 using EvraVia.Views.DIYViews.SetupRelated;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
-using EvraVia.Views.DeviceSetup.DIYUserControls.DataTemplate;
-using EvraVia.VMSDatabase.Defines.DeviceDatabaseDefines;
-using CommonConfigHelper = EvraVia.Model.Wins.CommonConfigHelper;
-using MessageHandler = CynoNia.Model.Wins.MessageHandler;
-using SysConfigHelper = EvraVia.Model.Wins.SysConfigHelper;
 using CynoNia.SDK;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews

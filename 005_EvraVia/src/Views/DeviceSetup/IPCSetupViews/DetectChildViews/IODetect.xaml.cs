@@ -8,7 +8,6 @@ using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Model.Data;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using EvraVia.Model.VMSHelper;

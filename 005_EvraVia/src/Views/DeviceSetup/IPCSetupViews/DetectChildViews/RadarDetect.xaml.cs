@@ -6,7 +6,6 @@ using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Device;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using EvraVia.Views.DeviceSetup.IPCSetupViews.VideoSetupChildViews.EncodeChildViews;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,6 +9,8 @@ using EvraVia.ViewsModule.WebModule.CloudBusiness;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 {

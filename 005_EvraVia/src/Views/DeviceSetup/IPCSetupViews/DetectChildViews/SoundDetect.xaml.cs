@@ -12,21 +12,15 @@ using CyvaRia.SDKHelper.DeviceSetupBusiness;
 
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.UIParamDefines.DIYUserControls;
-using CynoNia.Model.ApiHelper;
-using CynoNia.Model.LogicManagerHelper.Json;
-using CynoNia.Model.StaticHelper;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Model.Wins;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
-using EvraVia.Views.DeviceSetup.SetUpViews;
 
 
 using Newtonsoft.Json;
-using EvraVia.Model.Business.DeviceSetup.DeviceSetupHandle.DetectSettingsHandle;
 using EvraVia.Views.DIYViews.SetupRelated;
 using EvraVia.ViewsModule.DeviceSetup;
 

@@ -4,16 +4,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CyvaRia.Defines;
-using CyvaRia.Infrastructures;
 using CyvaRia.SDKHelper;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
+using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using Newtonsoft.Json;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using static CyvaRia.Defines.SetupSwitcherDefines;
 using EvraVia.ViewsModule;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews

@@ -1,5 +1,4 @@
 using CyvaRia.Defines;
-using CyvaRia.Resource;
 using CyvaRia.SDKHelper;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
@@ -15,6 +14,7 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 {

@@ -1,14 +1,11 @@
 using CyvaRia.Defines;
-using CyvaRia.Model.Wins;
 using CyvaRia.SDKHelper;
 using CynoNia.Defines;
 using CynoNia.Model;
 using CynoNia.Model.Others;
-using CynoNia.Model.OtherSDK;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using EvraVia.Controls;
 using EvraVia.Model.Wins;
 using Newtonsoft.Json;
 using Vlc.DotNet.Core.Interops.Signatures;

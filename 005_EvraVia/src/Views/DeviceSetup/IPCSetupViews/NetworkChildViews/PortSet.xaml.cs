@@ -10,6 +10,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 {

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.DisplayInfos;
 using CynoNia.Model;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;

@@ -5,8 +5,6 @@ using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using EvraVia.Views.Server;
-using EvraVia.XLanguage;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;

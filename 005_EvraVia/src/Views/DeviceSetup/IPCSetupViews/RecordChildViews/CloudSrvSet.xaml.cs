@@ -8,7 +8,6 @@ using CynoNia.SDK;
 using EvraVia.Model.VMSHelper;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
-using EvraVia.XLanguage;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;

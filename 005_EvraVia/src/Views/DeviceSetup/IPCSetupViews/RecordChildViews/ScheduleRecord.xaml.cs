@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using IVYAppSkin.Controls.TabControl;
 using CyvaRia.SDKHelper;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;

@@ -14,12 +14,10 @@ using IVYAppSkin.Controls;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews;
 
-using EvraVia.ViewsModule.Wins;
 
 using CynoNia.Model.Others;
 
 using CynoNia.Model.Wins;
-using CynoNia.Model.StaticModel;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
 {

@@ -12,8 +12,6 @@ using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.Model.Wins;
-using EvraVia.ViewCommonDefines;
-using EvraVia.ViewsModule.DevicesONVIF;
 
 #endregion
 

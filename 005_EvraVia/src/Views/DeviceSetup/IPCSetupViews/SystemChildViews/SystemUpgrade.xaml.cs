@@ -9,14 +9,12 @@ using System.Windows.Threading;
 using CyvaRia.Defines;
 using CyvaRia.Protocol.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.DevicesManager;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using EvraVia.Model;
 using EvraVia.Model.Wins;
-using EvraVia.ViewCommonDefines;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 

@@ -5,16 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using CyvaRia.Defines;
-using CyvaRia.SDKHelper.DeviceBusiness;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Win;
 using CynoNia.SDK;
-using CynoNia.Tools;
-using EvraVia.Views.Commons;
 using EvraVia.ViewsModule.DeviceSetup;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews;

@@ -6,7 +6,6 @@ using System.Threading;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.VideoLayoutParams;
 
 using CyvaRia.Defines;
 

@@ -8,7 +8,6 @@ using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.VideoLayoutParams;
 
 using CyvaRia.Defines;
 

@@ -1,10 +1,8 @@
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.FlowCoordinatorFacade;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
-using CynoNia.Utils;
 using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics.CodeAnalysis;

@@ -6,7 +6,6 @@ using CyvaRia.Defines;
 using CynoNia.Model.Wins;
 using System.Threading;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.WinsBusinessAPI;
 using System.Diagnostics.CodeAnalysis;
 using CynoNia.SDK;
 using DeviceDef = CynoNia.Defines.DeviceDefines;

@@ -10,7 +10,6 @@ using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule.DeviceSetup;
-using CynoNia.Model.WinAbs;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
 using EvraVia.ViewsModule;
 

@@ -7,17 +7,10 @@ using CyvaRia;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.ResultHandlerHelper;
 using CynoNia;
-using CynoNia.Define;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Utils;
-using CynoNia.Utils.NorvenixUtils;
-using EvraVia.BLL;
-using EvraVia.BLL.DeviceBLL;
-using EvraVia.Views.DeviceSetup.IPCSetupViews.ChildViews;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 {

@@ -369,7 +369,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 _objDevSetupParams._nOperateType = SetupOperateType.SET;
                 ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.COLOR_ADJUST_PAGE, true);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.DEBUG_SYSTEM, "HandleChgColorAdjustValue", sldr.Name, nValue);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "HandleChgColorAdjustValue", sldr.Name, nValue);
             }
             catch (Exception ex)
             {

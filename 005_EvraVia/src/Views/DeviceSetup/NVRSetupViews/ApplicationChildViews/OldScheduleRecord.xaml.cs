@@ -3,11 +3,9 @@ using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Threadings;
 using EvraVia.Model.Wins;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
 using EvraVia.Views.DIYViews.SetupRelated;
-using ScriptsLibrary;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,7 +14,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews

@@ -3,12 +3,11 @@ using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using ScriptsLibrary;
 using System.Threading;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 {

@@ -7,15 +7,12 @@ using System.Windows;
 using System.Windows.Controls;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Extensions;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.DevSdkBusiness;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
-using EvraVia.Views.DeviceSetup.DeviceDetailViews;
 using EvraVia.ViewsModule;
 using CynoNia.SDK;
 

@@ -13,7 +13,6 @@ using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness;
 using CyvaRia.Model.Device;
-using static CyvaRia.SDKHelper.JsonCmdOperations.JsonCmdNVR;
 
 using CynoNia.SDK;
 

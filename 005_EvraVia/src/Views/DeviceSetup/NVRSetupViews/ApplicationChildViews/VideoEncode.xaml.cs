@@ -11,7 +11,6 @@ using CynoNia.Model;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Defines.NetDefines;
 
 
 

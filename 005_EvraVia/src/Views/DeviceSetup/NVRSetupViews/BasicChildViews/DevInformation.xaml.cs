@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CyvaRia.Defines;
-using CyvaRia.SDKHelper.DeviceInfoBusiness;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;

@@ -18,6 +18,7 @@ using CynoNia.Model.Others;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 {

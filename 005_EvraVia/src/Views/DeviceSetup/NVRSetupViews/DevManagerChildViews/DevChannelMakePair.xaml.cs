@@ -10,6 +10,7 @@ using CynoNia.Model.Wins;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceUIModule;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 {

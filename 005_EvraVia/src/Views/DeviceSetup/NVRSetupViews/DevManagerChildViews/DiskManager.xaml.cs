@@ -14,7 +14,6 @@ using CynoNia.SDK;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule; 
 using System.Threading;
-using CyvaRia.SDKHelper.DeviceInfoBusiness; 
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 {

@@ -1,7 +1,6 @@
 using IVYAppSkin.Controls.Button;
 using CyvaRia.Defines;
 using CyvaRia.Model.Device;
-using CyvaRia.Utils.CustomMsgBox;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Others;

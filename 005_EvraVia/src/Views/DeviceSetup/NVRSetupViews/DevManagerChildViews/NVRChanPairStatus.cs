@@ -1,7 +1,5 @@
 using System;
-using CyvaRia.Managers;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Logs.Trace;
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
 

@@ -14,7 +14,6 @@ using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Views.DeviceInfoRelated;
-using Renderer.Core.Comm.Defines;
 using Newtonsoft.Json.Linq;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews

@@ -1,32 +1,18 @@
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 {
     using IVYAppSkin.Model;
-    using CyvaRia.BLL;
-    using CyvaRia.BLL.ServersAssembly;
-    using CyvaRia.BLL.ServersAssembly.GuidInfoUnits;
     using CyvaRia.Defines;
     using CyvaRia.Protocol.Defines;
-    using CyvaRia.Protocol.Helper;
-    using CyvaRia.Protocol.Storages;
     using CyvaRia.SDKHelper;
     using CyvaRia.SDKHelper.DeviceSetupBusiness;
     using CynoNia.Defines;
-    using CynoNia.Model.DbHelper.DefConfigHelper;
-    using CynoNia.Model.FileFilters.IOFilter;
-    using CynoNia.Model.FileFilters.Logger;
     using CynoNia.Model.WinApi;
     using CynoNia.Model.Wins;
-    using CynoNia.Model.Wins.LanuageProc;
     using CynoNia.SDK;
     using WeltaRia;
-    using EvraVia.Controls.CustomControl.Models;
-    using EvraVia.LanguageProc.LanguageOverride;
-    using EvraVia.ViewModels.DeviceSetup;
-    using EvraVia.ViewModels.MultiLanuageModels;
     using EvraVia.ViewsModule;
     using EvraVia.ViewsModule.DeviceSetup;
     using EvraVia.Views.DeviceSetup.NVRSetupViews;
-    using Renderer.Model;
     using System;
     using System.Diagnostics;
     using System.IO;

@@ -267,7 +267,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
 
                 // The local-to-cloud group with id 1 exists only in LocalCamera login mode. It is
                 // not read from the group rows and is always expanded.
-                if (VMSDbManager._nDbLoginMode == DbLoginType.LocalCamera)
+                if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
                 {
                     //Create fixed local to cloud group
                     GenerateDevGroupToListUI(LanguageDefines._objLocalDevice.ToString(), 1, true);

@@ -16,6 +16,8 @@ using CynoNia.SDK;
 namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar
 {
     using Model = CynoNia.Model;
+    using CloudDefines = CynoNia.Defines.CloudDefines;
+    using TaskDispatcher = CynoNia.Model.TaskDispatcher;
 
     /// <summary>
     /// CloudPlaybackExpandView.xaml 的交互逻辑

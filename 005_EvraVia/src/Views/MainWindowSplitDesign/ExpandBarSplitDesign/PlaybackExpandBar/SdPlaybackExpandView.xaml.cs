@@ -1,6 +1,5 @@
 using IVYAppSkin.Controls.Button;
 using CyvaRia.StreamPlayer.PlaybackWndHelper;
-using CyvaRia.StreamPlayer.PlayerDefine;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
@@ -19,7 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using static CynoNia.SDK.RennoRexConverter;
 using static CynoNia.Defines.LanguageDefines;
-using IVYAppSkin.Controls.TextBlock;
 using Window = System.Windows.Window;
 using IVYCommonView.Device;
 

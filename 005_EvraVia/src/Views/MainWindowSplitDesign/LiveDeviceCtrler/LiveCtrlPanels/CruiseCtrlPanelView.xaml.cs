@@ -7,7 +7,6 @@ using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using EvraVia.Views.DIYViews.SetupRelated;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.ObjectModel;

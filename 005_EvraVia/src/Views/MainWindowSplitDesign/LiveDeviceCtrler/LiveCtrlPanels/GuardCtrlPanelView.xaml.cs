@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.Defines.DeviceDefines;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CynoNia.SDK;
 
 using CyvaRia.StreamPlayer.LiveWndHelper;

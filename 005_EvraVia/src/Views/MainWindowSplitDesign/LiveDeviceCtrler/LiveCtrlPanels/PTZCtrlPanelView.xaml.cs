@@ -5,7 +5,6 @@ using System.Windows.Input;
 using CyvaRia.StreamPlayer.LiveWndHelper;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 
 namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 {

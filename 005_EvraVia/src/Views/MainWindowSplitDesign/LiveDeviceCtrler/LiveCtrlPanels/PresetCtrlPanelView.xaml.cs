@@ -8,7 +8,6 @@ using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.ObjectModel;

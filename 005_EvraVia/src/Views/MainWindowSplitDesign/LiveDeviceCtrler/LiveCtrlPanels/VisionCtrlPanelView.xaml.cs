@@ -4,12 +4,10 @@ using CyvaRia.StreamPlayer.LiveWndHelper;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
 using EvraVia.ViewsModule;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static CynoNia.Model.Wins.DialogHelper;
 using static CynoNia.Model.Wins.ExceptionHelper;
 
 namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels

@@ -1,7 +1,5 @@
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines.Locales.UIElements.ControlPanelDialogs;
 using CynoNia.Model.Wins;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CyvaRia.StreamPlayer.LiveWndHelper;
 using System;
 using System.Runtime.CompilerServices;
@@ -14,29 +12,11 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Diagnostics.CodeAnalysis;
 using System.Resources;
-using CynoNia.Defines.VMSDefines;
-using CynoNia.Defines.VMSDefines.LogicDefines;
-using CyvaRia.NetSDK.Model.SDKProcessor;
-using CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines;
 using WinDialog = System.Windows.Window;
 using EvraVia.ViewsModule.MainWindowSplitDesign;
-using CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines.Locales;
-using CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines.Locales.UIElements;
 using static CyvaRia.StreamPlayer.LiveWndHelper.LiveCtrlViewModule;
-using static CynoNia.Defines.VMSDefines.LocalCfgDefines;
-using static CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines.MultiLangDefines;
-using static CynoNia.Defines.VMSDefines.WinDefines.RunTimeDefines.MultiLangDefines.Queries;
-using IVYFactory.Database.Query.SQLite;
-using EvraVia.WinDialogs;
-using CynoNia.Model.Wins.CoreAttachedProperties;
 using System.Runtime.InteropServices;
-using CynoNia.Model.LiveCore;
-using CyvaRia.AppLogger;
-using CynoNia.Defines.VMSDefines.LogicDefines.ViewsModule.MainWindowSplit;
-using IVYProjLibary;
-using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using System.Windows.Threading;
-using static EvraVia.ViewsModule.MainWindowSplitDesign.MainWinSplitConstDefine;
 
 namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 {

@@ -3,7 +3,6 @@ using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
-using EvraVia.ViewsModule.MainViewModule;
 using EvraVia.ViewsModule.UserLoginModule;
 using EvraVia.Views.UserLogin.UserLoginSplitDesign;
 using System;
@@ -13,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using VMSDatabase.Defines;
 using VMSDatabase.Model.Database;
 
 namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp

@@ -1,18 +1,10 @@
 #region NameSpaces
 
-using CynoNia.Controller.ExceptionModule;
 using CynoNia.Defines;
-using CynoNia.Language;
-using CynoNia.Model.Handle;
 using CynoNia.Model.Wins;
-using EvraVia.Language;
-using EvraVia.MultipleLanguageRes;
-using EvraVia.Style;
-using EvraVia.Style.Preview;
 using EvraVia.Views.UserLogin;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
-using EvraVia.ViewsModule.MainWindowCenterContentModule;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,20 +1,11 @@
 #region NameSpaces
 
-using CynoNia.Controller.WinApi;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using EvraVia.Language;
-using EvraVia.Model.DIYModel;
 using EvraVia.Model.Wins;
-using EvraVia.MultipleLanguageRes;
-using EvraVia.Style;
-using EvraVia.Style.Preview;
-using EvraVia.View.UserLogin;
-using EvraVia.ViewModel.UserLogin;
 using EvraVia.Views.DIYViews;
 using EvraVia.ViewsModule.DataBaseModule;
-using EvraVia.ViewsModule.MainWindowCenterContentModule;
 using EvraVia.ViewsModule.UserLoginModule;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using EvraVia.Model;
+using VMSDatabase.Model.DatabaseBusiness;
+using Xunit;
+
+namespace VMS.Tests.EvraVia
+{
+    /// <summary>
+    /// EvraVia's start (App.OnStartup) runs VMSDbManager.CheckInit before MainWindow: it must leave a local
+    /// and a cloud database with their tables. Paths point at a scratch folder; the hidden connection values
+    /// come back empty from the stand-ins, so the files are opened without a password.
+    /// </summary>
+    public class VMSDbManagerTests
+    {
+        /// <summary>
+        /// Mono has no WPF: CynoNia's VMSViewDefines (read by LocalConfigHelper._IsBadDatabase) declares
+        /// SolidColorBrush fields, so its type only loads when a PresentationCore is found. Stand-in: a
+        /// PresentationCore.dll beside the tests holding just that type (the fields stay null). Windows
+        /// binds the strong-named one from the GAC and never reads this file.
+        /// </summary>
+        static VMSDbManagerTests()
+        {
+            string sDir = AppDomain.CurrentDomain.BaseDirectory;
+            if (Type.GetType("Mono.Runtime") == null || File.Exists(Path.Combine(sDir, "PresentationCore.dll")))
+            {
+                return;
+            }
+            AssemblyBuilder objAssembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore, Version=4.0.0.0"), AssemblyBuilderAccess.Save, sDir);
+            ModuleBuilder objModule = objAssembly.DefineDynamicModule("PresentationCore", "PresentationCore.dll");
+            objModule.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public | TypeAttributes.Sealed).CreateType();
+            objAssembly.Save("PresentationCore.dll");
+        }
+
+        [Fact]
+        public void CheckInitCreatesLocalAndCloudDatabasesWithTheirTables()
+        {
+            string sDir = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"), "Data");
+            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
+            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
+            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
+            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
+            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
+            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
+            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
+            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
+
+            VMSDbManager.CheckInit();
+
+            List<string> listLocal = ReadTableNames(VMSDbManager._sDatabaseFile);
+            List<string> listCloud = ReadTableNames(VMSDbManager._sCloudDatabaseFile);
+            foreach (string sTable in new[] { DevDatabaseHelper._sDeviceTable, AccountDatabaseHelper._sAccountTable,
+                LogDatabaseHelper._sVMSLogTable, DevGroupDatabaseHelper._sGroupTable })
+            {
+                Assert.Contains(sTable, listLocal);
+                Assert.Contains(sTable, listCloud);
+            }
+            // Only the cloud store holds the cloud messages.
+            Assert.Contains(CloudMsgDatabaseHelper._sCloudMsgTable, listCloud);
+            Assert.DoesNotContain(CloudMsgDatabaseHelper._sCloudMsgTable, listLocal);
+        }
+
+        private static List<string> ReadTableNames(string sDatabaseFile)
+        {
+            Assert.True(File.Exists(sDatabaseFile), sDatabaseFile);
+            List<string> listNames = new List<string>();
+            using (SQLiteConnection objConnection = new SQLiteConnection("Data Source=" + sDatabaseFile))
+            {
+                objConnection.Open();
+                using (SQLiteCommand objCmd = new SQLiteCommand("SELECT name FROM sqlite_master WHERE type = 'table'", objConnection))
+                using (SQLiteDataReader objReader = objCmd.ExecuteReader())
+                {
+                    while (objReader.Read())
+                    {
+                        listNames.Add(objReader.GetString(0));
+                    }
+                }
+            }
+            return listNames;
+        }
+    }
+}
