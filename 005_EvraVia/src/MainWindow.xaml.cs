@@ -191,7 +191,7 @@ namespace EvraVia
                     return;
                 }
 
-                VMSCloseMode nConfirmRet = VMSCloseMode.None;
+                VMSCloseMode nConfirmRet = VMSCloseMode.DoNothing;
                 // The confirm dialog appears when no quit mode is remembered (value 0) or when the
                 // close came from the window's own exit command; that flag is cleared here so a
                 // later close falls back to the remembered mode.
@@ -209,7 +209,7 @@ namespace EvraVia
 
                 // A dialog dismissed without a choice leaves None, so the close is cancelled and
                 // the logout log is skipped, because the user stays in the session.
-                if (nConfirmRet == VMSCloseMode.None)
+                if (nConfirmRet == VMSCloseMode.DoNothing)
                 {
                     bIsRequestedToClose = true;
                     e.Cancel = true;
@@ -218,7 +218,7 @@ namespace EvraVia
 
                 // Exit lets the close go ahead; bIsRequestedToClose stays false, so the finally
                 // block writes the logout log before OnClosed shuts the application down.
-                if (nConfirmRet == VMSCloseMode.ExitVMS)
+                if (nConfirmRet == VMSCloseMode.QuitVMS)
                 {
                     return;
                 }
@@ -230,7 +230,7 @@ namespace EvraVia
                 {
                     objMainWindowModule._IsHideMainWindow = true;
                 }
-                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GoToBackground, LanguageDefines._objAppBkgMode.ToString(), 0);
+                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSHideTask, LanguageDefines._objAppBkgMode.ToString(), 0);
                 return;
             }
             catch (Exception ex)
@@ -275,7 +275,7 @@ namespace EvraVia
 
                 DbLogInfosShell objDbLogInfos = new DbLogInfosShell();
                 objDbLogInfos.SetLogInfosInDb(objLogInfosInDb);
-                objDbLogInfos.SetVMSLog(VMSLogContentType.AccountManager_Logout, null);
+                objDbLogInfos.SetVMSLog(VMSLogContentType.Logout, null);
                 Model.Database.LogDatabaseManager.InsertNUpdateLogRecords(ref objLogInfosInDb);
             }
             catch (Exception ex)
@@ -325,7 +325,7 @@ namespace EvraVia
                 if (Mutex.TryOpenExisting(sMutexSubfix, out _mutexGlobalApplication) && _mutexGlobalApplication != null)
                 {
                     //说明已经存在了
-                    DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.VMSSetupConfirmOperateWnd, LanguageDefines._objVMSRuning.ToString(), LanguageDefines._objVMSRuning.ToString(), "", true);
+                    DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.VMSOpenTask, LanguageDefines._objVMSRuning.ToString(), LanguageDefines._objVMSRuning.ToString(), "", true);
                     return false;
                 }
                 // The new mutex is created with initial ownership and kept in a static field until

@@ -5,13 +5,10 @@ using System.Security.Principal;
 using System.Threading;
 using CyvaRia.Protocol.Defines;
 using CynoNia.Defines;
-using CynoNia.Model.IPCChildWins;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using VMSDatabase.Config;
-using VMSDatabase.Security;
 
 namespace CyvaRia.ChildProc
 {
@@ -60,7 +57,7 @@ namespace CyvaRia.ChildProc
                 // gives 47*5/3+1 = 79, using integer division.
                 ulong nConnBuildRuleMillsecOrier = (ulong) ((objPipeStartupTime.Ticks) % 100L);
                 this._nConnBuildRuleTimeToSeq = ((nConnBuildRuleMillsecOrier * 5)/3) + 1;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.ChildProcCommunicator, new object[] { "ProcC, build time:", _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value" });
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, new object[] { "ProcC, build time:", _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value" });
 
                 // pipe name
                 string sStartupTimeToStr = objPipeStartupTime.ToString("yyyyMMdd_HHmmss");
@@ -133,27 +130,27 @@ namespace CyvaRia.ChildProc
                 ProcCommunicator objCommunicator = null;
                 // Bounds are exclusive, so the _S_ and _E_ markers themselves route nowhere. Only
                 // the commands strictly between them reach a pipe.
-                if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_LIVE_VIDEO_START_CALL && nCmdType < PrivProtocolSdkCmdEx._E_LIVE_VIDEO_ALARM_CALLBACK)
+                if (nCmdType > PrivProtocolSdkCmdEx.LiveRelated_Begin && nCmdType < PrivProtocolSdkCmdEx.LiveRelated_End)
                 {
                     objCommunicator = _objLiveCommunicator;
                 }
-                else if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_VIDEO_PLAYBACK_START_CALL && nCmdType < PrivProtocolSdkCmdEx._E_PB_RESP_EOS_CALLBACK)
+                else if (nCmdType > PrivProtocolSdkCmdEx.PlaybackRelated_Begin && nCmdType < PrivProtocolSdkCmdEx.PlaybackRelated_End)
                 {
                     objCommunicator = _objPlaybackCommunicator;
                 }
-                else if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_CONNECT_CALL && nCmdType < PrivProtocolSdkCmdEx._E_DEVICE_FRIENDLY_CFG_KEEPALIVE_TIMEOUT_CALLBACK)
+                else if (nCmdType > PrivProtocolSdkCmdEx.CmdRelated_Begin && nCmdType < PrivProtocolSdkCmdEx.CmdRelated_End)
                 {
                     objCommunicator = _objCmdCommunicator;
                 }
-                else if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_DIALOG_LOCAL_PB_PAGE && nCmdType < PrivProtocolSdkCmdEx._E_RESP_FORCE_TO_CUR_DOWNLOAD_TO_QUEUE_PAGE)
+                else if (nCmdType > PrivProtocolSdkCmdEx.PlaybackWnd_Begin && nCmdType < PrivProtocolSdkCmdEx.PlaybackWnd_End)
                 {
                     objCommunicator = _objPbCmdCommunicator;
                 }
-                else if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_START_PB_FROM_WEB_DOWNLOAD_THREAD && nCmdType < PrivProtocolSdkCmdEx._E_RESP_STOP_BACK_PB_FROM_WEB_DOWNLOAD_THREAD)
+                else if (nCmdType > PrivProtocolSdkCmdEx.WebAppWnd_Begin && nCmdType < PrivProtocolSdkCmdEx.WebAppWnd_End)
                 {
                     objCommunicator = _objWebCmdCommunicator;
                 }
-                else if (nCmdType > PrivProtocolSdkCmdEx._S_REQ_GET_DATA_AGENT_CONFIG && nCmdType < PrivProtocolSdkCmdEx._E_REQ_SET_BIND_CLOUD_CHANNEL_CONFIG)
+                else if (nCmdType > PrivProtocolSdkCmdEx.DataAgent_Begin && nCmdType < PrivProtocolSdkCmdEx.DataAgent_End)
                 {
                     objCommunicator = _objDataAgentCommunicator;
                 }

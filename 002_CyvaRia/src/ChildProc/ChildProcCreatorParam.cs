@@ -1,13 +1,10 @@
 using System;
 using CynoNia;
 using CynoNia.Defines;
-using CynoNia.Model.IPCChildWins;
 using CynoNia.Model.Log;
 using CyvaRia.Protocol.Defines;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
-using VMSDatabase.Config;
-using VMSDatabase.Security;
 using System.IO.Pipes;
 
 namespace CyvaRia.ChildProc

@@ -1,8 +1,6 @@
 using CyvaRia.Protocol.Defines;
-using CyvaRia.Protocol.Helpers;
 using CyvaRia.Protocol.Translate;
 using CynoNia.Defines;
-using CynoNia.Model.IVYEnum;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
@@ -14,6 +12,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
@@ -77,7 +76,7 @@ namespace CyvaRia.ChildProc
                 // 每次启动SDK的PIPE名称是一样的.
                 // [每次开启一个新页面进程，PIPE主程序连接时间需要保证一致]   
                 _sPipeStartupTime = _objPipeNameAddTime.ToString("yyyyMMdd_HHmmss");
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Client Process Build Time: ", _objPipeNameAddTime.Ticks <= 0 ? "Empty" : "Value");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Client Process Build Time: ", _objPipeNameAddTime.Ticks <= 0 ? "Empty" : "Value");
                 _objChildCommunicator = new ChildProcCommunicator(ref _objPipeNameAddTime);
                 _listPassChildProcPipeNames = _objChildCommunicator.GetPassChildPipeNames();
                 bResp = true;
@@ -112,7 +111,7 @@ namespace CyvaRia.ChildProc
             try
             {
                 nLastId = ++_nChildProcessSequence;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "New Client Process Sequence Generated", DateTime.Now.ToString(), nLastId);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "New Client Process Sequence Generated", DateTime.Now.ToString(), nLastId);
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
             return nLastId;
@@ -137,7 +136,7 @@ namespace CyvaRia.ChildProc
             try
             {
                 EnsureChildProcess(nProcType, SDKDefinedDevType.COMMON,
-                    VMSDevType.DEV_TYPE_UNKNOWN, nChildProcFlag, bIsStopChildProcessCMD, "", out objPbChanProc);
+                    VMSDevType.NONE, nChildProcFlag, bIsStopChildProcessCMD, "", out objPbChanProc);
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
         }
@@ -207,7 +206,7 @@ namespace CyvaRia.ChildProc
                 if (bHasWait) Thread.Sleep(500);
                 if (bNotTimeout == false)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Client Manager not inited, wait timeout"); return false;
+                    DordaNix.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Client Manager not inited, wait timeout"); return false;
                 }
                 return true;
             }
@@ -346,7 +345,7 @@ namespace CyvaRia.ChildProc
                 ThreadQueueCommonLazyInstance.StartTask(
                         ThreadCallBackThreadType.ALONE,
                         EnsureProcRunningAsync, ref _objEnsureProcRunAsync,
-                        ThreadCallBackType.GENERAL_CALLBACK);
+                        ThreadCallBackType.CallBackFun1);
 
                 if (_dicIsProcRunningOK == null) return false;
                 if (!_dicIsProcRunningOK.ContainsKey(objChildProcess)) return false;
@@ -433,7 +432,7 @@ namespace CyvaRia.ChildProc
                     {
                         if (dicTmpRunning.ContainsKey(focusItem.Key)) { continue; }
                         _dicIsProcRunningOK[focusItem.Key] = false;
-                        DordaNix.WriteDebugLog(1, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Ensure Proc Fun Cannot Find:" + focusItem.Key.Id);
+                        DordaNix.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Ensure Proc Fun Cannot Find:" + focusItem.Key.Id);
                     }
                     catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
                 }
@@ -487,7 +486,7 @@ namespace CyvaRia.ChildProc
                         // startup time, pipe name(s), device factory, log filter, sequence, and,
                         // for playback children only, the window index. Adding, removing or
                         // reordering a line breaks the child's reader.
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         sContent = ((int)focusItem._objNewProcParam.nChildProcType).ToString();
                         // Each value is turned into bytes, Base64-encoded, then encrypted with the
@@ -495,15 +494,15 @@ namespace CyvaRia.ChildProc
                         // process type 2 is sent as the encrypted Base64 of the text "2".
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(focusItem._sNewSdkChildProcName)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(_sPipeStartupTime)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         string sPipeName = string.Empty;
                         //SDK,LocalPbProc,WebApp,DataAgent
@@ -523,30 +522,30 @@ namespace CyvaRia.ChildProc
 
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sPipeName)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         sContent = ((int)focusItem._objNewProcParam.nSdkDevFactory).ToString();
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         int nLogFilter = CalreTix._nDebugLogWriteFilter;
                         sContent = nLogFilter.ToString();
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         sContent = focusItem._nNewChildProcSequence.ToString();
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
-                        focusItem._objNewPipeServer.WaitForPipeDrain();
+                        WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
                         if (focusItem._objNewProcParam.nChildProcType == PrivChildProcType.LocalPbProc)
                         {
                             sContent = focusItem._objNewProcParam.nPbWndIndex.ToString();
                             sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                             sr.WriteLine(sAESB64Content);
-                            focusItem._objNewPipeServer.WaitForPipeDrain();
+                            WaitForPipeDrainEx(focusItem._objNewPipeServer);
                         }
 
                         // The flag is set only after the last line has drained. WaitClientReadPipe
@@ -661,13 +660,13 @@ namespace CyvaRia.ChildProc
                 // writer needs the pipe startup time and the pass pipe names.
                 if (!_bHasInited)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Child-Create should wait for inited", sChildProcName);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child-Create should wait for inited", sChildProcName);
                     return bResp;
                 }
                 sFullPathName = CalreTix._sAppPath + sChildProcName;
                 if (File.Exists(sFullPathName) == false)
                 {
-                    DordaNix.WriteLog(ErrLev.DEBUG_INF, LogWriteFilter.LOG_FILTER_SDK_CLIENT,
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog,
                         "Child No-Exists-File: ", ((int)(objCreateParams.nSdkDevFactory)).ToString(), sFullPathName);
                     return bResp;
                 }
@@ -687,7 +686,7 @@ namespace CyvaRia.ChildProc
                 }
                 if (bResp)
                 {
-                    DordaNix.WriteLog(ErrLev.DEBUG_INF, "New Child: ",
+                    DordaNix.WriteLog(0, "New Child: ",
                         ((int)(objCreateParams.nSdkDevFactory)).ToString(),
                         nChildProcSequence, sChildProcCreator, sFullPathName, objChildProcess.Id);
                 }
@@ -750,8 +749,9 @@ namespace CyvaRia.ChildProc
                         objChildProcess.Start();
                         // The local copy of the client handle is dropped after Start. From then on
                         // only the child holds the read end, so the pipe breaks if the child
-                        // exits.
-                        objOutPipeServer.DisposeLocalCopyOfClientHandle();
+                        // exits. Mono does not hand handles down to the child, which then opens
+                        // the parent's copy; there it is dropped once the child has read.
+                        if (Environment.OSVersion.Platform != PlatformID.Unix) objOutPipeServer.DisposeLocalCopyOfClientHandle();
                         // A child that has already exited gets no access key and no parameters,
                         // and the method returns false.
                         if (objChildProcess.HasExited)
@@ -781,16 +781,17 @@ namespace CyvaRia.ChildProc
                             ThreadCallBackThreadType.ALONE,
                             WritePipeToClientSync,
                             ref _objWaitClientReadPipeSync,
-                            ThreadCallBackType.GENERAL_CALLBACK);
+                            ThreadCallBackType.CallBackFun1);
                             // This blocks the caller, which still holds the sequence mutex, until
                             // the pipe writer marks this sequence read or 30 seconds pass.
                             WaitClientReadPipe(nChildProcSequence, out bool bClientHasReadPipe);
+                            objOutPipeServer.DisposeLocalCopyOfClientHandle();
 
 
                             if (bClientHasReadPipe)
                             {
                                 bResp = true;
-                                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Child OK: ",
+                                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child OK: ",
                                    ((int)(objCreateParams.nSdkDevFactory)).ToString(), sChildProcName);
                             }
                             else
@@ -798,7 +799,7 @@ namespace CyvaRia.ChildProc
                                 // If the child never acknowledged its parameters it is killed, so
                                 // no half-configured child keeps running.
                                 objChildProcess.Kill();
-                                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_SDK_CLIENT, "Child No Resp After Create: ",
+                                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child No Resp After Create: ",
                                    ((int)(objCreateParams.nSdkDevFactory)).ToString(), sChildProcName);
                             }
                         }
@@ -834,6 +835,36 @@ namespace CyvaRia.ChildProc
                 }
                 _dicProcAccessVMSKeys.TryAdd(sChildKeyToAccessVMS, timeExpire);
                 return;
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int ioctl(int nFd, int nRequest, out int nUnreadBytes);
+
+        /// <summary>
+        /// WaitForPipeDrain; where it is not supported (Mono) waits until the child has read what
+        /// is in the pipe (FIONREAD), at most 30 seconds.
+        /// </summary>
+        private static void WaitForPipeDrainEx(AnonymousPipeServerStream objPipeServer)
+        {
+            try
+            {
+                objPipeServer.WaitForPipeDrain();
+                return;
+            }
+            catch (PlatformNotSupportedException)
+            {
+            }
+
+            try
+            {
+                int nFd = (int)objPipeServer.SafePipeHandle.DangerousGetHandle();
+                DateTime objDeadline = DateTime.Now.AddSeconds(30);
+                while (ioctl(nFd, 0x541B, out int nUnreadBytes) == 0 && nUnreadBytes > 0 && DateTime.Now < objDeadline)
+                {
+                    Thread.Sleep(10);
+                }
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
         }

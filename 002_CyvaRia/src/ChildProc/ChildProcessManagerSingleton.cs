@@ -1,12 +1,10 @@
 using System;
 using CyvaRia.Protocol.Defines;
 using CynoNia.Defines;
-using CynoNia.Model.IPCChildWins;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using VMSDatabase.Config;
 
 namespace CyvaRia.ChildProc
 {

@@ -7,13 +7,9 @@ using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Diagnostics;
 using CyvaRia.Protocol.Defines;
-using CyvaRia.VmsPbPipeChannel;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using Jni_Wbs_Client.Child_Process;
-using VMSClientLib;
-using VMSClientLib.Playback;
 
 namespace CyvaRia.ChildProc
 {

@@ -1,11 +1,9 @@
 using CyvaRia.ChildProc;
 using CyvaRia.Protocol.Defines;
-using CyvaRia.VmsPbPipeChannel;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
 using System.Threading;
-using VMSClientLib;
 
 namespace CyvaRia.ChildProc
 {

@@ -1,8 +1,6 @@
 using CyvaRia.Protocol.Defines;
-using CyvaRia.VmsPbPipeChannel;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using Renderer.Core.PlayBack.ImageSave;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.Remoting.Messaging;
@@ -10,9 +8,6 @@ using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Security.Policy;
 using System.Threading;
 using NamedPipeWrapper;
-using VMSClientLib;
-using VMSClientLib.Playback;
-using VMSClientLib.ReqRespObjects;
 
 namespace CyvaRia.ChildProc
 {

@@ -5,12 +5,9 @@ using System.Threading;
 
 
 using CynoNia.SDK;
-using CynoNia.SDK.CommonDefine;
 
 
-using CynoNia.Model.ConfigHelper;
 using System.Collections.Concurrent;
-using CynoNia.Model.LoopWork;
 using CyvaRia.Protocol.Defines;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
@@ -418,7 +415,7 @@ namespace CyvaRia.ChildProc
                         nChildSequence = oneChildProc.Key;
                         objSDKClientProcess = oneChildProc.Value._objProcess;
 
-                        DordaNix.WriteLog(IVYLogClient.instance, new object[] { "Attach to Child: ", (int)nDevType, sDevUniqueKey, nChildSequence});
+                        DordaNix.WriteLog(0, new object[] { "Attach to Child: ", (int)nDevType, sDevUniqueKey, nChildSequence});
 
                         break;
 
@@ -550,7 +547,7 @@ namespace CyvaRia.ChildProc
                     // code above settled on.
                     UpdateProcessIndexToMap(ref sDevUniqueKey, nOldChildSequence);
 
-                    DordaNix.WriteDebugLog(IVYLogClient.instance, LogWriteFilter.Log_SdkChildProcessManager, new object[] { "Update Child: ", (int)nDevType, sDevUniqueKey, nNewChildSequence, objChildProcess.Id });
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, new object[] { "Update Child: ", (int)nDevType, sDevUniqueKey, nNewChildSequence, objChildProcess.Id });
 
 
                 }
@@ -700,7 +697,7 @@ namespace CyvaRia.ChildProc
                     cnChildList.TryRemove(nNewChildSequence, out _);
                 }
 
-                DordaNix.WriteLog(IVYLogClient.instance, new object[] { "Del Child: ", (int)nDevType, nNewChildSequence, nProcessID });
+                DordaNix.WriteLog(0, new object[] { "Del Child: ", (int)nDevType, nNewChildSequence, nProcessID });
 
                
 

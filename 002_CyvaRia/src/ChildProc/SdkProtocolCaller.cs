@@ -54,7 +54,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "ALVOVIA_Upgrade-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ALVOVIA_Upgrade-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -91,8 +91,8 @@ namespace CyvaRia.ChildProc
                 // any later additions, falls through to the NVR download.
                 switch ((SDKDefinedDevType)nDevType)
                 {
-                    case SDKDefinedDevType.SDKDefinedType_Norvenix:
-                    case SDKDefinedDevType.SDKDefinedType_IPC:
+                    case SDKDefinedDevType.NORVENIX_UID:
+                    case SDKDefinedDevType.ALVOVIA_DEV_IPC:
                         objPrivHead.nSdkCmdEx = PrivProtocolSdkCmdEx.DownloadPlayback;
                         break;
                     default:
@@ -109,7 +109,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "DownloadPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -148,7 +148,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "DownloadJalvirexIPCPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadJalvirexIPCPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -177,7 +177,7 @@ namespace CyvaRia.ChildProc
                     case DevSDKType.SDKType_VMS:
                         switch ((SDKDefinedDevType)nDevType)
                         {
-                            case SDKDefinedDevType.SDKDefinedType_NVR:
+                            case SDKDefinedDevType.ALVOVIA_DEV_NVR:
                             case SDKDefinedDevType.SDKDefinedType_MM:
                                 objPrivHead.nSdkCmdEx = PrivProtocolSdkCmdEx.DownloadJalvirexNVRCancel;
                                 break;
@@ -201,7 +201,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "DownloadCancel-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadCancel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -233,7 +233,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "StopRecord-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StopRecord-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "StartRecord-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StartRecord-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -322,7 +322,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetPlaybackRecordList-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPlaybackRecordList-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -332,7 +332,7 @@ namespace CyvaRia.ChildProc
             {
                 try
                 {
-                    DordaNix.WriteDebugLog(iRet, LogWriteFilter.RUNTIME_FOR_DEBUG, "Get-Pb-Record-List called end, recv:", byteRecordList == null ? 0 : byteRecordList.Length);
+                    DordaNix.WriteDebugLog(iRet, LogWriteFilter._nSdkDebugLog, "Get-Pb-Record-List called end, recv:", byteRecordList == null ? 0 : byteRecordList.Length);
                 }
                 catch (Exception ex)
                 {
@@ -365,7 +365,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "ClosePlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ClosePlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -398,7 +398,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "OpenPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -450,7 +450,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "OpenPlaybackEx-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlaybackEx-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -488,7 +488,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "PlaybackCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "PlaybackCmd-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -520,7 +520,7 @@ namespace CyvaRia.ChildProc
 
                 // Discovery always goes out under the Norvenix device type with channel 0,
                 // whatever devices the search finds.
-                SDKDefinedDevType nDevType = SDKDefinedDevType.SDKDefinedType_Norvenix;
+                SDKDefinedDevType nDevType = SDKDefinedDevType.NORVENIX_UID;
                 VMSProtocolCaller.IniteReqHead(PrivChildProcType.SDKProc, (uint)nDevType, 0, ref sDevUniqueKey, ref objPrivHead);
                 objPrivHead.nSdkCmdEx = PrivProtocolSdkCmdEx.Discovery;
 
@@ -574,7 +574,7 @@ namespace CyvaRia.ChildProc
                     return;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "Discovery-NoResp:", nSearchCount, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Discovery-NoResp:", nSearchCount, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -610,7 +610,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "SendTalkDatas-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendTalkDatas-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -735,7 +735,7 @@ namespace CyvaRia.ChildProc
                 }
                 else
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetStreamData-NoResp:", sDevUniqueKey, iRecvLen);
+                    DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetStreamData-NoResp:", sDevUniqueKey, iRecvLen);
                 }
             }
             catch (Exception ex)
@@ -839,7 +839,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "OpenAudio-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenAudio-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -878,7 +878,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "OpenVideoType0-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType0-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -913,7 +913,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
                 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "OpenVideoType1-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType1-NoResp:", sDevUniqueKey, iRecvLen);
 
             }
             catch (Exception ex)
@@ -1002,7 +1002,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "NetSnap-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "NetSnap-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1039,7 +1039,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1080,7 +1080,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1118,7 +1118,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetModel-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetModel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1201,7 +1201,7 @@ namespace CyvaRia.ChildProc
                     return Ret;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "CheckHandle-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "CheckHandle-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1235,7 +1235,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "GetPermissionLevel-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPermissionLevel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1287,7 +1287,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "SendCommand-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendCommand-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1339,7 +1339,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "DoCGI-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DoCGI-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1375,7 +1375,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "Login-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1408,7 +1408,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "Login-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1501,7 +1501,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
                 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
                 
             }
             catch (Exception ex)
@@ -1541,7 +1541,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.RUNTIME_ALL, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {

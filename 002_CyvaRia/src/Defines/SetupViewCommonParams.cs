@@ -1,12 +1,10 @@
 using CyvaRia.Protocol.Defines;
 using CynoNia;
 using CynoNia.Defines;
-using CynoNia.Model.IPCChildWins;
 using CynoNia.Model.Log;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using VMSDatabase.Config;
 
 namespace CyvaRia.Defines
 {
@@ -22,7 +20,7 @@ namespace CyvaRia.Defines
         public bool _bIsFtpPathSet = false;
         public SetupOperateType _nOperateType;
         public RECORD_STORE_LOCATION_PATH _nStoragePath;
-        public DeviceSetupMenu _objDeviceSetupMenu = null;
+        public DeviceSetupMenu _objDeviceSetupMenu = DeviceSetupMenu.None;
 
         /// <summary>
         /// These five type properties read and write parts of _objDevTypesFromVMS by ref, so the

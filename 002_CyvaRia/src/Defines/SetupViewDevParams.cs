@@ -33,6 +33,11 @@ namespace CyvaRia.Defines
         public DeviceAbilities _objDeviceRootAbilities = null;
         public NVRChannelInfo _objNVRChannelInfo = null;
         public DeviceAbilities _objNVRChanAbilities = null;
+        /// <summary>
+        /// Abilities and VMS flags a set-up call loads for its own use (GetDeviceAbilities / GetDevFlagsFromVMS).
+        /// </summary>
+        public DeviceAbilities _objAbilities = null;
+        public DevFlagsFromVMS _objFlagsFromVMS = null;
 
         public bool IsNVRChanHasPedestrianAlarmFlagInTotal()
         {
@@ -197,7 +202,7 @@ namespace CyvaRia.Defines
                 // upgrading; otherwise only a non-null device is needed.
                 if (bIsCheckDevInfoProceedNotEmpty)
                 {
-                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref _objDeviceInfo, ref ret, bIsIgnoreUpgrading))
+                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref _objDeviceInfo, out ret, bIsIgnoreUpgrading))
                         return bRet;
                 }
                 else
@@ -212,7 +217,7 @@ namespace CyvaRia.Defines
                     _objDeviceInfo?.GetDeviceAbilities(ref _objDeviceRootAbilities);
                     _objDeviceInfo?.GetDevFlagsFromVMS(ref objVMSDevFlag);
                     // Without VMS flags the device is treated as an NVR here.
-                    _IsOperatingIPC = objVMSDevFlag != null ? VMSDevType.VED_IPC == objVMSDevFlag._nVMSDevType : false;
+                    _IsOperatingIPC = objVMSDevFlag != null ? VMSDevType.VMS_DEV_IPC == objVMSDevFlag._nVMSDevType : false;
                     // IPC 时清除通道能力并取得 Model 类型。
                     if (_IsOperatingIPC)
                     {
@@ -473,7 +478,7 @@ namespace CyvaRia.Defines
 
                 // Without VMS flags this returns false, while _IsOperatingIPC defaults to true;
                 // the two can disagree.
-                return devFlagsFromVMS != null ? VMSDevType.VED_IPC == devFlagsFromVMS._nVMSDevType : false;
+                return devFlagsFromVMS != null ? VMSDevType.VMS_DEV_IPC == devFlagsFromVMS._nVMSDevType : false;
             }
             catch (Exception ex)
             {

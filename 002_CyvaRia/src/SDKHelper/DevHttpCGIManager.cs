@@ -4,12 +4,13 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using CyvaRia.Model.Device.Child;
 using CynoNia.Defines;
-using CynoNia.Model.EtxtHandler.NormalHandler;
 using CynoNia.Model.Http;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using VMSDatabase.Model.Database;
+using System.Text;
+using CyvaRia.Defines;
 
 namespace CyvaRia.SDKHelper
 {
@@ -55,7 +56,7 @@ namespace CyvaRia.SDKHelper
                 #endregion  查找设备.
 
                 #region 超级账号检查。
-                if (devInfoInDb.User.Compare("admin", true))
+                if (StringHelper.Compare(devInfoInDb.User, "admin", true))
                 {
                     DeviceInfosModule.CheckUserNameNPwd(ref deviceInfo, devInfoInDb.User, string.Empty);
                 }
@@ -101,7 +102,7 @@ namespace CyvaRia.SDKHelper
 
             try
             {
-                string sCGIResp = HttpWebSockHelper.HttpRequestContent(false, HttpRequestType.Get, sHttpRequestUrl, dicReqHeaders, dicReqParameters, System.Text.Encoding.UTF8, "", out Exception exRequest, out string sRequestError);
+                string sCGIResp = HttpWebSockHelper.HttpRequestContent(false, HttpRequestType.GET, sHttpRequestUrl, dicReqHeaders, dicReqParameters, System.Text.Encoding.UTF8, "", out Exception exRequest, out string sRequestError);
                 if (sCGIResp == null)
                 {
                     return bRet;
@@ -152,11 +153,11 @@ namespace CyvaRia.SDKHelper
                 const bool bIsEscape = false;
                 if (dicReqParameters != null && dicReqParameters.Count > 0)
                 {
-                    sHttpRequestUrlContainsGetParameters = StringHelper.FormatGetParametersToUrl(bIsEscape, sHttpRequestUrl, dicReqParameters);
+                    sHttpRequestUrlContainsGetParameters = StringHelper.FormatGetParametersToUrl(bIsEscape, sHttpRequestUrl, dicReqParameters, Encoding.UTF8);
                 }
 
 
-                Task<string> sCGIResp = HttpWebSockHelper.HttpGetRequestNoUsingUrlEncode(sHttpRequestUrlContainsGetParameters, dicReqHeaders, dicReqParameters);
+                Task<string> sCGIResp = HttpWebSockHelper.HttpGetRequestNoUsingUrlEncode(sHttpRequestUrlContainsGetParameters, dicReqHeaders, dicReqParameters, Encoding.UTF8);
                 sCGIResp.Wait(nWaitMillionSeconds);
                 if (sCGIResp == null)
                 {

@@ -10,7 +10,6 @@ using System.Xml;
 
 // VmsCommon
 using VMSDatabase.Model.Database;
-using VMSDatabase.Operation;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
@@ -22,6 +21,7 @@ using CynoNia.Defines;
 using CyvaRia.SDKHelper;
 using System.Linq;
 using CynoNia.Model.Log;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper
 {
@@ -250,7 +250,7 @@ namespace CyvaRia.SDKHelper
         public static void ParseCmdRespToResult(
             ref string sResponse,
             ref int    nResult,     //@2019.12.30
-        out object objDynamicResponse
+        out dynamic objDynamicResponse
    ) {
             //-----
             objDynamicResponse = null;
@@ -418,7 +418,7 @@ namespace CyvaRia.SDKHelper
 
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
                 DordaNix.WriteDebugLog(nResult,
-                                       LogWriteFilter.SDK_COMMAND_RESULT,
+                                       LogWriteFilter._nSdkDebugLog,
                                        "SendCommand:",
                                        objDevInfoInDb.DevOperateUniqueKey);
 
@@ -625,7 +625,7 @@ namespace CyvaRia.SDKHelper
 
                 //--------------
                 DordaNix.WriteDebugLog(nResult,
-                                       LogWriteFilter.SDK_COMMAND_RESULT,
+                                       LogWriteFilter._nSdkDebugLog,
                                        "SET_SLEEP_TIMER:",
                                        objDevBaseInfos._objInfoInDb.DevOperateUniqueKey,
                                        nCommand,
@@ -763,7 +763,7 @@ namespace CyvaRia.SDKHelper
                 );
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
                 DordaNix.WriteDebugLog( nResult,
-                                        LogWriteFilter.SDK_COMMAND_RESULT,
+                                        LogWriteFilter._nSdkDebugLog,
                                         "SendCommand:",
                                         objDevInfoInDb.DevOperateUniqueKey,
                                         nCommand);
@@ -879,7 +879,7 @@ namespace CyvaRia.SDKHelper
                           );
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
                 DordaNix.WriteDebugLog( nResult,
-                                        LogWriteFilter.SDK_COMMAND_RESULT,
+                                        LogWriteFilter._nSdkDebugLog,
                                         "SendCommand:",
                                         objDevInfoInDb.DevOperateUniqueKey,
                                         nCommand);
@@ -969,7 +969,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 //--------------
-                if (TestDebugLogCallAtStep.FINAL_CMD_CALLED != nCallAtStep) {
+                if (TestDebugLogCallAtStep.SetDevCommandInFinal != nCallAtStep) {
                     //---
                     sExeModuleDebugInfo = "Error!!!!!! --- CallAtStep is" + nCallAtStep.ToString();
                     // A login failure before sending leaves the step at NOT_BEGIN_TO_CALL, so only
@@ -1073,7 +1073,7 @@ namespace CyvaRia.SDKHelper
                 if (0 != nResult) return nResult;
 
                 //--------------
-                nCallAtStep=TestDebugLogCallAtStep.FINAL_CMD_CALLED;
+                nCallAtStep=TestDebugLogCallAtStep.SetDevCommandInFinal;
                 // The step is marked before the call, so an exception thrown inside the call is
                 // still logged with the full request and reply.
                 nResult = SetDevCommandInFinalEx(
@@ -1136,7 +1136,7 @@ namespace CyvaRia.SDKHelper
                 WriteTestDebugLogBeforeCmdCalled(bIsCallFromSetup,
                                                  nCommand );
                 //--------------
-                nCallAtStep=TestDebugLogCallAtStep.FINAL_CMD_CALLED;
+                nCallAtStep=TestDebugLogCallAtStep.SetDevCommandInFinal;
 
                 //--------------
                 nResult = SetDevCommandInFinal(in objDevParams, nCommand, szCommand, ref sResponse, nTimeOut,bIsCallFromSetup, bIsCallAtUpgrade,nLoginMode);
@@ -1537,9 +1537,9 @@ namespace CyvaRia.SDKHelper
                 string sEncodedPwd  = null;
                 // The encoded outputs are what get placed in the address. The boolean results are
                 // not checked.
-                StringHelper.HasFtpUnsupportCharacter(ref sUser, ref sEncodedUser);
+                StringHelper.HasFtpUnsupportCharacter(ref sUser, out sEncodedUser);
                 // The password is treated the same way as the user name.
-                StringHelper.HasFtpUnsupportCharacter(ref sPwd, ref sEncodedPwd);
+                StringHelper.HasFtpUnsupportCharacter(ref sPwd, out sEncodedPwd);
 
                 //@
                 bool bHasDdnsIP =(null != objDevInfoInDb.DdnsIP && objDevInfoInDb.DdnsIP.Length>0);

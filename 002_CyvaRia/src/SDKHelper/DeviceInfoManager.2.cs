@@ -1,17 +1,12 @@
 using CyvaRia.ChildProc;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CyvaRia.SDKHelper.Helper;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.IVYPlayer;
-using CynoNia.Logic.WinAPI.CommonFunction.PublishHelper;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Tools;
-using VMSDatabase.Business;
 using VMSDatabase.Model.Database;
 using System;
 using System.Linq;
@@ -30,7 +25,7 @@ namespace CyvaRia.SDKHelper
         {
             // Stays at the general error unless the IP query runs. Exceptions after that return
             // whatever code was last set.
-            int nRetCode = (int)VMSErrorCode.ERROR_ALVOVIA_GENERAL;
+            int nRetCode = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -115,20 +110,20 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev objBaseInfosFromDev,
                     out DevFlagsFromCloud objDevFlagsFromCloud))
                 {
-                    return (int)VMSErrorCode.ERROR_ALVOVIA_GENERAL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
 
                 int nErrorCodeToCheckLoginHandle = 0;
                 // A device that cannot proceed, or whose privilege was already read, returns 0
                 // without querying again.
-                if (!DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, ref nErrorCodeToCheckLoginHandle) || objDevBaseInfo._objDevFlagsFromVMS._bHasGetPrivilege)
+                if (!DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, out nErrorCodeToCheckLoginHandle) || objDevBaseInfo._objDevFlagsFromVMS._bHasGetPrivilege)
                 {
                     return 0;
                 }
 
                 // Admin level is set before the query. If the query returns nonzero, this level
                 // stays, and _bHasGetPrivilege stays false so a later call queries again.
-                objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege = PrivilegeIndexValue.AdminLevel;
+                objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege = PrivilegeIndexValue.Admin;
 
                 // GD28181 devices get a fixed authenticate level and no SDK call is made.
                 if (objDevBaseInfo._objDevFlagsFromVMS._nDevSDKType == DevSDKType.GD28181)
@@ -140,7 +135,7 @@ namespace CyvaRia.SDKHelper
 
                 string sDevIPNameInLog = IVYCommonFunction.OutputUserNameInPublish(objDevBaseInfo._objInfoInDb.User);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LogWriteFilter_debugInfo, "Get Dev Privilege", sDevIPNameInLog, objDevBaseInfo._objDevFlagsFromVMS.LoginHandle);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Get Dev Privilege", sDevIPNameInLog, objDevBaseInfo._objDevFlagsFromVMS.LoginHandle);
 
                 int nPrivilegeValue = 0;
                 // Refreshes the type first because DevType is passed to the permission query.
@@ -152,7 +147,7 @@ namespace CyvaRia.SDKHelper
                     objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege = (PrivilegeIndexValue)(nPrivilegeValue);
                     objDevBaseInfo._objDevFlagsFromVMS._bHasGetPrivilege = true;
 
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.LogWriteFilter_debugInfo, "Dev Privilege", objDevBaseInfo._objDevFlagsFromVMS.LoginHandle, objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Dev Privilege", objDevBaseInfo._objDevFlagsFromVMS.LoginHandle, objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege);
                 }
             }
             catch (Exception error)
@@ -209,7 +204,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 bool bUseTimeoutLogin = false;
-                var objDevInfo = DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nRetCode, LoginMode.Login_ForceDefault, bIsIgnoreDeleteToLogin, bUseTimeoutLogin);
+                var objDevInfo = DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nRetCode, LoginMode.Final, bIsIgnoreDeleteToLogin, bUseTimeoutLogin);
 
                 // Any nonzero login result is passed straight back to the caller.
                 if (nRetCode != 0)

@@ -4,7 +4,7 @@ namespace CyvaRia.SDKHelper
 {
     public partial class DeviceInfoManager
     {
-        private static int GetDeviceInfos(bool bManualCallToRefresh, ref CynoNia.SDK.DevBaseInfos objDevBaseInfo, CynoNia.SDK.LoginUsageType nLoginUsageType = CynoNia.SDK.LoginUsageType.Normal)
+        private static int GetDeviceInfos(bool bManualCallToRefresh, ref CynoNia.SDK.DevBaseInfos objDevBaseInfo, CynoNia.SDK.LoginUsageType nLoginUsageType = CynoNia.SDK.LoginUsageType.GuardLogin)
         {
             int nRet = 1;
             CynoNia.SDK.DevFlagsFromVMS objRefDevFlagsFromVMS = null;
@@ -24,7 +24,7 @@ namespace CyvaRia.SDKHelper
                 {
                     return 0;
                 }
-                if (CynoNia.SDK.DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, ref nRet) == false)
+                if (CynoNia.SDK.DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, out nRet) == false)
                     return nRet;
 
                 //GET_DEVINFO   --> Get device information
@@ -33,7 +33,7 @@ namespace CyvaRia.SDKHelper
                 string strRespParams = string.Empty;
                 nRet = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, 22025u, bytesParam,
                     ref strRespParams);
-                CynoNia.Model.Log.DordaNix.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter.ModeIVY | CynoNia.Model.Log.LogWriteFilter.CatLogic | CynoNia.Model.Log.LogWriteFilter.EventReport_SDK_Proc, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
+                CynoNia.Model.Log.DordaNix.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
 
                 // nRet keeps the command's error code, which is also what the catch block returns
                 // if a later step throws.
@@ -213,7 +213,7 @@ namespace CyvaRia.SDKHelper
                 {
                     //Get max channel num
                     int iMaxCh = 0;
-                    if (ChildProc.SdkProtocolCaller.ALVOVIA_GetModel(objViewDevInfoInDb.DevMapUniqueKey, objViewDevInfoInDb.DevType, objRefDevFlagsFromVMS.LoginHandle, ref iMaxCh) == 0 && iMaxCh > 0)
+                    if (ChildProc.SdkProtocolCaller.ALVOVIA_GetModel(objViewDevInfoInDb.DevMapUniqueKey, objViewDevInfoInDb.DevType, objRefDevFlagsFromVMS.LoginHandle, ref iMaxCh, 15000) == 0 && iMaxCh > 0)
                     {
                         objViewDevInfoInDb.Model = iMaxCh;
                     }
@@ -227,7 +227,7 @@ namespace CyvaRia.SDKHelper
                 objRefDevFlagsFromVMS._bHasInitDeviceInfo = true;
 
                 CynoNia.Model.Log.DordaNix.WriteDebugLog(0,
-                    CynoNia.Model.Log.LogWriteFilter.ModeIVY | CynoNia.Model.Log.LogWriteFilter.CatLogic | CynoNia.Model.Log.LogWriteFilter.EventReport_SDK_Proc, "Get Device Infos OK", objViewDevInfoInDb.DevOperateUniqueKey);
+                    CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "Get Device Infos OK", objViewDevInfoInDb.DevOperateUniqueKey);
             }
             catch (System.Exception ex)
             {

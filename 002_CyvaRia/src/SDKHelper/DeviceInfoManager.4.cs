@@ -6,16 +6,12 @@ using CynoNia;
 using CynoNia.Defines;
 using CynoNia.SDK;
 using CynoNia.Model;
-using CynoNia.Model.IOC;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
-using CynoNia.Tools;
 using Newtonsoft.Json;
 using VMSDatabase.Model.Database;
-using Player;
-using NativeDefine;
-using UIConfigs.Models;
 using Newtonsoft.Json.Linq;
+using CyvaRia.Defines;
 
 namespace CyvaRia.SDKHelper
 {
@@ -29,7 +25,7 @@ namespace CyvaRia.SDKHelper
         {
             // This starts as a generic SDK error, so every early exit before the command is sent
             // reports failure.
-            int nResult = (int)IVYCommonErrorCode.ERROR_SDK_COMMON_BASE;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -50,7 +46,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 //判断设备是否可继续往下执行操作
-                if (false == DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, ref nResult))
+                if (false == DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfo, out nResult))
                 {
                     return nResult;
                 }
@@ -58,21 +54,21 @@ namespace CyvaRia.SDKHelper
                 //非IPC不用去获取
                 if (objInfoInDb.DevType == (uint)DevTypeDefine.STREAMRECORD)
                 {
-                    return (int)IVYCommonErrorCode.ERROR_SDK_SUCCESS;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 }
 
                 //NVR
                 bool bIsGetNVRChanAbility = false;
-                uint nBaseCmd = (uint)SDKCgiCmdDefine.CMD_ID_GET_DEVABILITY;
+                uint nBaseCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVABILITY;
                 string strSetData = string.Empty;
 
                 // A channel query is made only when the device is a recorder and the caller asked
                 // for one. Otherwise the device's own abilities are requested, even when a channel
                 // number was passed.
-                if (SDKDefinedDevType.NVR == objFlagsFromVMS._nSDKDefinedDevType && bIsGetNVRChanAbilities)
+                if (SDKDefinedDevType.ALVOVIA_DEV_NVR == objFlagsFromVMS._nSDKDefinedDevType && bIsGetNVRChanAbilities)
                 {
                     bIsGetNVRChanAbility = true;
-                    nBaseCmd = (uint)SDKCgiCmdDefine.CMD_EXTERN_IDR_GET_NVRCHAN_ABILITY;
+                    nBaseCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NORVENIX_DEVICE_ABILITY_ON_THE_NVR;
 
                     JsonChanStandardization objSet = new JsonChanStandardization();
                     objSet.standardization = 1;
@@ -92,17 +88,17 @@ namespace CyvaRia.SDKHelper
                 string strCmdResp = string.Empty;
 
                 nResult = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, nBaseCmd, bytesSetData, ref strCmdResp);
-                DordaNix.WriteDebugLog((int)DebugLogDefine.LOG_HEAD_CLIENTLIB_DEBUG, LogWriteFilter.LOG_NEED_CLIENTLIB_PROCESS, "SendCommand:", objInfoInDb.DevOperateUniqueKey, "|GET_DEVABILITY");
+                DordaNix.WriteDebugLog((int)DebugLogDefine.LOG_HEAD_CLIENTLIB_DEBUG, LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objInfoInDb.DevOperateUniqueKey, "|GET_DEVABILITY");
                 // On a command or parse failure the method returns before any field of
                 // objDevAbilities is touched.
-                if ((int)IVYCommonErrorCode.ERROR_SDK_SUCCESS != nResult)
+                if ((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS != nResult)
                 {
                     return nResult;
                 }
 
                 dynamic objData = null;
                 DeviceCmdManager.ParseCmdRespToResult(ref strCmdResp, ref nResult, out objData);
-                if ((int)IVYCommonErrorCode.ERROR_SDK_SUCCESS != nResult)
+                if ((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS != nResult)
                 {
                     return nResult;
                 }

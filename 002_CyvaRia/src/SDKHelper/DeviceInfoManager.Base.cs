@@ -4,25 +4,10 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows;
-using CyvaRia.Hardware.Controller;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.Structs;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess.BusiUnit;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess.BusiUnit.Badges;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess.BusiUnit.Schedule;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess.StorageVolume;
-using CyvaRia.SDKHelper.SvrInfoNotifyMess.Thumbnails;
-using CyvaRia.SDKHelper.UpgradeManger;
-using CyvaRia.VMController;
 using CynoNia.Defines;
-using CynoNia.Hardware.Controller;
-using CynoNia.Model.System;
-using CynoNia.Model.Thumbnails;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Unitities;
-using WeltaRia.Controller;
 using Newtonsoft.Json;
 using VMSDatabase.Model.Database;
 
@@ -180,7 +165,7 @@ namespace CyvaRia.SDKHelper
                 bool bHasNotLogouted = !objDevFlagsFromVMS._bIsLogout;
                 //设备不会立即注销,休眠缩短等待时间
                 Thread.Sleep(1000);
-                LogoutDevice(LoginMode.PublicAssist, sDevUniqueKey, true, true, false);
+                LogoutDevice(LoginMode.Final, sDevUniqueKey, true, true, false);
                 //在线断开则等待
                 if (bHasNotLogouted)
                 {
@@ -250,7 +235,7 @@ namespace CyvaRia.SDKHelper
             int nRet = 1;
             try
             {
-                var objDeviceInfo = GuardDeviceLogin(sDevUniqueKey, ref nRet, LoginMode.PublicAssist, false, false);
+                var objDeviceInfo = GuardDeviceLogin(sDevUniqueKey, ref nRet, LoginMode.Final, false, false);
                 // A login failure code is passed straight back to the caller.
                 if (nRet != 0)
                 {

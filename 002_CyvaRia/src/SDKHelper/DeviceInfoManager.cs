@@ -6,27 +6,18 @@ using System.Text;
 using CyvaRia.ChildProc;
 using CyvaRia.Defines;
 using CyvaRia.Protocol.Defines;
-using CynoNia.BaseControls;
 using CynoNia.Defines;
 using CynoNia.Defines.CloudDefines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.PublisherDefines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 using CynoNia.Model.Cloud;
 using CynoNia.SDK;
 using CynoNia.Model.WinApi;
-using CynoNia.DeviceHelper;
 using CyvaRia.Model.Device.Child;
 using CyvaRia.Model.Device;
-using CynoNia.BaseControls.SimpleClass;
-using CynoNia.Model.SystemConfig;
 using VMSDatabase.Model.Database;
-using VMSDatabase.Model.Static;
-using CyvaRia.Model.Log;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using static CynoNia.Defines.CloudDefines.CloudStructBySdk;
-using static CynoNia.Defines.DeviceSetupDefines.CallGetDeviceSetupStructs;
 
 namespace CyvaRia.SDKHelper
 {
@@ -172,7 +163,7 @@ namespace CyvaRia.SDKHelper
                 // straight after login.
                 if (!bIsCallAtUpgrade)
                 {
-                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objOriginalDev, ref nResult, false))
+                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objOriginalDev, out nResult, false))
                     {
                         return objOriginalDev;
                     }
@@ -256,7 +247,7 @@ namespace CyvaRia.SDKHelper
             {
                 // This returns false when the check throws. In that case the out values stay at no
                 // repeat and a null list.
-                return IVYCloudCommonHelper.CheckIfRepeatedUidAtNoDevMac(sUid, ref _dicRepeatMacOrUidInfos, ref bHasDetectedUidRepeated, ref listLoginUid);
+                return IVYCloudCommonHelper.CheckIfRepeatedUidAtNoDevMac(sUid, ref _dicRepeatMacOrUidInfos, out bHasDetectedUidRepeated, out listLoginUid);
             }
             catch (Exception ex)
             {
@@ -299,7 +290,7 @@ namespace CyvaRia.SDKHelper
         {
             bool bResult = false;
 
-            nDevLoginMethod = DevLoginMethod.OnlyUseLAN;
+            nDevLoginMethod = DevLoginMethod.IPLogin;
             sLoginUid = string.Empty;
             bHasDetectedUidRepeated = false;
             try
@@ -336,40 +327,40 @@ namespace CyvaRia.SDKHelper
                 // route is UID. With the prior bit set, the route is DDNS only when the retry bit
                 // is also set and a DDNS address exists, and LAN otherwise. The adjustments below
                 // can still override this choice.
-                nDevLoginMethod = bUseLanOrDdns ? (bUseDdns && bCanUseDdns ? DevLoginMethod.OnlyUseDDNS : DevLoginMethod.OnlyUseLAN) : DevLoginMethod.OnlyUseUID;
+                nDevLoginMethod = bUseLanOrDdns ? (bUseDdns && bCanUseDdns ? DevLoginMethod.DDNSLogin : DevLoginMethod.IPLogin) : DevLoginMethod.UIDLogin;
 
                 // Append-verify logins prefer LAN whenever an IP is stored, whatever the route
                 // bits say.
-                if (nLoginUsageType is LoginUsageType.AppendVerifyInfoToDev && nDevLoginMethod is not DevLoginMethod.OnlyUseLAN)
+                if (nLoginUsageType is LoginUsageType.AppendVerifyInfoToDev && nDevLoginMethod is not DevLoginMethod.IPLogin)
                 {
                     if (bCanUseLan)
                     {
-                        nDevLoginMethod = DevLoginMethod.OnlyUseLAN;
+                        nDevLoginMethod = DevLoginMethod.IPLogin;
                     }
                 }
 
                 // A UID route falls back to LAN for devices flagged as local when an IP is
                 // present. With no usable UID it becomes NotDecided, which still succeeds below if
                 // either address exists.
-                if (nDevLoginMethod is DevLoginMethod.OnlyUseUID)
+                if (nDevLoginMethod is DevLoginMethod.UIDLogin)
                 {
                     if (bCanUseAsLocalDevice && bCanUseLan is true)
                     {
-                        nDevLoginMethod = DevLoginMethod.OnlyUseLAN;
+                        nDevLoginMethod = DevLoginMethod.IPLogin;
                     }
                     else if (!bCanUseUid)
                     {
-                        nDevLoginMethod = DevLoginMethod.NotDecided;
+                        nDevLoginMethod = DevLoginMethod.FullInfo;
                     }
                 }
 
                 // This normalises the address routes to whichever address actually exists. For
                 // example, OnlyUseLAN with no IP but a DDNS address becomes OnlyUseDDNS, and with
                 // neither address it becomes NotDecided.
-                if (nDevLoginMethod is DevLoginMethod.OnlyUseLAN or DevLoginMethod.OnlyUseDDNS)
+                if (nDevLoginMethod is DevLoginMethod.IPLogin or DevLoginMethod.DDNSLogin)
                 {
                     nDevLoginMethod = !bCanUseLan && !bCanUseDdns ?
-                        DevLoginMethod.NotDecided : (!bCanUseLan ? DevLoginMethod.OnlyUseDDNS: DevLoginMethod.OnlyUseLAN);
+                        DevLoginMethod.FullInfo : (!bCanUseLan ? DevLoginMethod.DDNSLogin: DevLoginMethod.IPLogin);
                 }
 
                 // UID logins clear the URL and address logins clear the UID, so the SDK receives
@@ -377,14 +368,14 @@ namespace CyvaRia.SDKHelper
                 // returns true when any of the three routes is usable.
                 switch (nDevLoginMethod)
                 {
-                    case DevLoginMethod.NotDecided:
+                    case DevLoginMethod.FullInfo:
                         if (bCanUseUid || bCanUseDdns || bCanUseLan)
                         {
                             bResult = true;
                         }
                         break;
 
-                    case DevLoginMethod.OnlyUseUID:
+                    case DevLoginMethod.UIDLogin:
                         objALVOVIA_URL.szUrl = string.Empty;
                         if (bCanUseUid)
                         {
@@ -392,7 +383,7 @@ namespace CyvaRia.SDKHelper
                         }
                         break;
 
-                    case DevLoginMethod.OnlyUseLAN:
+                    case DevLoginMethod.IPLogin:
                         sLoginUid = string.Empty;
                         if (bCanUseLan)
                         {
@@ -405,7 +396,7 @@ namespace CyvaRia.SDKHelper
                         }
                         break;
 
-                    case DevLoginMethod.OnlyUseDDNS:
+                    case DevLoginMethod.DDNSLogin:
                         sLoginUid = string.Empty;
                         if (bCanUseDdns)
                         {
@@ -560,7 +551,7 @@ namespace CyvaRia.SDKHelper
                     // LoginResultUidLoginFailed and the account is marked as in error. This
                     // overrides whatever code the body set, including a result set by the
                     // exception parser.
-                    if (bIsUidLoginTried && (nResult != CynoNia.ErrorHead.X_ResultSucceedHead && nResult != IVTResult.RET_IN_UPGRADING))
+                    if (bIsUidLoginTried && (nResult != CynoNia.ErrorHead.X_ResultSucceedHead && nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING))
                     {
                         bIsDetectedAccountErr = true;
                         nResult = LoginResultUidLoginFailed;
@@ -598,15 +589,15 @@ namespace CyvaRia.SDKHelper
                     : 120000;
                 nResult = SdkProtocolCaller.ALVOVIA_Login(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, nLoginHandle, nTimeToWait);
 
-                if (nResult is not IVTResult.RET_SUCCESS)
+                if (nResult is not (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
-                    if (nResult is IVTResult.RET_IN_UPGRADING)
+                    if (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING)
                     {
                         objDevFlagsFromVMS._bIsUploadCloudAtReset = true;
                         // An in-upgrading reply always requests a cloud upload at reset. It counts
                         // as a successful login only in factory mode or for normal and
                         // append-verify usage. Other usages keep the in-upgrading code.
-                        if (FactorySetupConfigs._IsUseFactoryLoginMode || nLoginUsageType is LoginUsageType.NormalLogin or LoginUsageType.AppendVerifyInfoToDev)
+                        if (FactorySetupConfigs._IsUseFactoryLoginMode || nLoginUsageType is LoginUsageType.GuardLogin or LoginUsageType.AppendVerifyInfoToDev)
                         {
                             nResult = CynoNia.ErrorHead.X_ResultSucceedHead;
                         }
@@ -619,9 +610,9 @@ namespace CyvaRia.SDKHelper
                         bIsLoginReturnNoPermission = true;
                         nResult = CynoNia.ErrorHead.X_ResultSucceedHead;
                     }
-                    else if (nResult is not IVTResult.RET_USER_PWD_ERROR)
+                    else if (nResult is not (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR)
                     {
-                        bool bJudgeUidAbility = nDevLoginMethod is not DevLoginMethod.OnlyUseLAN;
+                        bool bJudgeUidAbility = nDevLoginMethod is not DevLoginMethod.IPLogin;
                         // On any failure other than a wrong user or password, the route bits are
                         // rewritten so the next GetLoginMethod call takes another route.
                         // PriorTryDdnsDomainOrIp is set only when this attempt was not LAN. For
@@ -637,7 +628,7 @@ namespace CyvaRia.SDKHelper
                             // The retry bit is set only when a DDNS address exists and this
                             // attempt was not already DDNS. This stops two DDNS attempts in a row.
                             bool bDummyValue = ((objDevInfoInDb.DdnsIP != null) && (objDevInfoInDb.DdnsIP.Length > 0));
-                            bool bJudgeDdnsRetryAbility = nDevLoginMethod is not DevLoginMethod.OnlyUseDDNS;
+                            bool bJudgeDdnsRetryAbility = nDevLoginMethod is not DevLoginMethod.DDNSLogin;
                             objDevInfoInDb.DevOtherAbility = (uint)NumberHelper.SetBitValue((int)objDevInfoInDb.DevOtherAbility,
                                 (ushort)DevLoginMethodBit.DdnsRetryFlag, bDummyValue && bJudgeDdnsRetryAbility);
                         }
@@ -645,16 +636,16 @@ namespace CyvaRia.SDKHelper
                 }
                 else
                 {
-                    objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.OnUpgradeEnd);
+                    objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.None);
                 }
 
                 // This is derived from the final result. It is true only for RET_USER_PWD_ERROR,
                 // so an earlier true value is cleared on any other result.
-                bIsDetectedAccountErr = nResult is IVTResult.RET_USER_PWD_ERROR;
+                bIsDetectedAccountErr = nResult is (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR;
 
                 // Only a successful login stores the real handle. Every failure stores
                 // uint.MaxValue, the "no handle" sentinel that callers test for.
-                uint nLoginHandleToSave = (nResult is IVTResult.RET_SUCCESS) ? nLoginHandle : uint.MaxValue;
+                uint nLoginHandleToSave = (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS) ? nLoginHandle : uint.MaxValue;
 
                 if (nLoginMode is LoginMode.LoginForPublish)
                 {
@@ -668,24 +659,24 @@ namespace CyvaRia.SDKHelper
 
                 // _bIsLogout is shared by play and publish handles. A failed publish login
                 // therefore also marks the play side as logged out.
-                objDevFlagsFromVMS._bIsLogout = nResult is not IVTResult.RET_SUCCESS;
+                objDevFlagsFromVMS._bIsLogout = nResult is not (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 // This is set only when the raw SDK result is still in-upgrading, meaning the
                 // usage type did not map it to success above.
-                objDevFlagsFromVMS._bIsLoginAtReset = nResult is IVTResult.RET_IN_UPGRADING;
+                objDevFlagsFromVMS._bIsLoginAtReset = nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING;
 
                 // The flag is keyed by the saved handle, so all failures share the uint.MaxValue
                 // entry with a false value. GuardDeviceLogin reads these flags to decide whether a
                 // publish login may proceed.
                 if (!objDevFlagsFromVMS._dicLoginedHandleFlags.ContainsKey(nLoginHandleToSave))
                 {
-                    objDevFlagsFromVMS._dicLoginedHandleFlags.TryAdd(nLoginHandleToSave, nResult is IVTResult.RET_SUCCESS);
+                    objDevFlagsFromVMS._dicLoginedHandleFlags.TryAdd(nLoginHandleToSave, nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS);
                 }
                 else
                 {
-                    objDevFlagsFromVMS._dicLoginedHandleFlags[nLoginHandleToSave] = nResult is IVTResult.RET_SUCCESS;
+                    objDevFlagsFromVMS._dicLoginedHandleFlags[nLoginHandleToSave] = nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 }
 
-                if (nResult is IVTResult.RET_SUCCESS or IVTResult.RET_IN_UPGRADING)
+                if (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS or (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING)
                 {
                     objDevFlagsFromVMS._objLoginTime = DateTime.Now;
                 }
@@ -693,9 +684,9 @@ namespace CyvaRia.SDKHelper
                 // This parses as "(nResult is not RET_SUCCESS) is true", so the block runs on
                 // every non-success result, including ones already mapped to X_ResultSucceedHead
                 // above.
-                if (nResult is not IVTResult.RET_SUCCESS is true)
+                if (nResult is not (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS is true)
                 {
-                    if (nResult is IVTResult.RET_USER_FLUENCE_MAX )
+                    if (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_REACH_MAX )
                     {
                         HandleMaximumUserError(nLoginMode, ref objDevBaseInfo);
                     }
@@ -703,9 +694,9 @@ namespace CyvaRia.SDKHelper
                     // in-upgrading, the publish flag is set, the kit type is 1001, and the usage
                     // is play or normal. Every other failed result destroys the handle that was
                     // created.
-                    bool bShouldCloseUpdatingHandle = IVYPublishDefines._bIsNoLogoutAfterCreateAccount && (int)objDevFlagsFromVMS._nDevKitType is 1001  && (nLoginUsageType is LoginUsageType.LoginForPlay or LoginUsageType.NormalLogin)
-                        && (nResult is IVTResult.RET_IN_UPGRADING);
-                    if (!(nResult is IVTResult.RET_IN_UPGRADING && bShouldCloseUpdatingHandle))
+                    bool bShouldCloseUpdatingHandle = IVYPublishDefines._bIsNoLogoutAfterCreateAccount && (int)objDevFlagsFromVMS._nDevKitType is 1001  && (nLoginUsageType is LoginUsageType.LoginForPlay or LoginUsageType.GuardLogin)
+                        && (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING);
+                    if (!(nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING && bShouldCloseUpdatingHandle))
                     {
                         bool bIsLoginHandle = true;
                         DestroyLoginHandle(nLoginUsageType, bIsLoginHandle, objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, ref nLoginHandle, ref objDevFlagsFromVMS);
@@ -752,14 +743,14 @@ namespace CyvaRia.SDKHelper
                 // Abilities are read for every usage type, but a failure changes the result only
                 // when the usage is not append-verify.
                 nGetDeviceAbilityResult = GetDeviceAbilities(nLoginUsageType, ref objDevBaseInfo, ref objDevAbilities, false, 255);
-                if (nLoginUsageType is not LoginUsageType.AppendVerifyInfoToDev && nGetDeviceAbilityResult is not IVTResult.RET_SUCCESS)
+                if (nLoginUsageType is not LoginUsageType.AppendVerifyInfoToDev && nGetDeviceAbilityResult is not (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     nResult = nGetDeviceAbilityResult;
                 }
 
                 int nGetDeviceInfosResult = GetDeviceInfos(false, ref objDevBaseInfo, nLoginUsageType);
                 if (nLoginUsageType is not LoginUsageType.AppendVerifyInfoToDev &&
-                    nGetDeviceInfosResult is not IVTResult.RET_SUCCESS && !bIsLoginReturnNoPermission)
+                    nGetDeviceInfosResult is not (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS && !bIsLoginReturnNoPermission)
                 {
                     nResult = nGetDeviceInfosResult;
                 }
@@ -802,7 +793,7 @@ namespace CyvaRia.SDKHelper
                     // ability and device-info failures assigned above therefore reach the caller
                     // only for other usage types.
                     if (nLoginUsageType == LoginUsageType.LoginForPlay ||
-                        nLoginUsageType == LoginUsageType.NormalLogin)
+                        nLoginUsageType == LoginUsageType.GuardLogin)
                     {
                         // 如果要将ResultCode给到外部 ，该处置为0
                         nResult = (int)CynoNia.ErrorHead.X_ResultSucceedHead;

@@ -5,13 +5,14 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
 using VMSDatabase.Model.Database;
+using CyvaRia.Defines;
 
 namespace CyvaRia.SDKHelper
 {
     public class DeviceLiveManager
     {
         /// <summary>
-        /// Shared gate for the live calls that take a player key. It returns DEF.RET_DEF_OK only
+        /// Shared gate for the live calls that take a player key. It returns (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS only
         /// when the device is logged in, usable and its stored data could be read, and then fills
         /// the handle and the channel bit mask the SDK calls need.
         /// </summary>
@@ -25,7 +26,7 @@ namespace CyvaRia.SDKHelper
             nOperateHandle = IVYConstant.INVALID_HANDLE;
             nPlayerChannel = IVYConstant.IVY_DEFAULT_CHANNEL;
 
-            int errReturn = DEF.RET_DEF_FAILD;
+            int errReturn = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             objDeviceInfo = null;
             objDevInfoInDb = null;
@@ -37,7 +38,7 @@ namespace CyvaRia.SDKHelper
             {
                 // A device that is not logged in stops here with the default failure code, before
                 // any video or usability check runs.
-                if (!DeviceInfoManager.CheckIsLogined(objPlayKey._sDevUniqueKey, out objDeviceInfo, LoginMode.NormalLogin))
+                if (!DeviceInfoManager.CheckIsLogined(objPlayKey._sDevUniqueKey, out objDeviceInfo, LoginMode.LoginForPlay))
                 {
                     return errReturn;
                 }
@@ -46,8 +47,8 @@ namespace CyvaRia.SDKHelper
                     // Only opening video goes through GuardDeviceLogin in ConnectVideo mode. It
                     // replaces objDeviceInfo and sets errReturn, and its code is what the caller
                     // sees on failure.
-                    objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objPlayKey._sDevUniqueKey, ref errReturn, LoginMode.ConnectVideo);
-                    if (DEF.RET_DEF_OK != errReturn)
+                    objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objPlayKey._sDevUniqueKey, ref errReturn, LoginMode.Live);
+                    if ((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS != errReturn)
                     {
                         return errReturn;
                     }
@@ -56,7 +57,7 @@ namespace CyvaRia.SDKHelper
                 {//可以打开视频会话，但不需要与设备连接
                     // For every other operation the device only has to pass the usability check.
                     // No video connection to the device is made here.
-                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref errReturn, false))
+                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out errReturn, false))
                     {
                         return errReturn;
                     }
@@ -65,7 +66,7 @@ namespace CyvaRia.SDKHelper
                                                             out objDevFlagsFromVMS, out objBaseInfosFromDev, out objDevFlagsFromCloud))
                 {
                     // A failed data read returns its own module error code instead of errReturn.
-                    return WindowErrorDefines.Proj_Module_GetData_Failed;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
                 // The handle comes from the device's base infos after the checks above pass, so
                 // callers never receive it for an unusable device.
@@ -76,7 +77,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             // This holds the code from the last check that ran. After an exception it is whatever
             // had been set before the throw.
@@ -90,7 +91,7 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int ManualAllocLiveMemory(ref DevKeysInPlayer objPlayKey)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 // Any non-OK result from the gate is turned into the generic failure in ret, so
@@ -98,20 +99,20 @@ namespace CyvaRia.SDKHelper
                 if (IsCanProceedLiveRelated(false, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                     out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                     out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
                 ret = SdkProtocolCaller.ALVOVIA_ManualAllocLiveMemory(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType,
                                                                     operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
 
-                DordaNix.WriteDebugLog(ret, LogWriteFilter.WF_LIVE, "ManualAllocLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
+                DordaNix.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualAllocLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
                 // Exceptions go to the window exception parser, and the method then returns the
                 // code held at the time of the throw.
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -123,24 +124,24 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int ManualFreeLiveMemory(ref DevKeysInPlayer objPlayKey)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (IsCanProceedLiveRelated(false, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                     out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                     out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
 
                 ret = SdkProtocolCaller.ALVOVIA_ManualFreeLiveMemory(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
 
-                DordaNix.WriteDebugLog(ret, LogWriteFilter.WF_LIVE, "ManualFreeLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
+                DordaNix.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualFreeLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -151,32 +152,32 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int CloseVideo(ref DevKeysInPlayer objPlayKey, out bool bHasCloseVideo)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             bHasCloseVideo = false;
             try
             {
                 if (IsCanProceedLiveRelated(false, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                     out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                     out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
 
                 ret = SdkProtocolCaller.ALVOVIA_CloseVideo(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
-                bHasCloseVideo = (ret == DEF.RET_DEF_OK);
+                bHasCloseVideo = (ret == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS);
 
                 // The play state changes to Closed only on success. A failed close leaves the
                 // on-screen state as it was.
-                if (ret == DEF.RET_DEF_OK)
+                if (ret == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
-                    objDeviceInfo._objDevUIStatus.UpdatePlayMode((int)PlayingMode.Closed, objPlayKey._nDevChannel);
+                    objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.NoPlaying, objPlayKey._nDevChannel);
                 }
                 DordaNix.WriteLog(ret, "########## CloseVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -188,13 +189,13 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int OpenVideo(ref DevKeysInPlayer objPlayKey, int nStreamType, SDKDefinedDevType nDevType)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (IsCanProceedLiveRelated(true, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                     out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                     out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
@@ -227,20 +228,20 @@ namespace CyvaRia.SDKHelper
                 // Any SDK failure marks the channel Closed so the screen does not show a stream
                 // that did not open. A gate failure returns earlier and leaves the state
                 // untouched.
-                if (ret == DEF.RET_DEF_OK)
+                if (ret == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
-                    objDeviceInfo._objDevUIStatus.UpdatePlayMode((int)PlayingMode.Opened, objPlayKey._nDevChannel);
+                    objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.Opened, objPlayKey._nDevChannel);
                 }
                 else
                 {
-                    objDeviceInfo._objDevUIStatus.UpdatePlayMode((int)PlayingMode.Closed, objPlayKey._nDevChannel);
+                    objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.NoPlaying, objPlayKey._nDevChannel);
                 }
 
                 DordaNix.WriteLog(ret, "########## OpenVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -252,13 +253,13 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int OpenTalk(string sDevUniqueKey, uint nDevType, uint nLoginHandle, int nChanne)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 DeviceInfo objDeviceInfo = DeviceInfosModule.FindDevice(sDevUniqueKey);
                 // Only the usability check runs here. There is no login-state check, and the
                 // device type is taken from the caller's argument, not from stored data.
-                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref ret, false))
+                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out ret, false))
                 {
                     return ret;
                 }
@@ -267,7 +268,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -275,11 +276,11 @@ namespace CyvaRia.SDKHelper
 
         public static int CloseTalk(string sDevUniqueKey, uint nDevType, uint nLoginHandle, int nChannel)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 DeviceInfo objDeviceInfo = DeviceInfosModule.FindDevice(sDevUniqueKey);
-                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref ret, false))
+                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out ret, false))
                 {
                     return ret;
                 }
@@ -288,7 +289,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -301,11 +302,11 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int SendTalkDatas(string sDevUniqueKey, uint nDevType, uint nLoginHandle, ref byte[] byteTalkDatas, int nChanne)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 DeviceInfo objDeviceInfo = DeviceInfosModule.FindDevice(sDevUniqueKey);
-                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref ret, false))
+                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out ret, false))
                 {
                     return ret;
                 }
@@ -313,7 +314,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -325,13 +326,13 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int CloseAudio(ref DevKeysInPlayer objPlayKey)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (IsCanProceedLiveRelated(false, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                         out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                         out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                    , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                    , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
@@ -341,7 +342,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }
@@ -353,13 +354,13 @@ namespace CyvaRia.SDKHelper
         /// </summary>
         public static int OpenAudio(ref DevKeysInPlayer objPlayKey, int nAudioType)
         {
-            int ret = DEF.RET_DEF_FAILD;
+            int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (IsCanProceedLiveRelated(false, ref objPlayKey, out uint operatehandle, out int DevChannelsBits,
                         out DeviceInfo objDeviceInfo, out DevInfoInDb objDevInfoInDb, out DevInfoInAddView objInfoInAddView,
                         out DevFlagsFromVMS objDevFlagsFromVMS, out BaseInfosFromDev objBaseInfosFromDev
-                    , out DevFlagsFromCloud objDevFlagsFromCloud) != DEF.RET_DEF_OK)
+                    , out DevFlagsFromCloud objDevFlagsFromCloud) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return ret;
                 }
@@ -369,7 +370,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                ExceptionHelper.ExceptionParser(ExceptionSets.ThrowOutSets.Window, ref ex);
+                ExceptionHelper.ExceptionParser(true, ref ex);
             }
             return ret;
         }

@@ -95,7 +95,7 @@ namespace CyvaRia.SDKHelper
             ref ConcurrentDictionary<DeviceViewKeys, VMSRecordInfos> dicPlaybackFiles)
         {
 
-            var nResult = (int)SDK_RESULT.SDK_INVALID_OBJ;
+            var nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
             try
             {
                 // The caller must pre-fill the dictionary with one entry per view, because results
@@ -107,7 +107,7 @@ namespace CyvaRia.SDKHelper
 
                 string sDevUniqueKey = listDeviceViewKeys[0]._objDevKeysInPlayer._sDevUniqueKey;
                 DeviceInfo objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nResult);
-                if (nResult != (int)SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 RefreshDeviceTime(objDeviceInfo);
@@ -119,7 +119,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nDstBeginTime = objDevFlagsFromVMS.CalcUTCTimeToDevTime(ref objSearchUTCBeginTime);
@@ -127,7 +127,7 @@ namespace CyvaRia.SDKHelper
 
                 // Only Jalvirex NVRs are searched here. Any other device returns the login guard's
                 // result with nothing filled in.
-                if (objDevInfoInDb.DevType == (int)SDKDefinedDevType.JalvirexNVR)
+                if (objDevInfoInDb.DevType == (int)SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                 {
                     var nDstBeginTimeTicks =
                         (uint)TimeHelper.TransformTimeTo1970Secs(nDstBeginTime);
@@ -147,12 +147,12 @@ namespace CyvaRia.SDKHelper
 
         private static void ResetLowPowerDormainTimer(ref DeviceInfo objDeviceInfo, out int nResult)
         {
-            nResult = (int)SDK_RESULT.SDK_SUCCESS;
+            nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
 
             try
             {
                 var nVMSDevType = VMSDevType.NONE;
-                var nSDKDevType = DevKitType.Unknown;
+                var nSDKDevType = DevKitType.KIT_NULL;
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 if (objDeviceInfo?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) != null)
                 {
@@ -187,7 +187,7 @@ namespace CyvaRia.SDKHelper
         private static bool GuardDeviceLoginWithSpecialCheck(bool bIsNeedResetDormainTimer,  
             string sDevUniqueKey, out DeviceInfo objDeviceInfo, out int nResult)
         {
-            nResult = (int)SDK_RESULT.SDK_SUCCESS;
+            nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             objDeviceInfo = null;
             try
             {
@@ -199,7 +199,7 @@ namespace CyvaRia.SDKHelper
                     ResetLowPowerDormainTimer(ref objDeviceInfo, out nResult);
                 }
                 objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nResult);
-                return nResult == (int)SDK_RESULT.SDK_SUCCESS;
+                return nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             }
             catch (Exception objException)
             {
@@ -222,7 +222,7 @@ namespace CyvaRia.SDKHelper
                     return;
                 }
 
-                int nRetRefreshDevTime = (int)SDK_RESULT.SDK_SUCCESS;
+                int nRetRefreshDevTime = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 string sSystemTimeJson = string.Empty;
                 DeviceCmdManager.HandleGetDeviceTime(ref nRetRefreshDevTime,
                     ref sSystemTimeJson, in objDevBaseInfos, ref objDevFlagsFromVMS._objDeviceSystemTime);
@@ -251,7 +251,7 @@ namespace CyvaRia.SDKHelper
         {
             bIsIVYNVRPlaybackSpeedFlag = false;
 
-            var nResult = (int)SDK_RESULT.SDK_INVALID_OBJ;
+            var nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
             try
             {
                 if (!DeviceViewKeys.IsDevInfosNotNull(ref objDevViewKeys))
@@ -261,7 +261,7 @@ namespace CyvaRia.SDKHelper
                 if(dicPlaybackFiles == null ||
                    !dicPlaybackFiles.ContainsKey(objDevViewKeys))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.LogWriteToUIContextFlags,
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                         "Get Playback Record List quit by enpty container");
 
                     return nResult;
@@ -282,10 +282,10 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                         "Get Playback Record List quit by empty deviceinfo after guard");
 
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nSDKDevType = objDevFlagsFromVMS._nDevKitType;
@@ -293,7 +293,7 @@ namespace CyvaRia.SDKHelper
                 var nVMSDevType = objDevFlagsFromVMS._nVMSDevType;
                 var nDevType = (SDKDefinedDevType) objDevInfoInDb.DevType;
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                     "Get Playback Record List begin", nDevType);
 
                 if (nVMSDevType == VMSDevType.NONE)
@@ -311,9 +311,9 @@ namespace CyvaRia.SDKHelper
                 {
                     case DevSDKType.SDK_V1:
 
-                        if (nDevType == SDKDefinedDevType.JalvirexNVR)
+                        if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
-                            return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                            return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                         }
 
                         // SDK_V1 cameras are searched with UTC seconds, not the converted device
@@ -363,9 +363,9 @@ namespace CyvaRia.SDKHelper
                             ref dicPlaybackFiles[objDevViewKeys].listRecordDateDetails);
 
                         //Add alarm logs for ivy nvr
-                        if ((nVMSDevType == VMSDevType.IVYNVR)
+                        if ((nVMSDevType == VMSDevType.VMS_DEV_NVR)
                             && dicPlaybackFiles[objDevViewKeys].listRecordInfos.Count > 0
-                            && nRecordType != SearchUIRecordType.ReocrdSchedule && nRecordType != SearchUIRecordType.RecordEGPackage)
+                            && nRecordType != SearchUIRecordType.ScheduleRecord && nRecordType != SearchUIRecordType.RecordEGPackage)
                         {
                             GetPlaybackAlarmRecordTimeList(nDevType, ullonBeginTimeTicks, ullonEndTimeTicks,
                                 ref objDevViewKeys, ref objDeviceInfo, ref objDevInfoInDb,
@@ -377,7 +377,7 @@ namespace CyvaRia.SDKHelper
                         break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags, 
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog, 
                     "Get Playback Record List has-excuted");
             }
             catch (Exception objException)
@@ -474,7 +474,7 @@ namespace CyvaRia.SDKHelper
             var nResult = _nDefaultFailedResult;
             try
             {
-                if (nDevType != SDKDefinedDevType.IVYNVR)
+                if (nDevType != SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     return nResult;
                 }
@@ -485,11 +485,11 @@ namespace CyvaRia.SDKHelper
                 ObservableCollection<IPCLogInfos> objDevLogsCollection;
                 DevSetBasicBusiness.HandleGetAllNVRLogsForMergePlaybackInfos(nDevType,
                     objDevViewKeys._objDevKeysInPlayer._nDevChannel,
-                    NVRLogSearchType.ALL_LOGS, (long) nDstBeginTimeTicks,
+                    NVRLogSearchType.AllLogs, (long) nDstBeginTimeTicks,
                     (long) nDstEndTimeTicks, ref nResult, ref sErrorMsg, in objParams,
                     out objDevLogsCollection);
 
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS || objDevLogsCollection == null)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || objDevLogsCollection == null)
                 {
                     return nResult;
                 }
@@ -504,8 +504,8 @@ namespace CyvaRia.SDKHelper
                 {
                     try
                     {
-                        if (logInfos.Type == (int) IVYLogType.DetectMotionStart ||
-                            logInfos.Type == (int) IVYLogType.DetectMotionEnd)
+                        if (logInfos.Type == (int) IVYLogType.MotionAlarmStart ||
+                            logInfos.Type == (int) IVYLogType.MotionAlarmEnd)
                         {
                             sortLogsWithMotion.Add(logInfos.StartTime, logInfos);
                             continue;
@@ -589,8 +589,8 @@ namespace CyvaRia.SDKHelper
 
                 var nStartIndex = 0;
                 var nEndIndex = arrSortedDetectAlarmLogs.Count - 1;
-                var nEventType = IVYLogType.DetectMotion;
-                var nNextEventType = IVYLogType.DetectMotion;
+                var nEventType = IVYLogType.MotionAlarmStart;
+                var nNextEventType = IVYLogType.MotionAlarmStart;
                 var bIsAlarmEventFound = false;
                 // Walks the log entries sorted by start time and pairs each start event with the
                 // entry directly after it. The loop stops at Count - 1, so the last entry is never
@@ -603,14 +603,14 @@ namespace CyvaRia.SDKHelper
                         nEventType = (IVYLogType)arrSortedDetectAlarmLogs[nStartIndex].Type;
                         switch (nEventType)
                         {
-                            case IVYLogType.DetectMotionStart:
+                            case IVYLogType.MotionAlarmStart:
                             case IVYLogType.MediaLossStart:
                             case IVYLogType.SeparatedMoveStart:
                                 bIsAlarmEventFound = true;
                                 nNextEventType = (IVYLogType)arrSortedDetectAlarmLogs[nStartIndex + 1].Type;
                                 switch (nNextEventType)
                                 {
-                                    case IVYLogType.DetectMotionEnd:
+                                    case IVYLogType.MotionAlarmEnd:
                                     case IVYLogType.MediaLossEnd:
                                     case IVYLogType.SeparatedMoveEnd:
                                         if(!FindIfDateTimeExistsInRecordDetails(arrSortedDetectAlarmLogs[nStartIndex].StartTime,
@@ -731,7 +731,7 @@ namespace CyvaRia.SDKHelper
             {
                 var nResult = _nDefaultFailedResult;
                 objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return bIsPlaybackPlaying;
                 }
@@ -752,7 +752,7 @@ namespace CyvaRia.SDKHelper
                     return bIsPlaybackPlaying;
                 }
 
-                if (objDeviceInfo._objBaseInfos._objInfoInDb.DevType == (int) SDKDefinedDevType.JalvirexNVR)
+                if (objDeviceInfo._objBaseInfos._objInfoInDb.DevType == (int) SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                 {
                     nPlayChan = 0;
                     foreach (var kvpOperateChan in objDevViewKeys._dicNVRUniqueOperateChans)
@@ -783,7 +783,7 @@ namespace CyvaRia.SDKHelper
                 int nNVRUniqueOperateChan = objDevViewKeys._objDevKeysInPlayer._nDevChannel;
                 if (!IsPlaybackPlaying(sDevUniqueKey, ref nNVRUniqueOperateChan,
                     ref objDevViewKeys, out DeviceInfo objDeviceInfo))
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
 
                 if (!DeviceInfosModule.GetDevBaseInfoItems(sDevUniqueKey,
                     ref objDeviceInfo,
@@ -793,7 +793,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nDevType = (SDKDefinedDevType) objDevInfoInDb.DevType;
@@ -825,7 +825,7 @@ namespace CyvaRia.SDKHelper
                         
                         break;
                 }
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Pause:", objDevInfoInDb.DevOperateUniqueKey);
             }
             catch (Exception objException)
@@ -845,7 +845,7 @@ namespace CyvaRia.SDKHelper
                 int nNVRUniqueOperateChan = objDevViewKeys._objDevKeysInPlayer._nDevChannel;
                 if (!IsPlaybackPlaying(sDevUniqueKey, ref nNVRUniqueOperateChan,
                     ref objDevViewKeys, out DeviceInfo objDeviceInfo))
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
 
                 if (!DeviceInfosModule.GetDevBaseInfoItems(sDevUniqueKey,
                     ref objDeviceInfo,
@@ -855,7 +855,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nDevType = (SDKDefinedDevType) objDevInfoInDb.DevType;
@@ -887,7 +887,7 @@ namespace CyvaRia.SDKHelper
 
                         break;
                 }
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Resume:", objDevInfoInDb.DevOperateUniqueKey);
             }
             catch (Exception objException)
@@ -905,7 +905,7 @@ namespace CyvaRia.SDKHelper
             {
                 DeviceInfo objDeviceInfo =
                     DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -918,7 +918,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nDstDevTime = objDevFlagsFromVMS.CalcUTCTimeToDevTime(ref objSeekToTime);
@@ -931,7 +931,7 @@ namespace CyvaRia.SDKHelper
                 switch (objDevFlagsFromVMS._nDevSDKType)
                 {
                     case DevSDKType.SDK_V1:
-                        if (nDevType == SDKDefinedDevType.JalvirexNVR ||
+                        if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR ||
                             nDevType == SDKDefinedDevType.JalvirexHNVR)
                         {
                             var arrSeekTo =
@@ -984,7 +984,7 @@ namespace CyvaRia.SDKHelper
                         break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Seek:", objDevInfoInDb.DevOperateUniqueKey,
                     "Channel:", nPlayerChannel, "|Time:", objSeekToTime.ToString("yyyy-MM-dd HH:mm:ss"), "|Percent:",
                     nPlayAtPercent);
@@ -1005,7 +1005,7 @@ namespace CyvaRia.SDKHelper
             {
                 DeviceInfo objDeviceInfo =
                     DeviceInfoManager.GuardDeviceLogin(objPlayKey._sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -1018,7 +1018,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var ePlayCmd = ALVOVIA_PLAYBACK_CMD.FAST_FORWARD;
@@ -1080,7 +1080,7 @@ namespace CyvaRia.SDKHelper
             try
             {
                 objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objPlayKey._sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -1093,7 +1093,7 @@ namespace CyvaRia.SDKHelper
                                 out BaseInfosFromDev _,
                                 out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 GetPlaybackFlag(objPlayKey, ref objDeviceInfo, out PlayingMode eStatusForNVR);
@@ -1101,10 +1101,10 @@ namespace CyvaRia.SDKHelper
                 // If the channel is already flagged as playing back or downloading, no second open
                 // is sent to the device and success is returned.
                 if (bIsSetPlaybackFlagOnly
-                    || eStatusForNVR == PlayingMode.InPlaybackFlag
+                    || eStatusForNVR == PlayingMode.Playback
                     || eStatusForNVR == PlayingMode.InPlaybackDowloadFlag)
                 {
-                    nResult = (int) SDK_RESULT.SDK_SUCCESS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                     return nResult;
                 }
 
@@ -1115,10 +1115,10 @@ namespace CyvaRia.SDKHelper
                 {
                     // ? | Event times list were not contrust, and time ticks were not works,came from device firmware.
                     // ? | Fish eye, will postfix small video which not existed in device file list.
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
-                if (objDevInfoInDb.DevType == (int) SDKDefinedDevType.IVYNVR)
+                if (objDevInfoInDb.DevType == (int) SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     CheckIfOpenNewIvyNVRPb();
                 }
@@ -1140,7 +1140,7 @@ namespace CyvaRia.SDKHelper
                     //JALVIREX,IPC,NVR
                     case DevSDKType.SDK_V1:
 
-                        if (objDevInfoInDb.DevType == (int)SDKDefinedDevType.JalvirexNVR)
+                        if (objDevInfoInDb.DevType == (int)SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
                             nChannelIndex = nPartNVRUniqueOperateChan;
                             // Jalvirex NVR opens a whole day, from midnight to 23:59:59 of the begin
@@ -1182,8 +1182,8 @@ namespace CyvaRia.SDKHelper
 
                         switch (objDevInfoInDb.DevType)
                         {
-                            case (int) SDKDefinedDevType.IPCamera:
-                            case (int) SDKDefinedDevType.IVYNVR:
+                            case (int) SDKDefinedDevType.ALVOVIA_DEV_IPC:
+                            case (int) SDKDefinedDevType.ALVOVIA_DEV_NVR:
 
                                 // ReSharper disable once RedundantCast
                                 var objOpenPlaybackInIVY = new ALVOVIA_OPEN_PLAY_BACK_ARGS_TYPE0()
@@ -1193,7 +1193,7 @@ namespace CyvaRia.SDKHelper
                                     openPlaybackArgsType = 0,
                                     streamType = objPlaybackFileInfos._nSDKRecordType,
                                 };
-                                if (objDevInfoInDb.DevType == (int) SDKDefinedDevType.IPCamera)
+                                if (objDevInfoInDb.DevType == (int) SDKDefinedDevType.ALVOVIA_DEV_IPC)
                                 {
                                     objDeviceInfo._objDynValues.bIsNewIPCPlaybackTime = true;
                                     // The length in seconds is stored ×1000. Example: a 60 s clip
@@ -1249,7 +1249,7 @@ namespace CyvaRia.SDKHelper
                     }
                 }
                 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "OpenPlayback:", objDevInfoInDb.DevOperateUniqueKey, "|Chan:",
                     objPlayKey._nDevChannel, "|UniqueChan:", nPartNVRUniqueOperateChan.ToString(), "|Time:", objFormostTimeInRecord.ToString("yyyy-MM-dd HH:mm:ss"));
             }
@@ -1263,7 +1263,7 @@ namespace CyvaRia.SDKHelper
                 {
                     // The channel is flagged as playing back only after a successful open, so a
                     // failed open leaves the previous flag untouched.
-                    if (nResult == (int) SDK_RESULT.SDK_SUCCESS)
+                    if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         if (objDeviceInfo != null)
                         {
@@ -1294,7 +1294,7 @@ namespace CyvaRia.SDKHelper
             try
             {
                 objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objPlayKey._sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -1307,7 +1307,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 // A flag-only close sends no command. nResult is still the success code from the
@@ -1320,7 +1320,7 @@ namespace CyvaRia.SDKHelper
                 switch (objDevFlagsFromVMS._nDevSDKType)
                 {
                     case DevSDKType.SDK_V1:
-                        if (nDevType == SDKDefinedDevType.JalvirexNVR)
+                        if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
                             nChannelIndex = nPartNVRUniqueOperateChan;
                         }
@@ -1352,7 +1352,7 @@ namespace CyvaRia.SDKHelper
                     default: break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "ClosePlayback:", objDevInfoInDb.DevOperateUniqueKey, "Chan & ret:", objPlayKey._nDevChannel, nResult);
             }
             catch (Exception objException)
@@ -1416,7 +1416,7 @@ namespace CyvaRia.SDKHelper
                     sDevUniqueKey, out objDeviceInfo, out nResult))
                     return nResult;
                 
-                if (objDeviceInfo == null || nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (objDeviceInfo == null || nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -1451,7 +1451,7 @@ namespace CyvaRia.SDKHelper
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS.LoginHandle, ref arrDownloadArgs, ref downloadPathArrangs,
                     ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS, nCurrentChan);
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Download with path:", objDevInfoInDb.DevOperateUniqueKey,
                     Encoding.UTF8.GetString(downloadPathArrangs));
 
@@ -1509,7 +1509,7 @@ namespace CyvaRia.SDKHelper
                     out _,
                     out _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var pbArgs = Encoding.UTF8.GetBytes(sDownloadPath);
@@ -1528,7 +1528,7 @@ namespace CyvaRia.SDKHelper
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS.LoginHandle, ref sRecordNameInDev, ref pbArgs, ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS);
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Download with path:", objDevInfoInDb.DevOperateUniqueKey,
                     Encoding.UTF8.GetString(pbArgs));
             }
@@ -1552,7 +1552,7 @@ namespace CyvaRia.SDKHelper
             {
                 DeviceInfo objDeviceInfo =
                     DeviceInfoManager.GuardDeviceLogin(sDevUniqueKey, ref nResult);
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -1565,13 +1565,13 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 nResult = SdkProtocolCaller.ALVOVIA_CancelDownload(objDevInfoInDb.DevMapUniqueKey,
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS._nDevSDKType, objDevFlagsFromVMS.LoginHandle);
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-CancelDownload:",
                     objDevInfoInDb.DevOperateUniqueKey);
             }
@@ -1658,19 +1658,19 @@ namespace CyvaRia.SDKHelper
             {
                 if (objDeviceInfo == null)
                 {
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
                 //NVRLines
                 if (_nPlayerChannelLimit <= objPlayKey._nDevChannel ||
                     objPlayKey._nDevChannel < 0)
                 {
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 bool bIsPicPreviewFlag = false;
                 objDeviceInfo._objDevUIStatus.IsChannelPlaying(objPlayKey._nDevChannel, bIsPicPreviewFlag, out nPlayingMode);
 
-                nResult = (int)SDK_RESULT.SDK_SUCCESS;
+                nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             }
             catch (Exception objException)
             {
@@ -1694,18 +1694,18 @@ namespace CyvaRia.SDKHelper
             {
                 if (objDeviceInfo == null)
                 {
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
                 //NVRLines
                 if (_nPlayerChannelLimit <= objPlayKey._nDevChannel ||
                     objPlayKey._nDevChannel < 0)
                 {
-                    return (int)SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 if (bIsPlay)
                 {
-                    objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.InPlaybackFlag, objPlayKey._nDevChannel);
+                    objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.Playback, objPlayKey._nDevChannel);
                     // The "has stream" callback fires only when playback starts. Clearing the flag
                     // does not invoke it.
                     HandleSetPlaybackHasStreamFun?.Invoke(true);
@@ -1715,7 +1715,7 @@ namespace CyvaRia.SDKHelper
                     objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.NoPlaying, objPlayKey._nDevChannel);
                 }
 
-                nResult = (int)SDK_RESULT.SDK_SUCCESS;
+                nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             }
             catch (Exception objException)
             {
@@ -1984,7 +1984,7 @@ namespace CyvaRia.SDKHelper
             var nResult = _nDefaultFailedResult;
             try
             {
-                if (objDeviceInfo == null || !DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref nResult, false))
+                if (objDeviceInfo == null || !DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out nResult, false))
                 {
                     return nResult;
                 }
@@ -1992,7 +1992,7 @@ namespace CyvaRia.SDKHelper
                     out DevInfoInDb objDevInfoInDb, out DevInfoInAddView _, out DevFlagsFromVMS objDevFlagsFromVMS,
                     out BaseInfosFromDev _, out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var objSearchBeginTime = TimeHelper.Transform1970TicksToTime(nDevBeginTimeTicks);
@@ -2037,7 +2037,7 @@ namespace CyvaRia.SDKHelper
                     nPackageSize,
                     120000, nChanIndexWithOperatePrivChip, out var arrRecordListOutBytes);
 
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS || arrRecordListOutBytes == null)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || arrRecordListOutBytes == null)
                 {
                     return nResult;
                 }
@@ -2087,7 +2087,7 @@ namespace CyvaRia.SDKHelper
                         }
 
                         bIfAllRead += nCurrentReadCount;
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter.LogWriteToUIContextFlags,
+                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                             "Get PlaybackRecordList Jalvirex:", 
                             objDevInfoInDb.DevOperateUniqueKey,
                             nChanIndexWithOperatePrivChip,
@@ -2127,7 +2127,7 @@ namespace CyvaRia.SDKHelper
                                 objRecordTime = TimeHelper.Transform1970TicksToTime(arrRecordInfos[nIdx].tmEnd);
                                 var objEndTime = objDevFlagsFromVMS.CalcDevTimeToUTCTime(ref objRecordTime);
                                 DordaNix.WriteDebugLog(nResult,
-                                    LogWriteFilter.LogWriteToUIContextFlags,
+                                    LogWriteFilter._nPlaybackDebugLog,
                                     "Start:", objStartTime.ToString(),
                                     "End:", objEndTime.ToString(),
                                     "Channel:", arrRecordInfos[nIdx].channel);
@@ -2138,7 +2138,7 @@ namespace CyvaRia.SDKHelper
                                 if (nLastFetchChanId == -1 || nLastFetchTime.CompareTo(objStartTime) > 0)
                                 {
                                     nLastFetchTime = objStartTime;
-                                    nLastFetchChanId = arrRecordInfos[nIdx].channel;
+                                    nLastFetchChanId = (int)arrRecordInfos[nIdx].channel;
                                 }
 
                                 foreach (var objDevViewKeys in listDeviceViewKeys)
@@ -2161,7 +2161,7 @@ namespace CyvaRia.SDKHelper
                                             break;
 
                                         TransformIVYDevNJalvirexNVRRecordToDic(true,
-                                            SDKDefinedDevType.JalvirexNVR,
+                                            SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR,
                                             arrRecordInfos[nIdx].recordType,
                                             arrRecordInfos[nIdx].fileSize,
                                             arrRecordInfos[nIdx].tmStart, arrRecordInfos[nIdx].tmEnd,
@@ -2208,12 +2208,12 @@ namespace CyvaRia.SDKHelper
                 var dicChansAbilityOnPage = new ConcurrentDictionary<int, RecordChanAbility>();
                 foreach (var kvpRecordInfos in dicPlaybackFiles)
                 {
-                    RecordChanAbility nChanAbility = RecordChanAbility.HasNoRecord;
+                    RecordChanAbility nChanAbility = RecordChanAbility.NoRecord;
                     // A channel with any record is flagged HasRecords. TryAdd keeps the first flag
                     // when two views share a channel.
                     nChanAbility = kvpRecordInfos.Value.listRecordInfos.Count <= 0
-                        ? RecordChanAbility.HasNoRecord
-                        : RecordChanAbility.HasRecords;
+                        ? RecordChanAbility.NoRecord
+                        : RecordChanAbility.HasRecord;
 
                     dicChansAbilityOnPage.TryAdd(kvpRecordInfos.Key._objDevKeysInPlayer._nDevChannel,
                         nChanAbility);
@@ -2298,13 +2298,13 @@ namespace CyvaRia.SDKHelper
                 // The SDK record type is stored as received. The VMS type uses the IVY mapping for
                 // IVY NVR and IP cameras and the Jalvirex NVR mapping otherwise.
                 objPlaybackFileInfos._nSDKRecordType = (int) nRecordType;
-                objPlaybackFileInfos._nVMSRecordType = (_nDeviceType == SDKDefinedDevType.IVYNVR ||
-                                                        _nDeviceType == SDKDefinedDevType.IPCamera)
+                objPlaybackFileInfos._nVMSRecordType = (_nDeviceType == SDKDefinedDevType.ALVOVIA_DEV_NVR ||
+                                                        _nDeviceType == SDKDefinedDevType.ALVOVIA_DEV_IPC)
                     ? RennoRexConverter.TransformIVYRecordTypeToVMS(nRecordType)
                     : RennoRexConverter.TransformJalvirexNVRRecordTypeToVMS(nRecordType);
 
                 objPlaybackFileInfos._nPlaybackPathType =
-                    _nDeviceType == SDKDefinedDevType.IPCamera ? PlaybackPathType.RecordFilesUsingPositiveFilePath : PlaybackPathType.RecordFilesUsingTimeTicks;
+                    _nDeviceType == SDKDefinedDevType.ALVOVIA_DEV_IPC ? PlaybackPathType.RecordFilesUsingPositiveFilePath : PlaybackPathType.RecordFilesUsingTimeTicks;
 
                 var actualHeaderOfDicKey =
                     objPlaybackFileInfos._objBeginTime;
@@ -2361,7 +2361,7 @@ namespace CyvaRia.SDKHelper
                 {
                     return nResult;
                 }
-                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref nResult,
+                if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out nResult,
                     false))
                 {
                     return nResult;
@@ -2371,7 +2371,7 @@ namespace CyvaRia.SDKHelper
                     out DevInfoInDb objDevInfoInDb, out DevInfoInAddView _, out DevFlagsFromVMS objDevFlagsFromVMS,
                     out BaseInfosFromDev _, out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 TimeHelper.Transform1970TicksToTime(nDst1970BeginTimeTicks);
@@ -2405,7 +2405,7 @@ namespace CyvaRia.SDKHelper
                     120000, nChanIndex, 
                     out var arrRecordListOutBytes);
 
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS || arrRecordListOutBytes == null)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || arrRecordListOutBytes == null)
                 {
                     return nResult;
                 }
@@ -2514,7 +2514,7 @@ namespace CyvaRia.SDKHelper
             var nResult = _nDefaultFailedResult;
             try
             {
-                if (objDeviceInfo == null || !DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref nResult, false))
+                if (objDeviceInfo == null || !DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out nResult, false))
                 {
                     return nResult;
                 }
@@ -2523,7 +2523,7 @@ namespace CyvaRia.SDKHelper
                     out DevInfoInDb objDevInfoInDb, out DevInfoInAddView _, out DevFlagsFromVMS objDevFlagsFromVMS,
                     out BaseInfosFromDev _, out DevFlagsFromCloud _))
                 {
-                    return (int) SDK_RESULT.SDK_INVALID_OBJ;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 var nJalvirexIPCRecordType = RecordType.ScheduleRecord;
@@ -2551,7 +2551,7 @@ namespace CyvaRia.SDKHelper
                     120000, nChanIndex,
                     out var arrRecordListOutBytes);
 
-                if (nResult != (int) SDK_RESULT.SDK_SUCCESS || arrRecordListOutBytes == null)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || arrRecordListOutBytes == null)
                 {
                     return nResult;
                 }

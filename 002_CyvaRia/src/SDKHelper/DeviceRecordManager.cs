@@ -6,7 +6,6 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
 using System.Text;
-using static CyvaRia.SDKHelper.DeviceLivestreamManager;
 using static CynoNia.Model.Log.DordaNix;
 
 
@@ -41,7 +40,7 @@ namespace CyvaRia.SDKHelper
         {
             CynoNia.SDK.DeviceInfo objDevInfoInCached = null;
 
-            int nRet = Consts.RET_VALUE_1;
+            int nRet = 1;
             int nTempHandle = 0;
             try
             {
@@ -53,24 +52,24 @@ namespace CyvaRia.SDKHelper
                 }
                 //#8-1 先登录设备
                 objDevInfoInCached = DeviceInfoManager.GuardDeviceLogin(objDevUniqueKey._sDevUniqueKey, ref nRet);
-                if (!(Consts.RET_VALUE_0 == nRet))
+                if (!(0 == nRet))
                 {
                     return nRet;
                 }
 
-                if (CynoNia.SDK.DeviceInfo.CheckDevInfoIfCanProceed(ref objDevInfoInCached, ref nTempHandle, false))
+                if (CynoNia.SDK.DeviceInfo.CheckDevInfoIfCanProceed(ref objDevInfoInCached, out nTempHandle, false))
                 {
                 }
                 else
                 {
-                    return Consts.RET_VALUE_14;
+                    return 14;
                 }
                 ref readonly var objDevInfo = ref objDevInfoInCached._objBaseInfos._objInfoInDb;
                 // Channels are indexed below 32; any higher channel is rejected before any state
                 // is read.
                 if (!(objDevUniqueKey._nDevChannel < 32))
                 {
-                    return Consts.RET_VALUE_267386882;
+                    return 0xFF00002;
                 }
                 // 检查是否有通道处于播放状态
                 bool bCanSeek = false;
@@ -81,7 +80,7 @@ namespace CyvaRia.SDKHelper
                     objDevUniqueKey._nDevChannel, bCanLocalSeek, out bool _, out bCanSeek);
                 if (!bCanSeek)
                 {
-                    return Consts.RET_VALUE_267386882;
+                    return 0xFF00002;
                 }
 
                 bool bIsPlayingRealTime = false;
@@ -94,7 +93,7 @@ namespace CyvaRia.SDKHelper
                     objDevUniqueKey._nDevChannel, bCanLocalSeek, out bIsPlayingRealTime, out bIsPlayingNotOnline);
                 if (bIsPlayingRealTime || bIsPlayingNotOnline)
                 {
-                    return Consts.RET_VALUE_267386882;
+                    return 0xFF00002;
                 }
 
                 //开始录像
@@ -102,14 +101,14 @@ namespace CyvaRia.SDKHelper
                 if (!objDevInfoInCached._objBaseInfos.CheckIfCanBeginRecord(bIsIPC, objDevUniqueKey._nDevChannel, nRecordType,
                     out bool bIsRecording, out RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord))
                 {
-                    return Consts.RET_VALUE_1;
+                    return 1;
                 }
 
                 // A channel that is already recording counts as success, so a repeated start
                 // returns 0 without calling the SDK again.
                 if (bIsRecording)
                 {
-                    return Consts.RET_VALUE_0;
+                    return 0;
                 }
 
                 //存储空间不足，无法录像 不足256M
@@ -120,7 +119,7 @@ namespace CyvaRia.SDKHelper
                 if (free < 268435456)
                 {
                     HandleSetRecordDiskNoFreeSpaceFun?.Invoke(true);
-                    return Consts.RET_VALUE_267386881;
+                    return 0xFF00001;
                 }
                 else
                 {
@@ -143,7 +142,7 @@ namespace CyvaRia.SDKHelper
                 // cannot start because the SDK needs a target file.
                 if (StringHelper.IsEmpty(ref sRecordFileFullPath))
                 {
-                    return Consts.RET_VALUE_267386882;
+                    return 0xFF00002;
                 }
                 // The path goes to the SDK as UTF-8 bytes with a 512 buffer size passed alongside,
                 // so a longer encoded path may not fit.
@@ -152,9 +151,9 @@ namespace CyvaRia.SDKHelper
                 nRet = SdkProtocolCaller.ALVOVIA_StartRecord(
                     objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLivestreamHandle,
                     CalreTix._objRecordType, ref byRecordPath, 512, objDevUniqueKey._nDevChannel);
-                DordaNix.WriteDebugLog(nRet, K_Write, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
+                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
                     objDevUniqueKey._nDevChannel);
-                if (Consts.RET_VALUE_0 != nRet)
+                if (0 != nRet)
                 {
                     return nRet;
                 }
@@ -176,20 +175,20 @@ namespace CyvaRia.SDKHelper
         //停止录像
         public static int StopRecord(ref DevKeysInPlayer objDevUniqueKey, RecordType nRecordType, bool bIsIPC, out string sFileFullPath, out string sFileNameNew)
         {
-            int nRet = Consts.RET_VALUE_1;
+            int nRet = 1;
             sFileNameNew = string.Empty;
             sFileFullPath = string.Empty;
             try
             {
-                DordaNix.WriteDebugLog(nRet, K_Write, "Try to stop record", objDevUniqueKey._sDevUniqueKey, objDevUniqueKey._nDevChannel, nRecordType);
+                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "Try to stop record", objDevUniqueKey._sDevUniqueKey, objDevUniqueKey._nDevChannel, nRecordType);
                 CynoNia.SDK.DeviceInfo objDevInfoInCached = null;
                 if ((objDevInfoInCached = DeviceInfosModule.FindDevice(objDevUniqueKey._sDevUniqueKey)) == null)
                 {
-                    return Consts.RET_VALUE_14;
+                    return 14;
                 }
                 if (!(objDevUniqueKey._nDevChannel < 32))
                 {
-                    return Consts.RET_VALUE_267386882;
+                    return 0xFF00002;
                 }
                 ref readonly var objDevInfo = ref objDevInfoInCached._objBaseInfos._objInfoInDb;
                 var nTempLiveHandle = DeviceInfoManager.GetLiveRelatedHandle(false, ref objDevInfoInCached._objBaseInfos);
@@ -199,7 +198,7 @@ namespace CyvaRia.SDKHelper
                 out bool bIsRecording_1, out CynoNia.SDK.RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord);
                 _ = bIsRecording_1;
                 nRet = SdkProtocolCaller.ALVOVIA_StopRecord(objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLiveHandle, objDevUniqueKey._nDevChannel);
-                DordaNix.WriteDebugLog(nRet, K_Write, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevUniqueKey._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
+                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevUniqueKey._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
 
                 //#2更新相应设备通道的录像状态
                 objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.SetRecordingFlag(bIsIPC, objDevUniqueKey._nDevChannel, RecordType.RECORD_NOEND, false, DateTime.Now, "");
@@ -213,7 +212,7 @@ namespace CyvaRia.SDKHelper
                     sFileFullPath, out sFileNameNew);
                 // Only manual recordings are logged; other record types are renamed or deleted
                 // without a log entry.
-                if (nRecordType == RecordType.RECORD_MANUAL)
+                if (nRecordType == RecordType.ManualRecord)
                 {
                     objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.StoreManualRecord(dtBeginTimeOfRecord, dtEnd, sFileFullPath, sFileNameNew);
                 }

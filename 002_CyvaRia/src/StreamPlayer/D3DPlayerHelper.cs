@@ -573,8 +573,8 @@ namespace CyvaRia.StreamPlayer
                 if (IntPtr.Zero == (IntPtr)pFrame)
                 {
                     DordaNix.WriteDebugLog(
-                                 LogLevel.FATAL,
-                                 LogWriteFilter.IVYLogFilterD3DPlayerControl,
+                                 1,
+                                 LogWriteFilter._nFFmpegAndD3DDebugLog,
                                  "Switch AVCodec null params");
                     return;
                 }
@@ -582,7 +582,7 @@ namespace CyvaRia.StreamPlayer
                 if (bIsGetRawStreamAtSource)
                 {
                     //硬编码的:265(AV_CODEC_ID_HEVC) 264(h264)
-                    if (ALVOVIA_STREAM_FMT.EN_ALVOVIA_STREAM_FMT_H265 == pFrame->fmt)
+                    if (ALVOVIA_STREAM_FMT.EVNERO_STREAM_H265 == pFrame->fmt)
                     {
                         if (AVCodecID.AV_CODEC_ID_HEVC != _nSourceAVCodecId)
                         {
@@ -599,15 +599,15 @@ namespace CyvaRia.StreamPlayer
                 }
                 else
                 {
-                    SDKCodecType tDstCodec = DecodeRelatedConfigs._nSDKDstCodecType;//判断媒体库设置参数  获取目标图片数据格式
+                    ALVOVIA_DECODE_FORMAT tDstCodec = DecodeRelatedConfigs._nSDKDstCodecType;//判断媒体库设置参数  获取目标图片数据格式
                     // Non-raw source: the codec id is set to 204 whatever the target type is.
                     _nSourceAVCodecId = (AVCodecID)204;
                 }
 
                 _bHasChooseAVCodecFormat = true;
                 DordaNix.WriteDebugLog(
-                            LogLevel.DEBUG,
-                            LogWriteFilter.IVYLogFilterD3DPlayerControl,
+                            0,
+                            LogWriteFilter._nFFmpegAndD3DDebugLog,
                             "Switch AVCodec OK");
             }
             catch (Exception objEx)

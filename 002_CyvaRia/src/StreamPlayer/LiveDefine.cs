@@ -1,16 +1,10 @@
 using CyvaRia.Model.Tools;
 using CynoNia.Defines;
-using CynoNia.Model.BasicDialog;
-using CynoNia.Model.IVYClientLog;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static CynoNia.Defines.SDKEx;
-using static CynoNia.Defines.PublisherDefine;
-using static CynoNia.Defines.SDKEx.SDKAudioTalkArg;
-using static CynoNia.Defines.Common_SDK;
 
 namespace CyvaRia.StreamPlayer
 {

@@ -5,7 +5,6 @@ using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
 using CynoNia.SDK;
-using CynoNia.Wins;
 
 using System;
 using System.Collections.Concurrent;
@@ -106,7 +105,7 @@ namespace CyvaRia.StreamPlayer
                                     _dicLivePlayerModules[strCurDevPlayKey].SetStopLiveStreamFlag();
                                 else
                                 {
-                                    if (nDevTypeInVMS == VMSDevType._NVR)
+                                    if (nDevTypeInVMS == VMSDevType.VMS_DEV_NVR)
                                         _dicLivePlayerModules[strCurDevPlayKey].SetStopLiveShowOnlyFlag();
                                     else
                                         _dicLivePlayerModules[strCurDevPlayKey].SetStopLiveStreamFlag();
@@ -230,7 +229,7 @@ namespace CyvaRia.StreamPlayer
                 LivePlayerModule objLivePlayerModule = null;
                 if (!_dicLivePlayerModules.ContainsKey(sDevPlayKey))
                 {
-                    if (nOperateMode != PlayerOperateType._StartLive && nOperateMode != PlayerOperateType._Start)
+                    if (nOperateMode != PlayerOperateType.VideoPlay && nOperateMode != PlayerOperateType._Start)
                     {
                         return bIsLivePlayerMapReady;
                     }
@@ -411,12 +410,12 @@ namespace CyvaRia.StreamPlayer
                 bool bIsFactoryMode = false;
                 // These defaults are used when the device info fails CheckDevInfoNotNull: not
                 // factory mode, and NVR handling, which only hides the picture on _Stop.
-                VMSDevType nDevTypeInVMS = VMSDevType._NVR;
+                VMSDevType nDevTypeInVMS = VMSDevType.VMS_DEV_NVR;
                 if (DeviceInfo.CheckDevInfoNotNull(ref objCurrentDevice, false))
                 {
                     nDevTypeInVMS = objCurrentDevice._objBaseInfos._objDevFlagsFromVMS._nVMSDevType;
                     bIsFactoryMode = objCurrentDevice._objBaseInfos._objDevFlagsFromVMS._nLoginUsageType ==
-                                     LoginUsageType._FACTORY_MODE;
+                                     LoginUsageType.FactoryLoginNeeded;
                 }
                 HandleStopLiveRelated(bIsFactoryMode, nDevTypeInVMS, nOperateMode, ref listNeedDelChanKey);
             }
@@ -430,7 +429,7 @@ namespace CyvaRia.StreamPlayer
                 {
                     // && binds tighter than ||. So _StopIptCmd always removes the module, while
                     // _StopAll removes it only when called from factory.
-                    if (nOperateMode == PlayerOperateType._StopIptCmd || nOperateMode == PlayerOperateType._StopAll && bIsCallFromFactory)
+                    if (nOperateMode == PlayerOperateType._StopIptCmd || nOperateMode == PlayerOperateType.StopAll && bIsCallFromFactory)
                     {
                         if (objDevKeysInPlayer != null)
                         {
@@ -459,13 +458,13 @@ namespace CyvaRia.StreamPlayer
         public static int OperateLivePlayerExCmd(PlayerOperateType nOperateMode, ref DevInfoInPlayer objDevInfoInPlayer,
             ref PlayerExCmdParams objPlayerExCmdParams)
         {
-            int nRetStateCode = IVYCommonConstData.COMMON_STATCD_ERROR;
+            int nRetStateCode = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 string sDevPlayKey;
                 if (!UpdateCheckLivePlayerMap(nOperateMode, ref objDevInfoInPlayer, out sDevPlayKey))
                 {
-                    return IVYCommonConstData.COMMON_STATCD_ERROR;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
 
                 switch (nOperateMode)
@@ -487,7 +486,7 @@ namespace CyvaRia.StreamPlayer
                         }
                 }
 
-                nRetStateCode = IVYCommonConstData.COMMON_STATCD_OKAY;
+                nRetStateCode = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             }
             catch (Exception ex)
             {
@@ -506,26 +505,26 @@ namespace CyvaRia.StreamPlayer
         public static int StartLivePlayerRelated(PlayerOperateType nOperateMode, ref DevInfoInPlayer objDevInfoInPlayer,
             ref Image objMainScreenView, ref Image objSecondScreenView, bool bIsHiddenBehindTheScenes = true)
         {
-            int nRetStateCode = IVYCommonConstData.COMMON_STATCD_ERROR;
+            int nRetStateCode = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 // 判断是否该设备是否已经GetDevStreamReady
                 string sDevPlayKey;
                 if (!UpdateCheckLivePlayerMap(nOperateMode, ref objDevInfoInPlayer, out sDevPlayKey))
                 {
-                    return IVYCommonConstData.COMMON_STATCD_ERROR;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
 
                 if (DevInfoInPlayer.GetDevKeysInPlayer(ref objDevInfoInPlayer) == null)
                 {
-                    return IVYCommonConstData.COMMON_STATCD_ERROR;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
 
 
                 switch (nOperateMode)
                 {
                     case PlayerOperateType._Start:
-                    case PlayerOperateType._StartLive:
+                    case PlayerOperateType.VideoPlay:
                         {
                             _dicLivePlayerModules[sDevPlayKey].SetIsHiddenBehindTheScenes(bIsHiddenBehindTheScenes);
                             _dicLivePlayerModules[sDevPlayKey].SetImagePlayer(objDevInfoInPlayer._nRenderScaleRatio,
@@ -533,18 +532,18 @@ namespace CyvaRia.StreamPlayer
                                 ref objSecondScreenView);
                             break;
                         }
-                    case PlayerOperateType._SwitchStreamMode:
+                    case PlayerOperateType.SwitchStreamMode:
                         {
                             _dicLivePlayerModules[sDevPlayKey].SetNeedSwitchStreamModeFlag();
                             break;
                         }
-                    case PlayerOperateType._StartAudio:
+                    case PlayerOperateType.AudioPlay:
                         {
                             HandleOpenAudio(ref sDevPlayKey, ref objDevInfoInPlayer);
 
                             //// 记录最后一次播放
-                            if (nOperateMode == PlayerOperateType._StartTalk ||
-                                nOperateMode == PlayerOperateType._StartAudio)
+                            if (nOperateMode == PlayerOperateType.TalkTask ||
+                                nOperateMode == PlayerOperateType.AudioPlay)
                             {
                                 // The info is recorded after HandleOpenAudio has run, because that
                                 // method needs the previous channel's key to mute it.
@@ -553,13 +552,13 @@ namespace CyvaRia.StreamPlayer
 
                             break;
                         }
-                    case PlayerOperateType._StartTalk:
+                    case PlayerOperateType.TalkTask:
                         {
                             HandleOpenTalk(ref sDevPlayKey, ref objDevInfoInPlayer);
 
                             //// 记录最后一次播放
-                            if (nOperateMode == PlayerOperateType._StartTalk ||
-                                nOperateMode == PlayerOperateType._StartAudio)
+                            if (nOperateMode == PlayerOperateType.TalkTask ||
+                                nOperateMode == PlayerOperateType.AudioPlay)
                             {
                                 _objLastTalkPlayInfo.CopyDatas(ref objDevInfoInPlayer);
                             }
@@ -568,7 +567,7 @@ namespace CyvaRia.StreamPlayer
                         }
                 }
 
-                nRetStateCode = IVYCommonConstData.COMMON_STATCD_OKAY;
+                nRetStateCode = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             }
             catch (Exception ex)
             {

@@ -2,7 +2,6 @@ using FFmpeg.AutoGen;
 using CyvaRia.ChildProc;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.DeviceLiveBusiness;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Model.Log;
@@ -10,7 +9,6 @@ using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
 using CynoNia.SDK;
-using WeltaRia.Defines;
 using Microsoft.Win32;
 using NAudio.Wave;
 using System;
@@ -26,7 +24,7 @@ namespace CyvaRia.StreamPlayer
     /// <summary>
     /// 直播数据层模块
     /// </summary>
-    public class LivePlayerModule : EVNEROBaseMvvmModule, IDisposable
+    public class LivePlayerModule : IVYBaseMvvmModule, IDisposable
     {
         #region NCall - Factory - 代外部事件
 
@@ -312,11 +310,11 @@ namespace CyvaRia.StreamPlayer
 
                 // Task queues end first, then workers are cancelled. The D3D helpers are disposed
                 // last, so a worker still in a frame keeps a valid decoder until then.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.EndAll, ref _objLiveTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objLiveTask);
 
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.EndAll, ref _objAudioTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objAudioTask);
 
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.EndAll, ref _objTalkTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objTalkTask);
 
 
                 _objRecorderModule?.ExitAtEndOfThread();
@@ -387,7 +385,7 @@ namespace CyvaRia.StreamPlayer
 
                 if (_objDevFlagsFromVMS != null)
                 {
-                    _bIsFactoryToolMode = _objDevFlagsFromVMS._nLoginUsageType == LoginUsageType.FactoryTool;
+                    _bIsFactoryToolMode = _objDevFlagsFromVMS._nLoginUsageType == LoginUsageType.FactoryLoginNeeded;
 
                     _objAVStreamParams._nSDKDefinedDevType = _objDevFlagsFromVMS._nSDKDefinedDevType;
                 }
@@ -399,7 +397,7 @@ namespace CyvaRia.StreamPlayer
                 if (_bIsFactoryToolMode && !CalreTix._bIsFactoryToolMainStreamType) { _nVideoStreamType = 1; } //工具拉子码流
                 else if (_objDevBaseInfos.IsModel6000To7000()) { _nVideoStreamType = 0; } //Mode 6000~7000 都是拉主码流
                 else if (_objDevBaseInfos.IsNorvenixC2M()) { _nVideoStreamType = 1; } //C2M 拉子码流
-                else if (CalreTix._nVMSVideoUIStreamType == VMSVideoStreamType.Streaming) { _nVideoStreamType = 1; }
+                else if (CalreTix._nVMSVideoUIStreamType == VMSVideoStreamType.SubStream) { _nVideoStreamType = 1; }
                 else { _nVideoStreamType = 0; }
 
                 // Uses the database record without a null check. The catch block absorbs a missing
@@ -679,7 +677,7 @@ namespace CyvaRia.StreamPlayer
                         }
                     }
 
-                    ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.EndAll, ref _objLiveTask);
+                    ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objLiveTask);
 
                     _objRecorderModule?.ExitAtEndOfThread();
 
@@ -723,7 +721,7 @@ namespace CyvaRia.StreamPlayer
 
                 // Unlike the video stop, audio is ended without waiting for the worker to report
                 // that it has left.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.EndAll, ref _objAudioTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objAudioTask);
 
 
                 _objAudioBkgWorker?.CancelAsync();
@@ -1037,7 +1035,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private int LogoutDevice()
         {
-            int nLogoutResult = (int)OperateCode.UnknownError;
+            int nLogoutResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -1045,10 +1043,10 @@ namespace CyvaRia.StreamPlayer
 
                 if (!CheckIfPlayerInfoOK(out DevKeysInPlayer objDevKeysInPlayer))
                 {
-                    return (int)OperateCode.InitDataError;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
-                nLogoutResult = DeviceInfoManager.LogoutDevice(LoginMode.Convenient, objDevKeysInPlayer._sDevUniqueKey);
+                nLogoutResult = DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey);
             }
             catch (Exception ex)
             {
@@ -1064,18 +1062,18 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private int LoginDevice()
         {
-            int nLoginResult = (int)OperateCode.UnknownError;
+            int nLoginResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
                 if (!CheckIfPlayerInfoOK(out DevKeysInPlayer objDevKeysInPlayer))
                 {
-                    return (int)OperateCode.InitDataError;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 if (!SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(in _objDevParams, true))
                 {
-                    return (int)OperateCode.InitDataError;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 InitDeviceInfos(ref objDevKeysInPlayer);
@@ -1083,16 +1081,16 @@ namespace CyvaRia.StreamPlayer
                 // network call.
                 if (_objDevFlagsFromVMS?._nExceptionSequence == ExceptionSequence.InvalidOption)
                 {
-                    return (int)OperateCode.SearchObjFail;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_RUID_N_FOUND;
                 }
 
                 // Login can succeed with no device record. That case is turned into a data error
                 // so the caller does not open video without a device.
-                _objDevParams._objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objDevKeysInPlayer._sDevUniqueKey, ref nLoginResult, LoginMode.Convenient);
+                _objDevParams._objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objDevKeysInPlayer._sDevUniqueKey, ref nLoginResult, LoginMode.LoginForPlay);
 
                 if (nLoginResult == 0 && _objDevParams._objDeviceInfo == null)
                 {
-                    nLoginResult = (int)OperateCode.InitDataError;
+                    nLoginResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 DeviceAbilities objDeviceAbilities = null;
@@ -1121,7 +1119,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool CloseVideo()
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (!_bIsSDKLiveOpenSucceed)
@@ -1159,7 +1157,7 @@ namespace CyvaRia.StreamPlayer
                 // Play mode is tracked only for channels 0 to 31.
                 if (objDevKeysInPlayer._nDevChannel >= 0 && objDevKeysInPlayer._nDevChannel <= 31)
                 {
-                    _objDevUIRelatedStatus.UpdatePlayMode(PlayingMode.None, objDevKeysInPlayer._nDevChannel);
+                    _objDevUIRelatedStatus.UpdatePlayMode(PlayingMode.NoPlaying, objDevKeysInPlayer._nDevChannel);
                 }
             }
             catch (Exception ex)
@@ -1189,7 +1187,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool OpenVideo()
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -1227,7 +1225,7 @@ namespace CyvaRia.StreamPlayer
                             }
                         }
                         else if (
-                            ((int)OperateCode.SessionExpired) == nResult
+                            ((int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR) == nResult
                         )
                         {
                             LogoutDevice();
@@ -1280,7 +1278,7 @@ namespace CyvaRia.StreamPlayer
                 // The login check is rate limited through the refresh time field. A device that is
                 // not logged in gives the invalid handle uint.MaxValue.
                 if (!DeviceInfoManager.CheckIsLoginedByIntervalRefresh(_objDevInfoInPlayer.GetDevKeysInPlayer()?._sDevUniqueKey, ref _objRefreshChkDevInterval,
-                    ref _objDevParams._objDeviceInfo, LoginMode.Primary, true))
+                    ref _objDevParams._objDeviceInfo, LoginMode.LoginForPlay, true))
                 {
                     return nHandle;
                 }
@@ -1301,7 +1299,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool OpenTalk()
         {
-            int nOperateCode = (int)OperateCode.UnknownError;
+            int nOperateCode = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -1328,7 +1326,7 @@ namespace CyvaRia.StreamPlayer
                 // A busy intercom is reported to the UI and counted as handled, so the talk loop
                 // stops retrying.
                 if (
-                    ((int)OperateCode.TalkWasBusy) == nOperateCode
+                    ((int)ALVOVIA_RESULT.IVY_RESULT_DEVICE_TALK_BUSY) == nOperateCode
                 )
                 {
                     HandlePushNotifyTalkBusyMessageFun?.Invoke(_objDevInfoInPlayer);
@@ -1336,7 +1334,7 @@ namespace CyvaRia.StreamPlayer
                 }
 
                 if (
-                    ((int)OperateCode.SessionExpired) == nOperateCode
+                    ((int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR) == nOperateCode
                 )
                 {
                     LogoutDevice();
@@ -1358,7 +1356,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool StopTalk()
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -1420,7 +1418,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool OpenAudio()
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             try
             {
@@ -1487,7 +1485,7 @@ namespace CyvaRia.StreamPlayer
                     _bIsNeedSwitchAudioStreamMode = false;
 
                     if (
-                        ((int)OperateCode.SessionExpired) == nResult
+                        ((int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR) == nResult
                     )
                     {
                         LogoutDevice();
@@ -1508,7 +1506,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool CloseAudio()
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 if (!_bIsSDKAudioOpenSucceed)
@@ -1722,7 +1720,7 @@ namespace CyvaRia.StreamPlayer
                     {
                         _objAudioFrameShowTime = DateTime.Now.AddSeconds(0.5);
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter.ClientCenter,
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog,
                             DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"),
                             "### Audio Frame___", nResult, nOperateHandle, _objInfoInDb.DevMapUniqueKey);
                     }
@@ -1766,7 +1764,7 @@ namespace CyvaRia.StreamPlayer
                 {
                     _nAudioOpenTryCount = _nMaxAudioTryCount;
 
-                    if (_objDevFlagsFromVMS?._nLoginUsageType != LoginUsageType.FactoryTool)
+                    if (_objDevFlagsFromVMS?._nLoginUsageType != LoginUsageType.FactoryLoginNeeded)
                     {
                         return false;
                     }
@@ -1805,7 +1803,7 @@ namespace CyvaRia.StreamPlayer
                 int nLastFrameSize = 0;
                 int nSentTime = 0; //第三方毫秒级的系统时间戳, Unix时间戳，单位ms, 两帧之间的间隔可以通过该值计算得到
                 int nSendMediaFrameType = 21;
-                int nResult = (int)OperateCode.UnknownError;
+                int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
                 if (!HandlePreworkOfAudioPlay(ref nSleepTime))
                 {
@@ -1899,7 +1897,7 @@ namespace CyvaRia.StreamPlayer
 
                         if (bIsTestLogUI)
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter.TestLogUI, string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"), "###Audio___", pAudioFrameBuffer->pts));
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog, string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"), "###Audio___", pAudioFrameBuffer->pts));
                         }
 
                         _nAudioFramePTS = pAudioFrameBuffer->pts;
@@ -2255,7 +2253,7 @@ namespace CyvaRia.StreamPlayer
         /// </summary>
         private bool HandlePreworkOfVideoPlay(ref int nSleepTime)
         {
-            int nResult = (int)OperateCode.UnknownError;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
 
             int nLoginFailTime = 0;
             int nNumberWhenOpenVideoError = 0;
@@ -2280,7 +2278,7 @@ namespace CyvaRia.StreamPlayer
                 // factory tool mode, and always 15 for xDSS devices.
                 int nNumberWhenOpenVideoErrorLimit = 15;
 
-                if (_objDevFlagsFromVMS?._nVMSDevType != VMSDefinedDevType.xDSS)
+                if (_objDevFlagsFromVMS?._nVMSDevType != VMSDevType.VMS_DEV_Other)
                 {
                     nNumberWhenOpenVideoErrorLimit = _bIsFactoryToolMode ? 45 : nNumberWhenOpenVideoErrorLimit;
                 }
@@ -2292,7 +2290,7 @@ namespace CyvaRia.StreamPlayer
                 if (_objDevUIRelatedStatus.IsChannelPlaying(objDevKeysInPlayer._nDevChannel,
                         bIsCheckIfDevChannelLive, out bool bIsChannelPlayingVideo, out bool bIsChannelPlayingAudio))
                 {
-                    if (_objDevFlagsFromVMS?._nVMSDevType != VMSDefinedDevType.xDSS)
+                    if (_objDevFlagsFromVMS?._nVMSDevType != VMSDevType.VMS_DEV_Other)
                     {
                         HandleStopRecordAtNoVideoFun?.Invoke(_objDevInfoInPlayer);
                     }
@@ -2346,7 +2344,7 @@ namespace CyvaRia.StreamPlayer
                         {
                             // An unknown device or an invalid option cannot recover by retrying,
                             // so the live task quits.
-                            if (nResult == (int)OperateCode.SearchObjFail
+                            if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_RUID_N_FOUND
                                 || _objDevFlagsFromVMS?._nExceptionSequence == ExceptionSequence.InvalidOption)
                             {
                                 bIsNoSleepAtEnd = true;
@@ -2455,8 +2453,8 @@ namespace CyvaRia.StreamPlayer
                 // ends. Other builds keep the sessions open.
                 if (objDevKeysInPlayer != null && LocalConfigHelper._IsPublishTool)
                 {
-                    DeviceInfoManager.LogoutDevice(LoginMode.Primary, objDevKeysInPlayer._sDevUniqueKey, false, true, false);
-                    DeviceInfoManager.LogoutDevice(LoginMode.Secondary, objDevKeysInPlayer._sDevUniqueKey, false, true, false);
+                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey, false, true, false);
+                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey, false, true, false);
                 }
             }
             catch (Exception ex)

@@ -1,14 +1,11 @@
 using CyvaRia.Defines;
-using CyvaRia.Others;
 using CyvaRia.SDKHelper;
 using CynoNia.Defines;
 using CynoNia.Model.Log;
-using CynoNia.Model.Net;
 using CynoNia.Model.TaskDispatcher;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using WeltaRia.DataEntity;
 using Renderer;
 using System;
 using System.Threading;
@@ -73,7 +70,7 @@ namespace CyvaRia.StreamPlayer
                 // Set before stopping so the polling loops see it and exit. The task is then run
                 // out through ExecExternTask.
                 _bIsNeedTerminatedRecordTask = true;
-                StopRecord(RecordType.TypeOfAll);
+                StopRecord(RecordType.AllRecord);
             }
             catch (Exception ex)
             {
@@ -95,7 +92,7 @@ namespace CyvaRia.StreamPlayer
             try
             {
                 // Stops recordings but leaves the record task flag untouched.
-                StopRecord(RecordType.TypeOfAll);
+                StopRecord(RecordType.AllRecord);
             }
             catch (Exception ex)
             {
@@ -135,7 +132,7 @@ namespace CyvaRia.StreamPlayer
                 // sNewUniqueKey is only set when FindIfDevChgToNewUniqueKey returns true, so on an
                 // unchanged key the comparison is against its default. Device info is reloaded
                 // when keys differ or the cached info cannot proceed.
-                if ((_objDevParams._sDevUniqueKey != sNewUniqueKey) || DeviceInfo.CheckDevInfoIfCanProceed(ref _objDevParams._objDeviceInfo, ref nResultCode, false) == false)
+                if ((_objDevParams._sDevUniqueKey != sNewUniqueKey) || DeviceInfo.CheckDevInfoIfCanProceed(ref _objDevParams._objDeviceInfo, out nResultCode, false) == false)
                     _objDevParams._objDeviceInfo = DeviceInfosModule.FindDevice(_objDevKeysInPlayer._sDevUniqueKey);
                 if (!SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(in _objDevParams, true, false, false))
                 {
@@ -146,7 +143,7 @@ namespace CyvaRia.StreamPlayer
                 }
                 if (_objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
                     return false;
-                _bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC);
+                _bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC);
                 DevBaseInfos objDevBaseInfos = null;
                 if (_objDevParams.GetDevBaseInfos(ref objDevBaseInfos) == null)
                     return false;
@@ -172,7 +169,7 @@ namespace CyvaRia.StreamPlayer
                 if (_objDevParams.GetDevBaseInfos(ref objDevBaseInfos) == null)
                     return ERROR_COMM_WITH_SERVER_TIMEOUT;
                 objDevBaseInfos.CheckIfCanBeginRecord(_bIsIPC, _objDevKeysInPlayer._nDevChannel, nRecordType, out var bIsSelfRecording, out var nBackupRecordType, out var objBeginTimeOfRecord);
-                bool bIsIPC = (objDevBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC);
+                bool bIsIPC = (objDevBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC);
                 string sAliseID = string.Empty;
 
                 // Cleared before the device call, so the flag reads false even when StopRecord
@@ -217,11 +214,11 @@ namespace CyvaRia.StreamPlayer
 
                 // A manual start re-sends the manual trigger for the channel before the device
                 // record call.
-                if (nRecordType == RecordType.TypeOfManual)
-                    objDevFlagsFromVMS.TriggerRecordAction(false, _objDevKeysInPlayer._nDevChannel, RecordType.TypeOfManual, true);
+                if (nRecordType == RecordType.ManualRecord)
+                    objDevFlagsFromVMS.TriggerRecordAction(false, _objDevKeysInPlayer._nDevChannel, RecordType.ManualRecord, true);
 
 
-                bool bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC);
+                bool bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC);
                 nRetCode = DeviceRecordManager.StartRecord(ref _objDevKeysInPlayer, nRecordType, bIsIPC);
                 if (nRetCode == ERROR_CODE_SUCCESS)
                 {
@@ -260,17 +257,17 @@ namespace CyvaRia.StreamPlayer
         private bool RefreshNeedRecordType(bool bIsCallFromComplicateTaskFun, out RecordType nRecordType)
         {
             bool bIsRefreshOk = false;
-            nRecordType = RecordType.Type_UnDefined;
+            nRecordType = RecordType.NoneType;
             try
             {
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 if (_objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
                     return bIsCallFromComplicateTaskFun;
-                _bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPC);
-                objDevFlagsFromVMS.GetRecordTriggerFlag(_objDevKeysInPlayer._nDevChannel, RecordType.TypeOfManual, out var bManualRecord);
-                objDevFlagsFromVMS.GetRecordTriggerFlag(_objDevKeysInPlayer._nDevChannel, RecordType.TypeOfMotion, out var bMotionRecord);
+                _bIsIPC = (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC);
+                objDevFlagsFromVMS.GetRecordTriggerFlag(_objDevKeysInPlayer._nDevChannel, RecordType.ManualRecord, out var bManualRecord);
+                objDevFlagsFromVMS.GetRecordTriggerFlag(_objDevKeysInPlayer._nDevChannel, RecordType.MotionDetectionRecord, out var bMotionRecord);
                 // Manual takes priority over motion. Type_UnDefined means neither trigger is set.
-                nRecordType = (bManualRecord ? RecordType.TypeOfManual : (bMotionRecord ? RecordType.TypeOfMotion : RecordType.Type_UnDefined));
+                nRecordType = (bManualRecord ? RecordType.ManualRecord : (bMotionRecord ? RecordType.MotionDetectionRecord : RecordType.NoneType));
 
                 bIsRefreshOk = true;
             }
@@ -293,7 +290,7 @@ namespace CyvaRia.StreamPlayer
 
                 if ((nRetCode = StartRecord(nRecordType)) != ERROR_CODE_SUCCESS)
                 {
-                    DordaNix.WriteDebugLog("[ StartRecord failed ]", _sDevUniqueKey, nRetCode);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "[ StartRecord failed ]", _sDevUniqueKey, nRetCode);
                     return nRetCode;
                 }
 
@@ -313,7 +310,7 @@ namespace CyvaRia.StreamPlayer
                         // returns without calling StopRecord.
                         if (!bIsSelfRecording)
                             return ERROR_NOT_SELF_RECORDING;
-                        else if ((nRecordType != RecordType.TypeOfManual) && (_bIsNeedRecord == false))
+                        else if ((nRecordType != RecordType.ManualRecord) && (_bIsNeedRecord == false))
                             break;
                     }
                     catch (Exception ex)
@@ -376,7 +373,7 @@ namespace CyvaRia.StreamPlayer
                     // type.
                     if (RefreshNeedRecordType(bNotForceNoManual, out nRecordType))
                     {
-                        if ((nRecordType == RecordType.TypeOfManual) || (nRecordType == RecordType.TypeOfMotion))
+                        if ((nRecordType == RecordType.ManualRecord) || (nRecordType == RecordType.MotionDetectionRecord))
                             bIsNeedRecord = true;
                         else
                         {
@@ -424,9 +421,9 @@ namespace CyvaRia.StreamPlayer
             bIsNeedClearCurrentThreadTasks = false;
             try
             {
-                DordaNix.WriteLog("[ Start up Record Task ]", _sDevUniqueKey);
+                DordaNix.WriteLog(0, "[ Start up Record Task ]", _sDevUniqueKey);
                 bool bIsSelfRecording = false;
-                RecordType nRecordType = RecordType.Type_UnDefined;
+                RecordType nRecordType = RecordType.NoneType;
                 while ((_bIsNeedTerminatedRecordTask == false) && (CalreTix._bIsMainProcessQuitFlag == false))
                 {
                     try
@@ -450,7 +447,7 @@ namespace CyvaRia.StreamPlayer
                         ExceptionHelper.ExceptionParser(false, ref ex, true);
                     }
                 }
-                DordaNix.WriteLog("[ Exits Record Task ]", _sDevUniqueKey);
+                DordaNix.WriteLog(0, "[ Exits Record Task ]", _sDevUniqueKey);
             }
             catch (Exception ex)
             {

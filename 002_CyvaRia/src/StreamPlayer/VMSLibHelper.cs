@@ -8,15 +8,10 @@ using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using WeltaRia.DataEntity;
-using WeltaRia.Model;
 using CynoNia.Model.TaskDispatcher;
 using CyvaRia.SDKHelper;
 using System.IO;
 using NAudio.Wave;
-using CyvaRia.Manager;
-using VMSDatabase.Entity;
-using CyvaRia.Others;
 
 namespace CyvaRia.StreamPlayer
 {
@@ -107,13 +102,13 @@ namespace CyvaRia.StreamPlayer
                             // remain.
                             FilesManager.CleanDirectory(_sVLCLibASCIIPath);
                             FilesManager.DirectoryCopy(sSourceVLCLibDir, _sVLCLibASCIIPath, true);
-                            DordaNix.WriteDebugLog("Copy At Not Exists", _sVLCLibASCIIPath);
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sVLCLibASCIIPath);
                         }
                         if (bIsCallByLibLoadException || !Directory.Exists(_sFFmpegLibASCIIPath) || (FilesManager.GetDirectorySize(_sFFmpegLibASCIIPath) != lRecordMD5Sum2))
                         {
                             FilesManager.CleanDirectory(_sFFmpegLibASCIIPath);
                             FilesManager.DirectoryCopy(sSourceFFmpegDir, _sFFmpegLibASCIIPath, true);
-                            DordaNix.WriteDebugLog("Copy At Not Exists", _sFFmpegLibASCIIPath);
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sFFmpegLibASCIIPath);
                         }
                     }
 

@@ -168,7 +168,9 @@ namespace CynoNia.Defines
         ScheduleManualRecord = ScheduleRecord | ManualRecord,   //定时+手动
         ManualAlarmRecord = ManualRecord | AlarmRecord,         //手动+报警
         SEARCH_TYPE_MOTION = (1 << 3),
-        SEARCH_TYPE_SMARTNMOTION = ScheduleRecord | SEARCH_TYPE_MOTION,
+        SEARCH_TYPE_SMART = (1 << 5),
+        SEARCH_TYPE_SMARTNALARM = SEARCH_TYPE_SMART | AlarmRecord,
+        SEARCH_TYPE_SMARTNMOTION = SEARCH_TYPE_SMART | SEARCH_TYPE_MOTION,
         SEARCH_TYPE_ALARMNMOTION = AlarmRecord | SEARCH_TYPE_MOTION,
         RecordEGPackage = (1 << 4),
     }

@@ -190,8 +190,6 @@ namespace CynoNia.Defines {
         NVRReboot = 119,
         NVRAutoRestore = 120,
         NVRSystemSet_End = 121,
-        SETUP_MENU_NVR_ALARM_CFG = 122,
-        SETUP_MENU_ALARM_SB = 123,
     }
 
     /// <summary>

@@ -98,7 +98,7 @@ namespace EvraVia.Defines
                 {
                     sMsg = "ForceUpgrade";
                 }
-                if((bIsForceToUpgrade)||(DialogHelperEx.PopupOperateConfirmWnd("",VMSTaskType.VMSUpgrade,sUpgradeNotice,"",sMsg,false)))
+                if((bIsForceToUpgrade)||(DialogHelperEx.PopupOperateConfirmWnd("",VMSTaskType.VMSUpgradeTask,sUpgradeNotice,"",sMsg,false)))
                 {
                     bResult = true;
                 }

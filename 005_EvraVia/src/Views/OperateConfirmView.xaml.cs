@@ -48,6 +48,16 @@ namespace EvraVia.Views
 
         private ConcurrentQueue<string> _queueDevUniqueKeyForDelete;
 
+        /// <summary>
+        /// Key of this window in OperateConfirmViewModule (NotifyData.ViewUniqueID).
+        /// </summary>
+        public readonly string _sViewUniqueID;
+
+        /// <summary>
+        /// Copy of what the window shows and does.
+        /// </summary>
+        private readonly NotifyData _objNotifyData;
+
         #endregion
 
         #region Construction Function

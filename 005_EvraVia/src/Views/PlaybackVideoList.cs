@@ -663,10 +663,10 @@ namespace EvraVia.Views
         {
             try
             {
-                _objPlaybackWnd1.SetDevConnectStatus(DevConnectStatus.CStatusIdle);
-                _objPlaybackWnd2.SetDevConnectStatus(DevConnectStatus.CStatusIdle);
-                _objPlaybackWnd3.SetDevConnectStatus(DevConnectStatus.CStatusIdle);
-                _objPlaybackWnd4.SetDevConnectStatus(DevConnectStatus.CStatusIdle);
+                _objPlaybackWnd1.SetDevConnectStatus(DevConnectStatus.NoneSet);
+                _objPlaybackWnd2.SetDevConnectStatus(DevConnectStatus.NoneSet);
+                _objPlaybackWnd3.SetDevConnectStatus(DevConnectStatus.NoneSet);
+                _objPlaybackWnd4.SetDevConnectStatus(DevConnectStatus.NoneSet);
             }
             catch (Exception exception)
             {

@@ -432,57 +432,57 @@ namespace EvraVia.ViewsModule
                 {
                     switch ((VMSTaskType)nMsgOperateType)
                     {
-                        case VMSTaskType.OVS_MSG_LOGIN:
+                        case VMSTaskType.LoginTask:
                             {
                                 sValue = LanguageDefines._objLogin.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_SETUP:
+                        case VMSTaskType.SetupTask:
                             {
                                 sValue = LanguageDefines._objSetup.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_SNAP_SAVE:
+                        case VMSTaskType.SnapShotTask:
                             {
                                 sValue = LanguageDefines._objSnapShot.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_SOUND:
+                        case VMSTaskType.SoundTask:
                             {
                                 sValue = LanguageDefines._objSound.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_VIDEO_LIST:
+                        case VMSTaskType.GenerateDevListTask:
                             {
                                 sValue = LanguageDefines._objDevice.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_USER:
+                        case VMSTaskType.AccountTask:
                             {
                                 sValue = LanguageDefines._objAccount.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_RECORD:
+                        case VMSTaskType.RecordTask:
                             {
                                 sValue = LanguageDefines._objRecord.ToString();//record
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_PLAYBACK:
+                        case VMSTaskType.PlaybackTask:
                             {
                                 sValue = LanguageDefines._objPlayback.ToString();//playback
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_TALK:
+                        case VMSTaskType.TalkTask:
                             {
                                 sValue = LanguageDefines._objTalk.ToString();//talk
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_VIDEO_QUALITY:
+                        case VMSTaskType.VideoTask:
                             {
                                 sValue = LanguageDefines._objVideo.ToString();
                                 break;
                             }
-                        case VMSTaskType.OVS_MSG_PTZ:
+                        case VMSTaskType.PTZTask:
                             {
                                 sValue = LanguageDefines._objPTZ.ToString();
                                 break;

@@ -2,6 +2,7 @@ using CyvaRia.Protocol.Defines;
 using CyvaRia.StreamPlayer.Video;
 
 using CynoNia.Defines;
+using CynoNia.SDK;
 
 using System;
 using System.Collections.Concurrent;
@@ -311,6 +312,7 @@ namespace VMSClient.SDK
 				// Reports the filled length, header plus frame, which can be shorter than the
 				// buffer when AllocBufferInClient hands back a larger reusable array.
 				nCmdResultLength = nProtocolHeaderLen + nStreamLen;
+				return true;
 			}
 			catch (Exception ex)
 			{
@@ -324,6 +326,102 @@ namespace VMSClient.SDK
 		{
 			byteResponseProtocol = null;
 			objRennoRexRespResultNYUVSize = new RennoRexRespResultNYUVSize();
+
+			try
+			{
+				if (nDataLen <= 0 || null == pData)
+				{
+					return false;
+				}
+
+				// Audio is passed on as it came, after room for the protocol header.
+				if (false == bTrueIsVideoFalseIsAudio)
+				{
+					byteResponseProtocol = new byte[nProtocolHeaderLen + nDataLen];
+					System.Runtime.InteropServices.Marshal.Copy((IntPtr)pData, byteResponseProtocol, nProtocolHeaderLen, nDataLen);
+					objRennoRexRespResultNYUVSize.nResult = 0;
+					return true;
+				}
+
+				// Video: the frame head, then its coded data, which the decoder turns into Y, U and V planes.
+				int nFrameHeadLen = sizeof(ALVOVIA_FRAME);
+				if (nDataLen <= nFrameHeadLen)
+				{
+					return false;
+				}
+
+				ALVOVIA_FRAME* pFrame = (ALVOVIA_FRAME*)pData;
+				objRennoRexRespResultNYUVSize.objALVOVIA_FRAME = *pFrame;
+
+				FFmpegConverters objFFmpegConverters;
+				StreamFrameDatas objStreamFrameDatas;
+				if (false == GetStreamDataModules(bTrueIsLiveFalseIsPlayback, true, (int)nLoginHandle, nChannel, out objFFmpegConverters, out objStreamFrameDatas)
+					|| null == objFFmpegConverters || null == objStreamFrameDatas)
+				{
+					return false;
+				}
+
+				objFFmpegConverters.SwitchVideoAVCodecFormat(bIsGetRawStream, in pFrame);
+				if (!objFFmpegConverters.IsInited())
+				{
+					int nWidth = (int)pFrame->media.video.w;
+					int nHeight = (int)pFrame->media.video.h;
+					// No renderer in this process: decode only, at the frame's own size.
+					if (!objFFmpegConverters.InitDecoderRelated(nWidth, nHeight, false, nWidth, nHeight, objFFmpegConverters._nSourceAVCodecId, null, out bool bIsNeedRecreateDecoder))
+					{
+						return false;
+					}
+				}
+
+				char* pCodedData = (char*)((byte*)pData + nFrameHeadLen);
+				uint nCodedLen = (uint)Math.Min(nDataLen - nFrameHeadLen, Math.Max(0, pFrame->len));
+				byte[] byteFrameData = null;
+				if (!objFFmpegConverters.StreamToYUVUsingLock(0 != pFrame->iKey, false, &pCodedData, nCodedLen, ref byteFrameData, ref objStreamFrameDatas, out bool bIsHardwareDecodeMode, out string sErrorCodeLine))
+				{
+					CynoNia.Model.Log.DordaNix.WriteDebugLog(1, CynoNia.Model.Log.LogWriteFilter._nFFmpegAndD3DDebugLog, "Child decode failed", sErrorCodeLine);
+					return false;
+				}
+
+				// YUV 4:2:0 planes: U and V have half the rows of Y.
+				int nRows = objStreamFrameDatas._nStreamHeight;
+				int nYSize = objStreamFrameDatas._ptrY0Buffer == IntPtr.Zero ? 0 : objStreamFrameDatas._nStreamY0Width * nRows;
+				int nUSize = objStreamFrameDatas._ptrUBuffer == IntPtr.Zero ? 0 : objStreamFrameDatas._nStreamUWidth * nRows / 2;
+				int nVSize = objStreamFrameDatas._ptrVBuffer == IntPtr.Zero ? 0 : objStreamFrameDatas._nStreamVWidth * nRows / 2;
+				if (nYSize <= 0)
+				{
+					return false;
+				}
+
+				// The frame head goes first, its len now telling the size of the planes after it.
+				ALVOVIA_FRAME objYUVFrame = *pFrame;
+				objYUVFrame.len = nYSize + nUSize + nVSize;
+				byteResponseProtocol = new byte[nProtocolHeaderLen + nFrameHeadLen + objYUVFrame.len];
+				int nOffset = nProtocolHeaderLen;
+				System.Runtime.InteropServices.Marshal.Copy((IntPtr)(&objYUVFrame), byteResponseProtocol, nOffset, nFrameHeadLen);
+				nOffset += nFrameHeadLen;
+				System.Runtime.InteropServices.Marshal.Copy(objStreamFrameDatas._ptrY0Buffer, byteResponseProtocol, nOffset, nYSize);
+				nOffset += nYSize;
+				if (nUSize > 0)
+				{
+					System.Runtime.InteropServices.Marshal.Copy(objStreamFrameDatas._ptrUBuffer, byteResponseProtocol, nOffset, nUSize);
+					nOffset += nUSize;
+				}
+				if (nVSize > 0)
+				{
+					System.Runtime.InteropServices.Marshal.Copy(objStreamFrameDatas._ptrVBuffer, byteResponseProtocol, nOffset, nVSize);
+				}
+
+				objRennoRexRespResultNYUVSize.objALVOVIA_FRAME = objYUVFrame;
+				objRennoRexRespResultNYUVSize.nResult = 0;
+				objRennoRexRespResultNYUVSize.nYSize = nYSize;
+				objRennoRexRespResultNYUVSize.nUSize = nUSize;
+				objRennoRexRespResultNYUVSize.nVSize = nVSize;
+				return true;
+			}
+			catch (Exception ex)
+			{
+				CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref ex, true);
+			}
 
 			return false;
 		}

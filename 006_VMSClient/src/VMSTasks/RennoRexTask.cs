@@ -13,9 +13,6 @@ using CyvaRia.Protocol.Defines;
 using VMSClient.SDK;
 using System.ComponentModel;
 using System.Runtime.Remoting.Lifetime;
-using CyvaRia.Web.VMSServer.API.Defines;
-using CyvaRia.Web.VMSServer.API.Wins;
-using static CynoNia.Model.SystemArchitecture;
 using System.Collections.Concurrent;
 using System.Threading;
 
@@ -292,7 +289,7 @@ namespace VMSClient.VMSTasks {
         }
 
         if (objVMSCmdConnection == null) {
-          DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_ESPECIAL, "NULL VMS-Cmd Connection");
+          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
           return;
         }
 
@@ -309,7 +306,7 @@ namespace VMSClient.VMSTasks {
       DateTime ckLastPurgeTime = default(DateTime), ckLastFlushTime = default(DateTime), ckLastTransactionTime = default(DateTime);
       try {
         if (_objVMSCmdConnection == null) {
-          DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_ESPECIAL, "NULL VMS-Cmd Connection");
+          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
           return;
         }
 
@@ -329,8 +326,8 @@ namespace VMSClient.VMSTasks {
         byte[] byteSizeHead = null;
 
         switch ((PrivProtocolCmd)(objReqHead.nCmd)) {
-          case PrivProtocolCmd.PRIV_PROTOCOL_CMD_REQ_CLIENTID:
-          DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FILTER_ESPECIAL, "ReqClientID");
+          case PrivProtocolCmd.ReqClientID:
+          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
           {
             RespClientID objClientIDResp = new RespClientID();
             {
@@ -342,18 +339,18 @@ namespace VMSClient.VMSTasks {
               objClientIDResp.szClientTime = _sVMSClientStartupTime;
               objClientIDResp.szDevManufactory = _sVMSClientStartupDevFactory;
             }
-            IVYTranslateProtocol.TransPrivProtocolToArray(ref objReqHead, ref objClientIDResp, ref byteSizeHead, ref byteRetDataEx, ref nProtocolLen);
+            IVYTranslateProtocol.TransPrivProtocolToArray(in objReqHead, in objClientIDResp, ref byteSizeHead, out byteRetDataEx, out nProtocolLen);
           }
           break;
 
-          case PrivProtocolCmd.PRIV_PROTOCOL_CMD_TELL_VMSCMD:
+          case PrivProtocolCmd.SDKCallEx:
           RennoRexCaller.ExcuteCmd(ref objReqHead, ref objReqInnerHead, ref byteReqDataEx, out byteRetDataEx, out nProtocolLen);
           break;
 
-          case PrivProtocolCmd.PRIV_PROTOCOL_CMD_NOTIFY_VMSCLIENT:
+          case PrivProtocolCmd.NotifyVMSClient:
           break;
 
-          case PrivProtocolCmd.PRIV_PROTOCOL_CMD_REQ_HEART_BEAT:
+          case PrivProtocolCmd.ReqHeartBeat:
           break;
 
           default:

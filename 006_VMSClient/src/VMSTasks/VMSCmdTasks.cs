@@ -1,6 +1,4 @@
 using CyvaRia.Protocol.Defines;
-using CyvaRia.Web.VMSServer.API.Defines;
-using CyvaRia.Web.VMSServer.API.Wins;
 using CynoNia.Model;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
@@ -132,25 +130,25 @@ namespace VMSClient.VMSTasks {
         // types use only the first.
         string[] szNamedPipes = _sVMSClientStartupNamedPipe.Split(new char[] { '+' });
         switch (_nChildProcType) {
-          case PrivChildProcType.PRIV_CHILD_PROCESS_CMD_SDK:
+          case PrivChildProcType.SDKProc:
           isConnectOK = ConnectToSdkNamedPipe(ref szNamedPipes);
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_PLAYBACK_WND:
+          case PrivChildProcType.LocalPbProc:
           if (!StringHelper.IsEmpty<string>(ref szNamedPipes)) {
             string szWndClassName = szNamedPipes[0];
             isConnectOK = ConnectToNamePipe(szWndClassName, ref _objPbWndTask);
           }
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_WEB_APP:
+          case PrivChildProcType.WebApp:
             if (!StringHelper.IsEmpty<string>(ref szNamedPipes)) {
               string szNamedPipeName = szNamedPipes[0];
               isConnectOK = ConnectToNamePipe(szNamedPipeName, ref _objWebAppTask);
             }
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_DATA_AGENT:
+          case PrivChildProcType.DataAgent:
           if (!StringHelper.IsEmpty<string>(ref szNamedPipes)) {
             string szNamedPipeName = szNamedPipes[0];
             isConnectOK = ConnectToNamePipe(szNamedPipeName, ref _objDataAgentAppTask);
@@ -188,7 +186,7 @@ namespace VMSClient.VMSTasks {
 
         // Only the web-app child process forwards these messages. Other types drop them.
         switch (_nChildProcType) {
-          case PrivChildProcType.PRIV_CHILD_PROCESS_WEB_APP:
+          case PrivChildProcType.WebApp:
           if (_objWebAppTask != null) {
             _objWebAppTask.NotifyParentMsg(ref byteMsgToNotifyParent);
           }
@@ -210,15 +208,15 @@ namespace VMSClient.VMSTasks {
 
         // All three connects are tried even after one fails, so every task that can be created is
         // created.
-        if(false == ConnectToNamePipe(szNamedPipes[(int)(PrivPipeServerProcIdx.PRIV_PIPE_SERVER_IDX_CMD)], ref _objCmdTask)) {
+        if(false == ConnectToNamePipe(szNamedPipes[(int)(PipeType.CmdPipe)], ref _objCmdTask)) {
           bIsNamedPipeInvalid = true;
         }
 
-        if(false == ConnectToNamePipe(szNamedPipes[(int)(PrivPipeServerProcIdx.PRIV_PIPE_SERVER_IDX_LIVE)], ref _objLiveTask)) {
+        if(false == ConnectToNamePipe(szNamedPipes[(int)(PipeType.LivePipe)], ref _objLiveTask)) {
           bIsNamedPipeInvalid = true;
         }
 
-        if(false == ConnectToNamePipe(szNamedPipes[(int)(PrivPipeServerProcIdx.PRIV_PIPE_SERVER_IDX_PLAYBACK)], ref _objPlaybackTask)) {
+        if(false == ConnectToNamePipe(szNamedPipes[(int)(PipeType.PlaybackPipe)], ref _objPlaybackTask)) {
           bIsNamedPipeInvalid = true;
         }
 
@@ -266,7 +264,7 @@ namespace VMSClient.VMSTasks {
         }
 
         switch (_nChildProcType) {
-          case PrivChildProcType.PRIV_CHILD_PROCESS_CMD_SDK:
+          case PrivChildProcType.SDKProc:
           if (_objCmdTask == null || _objLiveTask == null || _objPlaybackTask == null) {
             return bIsExitedTask;
           }
@@ -276,7 +274,7 @@ namespace VMSClient.VMSTasks {
           }
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_PLAYBACK_WND:
+          case PrivChildProcType.LocalPbProc:
           if (_objPbWndTask == null) {
             return bIsExitedTask;
           }
@@ -286,7 +284,7 @@ namespace VMSClient.VMSTasks {
           }
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_WEB_APP:
+          case PrivChildProcType.WebApp:
           if (_objWebAppTask == null) {
             return bIsExitedTask;
           }
@@ -296,7 +294,7 @@ namespace VMSClient.VMSTasks {
           }
           break;
 
-          case PrivChildProcType.PRIV_CHILD_PROCESS_DATA_AGENT:
+          case PrivChildProcType.DataAgent:
           if (_objDataAgentAppTask == null) {
             return bIsExitedTask;
           }

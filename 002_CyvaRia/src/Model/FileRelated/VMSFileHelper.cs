@@ -7,23 +7,11 @@ using CynoNia.Model.WinApi;
 using CynoNia.Model.Log;
 using CynoNia.Model.Device;
 using FFmpeg.AutoGen;
-using VMSDB;
 using CynoNia.SDK;
 using CyvaRia.Model.Device;
-using CynoNia.Model.MultiLanguage;
-using CynoNia.Model.Win32;
-using CynoNia.Model.Win32.Wins;
-using CynoNia.Model.Map;
 using CynoNia.Model.Wins;
 using CynoNia.Model.VMSHelper;
-using CyvaRia.Model.VMS;
-using CyvaRia.Model.Device.LegendColor;
-using CyvaRia.Model.MultiLanguage;
 using CyvaRia.SDKHelper;
-using CyvaRia.UI.Map;
-using CyvaRia.UI.Device;
-using CyvaRia.UI.DevSearch;
-using CyvaRia.UI.CenterOrControl;
 using System.Runtime.InteropServices;
 
 namespace CyvaRia.Model.FileRelated
@@ -73,7 +61,7 @@ namespace CyvaRia.Model.FileRelated
                         if (!sRecordFileType.Equals("#M"))
                             bIsPassThisFile = true;
                         break;
-                    case SearchUIRecordType.SEARCH_TYPE_ALARM:
+                    case SearchUIRecordType.AlarmRecord:
                         if (!sRecordFileType.Equals("#A"))
                             bIsPassThisFile = true;
                         break;
@@ -94,7 +82,7 @@ namespace CyvaRia.Model.FileRelated
                         break;
                     // The normal search accepts only the three known tags, so an unknown tag such
                     // as "#X" is skipped.
-                    case SearchUIRecordType.SEARCH_TYPE_NORMAL:
+                    case SearchUIRecordType.ScheduleRecord:
                         if (!sRecordFileType.Equals("#S") &&
                             !sRecordFileType.Equals("#A") &&
                             !sRecordFileType.Equals("#M"))
@@ -134,7 +122,7 @@ namespace CyvaRia.Model.FileRelated
                     _sFileFullName = Path.Combine(sRecordFilePath, sFileName),
                     _objBeginTime = objFileBeginTime,
                     _objEndTime = objFileEndTime,
-                    _nPlaybackPathType = PlaybackPathType.TYPE_PLAYBACK_FROM_LOCAL,
+                    _nPlaybackPathType = PlaybackPathType.LocalPath,
                     _nPlaybackStreamType = ALVOVIA_STREAM_FMT.ALVOVIA_STREAMFMT_MAINTREAM
 				}
                 ;
@@ -143,14 +131,14 @@ namespace CyvaRia.Model.FileRelated
                     objPlaybackFileInfos._nPlaybackStreamType = ALVOVIA_STREAM_FMT.ALVOVIA_STREAMFMT_MAJORSTREAM;
 
                 // The "#" prefix is always present, so the IsEmpty branch is never taken; "#S"
-                // maps to RECORD_NORMAL, and any other tag, "#M" included, maps to RECORD_MOTION.
+                // maps to ScheduleRecord, and any other tag, "#M" included, maps to MotionDetectionRecord.
                 objPlaybackFileInfos._nVMSRecordType = StringHelper.IsEmpty(ref sRecordFileType)
-                    ? RecordType.RECORD_MOTION
+                    ? RecordType.MotionDetectionRecord
                     : sRecordFileType.Equals("#S")
-                        ? RecordType.RECORD_NORMAL
+                        ? RecordType.ScheduleRecord
                         : sRecordFileType.Equals("#A")
-                            ? RecordType.RECORD_ALARM
-                            : RecordType.RECORD_MOTION;
+                            ? RecordType.AlarmRecord
+                            : RecordType.MotionDetectionRecord;
             }
             catch (Exception ex)
             { ExceptionHelper.ExceptionParser(false, ref ex); }
@@ -160,20 +148,20 @@ namespace CyvaRia.Model.FileRelated
             DateTime objSearchBeginTime, DateTime objSearchEndTime, 
             ref SortedList<DateTime, DevPlaybackInfos> listPlaybackFiles)
         {
-            uint nRes = (uint)ErrorCode.IVYERROR_OK;
+            uint nRes = (uint)(int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             try
             {
                 if (listPlaybackFiles == null)
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVYLOG_DEBUG, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList null dic");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null dic");
                     return nRes;
                 }
 
-                DordaNix.WriteDebugLog(LogLevel.IVYLOG_LITTLEIMPORTANT, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList Begin");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList Begin");
                 DeviceInfo objInfo = DeviceInfosModule.FindDevice(objDevViewKeys._objDevKeysInPlayer._sDevUniqueKey);
                 if (objInfo == null)
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVYLOG_DEBUG, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList null device");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null device");
                     return nRes;
                 }
 
@@ -181,18 +169,18 @@ namespace CyvaRia.Model.FileRelated
                 string sSearchRecordDirPath = LocalConfigHelper._RecordPath + objDevViewKeys._sDevOperateKey + "/";
                 // NVR devices keep one more folder level per channel, as in
                 // record/key/2/20150316/.
-                if (objInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_TYPE_NVR)
+                if (objInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_NVR)
                 {
                     sSearchRecordDirPath += objDevViewKeys._objDevKeysInPlayer._nDevChannel.ToString() + "/";
                 }
                 // Only the begin date picks the folder, so a search spanning midnight lists only
                 // the first day.
                 sSearchRecordDirPath += objSearchBeginTime.ToString("yyyyMMdd") + "/";
-                DordaNix.WriteDebugLog(LogLevel.IVYLOG_LITTLEIMPORTANT, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList path", sSearchRecordDirPath);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path", sSearchRecordDirPath);
 
                 if (!Directory.Exists(sSearchRecordDirPath))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVYLOG_DEBUG, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList path not Exists", sSearchRecordDirPath);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path not Exists", sSearchRecordDirPath);
                     // A missing day folder returns this code rather than IVYERROR_OK, so callers
                     // can tell "no folder" from "folder with no matches"; the other early exits
                     // return OK with the list untouched.
@@ -204,7 +192,7 @@ namespace CyvaRia.Model.FileRelated
                 // the same code as the check above.
                 if (!objDir.Exists)
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVYLOG_DEBUG, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList DirectoryInfo not Exists", sSearchRecordDirPath);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList DirectoryInfo not Exists", sSearchRecordDirPath);
                     return 267386882u;
                 }
 
@@ -244,7 +232,7 @@ namespace CyvaRia.Model.FileRelated
 
 
 
-                DordaNix.WriteDebugLog(LogLevel.IVYLOG_LITTLEIMPORTANT, LogWriteFilter.LogWriteFilterMaskTest, "GetPlaybackRecordList find objFile size", listPlaybackFiles.Count);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList find objFile size", listPlaybackFiles.Count);
             }
             catch (Exception ex)
             { ExceptionHelper.ExceptionParser(false, ref ex); }
@@ -272,16 +260,16 @@ namespace CyvaRia.Model.FileRelated
                 if (!bIsIPC)
                     sRecordPath += nChannel.ToString() + @"\";
                 sRecordPath += objBeginTime.ToString("yyyyMMdd") + @"\";
-                if (!JudgeNCreateDirectory(sRecordPath, LocalConfigHelper._RecordPath, VMSTaskType.VMS_TASK_RECORD, false))
+                if (!JudgeNCreateDirectory(sRecordPath, LocalConfigHelper._RecordPath, VMSTaskType.RecordTask, false))
                     return null;
                 sTempRecordFullName = sRecordPath + objBeginTime.ToString("yyyy-MM-dd__HH_mm_ss");
 
                 // Any other record type gets no tag, which the search later treats as motion.
-                if (nRecordType == RecordType.RECORD_MOTION)
+                if (nRecordType == RecordType.MotionDetectionRecord)
                     sTempRecordFullName += "#M";
-                else if (nRecordType == RecordType.RECORD_NORMAL)
+                else if (nRecordType == RecordType.ScheduleRecord)
                     sTempRecordFullName += "#S";
-                else if (nRecordType == RecordType.RECORD_ALARM)
+                else if (nRecordType == RecordType.AlarmRecord)
                     sTempRecordFullName += "#A";
 
                 if (CalreTix._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
@@ -356,7 +344,7 @@ namespace CyvaRia.Model.FileRelated
                 if (!bIsIPC)
                     sPath += nChannel.ToString() + @"\";
                 sPath += DateTime.Now.ToString("yyyyMMdd") + @"\";
-                if (!JudgeNCreateDirectory(sPath, VMSPathHelper._sSnapPath, VMSTaskType.VMS_TASK_DEV_SNAP, false))
+                if (!JudgeNCreateDirectory(sPath, VMSPathHelper._sSnapPath, VMSTaskType.SnapShotTask, false))
                     return null;
                 sFileFullPath = sPath + (bIsUserManualCapture ? DateTime.Now.ToString("yyyy-MM-dd__HH_mm_ss") : "Temp") + ".bmp";
             }
@@ -438,7 +426,7 @@ namespace CyvaRia.Model.FileRelated
                 sPicPath += sDevOperateKey + @"\";
                 if (!bIsIPC)
                     sPicPath += nChannel.ToString() + @"\";
-                if (!JudgeNCreateDirectory(sPicPath, VMSPathHelper._sSnapPath, VMSTaskType.VMS_TASK_DEV_SNAP, false))
+                if (!JudgeNCreateDirectory(sPicPath, VMSPathHelper._sSnapPath, VMSTaskType.SnapShotTask, false))
                     return null;
                 IVYDevDefinesHelper.GetProductNameForVMSUsageBeyondCloud(sProductName, out sProductName);
                 // One thumbnail per device and channel, named after the product, with no date

@@ -42,7 +42,7 @@ namespace CyvaRia.Model.WinApi
                 if (!File.Exists(sVCDllInstallPath))
                     sVCDllInstallPath = "";
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.AjaxProxyRequest, "Ensure VCRedist:", sVCDllInstallPath);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCDllInstallPath);
             }
             catch (Exception ex)
             {
@@ -72,13 +72,13 @@ namespace CyvaRia.Model.WinApi
 
                 if (!bIsPCCanRunVMSVer)
                 {
-                    DordaNix.WriteDebugLog(-1, LogWriteFilter.AjaxProxyRequest, "EnsurePCCanRunVMSVersion:", bIsX64OS, bOSIs64Bit);
+                    DordaNix.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "EnsurePCCanRunVMSVersion:", bIsX64OS, bOSIs64Bit);
                     if (PopupOperateConfirmWndFun != null)
                     {
                         string sNoticeContent = LanguageDefines._sAppErrBitVer.ToString();
                         // The last argument false keeps the prompt from closing by itself, so the
                         // user must respond.
-                        PopupOperateConfirmWndFun.Invoke("", VMSTaskType.Cmd_App_Common_Down_2_VC9_2010, sNoticeContent, "", "", false);
+                        PopupOperateConfirmWndFun.Invoke("", VMSTaskType.VMSErrBitVersionTask, sNoticeContent, "", "", false);
                     }    //显示弹框提醒用户下载VC9运行包        
                 }
             }
@@ -103,7 +103,7 @@ namespace CyvaRia.Model.WinApi
 
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter.AjaxProxyRequest, "MsiQueryProductState Begin");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState Begin");
 
                 #region VC10 Install Check
                 bool bOSIs64Bit = Environment.Is64BitProcess;
@@ -126,7 +126,7 @@ namespace CyvaRia.Model.WinApi
                 }
                 #endregion
 
-                DordaNix.WriteDebugLog(nVC10EnvInstalled, LogWriteFilter.AjaxProxyRequest, "VC10 Install Ret");
+                DordaNix.WriteDebugLog(nVC10EnvInstalled, LogWriteFilter._nCommonDebugLog, "VC10 Install Ret");
 
                 //检测是否安装
                 if (nVC10EnvInstalled != (int)WindowInfos.InstallState_Enum.INSTALLSTATE_DEFAULT)
@@ -134,13 +134,13 @@ namespace CyvaRia.Model.WinApi
 
                 if (!bIsVC10EnvInstalled)
                 {
-                    DordaNix.WriteDebugLog(-1, LogWriteFilter.AjaxProxyRequest, "MsiQueryProductState:", nVC10EnvInstalled);
+                    DordaNix.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState:", nVC10EnvInstalled);
                     string sNoticeContent = LanguageDefines._sAppFindDLLMissing.ToString();
                     // The installer path matches the process bitness, not the OS bitness, so a
                     // 32-bit process on 64-bit Windows is offered the x86 package.
                     string sVCDllInstallPath = GetVCPlusPlus10EnvInstallCmd(bOSIs64Bit);
                     if (PopupOperateConfirmWndFun != null)
-                        PopupOperateConfirmWndFun.Invoke("", VMSTaskType.Cmd_App_Common_Down_2_VC10_2010, sNoticeContent, "", sVCDllInstallPath, false); //显示弹框提醒用户下载VC10运行包        
+                        PopupOperateConfirmWndFun.Invoke("", VMSTaskType.VMSMissOtherDllTask, sNoticeContent, "", sVCDllInstallPath, false); //显示弹框提醒用户下载VC10运行包        
                 }
             }
             catch (Exception ex)
@@ -171,7 +171,7 @@ namespace CyvaRia.Model.WinApi
                     // Cleared only when construction succeeds, so any exception leaves the flag
                     // true and triggers the install in the finally block.
                     bIsD3DEnvInstalled = false;
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.AjaxProxyRequest, "EnsureD3D OK");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D OK");
                 }
                 #endregion
             }
@@ -193,7 +193,7 @@ namespace CyvaRia.Model.WinApi
                         var sD3DMSIInstallPath = sD3DMSIInstallFolder;
                         sD3DMSIInstallPath += "\\SlimDX_Env.msi";
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter.AjaxProxyRequest, "EnsureD3D file path:", sD3DMSIInstallPath);
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D file path:", sD3DMSIInstallPath);
 
                         if (!File.Exists(sD3DMSIInstallPath))
                             sD3DMSIInstallPath = "";
@@ -204,7 +204,7 @@ namespace CyvaRia.Model.WinApi
 
                         //显示弹框提醒用户下载D3D包
                         string sNoticeContent = LanguageDefines._sAppFindD3DMissing.ToString();
-                        if (PopupOperateConfirmWndFun != null) PopupOperateConfirmWndFun.Invoke("", VMSTaskType.Cmd_App_Common_Down_2_D3D_2010, sNoticeContent, sNoticeContent, "Ensure D3D Package Installed", false);
+                        if (PopupOperateConfirmWndFun != null) PopupOperateConfirmWndFun.Invoke("", VMSTaskType.VMSMissD3DDllTask, sNoticeContent, sNoticeContent, "Ensure D3D Package Installed", false);
                     }
                 }
                 catch (Exception ex2)
@@ -277,7 +277,7 @@ namespace CyvaRia.Model.WinApi
                 if (!bOK)
                 {
                     //显示弹框提醒用户下载VC10运行包
-                    if (TranslateMsgToNotifyFun != null) TranslateMsgToNotifyFun.Invoke(VMSTaskType.Cmd_App_Common_Down_2_VC10_2010, LanguageDefines._sAppFindDLLMissing.ToString(), 20);
+                    if (TranslateMsgToNotifyFun != null) TranslateMsgToNotifyFun.Invoke(VMSTaskType.VMSMissOtherDllTask, LanguageDefines._sAppFindDLLMissing.ToString(), 20);
                 }
             }
             catch (Exception ex)

@@ -1,8 +1,5 @@
-using CynoNia.Model.BasicDialog;
 using CynoNia.SDK;
 using System.Runtime.InteropServices;
-using static CynoNia.Defines.SDKEx;
-using static CynoNia.Defines.Common_SDK;
 using CynoNia.Defines;
 
 namespace CyvaRia.Protocol.Defines
@@ -52,6 +49,8 @@ namespace CyvaRia.Protocol.Defines
         /// host.
         /// </summary>
         WebSelfPush,    //  Host->dev	    Web自身向外部通知
+        NotifyVMSClient,   // Host->dev    notice to the child (no answer)
+        ReqHeartBeat,      // Host->dev    heart beat (no answer)
     }
 
     /// <summary>

@@ -407,6 +407,25 @@ namespace CyvaRia.Protocol.Translate
             return objResult;
         }
 
+        /// <summary>
+        /// Opens the read end handed down by the parent. Mono closes inherited handles when it
+        /// starts a process, so there the same pipe is opened again through the parent's /proc entry.
+        /// </summary>
+        private static Stream OpenParentPipe(string sServerHandle)
+        {
+            try
+            {
+                return new AnonymousPipeClientStream(PipeDirection.In, sServerHandle);
+            }
+            catch (Exception)
+            {
+                if (Environment.OSVersion.Platform != PlatformID.Unix) throw;
+                string sStat = File.ReadAllText("/proc/self/stat");
+                string[] szStat = sStat.Substring(sStat.LastIndexOf(')') + 2).Split(' ');
+                return new FileStream("/proc/" + szStat[1] + "/fd/" + sServerHandle, FileMode.Open, FileAccess.Read);
+            }
+        }
+
         public static void ReadFromParentProc(ref string[] byteArgs, out string sLanguageTypeFromVMS, out List<string> listSatrtupParamsFromParent)
         {
             listSatrtupParamsFromParent = null;
@@ -426,7 +445,7 @@ namespace CyvaRia.Protocol.Translate
                 IVYProtocolDefines.TransformClientToVMSAnonymousPipe(ref nPublicKey);
                 string sServerHandle = nPublicKey.ToString();
 
-                using (StreamReader objSR = new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, sServerHandle)))
+                using (StreamReader objSR = new StreamReader(OpenParentPipe(sServerHandle)))
                 {
                     try
                     {

@@ -210,13 +210,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     {
                         channel = DeviceHelper.ChannelBit(nChannel),
                         logType = (int)nNVRLogSearchType,
-                        page = nDevType == CynoNia.SDK.SDKDefinedDevType.IVY_DEVICE_NVR_SDK ? 1 : 0,
+                        page = nDevType == CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_NVR ? 1 : 0,
                         startTime = nDstUTCBeginTimeTicks,
                         endTime = nDstUTCEndTimeTicks,
                         count = 100
                     };
                 
-                HandleGetNVRLogs(nDevType == CynoNia.SDK.SDKDefinedDevType.IVY_DEVICE_NVR_SDK, true, ref nResult, ref sNotification, in objDevParams,
+                HandleGetNVRLogs(nDevType == CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_NVR, true, ref nResult, ref sNotification, in objDevParams,
                     ref objNVRLogReqParams, ref objNVRLogInfos, out var nvrOver255);
 
                 if (nResult != 0)
@@ -246,7 +246,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     {
                         objNVRLogReqParams.page += 1;
 
-                        HandleGetNVRLogs(nDevType == CynoNia.SDK.SDKDefinedDevType.IVY_DEVICE_NVR_SDK, true, ref nResult, ref sNotification, in objDevParams,
+                        HandleGetNVRLogs(nDevType == CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_NVR, true, ref nResult, ref sNotification, in objDevParams,
                             ref objNVRLogReqParams, ref objNVRLogInfos, out nvrOver255);
 
                         if (nResult != 0)
@@ -362,7 +362,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                             default:
                                 // Only IVY_DEVICE_NVR channels are stored as bit values and need
                                 // to be converted. Other device types show the raw channel number.
-                                itemIpcLogInfo.Channel = nDevType == CynoNia.SDK.SDKDefinedDevType.IVY_DEVICE_NVR
+                                itemIpcLogInfo.Channel = nDevType == CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_NVR
                                     ? "CH" + (DeviceHelper.TranslateNVRBitChanToChan(nChannel)).ToString()
                                     : "CH" + nChannel.ToString();
                                 break;

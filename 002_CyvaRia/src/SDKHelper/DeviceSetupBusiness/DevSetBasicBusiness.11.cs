@@ -6,10 +6,11 @@ using CynoNia.SDK;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-  public class DevSetBasicBusiness
+  public partial class DevSetBasicBusiness
   {
     public static int HandleGetNVRLogs(
       bool bIsIVYNVR,

@@ -4,14 +4,8 @@ using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using System.Windows;
 using CyvaRia.Model;
-using CyvaRia.Model.WPF;
-using CyvaRia.Drawing;
-using CyvaRia.Defines.ManPlayBack;
-using static CynoNia.Defines.DeviceDefines;
-using CyvaRia.IvyTalk;
-using NVR_SDK_IVM.Defines;
+using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
-using WpfApp.Model;
 using Newtonsoft.Json.Linq;
 using CynoNia.Model.Wins;
 

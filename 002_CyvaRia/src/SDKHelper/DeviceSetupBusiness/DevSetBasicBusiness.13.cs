@@ -4,6 +4,7 @@ using System;
 using System.Text;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -121,12 +122,6 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // added before the failure.
                 ExceptionHelper.ExceptionParser(false, ref ex, true);
             }
-        }
-
-        public enum SearchIPCInNVRType
-        {
-            NSIT_BECAUSE_OF_IPC,
-            NSIT_BECAUSE_OF_NVR
         }
     }
 }

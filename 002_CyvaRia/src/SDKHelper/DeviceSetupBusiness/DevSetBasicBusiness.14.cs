@@ -1,12 +1,10 @@
 using Newtonsoft.Json;
-using NSMotionDetActIPC;
 using System;
 using System.Text;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
-using static CyvaRia.Defines;
+using CyvaRia.Defines;
 using static CynoNia.Model.Wins.ExceptionHelper;
-using VMSDatabase.InternalDefine;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -23,7 +21,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objSearchedAddedList))
                 {
-                    nResult = CustomUserDefines.ERROR_CORE_INVALID_PTR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // The added list is emptied before the request is sent, so a failed or unparsable
@@ -48,7 +46,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespValueEntityToParse, ref nSdkCmdRet, out objRespVal);
                 nSDKCmdResult = nSdkCmdRet;
-                if (nResult == (int)SDKErrorCode.ERROR_OK && nSDKCmdResult == (int)SDKErrorCode.ERROR_OK)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS && nSDKCmdResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     //分析綁定類型
                     DevFlagsFromVMS objDevFlagsFromVMS = null;
@@ -59,7 +57,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         return nResult;
                     }
                     // This brand is used when the flags call succeeds but yields no flags object.
-                    DevBrandType nDevBrandType = DevBrandType.DEV_BRAND_NORVENIX;
+                    DevBrandType nDevBrandType = DevBrandType.Norvenix;
                     if (null != objDevFlagsFromVMS)
                     {
                         nDevBrandType = objDevFlagsFromVMS._nDevBrandType;
@@ -107,7 +105,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objIPCNode))
                 {
-                    nResult = CustomUserDefines.ERROR_CORE_INVALID_PTR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRespValueEntityToParse = "";
@@ -128,7 +126,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Only the transport result is checked. The reply text is not parsed, so a
                 // command-level error reported by the device is not seen.
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 15000);
-                if (nResult != (int)SDKErrorCode.ERROR_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -151,7 +149,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objChanAboutToAdd))
                 {
-                    nResult = CustomUserDefines.ERROR_CORE_INVALID_PTR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRespValueEntityToParse = "";
@@ -162,7 +160,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 Object objRespVal;
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespValueEntityToParse, ref nResult, out objRespVal);
-                if (nResult != (int)SDKErrorCode.ERROR_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -182,7 +180,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // is serialized as it is.
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = CustomUserDefines.ERROR_CORE_INVALID_PTR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRespValueEntityToParse = "";
@@ -190,7 +188,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] arrSendData = System.Text.Encoding.Default.GetBytes(sDataForTransfer);
                 UInt32 nCmdTag = 36021;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 15000);
-                if (nResult != (int)SDKErrorCode.ERROR_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -9,7 +9,7 @@ using System.Text;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetBasicBusiness
+    public partial class DevSetBasicBusiness
     {
 
 		public static int HandleGetEnableAutoAddIPC(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams, ref JsonChanEnable objJsonChanEnable)

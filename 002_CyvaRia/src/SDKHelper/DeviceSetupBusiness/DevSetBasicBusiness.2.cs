@@ -1,7 +1,6 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Model.DbManager;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
@@ -15,7 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetBasicBusiness
+    public partial class DevSetBasicBusiness
     {
         /// <summary>
         /// 获取 音频采集 开关 状态
@@ -37,14 +36,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (null == objAbilities || null == objDevFlagsFromVMS ||
                     false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)SDKExceptions.VIDEO_PARAM_ERROR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // Audio acquisition shares the mute ability flag. Devices without it are rejected
                 // before any command is sent.
                 if (!objAbilities._bMuteFlag)
                 {
-                    nResult = (int)SDKExceptions.ENGINE_NOTSUPPORT_MUTE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
 
@@ -100,12 +99,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (null == objAbilities ||
                     false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)SDKExceptions.VIDEO_PARAM_ERROR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 if (!objAbilities._bMuteFlag)
                 {
-                    nResult = (int)SDKExceptions.ENGINE_NOTSUPPORT_MUTE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
 
@@ -140,7 +139,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sSetDeviceName))
                 {
-                    nResult = (int)SDKExceptions.VIDEO_PARAM_ERROR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // The name is encoded with the system default code page before Base64. The device
@@ -181,7 +180,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, listAccessList))
                 {
-                    nResult = (int)SDKExceptions.VIDEO_PARAM_ERROR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 

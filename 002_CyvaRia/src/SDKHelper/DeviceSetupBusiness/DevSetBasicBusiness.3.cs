@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -30,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevLogs))
                 {
-                    return nResult = (int)CynoNia.Defines.ErrCode.enumERR_PARAM_IS_INVALID;
+                    return nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
                 // A page below 1 is treated as page 1, so the start offset never underflows. For
                 // example, page 3 starts at entry 40.
@@ -48,13 +49,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // the rest. It stops early when a reply carries no log field.
                 while (nReadCount > 0)
                 {
-                    uint nCommandID = (uint)MainType.IPC | (uint)IPCSubType.LOG | (uint)PrivateSubtype.LogRead;
+                    uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LOG;
                     string uniqueID = "";
                     string queryParam = "{\"start\":" + nStartPos.ToString() + ",\"count\":" + nReadCount.ToString() + "}";
                     byte[] requestBytes = System.Text.ASCIIEncoding.Default.GetBytes(queryParam);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref uniqueID, 15000, true, false, LoginMode.PrivateMode);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref uniqueID, 15000, true, false, LoginMode.Final);
                     DeviceCmdManager.ParseCmdRespToResult(ref uniqueID, ref nResult, out jsResult);
-                    if (nResult != (int)CynoNia.Defines.ErrCode.enumERR_NO_ERR)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }

@@ -1,30 +1,13 @@
-using CyvaRia.SDK;
-using CyvaRia.MessageNamedPipe;
-using CynoNia.MessagePipeHelper;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Utils;
-using CyvaRia.SDKHelper.NPCameraSDKMethod;
 using Newtonsoft.Json;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CameraTypes;
-using CynoNia.Defines.Language2;
 using System;
 using System.Windows;
-using CynoNia.PPPPChannelManagement;
-using CynoNia.Defines.SDKInitDefines;
-using CyvaRia.SDKHelper.NPCSDKHelper;
 using CyvaRia.Defines;
-using CynoNia.Defines.NTModel;
-using CyvaRia.PPPPChannelManagement.AVAPIsCalls;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using VMSDatabase.Defines.WindMessage;
-using VMSDatabase.Defines;
-using VMSDatabase.DB.SqlServerOper;
-using CyvaRia.Defines.PPPPDefines;
-using CyvaRia.Defines.ServerSend;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {

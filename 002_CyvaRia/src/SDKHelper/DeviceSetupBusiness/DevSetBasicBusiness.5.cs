@@ -3,36 +3,17 @@ using System;
 using System.Speech.Synthesis;
 using System.Text;
 using DevPwdRestHelper = System.Collections.Generic.Dictionary<string, string>;
-using static CynoNia.Defines.CommonBusinessDefine_20190428;
-using static CynoNia.Defines.CommonBusinessDefine_JsonModel;
-using static CynoNia.Defines.CommonBusinessDefine_JsonModelOperation;
-using static CynoNia.Defines.CommonBusinessDefine_JsonModelOperation.Json_NetWorkPort;
-using static CynoNia.Defines.CommonBusinessDefine_JsonModelOperation.Json_VolumeOperation;
-using static CynoNia.Defines.CommonBusinessDefine_VMSDatabase_SubTable;
-using static CynoNia.Defines.CommonDefine_20190708;
-using static CynoNia.Defines.DeviceDefines;
-using static CynoNia.Model.Emails.CEmailBusiness;
+using CynoNia.Defines.DeviceDefines;
 using static CynoNia.Model.Wins.ExceptionHelper;
-using static CynoNia.Model.WinApi.UnManagedMemoryHelper;
-using static CynoNia.SDK.HiveDataCollector;
-using static CynoNia.SDK.Devices.DeviceEventManager;
 using static CyvaRia.SDKHelper.DeviceCmdManager;
 using static CyvaRia.SDKHelper.DeviceInfoManager;
 using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBusinessHelper;
 using static CyvaRia.SDKHelper.DeviceSetupBusiness.SetupWindowHelper;
-using static WeltaRia.DBEnums.EmDatabaseEnums;
-using static CyvaRia.Defines.CommonLibDefines_DutyDefine;
-using static CyvaRia.Defines.CommonLibDefines_LabelFace;
-using static CynoNia.Defines.CommonDefine_20190428;
-using static CynoNia.Defines.CommonDefine_20190728;
-using static CyvaRia.Defines.CommonClientLibDefines_20190728;
-using static CynoNia.Defines.CommonBusinessDefine_20190728;
-using static CynoNia.Defines.CommonDefine_20190426;
-using CyvaRia.Model.Basic;
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Model.WinApi;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
+using CynoNia.SDK;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -40,7 +21,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     // 注意：写这个类的时候，入参 nResult/sNotification 均为 ref 型数据，尽量不要初始化内部值，
     // 让其保持原有的入参状态，仅内部值的变化会引起入参状态变化
     //
-    public class DevSetBasicBusiness
+    public partial class DevSetBasicBusiness
     {
         /// <summary>
         /// Reloads the device record whose key comes from objDevParams, forcing the SDK path so the
@@ -54,8 +35,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 VMSDatabase.Model.Database.DevInfoInDb objDevInfo = null;
                 // A failed lookup returns its code right away, so no refresh is attempted and
                 // objDevInfo is not used.
-                nResult = objDevParams.GetDevInfoInDb(ref objDevInfo);
-                if (nResult != (int)RetValue.RET_OP_SUCCESS)
+                nResult = objDevParams.GetDevInfoInDb(ref objDevInfo) == null ? (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS : (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -80,7 +61,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if(!CheckViewModule(in objDevParams, objSDInfos))
                 {
-                    nResult = (int)RetValue.RET_ERR_CALL_INVALID_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -88,19 +69,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // objSDInfos.
                 if(objSDInfos == null || !objSDInfos.bIsExist)
                 {
-                    return (int)RetValue.RET_OP_SUCCESS;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 }
 
                 
                 // The format request goes with an empty body, so bytes is a zero-length array.
-                uint uCmdType = (uint)JsonCommandType.NMI_DVR_REMOTE_FORMAT_REQ;
+                uint uCmdType = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_DISK_FORMAT;
                 string sJsonCmdResponse = "";
                 string sJsonCmdRequest = "";
                 byte[] bytes = Encoding.Default.GetBytes(sJsonCmdRequest);
 
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, uCmdType, bytes, ref sJsonCmdResponse);
 
-                if (nResult != (int)RetValue.RET_OP_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -123,11 +104,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!CheckViewModule(in objDevParams, objSDInfos))
                 {
-                    nResult = (int)RetValue.RET_ERR_CALL_INVALID_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint uCmdType = (uint)JsonCommandType.NMI_DVR_REMOTE_HDD_GET_REQ;
+                uint uCmdType = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DISK_INFO;
                 string sJsonCmdResponse = "";
                 GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byteJsonCmdRequest);
                 // Waits up to 15000 ms for the disk query, unlike the format call, which uses the
@@ -136,7 +117,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Parsing may replace nResult with a code from the reply, so the check below
                 // covers both transport and device errors.
                 DeviceCmdManager.ParseCmdRespToResult(ref sJsonCmdResponse, ref nResult, out dynamic objResult);
-                if (nResult != (int)RetValue.RET_OP_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -12,7 +12,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// <summary>
     /// 设备参数设置 -- 基础类
     /// </summary>
-    public class DevSetBasicBusiness
+    public partial class DevSetBasicBusiness
     {
         #region =================================== 开放 Public ===================================
         /// <summary>

@@ -1,14 +1,9 @@
 using CyvaRia.Defines;
-using CynoNia.Config;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.ServerDefines;
 using CynoNia.Model;
 using CynoNia.Model.Wins;
-using CynoNia.Resources;
 using CynoNia.SDK;
-using CynoNia.Utilities;
-using CynoNia.Utilities.Data;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,7 +14,6 @@ using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Threading;
 using VMSDatabase;
-using VMSDatabase.Configuration;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -64,13 +58,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Parsing can turn a transport success into a failure code, so nResult is checked
                 // only after this call.
                 DeviceCmdManager.ParseCmdRespToResult(ref sSendBuffer, ref nResult, out jResult);
-                if (nResult != (int)SDKResultCode.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
 
                 //解析星期和月份
-                if (nResult == (int)SDKResultCode.RESULT_SUCCESS)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     JObject jMonth = null;
                     JObject jWeek = null;

@@ -23,7 +23,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevSysTime))
                 {
-                    nResult = (int)IVYErrors.RESULT_IVYWINDOW_EMPTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -35,14 +35,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sBody = JsonConvert.SerializeObject(objChanIdx);
                 byte[] pSendBuffer = System.Text.Encoding.Default.GetBytes(sBody);
 
-                UInt32 cmdType = (UInt32)CmdTypes.IVY_CMD_GET_SYS_TIME;
+                UInt32 cmdType = (UInt32)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdType, pSendBuffer, ref sRecvBuffer);
 
                 // This call can rewrite nResult from the device's response, so the success check
                 // must come after it, not straight after SetDevCommand.
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecvBuffer, ref nResult, out object _);
 
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objDevSysTime = JsonConvert.DeserializeObject<IVYSystemTime>(sRecvBuffer);
@@ -67,7 +67,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)IVYErrors.RESULT_IVYWINDOW_EMPTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -88,7 +88,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecvBuffer, ref nResult, out dynamic obj);
 
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // The response is dynamic, so a missing "quality" field reads as null and leaves
@@ -117,7 +117,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevSysTime))
                 {
-                    nResult = (int)IVYErrors.RESULT_IVYWINDOW_EMPTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRecvBuffer = "";
@@ -125,12 +125,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sBody = JsonConvert.SerializeObject(objDevSysTime);
                 byte[] pSendBuffer = System.Text.Encoding.Default.GetBytes(sBody);
 
-                UInt32 cmdType = (UInt32)CmdTypes.IVY_CMD_SET_SYS_TIME;
+                UInt32 cmdType = (UInt32)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SYSTEM_TIME;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdType, pSendBuffer, ref sRecvBuffer);
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecvBuffer, ref nResult, out object _);
 
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
             catch (Exception ex)
@@ -151,7 +151,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)IVYErrors.RESULT_IVYWINDOW_EMPTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -161,12 +161,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sBody = JsonConvert.SerializeObject(objChanIdx);
                 byte[] pSendBuffer = System.Text.Encoding.Default.GetBytes(sBody);
 
-                UInt32 cmdType = (UInt32)CmdTypes.IVY_CMD_GET_SYS_TIME;
+                UInt32 cmdType = (UInt32)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdType, pSendBuffer, ref sRecvBuffer);
 
                 // Unlike the other getters, the response is not passed through
                 // ParseCmdRespToResult, so the raw receive buffer is deserialized as it arrived.
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objDevSysTime = JsonConvert.DeserializeObject<CynoNia.Defines.DeviceDefines.DeviceSystemTime>(sRecvBuffer);
@@ -186,7 +186,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevSysTime))
                 {
-                    nResult = (int)IVYErrors.RESULT_IVYWINDOW_EMPTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -204,13 +204,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] pSendBuffer = System.Text.Encoding.Default.GetBytes(sBody);
 
-                UInt32 cmdType = (UInt32)CmdTypes.IVY_CMD_SET_SYS_TIME;
+                UInt32 cmdType = (UInt32)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SYSTEM_TIME;
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdType, pSendBuffer, ref sRecvBuffer);
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecvBuffer, ref nResult, out object _);
 
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
             catch (Exception ex)
@@ -225,7 +225,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         {
             // Starts as failure so that an exception thrown before SetDevCommand returns leaves a
             // failure code instead of success.
-            int nResult = (int)IVYErrors.RESULT_FAILURE;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
             {
                 string sRecvBuffer = "";
@@ -234,11 +234,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sBody = "";
                 byte[] pSendBuffer = System.Text.Encoding.Default.GetBytes(sBody);
 
-                UInt32 cmdType = (UInt32)CmdTypes.IVY_CMD_GET_DISK_RECORD_CFG;
+                UInt32 cmdType = (UInt32)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NVR_DISK_RECORD;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdType, pSendBuffer, ref sRecvBuffer);
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecvBuffer, ref nResult, out dynamic obj);
-                if (nResult != (int)IVYErrors.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // Each field is copied only when present, so absent fields keep whatever the

@@ -4,12 +4,10 @@ using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.Utils;
-using WeltaRia.Base;
-using WeltaRia.Defines;
 using Newtonsoft.Json;
 using System;
 using System.Text;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -45,7 +43,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // usually 0, with nothing added to objDisk.
                 if ((object)objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVms) == null)
                     return nResult;
-                if ((int)objDevFlagsFromVms._nSDKDefinedDevType == (int)DevAttrDefines.SDKDefinedDevType.DIS_TYPE_NVR)
+                if ((int)objDevFlagsFromVms._nSDKDefinedDevType == (int)SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     //NVR--DiskCnt--DiskIndex--storaged--HardDiskInfo
                     if (objResp.previewTime != null)

@@ -1,6 +1,4 @@
 using CyvaRia.Defines;
-using CyvaRia.Defines.DeviceSetupDefines;
-using CyvaRia.Defines.SetupViewModel;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
@@ -10,7 +8,7 @@ using System;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetBasicBusiness
+    public partial class DevSetBasicBusiness
     {
         #region 批量获取设备基础信息
 
@@ -45,13 +43,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // A failed send or a failed response skips every cache update below, so the flags
                 // keep whatever they held before.
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
 
                 //1.4 检查是否支持云主机新设备Id
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter.LC_SDK, "GetP2PInfos", ssRespon);
+                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nDevSetupDebugLog, "GetP2PInfos", ssRespon);
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
                 if (objDevFlagsFromVMS != null)
@@ -129,7 +127,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 //1.1 解析命令响应
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out object objResponse);
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -185,7 +183,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //1.3 解析命令响应
                 DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out objDynamicResponse);
 
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -224,7 +222,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 //1.2 发送命令
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref sResponse);
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -271,7 +269,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //1.3 解析命令响应
                 DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out object objResponse);
 
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -314,7 +312,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //1.3 解析命令响应
                 DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out dynamic objResponse);
 
-                if (nResult != (int)RESULT_VALUE.IVY_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -3,12 +3,9 @@ using System.Text;
 using CyvaRia.Defines;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using CyvaRia.SDK;
 using CynoNia.Model.Wins;
 using VMSDatabase.Model;
 using CyvaRia.SDKHelper;
-using CynoNia.Base;
-using sysCont = CyvaRia.Defines.IVYAppCont;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {

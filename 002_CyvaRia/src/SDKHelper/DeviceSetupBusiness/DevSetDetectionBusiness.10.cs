@@ -1,23 +1,9 @@
 using System;
 using System.Collections.Concurrent;
-using AVClientStreaming;
-using CyvaRia.Ctrl.CameraVideo;
-using CyvaRia.DataType;
-using CyvaRia.SDKHelper.DeviceSetup;
 using CynoNia.Defines.DeviceDefines;
 using VMSDatabase.Model;
-using CynoNia.Defines.StreamDefines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.SDKHelper.Responses.ChnConfigs.Detection.Image;
-using CynoNia.SDKHelper.Responses.ChnConfigs.Detection.Video;
-using CynoNia.SDKHelper.Responses.Common;
-using VideoDetectionDO = CynoNia.SDKHelper.Responses.ChnConfigs.Detection.Video.VideoDetectionDO;
-using VideoDetectAreaDO = CynoNia.SDKHelper.Responses.ChnConfigs.Detection.Video.VideoDetectAreaDO;
-using ImageDetectionDO = CynoNia.SDKHelper.Responses.ChnConfigs.Detection.Image.ImageDetectionDO;
-using CyvaRia.Services;
-using CyvaRia.UiData;
-using CyvaRia.SDKHelper.DeviceSetupUI.DetPro;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {

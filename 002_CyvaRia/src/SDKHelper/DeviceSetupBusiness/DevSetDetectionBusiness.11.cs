@@ -1,11 +1,9 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Model.Json;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
-using CynoNia.Tools;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Dynamic;
@@ -60,7 +58,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (objAreaJArray.First.Type == JTokenType.Integer) //没有零坐标
                 {
                     int count = objAreaJArray.Count;
-                    objDevDetectAreaStyle._nDevDetectionType = DevDetectionType.RowColumnMDetect;
+                    objDevDetectAreaStyle._nDevDetectionType = DevDetectionType.RowColumn;
                     switch (count)
                     {
                         case 10: //共10行(10x10)
@@ -91,7 +89,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // is one block.
                     if (null != objAreaJArray.First[@"x"] && objAreaJArray.First[@"x"].Type == JTokenType.Integer) //如果有坐标且首个零坐标类型是整型，是旧版移动侦测区域
                     {
-                        objDevDetectAreaStyle._nDevDetectionType = DevDetectionType.FreeBlockMDetect;
+                        objDevDetectAreaStyle._nDevDetectionType = DevDetectionType.FreeBlock;
                         // The array is known to be non-empty at this point, so the fallback to 1
                         // never applies; the block count always equals the entry count.
                         objDevDetectAreaStyle._nFreeBlockNum = objAreaJArray.Count > 0 ? objAreaJArray.Count : 1;
@@ -211,11 +209,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSDKType nDevSDKType = objDevTypeFlagSpecialForVMSHead._nDevSDKType;
                 switch (objDevDetectAreaStyle._nDevDetectionType)
                 {
-                    case DevDetectionType.FreeBlockMDetect:
+                    case DevDetectionType.FreeBlock:
                         HandleSetAnbaMotionDetect(bNVRChanIsNorvenixIPCNHasAbilities, nModel, ref nResult, ref sNotification, objDevParams, ref objJalvirexFreeBlockMDInfos);
                         bLinkageByte = NumberHelper.GetBitValue(objJalvirexFreeBlockMDInfos.linkage, 0);
                         break;
-                    case DevDetectionType.RowColumnMDetect:
+                    case DevDetectionType.RowColumn:
                     case DevDetectionType.RowColumnNewMDetect:
                         // Only devices with no special SDK type, or NVR channels with abilities,
                         // take the row/column settings; every other device gets the NVR-format

@@ -1,4 +1,3 @@
-using CyvaRia.Com;
 using CyvaRia.Defines;
 using CynoNia;
 using CynoNia.Defines;
@@ -7,8 +6,8 @@ using Newtonsoft.Json;
 using System;
 using System.Text;
 using CyvaRia.SDKHelper;
-using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetAuthBusiness;
 using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetNetworkBusiness;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {

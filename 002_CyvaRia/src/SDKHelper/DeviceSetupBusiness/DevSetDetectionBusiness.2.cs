@@ -2,7 +2,6 @@ using CyvaRia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CynoNia.Model.Model.SDK;
 using System;
 using System.Text;
 using System.Runtime.CompilerServices;
@@ -25,7 +24,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Fails fast with FAIL_PASS_INVALID_VIEW_PARAM before any device command is sent.
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objPIRAlarmTimeConfig))
                 {
-                    nResult = (int)EnumJoinFactoryApiError.FAIL_PASS_INVALID_VIEW_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -40,7 +39,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     Byte[] tempBuffer = System.Text.Encoding.Default.GetBytes(str);
                     // Waits up to 15000 ms for the device; bIsCallFromSetup is passed through,
                     // whereas the other setters always pass true.
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, bIsCallFromSetup, false, LoginMode.IVYLogin);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, bIsCallFromSetup, false, LoginMode.Final);
                     object objData;
                     // Turns the raw device reply into a result code, which may overwrite the code
                     // returned by SetDevCommand.
@@ -69,7 +68,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objAlarmPushConfig))
                 {
-                    nResult = (int)EnumJoinFactoryApiError.FAIL_PASS_INVALID_VIEW_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -80,7 +79,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     uint     nCmdMsg = (uint)DeviceConst.GET_SET_DEV_CMD_TYPE.GET_SET_CMD_TYPE_NEW_ALARM_PUSH;
                     
                     string sJsonGeneral = "";
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.IVYLogin);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
                     object objData;
                     DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
                     if (0 != nResult) { return nResult; }
@@ -104,7 +103,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // read.
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)EnumJoinFactoryApiError.FAIL_PASS_INVALID_VIEW_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -116,7 +115,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The request body names only the device model and the channel being operated on.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] bJsonGeneral);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, bJsonGeneral, ref sJsonGeneral, 15000, true, false, LoginMode.IVYLogin);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, bJsonGeneral, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
 
                 object objData;
                 DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
@@ -144,7 +143,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objAlarmLinkageUrlsForUI))
                 {
-                    nResult = (int)EnumJoinFactoryApiError.FAIL_PASS_INVALID_VIEW_PARAM;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 AlarmLinkageUrls objAlarmLinkageAll = new AlarmLinkageUrls();
@@ -226,7 +225,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     uint    nCmdMsg = (uint)DeviceConst.GET_SET_DEV_CMD_TYPE.GET_SET_CMD_TYPE_LINKAGE_PARA;
                     
                     string sJsonGeneral = "";
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.IVYLogin);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
                     object objData;
                     DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
                     if (0 != nResult) { return nResult; }

@@ -1,11 +1,5 @@
-using CyvaRia.Overlay;
-using CyvaRia.SDK;
-using CyvaRia.SDKCallBack;
-using CyvaRia.SDKManager;
-using CyvaRia.SDKValueTypeHelper;
 using CynoNia;
 using CynoNia.Defines;
-using CynoNia.Log;
 using CynoNia.Model;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
@@ -13,7 +7,9 @@ using CynoNia.SDK;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using CyvaRia.Defines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -27,7 +23,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // takes place.
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objAlarmLinkageUrlsForUI))
                 {
-                    nResult = SDKInterfaceDefine.HI_SDK_MODULE_CALL1;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -45,7 +41,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, senddata, ref sResponse, 15 * 1000);
                     object sObject;
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
-                    if (nResult != SDK_RESULT.RESULT_SUCCESS)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -72,7 +68,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, null, ref sResponse, 15 * 1000);
                     object sObject;
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
-                    if (nResult != SDK_RESULT.RESULT_SUCCESS)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -180,17 +176,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objDetectionParams))
                 {
-                    nResult = SDKInterfaceDefine.HI_SDK_MODULE_CALL1;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                CommandIDEnum nCmdID = ((CommandIDEnum)SDKInterfaceDefine.HI_NET_DEV_COMMAND.HI_NET_DEV_SET_ALARM_OUT_SINGNAL_REQ);
+                uint nCmdID = (uint)SDKInterfaceDefine.HI_NET_DEV_COMMAND.HI_NET_DEV_SET_ALARM_OUT_SINGNAL_REQ;
                 string strCmdResp = "";
                 // The request body holds only the channel, built for this device model.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byInBuffer);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, (uint)nCmdID, byInBuffer, ref strCmdResp, 15 * 1000);
                 DeviceCmdManager.ParseCmdRespToResult(ref strCmdResp, ref nResult, out object objFromJson);
-                if (nResult != SDK_RESULT.RESULT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -1,53 +1,18 @@
-using AxWMPLib;
 using FFmpeg.AutoGen;
-using CyvaRia.Business.Search;
-using CyvaRia.Data;
 using CyvaRia.Defines;
-using CyvaRia.Ffmpeg;
-using CyvaRia.RenderLib;
-using CyvaRia.Resource.Controls.MultiChannelCtrls;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.DeviceSetupBusiness.Record;
-using CyvaRia.Tools.DialogHelper;
-using CynoNia.Business;
-using CynoNia.Business.DeviceOnLine;
 using CynoNia.Defines;
-using CynoNia.Defines.ConfigObj;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Global.Settings;
-using CynoNia.Tools;
-using CynoNia.Tools.Language;
-using CynoNia.Tools.MathLib;
-using CynoNia.Tools.MultiLanguage;
-using CynoNia.Tools.Screen;
-using IVYUserMangement.Data.Objects.TableObj.UserConfig;
-using IVYUserMangement.Datatypes;
-using zendalorsdkCS;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
-using CynoNia.Tools.Trace;
-using CyvaRia.Resource.Controls.PTZLib.PTZTrackLib;
-using CyvaRia.Tools.ConvertLib;
 using CynoNia.Model.Wins;
-using VMSDatabase.Data;
-using CynoNia.Tools.MQTT;
 using System.Windows.Media.Media3D;
-using CyvaRia.HttpServices;
-using CyvaRia.Tools.DeepinLib;
-using CyvaRia.Resource.Controls.MultiChannelCtrls.Panel;
-using CynoNia.Tools.PowerManager;
-using CynoNia.Datatype;
-using ViewLib.Tools.OpenUrllib;
-using CyvaRia.Business.Control;
-using CyvaRia.Resource.Controls.MultiChannelCtrls.Element;
 using System.Security.Cryptography;
-using CyvaRia.Tools.LanguageLib;
-using CyvaRia.GlobalSettings;
-using CyvaRia.Tools;
-using VMSDatabase.Control.Tables;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using CynoNia.SDK;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -66,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Stops before anything is sent when the view module rejects these parameters.
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objDetectionParams))
                 {
-                    nResult = (int)LIB_ERROR.ERROR_DEVSET_PARAM_ILLEGAL;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 

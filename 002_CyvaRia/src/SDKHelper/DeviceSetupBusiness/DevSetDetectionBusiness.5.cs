@@ -32,7 +32,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objDetectionParams))
                 {
-                    nResult = (int)RET_VALUES.DEVSET_VIEW_ERROR_PARAM_ERR;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -47,14 +47,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out btSend);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams,
                nCmdID, btSend, ref sErrorInfo, (int)SDKLocalSetTuple.TIME_OUT_GENERAL,
-               true, false, LoginMode.SocketTCP);
+               true, false, LoginMode.Final);
 
 
                 dynamic objValue = null;
                 DeviceCmdManager.ParseCmdRespToResult(ref sErrorInfo, ref nResult, out objValue);
                 // A failed command or unparseable reply returns here before any detection field is
                 // touched, so the caller's values stay as they were.
-                if (nResult != (int)RET_VALUES.RET_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -1,18 +1,16 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.WinSDK;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using IvyNativeCpp;
 using Newtonsoft.Json;
 using System;
 using System.Text;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetDetectionBusiness
+    public partial class DevSetDetectionBusiness
     {
         #region 声音检测 
         /// <summary>处理设置声音偏差配置</summary>
@@ -23,11 +21,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objAudioDetectInfos))
                 {
-                    nResult = EResultErrorCode.eRet_ArgsInvalid.ToInt();
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmdID = EnumSDKCommand.PRIVATE_CMD_MODIFY_AUDIO_ALARM_INFO.ToUInt32();
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_AUDIO_ALARM_CONFIG;
                 string s = JsonConvert.SerializeObject(objAudioDetectInfos);///序列化
                 // Encoding.Default is the system ANSI code page, so non-ASCII text in the settings
                 // depends on the machine's locale.
@@ -35,7 +33,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResponsePackBuff = "";
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, b, ref sResponsePackBuff);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponsePackBuff, ref nResult, out object oJsonObject);
-                if (nResult != EResultErrorCode.eRet_OK.ToInt())
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -60,7 +58,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = EResultErrorCode.eRet_ArgsInvalid.ToInt();
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -68,14 +66,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // reported unless the query itself fails.
                 GetPCAudioAlarmConfig(1, ref nResult, ref sNotification, objDevParams, ref objPCAudioAlarmInfos);/// 获取PC声音报警配置。
 
-                uint nCmdID = EnumSDKCommand.PRIVATE_CMD_GET_AUDIO_ALARM_INFO.ToUInt32();
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_AUDIO_ALARM_CONFIG;
                 string sResponsePackBuff = "";
                 // The request body carries only the model and operating channel, so the reply is
                 // for that channel.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] b);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, b, ref sResponsePackBuff);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponsePackBuff, ref nResult, out object oJsonObject);
-                if (nResult != EResultErrorCode.eRet_OK.ToInt())
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -98,7 +96,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objPCAudioAlarmInfos))
                 {
-                    nResult = EResultErrorCode.eRet_ArgsInvalid.ToInt();
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // Bit nAudioBit carries the detection flag; every other bit comes from the others
@@ -113,14 +111,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdID = EnumSDKCommand.PRIVATE_CMD_MODIFY_PC_AUDIO_ALARM_CONFIG.ToUInt32();
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PC_AUDIO_ALARM_CONFIG;
                 string sResponsePackBuff = "";
                 // Built by hand because the body holds only this one unsigned number.
                 string jsonStr = @"{""flag"":" + nFlag + "}";
                 byte[] b = Encoding.Default.GetBytes(jsonStr);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, b, ref sResponsePackBuff);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponsePackBuff, ref nResult, out object oJsonObject);
-                if (nResult != EResultErrorCode.eRet_OK.ToInt())
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -146,13 +144,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdID = EnumSDKCommand.PRIVATE_CMD_GET_PC_AUDIO_ALARM_CONFIG.ToUInt32();
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PC_AUDIO_ALARM_CONFIG;
                 string sResponsePackBuff = "";
                 string s = "";
                 byte[] b = System.Text.Encoding.Default.GetBytes(s);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, b, ref sResponsePackBuff);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponsePackBuff, ref nResult, out object oJsonObject);
-                if (nResult != EResultErrorCode.eRet_OK.ToInt())
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -188,7 +186,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = EResultErrorCode.eRet_ArgsInvalid.ToInt();
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -217,7 +215,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, byteArray, ref sResponsePackBuff);
                 // This reply is parsed here instead of through ParseCmdRespToResult, so an empty
                 // buffer ends early with the send result.
-                if (nResult != EResultErrorCode.eRet_OK.ToInt() || StringHelper.IsEmpty(ref sResponsePackBuff))
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || StringHelper.IsEmpty(ref sResponsePackBuff))
                 {
                     return nResult;
                 }
@@ -233,7 +231,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     nResult = oData.ret;
                 }
-                if (nResult != EResultErrorCode.eRet_OK.ToInt())
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -1,10 +1,8 @@
 using CyvaRia.Defines;
-using CynoNia.Abilities.Defines;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.View;
 using System;
 using System.Text;
 
@@ -35,11 +33,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //检查界面信息
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objDetectionParams))
                 {
-                    return (nResult = (int)RENNOREX_ERRORTYPE.RENNOREX_ERROR_PARAM_WPF_INVALID);
+                    return (nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS);
                 }
 
                 string sRootResult = "";
-                uint uiCommand = (uint)CynoNia.SDK.IVY_SET_COMMAND.IVY_SET_SD_PEDESTRIAN;
+                uint uiCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PEDESTRIAN_DECTECT_CONFIG;
                 byte[] CommandBytes;
                 DevSetBusinessHelper.GetJsonChanModelCmd(nModel, (uint)objDevParams._nOperateChannel, out CommandBytes);
                 string sCommandData = Encoding.Default.GetString(CommandBytes);
@@ -60,7 +58,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         // The flag is set before the command is sent, so it stays true even if the
                         // command later fails.
                         objDevDetectAreaStyle._bIsNewIVYHumanDetectMode = true;
-                        uiCommand = (uint)IVY_SET_COMMAND.IVY_SET_IVY_NEW_HUMANDETECT_AREA;
+                        uiCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_HUMAN_DECTECT_EX_CONFIG;
                     }
                 }
                 // The command code depends on the branch taken above: the default pedestrian
@@ -72,7 +70,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // On any device error the detection fields keep their previous values; only a
                 // success overwrites them.
-                if (nResult != (int)CynoNia.SDK.RENNOREX_ERRORTYPE.RENNOREX_ERROR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
                 //侦测状态
                 objDetectionParams._bIsHumanDetectActive = false;

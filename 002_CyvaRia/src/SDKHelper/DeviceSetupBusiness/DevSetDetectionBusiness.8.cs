@@ -1,15 +1,11 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Extern;
 using CynoNia.Model;
-using CynoNia.Model.Internal;
-using CynoNia.Model.Win;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using Newtonsoft.Json;
-using Renderer.Core.DataProc;
 using System;
 using System.Text;
 
@@ -29,7 +25,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDetectionParams))
                 {
-                    nResult = CLIENT_COMM.CLIENT_COMMON_SDKERR_OPERATION_FAILED;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -136,7 +132,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = CLIENT_COMM.CLIENT_COMMON_SDKERR_OPERATION_FAILED;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -152,7 +148,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // the detection area style used by the switch below.
                 HandleGetMotionDetectInfos(bNVRChanIsNorvenixIPCNHasAbilities, nModel, ref nResult, ref sNotification,
                     objDevParams, ref objDevDetectAreaStyle, out string szCmdContent);
-                if (nResult != CLIENT_COMM.CLIENT_COMMON_NO_ERROR)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -202,9 +198,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                             objJalvirexFreeBlockMDetectInfos.linkage = NumberHelper.SetBitValue(objJalvirexFreeBlockMDetectInfos.linkage, 0, bIsEnableSirenOutput);
                         }
                         break;
-                    case DevDetectionType.RowColumnMDetect:
+                    case DevDetectionType.RowColumn:
                     case DevDetectionType.ThreeBlockMDetect:
-                        if (nDevSDKType == DevSDKType.IVY || bNVRChanIsNorvenixIPCNHasAbilities)
+                        if (nDevSDKType == DevSDKType.IVYDev || bNVRChanIsNorvenixIPCNHasAbilities)
                         {
                             objJalvirexRowColumnMDetectInfos = JsonConvert.DeserializeObject<JalvirexRowColumnMDetectInfos>(szCmdContent);
                             if (objDevFlagsFromVMS != null && (int)objDevFlagsFromVMS._nDevKitType == IVY_KIT_TYPE.IVY_DEV_TYPE_EE3000)

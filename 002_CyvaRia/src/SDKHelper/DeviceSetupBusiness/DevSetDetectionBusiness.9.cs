@@ -3,17 +3,13 @@ using System.Runtime.CompilerServices;
 using System.Text;
 
 using CyvaRia.Defines;
-using CyvaRia.Model.GUIEntitys;
-using CyvaRia.Model.HttpEntitys;
-using CyvaRia.Model.Wins;
 
-using CynoNia.Common;
 using CynoNia.Defines;
-using CynoNia.Model.Enums;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 
 using Newtonsoft.Json;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -38,7 +34,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)ClientResultCode.Err_ModuleIsMissing;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 string sParam = JsonConvert.SerializeObject(new JsonChanModel()
@@ -47,7 +43,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     model = nModel
                 });
 
-                uint fnHost = (uint)DeviceHttpSDKService.FuncNameHttpApi.IDC_NVR_GetMDAlarm;
+                uint fnHost = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_MOTION_DETECT_CONFIG;
                 JsonNVRChanCGI objJsonNVRChanCGI;
                 #region 通道,如果不是IPC
                 // Only an NVR channel whose camera has the abilities flag swaps to the per-channel
@@ -67,7 +63,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // A failed send or parse returns here with the area style left untouched; nResult
                 // carries the error code.
-                if (nResult != (int)ClientResultCode.Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -4,6 +4,7 @@ using CyvaRia.Defines;
 using CynoNia.Defines;
 using CynoNia.SDK;
 using static CynoNia.Model.Wins.ExceptionHelper;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness;
 public partial class DevSetDetectionBusiness
@@ -208,7 +209,7 @@ public partial class DevSetDetectionBusiness
             nResult = 0;
             int nRetCode = 0;
 
-            if (nCallAtMenu == DeviceSetupMenu.SETUP_MENU_NVR_ALARM_CFG || nCallAtMenu == DeviceSetupMenu.SETUP_MENU_ALARM_OF_OTHERS)
+            if (nCallAtMenu == DeviceSetupMenu.NVRHDDAlarm || nCallAtMenu == DeviceSetupMenu.NVROtherAlarm)
             {
                 // Every alarm is sent even after an earlier one fails; nResult keeps the last
                 // nonzero code, so one failure among five still shows up.
@@ -245,7 +246,7 @@ public partial class DevSetDetectionBusiness
 
             // Video-loss and network-fault alarms are sent either from the SB alarm menu or for
             // any device whose SDK type is 1001, whatever the menu.
-            if (nCallAtMenu == DeviceSetupMenu.SETUP_MENU_ALARM_SB || (int)devSBFlags._nSDKDefinedDevType == 1001)
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || (int)devSBFlags._nSDKDefinedDevType == 1001)
             {
                 SetOtherAlarm(ref nRetCode, in objDevParams, 36055, objOtherAlarm.objVideoLost);
 
@@ -256,7 +257,7 @@ public partial class DevSetDetectionBusiness
 
                 // From the SB alarm menu only video loss is sent; the network-fault alarm goes out
                 // only when the type-1001 flag brought us here.
-                if (nCallAtMenu != DeviceSetupMenu.SETUP_MENU_ALARM_SB)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
+                if (nCallAtMenu != DeviceSetupMenu.NVRVideoAlarm)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
                 {
                     SetOtherAlarm(ref nRetCode, in objDevParams, 36059, objOtherAlarm.objNetError);
 
@@ -292,7 +293,7 @@ public partial class DevSetDetectionBusiness
             nResult = 0;
             int nRetCode = 0;
 
-            if (nCallAtMenu == DeviceSetupMenu.SETUP_MENU_NVR_ALARM_CFG || nCallAtMenu == DeviceSetupMenu.SETUP_MENU_ALARM_OF_OTHERS)
+            if (nCallAtMenu == DeviceSetupMenu.NVRHDDAlarm || nCallAtMenu == DeviceSetupMenu.NVROtherAlarm)
             {
                 GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36045, ref objOtherAlarm.objHDDLost);
 
@@ -333,7 +334,7 @@ public partial class DevSetDetectionBusiness
 
             // Reading follows the same menu and device-type rules as HandleSetOtherAlarm, so a
             // read and a later write touch the same set of alarms.
-            if (nCallAtMenu == DeviceSetupMenu.SETUP_MENU_ALARM_SB || (int)devSBFlags._nSDKDefinedDevType == 1001)  //仅该类型(1001)NVR设备才读取网络视频异常。
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || (int)devSBFlags._nSDKDefinedDevType == 1001)  //仅该类型(1001)NVR设备才读取网络视频异常。
             {
                 GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36057, ref objOtherAlarm.objVideoLost);
 
@@ -342,7 +343,7 @@ public partial class DevSetDetectionBusiness
                     nResult = nRetCode;
                 }
 
-                if (nCallAtMenu != DeviceSetupMenu.SETUP_MENU_ALARM_SB)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
+                if (nCallAtMenu != DeviceSetupMenu.NVRVideoAlarm)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
                 {
                     GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36061, ref objOtherAlarm.objNetError);
 
@@ -391,7 +392,7 @@ public partial class DevSetDetectionBusiness
             // The request body is JSON holding only the channel.
             var b = System.Text.Encoding.Default.GetBytes(JsonConvert.SerializeObject(objJsonChanStandardization));
 
-            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.LoginMode_Auto);
+            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.Final);
             //解析返回的结果
             DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out var errMsg);
             if (nResult != 0)
@@ -426,7 +427,7 @@ public partial class DevSetDetectionBusiness
             var sPostbody = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRAlarmStatus);
             var b = System.Text.Encoding.Default.GetBytes(sPostbody);
 
-            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.LoginMode_Auto);
+            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.Final);
             //解析返回的结果
             DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out var errMsg);
             // A nonzero result after parsing returns early, and the record is not changed apart

@@ -4,10 +4,10 @@ using VMSDatabase;
 using CynoNia.SDK;
 using CynoNia.Defines;
 using CyvaRia.Defines;
-using CyvaRia.SDKHelper.DeviceSetupBusiness.Params;
 using Newtonsoft.Json;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -34,23 +34,23 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_RADAR_HUMAN_TRACK_SCHEDULE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_HUMAN_TRACKING_RADAR_SCHEDULE;
                 string sCmdResp = "";
                 // A read request carries only the model and channel. The channel is cast to uint,
                 // so the operate channel is expected to be zero or positive.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
                 // i_bIsCallFromSetup is fixed to true here. Only HandleSetPirAlarmInfos lets the
                 // caller choose this flag.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
                 // nResult is passed by ref, so the parse step can replace the transport result
                 // with the code carried in the device's reply. The check below must come after it,
                 // not after SetDevCommand alone.
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -85,19 +85,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // which check only the view parameters.
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objRadarHumanTrackScheduleConfig))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_RADAR_HUMAN_TRACK_SCHEDULE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_HUMAN_TRACKING_RADAR_SCHEDULE;
                 string sCmdResp = "";
                 string sSendJson = JsonConvert.SerializeObject(objRadarHumanTrackScheduleConfig);
                 // On .NET Framework, Encoding.Default is the machine's ANSI code page. The bytes
                 // match the JSON text only for characters that code page can represent.
                 byte[] sSendInfo = Encoding.Default.GetBytes(sSendJson);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -124,17 +124,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objRadarSensitiveConfig))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_RADAR_SENSITIVE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_RADAR_DETECTION_SENSITIVE_CONFIG;
                 string sCmdResp = "";
                 string sSendJson = JsonConvert.SerializeObject(objRadarSensitiveConfig);
                 byte[] sSendInfo = Encoding.Default.GetBytes(sSendJson);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -160,16 +160,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_RADAR_SENSITIVE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_RADAR_DETECTION_SENSITIVE_CONFIG;
                 string sCmdResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -196,17 +196,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objRadarDetectConfig))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_RADAR_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_RADAR_DETECTION_CONFIG;
                 string sCmdResp = "";
                 string sSendJson = JsonConvert.SerializeObject(objRadarDetectConfig);
                 byte[] sSendInfo = Encoding.Default.GetBytes(sSendJson);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -231,16 +231,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_RADAR_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_RADAR_DETECTION_CONFIG;
                 string sCmdResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -267,7 +267,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -281,18 +281,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((objDevFlagsFromVms?._nDevSDKType != DevSDKType.DEV_SDK_TYPE_JSON)
                     && objDevFlagsFromVms?._nDevKitType != DevKitType.DEV_KITTYPE_MXMODULE)
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_THIRD_MAC;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_BT_MAC;
                 string sCmdResp = "";
                 // This payload uses the enable-style builder with 0 instead of the model-style
                 // builder the other reads use.
                 DevSetBusinessHelper.GetJsonChanEnableCmd(0, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -318,7 +318,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objLowPowerDevThirdMac))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -330,17 +330,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((objDevFlagsFromVms?._nDevSDKType != DevSDKType.DEV_SDK_TYPE_JSON)
                     && objDevFlagsFromVms?._nDevKitType != DevKitType.DEV_KITTYPE_MXMODULE)
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_THIRD_MAC;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_BT_MAC;
                 string sCmdResp = "";
                 string sSendJson = JsonConvert.SerializeObject(objLowPowerDevThirdMac);
                 byte[] sSendInfo = Encoding.Default.GetBytes(sSendJson);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -365,7 +365,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -374,17 +374,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // A missing flags record also fails this comparison and is rejected.
                 if (objDevFlagsFromVms?._nDevSDKType != DevSDKType.DEV_SDK_TYPE_JSON)
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_SIRENLINKAGE;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SIREN_LINKAGE_CONFIG;
                 string sCmdResp = "";
                 // The channel is cast to int here, while the other builders take uint.
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsSirenLinkageEnable, (int)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -410,7 +410,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -418,18 +418,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVms);
                 if (objDevFlagsFromVms?._nDevSDKType != DevSDKType.DEV_SDK_TYPE_JSON)
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_SIRENLINKAGE;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SIREN_LINKAGE_CONFIG;
                 string sCmdResp = "";
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsSirenLinkageEnable, (int)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
                 // This helper keeps the parsed result object rather than deserializing the raw
                 // response text.
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out object objCmdResult);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out object objCmdResult);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -463,16 +463,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_HUMAN_TRACK_ONELINE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_HUMAN_TRACKING_CONFIG;
                 string sCmdResp = "";
                 DevSetBusinessHelper.GetJsonChanEnableCmd(bIsHumanTrackEnable ? 1 : 0, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -497,16 +497,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_GET_HUMAN_TRACK_ONELINE_CFG;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_HUMAN_TRACKING_CONFIG;
                 string sCmdResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out object objCmdResult);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out object objCmdResult);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -538,17 +538,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_PIRALARM;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PIR_ALARM_CONFIG;
                 // The builder's return value is discarded. Only the out payload is used.
                 _ = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
                 string sCmdResp = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -575,19 +575,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objPIRAlarmConfig))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
-                uint nCmd = (uint)CynoNia.SDK.DEV_SET_CMD.DEVSET_SET_PIRALARM;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PIR_ALARM_CONFIG;
                 string sCmdResp = "";
                 string sSendJson = JsonConvert.SerializeObject(objPIRAlarmConfig);
                 byte[] sSendInfo = Encoding.Default.GetBytes(sSendJson);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: bIsCallFromSetup);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: bIsCallFromSetup);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
                 // An empty reply also ends the method here. In both branches, the value returned
                 // is the nResult produced by the parse step.
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS || StringHelper.IsEmpty(ref sCmdResp))
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || StringHelper.IsEmpty(ref sCmdResp))
                 {
                     return nResult;
                 }
@@ -612,18 +612,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = ErrorDefines.RENNOREX_ERR_PARAM_INVALID;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
                 // The payload is built before the command is chosen. The order does not matter,
                 // because the builder does not depend on the command.
                 _ = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] sSendInfo);
-                uint nCmd = (uint)CynoNia.SDK.DEV_GET_CMD.DEVGET_PIRALARM_TIME;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ALARM_TIME_CONFIG;
                 string sCmdResp = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, i_bIsCallFromSetup: true);
-                _ = DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != ErrorDefines.RENNOREX_SUCCESS)
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, sSendInfo, ref sCmdResp, bIsCallFromSetup: true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

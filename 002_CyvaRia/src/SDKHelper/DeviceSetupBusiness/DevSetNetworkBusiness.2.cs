@@ -6,10 +6,11 @@ using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using CynoNia.Model.Wins;
 using static CyvaRia.Defines.ClientCommandDefine;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetNetworkBusiness
+    public partial class DevSetNetworkBusiness
     {
         /// <summary>
         /// Asks the device to try the given Wi-Fi settings, waiting up to the Wi-Fi ping timeout.
@@ -20,7 +21,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objNetworkWiFiConfigs))
                 {
-					nResult = Errors.I_ERROR_DEV_SETUP_INVAILD_PARAMS;
+					nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
 					return nResult;
 				}
 
@@ -52,12 +53,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // A non-null ret is applied after errno, so when both are present ret decides the
                 // returned code.
                 if ((jdynamicParseResult.ret) != null) { nResult = jdynamicParseResult.ret; }
-                if (nResult != Errors.ERR_OK) { return nResult; }
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS) { return nResult; }
                 // The device's errorMsg replaces the notification only on success; on failure the
                 // errno-based text above is kept.
                 if ((jdynamicParseResult.errorMsg) != null) { sNotification = jdynamicParseResult.errorMsg; }
 			}
-			catch (Exception ex) { ExceptionHelper.ExceptionParser(ref ex); }
+			catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
 
 			return nResult;
 		}
@@ -72,7 +73,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 			{
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objNetworkWiFiConfigs))
                 {
-                    nResult = Errors.I_ERROR_DEV_SETUP_INVAILD_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -90,9 +91,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] pSendData = Encoding.Default.GetBytes(sCmd);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, unCmd, pSendData, ref sCmdResp);
                 DeviceCmdManager.ParseCmdRespToResult(ref sCmdResp, ref nResult, out _);
-                if (nResult != Errors.ERR_OK) { return nResult; }
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS) { return nResult; }
             }
-            catch (Exception ex) { ExceptionHelper.ExceptionParser(ref ex); }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
 
 			return nResult;
         }

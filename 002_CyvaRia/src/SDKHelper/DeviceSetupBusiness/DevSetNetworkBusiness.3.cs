@@ -1,11 +1,7 @@
 using CyvaRia.Defines;
-using CyvaRia.IVKSDK;
-using CyvaRia.SpecialNames.DeviceParaValueMap;
-using CynoNia.BusinessRules;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
-using CynoNia.SDKHelp;
 using NetworkDefines = CynoNia.Defines.DeviceDefines;
 using Newtonsoft.Json;
 using System;
@@ -48,7 +44,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //发送查询无线配置命令
                 uint command = 30025;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
-                    ref strResp, 15000, true, false, LoginMode.MODEL_VALID);
+                    ref strResp, 15000, true, false, LoginMode.Final);
 
                 dynamic strResp2;
                 DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
@@ -98,7 +94,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     //如果是NVR相关设备，再发送一条命令查询网络模式
                     command = 30060;
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
-                        ref strResp, 15000, true, false, LoginMode.MODEL_VALID);
+                        ref strResp, 15000, true, false, LoginMode.Final);
 
                     DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
                     if (nResult != 0)

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 /// <summary>
 /// 设备网络设置业务
@@ -41,7 +41,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sDevTransSN = "";
                 // This first command requests the access point list. Its result gates the paging
                 // loop: if it is nonzero, no pages are read.
-                uint nCommandID = (uint)(ISAPIDefines.ISAPI_CINFIGURATION.NET_DVR_GET_AP_INFO_LIST);//获取路由列表信息
+                uint nCommandID = (uint)(CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WIFI_AP_LIST);//获取路由列表信息
                 byte[] arrCmdToDev;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrCmdToDev);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN);
@@ -67,7 +67,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         sCommand += "\"cnt\":5}";
                         arrCmdToDev = Encoding.Default.GetBytes(sCommand);
                         //3.2 发送指令
-                        nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, timeout: 25000);
+                        nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, nTimeOut: 25000);
                         //3.3 解析数据
                         DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
                         if (nResult != 0)
@@ -244,7 +244,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //2.构建指令并发送
                 byte[] arrCmdToDev;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrCmdToDev);
-                uint nCommandID = (uint)ISAPIDefines.ISAPI_CINFIGURATION.NET_DVR_GET_DEVICE_CFG;//获取设备基础信息ip,port包含子命令  
+                uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NET_PARAM;//获取设备基础信息ip,port包含子命令  
                 string sDevTransSN = "";
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, bIsCallFromSetup: bIsCallFromSetup);
                 //3.解析返回数据
@@ -289,10 +289,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sDevTransSN = "";
                 string sCmdToDev = JsonConvert.SerializeObject(objIPSetting);
                 byte[] arrCmdToDev = Encoding.Default.GetBytes(sCmdToDev);
-                uint nCommandID = (uint)ISAPIDefines.ISAPI_CINFIGURATION.NET_DVR_SET_DEVICE_CFG; //设置设备基础信息ip,port包含子命令
+                uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_NET_PARAM; //设置设备基础信息ip,port包含子命令
                 // The longer timeout of 40000 ms allows for the device applying new network
                 // settings.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, timeout: 40000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, nTimeOut: 40000);
 
                 object objRespFromDevJson;
                 DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
@@ -304,7 +304,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 // The device is always logged out, so the next access reconnects using the
                 // possibly changed address and port.
-                DeviceInfoManager.LogoutDevice(LoginMode._SDK, objDevParams._sDevUniqueKey, true, false, false);
+                DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevParams._sDevUniqueKey, true, false, false);
 
             }
             catch (Exception ex)
@@ -326,7 +326,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = 267386882;
                     return nResult;
                 }
-                uint nCommandID = (uint)ISAPIDefines.ISAPI_CINFIGURATION.NET_DVR_SET_DEVICE_PORT_CFG; //设置设备端口
+                uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PORT_INFO; //设置设备端口
                 string sDevTransSN = "";
                 // The port settings are sent exactly as serialized from objPortParams, using the
                 // default encoding.

@@ -7,11 +7,11 @@ using System;
 using System.Data.SqlTypes;
 using System.Net.NetworkInformation;
 
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetNetworkBusiness
+    public partial class DevSetNetworkBusiness
     {
         /// <summary>
         /// DDNS列表

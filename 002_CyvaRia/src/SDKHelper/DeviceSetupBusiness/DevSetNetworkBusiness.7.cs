@@ -8,6 +8,8 @@ using CynoNia.Model.WinApi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBusinessHelper;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using CynoNia.SDK;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -16,7 +18,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// always match; an exception is passed to ExceptionHelper and nResult keeps whatever it held
     /// at that moment.
     /// </summary>
-    public class DevSetNetworkBusiness
+    public partial class DevSetNetworkBusiness
     {
         //处理 DDNS设置
         public static int HandleSetDDNSInfos(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams, ref DeviceDefines.NetworkDDNSConfig objNetworkDDNSConfig)
@@ -25,11 +27,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objNetworkDDNSConfig))
                 {
-                    nResult = (int)ErrorCode.Error_Premeter;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //操作
-                uint nOperateAPI = (uint)SDKDefines.HCNetVCmdReqType.PP_CLIENT_SET_DDNS;
+                uint nOperateAPI = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DDNS_CONFIG;
                 string sRespBuffer = "";//通过json返回给上层
                 string sStrCmd = "{" + "\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 sStrCmd = sStrCmd + "\"isEnable\":" + (objNetworkDDNSConfig._bIsEnable ? "1" : "0") + ",";
@@ -53,7 +55,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, 15000);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
-                if (nResult != (int)ErrorCode.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -73,10 +75,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)ErrorCode.Error_Premeter;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nOperateAPI = (uint)SDKDefines.HCNetVCmdReqType.PP_CLIENT_GET_UPNP_V2;
+                uint nOperateAPI = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_UPNP_CONIG;
                 string sRespBuffer = "";//通过json返回给上层
                  //生成json格式参数
                 byte[] byParam;
@@ -85,7 +87,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, 15000);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
-                if (nResult != (int)ErrorCode.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -111,11 +113,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)ErrorCode.Error_Premeter;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //操作
-                uint nOperateAPI = (uint)SDKDefines.HCNetVCmdReqType.PP_CLIENT_SET_UPNP_V2;
+                uint nOperateAPI = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_UPNP_CONIG;
                 string sRespBuffer = "";//通过json返回给上层
                 string sStrCmd = "{" + "\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 // UPnP is sent as 1 or 0 rather than true or false.
@@ -124,7 +126,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, 15000);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
-                if (nResult != (int)ErrorCode.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -145,10 +147,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objFtpParams))
                 {
-                    nResult = (int)ErrorCode.Error_Premeter;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nOperateAPI = (uint)SDKDefines.HCNetVCmdReqType.PP_CLIENT_GET_FTPPATHolder;
+                uint nOperateAPI = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_FTP_CONFIG;
                 string sRespBuffer = "";//通过json返回给上层
                 //生成json格式参数
                 byte[] byParam;
@@ -156,7 +158,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, 15000);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
-                if (nResult != (int)ErrorCode.SDK_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -4,16 +4,11 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 
-using NetSDKCS;
-using Renderer.Presenter;
-using VideoDatabase.DataContracts;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Results;
 using CynoNia.Model.WinApi;
 
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
-using CyvaRia.SDKHelper.DeviceManageHelper;
 
 using Newtonsoft.Json;
 

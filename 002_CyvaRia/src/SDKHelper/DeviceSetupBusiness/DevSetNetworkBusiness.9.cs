@@ -1,11 +1,8 @@
 using CyvaRia.Defines;
-using CyvaRia.SDK;
-using IVYClientSDKUI.CtrlSDKHelper.DeviceSetupBusiness;
 using CynoNia;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
-using CynoNia.PageHelper.CommonPageHelper;
 using CynoNia.SDK;
 using System;
 using System.Text;
@@ -109,8 +106,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     {
                         // errMsg arrives base64-encoded and URL-encoded, so it is decoded in that
                         // order. Reversing the two steps would garble the message.
-                        sectxt = sectxt.FromBase64StringEx();
-                        sectxt = sectxt.DecodeUrlToString();
+                        sectxt = StringHelper.FromBase64StringEx(sectxt);
+                        sectxt = StringHelper.DecodeUrlToString(sectxt);
                         sNotification = sectxt;
                     }
 

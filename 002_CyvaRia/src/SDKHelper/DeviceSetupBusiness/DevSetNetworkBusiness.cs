@@ -1,9 +1,7 @@
 using CyvaRia.Defines;
-using CyvaRia.SDKHelper.DeviceSetupBusiness.Define;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
-using CynoNia.Model.Wins.Define;
 using CynoNia.SDK;
 using System;
 
@@ -24,7 +22,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // left untouched, not reset to -1.
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevNetPortInfo))
                 {
-                    nResult = (int)NMessageOption.WIN_NET_MODULE_IS_NOT_READY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 // -1 marks the port as unknown, so a failed command, an error result or a response
@@ -35,14 +33,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResponse = "";
                 // Blocking call with a 50000 timeout unit; the status it returns is passed to the
                 // parser, which may replace it with the device's own result.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)EDevCommands.CMD_GET_P2P_PORT, sJsonByte, ref sResponse,
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_P2P_PORT, sJsonByte, ref sResponse,
                     50000, true);
                 dynamic item;
                 // The parser takes both the raw response and the transport status by reference;
                 // only after it runs does nResult reflect the device reply, so check it here and
                 // not right after the send.
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out item);
-                if (nResult != (int)NMessageOption.WIN_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -72,17 +70,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)NMessageOption.WIN_NET_MODULE_IS_NOT_READY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 byte[] sJsonByte;
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(nOnvifAuthIsEnable == 1, objDevParams._nOperateChannel, out sJsonByte);
                 string sResponse = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)EDevCommands.CMD_SET_ONVIF_AUTH, sJsonByte, ref sResponse,
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ONVIF_AUTH_ENABLE, sJsonByte, ref sResponse,
                     50000, true);
                 dynamic item;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out item);
-                if (nResult != (int)NMessageOption.WIN_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -104,18 +102,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)NMessageOption.WIN_NET_MODULE_IS_NOT_READY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 nOnvifAuthRequired = -1;
                 byte[] sJsonByte;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sJsonByte);
                 string sResponse = "";
-                nResult =DeviceCmdManager.SetDevCommand(objDevParams, (uint)EDevCommands.CMD_GET_ONVIF_AUTH, sJsonByte, ref sResponse,
+                nResult =DeviceCmdManager.SetDevCommand(objDevParams, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ONVIF_AUTH_REQUIRED, sJsonByte, ref sResponse,
                      50000, true);
                 dynamic item;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out item);
-                if (nResult != (int)NMessageOption.WIN_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -143,17 +141,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)NMessageOption.WIN_NET_MODULE_IS_NOT_READY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 byte[] sJsonByte;
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(nOnvifAgentIsEnable == 1, objDevParams._nOperateChannel, out sJsonByte);
                 string sResponse = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)EDevCommands.CMD_SET_ONVIF_ENABLE, sJsonByte, ref sResponse,
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ONVIF_ENABLE, sJsonByte, ref sResponse,
                      50000, true);
                 dynamic item;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out item);
-                if (nResult != (int)NMessageOption.WIN_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -175,18 +173,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams))
                 {
-                    nResult = (int)NMessageOption.WIN_NET_MODULE_IS_NOT_READY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                     return nResult;
                 }
                 nOnvifAgentIsEnable = -1;
                 byte[] sJsonByte;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sJsonByte);
                 string sResponse = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)EDevCommands.CMD_GET_ONVIF_AGENT_SATE, sJsonByte, ref sResponse,
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ONVIF_AGENT_STATE, sJsonByte, ref sResponse,
                      50000, true);
                 dynamic item;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out item);
-                if (nResult != (int)NMessageOption.WIN_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

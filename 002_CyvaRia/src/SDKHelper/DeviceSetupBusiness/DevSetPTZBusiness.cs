@@ -5,22 +5,13 @@ using CynoNia.SDK;
 using System.Text;
 using System.Windows;
 using CyvaRia.Defines;
-using OnvifHelper.ONVIFModel;
 using CynoNia;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
-using CyvaRia.DataBusiness;
 using Newtonsoft.Json.Linq;
-using CynoNia.ToolsHelper;
-using CynoNia.Model.OnvifModel;
 using Renderer.Core;
 using Renderer;
-using IVY_Renderer.Core.UDWin;
-using CyvaRia.DataBusiness.DataModels;
-using CyvaRia.SDKHelper.VideoRender;
-using CynoNia.Config;
-using CynoNia.Model.DeviceUpgrade;
 using PTZPointInfo = CynoNia.Defines.DeviceDefines.PTZPointInfo;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness

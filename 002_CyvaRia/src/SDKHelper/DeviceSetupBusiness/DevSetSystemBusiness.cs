@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using CynoNia.Model.Wins;
+using CynoNia.SDK;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -35,7 +36,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 CynoNia.SDK.JsonChanModel objJsonChan = new CynoNia.SDK.JsonChanModel();
@@ -68,7 +69,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 CynoNia.SDK.JsonChanModel objJsonChan = new CynoNia.SDK.JsonChanModel();
@@ -102,7 +103,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objRebootScheduleInfos))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCmd = 26113;
@@ -136,7 +137,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objRebootScheduleInfos))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCmd = 26111;
@@ -178,7 +179,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 CynoNia.SDK.JsonChanModel objJsonChan = new CynoNia.SDK.JsonChanModel();
@@ -216,8 +217,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // A nonzero channel or bit mask marks the upgrade as an NVR channel upgrade.
                     // Zero marks an upgrade of the device itself.
                     objDevFlagsFromVMS.SetDevUpgradeStatus(false == bIsNVRChanUpgrade
-                        ? CynoNia.SDK.DevUpgradeStatus.GUIS_IVY_IPCDEV_UPGRADE_ON 
-                        : CynoNia.SDK.DevUpgradeStatus.GUIS_IVY_NVRCHAN_UPGRADE_ON);
+                        ? CynoNia.SDK.DevUpgradeStatus.Upgrading 
+                        : CynoNia.SDK.DevUpgradeStatus.NVRChanUpgrading);
                     //更新时间最多10分钟
                     objDevFlagsFromVMS._objUpgradeTimeout = DateTime.Now.AddMinutes(10);
                 }
@@ -239,7 +240,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //先前预操作
@@ -272,7 +273,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCmd = 22025;
@@ -317,7 +318,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, ""))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //先前预操作
@@ -360,7 +361,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sDevSysRestoreFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //先前预操作
@@ -396,7 +397,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sDevSysRestoreFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //先前预操作
@@ -430,7 +431,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sDevSysRestoreFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sDownloadFile = CynoNia.Model.WinApi.StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(sDevSysRestoreFile));
@@ -462,7 +463,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sExportFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 VMSDatabase.Model.Database.DevInfoInDb objDevInfoInDb = null;
@@ -480,7 +481,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sDownloadUrl = @"https://firmware.vendor.example/update/";
                 bool bIsNVR = false;
                 sDownloadUrl += (sModelName + "/" + sModelName);
-                if (CynoNia.SDK.DevSDKType.DEVTYPE_SDK_IVY == objDevFlagsFromVMS._nDevSDKType)
+                if (CynoNia.SDK.DevSDKType.IVYDev == objDevFlagsFromVMS._nDevSDKType)
                 {
                     if (!bIsNVRChanFirmware)
                     {
@@ -520,7 +521,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sImportFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // The local file path is sent as Base64 in the url field. The device must be able
@@ -556,7 +557,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, sDevSysRestoreFile))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 CynoNia.SDK.DevBaseInfos objDevBaseInfos = null;
@@ -636,7 +637,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objAutoRebootInfos))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRespParam = "";
@@ -686,7 +687,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objAutoRebootInfos))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRespParam = "";
@@ -718,7 +719,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, listUserAccounts))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCmd = 36067;
@@ -840,7 +841,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, listUserAccounts))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCmd = 26085;
@@ -950,7 +951,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objNVRAccounts))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 //对于IVY设备,需要首先比对当前登录的账户是哪个权限；
@@ -1017,7 +1018,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (false == SetupWindowHelper.CheckViewModule(in objDevParams, objNVRAccounts))
                 {
-                    nResult = (int)PlayWndUrlProcErr.ERRCODE_INVALID_SETUP_PARAMS;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // A new container is built so that the caller's plain-text accounts are not

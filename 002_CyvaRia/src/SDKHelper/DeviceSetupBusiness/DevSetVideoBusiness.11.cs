@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using System;
 using System.Data;
 using System.Text;
-using static CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetStorageBusiness;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Text;
-using CyvaRia.Enumerations;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using CyvaRia.Defines;
-using CynoNia.Globals;
-using CynoNia.Tools;
 using Newtonsoft.Json;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -15,7 +13,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// Each handler returns its result code and also writes it to nResult; state read from the
     /// device goes into objDevLEDState, which is also the input to the set handlers.
     /// </summary>
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         //--@Func 获取设备WDR状态
         public static int HandleGetWDRState(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams, ref DeviceDefines.DevLightState objDevLEDState)

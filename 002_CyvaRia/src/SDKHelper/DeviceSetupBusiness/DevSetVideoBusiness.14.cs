@@ -1,7 +1,6 @@
 using CyvaRia.Defines;
 using CyvaRia.Model.Device;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Defines.ViewWindow;
 using CynoNia.Model.Device;
 using CynoNia.SDK;
 using Newtonsoft.Json;
@@ -15,7 +14,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// turns the reply into nResult. The return value always equals nResult, except for the
     /// null-capabilities case.
     /// </summary>
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         //led
         public static int HandleSetIRLedState(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams,
@@ -25,7 +24,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objDevLEDState))
                 {
-                    nResult = IVYDevWinErrCode.COMMONLIB_ERROR_MUST_REQUIRE_PROPERTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -48,7 +47,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, cmdBufCmd, ref infoJsonResp);
                 object objJObject;
                 DeviceCmdManager.ParseCmdRespToResult(ref infoJsonResp, ref nResult, out objJObject);
-                if (nResult != IVYDevWinErrCode.OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -72,7 +71,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // sent.
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objLightSchedule1Cfgs))
                 {
-                    nResult = IVYDevWinErrCode.COMMONLIB_ERROR_MUST_REQUIRE_PROPERTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -122,7 +121,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, cmdBufCmd, ref infoJsonResp);
                 object objJObject;
                 DeviceCmdManager.ParseCmdRespToResult(ref infoJsonResp, ref nResult, out objJObject);
-                if (nResult != IVYDevWinErrCode.OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -153,7 +152,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objLightSchedule1Cfgs))
                 {
-                    nResult = IVYDevWinErrCode.COMMONLIB_ERROR_MUST_REQUIRE_PROPERTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
 
@@ -195,7 +194,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, cmdBufCmd, ref infoJsonResp);
                 object objJObject;
                 DeviceCmdManager.ParseCmdRespToResult(ref infoJsonResp, ref nResult, out objJObject);
-                if (nResult != IVYDevWinErrCode.OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -241,7 +240,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(in objDevParams, objCapabilites))
                 {
-                    nResult = IVYDevWinErrCode.COMMONLIB_ERROR_MUST_REQUIRE_PROPERTY;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // Channel and stream type come from the arguments, not from
@@ -259,14 +258,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     cmdBufCmd, ref infoJsonResp);
                 object objJObject;
                 DeviceCmdManager.ParseCmdRespToResult(ref infoJsonResp, ref nResult, out objJObject);
-                if (nResult != IVYDevWinErrCode.OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
                 objCapabilites = JsonConvert.DeserializeObject<NVRStreamAbilities>(infoJsonResp);
                 // A null reply body is reported as a failure even though the device returned OK.
                 if (objCapabilites == null)
-                    return IVYDevWinErrCode.COMMON_ERROR;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             }
             catch (Exception ex)
             {

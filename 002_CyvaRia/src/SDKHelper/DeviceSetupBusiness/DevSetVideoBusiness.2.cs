@@ -26,13 +26,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams, objSirenParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sRetData = string.Empty;
                 // The SDK path is taken either for an NVR channel whose IPC has abilities (any SDK
                 // type) or for the IVY SDK; CGI is used only when neither holds.
-                if (((objDevParams._IsOperatingIPC == false && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())) || (nSDKType == DevSDKType.IVY))
+                if (((objDevParams._IsOperatingIPC == false && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())) || (nSDKType == DevSDKType.IVYDev))
                 {
                     uint nCommand = (uint)CMDType.DEV_SIREN_CONFIG_SET;
                     string sSendJsonInfo = string.Empty;
@@ -71,7 +71,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, (int)SetDevCommandTimeOut.CGI_QUICK_TIMEOUT_MS);
                     // An empty reply is treated as an early exit but nResult is returned
                     // unchanged, so an empty body with COMMON_ERR_NONE still reports success.
-                    if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE ||
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS ||
                        StringHelper.IsEmpty(ref sRetData))
                     {
                         return nResult;
@@ -102,17 +102,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCommand = (uint)CMDType.DEV_AUDIO_CONFIG_GET;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_AUDIO_ENABLE_STATE;
                 string sRetData = "";
                 byte[] arySendData;
                 DevSetBusinessHelper.GetJsonChanEnableCmd((int)DeviceCGIStatusMode.STATUS_MODE_GET, (uint)objDevParams._nOperateChannel, out arySendData);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -137,10 +137,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCommand = (uint)CMDType.DEV_AUDIO_CONFIG_SET;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_AUDIO_ENABLE_STATE;
                 string sRetData = "";
                 // The channel is fixed at 0 here, unlike the getter, which sends _nOperateChannel.
                 string sSendData = "{\"channel\": 0, \"volume\":" + nAudioVolume.ToString() + "}";
@@ -148,7 +148,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -172,7 +172,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCommand = (uint)CMDType.DEV_RTSP_MODEL_GET;
@@ -193,7 +193,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -216,7 +216,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 uint nCommand = (uint)CMDType.DEV_RTSP_MODEL_SET;
@@ -234,7 +234,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -258,17 +258,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCommand = (uint)CMDType.DEV_ALEXA_GET;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ALEXA_ENABLE;
                 string sRetData = "";
                 byte[] arySendData;
                 DevSetBusinessHelper.GetJsonChanModelCmd((int)objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -293,17 +293,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // rejected before it is serialized.
                 if (SetupWindowHelper.CheckViewModule(in objDevParams, objJsonChanEnable) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sSendData = JsonConvert.SerializeObject(objJsonChanEnable);
                 byte[] arySendData = Encoding.Default.GetBytes(sSendData);
-                uint nCommand = (uint)CMDType.DEV_ALEXA_SET;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ALEXA_ENABLE;
                 string sRetData = "";
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -328,10 +328,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCommand = (uint)CMDType.DEV_GET_STREAM_FORMAT;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_STREAM_FORMAT;
                 string sRetData = "";
 
                 byte[] arySendData;
@@ -339,7 +339,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -360,7 +360,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 // One value is written to both the main and sub stream, so the two streams cannot
@@ -371,12 +371,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     subFormat = nStreamFormat
                 });
                 byte[] arySendData = Encoding.Default.GetBytes(sSendData);
-                uint nCommand = (uint)CMDType.DEV_SET_STREAM_FORMAT;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_STREAM_FORMAT;
                 string sRetData = "";
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
-                if (nResult != (int)COMMON_ERR.COMMON_ERR_NONE)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -404,7 +404,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sCGI = @"cmd=openWhiteLight";
@@ -429,7 +429,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (SetupWindowHelper.CheckViewModule(in objDevParams) == false)
                 {
-                    nResult = (int)COMMON_ERR.COMMON_ERR_OBJECT_UNINIT;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
                 string sCGI = @"cmd=closeWhiteLight";

@@ -1,5 +1,4 @@
 using CyvaRia.Defines;
-using CyvaRia.Helpers;
 using CynoNia;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
@@ -8,10 +7,12 @@ using CynoNia.Model.Wins;
 using Newtonsoft.Json;
 using System;
 using System.Text;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using CynoNia.SDK;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
 
         #region LampConfig 
@@ -25,7 +26,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // anything to the device.
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objWhiteLightBrightness))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
 
@@ -64,7 +65,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objWhiteLightBrightness))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
                 // Values go into the query string as plain ToString output with no escaping, so
@@ -95,7 +96,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
                 string sCmd = "cmd=getPirSensitivity";
@@ -127,7 +128,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
                 string sCmd = "cmd=setPirSensitivity" +
@@ -155,7 +156,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
                 string sCmd = "cmd=getPirEnableStatus";
@@ -185,7 +186,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
                 string sCmd = "cmd=setPirEnableStatus" +"&status=" + nPirEnableStatus;
@@ -219,7 +220,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objDevSnapInfos))
                 {
-                    nResult = SEARCH_DEF.DEV_E_INVALIDHANDLE;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_HANDLE_ERR;
                     return nResult;
                 }
 
@@ -275,7 +276,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // This early return gives the same value as the final return; either way the
                 // caller gets the device result code.
-                if (nResult != SEARCH_DEF.DEV_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using CyvaRia.Defines;
-using CynoNia.Cache;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
@@ -48,7 +47,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                                                        out dynamic objJsonData );
                 // Parsing may overwrite nResult, so the transport code from SetDevCommand is only
                 // reported here once parsing has run.
-                if( nResult != ( int )ErrCode.HPR_OK ) { return nResult; }
+                if( nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS ) { return nResult; }
 
                 // A reply with no isEnable field is treated as having no snapshot settings: the
                 // result code is returned and every output keeps its prior value.

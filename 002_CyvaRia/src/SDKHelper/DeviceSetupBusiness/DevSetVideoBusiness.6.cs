@@ -1,16 +1,10 @@
 using CyvaRia.Defines;
-using CyvaRia.WinOrServiceFunc;
-using CyvaRia.WinOrServiceFunc.Defines;
 using CynoNia.Defines;
-using CynoNia.Interface;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using CyvaRia.Network.HttpManager;
-using CyvaRia.SDKHelper.DeviceSetupBiziness;
-using CyvaRia.Network;
 using CynoNia.Defines.DeviceDefines;
 using System.Text;
 
@@ -19,7 +13,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// <summary>
     /// 摄像头配置业务处理类
     /// </summary>
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         /// <summary>
         /// 设置视频显示模式
@@ -32,7 +26,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     // A failed view check both sets nResult and returns it, so callers can read
                     // either one.
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -41,7 +35,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // non-ASCII text in the JSON depends on the machine's locale.
                 byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strstrVideoStreamModeInfos);
                 string dynamicOutput = "";
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_CAM_STREAM_MODE_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_MODE;
                 // Every device command waits up to 15000 ms. Each command's raw result is then
                 // replaced by the result parsed from the response text, so a device-side error in
                 // the body also counts as failure.
@@ -49,7 +43,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 object objTemp;
                 // The parsed response object is not used; only the updated result code matters.
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
             catch (Exception ex)
@@ -72,18 +66,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objVideoStreamModeQueryInputs))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
                 string strVideoStreamModeQuery = JsonConvert.SerializeObject(objVideoStreamModeQueryInputs);
                 byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strVideoStreamModeQuery);
                 string dynamicOutput = "";
-                uint setCmd = (uint)SMCNetClient.CommandType.GET_CAM_STREAM_MODE_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_MODE;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // A null deserialisation result is reported as an unknown error instead of
@@ -91,7 +85,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoStreamModeInfos = JsonConvert.DeserializeObject<VideoStreamModeInfos>(dynamicOutput);
                 if (objVideoStreamModeInfos == null)
                 {
-                    return (int)SYSTEM_ERROR_TYPE.UnknownError;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
                 }
             }
             catch (Exception ex)
@@ -113,14 +107,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
                 // The DE status query takes no parameters, so an empty body is sent.
                 string intbuf = "";
                 string dynamicOutput = "";
-                uint setCmd = (uint)SMCNetClient.CommandType.GET_CAM_DEFRAME;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEFRAME_ENABLE;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(intbuf);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, 
                     setCmd, 
@@ -129,7 +123,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     15000 , true);
                 dynamic objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // The response is read dynamically, and isEnable is copied only when present, so
@@ -157,7 +151,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -167,12 +161,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string strstrVideoStreamModeInfos = JsonConvert.SerializeObject(jsonStreamWater);
                 string dynamicOutput = "";
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_CAM_DEFRAME;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEFRAME_ENABLE;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(strstrVideoStreamModeInfos);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
             catch (Exception ex)
@@ -201,7 +195,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // object is not checked.
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objVideoEncodeType))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -212,7 +206,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
                 if (bDisplaySubStream)
                 {
@@ -222,7 +216,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
                     nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
                     DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                    if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
                 }
             }
@@ -252,7 +246,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objVideoEncodeParam))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -270,7 +264,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoEncodeSet.isVBR = objVideoEncodeParam.param[objVideoEncodeType.streamType].isVBR;
                 objVideoEncodeSet.lbrRatio = objVideoEncodeParam.param[objVideoEncodeType.streamType].lbrRatio ;
                 objVideoEncodeSet.resolution = objVideoEncodeParam.param[objVideoEncodeType.streamType].resolution ;
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_SINGLE_CAM_ENCODE_PARAM_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
                 string dynamicOutput = "";
 
                 string strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
@@ -278,7 +272,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // The sub stream is sent only after the main stream succeeded, so a partial
@@ -293,13 +287,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     objVideoEncodeSet.isVBR = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].isVBR;
                     objVideoEncodeSet.lbrRatio = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].lbrRatio;
                     objVideoEncodeSet.resolution = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].resolution;
-                    setCmd = (uint)SMCNetClient.CommandType.SET_SINGLE_CAM_ENCODE_PARAM_CMD;
+                    setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
                     dynamicOutput = "";
                     strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
                     nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
                     DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                    if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
                 }
 
@@ -332,7 +326,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoEncodeSubType = new VideoEncodeType();
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -347,7 +341,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objVideoEncodeType = JsonConvert.DeserializeObject<VideoEncodeType>(dynamicOutput);
@@ -364,7 +358,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objVideoEncodeSubType = JsonConvert.DeserializeObject<VideoEncodeType>(dynamicOutput);
@@ -397,21 +391,21 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objVideoEncodeParams))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
                 VideoEncodeQueryInputs queryInputs = new VideoEncodeQueryInputs();
                 queryInputs.channel = objDevParams._nOperateChannel;
                 queryInputs.stream = nStreamType;
-                uint setCmd = (uint)SMCNetClient.CommandType.GET_SINGLE_CAM_ENCODE_PARAM_CMD;                
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;                
                 string dynamicOutput = "";
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objVideoEncodeParams = JsonConvert.DeserializeObject<VideoEncodeParams>(dynamicOutput);
@@ -439,18 +433,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, videoEncoder))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
                 string dynamicOutput = "";
                 string json = JsonConvert.SerializeObject(videoEncoder);
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_SINGLE_CAM_ENCODE_PARAM_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(json);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
             catch (Exception ex)
@@ -482,7 +476,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoEncodeSubParam = new VideoEncodeParam();
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, ""))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
@@ -490,14 +484,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 queryInputs.channel = objDevParams._nOperateChannel;
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MAIN;
                 queryInputs.standardization = (int)STANDARD_TYPE.AUTO;
-                uint setCmd = (uint)SMCNetClient.CommandType.GET_SINGLE_CAM_ENCODE_PARAM_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
                 string dynamicOutput = string.Empty;
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objVideoEncodeParam = JsonConvert.DeserializeObject<VideoEncodeParam>(dynamicOutput);
@@ -512,13 +506,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The output buffer is cleared so the sub stream response is not mixed up with the
                 // main stream text.
                 dynamicOutput = string.Empty;
-                setCmd = (uint)SMCNetClient.CommandType.GET_SINGLE_CAM_ENCODE_PARAM_CMD;
+                setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
                 strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 objVideoEncodeSubParam = JsonConvert.DeserializeObject<VideoEncodeParam>(dynamicOutput);
@@ -545,22 +539,22 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             {
                 if (!SetupWindowHelper.CheckViewModule(objDevParams, objPrivacyZoneArea))
                 {
-                    nResult = (int)ERROR_CODE.CLIENT_INTERFACE_INVALID_OPERATION;
+                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                     return nResult;
                 }
 
                 // Enabling or disabling masking is sent first; if the device rejects it, the areas
                 // are not sent at all.
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_CAM_PRIVACY_ZONE_ENABLE_CMD;
+                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE_ENABLE;
                 string dynamicOutput = "";
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsEnablePrivacyZone, objDevParams._nOperateChannel, out byte[] bData);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, bData, ref dynamicOutput, 15000, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
                 string strPrivacyZoneInfo = "";
-                setCmd = (uint)SMCNetClient.CommandType.SET_CAM_PRIVACY_ZONE_CMD;
+                setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE;
                 dynamicOutput = "";
                 // The masking command JSON is assembled by hand; the channel and isEnable flag are
                 // repeated here even though the enable command was already sent, so the device
@@ -608,7 +602,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp, ref dynamicOutput, 15000, true);
                 object objTemp2;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp2);
-                if (nResult != (int)ERROR_CODE.CLIENT_SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
             }

@@ -1,9 +1,7 @@
 using System;
 using System.Text;
-using static CynoNia.Defines.New_Struct;
-using static CyvaRia.Defines.IVYClientDefines;
 using CyvaRia.Defines;
-using static CynoNia.Defines.DeviceDefines;
+using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.WinApi;
 using Newtonsoft.Json.Linq;
 

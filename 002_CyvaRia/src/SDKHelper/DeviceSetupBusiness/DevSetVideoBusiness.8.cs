@@ -1,13 +1,12 @@
 using CyvaRia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Model.DMSBussiness;
 using CynoNia.SDK;
 using Newtonsoft.Json;
 using System;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         public static int HandleGetNVRChanVideoParam(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams, ref VideoColorParam objVideoColorParam)
         {

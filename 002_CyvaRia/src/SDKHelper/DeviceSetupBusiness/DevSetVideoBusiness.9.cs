@@ -5,6 +5,7 @@ using CynoNia.Model.Wins;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Text;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
@@ -13,7 +14,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
     /// Each handler returns nResult and also writes it through the ref parameter, so callers may
     /// use either. sNotification is never written here.
     /// </summary>
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         /// <summary>
         /// 设置镜像反转
@@ -113,19 +114,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     case DeviceDefines.ColorAdjustType.ColorAdjustType_ResetAll:
                         nValue = 0;
                         break;
-                    case DeviceDefines.ColorAdjustType.ColorAdjustType_Hue:
+                    case DeviceDefines.ColorAdjustType.Hue:
                         nValue = objVideoColorParam.HueValue;
                         break;
-                    case DeviceDefines.ColorAdjustType.ColorAdjustType_Brightness:
+                    case DeviceDefines.ColorAdjustType.Brightness:
                         nValue = objVideoColorParam.BrightnessValue;
                         break;
-                    case DeviceDefines.ColorAdjustType.ColorAdjustType_Contrast:
+                    case DeviceDefines.ColorAdjustType.Contrast:
                         nValue = objVideoColorParam.ContrastValue;
                         break;
-                    case DeviceDefines.ColorAdjustType.ColorAdjustType_Saturation:
+                    case DeviceDefines.ColorAdjustType.Saturation:
                         nValue = objVideoColorParam.SaturationValue;
                         break;
-                    case DeviceDefines.ColorAdjustType.ColorAdjustType_Sharpness:
+                    case DeviceDefines.ColorAdjustType.Sharpness:
                         nValue = objVideoColorParam.SharpnessValue;
                         break;
                     case DeviceDefines.ColorAdjustType.ColorAdjustType_Whitebalance:

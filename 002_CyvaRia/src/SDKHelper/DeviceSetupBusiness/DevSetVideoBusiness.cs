@@ -1,10 +1,7 @@
 using CyvaRia.Defines;
-using CyvaRia.SDKHelper.ClientBusiness;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
-using CynoNia.Model.File;
-using CynoNia.Model.GeneralHelper;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
@@ -14,7 +11,7 @@ using System.Text;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
-    public class DevSetVideoBusiness
+    public partial class DevSetVideoBusiness
     {
         /// <summary>
         /// Sends the RTMP push settings. Fields are encoded into a separate object first, so the
@@ -45,7 +42,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The transport result is refined with the code from the device's reply, so a
                 // delivered command can still fail here.
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -76,7 +73,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out bCmdText);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -110,7 +107,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 String sResponse = "";
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -138,7 +135,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out bCmdText);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -179,7 +176,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 bCmdText = System.Text.Encoding.Default.GetBytes(sCmd);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -215,7 +212,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 Byte[] bCmdText = System.Text.Encoding.Default.GetBytes(sCmd);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                if (nResult != (int)IVYError.MODULE_OK)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -280,7 +277,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     bCmdText = System.Text.Encoding.Default.GetBytes(sCommonCmd);
                     nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                    if (nResult != (int)IVYError.MODULE_OK)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -310,12 +307,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, bCommand, ref sResponse);
                     // An empty reply with a success code returns success while
                     // objWhiteLightBrightness stays null.
-                    if (nResult != (int)IVYError.MODULE_OK || StringHelper.IsEmpty(ref sResponse))
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || StringHelper.IsEmpty(ref sResponse))
                     {
                         return nResult;
                     }
                     DeviceCmdManager.ParseCGIRespToResult(ref sResponse, ref nResult, out dynamic objCGIResult);
-                    if (nResult != (int)IVYError.MODULE_OK || objCGIResult == null)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || objCGIResult == null)
                     {
                         return nResult;
                     }
@@ -377,7 +374,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     bCmdText = System.Text.Encoding.Default.GetBytes(sCmd);
                     nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                    if (nResult != (int)IVYError.MODULE_OK)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -392,7 +389,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         + "&brightness=" + objWhiteLightBrightness.brightness.ToString() + "&lightinterval=" + objWhiteLightBrightness.lightinterval.ToString();
                     Byte[] bCmdText = System.Text.Encoding.Default.GetBytes(sCmd);
                     nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, bCmdText, ref sResponse);
-                    if (nResult != (int)IVYError.MODULE_OK || StringHelper.IsEmpty(ref sResponse))
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || StringHelper.IsEmpty(ref sResponse))
                     {
                         return nResult;
                     }
@@ -437,7 +434,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     Byte[] bCmdText = System.Text.Encoding.Default.GetBytes(sCmd);
                     nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
-                    if (nResult != (int)IVYError.MODULE_OK)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -463,12 +460,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     String sCmd = "cmd=getSirenConfig";
                     Byte[] bCommand = System.Text.Encoding.Default.GetBytes(sCmd);
                     nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, bCommand, ref sResponse);
-                    if (nResult != (int)IVYError.MODULE_OK || StringHelper.IsEmpty(ref sResponse))
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || StringHelper.IsEmpty(ref sResponse))
                     {
                         return nResult;
                     }
                     DeviceCmdManager.ParseCGIRespToResult(ref sResponse, ref nResult, out dynamic objCGIResult);
-                    if (nResult != (int)IVYError.MODULE_OK || objCGIResult == null)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS || objCGIResult == null)
                     {
                         return nResult;
                     }

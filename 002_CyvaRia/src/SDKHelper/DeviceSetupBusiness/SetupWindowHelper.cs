@@ -420,6 +420,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         /// Returns true only when objObject is not null and the device passes the availability
         /// check. Null arguments give false rather than an exception.
         /// </summary>
+        /// <summary>
+        /// The check for calls that have no view object: only the device parameters are checked.
+        /// </summary>
+        public static bool CheckViewModule(in SetupViewDevParams objDevParams)
+        {
+            return CheckViewModule(in objDevParams, objDevParams);
+        }
+
         public static bool CheckViewModule(in SetupViewDevParams objDevParams, object objObject)
         {
             bool bResult = false;

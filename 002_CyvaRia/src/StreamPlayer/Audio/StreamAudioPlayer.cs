@@ -1,13 +1,10 @@
 using CyvaRia.Defines;
 using CynoNia.Defines;
-using CynoNia.Model.IVYClientLog;
-using CynoNia.Model.Tools.ThreadHelper;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using NAudio.Wave;
 using System.Collections.Concurrent;
 using System.Runtime.Versioning;
-using static CynoNia.Defines.Common_SDK;
 
 namespace CyvaRia.StreamPlayer.Audio
 {

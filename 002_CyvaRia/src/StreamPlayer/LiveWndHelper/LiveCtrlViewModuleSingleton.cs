@@ -29,7 +29,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
                 return null;
             }

@@ -1,4 +1,3 @@
-using CynoNia.Model.Define;
 using CynoNia.MVVM;
 using CynoNia.Model;
 using CynoNia.Model.Wins;

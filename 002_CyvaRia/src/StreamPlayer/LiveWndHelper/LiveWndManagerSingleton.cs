@@ -1,10 +1,4 @@
-using CyvaRia.StreamPlayer.GDISettings;
-using CynoNia.IVYFactoryHelper;
-using CynoNia.Log;
-using CynoNia.Model.Comm;
 using CynoNia.Model.Wins;
-using CynoNia.UIHelper;
-using CynoNia.Utility;
 using System;
 
 namespace CyvaRia.StreamPlayer.LiveWndHelper

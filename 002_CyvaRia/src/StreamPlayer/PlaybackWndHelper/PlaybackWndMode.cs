@@ -1,10 +1,6 @@
-using CynoNia.Model.Excptions;
-using CynoNia.Model.IVYClientLog;
-using CynoNia.Model.Task;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System.Windows.Controls;
-using static CynoNia.Defines.Common_SDK;
 
 namespace CyvaRia.StreamPlayer.PlaybackWndHelper
 {

@@ -39,7 +39,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
@@ -108,11 +108,11 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
-        private PlaybackWndMode _nPlaybackWndMode = PlaybackWndMode.None;
+        private PlaybackWndMode _nPlaybackWndMode = PlaybackWndMode.NonePlay;
 
         /// <summary>
         /// A new window reports DISCONNECTED until a connection status is pushed.
@@ -131,7 +131,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception ex)
                 {
-                    ex.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref ex);
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
             {
                 try
                 {
-                    "_IsFocus".CallLogCaller(LogWriteFilter.ETC);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsFocus");
                     if (_bIsFocus == value)
                     {
                         return;
@@ -169,7 +169,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }  
         }
@@ -182,7 +182,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
             {
                 try
                 {
-                    "_IsWaitingStream".CallLogCaller(LogWriteFilter.ETC);
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsWaitingStream");
                     if (_bIsWaitingStream == value)
                     {
                         return;
@@ -192,7 +192,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }
@@ -234,7 +234,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }
@@ -279,7 +279,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }
@@ -304,7 +304,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
                 }
                 catch (Exception e)
                 {
-                    e.ExceptionParser();
+                    ExceptionHelper.ExceptionParser(false, ref e);
                 }
             }
         }

@@ -10,14 +10,11 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using FFmpeg.AutoGen;
 using CyvaRia.Defines;
-using CyvaRia.DriverHelper;
 using CynoNia.Defines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using Renderer.Core;
-using CynoNia.Model.CruiseMode;
-using CynoNia.Model.IVYMemory;
 using CynoNia.Model.WinApi;
 
 namespace CyvaRia.StreamPlayer.Video
@@ -125,13 +122,13 @@ namespace CyvaRia.StreamPlayer.Video
                 // LOW_BIT_RECORD with any layout at or after CRUISE_SPLIT_1 forces ratio 2.
                 // HIGH_BIT_RECORD forces 2 only for the five cruise layouts listed. Every other
                 // case uses the ratio last passed to SetPlayer, for example 1 by default.
-                if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.LOW_BIT_RECORD && IVYPublishDefines._nLiveVideoListStyle >= VideoListStyle.CRUISE_SPLIT_1)
+                if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.SubStream && IVYPublishDefines._nLiveVideoListStyle >= VideoListStyle.CRUISE_SPLIT_1)
                 {
                     _nRenderScaleRatio = 2;
                 }
                 else
                 {
-                    if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.HIGH_BIT_RECORD)
+                    if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.MainStream)
                     {
                         if (IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_1 || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_2
                             || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_3 || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_WITH_HISTORY_1
@@ -163,7 +160,7 @@ namespace CyvaRia.StreamPlayer.Video
                 // take effect at the next key frame.
                 RefreshRenderScaleRatio();
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, "#######Rebuild FFmpeg begin");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######Rebuild FFmpeg begin");
                 // Writers wait up to 40000 ms and decode readers only 2000 ms. A rebuild waits for
                 // running decodes, and a decode gives up rather than stall behind a rebuild.
                 using(ReaderWriterLockSlimWriter objRWLock = new ReaderWriterLockSlimWriter(ref _objFFmpegReaderWriterLock, 40000))
@@ -329,7 +326,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, "D3D [0] SetPlayer", ImagePlayer);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D [0] SetPlayer", ImagePlayer);
             }
             catch (Exception ex)
             {
@@ -395,7 +392,7 @@ namespace CyvaRia.StreamPlayer.Video
                     }
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, "#######FFmpeg Decode begin");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######FFmpeg Decode begin");
                 bool bIsVideoDataNotAvaiable = false;
                 int nDstRenderWidth = 0, nDstRenderHeight = 0;
                 IntPtr pDstRenderBuff = IntPtr.Zero;
@@ -419,7 +416,7 @@ namespace CyvaRia.StreamPlayer.Video
                 {
                     bIsRendered = RenderYUVToD3DImageSourceUsingLock(bIsVideoDataNotAvaiable, bIsNewVideoStream, nDstRenderWidth, nDstRenderHeight, in pDstRenderBuff, in pFrame);
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, string.Format("#######FFmpeg Decode end with: [{0}]", bIsRendered));
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("#######FFmpeg Decode end with: [{0}]", bIsRendered));
             }
             catch (Exception ex)
             {
@@ -588,7 +585,7 @@ namespace CyvaRia.StreamPlayer.Video
                     // _bNeedCreateNewSurfaceFlag set, so the next frame tries again.
                     if (_objD3DImageSource?.SetupSurface(bIsHardwareDecode, nVideoWidth, nVideoHeight, DecodeRelatedConfigs._nDstFrameFormat, out strUnsupportedD3DFormatFlags) == false)
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, "D3D-FFmpeg D3DSetup Unsupport " + strUnsupportedD3DFormatFlags);
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup Unsupport " + strUnsupportedD3DFormatFlags);
                         return false;
                     }
                 }
@@ -636,7 +633,7 @@ namespace CyvaRia.StreamPlayer.Video
                 // Cleared only after both binding and surface setup succeed. Until then rendering
                 // is refused.
                 _bNeedCreateNewSurfaceFlag = false;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LOG_FFMPEG, "D3D-FFmpeg D3DSetup OK");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup OK");
                 return true;
             }
             catch(Exception ex)

@@ -56,7 +56,7 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (!InitSoftCodecContextUsingLock(CyvaRia.Defines.SoftDecInitType.StreamCodec, nWidth, nHeight, nRenderScaleWidth, nRenderScaleHeight))
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] init-StreamCodec failed");
+                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-StreamCodec failed");
                     return false;
                 }
 
@@ -64,7 +64,7 @@ namespace CyvaRia.StreamPlayer.Video
                 {
                     if (!InitSoftCodecContextUsingLock(CyvaRia.Defines.SoftDecInitType.ScaleRenderStream, nWidth, nHeight, nRenderScaleWidth, nRenderScaleHeight))
                     {
-                        DordaNix.WriteDebugLog(1, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] init-ScaleRenderStream failed");
+                        DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-ScaleRenderStream failed");
                     }
                 }
 

@@ -410,7 +410,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return true;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] init Begin:", nWidth, nHeight);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init Begin:", nWidth, nHeight);
 
                 _objD3DImage = objD3DImage;
                 ResetAVStreamSource(bIsCallAtDecoding, nWidth, nHeight);
@@ -443,7 +443,7 @@ namespace CyvaRia.StreamPlayer.Video
                 _nRenderScaleHeight = nRenderScaleHeight;
                 _bIsUseRenderScale = bIsUseRenderScale;
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter.LWFltIVYLocalInf, string.Format("D3D FFmpeg [1] init OK, w:{0} _ h:{1}", _nWidth, _nHeight));
+                DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("D3D FFmpeg [1] init OK, w:{0} _ h:{1}", _nWidth, _nHeight));
                 DordaNix.WriteLog("### FFmpegConverters Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
                 return true;
             }
@@ -472,7 +472,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return true;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] Switch Decoder Begin");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder Begin");
                 bool bNeedInit = true;
                 _nSourceAVCodecId = nSourceAVCodecId;
                 try
@@ -503,11 +503,11 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (_objAVCodec == null)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] Switch Decoder fail");
+                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder fail");
                     return false;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LWFltIVYLocalInf, "D3D FFmpeg [1] Switch Decoder OK");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder OK");
                 _bIsHardwareDecoderInited = false;
                 _bIsSoftDecoderInited = false;
                 return true;
@@ -542,7 +542,7 @@ namespace CyvaRia.StreamPlayer.Video
             {
                 if (pFrame == null)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter.LWFltIVYLocalInf, "Switch AVCodec null params");
+                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec null params");
                     return;
                 }
 
@@ -557,7 +557,7 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (bIsGetRawStreamAtSource)
                 {
-                    if (pFrame->fmt == CynoNia.SDK.ALVOVIA_STREAM_FMT.ALVOVIA_STREAM_265)
+                    if (pFrame->fmt == CynoNia.SDK.ALVOVIA_STREAM_FMT.EVNERO_STREAM_H265)
                     {
                         if (_nSourceAVCodecId != AVCodecID.AV_CODEC_ID_HEVC)
                         {
@@ -577,7 +577,7 @@ namespace CyvaRia.StreamPlayer.Video
                     _nSourceAVCodecId = (AVCodecID)204;
                 }
                 _bHasChooseAVCodecFormat = true;
-                DordaNix.WriteDebugLog(0, LogWriteFilter.LWFltIVYLocalInf, "Switch AVCodec OK");
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec OK");
             }
             catch (Exception objEx)
             {

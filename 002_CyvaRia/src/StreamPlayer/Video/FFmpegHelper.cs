@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using CynoNia;
 using System.Windows.Controls;
-using CynoNia.Define;
 using System.Security.Cryptography.X509Certificates;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
@@ -43,7 +42,7 @@ namespace CyvaRia.StreamPlayer.Video
             }
             catch (Exception e)
             {
-                e.ExceptionParser();
+                ExceptionHelper.ExceptionParser(false, ref e);
             }
         }
         
@@ -63,7 +62,7 @@ namespace CyvaRia.StreamPlayer.Video
             }
             catch (Exception e)
             {
-                e.ExceptionParser();
+                ExceptionHelper.ExceptionParser(false, ref e);
             }
         }
 
@@ -86,7 +85,7 @@ namespace CyvaRia.StreamPlayer.Video
             }
             catch (Exception e)
             {
-                e.ExceptionParser();
+                ExceptionHelper.ExceptionParser(false, ref e);
             }
             return false;
         }
@@ -118,7 +117,7 @@ namespace CyvaRia.StreamPlayer.Video
             }
             catch (Exception e)
             {
-                e.ExceptionParser();
+                ExceptionHelper.ExceptionParser(false, ref e);
             }
         }
 
@@ -135,7 +134,7 @@ namespace CyvaRia.StreamPlayer.Video
                         // lets dependent DLLs resolve from the same folder.
                         ffmpeg.RootPath = sPath;
                         SetDllDirectory(sPath);
-                        $"{nameof(RegisterLibrariesSearchPath)}: ffmpeg root: '{sPath}'".WriteDebugLog(LogWriteFilter.ETC);
+                        DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, $"{nameof(RegisterLibrariesSearchPath)}: ffmpeg root: '{sPath}'");
                         break;
                     case PlatformID.Unix:
                     case PlatformID.MacOSX:
@@ -152,7 +151,7 @@ namespace CyvaRia.StreamPlayer.Video
             }
             catch (Exception e)
             {
-                e.ExceptionParser();
+                ExceptionHelper.ExceptionParser(false, ref e);
             }
         }
     }

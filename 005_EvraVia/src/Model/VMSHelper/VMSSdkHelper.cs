@@ -463,7 +463,7 @@ namespace EvraVia.Model.VMSHelper
             {
                 // Recording is stopped as a manual stop when the video disappears, so it is
                 // handled in the same way as a user stop.
-                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.HandleRecord(ref objDevInfoInPlayer, CynoNia.SDK.RecordType.RecordType_Manual_Stop, false, true);
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.HandleRecord(ref objDevInfoInPlayer, CynoNia.SDK.RecordType.ManualRecord, false, true);
             }
             catch (Exception objException)
             {

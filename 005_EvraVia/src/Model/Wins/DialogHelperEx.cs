@@ -392,40 +392,40 @@ namespace EvraVia.Model.Wins
                 string strTitle = "";
                 switch (nDevTaskOperateType)
                 {
-                    case VMSTaskType.VMS_DEV_DELETE:
+                    case VMSTaskType.DevDeleteTask:
                         strTitle = LanguageDefines._objDeviceDelete.ToString();
                         break;
-                    case VMSTaskType.VMS_DEV_RESET:
+                    case VMSTaskType.DevResetTask:
                         strTitle = LanguageDefines._objReset.ToString();
                         break;
-                    case VMSTaskType.VMS_DEV_REBOOT:
+                    case VMSTaskType.DevRebootTask:
                         strTitle = LanguageDefines._objReboot.ToString();
                         break;
-                    case VMSTaskType.VMS_DEV_UPDATE_NAME:
-                    case VMSTaskType.VMS_DEV_UPDATE_MOBILE_COMPANY:
-                    case VMSTaskType.VMS_DEV_UPDATE_IPSET:
+                    case VMSTaskType.DevUpdateNameTask:
+                    case VMSTaskType.DevUpdateMobileCompanyTask:
+                    case VMSTaskType.DevUpdateIPSetTask:
                         strTitle = LanguageDefines._objVMSTitle.ToString();
                         break;
-                    case VMSTaskType.VMS_UPDATE_NET_PARAM:
+                    case VMSTaskType.UpdateNetParamTask:
                         strTitle = LanguageDefines._objAccount.ToString();
                         break;
-                    case VMSTaskType.VMS_LOGIN:
+                    case VMSTaskType.LoginTask:
                         strTitle = LanguageDefines._objLogin.ToString();
                         break;
-                    case VMSTaskType.VMS_UPDATE_APP:
+                    case VMSTaskType.VMSUpgradeTask:
                         strTitle = LanguageDefines._objAppUpgrade.ToString();
                         break;
-                    case VMSTaskType.VMS_DEV_PLAYBACK:
+                    case VMSTaskType.PlaybackTask:
                         strTitle = LanguageDefines._objPlayback.ToString();
                         break;
 
-                    case VMSTaskType.VMS_MOTION_RECORD_DOWN_START:
-                    case VMSTaskType.VMS_MOTION_RECORD_DOWN_STOP:
-                    case VMSTaskType.VMS_MOTION_RECORD_DOWN_DLG_BACK:
+                    case VMSTaskType.PlaybackDownloadTask:
+                    case VMSTaskType.PlaybackDownloadStopTask:
+                    case VMSTaskType.PlaybackDownloadBackTask:
                         strTitle = LanguageDefines._objRecord.ToString();
                         break;
 
-                    case VMSTaskType.VMS_HELP_START_RECORD:
+                    case VMSTaskType.RecordTask:
                         strTitle = LanguageDefines._objHelp.ToString();
                         break;
 

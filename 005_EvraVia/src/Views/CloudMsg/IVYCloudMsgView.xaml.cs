@@ -114,7 +114,7 @@ namespace EvraVia.Views.CloudMsg
         // Init
         public IVYCloudMsgView()
         {
-            _nLocalLanguage = LocalLanguage.en;
+            _nLocalLanguage = LocalLanguage.Language_En;
             _objTimeFilterForShow = DateTime.Now.Date;
             _objLatestMsgDate = DateTime.Now.Date;
             _objRefreshMsgNumsInternalByPusher = DateTime.MinValue;
@@ -2177,7 +2177,7 @@ namespace EvraVia.Views.CloudMsg
                 DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("###New Msg: {0}", sCloudMsg));
                 if (!CloudHostUrlHelper._bHasAnalysisToUseForeignNet
                     || this._nLocalLanguage == LocalLanguage.kr_ko
-                    || this._nLocalLanguage == LocalLanguage.zh_cn
+                    || this._nLocalLanguage == LocalLanguage.Language_ZhCHS
                     || sCloudMsg.Contains("?,"))
                 {
                     string[] arrStrNames = new string[]

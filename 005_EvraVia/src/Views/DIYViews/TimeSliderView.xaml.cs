@@ -522,13 +522,13 @@ namespace EvraVia.Views.DIYViews
                             // types, are drawn green.
                             switch (kvp.Value._nVMSRecordType)
                             {
-                                case RecordType.Emg:
+                                case RecordType.AlarmRecord:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.ManualTimeColor;
                                     break;
-                                case RecordType.Normal:
+                                case RecordType.ScheduleRecord:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.ScheduleTimeColor;
                                     break;
-                                case RecordType.Motion:
+                                case RecordType.MotionDetectionRecord:
                                 default:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.AlarmTimeColor;
                                     break;

@@ -62,7 +62,7 @@ namespace EvraVia.Views.DIYViews
             {
                 // English is the starting value passed into the lookup, before the saved language
                 // is applied.
-                LocalLanguage objLanType = LocalLanguage.LOCAL_LAN_ENGLISH;
+                LocalLanguage objLanType = LocalLanguage.Language_En;
 
                 LocalizationHelper.TranslateLanFileTypeToLanType(LocalConfigHelper._SavedLanguage, out objLanType);
 
@@ -75,8 +75,8 @@ namespace EvraVia.Views.DIYViews
                             MailSupportTimeText.Width = 190;
                         }
                         break;
-                    case LocalLanguage.LOCAL_LAN_FRENCH:
-                    case LocalLanguage.LOCAL_LAN_GERMANY:
+                    case LocalLanguage.Language_Fr:
+                    case LocalLanguage.Language_De:
                         {
                             MailSupportTimeText.Width = 200;
                         }
@@ -86,8 +86,8 @@ namespace EvraVia.Views.DIYViews
                             MailSupportTimeText.Width = 203;
                         }
                         break;
-                    case LocalLanguage.LOCAL_LAN_SPAIN:
-                    case LocalLanguage.LOCAL_LAN_ITALIAN:
+                    case LocalLanguage.Language_Es:
+                    case LocalLanguage.Language_It:
                         {
                             MailSupportTimeText.Width = 230;
                         }

@@ -344,7 +344,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				// Callers that read them therefore see every status change, even one that leaves
 				// the UI untouched.
 				_nLatestDevConnectStatus = nDevConnectStatus;
-				_bDevUIIsConnectedFlag = nDevConnectStatus == DevConnectStatus.CONNECT_STATUS_ONLINE;
+				_bDevUIIsConnectedFlag = nDevConnectStatus == DevConnectStatus.IsOnline;
 				// The push-play throttle is reset whenever the tile leaves the online state after
 				// a push-play task has already been started.
 				if (!_bDevUIIsConnectedFlag && _bAsyncPlayTaskHasCalled)
@@ -431,8 +431,8 @@ namespace EvraVia.Views.DeviceInfoRelated
 				}
 				switch (_objVMSAccessPrivilege)
 				{
-				case VMSLoginPrivilege.PRIVILEGE_LOGIN_ADMIN:
-				case VMSLoginPrivilege.PRIVILEGE_LOGIN_TEMP:
+				case VMSLoginPrivilege.Privilege_Admin:
+				case VMSLoginPrivilege.Privilege_Tourist:
 				{
 					DeviceAbilities objDeviceAbilities = null;
 					if (_objDevParams?.GetDeviceAbilities(ref objDeviceAbilities) != null && _objDevWndUIModule != null)
@@ -471,7 +471,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				if (nDevStatus == DevConnectStatus.CONNECT_STATUS_ONLINE)
+				if (nDevStatus == DevConnectStatus.IsOnline)
 				{
 					return;
 				}
@@ -710,7 +710,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			{
 				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
 			}
-			return DevConnectStatus.CONNECT_STATUS_OFFLINE;
+			return DevConnectStatus.IsOffline;
 		}
 
 		/// <summary>
@@ -721,7 +721,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				_nConnStatusForNVRChan = (bIsOnline ? DevConnectStatus.CONNECT_STATUS_ONLINE : DevConnectStatus.CONNECT_STATUS_OFFLINE);
+				_nConnStatusForNVRChan = (bIsOnline ? DevConnectStatus.IsOnline : DevConnectStatus.IsOffline);
 			}
 			catch (Exception ex)
 			{
@@ -991,7 +991,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 						// Forcing ATCONNECT makes the tile show the connecting state right away.
 						// This takes effect only if that status differs from the stored one or a
 						// refresh is flagged.
-						RefreshDevStatusUI(DevConnectStatus.CONNECT_STATUS_ATCONNECT);
+						RefreshDevStatusUI(DevConnectStatus.IsConnecting);
 						objDevBaseInfos.ResetNewUIDFlagAtClickReconnectDevice();
 					}
 				}
@@ -1012,7 +1012,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			{
 				// The account dialog is shown only once the control is loaded and the VMS login is
 				// admin.
-				if (_bIsUserControlLoaded && VMSLoginPrivilege.PRIVILEGE_LOGIN_ADMIN == _objVMSAccessPrivilege)
+				if (_bIsUserControlLoaded && VMSLoginPrivilege.Privilege_Admin == _objVMSAccessPrivilege)
 				{
 					if (bIsAutoPopupMode)
 					{

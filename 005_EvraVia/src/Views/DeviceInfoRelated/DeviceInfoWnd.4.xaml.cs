@@ -66,7 +66,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         break;
                     case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT:
                     case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
-                        LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.RECORD_TYPE_LOCAL, false, true);
+                        LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
                     case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT:
                     case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
@@ -77,7 +77,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         // live encode flag reset and recording refreshed.
                         if (_objDevParams?.GetDevBaseInfos(ref objDevBaseInfos) == null || _nVMSDevType != VMSDevType.VMS_DEV_IPC) break;
                         objDevBaseInfos.SetLiveNewEncodeFlag(objDtInfo._nDevChannel);
-                        LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.RECORD_TYPE_LOCAL, false, true);
+                        LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
                     case ALVOVIA_COMMAND_ID.COMMAND_ID_NETCONN_STATUS:
                         if (MainWindowModule.CheckMainModuleCanProceed(out var objMainModule))

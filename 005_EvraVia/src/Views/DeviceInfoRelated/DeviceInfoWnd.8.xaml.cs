@@ -287,7 +287,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     // second.
                     Thread.Sleep(nResult == (int)SDKErrorCode.IO_SDK_SUCCESS ? 100 : 200);
                 }
-                else if (_nLatestDevConnectStatus == DevConnectStatus.OffLine)
+                else if (_nLatestDevConnectStatus == DevConnectStatus.IsOffline)
                 {
                     Thread.Sleep(500);
                 }
@@ -670,16 +670,16 @@ namespace EvraVia.Views.DeviceInfoRelated
                     bHasCloudDeviceInfoAbility = CloudBusinessModule.IsCanAccess(CloudUsageType.DeviceInfo);
                 }
                 UserAccessUniqueModule.GetAlreadyLoginedPrivilege(ref _objVMSAccessPrivilege, out _objDevConnectStatus._bIsDifferentVMSPrivilege);
-                // SuperAdmin may reconnect, move and delete; Admin may reconnect and move; any
+                // Admin may reconnect, move and delete; Operator may reconnect and move; any
                 // other level gets none of these.
                 switch (_objVMSAccessPrivilege)
                 {
-                    case VMSLoginPrivilege.SuperAdmin:
+                    case VMSLoginPrivilege.Privilege_Admin:
                         _objDevWndUIModule._IsShowReconnUI = true;
                         _objDevWndUIModule._IsShowMoveToUI = true;
                         _objDevWndUIModule._IsShowDeleteUI = true;
                         break;
-                    case VMSLoginPrivilege.Admin:
+                    case VMSLoginPrivilege.Privilege_Operator:
                         _objDevWndUIModule._IsShowReconnUI = true;
                         _objDevWndUIModule._IsShowMoveToUI = true;
                         _objDevWndUIModule._IsShowDeleteUI = false;

@@ -146,7 +146,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           if (flag)
             nDevConnectStatus = DevConnectStatus.IsConnected;
-          else if (nDevConnectStatus == DevConnectStatus.Initialise || nDevConnectStatus == DevConnectStatus.IsConnected)
+          else if (nDevConnectStatus == DevConnectStatus.NoneSet || nDevConnectStatus == DevConnectStatus.IsConnected)
             nDevConnectStatus = DevConnectStatus.IsDisconnected;
           else if (nDevConnectStatus == DevConnectStatus.IsDisconnected || nDevConnectStatus == DevConnectStatus.IsLogouted)
             nDevConnectStatus = DevConnectStatus.IsLogouted;

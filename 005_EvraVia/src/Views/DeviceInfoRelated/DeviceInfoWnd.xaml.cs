@@ -789,7 +789,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					DeviceCmdManagerEx.SnapShot(true, objDevKeysInPlayer._sDevUniqueKey, ref sPicFileName, ref sPicFilePath, objDevKeysInPlayer._nDevChannel, out _, false);
 				}
 
-				LiveWndManager.HandleSetAlarmFlag(ref _objDevInfoInPlayer,RecordType.Alarm);
+				LiveWndManager.HandleSetAlarmFlag(ref _objDevInfoInPlayer,RecordType.AlarmRecord);
 				// The alarm flag is always set on the player, but recording starts only when alarm
 				// recording is enabled and the current time is inside the record schedule.
 				if (objDevFlagsFromVMS?._bIsEnableAlarmRecord == false
@@ -797,7 +797,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
 					return;
                 }
-				LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.Alarm,false, false);
+				LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.AlarmRecord,false, false);
 			}
 			catch (Exception Excep)
 			{

@@ -54,8 +54,8 @@ namespace EvraVia.Views.DeviceInfoRelated
         // 是否正在升级
         private bool _bIsUpgrading = false;
 
-        DevConnectStatus _nDevConnectStatus = DevConnectStatus.IVY_CONNECTING;
-        VMSLoginPrivilege _objVMSAccessPrivilege = VMSLoginPrivilege.VISITOR;
+        DevConnectStatus _nDevConnectStatus = DevConnectStatus.IsConnecting;
+        VMSLoginPrivilege _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
 
         DeviceUIStatusModule _objDevWndUIModule = null;
 
@@ -325,7 +325,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         DevInfoInPlayer objChildInfo = NVRChildDevWnd.Value.GetDevInfoInPlayer();
                         if (objChildInfo != null)
                         {
-                            LiveWndManager.HandleRecord(ref objChildInfo, RecordType.LOCAL_RECORD, false, true);
+                            LiveWndManager.HandleRecord(ref objChildInfo, RecordType.ManualRecord, false, true);
                         }
 
                         NVRChildDevWnd.Value.HandlePlayVideo(false);
@@ -567,7 +567,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     if (_objDevInfoInPlayer != null)
                     {
                         LiveWndManager.HandleRecord(ref objChildInfo,
-                        RecordType.LOCAL_RECORD, false, true);
+                        RecordType.ManualRecord, false, true);
                     }
 
                     // Always true inside this branch. The video is stopped whenever the channel
@@ -582,7 +582,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 if (nChannel != 0)
                 {
                     _dicNVRChildWndList[sDevChanUniqueKey].RefreshDevStatusUI(
-                        bIsOnline ? DevConnectStatus.IVY_ONLINE : DevConnectStatus.IVY_OFFLINE, false);
+                        bIsOnline ? DevConnectStatus.IsOnline : DevConnectStatus.IsOffline, false);
                 }
 
                 // UI显示解决办法：在线显示，离线不显示
@@ -659,7 +659,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 foreach (var NVRChildDevWnd in _dicNVRChildWndList)
                 {
-                    if (NVRChildDevWnd.Value.GetNVRChanConnectStatus() == DevConnectStatus.IVY_ONLINE)
+                    if (NVRChildDevWnd.Value.GetNVRChanConnectStatus() == DevConnectStatus.IsOnline)
                     {
                         bIsAllChanOffLine = false;
 
@@ -795,7 +795,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 // 刷新权限显示
-                _objVMSAccessPrivilege = VMSLoginPrivilege.VISITOR;
+                _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
                 UserAccessUniqueModule.GetAlreadyLoginedPrivilege(ref _objVMSAccessPrivilege,
                     out _);
 
@@ -851,7 +851,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             // Any status other than IVY_OFFLINE, including connecting, counts as valid for the
             // header.
-            bool bIsDevDataValid = DevConnectStatus.IVY_OFFLINE != nDevConnectStatus;
+            bool bIsDevDataValid = DevConnectStatus.IsOffline != nDevConnectStatus;
 
             try
             {
@@ -882,13 +882,13 @@ namespace EvraVia.Views.DeviceInfoRelated
                     // Disable和隐藏Delete，MoveTo，Setup
                     switch (_objVMSAccessPrivilege)
                     {
-                        case VMSLoginPrivilege.ADMIN:
+                        case VMSLoginPrivilege.Privilege_Admin:
                             _objDevWndUIModule._IsShowReconnUI = true;
                             _objDevWndUIModule._IsShowMoveToUI = true;
                             _objDevWndUIModule._IsShowDeleteUI = true;
                             bIsVisitor = false;
                             break;
-                        case VMSLoginPrivilege.OPERATOR:
+                        case VMSLoginPrivilege.Privilege_Operator:
                             _objDevWndUIModule._IsShowReconnUI = true;
                             _objDevWndUIModule._IsShowMoveToUI = true;
                             _objDevWndUIModule._IsShowDeleteUI = false;
@@ -948,7 +948,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     // Setup and playback are enabled only when the device is online and the user
                     // is not a visitor.
-                    if (!bIsVisitor && _nDevConnectStatus == DevConnectStatus.IVY_ONLINE)
+                    if (!bIsVisitor && _nDevConnectStatus == DevConnectStatus.IsOnline)
                     {
                         _objDevWndUIModule._IsShowSetupUI =
                                    _objLoginedPrivilegeInfos.PrivilegeIndex ==

@@ -678,7 +678,7 @@ namespace EvraVia.Views.PlaybackDevList
                 if (bIsNeedCheckDevOnline)
                 {
                     if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDev, ref nCheckErrCode, false)
-                        || objDev._nConnectStatus != DevConnectStatus.Online)
+                        || objDev._nConnectStatus != DevConnectStatus.IsOnline)
                     {
                         // A device that is offline or cannot proceed still counts as playable when
                         // its kit type is Playback202208. Every other device returns false here.

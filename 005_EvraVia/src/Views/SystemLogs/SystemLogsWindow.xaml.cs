@@ -133,13 +133,13 @@ namespace EvraVia.Views.SystemLogs
 
                         switch ((VMSLoginPrivilege)_objLogItem.Privilege)
                         {
-                            case VMSLoginPrivilege.Admin:
+                            case VMSLoginPrivilege.Privilege_Admin:
                                 _objLogItem.PrivilegeName = LanguageDefines._objAdmin.ToString();
                                 break;
-                            case VMSLoginPrivilege.Operater:
+                            case VMSLoginPrivilege.Privilege_Operator:
                                 _objLogItem.PrivilegeName = LanguageDefines._objOperator.ToString();
                                 break;
-                            case VMSLoginPrivilege.Visitor:
+                            case VMSLoginPrivilege.Privilege_Visitor:
                                 _objLogItem.PrivilegeName = LanguageDefines._objVisitor.ToString();
                                 break;
                             // Any privilege value not listed counts as tourist.
@@ -152,9 +152,9 @@ namespace EvraVia.Views.SystemLogs
                                     string[] listUserTmp = _objLogItem.User.Split('+');
                                     if (listUserTmp.Length == 2)
                                     {
-                                        if (listUserTmp[0].Equals(((int)VMSLoginPrivilege.Tourist).ToString()))
+                                        if (listUserTmp[0].Equals(((int)VMSLoginPrivilege.Privilege_Tourist).ToString()))
                                         {
-                                            if (listUserTmp[1].Equals(((int)VMSLoginPrivilege.Tourist).ToString()))
+                                            if (listUserTmp[1].Equals(((int)VMSLoginPrivilege.Privilege_Tourist).ToString()))
                                             {
                                                 _objLogItem.User = _objLogItem.PrivilegeName;
                                             }
@@ -168,13 +168,13 @@ namespace EvraVia.Views.SystemLogs
                         sOperationEx = string.Empty;
                         switch ((VMSLogContentType)_objLogItem.OperationType)
                         {
-                            case VMSLogContentType.LoginPlatform:
+                            case VMSLogContentType.LoginOK:
                                 sOperationEx = LanguageDefines._objLoginOK.ToString();
                                 break;
-                            case VMSLogContentType.LoginPlatformFail:
+                            case VMSLogContentType.LoginFail:
                                 sOperationEx = LanguageDefines._objLoginFail.ToString();
                                 break;
-                            case VMSLogContentType.LogoutPlatform:
+                            case VMSLogContentType.Logout:
                                 sOperationEx = LanguageDefines._objLogout.ToString();
                                 break;
                             case VMSLogContentType.ModifyAccount:
@@ -185,16 +185,16 @@ namespace EvraVia.Views.SystemLogs
                             case VMSLogContentType.CreateAccount:
                                 sOperationEx = LanguageDefines._objCreateAccount.ToString() + LanguageDefines._sSplitColon + _objLogItem.OperationEx;
                                 break;
-                            case VMSLogContentType.FreezeAccount:
+                            case VMSLogContentType.LockAccount:
                                 sOperationEx = LanguageDefines._objLock.ToString();
                                 break;
-                            case VMSLogContentType.GoOnTheAccount:
+                            case VMSLogContentType.UnLockAccount:
                                 sOperationEx = LanguageDefines._objUnlock.ToString();
                                 break;
-                            case VMSLogContentType.FreezeAccountCaseOfLoginIgnoreFail:
+                            case VMSLogContentType.LockByAccessFail:
                                 sOperationEx = LanguageDefines._objLockByAccessFail.ToString();
                                 break;
-                            case VMSLogContentType.RemoveAccount:
+                            case VMSLogContentType.DelAccount:
                                 sOperationEx = LanguageDefines._objDeleteAccount.ToString() + LanguageDefines._sSplitColon + _objLogItem.OperationEx;
                                 break;
 

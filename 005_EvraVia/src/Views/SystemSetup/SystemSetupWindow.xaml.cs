@@ -60,7 +60,7 @@ namespace EvraVia.Views.SystemSetup
             {
                 if (ViewsModule.SystemSetupModule.SystemSetupModuleSingleton.Instance != null)
                 {
-                    ViewsModule.SystemSetupModule.SystemSetupModuleSingleton.Instance._objSystemSetupModule._SelectMenu = CynoNia.Defines.SystemSetupMenu.BasicSettings;
+                    ViewsModule.SystemSetupModule.SystemSetupModuleSingleton.Instance._objSystemSetupModule._SelectMenu = CynoNia.Defines.SystemSetupMenu.BasicSetting;
                 }
 
                 SetupContentFrame.SetWindowClose();

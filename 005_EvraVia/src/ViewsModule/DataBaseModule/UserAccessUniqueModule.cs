@@ -14,7 +14,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 {
     public class UserAccessUniqueModule : IVYBaseMvvmModule
     {
-        private VMSLoginPrivilege _objVMSAccessPrivilege = VMSLoginPrivilege.Visitor;     // default privilege for the VMS user.
+        private VMSLoginPrivilege _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;     // default privilege for the VMS user.
 
         private bool _bIsVMSLocked = false;
 
@@ -196,7 +196,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
             {
                 try
                 {
-                    if (this._objLocalLanguage == LocalLanguage.Unkonwn)
+                    if (this._objLocalLanguage == LocalLanguage.Language_None)
                     {
                         LocalLanguage objLocalLanguageType;
                         LocalizationHelper.TranslateLanFileTypeToLanType(LocalConfigHelper._SavedLanguage, out objLocalLanguageType);
@@ -466,16 +466,16 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     {
                         switch ((VMSLoginPrivilege)objAccountInfoInDb.Privilege)
                         {
-                            case VMSLoginPrivilege.Admin:
+                            case VMSLoginPrivilege.Privilege_Admin:
                                 objAccountInfoInDb.PrivilegeName = LanguageDefines._objAdmin.ToString();
                                 break;
-                            case VMSLoginPrivilege.Operator:
+                            case VMSLoginPrivilege.Privilege_Operator:
                                 objAccountInfoInDb.PrivilegeName = LanguageDefines._objOperator.ToString();
                                 break;
-                            case VMSLoginPrivilege.Visitor:
+                            case VMSLoginPrivilege.Privilege_Visitor:
                                 objAccountInfoInDb.PrivilegeName = LanguageDefines._objVisitor.ToString();
                                 break;
-                            case VMSLoginPrivilege.Tourist:
+                            case VMSLoginPrivilege.Privilege_Tourist:
                                 objAccountInfoInDb.PrivilegeName = LanguageDefines._objTourist.ToString();
                                 break;
                         }
@@ -548,12 +548,12 @@ namespace EvraVia.ViewsModule.DataBaseModule
             {
                 if (this._bIsVMSLocked == true)
                 {
-                    _objVMSAccessPrivilege = VMSLoginPrivilege.Visitor;
+                    _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
                 }
                 else
                 {
                     if(this._objLoginedAccountInfo == null)
-                        _objVMSAccessPrivilege = VMSLoginPrivilege.Visitor;
+                        _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
                     else
                         _objVMSAccessPrivilege = (VMSLoginPrivilege)this._objLoginedAccountInfo.Privilege;
                 }
@@ -582,7 +582,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     objMainWindowModule._VMSLoginPrivilege = _objVMSAccessPrivilege;
 
                 UserAccessUniqueModule objUserAccessUniqueModule = UserAccessModuleSingleton.Instance._objUserAccessModule;
-                if ((int)_objVMSAccessPrivilege == (int)VMSLoginPrivilege.Admin)
+                if ((int)_objVMSAccessPrivilege == (int)VMSLoginPrivilege.Privilege_Admin)
                 {
                     if (objUserAccessUniqueModule._IsAdminLogined == false)
                     {
@@ -597,7 +597,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     }
                 }
 
-                if ((int)_objVMSAccessPrivilege == (int)VMSLoginPrivilege.Admin)
+                if ((int)_objVMSAccessPrivilege == (int)VMSLoginPrivilege.Privilege_Admin)
                     MainWindowModule.SetIfAdminAccountAvailable(true);
                 else
                     MainWindowModule.SetIfAdminAccountAvailable(false);
@@ -612,11 +612,11 @@ namespace EvraVia.ViewsModule.DataBaseModule
         {
             try
             {
-                VMSLoginPrivilege objVMSAccessPrivilege = VMSLoginPrivilege.Visitor;
+                VMSLoginPrivilege objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
                 bool bIsDifferentPrivilege;
                 GetAlreadyLoginedPrivilege(ref objVMSAccessPrivilege, out bIsDifferentPrivilege);
 
-                if (objVMSAccessPrivilege == VMSLoginPrivilege.Admin)
+                if (objVMSAccessPrivilege == VMSLoginPrivilege.Privilege_Admin)
                     return true;
             }
             catch (Exception exc)
@@ -632,7 +632,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
             try
             {
                 if (CheckIfModuleCanAccess(ref _objUserAccessUniqueModule) == false)
-                    _objUserAccessUniqueModule._objVMSAccessPrivilege = VMSLoginPrivilege.Visitor;
+                    _objUserAccessUniqueModule._objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
 
                 if (objVMSAccessPrivilege != _objUserAccessUniqueModule._objVMSAccessPrivilege)
                     bIsDifferentPrivilege = true;
@@ -757,7 +757,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 foreach (AccountInfoInDb objAccountInfoInDb in _objUserAccessUniqueModule._listAccountInfoInDb)
                 {
-                    if (objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Admin)
+                    if (objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Privilege_Admin)
                     {
                         objAccountInfoInDb.IsEnable = bIsEnableAccountToAccessVMS;
                         AccountInfoInDb objAccountAboutToUpdate = objAccountInfoInDb;
@@ -789,13 +789,13 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     return bIsStoreAccountSuccess;
                 }
 
-                if (nUpdateType == VMSLogContentType.LoginSuccess)
+                if (nUpdateType == VMSLogContentType.LoginOK)
                 {
                     _objUserAccessUniqueModule.StoreLoginCalledInfoAtSuccess(ref objAccountForUpgrade);
                 }
                 else
                 {
-                    if (nUpdateType != VMSLogContentType.ModifyPassword)
+                    if (nUpdateType != VMSLogContentType.ModifyAccount)
                     {
                         objAccountForUpgrade.OperateKey = objDstAccountInfo.OperateKey;
                         objAccountForUpgrade.Password = objDstAccountInfo.Password;
@@ -817,21 +817,21 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     //UpdateMsg
                     switch (nUpdateType)
                     {
-                        case VMSLogContentType.LoginFailed:
-                        case VMSLogContentType.LoginOut:
+                        case VMSLogContentType.LoginFail:
+                        case VMSLogContentType.Logout:
                             _objUserAccessUniqueModule._IsLogined = false;
                             _objUserAccessUniqueModule._IsAdminLogined = false;
                             _objUserAccessUniqueModule._objLoginedAccountInfo = null;
                             break;
-                        case VMSLogContentType.Lock:
+                        case VMSLogContentType.LockAccount:
                             _objUserAccessUniqueModule._bIsVMSLocked = true;
                             if (objMainWindowModule != null)
                             {
                                 objMainWindowModule._IsLoginedAccountLocked = true;
                             }
                             break;
-                        case VMSLogContentType.LoginSuccess:
-                        case VMSLogContentType.Unlock:
+                        case VMSLogContentType.LoginOK:
+                        case VMSLogContentType.UnLockAccount:
                             _objUserAccessUniqueModule._bIsVMSLocked = false;
                             if (objMainWindowModule != null)
                             {
@@ -842,9 +842,9 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     
                     _objUserAccessUniqueModule.RefreshAccessPrivilege();
                     
-                    if (nUpdateType == VMSLogContentType.LoginSuccess || nUpdateType == VMSLogContentType.LoginFailed)
+                    if (nUpdateType == VMSLogContentType.LoginOK || nUpdateType == VMSLogContentType.LoginFail)
                     {
-                        _objUserAccessUniqueModule.UpdateAccountCurrentAccessResult(objAccountForUpgrade.UniqueKey, nUpdateType == VMSLogContentType.LoginSuccess);
+                        _objUserAccessUniqueModule.UpdateAccountCurrentAccessResult(objAccountForUpgrade.UniqueKey, nUpdateType == VMSLogContentType.LoginOK);
                     }
                         
                     LogInfosInDb objLogInfosInDb = new LogInfosInDb();
@@ -882,7 +882,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 objAccountInfoInDb.IsAutoLogin = false;
                 objAccountInfoInDb.IsRememberLogin = false;
 
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.Lock);
+                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.LockAccount);
             }
             catch (Exception exc)
             {
@@ -903,7 +903,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 objAccountInfoInDb.IsAutoLogin = bIsCfgSavedAutoLogin;
                 objAccountInfoInDb.IsRememberLogin = bIsCfgSavedRemeberLogin;
 
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.Unlock);
+                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.UnLockAccount);
             }
             catch (Exception exc)
             {
@@ -945,7 +945,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 }
 
                 objAccountInfoInDb.IsAutoLogin = false;
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.LoginOut);
+                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.Logout);
                 if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     int nResult;
@@ -964,7 +964,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
         {
             try
             {
-                UpgradeCertification(ref objAccountForUpgrade, VMSLogContentType.ModifyPassword);
+                UpgradeCertification(ref objAccountForUpgrade, VMSLogContentType.ModifyAccount);
             }
             catch (Exception exc)
             {
@@ -997,11 +997,11 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 if (bIsAccountExited)
                 {
-                    objDstAccountInfo.Privilege = (int)VMSLoginPrivilege.Admin;
+                    objDstAccountInfo.Privilege = (int)VMSLoginPrivilege.Privilege_Admin;
                 }
                 else
                 {
-                    objDstAccountInfo.Privilege = (int)VMSLoginPrivilege.Admin;
+                    objDstAccountInfo.Privilege = (int)VMSLoginPrivilege.Privilege_Admin;
                     DbAccountInfoShell objDbAccountInfoShell = new DbAccountInfoShell();
                     objDbAccountInfoShell.SetAccountInfoInDb(objDstAccountInfo);
                     if (objDbAccountInfoShell.GenerateRelatedInfos() == false)
@@ -1019,10 +1019,10 @@ namespace EvraVia.ViewsModule.DataBaseModule
             {
                 try
                 {
-                    VMSLogContentType nLogContentType = VMSLogContentType.LoginFailed;
+                    VMSLogContentType nLogContentType = VMSLogContentType.LoginFail;
                     if (bIsLoginSuccess && objDstAccountInfo != null)
                     {
-                        nLogContentType = VMSLogContentType.LoginSuccess;
+                        nLogContentType = VMSLogContentType.LoginOK;
                     }
                     if (objDstAccountInfo != null)
                     {
@@ -1067,10 +1067,10 @@ namespace EvraVia.ViewsModule.DataBaseModule
             {
                 try
                 {
-                    VMSLogContentType nLogContentType = VMSLogContentType.LoginFailed;
+                    VMSLogContentType nLogContentType = VMSLogContentType.LoginFail;
                     if (bIsLoginSuccess && objDstAccountInfo != null)
                     {
-                        nLogContentType = VMSLogContentType.LoginSuccess;
+                        nLogContentType = VMSLogContentType.LoginOK;
                     }
                     if (objDstAccountInfo != null)
                     {
@@ -1091,11 +1091,11 @@ namespace EvraVia.ViewsModule.DataBaseModule
         {
             try
             {
-                if (objDstAccountInfo.Privilege == (int)VMSLoginPrivilege.Admin && this._IsAdminLogined == false)
+                if (objDstAccountInfo.Privilege == (int)VMSLoginPrivilege.Privilege_Admin && this._IsAdminLogined == false)
                 {
                     this._IsAdminLogined = true;
                 }
-                else if (objDstAccountInfo.Privilege != (int)VMSLoginPrivilege.Admin && this._IsAdminLogined == true)
+                else if (objDstAccountInfo.Privilege != (int)VMSLoginPrivilege.Privilege_Admin && this._IsAdminLogined == true)
                 {
                     this._IsAdminLogined = false;
                 }
@@ -1177,7 +1177,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 }
                 else
                 {
-                    objLogInfosInDb.Privilege = (int)VMSLoginPrivilege.Tourist; // add account can tourist just login and wait for verifying.
+                    objLogInfosInDb.Privilege = (int)VMSLoginPrivilege.Privilege_Tourist; // add account can tourist just login and wait for verifying.
                     objLogInfosInDb.User = objLogInfosInDb.Privilege.ToString() + "+" + objLogInfosInDb.Privilege.ToString();
                 }
 
@@ -1234,7 +1234,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     string sNotifyMsg;
                     sNotifyMsg = LanguageDefines._objAccount.ToString() + " " + objModifiedAccountInfo.OperateKey + LanguageDefines._sSplitColon;
                     sNotifyMsg += LanguageDefines._objAlreadyExists.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Login, sNotifyMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, sNotifyMsg, 0);
                 }
             }
             catch (Exception exc)
@@ -1315,7 +1315,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 if (GetAlreadyLoginedAccount(ref objLoginedAccountInfo, out bHasAccountFromDb) == false)
                     return false;
 
-                if (objLoginedAccountInfo.Privilege == (int)VMSLoginPrivilege.Admin)
+                if (objLoginedAccountInfo.Privilege == (int)VMSLoginPrivilege.Privilege_Admin)
                 {
                     sAdminAccountKey = objLoginedAccountInfo.OperateKey;
                     bIsExited = true;
@@ -1324,7 +1324,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 foreach (AccountInfoInDb objAccountInfoInDb in _objUserAccessUniqueModule._listAccountInfoInDb)
                 {
-                    if (objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Admin)
+                    if (objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Privilege_Admin)
                     {
                         sAdminAccountKey = objAccountInfoInDb.OperateKey;
                         bIsExited = true;
@@ -1366,7 +1366,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     DbLogInfosShell objDbLogInfosShell = new DbLogInfosShell();
                     objDbLogInfosShell.SetLogInfosInDb(objLogInfosInDb);
 
-                    objDbLogInfosShell.SetVMSLog(VMSLogContentType.RunningLimittedLoginTime, null);
+                    objDbLogInfosShell.SetVMSLog(VMSLogContentType.LockByAccessFail, null);
                     LogDatabaseManager.InsertNUpdateLogRecords(ref objLogInfosInDb);
 
                     objLockTimeout = objNextAccessTime;
@@ -1453,7 +1453,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 foreach (AccountInfoInDb objAccountInfoInDb in _objUserAccessUniqueModule._listAccountInfoInDb)
                 {
-                    if (bIsAuthenticateAdminPrivilege && (objAccountInfoInDb.Privilege != (int)VMSLoginPrivilege.Admin))
+                    if (bIsAuthenticateAdminPrivilege && (objAccountInfoInDb.Privilege != (int)VMSLoginPrivilege.Privilege_Admin))
                         continue;
 
                     if (objAccountInfoInDb.OperateKey.Equals(sAccountUser))

@@ -101,8 +101,8 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
             try
             {
                 bool bHasTalk = false;
-                _ = ChildProcessManager.EnsureSDKChildProcess(SDKDefinedDevType.Undefined
-                       , VMSDevType.UNDEFINED
+                ChildProcessManager.EnsureSDKChildProcess(SDKDefinedDevType.SDKDefinedDevType_Invalid
+                       , VMSDevType.NONE
                        , bHasTalk
                        , "SearchDevProc-No-Need-DevKey");
             }

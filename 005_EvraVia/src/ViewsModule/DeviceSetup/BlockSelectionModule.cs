@@ -294,7 +294,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 {
                     if (bIsReachedMaxUnSelectInterval)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSStatus, LanguageDefines._objTimeMaxUnSelectInterval.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objTimeMaxUnSelectInterval.ToString());
                     }
                 }
             }

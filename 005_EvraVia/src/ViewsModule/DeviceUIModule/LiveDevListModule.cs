@@ -52,12 +52,12 @@ namespace EvraVia.ViewsModule.DeviceUIModule
                 // even if the key is in both.
                 if (_dicIPCInfoWnd != null && _dicIPCInfoWnd.ContainsKey(sDevUniqueKey) && (null != _dicIPCInfoWnd[sDevUniqueKey]))
                 {
-                    _dicIPCInfoWnd[sDevUniqueKey].RefreshDevStatusUI(DevConnectStatus.EM_DEVICE_STATUS_OFFLINE, false);
+                    _dicIPCInfoWnd[sDevUniqueKey].RefreshDevStatusUI(DevConnectStatus.IsOffline, false);
                 }
                 else if (_dicNVRInfoWnd != null && _dicNVRInfoWnd.ContainsKey(sDevUniqueKey) && (null != _dicNVRInfoWnd[sDevUniqueKey]))
                 {
                     // For an NVR only channel 0's status is refreshed here, not every channel.
-                    _dicNVRInfoWnd[sDevUniqueKey].RefreshNVRChan0Status(DevConnectStatus.EM_DEVICE_STATUS_OFFLINE);
+                    _dicNVRInfoWnd[sDevUniqueKey].RefreshNVRChan0Status(DevConnectStatus.IsOffline);
                 }
             }
             catch (Exception ex)
@@ -90,7 +90,7 @@ namespace EvraVia.ViewsModule.DeviceUIModule
                     // does not reach the StopRecord call below.
                     DeviceInfosModule.UpdateIfUniqueKeyChanged(sDevUniqueKey, ref objDevInfo);
 
-                    DeviceRecordManager.StopRecord(ref objDevKeyInfo, RecordType.RECORD_TYPE_LOCAL, true, out string sMP4SavePath, out string sImgFileSavePath);
+                    DeviceRecordManager.StopRecord(ref objDevKeyInfo, RecordType.ManualRecord, true, out string sMP4SavePath, out string sImgFileSavePath);
                 }
                 else if (_dicNVRInfoWnd != null && _dicNVRInfoWnd.ContainsKey(sDevUniqueKey))
                 {
@@ -220,7 +220,7 @@ namespace EvraVia.ViewsModule.DeviceUIModule
         {
             try
             {
-                VMSSdkHelper.HandleAttachNewDebugInfo("*************  " + TestDebugLogCallAtStep.EM_TestStep_0_LiveDevListModule_ChangeChannel_Begin.ToString() + "  *************");
+                VMSSdkHelper.HandleAttachNewDebugInfo("*************  " + TestDebugLogCallAtStep.UICallBegin.ToString() + "  *************");
                 //当前有效的设备
                 string sDevUniqueKey = MainWindowModule._sDevUniqueKey;
                 bool bCanProceed = MainWindowModule._IsOperatingDevCanProceed;
@@ -269,7 +269,7 @@ namespace EvraVia.ViewsModule.DeviceUIModule
                 }
                 // This end log line is only written when a command was really pushed. Every
                 // failure path skips it.
-                VMSSdkHelper.HandleAttachNewDebugInfo("-------------  " + TestDebugLogCallAtStep.EM_TestStep_1_LiveDevListModule_ChangeChannel_End.ToString() + "  -------------");
+                VMSSdkHelper.HandleAttachNewDebugInfo("-------------  " + TestDebugLogCallAtStep.SetDevCommandInFinal.ToString() + "  -------------");
                 return true;
             }
             catch (Exception ex)

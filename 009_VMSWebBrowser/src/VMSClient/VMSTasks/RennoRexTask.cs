@@ -379,7 +379,7 @@ namespace VMSClient.VMSTasks
 
                 if (objVMSCmdConnection == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.em_LogWriteFilter_Error, "NULL VMS-Cmd Connection");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
                     return;
                 }
 
@@ -399,7 +399,7 @@ namespace VMSClient.VMSTasks
             {                
                 if (_objVMSCmdConnection == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter.em_LogWriteFilter_Error, "NULL VMS-Cmd Connection");
+                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
                     return;
                 }
 
@@ -423,9 +423,9 @@ namespace VMSClient.VMSTasks
 
                 switch (objReqHead.nCmd)
                 {
-                    case PrivProtocolCmd.em_CmdVMS_ReqClientID:// 客户端VMS标识ID字符串及数量
+                    case PrivProtocolCmd.ReqClientID:// 客户端VMS标识ID字符串及数量
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter.em_LogWriteFilter_Error, "ReqClientID");
+                            DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
                             var objRespClientID = new RespClientID
                             {
                                 nProcType = (int)_nProcType,
@@ -438,7 +438,7 @@ namespace VMSClient.VMSTasks
                             IVYTranslateProtocol.TransPrivProtocolToArray(ref objReqHead, ref objRespClientID, ref byteReqEx, out byteWaitToResp, out nRespTcpDataSize);
                         }
                         break;
-                    case PrivProtocolCmd.em_CmdSdk_Uom_UrlPage:
+                    case PrivProtocolCmd.WebAppCall:
                         IVYWebAppCaller.ExcuteCmd(ref objReqHead, ref objReqInnerHead, ref byteReqDataEx, out byteWaitToResp, out nRespTcpDataSize);
                         break;
                 }

@@ -182,7 +182,7 @@ namespace VMSClient.VMSTasks
                 // Handle Recved Data
                 IVYPrivProtocolHead objReqHead      = new IVYPrivProtocolHead();
                 byte[] byteRecvedCmdData            = byteRecvedCmd;
-                object objReqInnerHead              = IVYTranslateProtocol.TransReqArrayToProtocol(ref byteRecvedCmdData, ref objReqHead, ref bytesReqDataEx);
+                object objReqInnerHead              = IVYTranslateProtocol.TransReqArrayToProtocol(in byteRecvedCmdData, ref objReqHead, out bytesReqDataEx);
 
                 bool bIsFindTask                    = false;
                 int nCurrentDispatchIndex           = 0;

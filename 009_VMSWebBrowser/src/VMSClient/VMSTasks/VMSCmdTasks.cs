@@ -165,12 +165,12 @@ namespace VMSClient.VMSTasks
                 switch(_nChildProcType)
                 {
                     // OutsideWeb needs three pipes, in this order: command, live, playback.
-                    case  PrivChildProcType.E_Enum_ChildType_OutsideWeb:
+                    case  PrivChildProcType.SDKProc:
                         {
                              bRes                        = ConnectToSdkNamedPipe(ref szNamedPipes);
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_Playback:
+                    case  PrivChildProcType.LocalPbProc:
                         {
                              // With no names, bRes stays false and the constructor returns with
                              // the error flag still set.
@@ -182,7 +182,7 @@ namespace VMSClient.VMSTasks
 
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_WebApp:
+                    case  PrivChildProcType.WebApp:
                         {
                              if(!StringHelper.IsEmpty(ref szNamedPipes))
                             {
@@ -192,7 +192,7 @@ namespace VMSClient.VMSTasks
 
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_DataAgent:
+                    case  PrivChildProcType.DataAgent:
                         {
                              if(!StringHelper.IsEmpty(ref szNamedPipes))
                             {
@@ -241,7 +241,7 @@ namespace VMSClient.VMSTasks
                 // Only WebApp forwards messages to the parent; other child types drop them.
                 switch(_nChildProcType)
                 {
-                    case  PrivChildProcType.E_Enum_ChildType_WebApp:
+                    case  PrivChildProcType.WebApp:
                         {
                             if (_objWebAppTask != null)
                             {
@@ -350,7 +350,7 @@ namespace VMSClient.VMSTasks
                 // check can wait up to 10 s, and evaluation stops at the first true result.
                 switch(_nChildProcType)
                 {
-                    case  PrivChildProcType.E_Enum_ChildType_OutsideWeb:
+                    case  PrivChildProcType.SDKProc:
                         {
                             if(_objCmdTask ==  null
                             || _objLiveTask ==  null
@@ -367,7 +367,7 @@ namespace VMSClient.VMSTasks
                             }
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_Playback:
+                    case  PrivChildProcType.LocalPbProc:
                         {
                             if(_objPbWndTask ==  null)
                             {
@@ -380,7 +380,7 @@ namespace VMSClient.VMSTasks
                             }
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_WebApp:
+                    case  PrivChildProcType.WebApp:
                         {
                             if(_objWebAppTask ==  null)
                             {
@@ -393,7 +393,7 @@ namespace VMSClient.VMSTasks
                             }
                         }
                         break;
-                    case  PrivChildProcType.E_Enum_ChildType_DataAgent:
+                    case  PrivChildProcType.DataAgent:
                         {
                             if(_objDataAgentAppTask ==  null)
                             {

@@ -62,7 +62,7 @@ namespace VMSWebBrowser.Model
                 nLatestWebStep = objWebReq.nWebGotoStep;
                 switch (objWebReq.nWebGotoStep)
                 {
-                    case IVYWebGotoStep.em_WebGotoStep_CouponList:
+                    case IVYWebGotoStep.GotoCoupon:
                         {
                             sUrlHead = sUrlHead + "/mobile/coupon_list?" + "clientId={0}&openId={1}&accessToken={2}&language={3}&oemCode={4}&country={5}&hideTit=1&os=vmsWin&appName=vmsWin";
                             sUrl = string.Format(sUrlHead, new object[]
@@ -76,7 +76,7 @@ namespace VMSWebBrowser.Model
                             });
                         }
                         break;
-                    case IVYWebGotoStep.em_WebGotoStep_StoreIntroduce:
+                    case IVYWebGotoStep.GotoBuyIntroduce:
                         {
                             // This page takes "lang" instead of "language" and has no country
                             // parameter, so it needs only five arguments.
@@ -91,7 +91,7 @@ namespace VMSWebBrowser.Model
                             });
                         }
                         break;
-                    case IVYWebGotoStep.em_WebGotoStep_SmartService:
+                    case IVYWebGotoStep.GotoBuyNow:
                         {
                             // Foreign requests go to smart_service. With no device MAC it opens
                             // the purchase page, and with a MAC it adds goto=mine to open that
@@ -129,7 +129,7 @@ namespace VMSWebBrowser.Model
                             });
                         }
                         break;
-                    case IVYWebGotoStep.em_WebGotoStep_FreeTrial:
+                    case IVYWebGotoStep.GotoFree:
                         {
                             sUrlHead = sUrlHead + "/mobile/smart_service/free_trial?" + "clientId={0}&openId={1}&accessToken={2}&language={3}&oemCode={4}&country={5}&ipcMac={6}&ipcName={7}&hideTit=1&os=vmsWin&appName=vmsWin&packageName=com.norvenix.VMS";
                             sUrl = string.Format(sUrlHead, new object[]
@@ -146,7 +146,7 @@ namespace VMSWebBrowser.Model
 
                         }
                         break;
-                    case IVYWebGotoStep.em_WebGotoStep_CloudUrlHead:
+                    case IVYWebGotoStep.GotoUrlOnly:
                         {
                             // Hands back the bare URL head with no session parameters.
                             sUrl = objWebReq.szCloudUrlHead;

@@ -23,8 +23,8 @@ namespace VMSWebBrowser.SDK
                 // 父进程日志过滤消息=子进程日志过滤消息 + 15000
                 LogWriteFilter nLocalParentDebugLogFilter = (LogWriteFilter)((int)nLocalCfgDebugLogFilter + 15000);
                 // The first argument is true only when the configured filter plus 15000 lands
-                // exactly on the CommentWarn value.
-                DordaNix.SetDebugFliterFromLocalCfg(nLocalParentDebugLogFilter == LogWriteFilter.em_LogWriteFilter_CommentWarn, nLocalCfgDebugLogFilter);
+                // exactly on the common debug filter.
+                DordaNix.SetDebugFliterFromLocalCfg(nLocalParentDebugLogFilter == LogWriteFilter._nCommonDebugLog, nLocalCfgDebugLogFilter);
             }
             catch (Exception ex)                
             {
@@ -50,7 +50,7 @@ namespace VMSWebBrowser.SDK
                 bool bIsForceResult = true;
                 switch (objReqHead.nSdkCmdEx)
                 {
-                    case PrivProtocolSdkCmdEx.em_Sdk_Cmd_StartupUomWebPageEx:
+                    case PrivProtocolSdkCmdEx.CommonCallGotoUrl:
                         {
                             IVYWebCommonReq objWebReq = (IVYWebCommonReq)objParams;
                             IVYWebCommonResp objWebResp = new IVYWebCommonResp { nResult = 0 };

@@ -9,7 +9,7 @@ namespace CyvaRia.Model.Device.Child
     /// </summary>
     internal class PlaybackHelper
     {
-        public static void SetPlaybackPath(ref CynoNia.Defines.PlaybackState objPlaybackState, CynoNia.Defines.PlaybackPathType nPlaybackPath = CynoNia.Defines.PlaybackPathType.PLAYBACK_UNKNOWN)
+        public static void SetPlaybackPath(ref CynoNia.Defines.PlaybackState objPlaybackState, CynoNia.Defines.PlaybackPathType nPlaybackPath = CynoNia.Defines.PlaybackPathType.NonePath)
 		{
 			try
 			{
@@ -17,7 +17,7 @@ namespace CyvaRia.Model.Device.Child
                     return;
 				// Playing is derived from the path alone: passing the default PLAYBACK_UNKNOWN
 				// both marks playback stopped and clears the current path.
-				objPlaybackState._bIsPlaying = (nPlaybackPath != CynoNia.Defines.PlaybackPathType.PLAYBACK_UNKNOWN);
+				objPlaybackState._bIsPlaying = (nPlaybackPath != CynoNia.Defines.PlaybackPathType.NonePath);
 				objPlaybackState._nCurrentPbPath = nPlaybackPath;
 			}
 			catch (Exception ex)
@@ -43,7 +43,7 @@ namespace CyvaRia.Model.Device.Child
 					return bIsOperateChan;
 				}
 
-				if(nDevType == CynoNia.SDK.SDKDefinedDevType.DevTypeNVR)
+				if(nDevType == CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
 					// For an NVR in by-file playback, only a channel listed with
 					// CHAN_ABILITY_IRRELEVANT may operate; a channel missing from the dictionary

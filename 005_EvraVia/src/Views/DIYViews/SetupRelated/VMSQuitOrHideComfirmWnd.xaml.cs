@@ -17,12 +17,16 @@ namespace EvraVia.Views.DIYViews.SetupRelated
         /// 1 means the quit or hide choice is remembered; any other value means it is not.
         /// </summary>
         public int _nIsRememberQuitMode = 0;
+        /// <summary>
+        /// The user's choice: quit, hide, or nothing when the window was closed without one.
+        /// </summary>
+        public VMSCloseMode _nConfirmRet;
 
         public VMSQuitOrHideComfirmWnd()
         {
             // Starts as cancel so that closing the window before OK is pressed reports cancel
             // rather than quit or hide.
-            _nConfirmRet = VMSCloseMode.VMS_CLOSE_MODE_TOTALLY_CANCEL;
+            _nConfirmRet = VMSCloseMode.DoNothing;
             try
             {
                 InitializeComponent();
@@ -44,7 +48,7 @@ namespace EvraVia.Views.DIYViews.SetupRelated
                 _nIsRememberQuitMode                  = LocalConfigHelper._RememberVMSQuitMode;
                 // Any saved mode other than quit leaves the XAML default selected, which is the
                 // tray option.
-                ConfirmQuitBtn.IsChecked              = (_nConfirmRet == VMSCloseMode.VMS_CLOSE_MODE_QUIT);
+                ConfirmQuitBtn.IsChecked              = (_nConfirmRet == VMSCloseMode.QuitVMS);
                 IsRememberQuitModeBtn.IsChecked       = (_nIsRememberQuitMode == 1);
             }
             catch(Exception objErr)
@@ -60,7 +64,7 @@ namespace EvraVia.Views.DIYViews.SetupRelated
                 // Both settings are written to local config before closing, so they persist even
                 // if the caller ignores the result.
                 LocalConfigHelper._RememberVMSQuitMode = IsRememberQuitModeBtn.IsChecked == true ? 1 : 0;
-                LocalConfigHelper._VMSQuitMode         = (ConfirmQuitBtn.IsChecked == true) ? VMSCloseMode.VMS_CLOSE_MODE_QUIT : VMSCloseMode.VMS_CLOSE_MODE_HIDE;
+                LocalConfigHelper._VMSQuitMode         = (ConfirmQuitBtn.IsChecked == true) ? VMSCloseMode.QuitVMS : VMSCloseMode.HideVMS;
                 _nConfirmRet                           = LocalConfigHelper._VMSQuitMode;
                 this.Close();
             }
@@ -76,7 +80,7 @@ namespace EvraVia.Views.DIYViews.SetupRelated
             {
                 // The title-bar close button also routes here, so dismissing by either button
                 // reports cancel.
-                _nConfirmRet = VMSCloseMode.VMS_CLOSE_MODE_TOTALLY_CANCEL;
+                _nConfirmRet = VMSCloseMode.DoNothing;
                 this.Close();
             }
             catch(Exception objErr)

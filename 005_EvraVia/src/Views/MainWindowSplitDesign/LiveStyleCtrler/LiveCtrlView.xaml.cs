@@ -186,106 +186,106 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
 
                 // This starts as 1x1 but is overwritten in every matched branch; an unmatched name
                 // returns before it is used, so the 1x1 value never reaches the page calculation.
-                VideoListStyle objSetStyle = VideoListStyle.VideoListStyle_Cur1x1;
+                VideoListStyle objSetStyle = VideoListStyle._1x1Style;
                 if (sButtonName.Equals(_1x1Style.Name))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur1x1;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur1x1);
+                    objSetStyle = VideoListStyle._1x1Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._1x1Style);
                 }
                 else if (sButtonName.Equals(_2x2Style.Name))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur2x2;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur2x2);
+                    objSetStyle = VideoListStyle._2x2Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._2x2Style);
                 }
                 else if (sButtonName.Equals("_2x3Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur2x3;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur2x3);
+                    objSetStyle = VideoListStyle._2x3Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._2x3Style);
                 }
                 else if (sButtonName.Equals(_3x3Style.Name))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur3x3;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur3x3);
+                    objSetStyle = VideoListStyle._3x3Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._3x3Style);
                 }
                 else if (sButtonName.Equals("_3x4Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur3x4;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur3x4);
+                    objSetStyle = VideoListStyle._3x4Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._3x4Style);
                 }
                 else if (sButtonName.Equals("_4x4Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur4x4;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur4x4);
+                    objSetStyle = VideoListStyle._4x4Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._4x4Style);
                 }
                 else if (sButtonName.Equals("_4x5Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur4x5;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur4x5);
+                    objSetStyle = VideoListStyle._4x5Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._4x5Style);
                 }
                 else if (sButtonName.Equals("_5x5Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur5x5;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur5x5);
+                    objSetStyle = VideoListStyle._5x5Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._5x5Style);
                 }
                 else if (sButtonName.Equals("_5x6Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur5x6;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur5x6);
+                    objSetStyle = VideoListStyle._5x6Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._5x6Style);
                 }
                 else if (sButtonName.Equals("_6x6Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur6x6;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur6x6);
+                    objSetStyle = VideoListStyle._6x6Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._6x6Style);
                 }
                 else if (sButtonName.Equals("_8x8Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur8x8;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur8x8);
+                    objSetStyle = VideoListStyle._8x8Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._8x8Style);
                 }
                 else if (sButtonName.Equals("_9x9Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur9x9;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur9x9);
+                    objSetStyle = VideoListStyle._9x9Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._9x9Style);
                 }
                 else if (sButtonName.Equals("_10x10Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur10x10;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur10x10);
+                    objSetStyle = VideoListStyle._10x10Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._10x10Style);
                 }
                 else if (sButtonName.Equals("_11x11Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur11x11;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur11x11);
+                    objSetStyle = VideoListStyle._11x11Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._11x11Style);
                 }
                 else if (sButtonName.Equals("_12x12Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_Cur12x12;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_Cur12x12);
+                    objSetStyle = VideoListStyle._12x12Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._12x12Style);
                 }
                 else if (sButtonName.Equals(_L_6Style.Name))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_CurL6;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_CurL6);
+                    objSetStyle = VideoListStyle._L_6Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._L_6Style);
                 }
                 else if (sButtonName.Equals(_L_8Style.Name))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_CurL8;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_CurL8);
+                    objSetStyle = VideoListStyle._L_8Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._L_8Style);
                 }
                 else if (sButtonName.Equals("_L_10Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_CurL10;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_CurL10);
+                    objSetStyle = VideoListStyle._L_10Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._L_10Style);
                 }
                 else if (sButtonName.Equals("_L_12Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_CurL12;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_CurL12);
+                    objSetStyle = VideoListStyle._L_12Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._L_12Style);
                 }
                 else if (sButtonName.Equals("_M_13Style"))
                 {
-                    objSetStyle = VideoListStyle.VideoListStyle_CurM13;
-                    objLiveWndManager.SetVideoListStyle(VideoListStyle.VideoListStyle_CurM13);
+                    objSetStyle = VideoListStyle._M_13Style;
+                    objLiveWndManager.SetVideoListStyle(VideoListStyle._M_13Style);
                 }
                 else return;
 

@@ -62,9 +62,9 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 #endregion
 
                 #region 流类型
-                IsDefaultStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType._VMSVideoStreamType_Auto;
-                IsMainStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType._VMSVideoStreamType_Main;
-                IsSubStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType._VMSVideoStreamType_Child;
+                IsDefaultStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType.AutoMode;
+                IsMainStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType.MainStream;
+                IsSubStreamType.IsChecked = LocalConfigHelper._PreviewStreamType == VMSVideoStreamType.SubStream;
                 #endregion
 
                 // Auto start defaults to off when the system setup module is not yet available.
@@ -234,7 +234,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 VMSVideoStreamType oldStreamType = LocalConfigHelper._PreviewStreamType;
                 // If no radio button is checked, the stream type falls through to Child (sub
                 // stream).
-                LocalConfigHelper._PreviewStreamType = IsDefaultStreamType.IsChecked == true ? VMSVideoStreamType._VMSVideoStreamType_Auto : (IsMainStreamType.IsChecked == true ? VMSVideoStreamType._VMSVideoStreamType_Main : VMSVideoStreamType._VMSVideoStreamType_Child);
+                LocalConfigHelper._PreviewStreamType = IsDefaultStreamType.IsChecked == true ? VMSVideoStreamType.AutoMode : (IsMainStreamType.IsChecked == true ? VMSVideoStreamType.MainStream : VMSVideoStreamType.SubStream);
                 // Live windows are reset only when the stream type actually changes, so saving
                 // unchanged settings does not interrupt playback.
                 if (oldStreamType != LocalConfigHelper._PreviewStreamType)

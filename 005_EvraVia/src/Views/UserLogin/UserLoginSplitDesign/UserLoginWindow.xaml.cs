@@ -98,9 +98,9 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
             {
                 if (bIsLoginSwitch && !bIsJumpToLoginCloudFromLocal)
                 {
-                    LocalConfigHelper._VMSAutoLoginMode = VMSLoginMode.Other;
+                    LocalConfigHelper._VMSAutoLoginMode = VMSLoginMode.LoginSwitch;
                 }
-                HandleSwitchLoginMode(VMSLoginMode.Other);
+                HandleSwitchLoginMode(VMSLoginMode.LoginSwitch);
             }
             catch (System.Exception ex)
             {
@@ -201,7 +201,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
             {
                 switch (nLoginMode)
                 {
-                    case VMSLoginMode.Local:
+                    case VMSLoginMode.LocalLogin:
                         {
                             LoginUIModule.SetDbTypeBeforeLoginSwitch(LoginStep.LocalLogin);
                             if (UserAccessUniqueModule.CheckIfVMSStoredAccount())
@@ -214,7 +214,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
                             }
                         }
                         break;
-                    case VMSLoginMode.Cloud:
+                    case VMSLoginMode.CloudLogin:
                         {
                             LoginUIModule.SetDbTypeBeforeLoginSwitch(LoginStep.CloudLogin);
                             LoginUIModule.SetLoginStep(LoginStep.CloudLogin);
@@ -307,29 +307,29 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
                 if (_bIsJumpToCloudLoginFromLocal)
                 {
                     CloudLoginView.SetJumpFromLocalUI();
-                    HandleSwitchLoginMode(VMSLoginMode.Cloud);
+                    HandleSwitchLoginMode(VMSLoginMode.CloudLogin);
                 }
                 else
                 {
                     VMSLoginMode nAutoLoginMode = LocalConfigHelper._VMSAutoLoginMode;
                     VMSLoginMode nLastLoginMode = LocalConfigHelper._VMSLastLoginMode;
 
-                    if (nAutoLoginMode == VMSLoginMode.Cloud || nAutoLoginMode == VMSLoginMode.Local)
+                    if (nAutoLoginMode == VMSLoginMode.CloudLogin || nAutoLoginMode == VMSLoginMode.LocalLogin)
                     {
                         HandleSwitchLoginMode(nAutoLoginMode);
                     }
                     switch (nLastLoginMode)
                     {
-                        case VMSLoginMode.Other:
+                        case VMSLoginMode.LoginSwitch:
                             {
                             }
                             break;
-                        case VMSLoginMode.Local:
+                        case VMSLoginMode.LocalLogin:
                             {
                                 LocalLoginBtn.Focus();
                             }
                             break;
-                        case VMSLoginMode.Cloud:
+                        case VMSLoginMode.CloudLogin:
                             {
                                 CloudLoginBtn.Focus();
                             }
@@ -381,18 +381,18 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
             int nResult = 1;
             _bIsLogined = false;
             string sErrorMsg = string.Empty;
-            VMSLoginMode nVMSLoginMode = VMSLoginMode.Other;
+            VMSLoginMode nVMSLoginMode = VMSLoginMode.LoginSwitch;
             try
             {
                 if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)//本地登录
                 {
-                    nVMSLoginMode = VMSLoginMode.Local;
+                    nVMSLoginMode = VMSLoginMode.LocalLogin;
                     _bIsLogined = UserAccessUniqueModule.LocalLoginCertification(_bIsAutoLogin, _bIsRemeberLogin, _sUserName, _sPassword, out _bIsLimitedToAccess, out _objLockTimeout);
                     nResult = _bIsLogined == true ? 0 : 3;
                 }
                 else//云登录
                 {
-                    nVMSLoginMode = VMSLoginMode.Cloud;
+                    nVMSLoginMode = VMSLoginMode.CloudLogin;
                     _bIsLogined = UserAccessUniqueModule.CloudLoginCertification(_bIsAutoLogin, _bIsRemeberLogin, _sUserName, _sPassword, out _bIsLimitedToAccess, out _objLockTimeout, out nResult, out sErrorMsg);
                 }
 
@@ -418,7 +418,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
                     {
                         string sMsg = LanguageDefines._objAccountLock.ToString() + " " + LanguageDefines._objAccountUnLock.ToString();
                         sMsg += _objLockTimeout.ToString("yyyy-MM-dd HH:mm:ss");
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Login, sMsg, 0);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, sMsg, 0);
                     }
                     else
                     {
@@ -428,18 +428,18 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
                         }
                         else
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Login, LanguageDefines._objLoginFail.ToString(), 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objLoginFail.ToString(), 0);
                         }
                     }
                 }
                 else
                 {
                     LocalConfigHelper._VMSLastLoginMode = nVMSLoginMode;
-                    LocalConfigHelper._VMSAutoLoginMode = _bIsAutoLogin ? nVMSLoginMode : VMSLoginMode.Other;
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Login, LanguageDefines._objSuccess.ToString(), 0);
+                    LocalConfigHelper._VMSAutoLoginMode = _bIsAutoLogin ? nVMSLoginMode : VMSLoginMode.LoginSwitch;
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objSuccess.ToString(), 0);
                 }
 
-                if (nVMSLoginMode == VMSLoginMode.Local)
+                if (nVMSLoginMode == VMSLoginMode.LocalLogin)
                 {
                     LocalLoginView.SetLoginResultUI(_bIsAutoLogin, _bIsLogined);
                 }
@@ -460,7 +460,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
         {
             try
             {
-                HandleSwitchLoginMode(VMSLoginMode.Cloud);
+                HandleSwitchLoginMode(VMSLoginMode.CloudLogin);
             }
             catch (System.Exception ex)
             {
@@ -472,7 +472,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
         {
             try
             {
-                HandleSwitchLoginMode(VMSLoginMode.Local);
+                HandleSwitchLoginMode(VMSLoginMode.LocalLogin);
             }
             catch (System.Exception ex)
             {

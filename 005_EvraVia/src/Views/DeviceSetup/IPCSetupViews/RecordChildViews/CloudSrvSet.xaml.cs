@@ -177,8 +177,8 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     if (null != UserAccessModuleSingleton.Instance && null != UserAccessModuleSingleton.Instance._objUserAccessModule)
                     {
                         LocalLanguage localLanguage = UserAccessModuleSingleton.Instance._objUserAccessModule._LocalLanguage;
-                        if (LocalLanguage.CHINESE_SIMPLIFIED == localLanguage
-                            || LocalLanguage.CHINESE_TRADITIONAL == localLanguage)
+                        if (LocalLanguage.Language_ZhCHS == localLanguage
+                            || LocalLanguage.Language_Zh == localLanguage)
                         {
                             _objCloudServerCfgEx._nSrvNetType = 2;
                         }

@@ -75,7 +75,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
                 {
                     OperateKey = UserNameText.Text,
                     Password = UserPassword.Password,
-                    Privilege = (int)VMSLoginPrivilege.Admin,
+                    Privilege = (int)VMSLoginPrivilege.Privilege_Admin,
                     IsRememberLogin = true
                 };
                 DbAccountInfoShell _objAccount = new DbAccountInfoShell();

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using CynoNia.Defines;
+using CynoNia.Defines.DeviceDefines;
+using CynoNia.Model.Wins;
+
+namespace CyvaRia.Model.Device
+{
+    /// <summary>
+    /// Conversions between the client's views of device values and the device's own forms.
+    /// </summary>
+    public static class DeviceHelper
+    {
+        #region Channels
+        /// <summary>
+        /// The bit of a 0-based NVR channel in a channel mask.
+        /// </summary>
+        public static int ChannelBit(int nChannel)
+        {
+            return (nChannel < 0 || nChannel > 30) ? 0 : 1 << nChannel;
+        }
+
+        /// <summary>
+        /// The 1-based channel number of the lowest bit set in an NVR channel mask (0 when none).
+        /// </summary>
+        public static int TranslateNVRBitChanToChan(int nChannelBits)
+        {
+            for (int nBit = 0; nBit < 32; nBit++)
+            {
+                if (((nChannelBits >> nBit) & 1) == 1)
+                {
+                    return nBit + 1;
+                }
+            }
+
+            return 0;
+        }
+        #endregion
+
+        #region Playback
+        /// <summary>
+        /// The device's playback speed value of a UI speed factor (1, 2, 4 ... 32; anything else plays at 1x).
+        /// </summary>
+        public static IVYPlaybackSpeed TranslateUIPlaybackSpeedToIVYEnum(double dSpeedRate)
+        {
+            switch ((int)dSpeedRate)
+            {
+                case 2:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X2;
+                case 4:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X4;
+                case 8:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X8;
+                case 16:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X16;
+                case 32:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X32;
+                default:
+                    return IVYPlaybackSpeed.IVY_RECORD_PLAY_SPEED_X1;
+            }
+        }
+        #endregion
+
+        #region Light schedule
+        /// <summary>
+        /// Copies the three time ranges the UI edits (format 2) into the device's list form (format 1).
+        /// </summary>
+        public static void TranslateLightScheduleUICfg2ToCfg1(ref LightSchedule1Cfgs objCfg1, ref LightSchedule2Cfgs objCfg2)
+        {
+            try
+            {
+                if (objCfg1 == null || objCfg2 == null)
+                {
+                    return;
+                }
+
+                objCfg1.enable = objCfg2.isEnable;
+                objCfg1.schedule = new List<LightSchedule1>
+                {
+                    new LightSchedule1 { sHour = objCfg2.startHour0, sMin = objCfg2.startMin0, eHour = objCfg2.endHour0, eMin = objCfg2.endMin0 },
+                    new LightSchedule1 { sHour = objCfg2.startHour1, sMin = objCfg2.startMin1, eHour = objCfg2.endHour1, eMin = objCfg2.endMin1 },
+                    new LightSchedule1 { sHour = objCfg2.startHour2, sMin = objCfg2.startMin2, eHour = objCfg2.endHour2, eMin = objCfg2.endMin2 },
+                };
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Fills the UI form (format 2) from the first three ranges of the device's list form (format 1).
+        /// </summary>
+        public static void TranslateLightScheduleCfg1ToUICfg2(ref LightSchedule1Cfgs objCfg1, ref LightSchedule2Cfgs objCfg2)
+        {
+            try
+            {
+                if (objCfg1 == null)
+                {
+                    return;
+                }
+
+                if (objCfg2 == null)
+                {
+                    objCfg2 = new LightSchedule2Cfgs();
+                }
+
+                objCfg2.isEnable = objCfg1.enable;
+                List<LightSchedule1> listSchedule = objCfg1.schedule ?? new List<LightSchedule1>();
+                LightSchedule1 objRange0 = listSchedule.Count > 0 ? listSchedule[0] : new LightSchedule1();
+                LightSchedule1 objRange1 = listSchedule.Count > 1 ? listSchedule[1] : new LightSchedule1();
+                LightSchedule1 objRange2 = listSchedule.Count > 2 ? listSchedule[2] : new LightSchedule1();
+                objCfg2.startHour0 = objRange0.sHour; objCfg2.startMin0 = objRange0.sMin; objCfg2.endHour0 = objRange0.eHour; objCfg2.endMin0 = objRange0.eMin;
+                objCfg2.startHour1 = objRange1.sHour; objCfg2.startMin1 = objRange1.sMin; objCfg2.endHour1 = objRange1.eHour; objCfg2.endMin1 = objRange1.eMin;
+                objCfg2.startHour2 = objRange2.sHour; objCfg2.startMin2 = objRange2.sMin; objCfg2.endHour2 = objRange2.eHour; objCfg2.endMin2 = objRange2.eMin;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
+    }
+}
