@@ -11,6 +11,7 @@ namespace CyvaRia.Defines
         Success,
         Fail,
         IsDormant,
+        DiskFull,
     }
 
     /// <summary>

@@ -42,6 +42,14 @@ namespace CyvaRia.SDKHelper
         /// Old unique key to the key the device carries now.
         /// </summary>
         private static readonly ConcurrentDictionary<string, string> _dicChangedUniqueKeys = new ConcurrentDictionary<string, string>();
+        /// <summary>
+        /// Keys of devices added from the UI that the device list has not shown yet.
+        /// </summary>
+        private static readonly ConcurrentQueue<string> _queueNewAddedDevKeys = new ConcurrentQueue<string>();
+        /// <summary>
+        /// Local devices offered to be moved to the signed-in cloud account, by unique key.
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, DevInfoInDb> _dicLocalToCloudDevs = new ConcurrentDictionary<string, DevInfoInDb>();
         #endregion
 
         #region Find
@@ -266,6 +274,7 @@ namespace CyvaRia.SDKHelper
                 _dicChangedUniqueKeys.TryRemove(sDevUniqueKey, out _);
                 if (bIsAddFromUI)
                 {
+                    _queueNewAddedDevKeys.Enqueue(sDevUniqueKey);
                     RefreshDevAddNotify();
                 }
             }
@@ -462,6 +471,131 @@ namespace CyvaRia.SDKHelper
         }
 
         /// <summary>
+        /// Next device added from the UI that the device list has not shown yet (its unique key;
+        /// its play key in sUnAddedDevPlayKey); empty when none is left.
+        /// </summary>
+        public static string HasNewDevice(ref string sUnAddedDevPlayKey)
+        {
+            try
+            {
+                while (_queueNewAddedDevKeys.TryDequeue(out string sDevUniqueKey))
+                {
+                    DeviceInfo objDeviceInfo = FindDevice(sDevUniqueKey);
+                    if (objDeviceInfo == null || objDeviceInfo._bIsDeleted)
+                    {
+                        continue;
+                    }
+
+                    DevKeysInPlayer objDevKeysInPlayer = new DevKeysInPlayer();
+                    objDevKeysInPlayer.CopyDatas(0, objDeviceInfo._objBaseInfos._objInfoInDb.DevMapUniqueKey);
+                    sUnAddedDevPlayKey = objDevKeysInPlayer.GetDevOperateKey();
+                    return objDevKeysInPlayer._sDevUniqueKey;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// At account load: the cached devices of the account take the records just loaded.
+        /// </summary>
+        public static void UpdateDevInfoAtLoadAccountRelatedDev(ref ConcurrentDictionary<string, DevInfoInDb> dicAccountDevs)
+        {
+            try
+            {
+                if (dicAccountDevs == null)
+                {
+                    return;
+                }
+
+                foreach (KeyValuePair<string, DevInfoInDb> objItem in dicAccountDevs)
+                {
+                    DevInfoInDb objLoadedInDb = objItem.Value;
+                    DevInfoInDb objCachedInDb = FindDevice(objItem.Key)?._objBaseInfos?._objInfoInDb;
+                    if (objLoadedInDb == null || objCachedInDb == null || ReferenceEquals(objLoadedInDb, objCachedInDb))
+                    {
+                        continue;
+                    }
+
+                    objCachedInDb.CopyDatas(ref objLoadedInDb);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the local devices offered to be moved to the cloud account.
+        /// </summary>
+        public static void AddLocalToCloudDevs(ref ConcurrentDictionary<string, DevInfoInDb> dicLocalToCloudDevs)
+        {
+            try
+            {
+                if (dicLocalToCloudDevs == null)
+                {
+                    return;
+                }
+
+                foreach (KeyValuePair<string, DevInfoInDb> objItem in dicLocalToCloudDevs)
+                {
+                    if (!StringHelper.IsEmpty(objItem.Key) && objItem.Value != null)
+                    {
+                        _dicLocalToCloudDevs[objItem.Key] = objItem.Value;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Forgets the local devices offered to the cloud account (account switch).
+        /// </summary>
+        public static void ClearLocalToCloudDevs()
+        {
+            try
+            {
+                _dicLocalToCloudDevs.Clear();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Unique keys of the devices the client holds (deleted ones left out).
+        /// </summary>
+        public static List<string> GetOwnedDevUniqueKeys()
+        {
+            List<string> listDevUniqueKeys = new List<string>();
+            try
+            {
+                foreach (KeyValuePair<string, DeviceInfo> objItem in _dicDevices)
+                {
+                    if (objItem.Value != null && !objItem.Value._bIsDeleted)
+                    {
+                        listDevUniqueKeys.Add(objItem.Key);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return listDevUniqueKeys;
+        }
+
+        /// <summary>
         /// Forgets every cached device (account switch).
         /// </summary>
         public static void ClearOwnedDevList()
@@ -470,6 +604,9 @@ namespace CyvaRia.SDKHelper
             {
                 _dicDevices.Clear();
                 _dicChangedUniqueKeys.Clear();
+                while (_queueNewAddedDevKeys.TryDequeue(out _))
+                {
+                }
                 RefreshDevAddNotify();
             }
             catch (Exception ex)

@@ -101,6 +101,10 @@ namespace CynoNia.Defines
         CYNOLIO = 6540,
         NorreLix = 8001,
         SolroRen = 8002,
+        /// <summary>
+        /// An edition that hides the cloud hint; its code is not known here, so no build is it.
+        /// </summary>
+        OEM_CODE_WINDY_CLOUD = -1,
     }
 
     /// <summary>
@@ -310,6 +314,12 @@ namespace CynoNia.Defines
         /// </summary>
         PlayDirectlyAfterIPCConnSuccess,
         VMS_TASK_INIT,
+        DevUpdateNameTask,
+        DevUpdateMobileCompanyTask,
+        DevUpdateIPSetTask,
+        UpdateNetParamTask,
+        PlaybackDownloadStopTask,
+        PlaybackDownloadBackTask,
         DoNothingTask = 0x0FFFFFFF,
     }
 

@@ -65,24 +65,26 @@ namespace CynoNia.Defines
 
         /// <summary>
         /// These brushes start as null and must be created before any interface code reads them.
+        /// They are kept as objects so the class loads where WPF is absent (Mono).
         /// </summary>
-        public static SolidColorBrush _greenbrush = null;
-        public static SolidColorBrush _bluebrush = null;
-        public static SolidColorBrush _bluetextbrush = null;
-        public static SolidColorBrush _graytextbrush = null;
-        public static SolidColorBrush _grayborderbrush = null;
-        public static SolidColorBrush _lightredbrush = null;
-        public static SolidColorBrush _redbrush = null;
-        public static SolidColorBrush _whitebrush = null;
-        public static SolidColorBrush _graybrush = null;
-        public static SolidColorBrush _grayInvalidBrush = null;
-        public static SolidColorBrush _blackbrush = null;
-        public static SolidColorBrush _HLbarbrush = null;
-        public static SolidColorBrush _objNorvenixThemeBrush = null;
-        public static SolidColorBrush _objIvyThemeBrush = null;
-        public static SolidColorBrush _objIvyIMEIThemeBrush = null;
-        public static SolidColorBrush _objNorvenixThemeTransparentBrush = null;
-        public static SolidColorBrush _objIvyThemeTransparentBrush = null;
-        public static SolidColorBrush _objIvyIMEIThemeTransparentBrush = null;
+        private static readonly object[] _szBrushes = new object[18];
+        public static SolidColorBrush _greenbrush { get { return (SolidColorBrush)_szBrushes[0]; } set { _szBrushes[0] = value; } }
+        public static SolidColorBrush _bluebrush { get { return (SolidColorBrush)_szBrushes[1]; } set { _szBrushes[1] = value; } }
+        public static SolidColorBrush _bluetextbrush { get { return (SolidColorBrush)_szBrushes[2]; } set { _szBrushes[2] = value; } }
+        public static SolidColorBrush _graytextbrush { get { return (SolidColorBrush)_szBrushes[3]; } set { _szBrushes[3] = value; } }
+        public static SolidColorBrush _grayborderbrush { get { return (SolidColorBrush)_szBrushes[4]; } set { _szBrushes[4] = value; } }
+        public static SolidColorBrush _lightredbrush { get { return (SolidColorBrush)_szBrushes[5]; } set { _szBrushes[5] = value; } }
+        public static SolidColorBrush _redbrush { get { return (SolidColorBrush)_szBrushes[6]; } set { _szBrushes[6] = value; } }
+        public static SolidColorBrush _whitebrush { get { return (SolidColorBrush)_szBrushes[7]; } set { _szBrushes[7] = value; } }
+        public static SolidColorBrush _graybrush { get { return (SolidColorBrush)_szBrushes[8]; } set { _szBrushes[8] = value; } }
+        public static SolidColorBrush _grayInvalidBrush { get { return (SolidColorBrush)_szBrushes[9]; } set { _szBrushes[9] = value; } }
+        public static SolidColorBrush _blackbrush { get { return (SolidColorBrush)_szBrushes[10]; } set { _szBrushes[10] = value; } }
+        public static SolidColorBrush _HLbarbrush { get { return (SolidColorBrush)_szBrushes[11]; } set { _szBrushes[11] = value; } }
+        public static SolidColorBrush _objNorvenixThemeBrush { get { return (SolidColorBrush)_szBrushes[12]; } set { _szBrushes[12] = value; } }
+        public static SolidColorBrush _objIvyThemeBrush { get { return (SolidColorBrush)_szBrushes[13]; } set { _szBrushes[13] = value; } }
+        public static SolidColorBrush _objIvyIMEIThemeBrush { get { return (SolidColorBrush)_szBrushes[14]; } set { _szBrushes[14] = value; } }
+        public static SolidColorBrush _objNorvenixThemeTransparentBrush { get { return (SolidColorBrush)_szBrushes[15]; } set { _szBrushes[15] = value; } }
+        public static SolidColorBrush _objIvyThemeTransparentBrush { get { return (SolidColorBrush)_szBrushes[16]; } set { _szBrushes[16] = value; } }
+        public static SolidColorBrush _objIvyIMEIThemeTransparentBrush { get { return (SolidColorBrush)_szBrushes[17]; } set { _szBrushes[17] = value; } }
     }
 }

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
+using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
+using CynoNia.SDK;
+using Newtonsoft.Json.Linq;
 
 namespace CyvaRia.Model.Device
 {
@@ -34,6 +38,172 @@ namespace CyvaRia.Model.Device
             }
 
             return 0;
+        }
+
+        /// <summary>
+        /// The 1-based channel numbers of every bit set in an NVR channel mask.
+        /// </summary>
+        public static List<int> TranslateNVRBitChanToChans(int nChannelBits)
+        {
+            List<int> listChannels = new List<int>();
+            for (int nBit = 0; nBit < 32; nBit++)
+            {
+                if (((nChannelBits >> nBit) & 1) == 1)
+                {
+                    listChannels.Add(nBit + 1);
+                }
+            }
+
+            return listChannels;
+        }
+        #endregion
+
+        #region PTZ points
+        /// <summary>
+        /// Built-in preset points every PTZ camera has (names as the device gives them).
+        /// </summary>
+        private static readonly string[] _arrDefaultPresetNames = { "TopMost", "BottomMost", "LeftMost", "RightMost" };
+
+        /// <summary>
+        /// Built-in cruise tracks every PTZ camera has.
+        /// </summary>
+        private static readonly string[] _arrDefaultCruiseNames = { "Horizontal", "Vertical" };
+
+        /// <summary>
+        /// Fills the list with the device's point (or track) names, each once, in the device's
+        /// order; shown names are translated, the device's name is kept for commands.
+        /// nSelectedIndex is the position of sSelectedName (0 when it is not there). With
+        /// bIsAppendToList the entries already in the list stay.
+        /// </summary>
+        public static void InitPTZPointWhithJArray(bool bIsAppendToList, string sSelectedName, ref JArray objPointNames,
+            ref ObservableCollection<PTZPointInfo> dicPTZPoints, out int nSelectedIndex)
+        {
+            nSelectedIndex = 0;
+            try
+            {
+                if (dicPTZPoints == null)
+                {
+                    dicPTZPoints = new ObservableCollection<PTZPointInfo>();
+                }
+                else if (!bIsAppendToList)
+                {
+                    dicPTZPoints.Clear();
+                }
+
+                if (objPointNames == null)
+                {
+                    return;
+                }
+
+                HashSet<string> setNamesInList = new HashSet<string>();
+                foreach (PTZPointInfo objPoint in dicPTZPoints)
+                {
+                    setNamesInList.Add(objPoint?.PTZPointNameInSDK ?? string.Empty);
+                }
+
+                foreach (JToken objToken in objPointNames)
+                {
+                    string sNameInSDK = objToken?.ToString();
+                    if (StringHelper.IsEmpty(sNameInSDK) || !setNamesInList.Add(sNameInSDK))
+                    {
+                        continue;
+                    }
+
+                    AddPTZPoint(sNameInSDK, ref dicPTZPoints);
+                    if (!StringHelper.IsEmpty(sSelectedName) && StringHelper.Compare(sNameInSDK, sSelectedName, true))
+                    {
+                        nSelectedIndex = dicPTZPoints.Count - 1;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// The list holds the built-in preset points only.
+        /// </summary>
+        public static void InitPresetToDefault(ref ObservableCollection<PTZPointInfo> dicPresetPoints)
+        {
+            InitPTZPointsToNames(_arrDefaultPresetNames, ref dicPresetPoints);
+        }
+
+        /// <summary>
+        /// The list holds the built-in cruise tracks only.
+        /// </summary>
+        public static void InitCruiseToDefault(ref ObservableCollection<PTZPointInfo> dicCruisePoints)
+        {
+            InitPTZPointsToNames(_arrDefaultCruiseNames, ref dicCruisePoints);
+        }
+
+        private static void InitPTZPointsToNames(string[] arrNamesInSDK, ref ObservableCollection<PTZPointInfo> dicPTZPoints)
+        {
+            try
+            {
+                if (dicPTZPoints == null)
+                {
+                    dicPTZPoints = new ObservableCollection<PTZPointInfo>();
+                }
+
+                dicPTZPoints.Clear();
+                foreach (string sNameInSDK in arrNamesInSDK)
+                {
+                    AddPTZPoint(sNameInSDK, ref dicPTZPoints);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        private static void AddPTZPoint(string sNameInSDK, ref ObservableCollection<PTZPointInfo> dicPTZPoints)
+        {
+            dicPTZPoints.Add(new PTZPointInfo()
+            {
+                PTZPointIndex = dicPTZPoints.Count,
+                PTZPointName = StringHelper.GetPTZPresetPointName(sNameInSDK),
+                PTZPointNameInSDK = sNameInSDK,
+                PTZPointTime = PTZPointInfo._nDefaultPTZPointTime
+            });
+        }
+        #endregion
+
+        #region Device types
+        /// <summary>
+        /// True when the SDK type of the device is an IPC in the client.
+        /// </summary>
+        public static bool IsDeviceIPC(int nDevType)
+        {
+            try
+            {
+                return RennoRexConverter.RefreshDeviceType((SDKDefinedDevType)nDevType, out _) == VMSDevType.VMS_DEV_IPC;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// A searched device whose type the client does not know is left out of the search list.
+        /// </summary>
+        public static bool CheckIfNoShowToDevSearchList(SDKDefinedDevType nDevType)
+        {
+            return nDevType == SDKDefinedDevType.SDKDefinedDevType_Invalid || !Enum.IsDefined(typeof(SDKDefinedDevType), nDevType);
+        }
+
+        /// <summary>
+        /// True when the client cannot serve the device: its type (as entered or as the login
+        /// reported it) is one the client does not know. The uid does not change the answer.
+        /// </summary>
+        public static bool CheckIfDevIsNotSupportedByVMS(uint nDevType, string sUid)
+        {
+            return CheckIfNoShowToDevSearchList((SDKDefinedDevType)(int)nDevType);
         }
         #endregion
 

@@ -17,6 +17,13 @@ namespace CyvaRia.Protocol.Defines
         GotoUrlOnly,//5：仅打开url
         ShutDownClient,//6:仅通知父框体升级
         RefreshVMSCloudOrders,//7.刷新VMSCloud订阅信息
+        // Steps the client runs itself (or pages it opens by URL); they follow the child's steps.
+        CHECK_DEVICE_INFO_STEP,//8: recheck the devices' cloud service info
+        UPGRADE_TO_PAYPAL_OR_BALANCESTEP2,//9: activate the free storage offer (web notice)
+        UPGRADE_TO_PAYPAL_OR_BALANCESTEP3,//10: activate the free storage offer
+        IVY_CN_WEB_PAGE_STEP,//11: the cloud home page in the web child
+        WGT_Portal,//12: the cloud portal page
+        _IVYWebGotoStep_TestDNS,//13: the address used to test the cloud host
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

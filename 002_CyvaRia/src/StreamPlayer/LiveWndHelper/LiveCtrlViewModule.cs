@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
@@ -15,10 +16,25 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
         public delegate bool SwitchLiveCtrlUIFun(bool bIsPTZAvailable, bool bIsPTZGuardAvailable, bool bIsVisionAvailable, bool bIsWLightAvailable, bool bCanSetAudioVolume);
         public delegate void SetFocusChanAbilityUIFun(int nDevOperateChan, string sDevUniqueKey, ref DateTime objNextForceRefreshTime, ref VMSLoginPrivilege nVMSLoginPrivilege);
         public delegate void SwitchLiveCtrlShowPageIndexFun(int nPageShowIndex, ref LiveCtrlShowFlags objAboutToShowFlags);
+        public delegate void SwitchAIDetectModeFun(AIDetectMode nAIDetectMode);
 
         public static SwitchLiveCtrlUIFun HandleSwitchLiveCtrlUIFun;
         public static SetFocusChanAbilityUIFun HandleSetFocusChanAbilityUIFun;
         public static SwitchLiveCtrlShowPageIndexFun HandleSwitchLiveCtrlShowPageIndexFun;
+        public static SwitchAIDetectModeFun HandleSwitchAIDetectModeFun;
+        #endregion
+
+        #region Live pages
+        /// <summary>
+        /// One entry per page of the live grid (page number and its shown name).
+        /// </summary>
+        public static ObservableCollection<LivePageIndexInfo> _dicLivePageIndexInfos = new ObservableCollection<LivePageIndexInfo>();
+
+        /// <summary>
+        /// Pages the live cruise steps through, from page 1.
+        /// </summary>
+        private static int _nLiveCruiseLoopPages = 1;
+        private static readonly object _objLivePagesLock = new object();
         #endregion
 
         #region Properties
@@ -324,7 +340,81 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
                 OnPropertyChanged();
             }
         }
+
+        private int _nLiveCurrentPageNo = 1;
+        /// <summary>
+        /// Page of the live grid now shown, from 1.
+        /// </summary>
+        public int _LiveCurrentPageNo
+        {
+            get { return _nLiveCurrentPageNo; }
+            set
+            {
+                if (_nLiveCurrentPageNo == value)
+                {
+                    return;
+                }
+
+                _nLiveCurrentPageNo = value;
+                OnPropertyChanged();
+            }
+        }
+
+        private AIDetectMode _nAIDetectMode = AIDetectMode.OFF;
+        /// <summary>
+        /// AI detection on live video; a change is handed to the client's switch handler.
+        /// </summary>
+        public AIDetectMode _AIDetectMode
+        {
+            get { return _nAIDetectMode; }
+            set
+            {
+                if (_nAIDetectMode == value)
+                {
+                    return;
+                }
+
+                _nAIDetectMode = value;
+                OnPropertyChanged();
+                HandleSwitchAIDetectModeFun?.Invoke(value);
+            }
+        }
+
+        private string _sEBikeAIDetectNotice = string.Empty;
+        /// <summary>
+        /// Notice shown when the AI detection engine could not start.
+        /// </summary>
+        public string _EBikeAIDetectNotice
+        {
+            get { return _sEBikeAIDetectNotice; }
+            set
+            {
+                if (_sEBikeAIDetectNotice == value)
+                {
+                    return;
+                }
+
+                _sEBikeAIDetectNotice = value;
+                OnPropertyChanged();
+            }
+        }
         #endregion
+
+        /// <summary>
+        /// The page list is filled at first use from the saved grid style.
+        /// </summary>
+        static LiveCtrlViewModule()
+        {
+            try
+            {
+                _ = LocalConfigHelper._LiveVideoListStyle;
+                RefreshLivePageIndexInfos();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
 
         /// <summary>
         /// The shared module; false when the singleton is not there.
@@ -343,5 +433,212 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
 
             return objLiveCtrlViewModule != null;
         }
+
+        #region Live pages
+        /// <summary>
+        /// Number of pages of the live grid in its current style.
+        /// </summary>
+        private static int GetLiveTotalPages()
+        {
+            int nTotalPages = 1;
+            try
+            {
+                CalreTix.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
+                if (nOnePageWndNums > 0)
+                {
+                    nTotalPages = (IVYPublishDefines._nMaxLiveWnds + nOnePageWndNums - 1) / nOnePageWndNums;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return nTotalPages < 1 ? 1 : nTotalPages;
+        }
+
+        /// <summary>
+        /// Makes the page list follow the page count of the grid style (called on the UI thread,
+        /// since the list is bound). Returns the page count.
+        /// </summary>
+        public static int RefreshLivePageIndexInfos()
+        {
+            int nTotalPages = GetLiveTotalPages();
+            try
+            {
+                lock (_objLivePagesLock)
+                {
+                    while (_dicLivePageIndexInfos.Count > nTotalPages)
+                    {
+                        _dicLivePageIndexInfos.RemoveAt(_dicLivePageIndexInfos.Count - 1);
+                    }
+
+                    while (_dicLivePageIndexInfos.Count < nTotalPages)
+                    {
+                        int nPageNo = _dicLivePageIndexInfos.Count + 1;
+                        _dicLivePageIndexInfos.Add(new LivePageIndexInfo() { PageIndex = nPageNo, PageName = nPageNo.ToString() });
+                    }
+
+                    if (_nLiveCruiseLoopPages > nTotalPages)
+                    {
+                        _nLiveCruiseLoopPages = nTotalPages;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return nTotalPages;
+        }
+
+        /// <summary>
+        /// Shows page nPageNo (wrapped into 1..nLastPageNo) and returns it.
+        /// </summary>
+        private static int GotoPageNo(int nPageNo, int nLastPageNo)
+        {
+            try
+            {
+                if (nLastPageNo < 1)
+                {
+                    nLastPageNo = 1;
+                }
+
+                if (nPageNo > nLastPageNo)
+                {
+                    nPageNo = 1;
+                }
+                else if (nPageNo < 1)
+                {
+                    nPageNo = nLastPageNo;
+                }
+
+                if (GetLiveCtrlViewModuleInstance(out LiveCtrlViewModule objLiveCtrlViewModule))
+                {
+                    objLiveCtrlViewModule._LiveCurrentPageNo = nPageNo;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return nPageNo;
+        }
+
+        private static int GetLiveCurrentPageNo()
+        {
+            return GetLiveCtrlViewModuleInstance(out LiveCtrlViewModule objLiveCtrlViewModule) ? objLiveCtrlViewModule._LiveCurrentPageNo : 1;
+        }
+
+        /// <summary>
+        /// Next page of the live grid (after the last comes the first).
+        /// </summary>
+        public static int GotoNextPageNo()
+        {
+            return GotoPageNo(GetLiveCurrentPageNo() + 1, RefreshLivePageIndexInfos());
+        }
+
+        /// <summary>
+        /// Previous page of the live grid (before the first comes the last).
+        /// </summary>
+        public static int GotoPrivPageNo()
+        {
+            return GotoPageNo(GetLiveCurrentPageNo() - 1, RefreshLivePageIndexInfos());
+        }
+
+        /// <summary>
+        /// Next page of the cruise loop (pages 1..cruise pages).
+        /// </summary>
+        public static int LiveCruiseLoopGotoNo()
+        {
+            return GotoPageNo(GetLiveCurrentPageNo() + 1, Math.Min(_nLiveCruiseLoopPages, GetLiveTotalPages()));
+        }
+
+        /// <summary>
+        /// One more page in the cruise loop, or all pages when bIsToMax.
+        /// </summary>
+        public static void AddLiveCruiseLoopPage(bool bIsToMax)
+        {
+            try
+            {
+                int nTotalPages = RefreshLivePageIndexInfos();
+                lock (_objLivePagesLock)
+                {
+                    _nLiveCruiseLoopPages = bIsToMax ? nTotalPages : Math.Min(_nLiveCruiseLoopPages + 1, nTotalPages);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// One page less in the cruise loop, or only the first page when bIsToMin.
+        /// </summary>
+        public static void MinusLiveCruiseLoopPage(bool bIsToMin)
+        {
+            try
+            {
+                lock (_objLivePagesLock)
+                {
+                    _nLiveCruiseLoopPages = bIsToMin ? 1 : Math.Max(_nLiveCruiseLoopPages - 1, 1);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// The cruise runs while its loop holds more than one page.
+        /// </summary>
+        public static bool GetIsLiveCruiseAvailable()
+        {
+            try
+            {
+                return Math.Min(_nLiveCruiseLoopPages, GetLiveTotalPages()) > 1;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Hands the panels the live controls offer now to the client, for control page nPageShowIndex.
+        /// </summary>
+        public static void SwitchLiveCtrlShowPageIndex(int nPageShowIndex)
+        {
+            try
+            {
+                if (!GetLiveCtrlViewModuleInstance(out LiveCtrlViewModule objLiveCtrlViewModule))
+                {
+                    return;
+                }
+
+                LiveCtrlShowFlags objAboutToShowFlags = new LiveCtrlShowFlags()
+                {
+                    _bIsShowCruisePanel = objLiveCtrlViewModule._IsCruiseUI,
+                    _bIsShowGuardPanel = objLiveCtrlViewModule._IsPTZGuardUI,
+                    _bIsShowPresetPanel = objLiveCtrlViewModule._IsPresetUI,
+                    _bIsShowWLPanel = objLiveCtrlViewModule._IsWhiteLightOrSirenUI,
+                    _bIsShowVisionPanel = objLiveCtrlViewModule._IsVisionUI,
+                    _bHasAudioVolume = objLiveCtrlViewModule._CanSetAudioVolumeUI,
+                };
+                objAboutToShowFlags._bIsShowPTZCommPanel = objAboutToShowFlags._bIsShowCruisePanel || objAboutToShowFlags._bIsShowPresetPanel;
+                HandleSwitchLiveCtrlShowPageIndexFun?.Invoke(nPageShowIndex, ref objAboutToShowFlags);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
     }
 }

@@ -7,7 +7,7 @@ using CynoNia.Model.Wins;
 namespace CynoNia.Model.TaskDispatcher
 {
     /// <summary>
-    /// A task queue with one worker thread, created on the first StartTask for the owner's field.
+    /// A task queue with its worker thread(s), created by the owner or on the first StartTask for the owner's field.
     /// Tasks run one after another in the order queued; a callback that sets its out flag clears
     /// the tasks still waiting.
     /// </summary>
@@ -17,14 +17,37 @@ namespace CynoNia.Model.TaskDispatcher
         private readonly ConcurrentQueue<ThreadQueueParams> _queueTasks = new ConcurrentQueue<ThreadQueueParams>();
         private readonly ConcurrentDictionary<int, bool> _dicPendingWorkTypes = new ConcurrentDictionary<int, bool>();
         private readonly AutoResetEvent _objTaskEvent = new AutoResetEvent(false);
-        private readonly Thread _objWorkThread;
+        private readonly Thread[] _szWorkThreads;
+        private readonly bool _bIsAllowDuplicateTask;
+        private int _nIsThreadsStarted = 0;
         private volatile bool _bIsStopped = false;
         #endregion
 
-        private ThreadQueueCommonLazyInstance()
+        private ThreadQueueCommonLazyInstance() : this(1, true, false, true, false)
         {
-            _objWorkThread = new Thread(HandleWorkThread) { IsBackground = true, Name = "ThreadQueueCommonLazyInstance" };
-            _objWorkThread.Start();
+        }
+
+        /// <summary>
+        /// A queue served by nThreadNums workers (background or not, STA when asked); with
+        /// bIsAllowDuplicateTask a work type may wait more than once; without bIsStartAtOnce the
+        /// workers start with the first task.
+        /// </summary>
+        public ThreadQueueCommonLazyInstance(int nThreadNums, bool bIsBackground, bool bIsAllowDuplicateTask, bool bIsStartAtOnce, bool bIsSTAThread)
+        {
+            _bIsAllowDuplicateTask = bIsAllowDuplicateTask;
+            _szWorkThreads = new Thread[Math.Max(1, nThreadNums)];
+            for (int i = 0; i < _szWorkThreads.Length; i++)
+            {
+                _szWorkThreads[i] = new Thread(HandleWorkThread) { IsBackground = bIsBackground, Name = "ThreadQueueCommonLazyInstance" };
+                if (bIsSTAThread)
+                {
+                    _szWorkThreads[i].SetApartmentState(ApartmentState.STA);
+                }
+            }
+            if (bIsStartAtOnce)
+            {
+                EnsureThreadsStarted();
+            }
         }
 
         #region api
@@ -93,13 +116,25 @@ namespace CynoNia.Model.TaskDispatcher
         #region worker
         private bool PushTask(ThreadQueueParams objParams, bool bIsAllowDuplicateTask)
         {
-            if (!bIsAllowDuplicateTask && !_dicPendingWorkTypes.TryAdd(objParams._nWorkType, true))
+            if (!bIsAllowDuplicateTask && !_bIsAllowDuplicateTask && !_dicPendingWorkTypes.TryAdd(objParams._nWorkType, true))
             {
                 return false;
             }
             _queueTasks.Enqueue(objParams);
+            EnsureThreadsStarted();
             _objTaskEvent.Set();
             return true;
+        }
+
+        private void EnsureThreadsStarted()
+        {
+            if (Interlocked.Exchange(ref _nIsThreadsStarted, 1) == 0)
+            {
+                foreach (Thread objThread in _szWorkThreads)
+                {
+                    objThread.Start();
+                }
+            }
         }
 
         private void ClearTasks()

@@ -21,7 +21,7 @@ namespace CynoNia.Model.Wins
         /// Shows (Visible) or collapses objElement and enables it; a disabled element is drawn with
         /// dDisableOpacity. Runs on the element's UI thread.
         /// </summary>
-        public static void RefreshUIVisibility(UIElement objElement, bool bIsShow = true, bool bIsEnable = true, double dDisableOpacity = 1.0)
+        public static void RefreshUIVisibility(this UIElement objElement, bool bIsShow = true, bool bIsEnable = true, double dDisableOpacity = 1.0)
         {
             try
             {
