@@ -105,6 +105,10 @@ namespace CynoNia.Defines
         /// An edition that hides the cloud hint; its code is not known here, so no build is it.
         /// </summary>
         OEM_CODE_WINDY_CLOUD = -1,
+        /// <summary>
+        /// The public build that sends no OEM code to the cloud; its code is not known here, so no build is it.
+        /// </summary>
+        JalvirexPublic = -2,
     }
 
     /// <summary>

@@ -1,0 +1,96 @@
+using CyvaRia.ChildProc;
+using CyvaRia.Protocol.Defines;
+using CyvaRia.Protocol.Translate;
+using CynoNia.SDK;
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using Xunit;
+
+namespace VMS.Tests.SdkClient
+{
+    /// <summary>
+    /// VMSClient.exe, the SDK child process: started by CyvaRia's ChildProcessManager, it answers the
+    /// parent's SDK calls in the layout the parent reads.
+    /// </summary>
+    public class VMSClientTests
+    {
+        /// <summary>
+        /// One SDK call as it crosses the pipes: the parent packs it, the child (VMSCmdTask) reads it,
+        /// RennoRexCaller.ExcuteCmd answers, and the parent reads the answer back.
+        /// </summary>
+        private static object AskChild<TReq>(PrivProtocolSdkCmdEx nSdkCmdEx, TReq objReq)
+        {
+            IVYPrivProtocolHead objParentHead = new IVYPrivProtocolHead
+            {
+                nCmd = PrivProtocolCmd.SDKCallEx,
+                nSdkCmdEx = nSdkCmdEx,
+                nSequence = 42,
+                nChildProcSequence = 1,
+                szOperateKey = "0_DEV1",
+            };
+            byte[] byteReqEx = null;
+            IVYTranslateProtocol.TransPrivProtocolToArray(in objParentHead, in objReq, ref byteReqEx, out byte[] byteSent, out int _);
+
+            IVYPrivProtocolHead objChildHead = new IVYPrivProtocolHead();
+            object objChildReq = IVYTranslateProtocol.TransReqArrayToProtocol(in byteSent, ref objChildHead, out byte[] byteChildReqEx);
+            MethodInfo objExcuteCmd = Type.GetType("VMSClient.SDK.RennoRexCaller, VMSClient", true)
+                .GetMethod("ExcuteCmd", BindingFlags.Public | BindingFlags.Static);
+            object[] szArgs = { objChildHead, objChildReq, byteChildReqEx, null, 0 };
+            objExcuteCmd.Invoke(null, szArgs);
+            byte[] byteAnswer = (byte[])szArgs[3];
+            Assert.Equal(byteAnswer.Length, (int)szArgs[4]);
+
+            object objAnswer = IVYTranslateProtocol.TransRespArrayToProtocol(in byteAnswer, out IVYPrivProtocolHead objAnswerHead);
+            Assert.Equal(42UL, objAnswerHead.nSequence);
+            Assert.Equal(nSdkCmdEx, objAnswerHead.nSdkCmdEx);
+            return objAnswer;
+        }
+
+        [Fact]
+        public void SdkCallsWithNoDeviceBehindThemAreAnsweredAsFailedInTheParentsMeaning()
+        {
+            // No camera here (the device SDK absent, or its stand-in without a camera): each answer
+            // must still come back in the reply type the parent reads, and read as a failure.
+            RennoRexRespResultCodeOnly objLogin = Assert.IsType<RennoRexRespResultCodeOnly>(
+                AskChild(PrivProtocolSdkCmdEx.Login, new RennoRexReqByHandleNT { nLoginHandle = 3, nTimeout = 1000 }));
+            Assert.NotEqual((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS, objLogin.nResult);
+
+            // CheckHandle's result is read as a handle state: a failure must not read as "valid" (1).
+            RennoRexRespResultCodeOnly objCheck = Assert.IsType<RennoRexRespResultCodeOnly>(
+                AskChild(PrivProtocolSdkCmdEx.CheckHandle, new RennoRexReqByHandle { nLoginHandle = 3 }));
+            Assert.Equal((int)ALVOVIA_HANDLE_STATE.EN_HANDLE_STATE_INValID, objCheck.nResult);
+
+            // Discovery answers the node count (0) and no nodes; no answer would leave the parent's count as it was.
+            RennoRexRespRetNDatas objFound = Assert.IsType<RennoRexRespRetNDatas>(
+                AskChild(PrivProtocolSdkCmdEx.Discovery, new RennoRexReqDiscovery { nSearchCount = 8 }));
+            Assert.Equal(0, objFound.nResult);
+            Assert.Null(objFound.byteResponseDatas);
+        }
+
+        [Fact]
+        public void ChildStartedByChildProcessManagerExitsAtOnceWhenItsStartValuesCannotBeRead()
+        {
+            // The start values are AES'd with a hidden key, absent here: the child reads the block
+            // through the handle it was given, finds no usable value, and exits instead of waiting.
+            UseTestFolderAsAppPath();
+            Assert.NotNull(ChildProcessManagerSingleton.Instance);
+            ChildProcessParams objParams = new ChildProcessParams { nChildProcType = PrivChildProcType.SDKProc };
+            bool bIsStarted = ChildProcessManager.CreateProcessInChildManager(objParams, "DEV1", SdkChildProcessManager.GetChildStartupID(),
+                out int nChildSequence, out Process objChild);
+
+            Assert.True(bIsStarted);
+            Assert.True(nChildSequence > 0);
+            Assert.True(objChild.WaitForExit(20000));
+        }
+
+        /// <summary>
+        /// ChildProcessManager starts CalreTix._sAppPath + "VMSClient.exe"; under the xunit runner the
+        /// base directory comes without its trailing separator, so the setting is pointed at this folder.
+        /// </summary>
+        private static void UseTestFolderAsAppPath()
+        {
+            CynoNia.Defines.CalreTix._sAppPath = System.IO.Path.GetDirectoryName(typeof(VMSClientTests).Assembly.Location) + System.IO.Path.DirectorySeparatorChar;
+        }
+    }
+}
