@@ -154,6 +154,25 @@ namespace CyvaRia.Defines
         IVY_CRUISE_LOOP_COUNT,
         IVY_CRUISE_GET_LOOP_COUNT,
         IVY_SET_CRUISE_LOOP_SPAN,
+        // Moves of the live PTZ panel (sent with the cmd field only).
+        IVY_PTZ_CMD_UP,
+        IVY_PTZ_CMD_DOWN,
+        IVY_PTZ_CMD_LEFT,
+        IVY_PTZ_CMD_RIGHT,
+        IVY_PTZ_CMD_LEFTUP,
+        IVY_PTZ_CMD_RIGHTUP,
+        IVY_PTZ_CMD_LEFTDOWN,
+        IVY_PTZ_CMD_RIGHTDOWN,
+        IVY_PTZ_CMD_STOP,
+        IVY_PTZ_CMD_ZoomIn,
+        IVY_PTZ_CMD_ZoomOut,
+        IVY_PTZ_CMD_FocusNear,
+        IVY_PTZ_CMD_FocusFar,
+        IVY_PTZ_CMD_FocusStop,
+        // Stops the running cruise.
+        IVY_PTZ_BIOS_Stop,
+        // Sets the guard position to the named preset.
+        IVY_PTZ_SET_TO_PRESET,
     }
 
     /// <summary>

@@ -8,6 +8,17 @@ using VMSDatabase.Model.Database;
 namespace CyvaRia.SDKHelper
 {
     /// <summary>
+    /// Client-side results of the test login (VMS result range, beside ErrorHead's).
+    /// </summary>
+    public enum IVYClient_ErrorEx
+    {
+        /// <summary>
+        /// The login worked with an account the client has marked to be changed first.
+        /// </summary>
+        IVYClient_DeviceAccessIsAreadyModify = 0x0FF0000C,
+    }
+
+    /// <summary>
     /// Test logins of the add/check-account views, account creation at reset, and the delete flag.
     /// </summary>
     public partial class DeviceInfoManager
@@ -18,7 +29,8 @@ namespace CyvaRia.SDKHelper
         /// itself). On success the device reports its real type: bIsNeedRefreshDevType tells
         /// whether it differs from the one given. For a device the client holds
         /// (bIsExistingDevice) a changed account is written to it (bIsSaveToVMSDevDic) and the
-        /// handle made only for the test is released.
+        /// handle made only for the test is released; an unchanged account the client marked to be
+        /// changed gives IVYClient_DeviceAccessIsAreadyModify.
         /// </summary>
         public static int TestLoginDevice(bool bCanAccessCloud, bool bIsExistingDevice, bool bIsDevTypeNotConfirmed, bool bIsDifferentAccount,
             ref DevBaseInfos objDevBaseInfos, ref DeviceAbilities objDeviceAbilities,
@@ -62,7 +74,13 @@ namespace CyvaRia.SDKHelper
                     return nResult;
                 }
 
-                if (bIsDifferentAccount && DeviceInfosModule.FindDevice(objDevInfoInDb.DevMapUniqueKey) != null)
+                DeviceInfo objHeldDevice = DeviceInfosModule.FindDevice(objDevInfoInDb.DevMapUniqueKey);
+                if (!bIsDifferentAccount && objHeldDevice != null && objHeldDevice._bIsNeedChgUserOrPwd)
+                {
+                    nResult = (int)IVYClient_ErrorEx.IVYClient_DeviceAccessIsAreadyModify;
+                }
+
+                if (bIsDifferentAccount && objHeldDevice != null)
                 {
                     DevBaseInfos objCachedBaseInfos = objDevBaseInfos;
                     DeviceInfosModule.FindNModifyDevice(false, ref objCachedBaseInfos, objDevInfoInDb.User, objDevInfoInDb.Password);

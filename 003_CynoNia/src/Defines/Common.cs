@@ -127,6 +127,9 @@ namespace CynoNia.Defines
         Language_Fr,
         Language_Es,
         Language_Ar,
+        Language_Tr,
+        Language_Pt,
+        Language_Ru,
     }
 
     public enum OemDesignedType
@@ -161,6 +164,7 @@ namespace CynoNia.Defines
         HasOperatePrivilege = 2, /**< 本地录制需要设置权限*/
         FirstOperateChan = 3,
         CHAN_ABILITY_IRRELEVANT = 4,
+        Playback = 5,
     }
 
     /// <summary>
@@ -324,6 +328,19 @@ namespace CynoNia.Defines
         UpdateNetParamTask,
         PlaybackDownloadStopTask,
         PlaybackDownloadBackTask,
+        UpgradeForce,
+        NotifyUpdateAvailable,
+        Notify_Uprade_To_Previous_Available,
+        PopupA20ExceptionNote,
+        OperateA20Exception,
+        NotifyDeviceOffline,
+        NotifyDeviceOnline,
+        NotifyStorageFull,
+        WarnningMemoryOverload,
+        WarnningKillTaskSelfForModuleStack,
+        WarnningKillTaskSelfForCommomn,
+        PopupPluginUpdateErr,
+        PopupPluginInstallErr,
         DoNothingTask = 0x0FFFFFFF,
     }
 
@@ -717,6 +734,8 @@ namespace CynoNia.Defines
         RecordFilesUsingTimeTicks,
         RecordFilesUsingEventTimeTicks,
         FishEyeResources,
+        DEVICE_PATH,
+        GLOBAL_PATH,
     }
 
     public enum PlaybackStateUI

@@ -81,6 +81,9 @@ namespace CynoNia.Defines
         public static object _objDiskType0 => GetLanguageResource("DiskType0", "DiskType0");
         public static object _objDiskType1 => GetLanguageResource("DiskType1", "DiskType1");
         public static object _objDiskType2 => GetLanguageResource("DiskType2", "DiskType2");
+        public static object _objAllChildConnFailToolTip => GetLanguageResource("AllChildConnFailToolTip", "AllChildConnFailToolTip");
+        public static object _objNVROfflineToolTip => GetLanguageResource("NVROfflineToolTip", "NVROfflineToolTip");
+        public static object _objNoNVRChildToolTip => GetLanguageResource("NoNVRChildToolTip", "NoNVRChildToolTip");
         public static object _objAPIError => GetLanguageResource("APIError", "APIError");
         public static object _objAccount => GetLanguageResource("Account", "Account");
         public static object _objAccountDeny => GetLanguageResource("AccountDeny", "AccountDeny");

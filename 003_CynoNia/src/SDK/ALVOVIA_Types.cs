@@ -69,6 +69,9 @@ namespace CynoNia.SDK
         VCA_DEV_TYPE_NORVENIX_NVR,
         DEVTYPE_VGW,
         XP2P,
+        NVR_OR_SHARE,
+        NVR_SUPERVISION,
+        SDKDefinedDevType__NVD,
     }
 
     /// <summary>
@@ -87,6 +90,10 @@ namespace CynoNia.SDK
         /// No (or not yet known) device kind.
         /// </summary>
         NONE = -1,
+        VMSDevTypeBackDoor = 7,
+        DoorBell = 8,
+        Lock = 9,
+        Site = 10,
     }
 
     /// <summary>

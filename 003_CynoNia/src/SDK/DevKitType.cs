@@ -16,5 +16,7 @@ namespace CynoNia.SDK
         LowPower = 1001,     //低功耗IPCam款
         DEV_KITTYPE_MXMODULE = 1002,
         FirmwareNVR = 1003,
+        DEV_KIT_HH_IPC_I01_HW_PIR = 1004,
+        _720p_SD_EZVIZ = 1005,
     }
 }

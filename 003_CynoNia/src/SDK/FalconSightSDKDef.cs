@@ -55,6 +55,8 @@ namespace CynoNia.SDK
         Upgrading,
         NVRChanUpgrading,
         CheckCloudAfterUpgrade,
+        UpgradeStatus_HasDetectNewVersion,
+        DevWaitToUpgrade,
     }
 
     /// <summary>
@@ -85,6 +87,8 @@ namespace CynoNia.SDK
         SDK_V1,
         SDK_V2,
         SDK_VER_NVR,
+        DevSDKTypeHighChip,
+        DEV_SDK_TYPE_MNYDD,
     }
 
     /// <summary>

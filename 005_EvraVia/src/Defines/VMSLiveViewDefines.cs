@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
+using CynoNia.SDK;
 using CyvaRia.Model.FileRelated;
 using CyvaRia.SDKHelper;
 
@@ -124,7 +125,7 @@ namespace EvraVia.Defines
         /// <summary>
         /// PlaybackPathType
         /// </summary>
-        public PlaybackPathType _objPlaybackPathType = PlaybackPathType.BaseStationPlayback;
+        public PlaybackPathType _objPlaybackPathType = PlaybackPathType.LocalPath;
         /// <summary>
         /// Record Type
         /// </summary>
@@ -214,18 +215,18 @@ namespace EvraVia.Defines
                         ref SortedList<System.DateTime, DevPlaybackInfos> listRef = ref _dicDevPlaybackFiles[kvp.Value].listRecordInfos;
                         switch(_objPlaybackPathType)
                         {
-                            case PlaybackPathType.BaseStationPlayback:
+                            case PlaybackPathType.LocalPath:
                                 {
                                     VMSFileHelper.GetPlaybackRecordList(_nRecordType,kvp.Value,_objSearchBeginTime,_objSearchEndTime,ref listRef);
-                                    nResult = (int)SdkResultCode.SdkSearchPlayBackListOK;
+                                    nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                                     break;
                                 }
-                            case PlaybackPathType.LNSV2Playback:
-                            case PlaybackPathType.VSSSV2Playback:
+                            case PlaybackPathType.SdPath:
+                            case PlaybackPathType.NVRPath:
                                 {
                                     // Type T devices are not searched one by one. They are grouped
                                     // by operate key for the batched pass after the loop.
-                                    if(kvp.Value._nSDKDefinedDevType==(int)NetworkDevType.T)
+                                    if(kvp.Value._nSDKDefinedDevType==SDKDefinedDevType.ALVOVIA_DEV_NVR)
                                     {
                                         if(!dicGroupDevs.ContainsKey(kvp.Value._sDevOperateKey))
                                         {
@@ -246,10 +247,10 @@ namespace EvraVia.Defines
                                 }
                             // The search start time is passed by ref, so a cloud search may change
                             // _objSearchBeginTime for the devices that follow.
-                            case PlaybackPathType.VSSSv3Playback:
+                            case PlaybackPathType.CloudPath:
                                 {
                                     string sLasTime = "";
-                                    CloudBusinessModule.GetRecordList(kvp.Value._sDevMac,ref _objSearchBeginTime,ref listRef,out nResult,out sLasTime);
+                                    CloudRecordBusiness.GetRecordList(kvp.Value._sDevMac,ref _objSearchBeginTime,ref listRef,out nResult,out sLasTime);
                                     break;
                                 }
                         }
@@ -261,7 +262,7 @@ namespace EvraVia.Defines
                 }
                 // The grouped type T search runs only on the VSSSV2 path. On LNSV2, type T devices
                 // are grouped but never searched.
-                if(_objPlaybackPathType==PlaybackPathType.VSSSV2Playback)
+                if(_objPlaybackPathType==PlaybackPathType.NVRPath)
                 {
                     foreach(KeyValuePair<string,List<DeviceViewKeys>> kvp in dicGroupDevs)
                     {
@@ -270,7 +271,7 @@ namespace EvraVia.Defines
                             int nResultToTemp = DevicePlaybackManager.GetPlaybackRecordListEx(_nRecordType,kvp.Value,_objSearchBeginTime,_objSearchEndTime,ref _dicDevPlaybackFiles);
                             // A success code here never overwrites an earlier failure code; only
                             // failures are stored.
-                            if(nResultToTemp!=(int)SdkResultCode.SdkSearchPlayBackListOK)
+                            if(nResultToTemp!=(int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                             {
                                 nResult = nResultToTemp;
                             }

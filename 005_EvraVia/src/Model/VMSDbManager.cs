@@ -106,9 +106,9 @@ namespace EvraVia.Model
                 _sCloudDatabaseAdapter = AESHelper.Decrypt(sCloudDatabaseAdapter, GetAdaptString());
                 _sCloudDatabaseAdapter1 = AESHelper.Decrypt(sCloudDatabase1, GetAdaptString());
 
-                // Local runs before cloud, and the order matters. Both share
-                // LocalConfigHelper._IsBadDatabase, and the cloud pass reads whatever flag the
-                // local pass left behind.
+                // Local runs before cloud. Each store keeps its own bad-database flag
+                // (LocalConfigHelper._IsBadDatabase / _IsBadCloudDatabase), so a damaged store is
+                // rebuilt at the next start without touching the other.
                 CheckInit(true, ref _objLocalDbHelper); //初始化Local的数据库
                 CheckInit(false, ref _objCloudDbHelper); //初始化Cloud的数据库
             }
@@ -177,9 +177,9 @@ namespace EvraVia.Model
                 {
                     objDatabaseHelper.InitDbHelper(true, _sCloudDatabaseFile, _sCloudSqliteConnString, _sCloudDatabaseOriginal, _sCloudDatabaseAdapter, _sCloudDatabaseAdapter1, _sCloudTestDatabaseFile, _sCloudTestSqliteConnString);
                 }
-                // Seeded from the stored bad-database flag, so a store already marked bad enters
+                // Seeded from the store's bad-database flag, so a store already marked bad enters
                 // CheckCreateDatabaseFile as deleted or to be rebuilt.
-                bool bIsDataBaseFileDeleted = LocalConfigHelper._IsBadDatabase;
+                bool bIsDataBaseFileDeleted = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
 
                 bool b1Times = false;
                 // The first create attempt may delete a damaged file and report failure through
@@ -198,7 +198,7 @@ namespace EvraVia.Model
 
                 // This writes back whatever the helper decided. It can clear the flag as well as
                 // set it, unlike CheckDatabaseTables, which only ever sets it.
-                LocalConfigHelper._IsBadDatabase = bIsDataBaseFileDeleted;
+                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsDataBaseFileDeleted);
 
                 // b1Times is passed into the parameter named bIsDataBaseFileDeleted. After the
                 // retry branch it is false unless the second attempt set it again.
@@ -233,7 +233,7 @@ namespace EvraVia.Model
                     objDatabaseMicrosoftSqliteHelper.InitDbHelper(true, _sCloudDatabaseFileEx, _sCloudSqliteConnStringEx, _sCloudDatabaseOriginal, _sCloudDatabaseAdapter, _sCloudDatabaseAdapter1, _sCloudTestDatabaseFileEx, _sCloudTestSqliteConnStringEx);
                 }
 
-                bool bIsDataBaseFileDeleted = LocalConfigHelper._IsBadDatabase;
+                bool bIsDataBaseFileDeleted = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
 
                 bool b1Times = false;
                 if (false == objDatabaseMicrosoftSqliteHelper.CheckCreateDatabaseFile(ref bIsDataBaseFileDeleted, ref b1Times))
@@ -247,9 +247,31 @@ namespace EvraVia.Model
                     }
                 }
 
-                LocalConfigHelper._IsBadDatabase = bIsDataBaseFileDeleted;
+                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsDataBaseFileDeleted);
 
                 CheckDatabaseTablesEx(bIsInitLocalDbNotCloud, ref objDatabaseMicrosoftSqliteHelper, ref b1Times);
+            }
+            catch (Exception ex)
+            {
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Stores the bad-database flag of the local or the cloud store.
+        /// </summary>
+        private static void SetIsBadDatabase(bool bIsLocalDbNotCloud, bool bIsBadDatabase)
+        {
+            try
+            {
+                if (bIsLocalDbNotCloud)
+                {
+                    LocalConfigHelper._IsBadDatabase = bIsBadDatabase;
+                }
+                else
+                {
+                    LocalConfigHelper._IsBadCloudDatabase = bIsBadDatabase;
+                }
             }
             catch (Exception ex)
             {
@@ -383,7 +405,7 @@ namespace EvraVia.Model
                         // store for rebuilding.
                         if (bNeedRecheck)
                         {
-                            LocalConfigHelper._IsBadDatabase = bNeedRecheck;
+                            SetIsBadDatabase(bIsInitLocalDbNotCloud, bNeedRecheck);
                         }
                     }
                     catch (Exception ex)

@@ -29,6 +29,7 @@ namespace EvraVia.Views
         private readonly int _nViewShowSeconds;
 
         private NotifyData _objNotifyData = null;
+        private string _sLinkTextPath;
         public double TopFrom { get; set; } = 0;
 
         public NotificationWindow(int nSeconds, bool bIsUseLinkTextMode = true)
@@ -47,7 +48,7 @@ namespace EvraVia.Views
                 this.Loaded += NotificationWindow_Loaded;
 
                 //此方法最后调，处理关闭此窗口时对动画的影响
-                this.SetWndPopupStyle(false, true, false, null, false);
+                DialogHelperEx.SetWndPopupStyle(this, false, true, false, null, false);
             }
             catch (Exception exp)
             {
@@ -114,7 +115,7 @@ namespace EvraVia.Views
                 }
 
                 //这个类我还是会留下来的通知窗口，只保留云消息用它
-                if (VMSTaskType.CloudAlarmPush == _objNotifyData.OperateType)//类型为VMSTaskType.CloudAlarmPush说明此通知窗口就显示为今天新增的云消息
+                if (VMSTaskType.CloudPushMsgTask == _objNotifyData.OperateType)//类型为VMSTaskType.CloudAlarmPush说明此通知窗口就显示为今天新增的云消息
                 {
 
                     MainWindowModule refMainModule;
@@ -126,7 +127,7 @@ namespace EvraVia.Views
                     CloudMsgInfoInDb refCloudMsgInfo;
                     // For cloud alarms, Content holds the key used to look up the pushed message,
                     // not text to display.
-                    if (!DataBaseModule.CloudMsgUniqueModule.GetPushCloudMsg(_objNotifyData.Content, out refCloudMsgInfo))
+                    if (!ViewsModule.DataBaseModule.CloudMsgUniqueModule.GetPushCloudMsg(_objNotifyData.Content, out refCloudMsgInfo))
                     {
                         return;
                     }

@@ -366,7 +366,7 @@ namespace EvraVia.Views
                 DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Excute:", _objNotifyData.OperateType, _objNotifyData.ProcStartCmd);
                 switch (_objNotifyData.OperateType)
                 {
-                    case VMSTaskType.DeleteDevice:
+                    case VMSTaskType.DevDeleteTask:
                         // The queue is made the first time it is needed. The device is marked as
                         // deleted at once, while the actual deletion runs later on the dispatcher
                         // thread.

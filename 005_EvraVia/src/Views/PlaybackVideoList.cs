@@ -59,7 +59,7 @@ namespace EvraVia.Views
             _objPlaybackWnd3 = new EvraVia.Views.PlayerWnd.PlaybackWnd(3);
             _objPlaybackWnd4 = new EvraVia.Views.PlayerWnd.PlaybackWnd(4);
 
-            _objAIDetectionView = new EvraVia.Views.DIYViews.AI.AIDetectionView(CynoNia.Defines.ToolBarType.PlaybackMode);
+            _objAIDetectionView = new EvraVia.Views.DIYViews.AI.AIDetectionView(CynoNia.Defines.ToolBarType.PlaybackBar);
 
             try
             {
@@ -124,7 +124,7 @@ namespace EvraVia.Views
                 if (_objPlaybackVideoList == null ||
                     _objPlaybackVideoList._objAIDetectionView == null ||
                     _objPlaybackVideoList._objMainWindowModule._ToolBarType !=
-                    CynoNia.Defines.ToolBarType.PlaybackMode)
+                    CynoNia.Defines.ToolBarType.PlaybackBar)
                     return;
 
                 _objPlaybackVideoList._objAIDetectionView.DisableAllDetectorUI();
@@ -254,7 +254,7 @@ namespace EvraVia.Views
                 if (!_bHasInitedBkgWorker) return;
 
                 if (_objMainWindowModule == null ||
-                    _objMainWindowModule._ToolBarType != ToolBarType.PlaybackMode) return;
+                    _objMainWindowModule._ToolBarType != ToolBarType.PlaybackBar) return;
                 _objVideoRfhedSemaphore.Release();
             }
             catch (Exception exception)
@@ -300,11 +300,11 @@ namespace EvraVia.Views
                         if (PlayBackControlerGrid == null ||
                             _objAIDetectionView == null ||
                             _objMainWindowModule == null ||
-                            _objMainWindowModule._ToolBarType != CynoNia.Defines.ToolBarType.PlaybackMode ||
+                            _objMainWindowModule._ToolBarType != CynoNia.Defines.ToolBarType.PlaybackBar ||
                             !_objMainWindowModule._HasDecodedStream ||
                             objLiveCtrlViewModule._AIDetectMode == CynoNia.Defines.AIDetectMode.OFF ||
                             objPlaybackUICtrlModule._PlaybackPathTypeInPlaying ==
-                            CynoNia.Defines.PlaybackPathType.CLOUD_VIDEO)
+                            CynoNia.Defines.PlaybackPathType.CloudPath)
                         {
                             var firstClear = true;
                             SetAIDetectionIndex(firstClear, ref bIsUsingAIModeUI);
@@ -554,7 +554,7 @@ namespace EvraVia.Views
                     return;
 
                 var iCurrentFocusPlaybackWnd = 1;
-                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.LOCAL_VIDEO ||
+                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.LocalPath ||
                     objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.DOWNLOAD_VIDEO)
                 {
                     iCurrentFocusPlaybackWnd = 1;

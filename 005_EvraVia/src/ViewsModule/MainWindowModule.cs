@@ -448,6 +448,12 @@ namespace EvraVia.ViewsModule
         private bool _bIsLiveEnviLoaded = false;
         public bool _IsLiveEnviLoaded { get { return _bIsLiveEnviLoaded; } set { _bIsLiveEnviLoaded = value; OnPropertyChanged("_IsLiveEnviLoaded"); } }
 
+        /// <summary>
+        /// True once the live video grid is placed (VMSVideoCtrlView); the device list waits for it.
+        /// </summary>
+        private bool _bIsVideoListLoaded = false;
+        public bool _IsVideoListLoaded { get { return _bIsVideoListLoaded; } set { _bIsVideoListLoaded = value; OnPropertyChanged("_IsVideoListLoaded"); } }
+
         private bool _bHasDecodedStream = false;
         public bool _HasDecodedStream { get { return _bHasDecodedStream; } set { _bHasDecodedStream = value; OnPropertyChanged("_HasDecodedStream"); } }
 

@@ -39,15 +39,7 @@ namespace VMS.Tests.EvraVia
         [Fact]
         public void CheckInitCreatesLocalAndCloudDatabasesWithTheirTables()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"), "Data");
-            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
+            UseScratchDatabaseFolder();
 
             VMSDbManager.CheckInit();
 
@@ -62,6 +54,38 @@ namespace VMS.Tests.EvraVia
             // Only the cloud store holds the cloud messages.
             Assert.Contains(CloudMsgDatabaseHelper._sCloudMsgTable, listCloud);
             Assert.DoesNotContain(CloudMsgDatabaseHelper._sCloudMsgTable, listLocal);
+        }
+
+        /// <summary>
+        /// A damaged local store is marked at one start and rebuilt at the next; the cloud store,
+        /// which has its own flag, is left as it was.
+        /// </summary>
+        [Fact]
+        public void CheckInitRebuildsADamagedLocalStoreAtTheNextStartAndKeepsTheCloudStore()
+        {
+            UseScratchDatabaseFolder();
+            VMSDbManager.CheckInit();
+            File.WriteAllText(VMSDbManager._sDatabaseFile, "not a database");
+            DateTime objCloudWritten = File.GetLastWriteTimeUtc(VMSDbManager._sCloudDatabaseFile);
+
+            VMSDbManager.CheckInit();
+            VMSDbManager.CheckInit();
+
+            Assert.Contains(DevDatabaseHelper._sDeviceTable, ReadTableNames(VMSDbManager._sDatabaseFile));
+            Assert.Equal(objCloudWritten, File.GetLastWriteTimeUtc(VMSDbManager._sCloudDatabaseFile));
+        }
+
+        private static void UseScratchDatabaseFolder()
+        {
+            string sDir = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"), "Data");
+            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
+            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
+            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
+            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
+            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
+            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
+            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
+            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
         }
 
         private static List<string> ReadTableNames(string sDatabaseFile)

@@ -171,6 +171,51 @@ namespace CyvaRia.Model.Device
         }
         #endregion
 
+        #region Account
+        /// <summary>
+        /// Stand-in: the password the device derives from its UID is a hidden rule of the maker,
+        /// so none is derived here; returns false and leaves sPwd as given.
+        /// </summary>
+        public static bool GeneratePwdFromComputingUID(string sUid, ref string sPwd)
+        {
+            return false;
+        }
+        #endregion
+
+        #region Connect status
+        /// <summary>
+        /// The tile/window status of a device connect status: online (the name is refreshed through
+        /// funRefreshName), connecting, or offline - shown as sleeping for a low-power device that
+        /// is due to be dormant.
+        /// </summary>
+        public static void RefreshDevConnectUIStatus(DevConnectStatus nDevConnectStatus, Action funRefreshName,
+            ref DevFlagsFromVMS objDevFlagsFromVMS, out ConnectUIStatus nConnectUIStatus)
+        {
+            nConnectUIStatus = ConnectUIStatus.CONN_UI_NORMAL;
+            try
+            {
+                switch (nDevConnectStatus)
+                {
+                    case DevConnectStatus.IsOnline:
+                        nConnectUIStatus = ConnectUIStatus.CONNECTED;
+                        funRefreshName?.Invoke();
+                        break;
+                    case DevConnectStatus.IsConnecting:
+                        nConnectUIStatus = ConnectUIStatus.CONNECTING;
+                        break;
+                    case DevConnectStatus.IsOffline:
+                        nConnectUIStatus = (objDevFlagsFromVMS != null && objDevFlagsFromVMS.IsLowPowerDevice() && objDevFlagsFromVMS.IsNeedToExcuteDormant())
+                            ? ConnectUIStatus.Sleeping : ConnectUIStatus.CONNECT_FAILED;
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
+
         #region Device types
         /// <summary>
         /// True when the SDK type of the device is an IPC in the client.

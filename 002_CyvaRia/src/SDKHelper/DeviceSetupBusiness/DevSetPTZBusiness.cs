@@ -687,6 +687,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     case IVY_PTZ_CMD.IVY_GOTO_PRESET_POINT:
                     case IVY_PTZ_CMD.IVY_START_CRUISE:
                     case IVY_PTZ_CMD.IVY_DEL_CRUISE_MAP:
+                    case IVY_PTZ_CMD.IVY_PTZ_SET_TO_PRESET:
 
                         if (sParamEx != null && sParamEx.Length > 0)
                         {

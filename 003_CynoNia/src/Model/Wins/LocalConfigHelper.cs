@@ -111,6 +111,8 @@ namespace CynoNia.Model.Wins
         private static readonly string _sUseSeucrityCloudKey = _sUseSecurityCloudCfgKey + "." + _sPath;
         private static readonly string _sUseTestCloudKey = _sUseTestCloudCfgKey + "." + _sPath;
         private static readonly string _sIsBadDatabaseKey = _sDatabaseCfgKey + "." + _sDisable;
+        private static readonly string _sIsBadCloudDatabaseKey = _sDatabaseCfgKey + ".Cloud." + _sDisable;
+        private static bool _bIsErrorCloudDatabase = false;
         private static readonly string _sVMSVersionKey = _sDatabaseCfgKey + "." + _sVersion;
         private static readonly string _sVMSLastLoginModeKey = _sDatabaseCfgKey + ".Last" + _sPath;
         private static readonly string _sVMSLoginModeKey = _sDatabaseCfgKey + "." + _sPath;
@@ -967,6 +969,46 @@ namespace CynoNia.Model.Wins
                 {
                     VMSViewDefines._bIsErrorDatabase = value;
                     ConfigHelper.UpdateShortcutConfig(_sIsBadDatabaseKey, value ? "true": "false");
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.ExceptionParser(false, ex, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The cloud store's own bad-database flag, kept like _IsBadDatabase under its own key, so
+        /// each store is rebuilt only for its own damage.
+        /// </summary>
+        public static bool _IsBadCloudDatabase
+        {
+            get
+            {
+                try
+                {
+                    string sBadDatabase = ConfigHelper.GetShortcutConfig(_sIsBadCloudDatabaseKey);
+                    if (sBadDatabase != null && sBadDatabase.Length > 0)
+                    {
+                        _bIsErrorCloudDatabase = StringHelper.IsValueTrue(sBadDatabase);
+                    }
+                    else
+                    {
+                        ConfigHelper.UpdateShortcutConfig(_sIsBadCloudDatabaseKey, _bIsErrorCloudDatabase ? "true" : "false");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.ExceptionParser(false, ex, true);
+                }
+                return _bIsErrorCloudDatabase;
+            }
+            set
+            {
+                try
+                {
+                    _bIsErrorCloudDatabase = value;
+                    ConfigHelper.UpdateShortcutConfig(_sIsBadCloudDatabaseKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
                 {

@@ -242,7 +242,7 @@ namespace EvraVia.Model.VMSHelper
 				// a time in arrival order.
 				if (_objCloudTask == null) _objCloudTask = new ThreadQueueCommonLazyInstance(1, false, false, true, false);
 
-				ThreadQueueCommonLazyInstance.StartTask(77, HandleCloudBusiness, ref _objCloudTask, ThreadCallBackType.None, null, false);
+				ThreadQueueCommonLazyInstance.StartTask(77, HandleCloudBusiness, ref _objCloudTask, ThreadCallBackType.CallBackFun1, null, false);
 
 				bOk = true;
 			}

@@ -186,7 +186,7 @@ namespace EvraVia.Model.VMSHelper
                 // The final false argument is passed straight to the player manager. Both image
                 // elements are passed by ref so the manager can use the same UI targets the caller
                 // holds.
-                LivePlayerManager.StartLivePlayerRelated(PlayerOperateType.PLAYER_OPERATE_TYPE_LIVE,
+                LivePlayerManager.StartLivePlayerRelated(PlayerOperateType.VideoPlay,
                     ref objLiveDevChanInfos, ref FirstScreenVideoUIElement, ref SecondScreenVideoUIElement, false); //启动开始播放
             }
             catch (Exception ex)
@@ -412,7 +412,7 @@ namespace EvraVia.Model.VMSHelper
                 {
                     var menuStr = LanguageDefines._objRecordSetWithNoPath;
                     // 当前未设置录像存储位置，现在的情况下，无法进行录像计划的设置!请先设置录像存储位置！
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_DEVICE_MANAGER_ATTR_REFRESH_WHEN_SWITCH_TYPE,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RefreshUITask,
                         menuStr.ToString());
                     return bIsCompare;
                 }
@@ -426,7 +426,7 @@ namespace EvraVia.Model.VMSHelper
                     {
                         var menuStr = LanguageDefines._objSDNotExits;
                         //当前未安装SD卡，不支持当前设置请更换设备再尝试！
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_DEVICE_MANAGER_ATTR_REFRESH_WHEN_SWITCH_TYPE,
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RefreshUITask,
                             menuStr.ToString());
                         return bIsCompare;
                     }
@@ -437,7 +437,7 @@ namespace EvraVia.Model.VMSHelper
                 {
                     var menuStr = LanguageDefines._objFtpPathNotExits;
                     //当前未设存储位置仅能设置FTP功能，请先设置FTP路径，随后设置FTP上传计划。
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_DEVICE_MANAGER_ATTR_REFRESH_WHEN_SWITCH_TYPE,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RefreshUITask,
                         menuStr.ToString());
                     return bIsCompare;
                 }
@@ -600,7 +600,7 @@ namespace EvraVia.Model.VMSHelper
 
                         // An NVR channel that reaches a camera with its own abilities uses the JALVIREX
                         // layout, even when the device SDK type is not JALVIREX.
-                        if (nDevSDKType == DevSDKType.DEV_SDK_TYPE_JALVIREX || bNVRChanIsNorvenixIPCNHasAbilities)
+                        if (nDevSDKType == DevSDKType.JalvirexDev || bNVRChanIsNorvenixIPCNHasAbilities)
                         {
                             if (null != objJalvirexRowColumnMDInfos)
                             {
@@ -649,7 +649,7 @@ namespace EvraVia.Model.VMSHelper
                         // The IVY structure gets its schedule copied here without the NVR day
                         // rotation. The JALVIREX structures receive their schedules in the shared loop
                         // after the switch.
-                        if (nDevSDKType == DevSDKType.DEV_SDK_TYPE_IVY)
+                        if (nDevSDKType == DevSDKType.IVYDev)
                         {
                             if (null != objIvyRowColumnMDInfos)
                             {
@@ -940,7 +940,7 @@ namespace EvraVia.Model.VMSHelper
 
                         // The IVY layout is read only for pure IVY devices. NVR channels with
                         // their own camera abilities fall through to the JALVIREX layout.
-                        if (objDevFlags._nDevSDKType == DevSDKType.DEV_SDK_TYPE_IVY && !bNVRChanIsNorvenixIPCNHasAbilities &&
+                        if (objDevFlags._nDevSDKType == DevSDKType.IVYDev && !bNVRChanIsNorvenixIPCNHasAbilities &&
                             null != objIvyRowColumnMDInfos)
                         {
                             //通用开关处理区域
@@ -1189,7 +1189,7 @@ namespace EvraVia.Model.VMSHelper
                 CynoNia.SDK.DeviceAbilities objDevAbility = null;
                 objDevParams?.GetDeviceAbilities(ref objDevAbility);
 
-                if (nDevSDKType == DevSDKType.DEV_SDK_TYPE_JALVIREX || bNVRChanIsNorvenixIPCNHasAbilities)
+                if (nDevSDKType == DevSDKType.JalvirexDev || bNVRChanIsNorvenixIPCNHasAbilities)
                 {
                     if (!StringHelper.IsEmpty(ref sRowColumnMDStyleArea))
                     {
@@ -1261,7 +1261,7 @@ namespace EvraVia.Model.VMSHelper
                     }
                 }
 
-                if (nDevSDKType == DevSDKType.DEV_SDK_TYPE_IVY)
+                if (nDevSDKType == DevSDKType.IVYDev)
                 {
                     // Both the IVY area and the alarm area are parsed from the same detection
                     // string. The separate blue/red area string is not used on this path.

@@ -105,7 +105,7 @@ namespace EvraVia.Model.VMSHelper
 
                 CyvaRia.SDKHelper.DeviceCmdManager.SetDevResetDormantTimer(ref objDevBaseInfos);
                 int nContinueSeconds = 0;
-                bool bCheckOK = CynoNia.SDK.DevBaseInfos.CheckDevInfoIfCanProceed(ref objDevBaseInfos, ref nContinueSeconds);
+                bool bCheckOK = CynoNia.SDK.DevBaseInfos.CheckDevInfoIfCanProceed(in objDevBaseInfos, out nContinueSeconds);
                 if (false == bCheckOK)
                 {
                     // The five-second pause blocks the calling SDK thread only when
@@ -381,7 +381,7 @@ namespace EvraVia.Model.VMSHelper
                 }
                 // Any toolbar other than device play counts as no-stream mode. A hidden main
                 // window also counts, but only when the caller asks for the no-video UI check.
-                if (objMainWindowModule._ToolBarType != CynoNia.Defines.ToolBarType.DevicesPlay) bIsNoStreamMode = true;
+                if (objMainWindowModule._ToolBarType != CynoNia.Defines.ToolBarType.LiveBar) bIsNoStreamMode = true;
                 if (bIsCheckNoVideoUI && objMainWindowModule._IsHideMainWindow) bIsNoStreamMode = true;
             }
             catch (Exception objException)
@@ -399,7 +399,7 @@ namespace EvraVia.Model.VMSHelper
         {
             try
             {
-                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PushNotifyMessage(CynoNia.Defines.VMSTaskType.TalkBusy, ref objDevInfoInPlayer, CynoNia.Defines.LanguageDefines._objTalkOpendByOthers.ToString());
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PushNotifyMessage(CynoNia.Defines.VMSTaskType.TalkTask, ref objDevInfoInPlayer, CynoNia.Defines.LanguageDefines._objTalkOpendByOthers.ToString());
             }
             catch (Exception objException)
             {
@@ -415,7 +415,7 @@ namespace EvraVia.Model.VMSHelper
                 // otherwise only the plain snapshot notification is raised.
                 if (objPlayerExCmdParams.bIsPopupNotifyMsg)
                 {
-                    CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PushNotifyMessage(CynoNia.Defines.VMSTaskType.SnapShotSuccess, ref objDevInfoInPlayer,
+                    CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PushNotifyMessage(CynoNia.Defines.VMSTaskType.SnapShotTask, ref objDevInfoInPlayer,
                          CynoNia.Defines.LanguageDefines._objSuccess.ToString() + ", " + CynoNia.Defines.LanguageDefines._objPicture.ToString() + ": \n" + objPlayerExCmdParams.sPicName);
                 }
                 else
@@ -627,7 +627,7 @@ namespace EvraVia.Model.VMSHelper
         {
             try
             {
-                Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, CynoNia.Defines.VMSTaskType.MessageBox, sNotice, string.Empty, string.Empty, false);
+                Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, CynoNia.Defines.VMSTaskType.DefaultTask, sNotice, string.Empty, string.Empty, false);
             }
             catch (Exception objException)
             {
@@ -639,7 +639,7 @@ namespace EvraVia.Model.VMSHelper
         {
             try
             {
-                Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, CynoNia.Defines.VMSTaskType.InstallDLLNotice, sNotice, string.Empty, sInstallDLLCmd, false);
+                Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, CynoNia.Defines.VMSTaskType.VMSMissOtherDllTask, sNotice, string.Empty, sInstallDLLCmd, false);
             }
             catch (Exception objException)
             {
@@ -688,7 +688,7 @@ namespace EvraVia.Model.VMSHelper
             {
                 // Cloud mode here means that the cloud can be accessed for event uploads; any
                 // exception counts as not in cloud mode.
-                bIsCloudMode = ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.CloudForEventUpload);
+                bIsCloudMode = ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.PushServer);
             }
             catch (Exception objException)
             {
@@ -772,7 +772,7 @@ namespace EvraVia.Model.VMSHelper
                     string sLastErrorMsg;
                     // Errors from the cloud account update are read but not checked, so a failed
                     // cloud change does not stop the local update.
-                    ViewsModule.WebModule.CloudBusinessModule.ModifyDevAccount(ref objDevBaseInfo, out nLastErrorCode, out sLastErrorMsg);
+                    ViewsModule.WebModule.CloudBusiness.CloudDevBusiness.ModifyDevAccount(ref objDevBaseInfo, out nLastErrorCode, out sLastErrorMsg);
                 }
             }
             catch (Exception objException)
@@ -805,8 +805,8 @@ namespace EvraVia.Model.VMSHelper
                 }
                 
                 ViewsModule.DeviceUIModule.LiveDevListModule.DeleteDevInLiveModule(true, sDevUniqueKey);
-                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PlayLiveDirectly(ref objDevInfoInPlayer, CynoNia.Defines.VMSTaskType.DeleteDevice);
-                CyvaRia.StreamPlayer.LivePlayerManager.StopLivePlayerRelated(CynoNia.Defines.PlayerOperateType.StopPlayerAtConnectFailed, ref objDevInfoInPlayer);
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PlayLiveDirectly(ref objDevInfoInPlayer, CynoNia.Defines.VMSTaskType.DevDeleteTask);
+                CyvaRia.StreamPlayer.LivePlayerManager.StopLivePlayerRelated(CynoNia.Defines.PlayerOperateType.StopAll, ref objDevInfoInPlayer, false);
                 nDeleteStep = 0;
             }
             catch (Exception objException)
@@ -838,10 +838,10 @@ namespace EvraVia.Model.VMSHelper
                 if(!bIsRemoveFromDevListBarOnly) ViewsModule.DeviceInfoModule.DeviceInfosModuleEx.DeleteDeviceInDb(sDevUniqueKey);
 
                 //logout 设备拿登录信息，做登出操作
-                CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.AtLan, sDevUniqueKey, false, true);
-                CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.AtCloud, sDevUniqueKey, false, true);
+                CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.LoginForPlay, sDevUniqueKey, false, true);
+                CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.LoginForPublish, sDevUniqueKey, false, true);
 
-                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PlayLiveDirectly(ref objDevInfoInPlayer, CynoNia.Defines.VMSTaskType.DeleteDeviceConfirmed);
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PlayLiveDirectly(ref objDevInfoInPlayer, CynoNia.Defines.VMSTaskType.DevDeleteTask);
                 ViewsModule.DeviceUIModule.LiveDevListModule.DeleteDevInLiveModule(false, sDevUniqueKey);
 
                 //记录内容全部要在设备删除之后进行，否则会抛出异常
@@ -858,7 +858,7 @@ namespace EvraVia.Model.VMSHelper
                     // The expand-bar entry is removed and the player is stopped even when logout
                     // or the database delete throws.
                     EvraVia.Views.MainWindowSplitDesign.VMSExpandBarView.DeleteOneDevInExpandView(true, sDevUniqueKey, bIsRemoveFromDevListBarOnly);
-                    CyvaRia.StreamPlayer.LivePlayerManager.StopLivePlayerRelated(CynoNia.Defines.PlayerOperateType.DeleteDevice, ref objDevInfoInPlayer);
+                    CyvaRia.StreamPlayer.LivePlayerManager.StopLivePlayerRelated(CynoNia.Defines.PlayerOperateType.RemoveDevice, ref objDevInfoInPlayer, true);
                 }
                 catch (Exception objException)
                 {

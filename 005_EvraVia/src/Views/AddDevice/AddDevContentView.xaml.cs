@@ -630,7 +630,7 @@ namespace EvraVia.Views.AddDevice
                 {
                     try
                     {
-                        ModifyAccountView wnd = new ModifyAccountView(_objDevInfoFromAddUI._objInfoInDb.DevMapUniqueKey, _objDevInfoFromAddUI, AccountModifyType.ACCOUNT_MODIFY_FOR_ADD_DEVICE);
+                        ModifyAccountView wnd = new ModifyAccountView(_objDevInfoFromAddUI._objInfoInDb.DevMapUniqueKey, _objDevInfoFromAddUI, AccountModifyType.HandleDeviceWarnInfo);
                         _ = wnd.ShowDialog();
                         bIsAccountModifySucceed = wnd.GetIfCreateSuccess();
                         if (bIsAccountModifySucceed)
@@ -732,7 +732,7 @@ namespace EvraVia.Views.AddDevice
                             {
                                 if (nResult == 16)
                                 {
-                                    TranslateMsgToNotify(VMSTaskType.VMS_TASK_NONE, LanguageDefines._objLoginDevNoPermit.ToString());
+                                    TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objLoginDevNoPermit.ToString());
                                 }
                                 else
                                 {
@@ -804,7 +804,7 @@ namespace EvraVia.Views.AddDevice
                     bDoAgain = false;
                     bool bIsNeedCheckAgain = false;
                     int nResult = (int)ExceptionSequence.Exception_Sequence_ALL;
-                    bool bCanAccessCloud = CloudBusinessModule.IsCanAccess(CloudUsageType.CLOUD_DISABLE_LOGIN, out AccountInfoInDb? objUseableAccount);
+                    bool bCanAccessCloud = CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness, out AccountInfoInDb? objUseableAccount);
                     bool bAccountOk = false, bIsIncorrectDevType = false;
                     SDKDefinedDevType nRealDevType;
 
@@ -1303,7 +1303,7 @@ namespace EvraVia.Views.AddDevice
                 // Generates the lookup key for a manually entered device before the login runs.
                 _objDevInfoFromAddUI.GenKeyForSearchDevFunOnly();
                 _bIsManualAddDevMode = true;
-                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.ThreadCallBackType_AddToPublicTaskQueue, null, false) | bRet;
+                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
             }
             catch (Exception ex)
             {
@@ -1598,7 +1598,7 @@ namespace EvraVia.Views.AddDevice
                 }
                 SetWaitAWhileMask();
                 _bIsManualAddDevMode = false;
-                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.ThreadCallBackType_AddToPublicTaskQueue, null, false) | bRet;
+                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
             }
             catch (Exception ex)
             {

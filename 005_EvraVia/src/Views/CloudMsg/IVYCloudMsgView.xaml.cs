@@ -2569,7 +2569,7 @@ namespace EvraVia.Views.CloudMsg
                     return;
                 }
 
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CLOUD_USAGE_TYPE_MSG))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.PushMessage))
                 {
                     return;
                 }

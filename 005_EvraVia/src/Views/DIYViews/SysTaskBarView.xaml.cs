@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
 using CynoNia.Model.Wins;
+using EvraVia.ViewsModule.TaskBarModule;
 
 namespace EvraVia.Views.DIYViews
 {

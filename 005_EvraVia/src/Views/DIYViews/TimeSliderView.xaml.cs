@@ -39,6 +39,8 @@ namespace EvraVia.Views.DIYViews
         internal TextBlock RedColorTimeSpan;
         internal TextBlock GreenColorTimeSpan;
         private bool _contentLoaded;
+        private TimeContainerInfos _obj24HourContainerInfo;
+        private Dictionary<DateTime, TimeTextBlock> _dicRecordTimeSpanList;
 
         #region 构造函数
 
@@ -490,25 +492,25 @@ namespace EvraVia.Views.DIYViews
                     try
                     {
                         //0.预处理 - 获取当前录像类型
-                        if (kvp.Value._nPlaybackPathType == PlaybackPathType.Cloud)
+                        if (kvp.Value._nPlaybackPathType == PlaybackPathType.CloudPath)
                         {
                             // Cloud records are colored by the SDK record type. Normal and
                             // TimeLapse share one color, as do Human and PeopleMarked, and unknown
                             // types use the other color.
                             switch (kvp.Value._nSDKRecordType)
                             {
-                                case (int)CloudRecordTypeInVMS.Normal:
-                                case (int)CloudRecordTypeInVMS.TimeLapse:
+                                case (int)CloudRecordTypeInVMS.CloudVideoType24H:
+                                case (int)CloudRecordTypeInVMS.CloudVideoTypeTimer:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.CloudNormalTimeColor;
                                     break;
-                                case (int)CloudRecordTypeInVMS.Motion:
+                                case (int)CloudRecordTypeInVMS.MotionAlarm:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.CloudMotionTimeColor;
                                     break;
-                                case (int)CloudRecordTypeInVMS.Sound:
+                                case (int)CloudRecordTypeInVMS.SoundAlarm:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.CloudSoundTimeColor;
                                     break;
-                                case (int)CloudRecordTypeInVMS.Human:
-                                case (int)CloudRecordTypeInVMS.PeopleMarked:
+                                case (int)CloudRecordTypeInVMS.HumanAlarm:
+                                case (int)CloudRecordTypeInVMS.SmartAIFaceAlarm:
                                     objTimeSliderColorStyle = TimeSliderColorStyle.CloudHumanTimeColor;
                                     break;
                                 default:

@@ -19,6 +19,8 @@ namespace EvraVia.Views.DIYViews
         #region private member
         private static VersionWnd _objVersionWnd;
         private bool _bShowRealCopyRight;
+        private int _nPopupRealCopyRightLClickCount;
+        private int _nPopupRealCopyRightRClickCount;
         #endregion
         public VersionWnd():base()
         {

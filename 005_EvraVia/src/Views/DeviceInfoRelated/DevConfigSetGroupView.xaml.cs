@@ -113,7 +113,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 // The device lookup runs on the caller's thread before switching to the UI thread,
                 // so only control creation and list changes happen inside Invoke.
-                DeviceInfo objDevBaseInfo = SDKHelper.DeviceInfosModule.FindDevice(sDevUniqueKey);
+                DeviceInfo objDevBaseInfo = CyvaRia.SDKHelper.DeviceInfosModule.FindDevice(sDevUniqueKey);
 
                 // Invoke is synchronous, so the caller blocks until the row view is built and
                 // added, and _dicDevList already holds it on return.

@@ -21,6 +21,8 @@ namespace EvraVia.Views.DeviceInfoRelated
 
         private DevConfigSetModule _objDevConfigSetModule;
 
+        private DevConfigInfos _objDevConfigInfos;
+
         /// <summary>
         /// This holds the values passed to the constructor that later decide the mode, the label
         /// and key and model matching.
@@ -53,7 +55,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 DevSetBusinessHelper.CreateSetupViewDevParams(0, sDevUniqueKey, ref this._objDevParams);
 
                 this._objDevParams._objDeviceInfo = objDeviceInfo;
-                SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(ref this._objDevParams);
+                SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(ref this._objDevParams, true);
             }
             catch (Exception er)
             {
@@ -88,7 +90,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // to InitStatus. Every later task method returns early while _bIsDevAvailable is
                 // false.
                 if (this._objDevParams == null || !SetupViewDevParams.IsDevAvailablePsFirstParamFalseIsSendCmd(
-                    ref this._objDevParams))
+                    ref this._objDevParams, true))
                 {
                     this._bIsDevAvailable = false;
                     DialogHelper.RefreshUIVisibility(this.DevConfigSetViewGrid, false);
@@ -136,7 +138,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     DevConfigSetModule.StoreImportSelectedDevs(
                         this._objDevConfigInfos._sDevUniqueKey, this._objDevConfigInfos._sProductName,
-                        bIsChecked);
+                        bIsChecked, false);
                 }
                 else
                 {

@@ -35,7 +35,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			{
 				// Code 16 is dropped only when the logged-in device user is not admin. For an
 				// admin, 16 goes on to the generic failure path.
-				if (nLoginedPrivilege != PrivilegeIndexValue.INDEX_ADMIN_PRIVILEGED && 16 == nResult)
+				if (nLoginedPrivilege != PrivilegeIndexValue.Admin && 16 == nResult)
 				{
 					return;
 				}
@@ -74,7 +74,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -131,9 +131,9 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				// Only the DEV_TYPE_UC_NORMAL kit type is woken. Every other type returns without
+				// Only the LowPower kit type is woken. Every other type returns without
 				// doing anything.
-				if (DevKitType.DEV_TYPE_UC_NORMAL != _nDevKitType)
+				if (DevKitType.LowPower != _nDevKitType)
 				{
 					return;
 				}
@@ -145,7 +145,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 			return sNVRChanName;
 		}
@@ -190,13 +190,13 @@ namespace EvraVia.Views.DeviceInfoRelated
 					}
 					catch (Exception ex2)
 					{
-						ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex2, bIsRelease: true);
+						ExceptionHelper.ExceptionParser(false, ref ex2, true);
 					}
 				}, System.Windows.Threading.DispatcherPriority.Background);
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				{
 					// Without VMS flags the IPC tile stays UI_ONLINE. Non-IPC tiles always show
 					// UI_OFFLINE here, whatever the status.
-					ConnectUIStatus nConnUIStatus = ConnectUIStatus.UI_ONLINE;
+					ConnectUIStatus nConnUIStatus = ConnectUIStatus.CONNECTED;
 					if (objDevFlagsFromVMS != null)
 					{
 						CyvaRia.Model.Device.DeviceHelper.RefreshDevConnectUIStatus(nDevConnectStatus, RefreshIPCNameByInfos, ref objDevFlagsFromVMS, out nConnUIStatus);
@@ -269,7 +269,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				}
 				else if (_objDevWndUIModule != null)
 				{
-					_objDevWndUIModule._ConnectUIStatus = ConnectUIStatus.UI_OFFLINE;
+					_objDevWndUIModule._ConnectUIStatus = ConnectUIStatus.CONNECT_FAILED;
 				}
 				string sDevUniqueKey = _objDevParams?._sDevUniqueKey;
 				int? nOperateChannel = _objDevParams?._nOperateChannel;
@@ -281,7 +281,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -327,7 +327,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -397,7 +397,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -442,7 +442,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 						_objDevWndUIModule._IsEnableNVRDiskOrSDUI = (objDeviceAbilities._bSDFlag && objDevFlagsFromVMS?._bIsSDExisited == true && !bIsSharedDev);
 						// Setup is offered only to an admin VMS login with admin privilege on the
 						// device, while online, and not for a shared device.
-						_objDevWndUIModule._IsShowSetupUI = (objDevFlagsFromVMS?._bHasGetPrivilege == true && objDevFlagsFromVMS?._nLoginedPrivilege == PrivilegeIndexValue.INDEX_ADMIN_PRIVILEGED && bIsOnline && !bIsSharedDev);
+						_objDevWndUIModule._IsShowSetupUI = (objDevFlagsFromVMS?._bHasGetPrivilege == true && objDevFlagsFromVMS?._nLoginedPrivilege == PrivilegeIndexValue.Admin && bIsOnline && !bIsSharedDev);
 					}
 					break;
 				}
@@ -459,7 +459,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -488,13 +488,13 @@ namespace EvraVia.Views.DeviceInfoRelated
 				{
 					// The file-style playback list is cleared first, then all playback is stopped
 					// and the live UI is restored.
-					EvraVia.Views.MainWindowSplitDesign.VMSExpandBarView.ClearFileStylePlaybackList(bClearBase: true);
-					EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler.PlaybackCtrlView.StopAllPlayback(bIsRestoreLiveUI: true, bClearFileStyle: true);
+					EvraVia.Views.MainWindowSplitDesign.VMSExpandBarView.ClearFileStylePlaybackList(true);
+					EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler.PlaybackCtrlView.StopAllPlayback(true, true);
 				}
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -518,7 +518,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				// bIsIPC is overwritten from the device type, so the value the caller passed in is
 				// ignored.
 				bIsIPC = (VMSDevType.VMS_DEV_IPC == _nVMSDevType);
-				_objDevInfoWndDatas._sThumbnailFullName = CyvaRia.Model.FileRelated.VMSFileHelper.GetThumbnailFileFullPath(bIsEnvironment: false, objDevInfoInDb.DevOperateUniqueKey, objDevInfoInDb.ProductName, objDevKeysInPlayer._nDevChannel, bIsIPC, out sThumbnailName);
+				_objDevInfoWndDatas._sThumbnailFullName = CyvaRia.Model.FileRelated.VMSFileHelper.GetThumbnailFileFullPath(false, objDevInfoInDb.DevOperateUniqueKey, objDevInfoInDb.ProductName, objDevKeysInPlayer._nDevChannel, bIsIPC, out sThumbnailName);
 				if (!System.IO.Directory.Exists(_objDevInfoWndDatas._sCameraPath))
 				{
 					System.IO.Directory.CreateDirectory(_objDevInfoWndDatas._sCameraPath);
@@ -526,7 +526,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -539,11 +539,11 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				ThreadQueueCommonLazyInstance.StartTask(ThreadItemType.THREAD_COMMON_LAZY, HandleDeviceDevSDCardTask, ref _objDevCommonTask, ThreadCallBackType.AP_THREAD);
+				ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.DevDefaultTask, HandleDeviceDevSDCardTask, ref _objDevCommonTask, ThreadCallBackType.CallBackFun1);
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -586,7 +586,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 			return bRet;
 		}
@@ -639,7 +639,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -656,7 +656,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -675,7 +675,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -692,7 +692,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -708,7 +708,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 			return DevConnectStatus.IsOffline;
 		}
@@ -725,7 +725,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -744,12 +744,12 @@ namespace EvraVia.Views.DeviceInfoRelated
 					// The delay is stored in a field for the queued snapshot task to read. Another
 					// call made before that task runs will overwrite it.
 					_nExcuteMaxDelayMillsecs = nExcuteMaxDelayMillsecs;
-					ThreadQueueCommonLazyInstance.StartTask(ThreadItemType.THREAD_COMMON_LAZY, HandleDeviceDevSnapShotTask, ref _objDevCommonTask, ThreadCallBackType.AP_THREAD);
+					ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.DevDefaultTask, HandleDeviceDevSnapShotTask, ref _objDevCommonTask, ThreadCallBackType.CallBackFun1);
 				}
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -762,17 +762,17 @@ namespace EvraVia.Views.DeviceInfoRelated
 			{
 				if (CheckIfPlayerKeyInfoOK(out var _))
 				{
-					VMSTaskType nVMSTaskType = VMSTaskType.TASK_RELAY_START_PLAY;
+					VMSTaskType nVMSTaskType = VMSTaskType.OpenVideoTask;
 					if (!bIsPlayVideo)
 					{
-						nVMSTaskType = VMSTaskType.TASK_RELAY_STOP_PLAY;
+						nVMSTaskType = VMSTaskType.PreCloseVideoTask;
 					}
 					CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager.PlayLiveDirectly(ref _objDevInfoInPlayer, nVMSTaskType);
 				}
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -793,7 +793,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -825,7 +825,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					}
 					// The unique key is read even when CheckIfPlayerKeyInfoOK failed. Only the log
 					// entry depends on the user confirming.
-					if (DialogHelperEx.PopupOperateConfirmWnd(objDevKeysInPlayer._sDevUniqueKey, VMSTaskType.TASK_UI_CONFIRM_DELETE_DEV, sTarget, "", "", true))
+					if (DialogHelperEx.PopupOperateConfirmWnd(objDevKeysInPlayer._sDevUniqueKey, VMSTaskType.DevDeleteTask, sTarget, "", "", true))
 					{
 						CynoNia.Model.Log.DordaNix.WriteLog("Device " + objDevKeysInPlayer.GetDevOperateKey() + " about to be deleted");
 					}
@@ -833,7 +833,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -850,7 +850,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -869,7 +869,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -890,7 +890,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -936,13 +936,13 @@ namespace EvraVia.Views.DeviceInfoRelated
 					_nIsFirstConfirmErrAccount++;
 					UIForDispatchItem.Dispatcher.BeginInvoke((Action)delegate
 					{
-						EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_UI_NOTIFICATION_TO_APP, sHeadNotice + sNotice, 0);
+						EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sHeadNotice + sNotice, 0);
 					}, System.Windows.Threading.DispatcherPriority.Background);
 				}
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -962,7 +962,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -998,7 +998,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 
@@ -1029,14 +1029,14 @@ namespace EvraVia.Views.DeviceInfoRelated
 						}
 						catch (Exception ex2)
 						{
-							ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex2, bIsRelease: true);
+							ExceptionHelper.ExceptionParser(false, ref ex2, true);
 						}
 					}, System.Windows.Threading.DispatcherPriority.Background);
 				}
 			}
 			catch (Exception ex)
 			{
-				ExceptionHelper.ExceptionParser(bIsErrorProcess: false, ref ex, bIsRelease: true);
+				ExceptionHelper.ExceptionParser(false, ref ex, true);
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 if (_objModifyAccountView == null)
                 {
                     _objModifyAccountView = new ModifyAccountView(objDevKeysInPlayer._sDevUniqueKey, objDevBaseInfos,
-                                                        AccountModifyType.HandleErrAccount,
+                                                        AccountModifyType.HandleDeviceWarnInfo,
                                                         _objDeviceInfoWnd);
                 }
                 //----------

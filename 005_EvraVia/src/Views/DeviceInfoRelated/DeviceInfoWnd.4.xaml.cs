@@ -41,20 +41,20 @@ namespace EvraVia.Views.DeviceInfoRelated
                 var bCheckPlayerKeyOk = CheckIfPlayerKeyInfoOK(out var objDtInfo);
                 switch ((ALVOVIA_COMMAND_ID)nEventId)
                 {
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_BAT_QUANTITY:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_BATTERY_QUANTITY_CHG:
                         EventBatteryQuantityChange(ref sResponse);
                         // Set after the handler returns, so the flag is only raised when
                         // EventBatteryQuantityChange completed without throwing.
                         _bHasRecvDevBatteryEvent = true;
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_ALARM:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ALARM_CHG:
                         if (bCheckPlayerKeyOk)
                             EventAlarmChange(objDtInfo, ref sResponse);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_ALARM_PC:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PC_ALARM_CHG:
                         EventPCAlarmChange(ref sResponse);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IMPORT_CFG:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_IMPORT_CFG_RESULT_CHG:
                         dynamic objImportResponse = JsonConvert.DeserializeObject<object>(sResponse);
                         if (objImportResponse != null)
                         {
@@ -64,13 +64,10 @@ namespace EvraVia.Views.DeviceInfoRelated
                             EventImportCfgResultChange(nResultInt);
                         }
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT:
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SDCARD_STATE_CHG:
                         LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT:
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_RECORD:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SD_RECORD_STATE_CHG:
                         var objDevBaseInfos = (DevBaseInfos)null;
                         // Breaks when _objDevParams is null, when GetDevBaseInfos returns null, or
                         // when the device is not a network camera; only a network camera gets its
@@ -79,38 +76,38 @@ namespace EvraVia.Views.DeviceInfoRelated
                         objDevBaseInfos.SetLiveNewEncodeFlag(objDtInfo._nDevChannel);
                         LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NETCONN_STATUS:
+                    case ALVOVIA_COMMAND_ID.NET_STATE_DISCONNECT:
                         if (MainWindowModule.CheckMainModuleCanProceed(out var objMainModule))
                         {
                             // Cleared whenever the main module can proceed, even when the live
                             // toolbar is not shown, so the UI treats the device as disconnected
                             // regardless of the current view.
                             _bDevUIIsConnectedFlag = false;
-                            if (objMainModule._ToolBarType == ToolBarType.TOOLBAR_SHOW_LIVE && bCheckPlayerKeyOk == true)
+                            if (objMainModule._ToolBarType == ToolBarType.LiveBar && bCheckPlayerKeyOk == true)
                             {
                                 // The reconnect flag is set before logout so the later reconnect
                                 // path knows to resume playback for this device.
                                 SetDevNeedReconnectNPlayFlag();
                                 if (_nVMSDevType == VMSDevType.VMS_DEV_IPC)
-                                    DeviceInfoManager.LogoutDevice(LoginMode.REMOTE_LOGIN_MODE, objDtInfo._sDevUniqueKey, true, false, false);
+                                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDtInfo._sDevUniqueKey, true, false, false);
                             }
                         }
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NETCONN_RECONNECT:
+                    case ALVOVIA_COMMAND_ID.NET_STATE_RECONNECT:
                         // Only the UI flag is restored here; playback resumption is left to the
                         // flag set on disconnect.
                         _bDevUIIsConnectedFlag = true;
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_LIST_CHANGE:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_IPCLIST_CHG:
                         EventIPCListChangeToNVR(ref sResponse);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_NVR_ABILITY_CHANGE:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ABILITY_CHG:
                         EventNVRAbilityChange(ref sResponse);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_BIN_UPGRADE_PROCESS:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ONLINE_UPGRADE_STATE:
                         EventUpgradeProcess(ref sResponse);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_DOWNLOAD_CUT_MEETING_LIST:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_RECORD_DOWNLOAD_PROGRESS:
                         dynamic objResponse = JsonConvert.DeserializeObject<object>(sResponse);
                         if (objResponse != null && objResponse.progress != null)
                         {
@@ -124,14 +121,14 @@ namespace EvraVia.Views.DeviceInfoRelated
                             PlaybackDownloaderView.SetDownloadProgress(_objDevInfoInPlayer.GetDevKeysInPlayer(), nProgress, lnTotalBytes);
                         }
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_RTMP_SERVER_BLOCK:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_LIVECARMERA_RTMP_STATUS_CHG:
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASKTYPE_RTMP_SERVERBLOCK,
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VideoTask,
                                 LanguageDefines._objRTMPServerBlockNotice.ToString(), 0);
                         }), DispatcherPriority.ApplicationIdle);
                         break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_RTMP_PUSH_CHANGE:
+                    case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_LIVECAMERA_RTMP_PUSHING_CHG:
                         var objDevFlagsFromVMS = (DevFlagsFromVMS)null;
                         // Without device flags there is nowhere to store the push state, so the
                         // payload is not parsed at all.
@@ -145,11 +142,6 @@ namespace EvraVia.Views.DeviceInfoRelated
                             objDevFlagsFromVMS._bIsRTMPLivePushing = nPushing == 1;
                             LiveWndManager.RefreshPlayerUIIcon(ref _objDevInfoInPlayer);
                         }
-                        break;
-                    // Both of these ids are recognised and deliberately ignored here.
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_CPC_GET_CFG_EXCHANGE:
-                        break;
-                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_PTZ_LEVEL_CHANGE_RESPONSE:
                         break;
                 }
             }

@@ -14,7 +14,6 @@ using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using CynoNia.SDK;
 using Newtonsoft.Json;
-using Vlc.DotNet.Wpf;
 
 using VMSDatabase.Model.Database;
 using System.Drawing.Imaging;

@@ -104,11 +104,11 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // reported 80 shows as 40.
                 if (obj.state != 2 && obj.Errno == 0)
                 {
-                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.Upgrading, ((int)obj.progress) / 2);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.LoadingProgress, ((int)obj.progress) / 2);
                 }
                 else if (obj.state == 2 || obj.Error != 0)
                 {
-                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.Finished, (int)obj.progress);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.OKEnd, (int)obj.progress);
                 }
             }
             catch (Exception ex)

@@ -69,11 +69,11 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // top level, which the next branch handles.
                 if (obj.ipcListInfo != null)
                 {
-                    StringHelper.ParseDynamicToJArray(true, obj.ipcListInfo.rows,out jaryList);
+                    StringHelper.ParseDynamicToJArray(obj.ipcListInfo.rows,out jaryList);
                 }
 
                 //向下兼容对应老接口返回结果
-                else if (obj.rows != null && StringHelper.ParseDynamicToJArray(false, obj.rows, out jaryList))
+                else if (obj.rows != null && StringHelper.ParseDynamicToJArray(obj.rows, out jaryList))
                 {
                 }
                 else
@@ -286,7 +286,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         return;
 					}
                     /// 是否为首次加载通道集合
-                    if (_objDevFlagsFromVMS?._nDevSDKType == DevSDKType.DSVSDK_NVR)
+                    if (_objDevFlagsFromVMS?._nDevSDKType == DevSDKType.SDK_VER_NVR)
                     {
                         // For DSVSDK_NVR devices, pruning happens only on the first channel list
                         // load, and the flag is then cleared. Other SDK types prune on every

@@ -31,13 +31,10 @@ using CynoNia.SDK;
 using System.ComponentModel;
 using CynoNia.Model.WinApi;
 using CyvaRia.Defines;
-using Vlc.DotNet.Core;
 using CynoNia.Model.Wins;
 using CynoNia.Model.TaskDispatcher;
 using Newtonsoft.Json.Linq;
 using VMSDatabase.Model.Database;
-using Vlc.DotNet.Wpf;
-using Vlc.DotNet.Core.Interops.Signatures;
 using static CynoNia.Defines.IVYPublishDefines;
 
 #endregion
@@ -144,7 +141,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 DateTime objLowPowerFirstLoadTimeout = DateTime.MinValue;
                 // Only a low-power device woken at load gets a dormant deadline. MinValue means no
                 // deadline, and it is only read when this same condition holds.
-                if (_bIsDevGuardianTaskCallAtLoaded && _nDevKitType == DevKitType.DEVICE_LOW_POWER_CONSUMPTION)
+                if (_bIsDevGuardianTaskCallAtLoaded && _nDevKitType == DevKitType.LowPower)
                 {
                     objLowPowerFirstLoadTimeout = _bIsNoLogoutAfterCreateAccount ? DateTime.Now.AddMinutes(5) : DateTime.Now.AddSeconds(15);
                 }
@@ -203,8 +200,8 @@ namespace EvraVia.Views.DeviceInfoRelated
                     // objDevKeysInPlayer is still null if the data check or the key check returned
                     // early; this dereference then throws and is caught below, and the status UI
                     // refresh is skipped.
-                    DeviceInfoManager.LogoutDevice(LoginMode.LAN, objDevKeysInPlayer._sDevUniqueKey, false);
-                    RefreshDevStatusUI(DevConnectStatus.Logouted);
+                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey, false);
+                    RefreshDevStatusUI(DevConnectStatus.IsOffline);
                     if (objDevKeysInPlayer != null)
                     {
                         DordaNix.WriteLog(0, "== Exit Device Info Worker ==", objDevKeysInPlayer.GetDevOperateKeyForLog());
@@ -280,12 +277,12 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 string sDevKeyForPlayer = objDevKeysInPlayer?._sDevUniqueKey;
-                if (IsEmpty(ref sDevKeyForPlayer) || _nLatestDevConnectStatus == DevConnectStatus.Closed)
+                if (IsEmpty(ref sDevKeyForPlayer) || _nLatestDevConnectStatus == DevConnectStatus.NoneSet)
                 {
                     // No device key, or the connection is closed: a short wait of 100 ms after
                     // success or 200 ms otherwise. Offline waits 500 ms; any other status waits 1
                     // second.
-                    Thread.Sleep(nResult == (int)SDKErrorCode.IO_SDK_SUCCESS ? 100 : 200);
+                    Thread.Sleep(nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS ? 100 : 200);
                 }
                 else if (_nLatestDevConnectStatus == DevConnectStatus.IsOffline)
                 {
@@ -331,7 +328,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return false;
                 }
 
-                if (_nDevKitType == DevKitType.DEVICE_LOW_POWER_CONSUMPTION &&
+                if (_nDevKitType == DevKitType.LowPower &&
                     _bIsDevGuardianTaskCallAtLoaded &&
                     objDevFlags._bIsLowPowerWakeupAtLoad)
                 {
@@ -363,7 +360,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         private int IntervalRefreshDevInfosEx(bool bHasCloudDeviceInfoAbility)
         {
             bool bIsExecuteQueryDevTask = false;
-            int nResult = (int)SDKErrorCode.IO_SDK_SUCCESS;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             PrivilegeIndexValue nLoginedPrivilege = 0;
             try
             {
@@ -383,17 +380,17 @@ namespace EvraVia.Views.DeviceInfoRelated
                     bIsExecuteQueryDevTask = true;
                     _bHasDoneQueryAllInfosAtTheBegining = true;
                     int nQueryResult = DeviceInfoManager.GetDeviceAbilities(_objDevParams?._sDevUniqueKey);
-                    if (nQueryResult != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                    if (nQueryResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         nResult = nQueryResult;
                     }
                     GetDeviceInfo(ref nQueryResult);
-                    if (nQueryResult != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                    if (nQueryResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         nResult = nQueryResult;
                     }
                     GetDeviceTime(ref nQueryResult);
-                    if (nQueryResult != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                    if (nQueryResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         nResult = nQueryResult;
                     }
@@ -410,7 +407,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // DevAbility. Starting from DevAbility, the next calls run DevInfo, then DevTime,
                 // then wrap.
                 ++_nRefreshDeviceInfoStep;
-                if (_nRefreshDeviceInfoStep >= RefreshDeviceInfoStep.DevUpperMax)
+                if (_nRefreshDeviceInfoStep >= RefreshDeviceInfoStep.End)
                 {
                     _nRefreshDeviceInfoStep = RefreshDeviceInfoStep.DevAbility;
                 }
@@ -480,7 +477,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         [SuppressMessage("Microsoft.Globalization", "CA1305:SpecifyIFormatProvider", MessageId = "System.String.Format(System.String,System.Object[])")]
         private int IntervalRefreshDevFlags(ref bool bHasSDCard)
         {
-            int nResult = (int)SDKErrorCode.IO_SDK_SUCCESS;
+            int nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
             try
             {
 
@@ -501,7 +498,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     return nResult;
                 }
-                int nUpdateLoingResult = (int)SDKErrorCode.IO_SDK_SUCCESS;
+                int nUpdateLoingResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 // Alternates each 30-second cycle between a device status query and a network info
                 // update, so each one runs about once a minute.
                 _bSwitcherToRefreshDevFlags = !_bSwitcherToRefreshDevFlags;
@@ -512,7 +509,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 else
                 {
                     nUpdateLoingResult = DeviceInfoManager.UpdateDevNetInfos(ref objDevBaseInfos,false);
-                    if (nUpdateLoingResult != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                    if (nUpdateLoingResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         nResult = nUpdateLoingResult;
                     }
@@ -534,7 +531,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 if (!DeviceInfoManager.CheckIsLoginedByIntervalRefresh(_objDevParams?._sDevUniqueKey, ref _objCheckDevLoginInterval,
-                    ref _objDevParams._objDeviceInfo, LoginMode.LAN, false))
+                    ref _objDevParams._objDeviceInfo, LoginMode.LoginForPlay, false))
                 {
                     DevFlagsFromVMS objDevFlags = null;
                     _objDevParams?.GetDevFlagsFromVMS(ref objDevFlags);
@@ -548,12 +545,12 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
                 // Each stage runs only if the previous one succeeded, so NVR channels are not
                 // refreshed against a device whose flags or info query just failed.
-                if (IntervalRefreshDevFlags(ref bHasSDCard) != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                if (IntervalRefreshDevFlags(ref bHasSDCard) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return;
                 }
 
-                if (IntervalRefreshDevInfosEx(bHasCloudDeviceInfoAbility) != (int)SDKErrorCode.IO_SDK_SUCCESS)
+                if (IntervalRefreshDevInfosEx(bHasCloudDeviceInfoAbility) != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return;
                 }
@@ -574,7 +571,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 int nEvents = 0;
                 byte[] bytEventInfo = null;
                 nResult = DeviceCmdManager.GetEvent2(_objDevParams?._sDevUniqueKey, ref _objDevParams, ref nEvents, ref bytEventInfo, ref nSubscribeStatus);
-                if (nResult == (int)SDKErrorCode.IO_SDK_RECEIVE_FORMAT_ERROR)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_API_ERR)
                 {
                     string sDLL = "'AlvoViaSdkDll.dll'";
                     UIForDispatchItem.Dispatcher.BeginInvoke(new Action(() =>
@@ -589,7 +586,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         }
                     }), DispatcherPriority.Background);
                 }
-                else  if (nResult == (int)SDKErrorCode.IRET_PPPP_INVALID_ID || nResult == (int)SDKErrorCode.GetBindedList_post_post_fail)
+                else  if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR || nResult == (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR)
                 {
                     // These two codes are treated as credential failures. Setting the flag pauses
                     // both worker loops until it is cleared, and the low-power dormant check below
@@ -605,7 +602,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     nResult = 2;
                     return;
                 }
-                else if (nResult == (int)SDKErrorCode.IO_SDK_SUCCESS)
+                else if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     if (bytEventInfo != null && bytEventInfo.Length > 0)
                     {
@@ -625,17 +622,17 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // A low-power device that reports it should go dormant ends the guardian loop by
                 // setting the quit flag. The tile is switched to the dormant state first so the UI
                 // does not show an offline error.
-                if (_nDevKitType == DevKitType.DEVICE_LOW_POWER_CONSUMPTION && objDevFlags.IsNeedToExcuteDormant())
+                if (_nDevKitType == DevKitType.LowPower && objDevFlags.IsNeedToExcuteDormant())
                 {
                     if (_objDevWndUIModule != null)
                     {
-                        _objDevWndUIModule._ConnectUIStatus = ConnectUIStatus.DeviceDormant;
+                        _objDevWndUIModule._ConnectUIStatus = ConnectUIStatus.Sleeping;
                       
                     }
                     _objDevInfoWndDatas._bIsNeedWorkerThreadQuit = true;
                     return;
                 }
-                else if (nResult != (int)SDKErrorCode.IO_SDK_SUCCESS && nResult != (int)SDKErrorCode.IOTC_ER_TIMEOUT && !objDevFlags.IsUpgrading())
+                else if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS && nResult != (int)ALVOVIA_RESULT.IVY_RESULT_TIMEOUT && !objDevFlags.IsUpgrading())
                 {
                     // Only errors other than success and IOTC timeout count, and never during an
                     // upgrade. At roughly 1 second per cycle, more than 300 consecutive failures
@@ -707,7 +704,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // is rebuilt after the device is woken again.
                 if (_objDevConnectStatus._bIsNeedReconnect)
                 {
-                    DeviceInfoManager.LogoutDevice(LoginMode.LAN, _objDevParams?._sDevUniqueKey, true);
+                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, _objDevParams?._sDevUniqueKey, true);
                     _objDevInfoWndDatas._bHasGetNewDevUI = false;
                     _objDevConnectStatus._bIsNeedReconnect = false;
                     bool bIsForLive = false;

@@ -21,6 +21,9 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using VMSDatabase.Model.Database;
+using EvraVia.ViewsModule.WebModule.CloudBusiness;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
+using DeviceSetupBusiness = CyvaRia.SDKHelper.DeviceSetupBusiness;
 
 namespace EvraVia.Views.DeviceInfoRelated
 {
@@ -69,7 +72,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         if (objDevFlagsFromVMS == null || objDevInfoInDb == null)
           return;
         string sCurrentVersion = objDevInfoInDb?.HardwareVersion + "_" + objDevInfoInDb?.FirmwareVersion;
-        if (!StringHelper.Compare(this._sLastQueryCloudUpgradeVersion, sCurrentVersion, false) || objDevFlagsFromVMS._nDevUpgradeStatus == DevUpgradeStatus.UpgradeStatus_Finish || DateTime.Now.CompareTo(this._objCloudUpgradeDetectInterval) > 0)
+        if (!StringHelper.Compare(this._sLastQueryCloudUpgradeVersion, sCurrentVersion, false) || objDevFlagsFromVMS._nDevUpgradeStatus == DevUpgradeStatus.CheckCloudAfterUpgrade || DateTime.Now.CompareTo(this._objCloudUpgradeDetectInterval) > 0)
         {
           this._sLastQueryCloudUpgradeVersion = sCurrentVersion;
           flag1 = true;
@@ -77,12 +80,16 @@ namespace EvraVia.Views.DeviceInfoRelated
           bool bIsDetectNewUpgradeVersion;
           bool bIsNVRChanRefreshUIFlag;
           bool bIsForceUpgradeFlag;
-          CloudBusinessModule.QueryIfDevHasNewUpgradeVersion(in this._objDevParams, in objDevFlagsFromVMS, in objDevInfoInDb, out nCloudErrCode, out sDevNewUpgradeVersion, out objDevFlagsFromVMS._sDevOnlineUpgradeDetails, out objDevFlagsFromVMS._sNVRChanOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsNVRChanRefreshUIFlag, out bIsForceUpgradeFlag);
+          string sDevOnlineUpgradeDetails;
+          string sNVRChanOnlineUpgradeDetails;
+          CloudDevBusiness.QueryIfDevHasNewUpgradeVersion(in this._objDevParams, in objDevFlagsFromVMS, in objDevInfoInDb, out nCloudErrCode, out sDevNewUpgradeVersion, out sDevOnlineUpgradeDetails, out sNVRChanOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsNVRChanRefreshUIFlag, out bIsForceUpgradeFlag);
+          objDevFlagsFromVMS._sDevOnlineUpgradeDetails = sDevOnlineUpgradeDetails;
+          objDevFlagsFromVMS._sNVRChanOnlineUpgradeDetails = sNVRChanOnlineUpgradeDetails;
           objDevFlagsFromVMS._bIsDetectNewUpgradeVersion = bIsDetectNewUpgradeVersion;
           objDevFlagsFromVMS._bIsForceUpgradeFlag = bIsForceUpgradeFlag;
           objDevFlagsFromVMS._bIsNVRChanDetectNewUpgradeVersion = bIsNVRChanRefreshUIFlag;
         }
-        if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMSDevType_Dev)
+        if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC)
         {
           LiveWndManager.RefreshPlayerUIIcon(ref this._objDevInfoInPlayer);
           this._objDevWndUIModule._IsDetectUpgradeVersion = objDevFlagsFromVMS._bIsDetectNewUpgradeVersion;
@@ -100,7 +107,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           if (flag1)
           {
-            objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.UpgradeStatus_UnDetect);
+            objDevFlagsFromVMS._nDevUpgradeStatus = DevUpgradeStatus.None;
             if (nCloudErrCode == 1)
               this._objCloudUpgradeDetectInterval = DateTime.Now.AddMinutes(5.0);
             else if (nCloudErrCode == 65825)
@@ -133,8 +140,8 @@ namespace EvraVia.Views.DeviceInfoRelated
         if (obj == null)
           return;
         flag = !objDevFlagsFromVMS._bIsLogout;
-        if (this._objDevConnectStatus._nHasRefreshDevPrivilege == DevPrivilegeUIStatus.Initialise && objDevFlagsFromVMS._bHasGetPrivilege)
-          this._objDevConnectStatus._nHasRefreshDevPrivilege = DevPrivilegeUIStatus.HasRefresh;
+        if (this._objDevConnectStatus._nHasRefreshDevPrivilege == DevPrivilegeUIStatus.IniteStatus && objDevFlagsFromVMS._bHasGetPrivilege)
+          this._objDevConnectStatus._nHasRefreshDevPrivilege = DevPrivilegeUIStatus.HasRefreshedStatus;
       }
       catch (Exception ex)
       {
@@ -145,11 +152,11 @@ namespace EvraVia.Views.DeviceInfoRelated
         try
         {
           if (flag)
-            nDevConnectStatus = DevConnectStatus.IsConnected;
-          else if (nDevConnectStatus == DevConnectStatus.NoneSet || nDevConnectStatus == DevConnectStatus.IsConnected)
-            nDevConnectStatus = DevConnectStatus.IsDisconnected;
-          else if (nDevConnectStatus == DevConnectStatus.IsDisconnected || nDevConnectStatus == DevConnectStatus.IsLogouted)
-            nDevConnectStatus = DevConnectStatus.IsLogouted;
+            nDevConnectStatus = DevConnectStatus.IsOnline;
+          else if (nDevConnectStatus == DevConnectStatus.NoneSet || nDevConnectStatus == DevConnectStatus.IsOnline)
+            nDevConnectStatus = DevConnectStatus.IsOffline;
+          else if (nDevConnectStatus == DevConnectStatus.IsOffline || nDevConnectStatus == DevConnectStatus.IsOffline)
+            nDevConnectStatus = DevConnectStatus.IsOffline;
         }
         catch (Exception ex)
         {
@@ -182,7 +189,7 @@ namespace EvraVia.Views.DeviceInfoRelated
       try
       {
         nResult = DeviceInfoManager.GetDeviceInfos(this._objDevParams?._sDevUniqueKey, true, false, false);
-        if (this._bHasRecvDevBatteryEvent || this._nDevKitType != DevKitType.DevKitType_LowPowerIPC)
+        if (this._bHasRecvDevBatteryEvent || this._nDevKitType != DevKitType.LowPower)
           return;
         DeviceDefines.LowPowerDevBatteryQuantity objLowPowerDevBatteryQuantity = new DeviceDefines.LowPowerDevBatteryQuantity();
         int nRequestResult = 0;
@@ -206,7 +213,7 @@ namespace EvraVia.Views.DeviceInfoRelated
     {
       try
       {
-        if (this._nVMSDevType != VMSDevType.VMSDevType_Dev)
+        if (this._nVMSDevType != VMSDevType.VMS_DEV_IPC)
           return;
         DevFlagsFromVMS objDevFlagsFromVMS = null;
         objDevBaseInfos.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
@@ -295,7 +302,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 else if (norvenixNvrChildNode.isOnline != 1)
                   continue;
                 str = this.GetNVRChanUIName(norvenixNvrChildNode.channel);
-                if (this._nVMSDevType != VMSDevType.VMSDevType_Dev)
+                if (this._nVMSDevType != VMSDevType.VMS_DEV_IPC)
                   str = str + "(" + norvenixNvrChildNode.devName + ")";
                 this._dicTempOnlineChansByIntervalTask.TryAdd(norvenixNvrChildNode.channel, str);
                 if (!this._dicNVROnlineChanToName.ContainsKey(norvenixNvrChildNode.channel))
@@ -354,89 +361,6 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           ExceptionHelper.ExceptionParser(false, ref ex, true);
         }
-      }
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent()
-    {
-      if (this._contentLoaded)
-        return;
-      this._contentLoaded = true;
-      Application.LoadComponent(this, new Uri("/EvraVia;component/views/deviceinforelated/deviceinfownd.xaml", UriKind.Relative));
-    }
-
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-    [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-    [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-      switch (connectionId)
-      {
-        case 1:
-          ((FrameworkElement) target).Loaded += new RoutedEventHandler(this.UserControlLoaded);
-          ((UIElement) target).MouseEnter += new MouseEventHandler(this.HandleMouseEnterUI);
-          ((UIElement) target).MouseLeave += new MouseEventHandler(this.HandleMouseLeaveUI);
-          ((UIElement) target).PreviewMouseLeftButtonUp += new MouseButtonEventHandler(this.HandleDragDeviceToGroup);
-          break;
-        case 2:
-          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleReconnect);
-          break;
-        case 3:
-          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleSDManager);
-          break;
-        case 4:
-          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleDeleteDevice);
-          break;
-        case 5:
-          ((MenuItem) target).Click += new RoutedEventHandler(this.DealDeviceSetupBusiness);
-          break;
-        case 6:
-          this.DevInfoGrid = (Grid) target;
-          break;
-        case 7:
-          this.UIForDispatchItem = (Line) target;
-          break;
-        case 8:
-          this.DeviceInfoRelated = (Grid) target;
-          break;
-        case 9:
-          ((UIElement) target).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.HandleLeftButtonDown);
-          break;
-        case 10:
-          ((UIElement) (IVYAppSkin.Controls.Button.IVYSysNormalBtn) target).PreviewMouseDown += new MouseButtonEventHandler(this.HandleDevicePictureDoubleClick);
-          break;
-        case 11:
-          this.DevicePictureImgUI = (Image) target;
-          this.DevicePictureImgUI.PreviewMouseDown += new MouseButtonEventHandler(this.HandleDevicePictureDoubleClick);
-          break;
-        case 12:
-          this.IsDevConnectedBtn = (CheckBox) target;
-          break;
-        case 13:
-          ((ButtonBase) (IVYAppSkin.Controls.Button.IVYSysNormalBtn) target).Click += new RoutedEventHandler(this.HandleLowPowerDeviceConnectAndPlay);
-          break;
-        case 14:
-          this.CameraOperation = (StackPanel) target;
-          break;
-        case 15:
-          this.CameraNameText = (TextBox) target;
-          break;
-        case 16:
-          this.SetupDeviceBtn = (ToggleButton) target;
-          this.SetupDeviceBtn.Click += new RoutedEventHandler(this.HandleIPCMoreOption);
-          break;
-        case 17:
-          this.UpgradeDeviceBtn = (ToggleButton) target;
-          this.UpgradeDeviceBtn.Click += new RoutedEventHandler(this.HandleDeviceUpgrade);
-          break;
-        default:
-          this._contentLoaded = true;
-          break;
       }
     }
 

@@ -26,7 +26,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
 
-                if (this._nVMSDevType == VMSDevType.Invalid)
+                if (this._nVMSDevType == VMSDevType.NONE)
                 {
                     return;
                 }

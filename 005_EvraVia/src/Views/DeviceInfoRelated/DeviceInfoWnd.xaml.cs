@@ -112,15 +112,30 @@ namespace EvraVia.Views.DeviceInfoRelated
         /// </summary>
         private ConcurrentDictionary<int, string> _dicTempOnlineChansByNVRChanListEvent = null;
 
-		internal Grid DevInfoGrid;
-		internal Line UIForDispatchItem;
-		internal Grid DeviceInfoRelated;
-		internal Image DevicePictureImgUI;
-		internal CheckBox IsDevConnectedBtn;
-		internal StackPanel CameraOperation;
-		internal TextBox CameraNameText;
-		internal ToggleButton SetupDeviceBtn;
-		internal ToggleButton UpgradeDeviceBtn;
+        #region Tile state the pieces share
+        private SetupViewDevParams    _objDevParams          = new SetupViewDevParams();
+        private DevInfoInPlayer       _objDevInfoInPlayer    = new DevInfoInPlayer();
+        private DeviceInfoWndDatas    _objDevInfoWndDatas    = new DeviceInfoWndDatas();
+        private DevConnectionStatus   _objDevConnectStatus   = new DevConnectionStatus();
+        private VMSLoginPrivilege     _objVMSAccessPrivilege = VMSLoginPrivilege.Privilege_Visitor;
+        private DevConnectStatus      _nDevConnectStatus       = DevConnectStatus.NoneSet;
+        private DevConnectStatus      _nLatestDevConnectStatus = DevConnectStatus.NoneSet;
+        private DevConnectStatus      _nConnStatusForNVRChan   = DevConnectStatus.NoneSet;
+        private RefreshDeviceInfoStep _nRefreshDeviceInfoStep  = RefreshDeviceInfoStep.None;
+        private bool     _bCanPushPlayTask                = true;
+        private bool     _bIsDevGuardianTaskCallAtLoaded  = false;
+        private readonly object _lockPushPlayTask         = new object();
+        private string   _sLastQueryCloudUpgradeVersion   = string.Empty;
+        private DateTime _objActivateCloudInterval        = DateTime.MinValue;
+        private DateTime _objCheckDevLoginInterval        = DateTime.MinValue;
+        private DateTime _objCloudUpgradeDetectInterval   = DateTime.MinValue;
+        private DateTime _objLeftButtonUpToCheckMoveGroupInterval = DateTime.MinValue;
+        private DateTime _objNextPushPlayTaskInterval     = DateTime.MinValue;
+        private DateTime _objRefreshDevFlagsInterval      = DateTime.MinValue;
+        private DateTime _objRefreshDevInfosInterval      = DateTime.MinValue;
+        private DateTime _objRefreshNVRChanListInterval   = DateTime.MinValue;
+        #endregion
+
         #region 构造函数
 
         public DeviceInfoWnd(ref string sDevUniqueKey, uint nPlayerChan)
@@ -227,7 +242,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 _objNVRChanLiveParent?.Dispose();
                 // Disposes every task queued on this tile's common task queue, including tasks
                 // pushed through PushDevCommonCmdTask.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.DisposeAllTasks, ref _objDevCommonTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objDevCommonTask);
 
                 _bIsDisposed = true;
 
@@ -432,7 +447,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
 					// The first load shows a weak-connect state until the guardian task reports
 					// the real status.
-					RefreshDevStatusUI(DevConnectStatus.WeakConnect, true);
+					RefreshDevStatusUI(DevConnectStatus.IsConnecting, true);
 				}
 
 				//事物Closed挂钩
@@ -507,7 +522,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     _bCanPushPlayTask = false;
                 }
 
-                ThreadQueueDispatcher.PushLivePlayDelayBusinessTask((int)VMSTaskType.LivePlayInGuardianTask, HandleLivePlayInGuardianBusinessTask);
+                ThreadQueueDispatcher.PushLivePlayDelayBusinessTask((int)VMSTaskType.PlayDirectlyAfterIPCConnSuccess, HandleLivePlayInGuardianBusinessTask);
             }
             catch (Exception Excep)
             {
@@ -536,7 +551,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					_bAsyncPlayTaskHasCalled = true;
                 }
 
-				LiveWndManager.PlayLiveDirectly(_objDevInfoInPlayer, VMSTaskType.LivePlayInGuardianTask);
+				LiveWndManager.PlayLiveDirectly(ref _objDevInfoInPlayer, VMSTaskType.PlayDirectlyAfterIPCConnSuccess);
 			}
             catch (Exception Excep)
             {
@@ -605,7 +620,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 							{
 								if (nResult == 0)
 								{
-									NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevOpenSdCard, $"{LanguageDefines._objSuccess}", 0);
+									NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevSDCardTask, $"{LanguageDefines._objSuccess}", 0);
 								}
 								else
 								{
@@ -623,7 +638,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                                     {
                                         sSuccessInfo += LanguageDefines._objIPCCfgImportFail.ToString();
                                     }
-                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevConfigImportFile, sSuccessInfo, 0);
+                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sSuccessInfo, 0);
                                 }
                                 break;
                             default:
@@ -649,7 +664,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			bIsNeedClearCurrentThreadTasks = false;
 			try
 			{
-				HandleDeviceThreadWork(VMSTaskType.DevOpenSdCard);
+				HandleDeviceThreadWork(VMSTaskType.DevSDCardTask);
 			}
 			catch (Exception Excep)
 			{
@@ -664,7 +679,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			bIsNeedClearCurrentThreadTasks = false;
 			try
 			{
-				HandleDeviceThreadWork(VMSTaskType.SnapShot);
+				HandleDeviceThreadWork(VMSTaskType.SnapShotTask);
 			}
 			catch (Exception Excep)
 			{
@@ -684,7 +699,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					// distinct from 1 (default) and 65535 (exception).
 					return 267386882;
 				}
-				if (nWorkType == VMSTaskType.SnapShot)
+				if (nWorkType == VMSTaskType.SnapShotTask)
 				{
 					// Snapshot retries every 500 ms until it succeeds or about 5 seconds pass, so
 					// one call blocks the worker thread for up to roughly 5.5 seconds.
@@ -699,7 +714,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 						}
 					}
 				}
-				else if (nWorkType == VMSTaskType.DevOpenSdCard)
+				else if (nWorkType == VMSTaskType.DevSDCardTask)
 				{
                     // The SD card result is shown to the user asynchronously on the UI thread; 0
                     // means success.
@@ -724,7 +739,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 			{
 				// Clears pending tasks but keeps the queue, unlike Dispose which disposes all
 				// tasks.
-				ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ClearAllTasks, ref _objDevCommonTask);
+				ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ResetTaskPool, ref _objDevCommonTask);
 			}
 			catch (Exception Excep)
 			{

@@ -10,6 +10,8 @@ public partial class DeviceSimpleInfoView
 {
     public int _nCurrentViewSequence;
 
+    public DeviceViewKeys _objDeviceViewKeys;
+
     public DeviceSimpleInfoView(int nSequence, int nDevChannel, ref DevInfoInDb objDevInfoInDb)
     {
         // The keys object is created first so that it exists before anything reads it. Failures

@@ -16,6 +16,11 @@ using CyvaRia.Model.FileRelated;
 public partial class LocalToCloudDevWnd
 {
     private CynoNia.SDK.DeviceInfo _objDeviceInfo;
+    private bool            _bIsShowSyncBtn;
+    private string          _sCameraPath;
+    private string          _sDevUniqueKey;
+    private string          _sThumbnailFullName;
+    private DevInfoInPlayer _objDevChanInfos;
 
     /// <summary>
     /// Fields get defaults before the try. If initialization fails, the paths stay empty and the

@@ -14,6 +14,10 @@ namespace EvraVia.Views.DeviceInfoRelated
     public partial class LocalToCloudNVRWnd : UserControl
     {
         DeviceInfo _objDeviceInfo;
+        bool            _bIsShowSyncBtn;
+        string          _sDevUniqueKey;
+        string          _sThumbnailFullName;
+        DevInfoInPlayer _objDevChanInfos;
 
         [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
         internal System.Windows.Controls.TextBlock NVRNameText;

@@ -250,7 +250,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.MULTIPLE_THREAD,
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecTask,
                     ref _objDevCommonTask);
             }
             catch (Exception exc)
@@ -269,7 +269,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 ThreadQueueCommonLazyInstance.StartTask(nTaskType, funThreadCallBack1,
-                    ref _objDevCommonTask, ThreadCallBackType.NO_PARAM_CALL_BACK);
+                    ref _objDevCommonTask, ThreadCallBackType.CallBackFun1);
             }
             catch (Exception exc)
             {
@@ -928,11 +928,11 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                         // 设备层权限是Admin并且不是共享设备
                         if (objDevFlagsFromVMS._nLoginedPrivilege ==
-                            PrivilegeIndexValue.ADMIN &&
+                            PrivilegeIndexValue.Admin &&
                             !bIsSharedDev)
                         {
                             bIsAdmin = true;
-                            _objLoginedPrivilegeInfos.PrivilegeIndex = PrivilegeIndexValue.ADMIN;
+                            _objLoginedPrivilegeInfos.PrivilegeIndex = PrivilegeIndexValue.Admin;
                         }
                     }
                 }
@@ -941,7 +941,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // to visitor.
                 if (!bIsAdmin)
                 {
-                    _objLoginedPrivilegeInfos.PrivilegeIndex = PrivilegeIndexValue.VISITOR;
+                    _objLoginedPrivilegeInfos.PrivilegeIndex = PrivilegeIndexValue.Visitor;
                 }
 
                 if (_objDevWndUIModule != null)
@@ -952,7 +952,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     {
                         _objDevWndUIModule._IsShowSetupUI =
                                    _objLoginedPrivilegeInfos.PrivilegeIndex ==
-                                   PrivilegeIndexValue.ADMIN && !bIsSharedDev;
+                                   PrivilegeIndexValue.Admin && !bIsSharedDev;
 
                         _objDevWndUIModule._IsEnableNVRDiskOrSDUI = !bIsSharedDev;
                     }
@@ -1092,7 +1092,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 // 删除本地数据库对应的主设备和通道
                 DialogHelperEx.PopupOperateConfirmWnd(objDevKeysInPlayer._sDevUniqueKey,
-                    VMSTaskType.DELETE_DEVICE, sDevInfoContent);
+                    VMSTaskType.DevDeleteTask, sDevInfoContent);
             }
             catch (Exception exc)
             {
@@ -1133,7 +1133,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 // 弹出连接失败的提示，可重新连接
-                DialogHelperEx.PopupOperateConfirmWnd(sDevNVRMapUniqueKey, VMSTaskType.RECONNECT_DEVICE,
+                DialogHelperEx.PopupOperateConfirmWnd(sDevNVRMapUniqueKey, VMSTaskType.DevReconnectTask,
                     sDetailConnectFailReason);
             }
             catch (Exception exc)
@@ -1167,13 +1167,13 @@ namespace EvraVia.Views.DeviceInfoRelated
                 if (NVRNoChildNotice.Visibility == Visibility.Visible)
                 {
                     DialogHelperEx.PopupOperateConfirmWnd(objDevInfoInDb.DevMapUniqueKey,
-                        VMSTaskType.RECONNECT_DEVICE, LanguageDefinesInCommon._objNoNVRChildToolTip.ToString());
+                        VMSTaskType.DevReconnectTask, LanguageDefinesInCommon._objNoNVRChildToolTip.ToString());
                 }
                 else
                 {
                     // NVR在线的时候，所有通道都不在线
                     DialogHelperEx.PopupOperateConfirmWnd(objDevInfoInDb.DevMapUniqueKey,
-                        VMSTaskType.RECONNECT_DEVICE, LanguageDefinesInCommon._objAllChildConnFailToolTip.ToString());
+                        VMSTaskType.DevReconnectTask, LanguageDefinesInCommon._objAllChildConnFailToolTip.ToString());
                 }
             }
             catch (Exception exc)
@@ -1204,7 +1204,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 // 使用全局路径，因为Live里面新的设备添加，如果本地是IPC这个Playback路径是错误的
                 objPlaybackModule._PlaybackPathTypeForShow = PlaybackPathType.GLOBAL_PATH;
-                objMainWndModule._ToolBarType = ToolBarType.PLAYBACK;
+                objMainWndModule._ToolBarType = ToolBarType.PlaybackBar;
             }
             catch (Exception exc)
             {
@@ -1420,7 +1420,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 // UI上要显示升级菜单的升级界面
-                DeviceSetupModule.SetJumpToNVRMenu(DeviceSetupMenu.NVR_CHANNEL, DeviceSetupMenu.UPGRADE);
+                DeviceSetupModule.SetJumpToNVRMenu(DeviceSetupMenu.NVRSystemSet, DeviceSetupMenu.NVRUpgrade);
 
                 GotoDeviceSetupView();
             }
@@ -1497,7 +1497,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // 0 is the same one PushDevCommonCmdTask callers pass through nTaskType.
                 ThreadQueueCommonLazyInstance.StartTask(0,
                     RefreshPlayerUpgradingUISync, ref _objDevCommonTask,
-                    ThreadCallBackType.NO_PARAM_CALL_BACK);
+                    ThreadCallBackType.CallBackFun1);
             }
             catch (Exception exc)
             {

@@ -32,6 +32,13 @@ namespace EvraVia.Views.DeviceInfoRelated
 
         public int _nCurrentViewSequence;
 
+        public DeviceViewKeys _objDeviceViewKeys;
+
+        /// <summary>
+        /// {NVR channel, its check box}
+        /// </summary>
+        private ConcurrentDictionary<int, CheckBox> _dicNVRChildList;
+
         private bool _bIsSelectedToPlay;
 
         private readonly int _nMaxChannel;
@@ -444,12 +451,12 @@ namespace EvraVia.Views.DeviceInfoRelated
                 if (!PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out var objPlaybackUICtrlModule) ||
                     objPlaybackUICtrlModule == null) return;
 
-                var bIsConnectSucceed = nDevConnectStatus == DevConnectStatus.Succeed;
+                var bIsConnectSucceed = nDevConnectStatus == DevConnectStatus.IsOnline;
 
                 // A recorder going offline drops its queued channels only on the cloud path, and
                 // only when it has channels selected for playback.
                 if (!bIsConnectSucceed && _bIsSelectedToPlay &&
-                    objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.Cloud)
+                    objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.CloudPath)
                     EliminatePbOfflineChan();
 
                 // The whole panel is hidden while the recorder is not connected.
@@ -550,8 +557,8 @@ namespace EvraVia.Views.DeviceInfoRelated
                 var nPlaybackPathType = objPlaybackUICtrlModule._PlaybackPathTypeForShow;
                 // && binds tighter than ||, so the admin and shared checks apply only when the
                 // path is cloud.
-                bIsAdminPrivilegeLoginedDev = nPlaybackPathType != PlaybackPathType.Cloud ||
-                                              objDevFlagsFromVMS._nLoginedPrivilege == PrivilegeIndexValue.AdminPrivilege &&
+                bIsAdminPrivilegeLoginedDev = nPlaybackPathType != PlaybackPathType.CloudPath ||
+                                              objDevFlagsFromVMS._nLoginedPrivilege == PrivilegeIndexValue.Admin &&
                                               !objDevFlagsFromCloud._bIsSharedDev;
 
                 bIsFoundDevInfo = true;
@@ -607,11 +614,11 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // playback.
                 bool bIsAdminPrivilegeLoginedDev;
                 FindNRefreshDevInfos(ref objDeviceInfo, ref objPlaybackUICtrlModule, out bIsAdminPrivilegeLoginedDev);
-                bIsFindingDevInfosSucceed = DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, ref nCheckResult, false);
+                bIsFindingDevInfosSucceed = DeviceInfo.CheckDevInfoIfCanProceed(ref objDeviceInfo, out nCheckResult, false);
                 // Under cloud playback, this flag is set when the device cannot proceed or lacks
                 // admin rights, despite its name. It then turns the channel limit to zero and
                 // selects the offline notice below.
-                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.Cloud)
+                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.CloudPath)
                 {
                     if (!bIsFindingDevInfosSucceed)
                         bIsDeviceConnectSucceed = true;
@@ -649,10 +656,10 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                         // A cloud channel without admin rights still uses up one unit of the limit
                         // and stays checked, but it is never added to the result list.
-                        if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.Cloud &&
+                        if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.CloudPath &&
                             !bIsAdminPrivilegeLoginedDev) continue;
 
-                        if (_objDeviceViewKeys._nSDKDefinedDevType == SDKDefinedDevType.NVR) {
+                        if (_objDeviceViewKeys._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR) {
                             objPlaybackUICtrlModule._IsNVRRecordCanDownload = true;
                             // On an NVR, choosing either the schedule or the alarm record type
                             // switches on the other, so both are always requested together.
@@ -689,7 +696,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // per-channel map unchanged.
                 if (bIsItemSelected)
                 {
-                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.Cloud)
+                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.CloudPath)
                     {
                         // The admin-rights notice needs device info that was found, because it
                         // reads the recorder name from objDeviceInfo.
@@ -698,7 +705,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                             var sMsgInfo = objDeviceInfo._objBaseInfos._objInfoInDb.Name +
                                            LanguageDefines._sSplitColon +
                                            LanguageDefines._objPbNeedsDevAdminPri;
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudPbInDownload, sMsgInfo);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackTask, sMsgInfo);
                             return;
                         }
                     }
@@ -709,7 +716,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     if (nMaxItemCount > 0)
                         if (bIsDeviceConnectSucceed)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudPbInDownload,
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackTask,
                                 LanguageDefines._objDeviceOffline.ToString());
                             return;
                         }
@@ -781,7 +788,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 // Under cloud playback, checking a channel here unchecks other recorders'
                 // channels, so only one recorder is played at a time.
-                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.Cloud)
+                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.CloudPath)
                     NVRPbDevListView.UncheckOtherNVRChans(_objDeviceViewKeys
                         ._objDevKeysInPlayer._sDevUniqueKey);
             }

@@ -159,7 +159,7 @@ namespace EvraVia.Views.DeviceRelatedSet
                 var sGroupName = NewGroupText.Text.TrimEnd();
                 if(StringHelper.IsEmpty(ref sGroupName))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.OperateLocalDbGroupTask, LanguageDefines._objInputGroupNameFirst.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GenerateDevListTask, LanguageDefines._objInputGroupNameFirst.ToString());
                     return;
                 }  
                 if(!TextCommonValidationRule.CheckLengthOnlyRegex(true, sGroupName, LanguageDefines._objGroupTitle.ToString(), 20))
@@ -170,14 +170,14 @@ namespace EvraVia.Views.DeviceRelatedSet
                 // through nGroupCount even when no duplicate exists.
                 if (DevGroupUniqueModule.CheckIfGroupExists(sGroupName, -1, out int nGroupCount))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.OperateLocalDbGroupTask, LanguageDefines._objGroupExists.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GenerateDevListTask, LanguageDefines._objGroupExists.ToString());
                     return;
                 }
                 // At most 100 groups: with 99 existing the new group is allowed, and with 100 it
                 // is refused.
                 if (nGroupCount >= 100)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.OperateLocalDbGroupTask, LanguageDefines._objGroupLimitSize.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GenerateDevListTask, LanguageDefines._objGroupLimitSize.ToString());
                     return;
                 }
                 // Must run before the record is built so TotalDevNums matches the cameras actually

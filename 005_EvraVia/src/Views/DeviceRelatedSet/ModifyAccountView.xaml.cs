@@ -35,6 +35,10 @@ namespace EvraVia.Views.DeviceRelatedSet
         ModifyAccountView _objModifyAccountView;
         ThreadQueueCommonLazyInstance _objModifyAccountRelatedTask;
         /// <summary>
+        /// Mask laid over the panels while a task runs.
+        /// </summary>
+        OperateSyncMaskView _objOperateSyncMaskView;
+        /// <summary>
         /// The type picks which panel is shown: HandleDeviceWarnInfo shows the login test,
         /// HandleDeviceCreateAccount hides it and uses the create-account panel. The parent window
         /// is only passed to the login test panel.
@@ -142,7 +146,7 @@ namespace EvraVia.Views.DeviceRelatedSet
                 // Forces a layout pass so ActualWidth and ActualHeight are valid for the centring
                 // below.
                 ModifyAccountViewer.UpdateLayout();
-                SystemHelper.PlayVMSAlarmSound(true, VMSTaskType.AllTask);
+                SystemHelper.PlayVMSAlarmSound(true, VMSTaskType.AccountTask);
                 var screenWidth = SystemParameters.WorkArea.Right;
                 var screenHeight = SystemParameters.WorkArea.Height;
                 // Vertically centred on the work area. Horizontally the window slides in over 100
@@ -225,7 +229,7 @@ namespace EvraVia.Views.DeviceRelatedSet
                 // The mask and disabled panels stay until the task calls ReleaseMask; if the task
                 // never calls it, the dialog stays blocked until the auto-close.
                 CreateMask();
-                ThreadQueueCommonLazyInstance.StartTask(9, ModifyConnAccountGrid.HandleTestDevice, ref _objModifyAccountRelatedTask, ThreadCallBackType.ExecuteUIOperate);   
+                ThreadQueueCommonLazyInstance.StartTask(9, ModifyConnAccountGrid.HandleTestDevice, ref _objModifyAccountRelatedTask, ThreadCallBackType.CallBackFun1);   
             }
             catch(Exception ex)
             {
@@ -293,7 +297,7 @@ namespace EvraVia.Views.DeviceRelatedSet
                     return;
                 }
                 CreateMask();
-                ThreadQueueCommonLazyInstance.StartTask(1, CreateDevAccountGrid.HandleCreateDeviceAccount, ref _objModifyAccountRelatedTask, ThreadCallBackType.ExecuteUIOperate);
+                ThreadQueueCommonLazyInstance.StartTask(1, CreateDevAccountGrid.HandleCreateDeviceAccount, ref _objModifyAccountRelatedTask, ThreadCallBackType.CallBackFun1);
             }
             catch (Exception ex)
             {

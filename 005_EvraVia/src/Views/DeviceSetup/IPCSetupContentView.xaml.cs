@@ -376,7 +376,7 @@ namespace EvraVia.Views.DeviceSetup
             {
                 // Purges queued mask removals on close; combined with the _IsSetupWindowClosing
                 // checks, no new removal is queued afterwards.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.TASK_THREAD_DEL_ALL_TASK, ref _objUIDelayJobThread);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ResetTaskPool, ref _objUIDelayJobThread);
             }
             catch (Exception objException)
             {

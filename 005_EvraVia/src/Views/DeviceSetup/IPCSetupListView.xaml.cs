@@ -152,10 +152,10 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     case VMSCompany.PR:
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Onvif);
-                        DialogHelper.RefreshUIVisibility(OnvifMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(OnvifMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSupport);
-                        DialogHelper.RefreshUIVisibility(NVRSwitchMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(NVRSwitchMenu, bIsShow: false);
                         break;
 
                     case VMSCompany.Norvenix:
@@ -167,10 +167,10 @@ namespace EvraVia.Views.DeviceSetup
                             if (_objDevParams?.GetDevFlagsFromVMS(ref pDevFlags) != null && pDevFlags._nDevKitType == DevKitType.SmartWire)
                             {
                                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartAI);
-                                DialogHelper.RefreshUIVisibility(SmartAIMenu, isVisible: false);
+                                DialogHelper.RefreshUIVisibility(SmartAIMenu, bIsShow: false);
 
                                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MotionDetect);
-                                DialogHelper.RefreshUIVisibility(MotionDetectMenu, isVisible: false);
+                                DialogHelper.RefreshUIVisibility(MotionDetectMenu, bIsShow: false);
                             }
                         }
                         break;
@@ -184,7 +184,7 @@ namespace EvraVia.Views.DeviceSetup
                 if (nCompany!= VMSCompany.VMSBegin)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.OnlineUpgrade);
-                    DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, bIsShow: false);
                 }
             }
             catch (Exception ex)
@@ -219,68 +219,68 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     // Disable User Access
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.UserAccess);
-                    DialogHelper.RefreshUIVisibility(UserAccessMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(UserAccessMenu, bIsShow: false);
 
                     // Disable Logs Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Logs);
-                    DialogHelper.RefreshUIVisibility(LogsMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(LogsMenu, bIsShow: false);
 
                     // Disable P2P Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.P2P);
-                    DialogHelper.RefreshUIVisibility(P2PMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(P2PMenu, bIsShow: false);
 
                     // Disable Mail Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Mail);
-                    DialogHelper.RefreshUIVisibility(MailMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(MailMenu, bIsShow: false);
 
                     // Disable FTP Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.FTP);
-                    DialogHelper.RefreshUIVisibility(FtpMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(FtpMenu, bIsShow: false);
 
                     // Disable DDNS Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DDNS);
-                    DialogHelper.RefreshUIVisibility(DDNSMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(DDNSMenu, bIsShow: false);
 
                     // Disable SnapShot Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SnapShot);
-                    DialogHelper.RefreshUIVisibility(SnapShotMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(SnapShotMenu, bIsShow: false);
 
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZPresetCruise);
-                    DialogHelper.RefreshUIVisibility(CruiseMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(CruiseMenu, bIsShow: false);
 
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlermLinkage);
-                    DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, bIsShow: false);
 
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsBackup);
-                    DialogHelper.RefreshUIVisibility(BackupMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(BackupMenu, bIsShow: false);
 
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsPatchInstall);
-                    DialogHelper.RefreshUIVisibility(PatchInstallMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(PatchInstallMenu, bIsShow: false);
 
                     // SmartWire kits lose these extra menus only on the SDKLight path; SmartWire
                     // with another SDK type keeps them.
                     if (pDevFlagsFromVMS._nDevKitType == DevKitType.SmartWire)
                     {
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DeviceStatus);
-                        DialogHelper.RefreshUIVisibility(DeviceStatusMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(DeviceStatusMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsAccount);
-                        DialogHelper.RefreshUIVisibility(UserAccountMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(UserAccountMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsP2P);
-                        DialogHelper.RefreshUIVisibility(PortMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(PortMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZMainMenu);
-                        DialogHelper.RefreshUIVisibility(PTZMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(PTZMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.VideoSettingsStreaming);
-                        DialogHelper.RefreshUIVisibility(EncodeMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(EncodeMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RecordScheduleRecordSetting);
-                        DialogHelper.RefreshUIVisibility(ScheduleRecordMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(ScheduleRecordMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsMaintenance);
-                        DialogHelper.RefreshUIVisibility(UpgradeMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(UpgradeMenu, bIsShow: false);
                     }
                 }
                 else
@@ -290,10 +290,10 @@ namespace EvraVia.Views.DeviceSetup
                     if (_objDevParams._objDeviceInfo._objBaseInfos.IsNorvenixC2E())
                     {
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Mail);
-                        DialogHelper.RefreshUIVisibility(MailMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(MailMenu, bIsShow: false);
 
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.FTP);
-                        DialogHelper.RefreshUIVisibility(FtpMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(FtpMenu, bIsShow: false);
                     }
                 }
 
@@ -303,7 +303,7 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     default:
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.LowPowerDevMac);
-                        DialogHelper.RefreshUIVisibility(LowPowerDevMacMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(LowPowerDevMacMenu, bIsShow: false);
                         break;
                 }
             }
@@ -335,11 +335,11 @@ namespace EvraVia.Views.DeviceSetup
                 if (!pDeviceAbilities._bPTFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZMainMenu);
-                    DialogHelper.RefreshUIVisibility(PTZMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(PTZMenu, bIsShow: false);
                 }
 
-                var bCanAccessTTS = CloudBusinessModule.IsCanAccess(CloudUsageType.TTSLimit);
-                var bCanAccessIntelligentStore = CloudBusinessModule.IsCanAccess(CloudUsageType.IntelligentStoreLimit);
+                var bCanAccessTTS = CloudBusinessModule.IsCanAccess(CloudUsageType.VMSSmartAIService);
+                var bCanAccessIntelligentStore = CloudBusinessModule.IsCanAccess(CloudUsageType.VMSSmartAIService);
                 var bHasWebBrowserHost = false;
                 // The web browser host is looked up only when both cloud limits allow access. When
                 // either is denied, bHasWebBrowserHost therefore stays false, and SmartAI is
@@ -354,43 +354,43 @@ namespace EvraVia.Views.DeviceSetup
                 if (!bCanAccessIntelligentStore || !bCanAccessTTS)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.OnlineUpgrade);
-                    DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, bIsShow: false);
 
                     if (!bHasWebBrowserHost)
                     {
                         DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartAI);
-                        DialogHelper.RefreshUIVisibility(SmartAIMenu, isVisible: false);
+                        DialogHelper.RefreshUIVisibility(SmartAIMenu, bIsShow: false);
                     }
                 }
 
                 if (!pDeviceAbilities._bAlexaSwitchFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.IntelligentSpeaker);
-                    DialogHelper.RefreshUIVisibility(IntelligentSpeakerMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(IntelligentSpeakerMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bMuteFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AudioAcquisition);
-                    DialogHelper.RefreshUIVisibility(AudioAcquisitionMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(AudioAcquisitionMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bPresetFlag || !pDeviceAbilities._bPresetCruiseFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZPresetCruise);
-                    DialogHelper.RefreshUIVisibility(CruiseMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(CruiseMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bPrivacyZoneFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PrivacyZone);
-                    DialogHelper.RefreshUIVisibility(PrivacyZoneMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(PrivacyZoneMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bSoundMediaFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmSoundMedia);
-                    DialogHelper.RefreshUIVisibility(SoundDetectMenu, isVisible:false);
+                    DialogHelper.RefreshUIVisibility(SoundDetectMenu, bIsShow:false);
                 }
 
                 // This check is inverted compared with the others: a camera with the auto LED
@@ -398,42 +398,42 @@ namespace EvraVia.Views.DeviceSetup
                 if (pDeviceAbilities._bAutoLedFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.LED);
-                    DialogHelper.RefreshUIVisibility(LEDMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(LEDMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bIOAlarmFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.IODetect);
-                    DialogHelper.RefreshUIVisibility(IODetectMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(IODetectMenu, bIsShow: false);
                 }
 
                 // 先全部屏蔽
                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MultiSensorConfig);
-                DialogHelper.RefreshUIVisibility(RadarMenu, isVisible: false);
+                DialogHelper.RefreshUIVisibility(RadarMenu, bIsShow: false);
                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.HumanTrack);
-                DialogHelper.RefreshUIVisibility(HumanTrackMenu, isVisible: false);
+                DialogHelper.RefreshUIVisibility(HumanTrackMenu, bIsShow: false);
 
                 if (!pDeviceAbilities._bRadarDetectFlag && !pDeviceAbilities._bHumanTrackFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AutoTrack);
-                    DialogHelper.RefreshUIVisibility(AutoTrackMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(AutoTrackMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bLedFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.StatusLightControl);
-                    DialogHelper.RefreshUIVisibility(StatusLightMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(StatusLightMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bDropBoxCloudFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RecordDropboxCloudSetting);
-                    DialogHelper.RefreshUIVisibility(CloudServerMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(CloudServerMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bSmartLinkageFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlermLinkage);
-                    DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bAlarmPushCfgFlag)
@@ -447,52 +447,52 @@ namespace EvraVia.Views.DeviceSetup
                 if (pDevFlagsFromVMS._nDevSDKType == DevSDKType.SDKLight && !pDeviceAbilities._bAlarmRecordTimeFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmRecordSetting);
-                    DialogHelper.RefreshUIVisibility(AlarmRecordMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(AlarmRecordMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bPir1V1Flag && !pDeviceAbilities._bPir1V3Flag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PIRSensitivity);
-                    DialogHelper.RefreshUIVisibility(PirSetMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(PirSetMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bNAAFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NAA);
-                    DialogHelper.RefreshUIVisibility(NAAMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(NAAMenu, bIsShow: false);
                 }
 
                 //LiveRTMP 通路
                 if (!pDeviceAbilities._bLiveRTMPFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RTMP);
-                    DialogHelper.RefreshUIVisibility(RtmpMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(RtmpMenu, bIsShow: false);
                 }
                 // A WiFi type of zero hides the WiFi menu; any other value keeps it.
                 if (pBaseInfosFromDev.WiFiType is 0)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsWiFi);
-                    DialogHelper.RefreshUIVisibility(WiFiMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(WiFiMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bOnvifFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Onvif);
-                    DialogHelper.RefreshUIVisibility(OnvifMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(OnvifMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bWDRFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.WDR);
-                    DialogHelper.RefreshUIVisibility(WDRMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(WDRMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bHDRFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.HDR);
-                    DialogHelper.RefreshUIVisibility(HDRMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(HDRMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bH264H265SwitchFlag)
                 {
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSupport);
-                    DialogHelper.RefreshUIVisibility(NVRSwitchMenu, isVisible: false);
+                    DialogHelper.RefreshUIVisibility(NVRSwitchMenu, bIsShow: false);
                 }
             }
             catch (Exception ex) 

@@ -374,7 +374,7 @@ namespace EvraVia.Views.DeviceSetup
             {
                 // Drops all pending delayed mask removals when the window closes, so none sleeps
                 // past close and then invokes on a closed UI.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.TASK_THREAD_DEL_ALL_TASK, ref _objUIDelayJobThread);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ResetTaskPool, ref _objUIDelayJobThread);
             }
             catch (Exception objException)
             {

@@ -124,7 +124,7 @@ namespace EvraVia.Views.DeviceSetup
                 // server cloud services; losing either one hides both online upgrade entries.
                 bool bIsEnableOnline= CloudBusinessModule.IsCanAccess(CloudUsageType.DeviceUpgrade);
                 //是否能访问✿✿ヽ(°▽°)ノ✿
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.FirmwareCloudUpgradeServer) || !bIsEnableOnline)
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.DeviceUpgrade) || !bIsEnableOnline)
                 {
                     // Each hidden control is paired with a pushed menu id so the module also
                     // treats that page as unavailable, not only the visible button.

@@ -35,6 +35,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using VMSDatabase.Model.Database;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 using static EvraVia.Views.AddDevice.AddDevContentView;
 
 namespace EvraVia.Views.MainWindowSplitDesign
@@ -54,6 +55,10 @@ namespace EvraVia.Views.MainWindowSplitDesign
 
         #region Variables
         private bool _bIsExit = false;
+        /// <summary>
+        /// One load of the account's device list and play list at a time.
+        /// </summary>
+        private Mutex _objWaitDevListNPlayMutex;
 
         private DateTime _objRefreshAllDevsListInterval = default;
         private ThreadQueueCommonLazyInstance _objGenDevToUITask = default, _objStartupChildProcessTask = default;
@@ -115,8 +120,8 @@ namespace EvraVia.Views.MainWindowSplitDesign
             try
             {
                 _bIsExit = true;
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopCommonEx, ref _objGenDevToUITask);
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopCommonEx, ref _objStartupChildProcessTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objGenDevToUITask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.StopThread, ref _objStartupChildProcessTask);
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
         }
@@ -595,7 +600,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 string sDevMac = string.Empty;
 
                 ConcurrentDictionary<string, IVYWebGotoParamEx> dicFreeCloudOfferDevs = null;
-                bool bCanAccessMotionRecordService = CloudBusinessModule.IsCanAccess(CloudUsageType.CloudMotionRecord);
+                bool bCanAccessMotionRecordService = CloudBusinessModule.IsCanAccess(CloudUsageType.Playback);
 
                 DeviceInfo objDevInfo = null;
                 foreach (KeyValuePair<string, DevInfoInDb> objLstItem in _dicAccountDevsUseAtLoadOnly)
@@ -610,13 +615,13 @@ namespace EvraVia.Views.MainWindowSplitDesign
                         objDevInfo = DeviceInfosModule.FindDevice(sDevUKey);
                         if (!DeviceInfo.CheckDevInfoNotNull(ref objDevInfo)) continue;
                         if (objDevInfo.GetDevFlagsFromVMS(ref objDevFlagsFromVms) == null) continue;
-                        if (objDevFlagsFromVms._nVMSDevType != VMSDevType.TypeCloud) continue;
+                        if (objDevFlagsFromVms._nVMSDevType != VMSDevType.VMS_DEV_IPC) continue;
                         if (objDevInfo._objBaseInfos._objDevFlagsFromCloud._bIsSharedDev) continue;
 
                         int nMultiServiceRet;
                         string sMultiServiceErrMsg;
                         CloudDefines.DevCloudMultiServiceInfo objMultiSrvInfo;
-                        if (!CloudBusinessModule.GetDevMultiSupportedSrvInfos(sDevMac, ref objDevInfo, out nMultiServiceRet,
+                        if (!CloudDevBusiness.GetDevMultiSupportedSrvInfos(sDevMac, ref objDevInfo, out nMultiServiceRet,
                             out sMultiServiceErrMsg, out objMultiSrvInfo)) continue;
 
                         if (nMultiServiceRet != 0) continue;
@@ -755,13 +760,13 @@ namespace EvraVia.Views.MainWindowSplitDesign
                         string sDevKey = dicItem.Key;
                         if (StringHelper.IsEmpty(ref sDevKey)) continue;
 
-                        if (sMac != null && sMac.Length > 0 && dicItem.Key.Contains(sMac, StringComparison.OrdinalIgnoreCase))
+                        if (sMac != null && sMac.Length > 0 && StringHelper.Contains(dicItem.Key, sMac, StringComparison.OrdinalIgnoreCase))
                         {
                             bIsExists = true;
                             break;
                         }
 
-                        if (sUid != null && sUid.Length > 0 && dicItem.Key.Contains(sUid, StringComparison.OrdinalIgnoreCase))
+                        if (sUid != null && sUid.Length > 0 && StringHelper.Contains(dicItem.Key, sUid, StringComparison.OrdinalIgnoreCase))
                         {
                             bIsExists = true;
                             break;
@@ -797,7 +802,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 {
                     string sErrorMsg;
                     CloudBusinessModule.QueryAllCloudStorageNPushAuthRecords(out int nRet, out sErrorMsg);
-                    CloudBusinessModule.QueryBoundedDevsInAccount(out listCloudDevInfosInAccount, out nRet, out sErrorMsg);
+                    CloudAccountBusiness.QueryBoundedDevsInAccount(out listCloudDevInfosInAccount, out nRet, out sErrorMsg);
 
                     // A failed cloud query shows a notice and stops before local devices are
                     // merged. This avoids deleting every local record because the cloud list came
@@ -808,7 +813,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                         {
                             UIDispatchItem.Dispatcher.Invoke(() =>
                             {
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DeviceSchedule_CloudFromDevice_QueryDevices, sErrorMsg, 0);
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudRefSrvInfosTask, sErrorMsg, 0);
                             });
                             return;
                         }
@@ -1148,7 +1153,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                             continue;
 
                         DevBaseInfos.UpdateAlarmRecordRule(ref objDevInfo._objBaseInfos);
-                        if (objDevFlagsFromVms._nVMSDevType != VMSDevType.TypeCloud)
+                        if (objDevFlagsFromVms._nVMSDevType != VMSDevType.VMS_DEV_IPC)
                             continue;
 
                         if ((int)objDevFlagsFromVms._nDevKitType == 1001)
@@ -1230,7 +1235,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 string sCloudUserID = objDeviceInfo._objBaseInfos._objInfoInDb.CloudUserID;
                 if (StringHelper.IsEmpty(ref sCloudUserID) || objDeviceInfo._objBaseInfos._objInfoInDb.CloudUserID.Equals("0")) return true;
 
-                ret = CloudBusinessModule.DeleteBoundedDevFromAccount(ref objDeviceInfo, out int nErrCode, out string _);
+                ret = CloudAccountBusiness.DeleteBoundedDevFromAccount(ref objDeviceInfo, out int nErrCode, out string _);
                 if (ret)
                     return ret;
 
@@ -1239,7 +1244,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
 
                 _objVMSExpandBarView.UIDispatchItem.Dispatcher.Invoke(() =>
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DeviceDel_RemoveCloud, LanguageDefines._objCloudDevDeleteFail.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevDeleteTask, LanguageDefines._objCloudDevDeleteFail.ToString(), 0);
                 });
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
@@ -1515,7 +1520,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 objDeviceInfo = DeviceInfosModule.FindDevice(sDevKeyNeedAdd);
                 if (!DeviceInfo.CheckDevInfoNotNull(ref objDeviceInfo)) return;
 
-                bool bIsCanAccessCloudDevBounding = CloudBusinessModule.IsCanAccess(CloudUsageType.CloudDevBounding);
+                bool bIsCanAccessCloudDevBounding = CloudBusinessModule.IsCanAccess(CloudUsageType.Device);
                 DevInfoInDb objDevInfoInDb = null;
                 objDeviceInfo.GetDevInfoInDb(ref objDevInfoInDb);
                 objDeviceInfo = DeviceInfoManager.GuardDeviceLogin(objDevInfoInDb.DevMapUniqueKey, ref nResult);
@@ -1549,7 +1554,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 if (bIsCanAccessCloudDevBounding)
                 {
                     objDeviceInfo._bIsNeedUploadCloud = true;
-                    if (!CloudBusinessModule.UploadDevToCloud(ref objDeviceInfo, out nCloudResult, out sNotification))
+                    if (!CloudDevBusiness.UploadDevToCloud(ref objDeviceInfo, out nCloudResult, out sNotification))
                         return;
                 }
 
@@ -1591,7 +1596,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 UploadDevToCloudCBFun funUploadToCloudCB = null;
                 if (!StringHelper.IsEmpty(ref sDevUniqueKey)) _dicDevKeysGenToPlay.TryRemove(sDevUniqueKey, out funUploadToCloudCB);
                 if (bHasLoginedAtPlaySync
-                    && !bIsOK) DeviceInfoManager.LogoutDevice(LoginMode.AccountMode, sDevUniqueKey, false);
+                    && !bIsOK) DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, sDevUniqueKey, false);
 
                 PopupGenDevToUIResultNotice(nResult, nCloudResult, sNotification);
                 if (funUploadToCloudCB == null)
@@ -1611,7 +1616,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 objBaseInfos = objDeviceInfo._objBaseInfos;
                 UIDispatchItem.Dispatcher.Invoke(() =>
                 {
-                    ModifyAccountView objModifyAccView = new ModifyAccountView(sDevUniqueKey, objBaseInfos, AccountModifyType.AddNewDevice);
+                    ModifyAccountView objModifyAccView = new ModifyAccountView(sDevUniqueKey, objBaseInfos, AccountModifyType.HandleDeviceWarnInfo);
                     objModifyAccView.ShowDialog();
                     bIsOK = objModifyAccView._bHasTestLoginSuccess;
                 });
@@ -1631,11 +1636,11 @@ namespace EvraVia.Views.MainWindowSplitDesign
             {
                 UIDispatchItem.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    VMSTaskType nType = VMSTaskType.None;
+                    VMSTaskType nType = VMSTaskType.DefaultTask;
                     if (nCloudResult != 0)
                     {
                         nResult = nCloudResult;
-                        nType = VMSTaskType.AddDevToLoginThread_LoginCloud;
+                        nType = VMSTaskType.CloudUploadDevTask;
                     }
 
                     if (StringHelper.IsEmpty(ref sNotification))

@@ -15,6 +15,10 @@ namespace EvraVia.Views.MainWindowSplitDesign
     public partial class VMSMainBarView : UserControl
     {
         private static VMSMainBarView _objVMSMainBarView = null;
+        /// <summary>
+        /// Earliest time the next "no disk space" notice may show.
+        /// </summary>
+        private DateTime _objNextNoticeDriveSpaceTime;
 
         public VMSMainBarView()
         {
@@ -96,7 +100,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 }
 
                 Model.VMSHelper.IVYWebGotoParamEx objWebGotoParamEx = new Model.VMSHelper.IVYWebGotoParamEx();
-                objWebGotoParamEx._nGotoStep = IVYWebGotoStep.WGT_MyCoupon;
+                objWebGotoParamEx._nGotoStep = IVYWebGotoStep.GotoCoupon;
                 Model.VMSHelper.VMSCloudHelper.HandleCloudWebBusiness(ref objWebGotoParamEx);
             }
             catch (Exception ex)
@@ -129,7 +133,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
 
                 // Re-checks the button if the view is already live, so clicking it again cannot
                 // leave it unchecked.
-                if (pMainModule._ToolBarType == ToolBarType.LiveView)
+                if (pMainModule._ToolBarType == ToolBarType.LiveBar)
                 {
                     LiveViewBtn.IsChecked = true;
                 }
@@ -152,7 +156,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                     return;
                 }
 
-                if (pMainModule._ToolBarType == ToolBarType.RecordView)
+                if (pMainModule._ToolBarType == ToolBarType.PlaybackBar)
                 {
                     RecordViewBtn.IsChecked = true;
                 }
@@ -261,7 +265,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 _objNextNoticeDriveSpaceTime = DateTime.Now.AddMinutes(10);
 
                 string sVRecordPath = CyvaRia.Model.FileRelated.VMSFileHelper.GetPathNoFreeSpaceNotice(LocalConfigHelper._RecordPath);
-                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VTT_TaskManage_NoticeHDDWriteFiled, sVRecordPath, 0);
+                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sVRecordPath, 0);
                 // Clears the flag so a later disk-full report changes the binding again and raises
                 // this handler.
                 pMainModule._IsRecordDiskNoFreeSpace = false;

@@ -123,7 +123,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                  */
                 if (pMainModule._IsLoginedAccountLocked)
                 {
-                    pMainModule._ToolBarType = ToolBarType.LiveView;
+                    pMainModule._ToolBarType = ToolBarType.LiveBar;
                     UserAccessUniqueModule.LockCertification(ref pAccountInfo, out _bIsCfgSavedAutoLogin, out _bIsCfgSavedRemeberLogin);
                     return;
                 }
@@ -199,7 +199,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
         {
             try
             {
-                Models.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.VTT_Comm_CPUOverLoadTip, LanguageDefines._sAppHighCPU.ToString(), LanguageDefines._sAppHighCPU.ToString(), string.Empty, true);
+                Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.CPUNoticeTask, LanguageDefines._sAppHighCPU.ToString(), LanguageDefines._sAppHighCPU.ToString(), string.Empty, true);
             }
             catch (Exception ex)
             {

@@ -207,7 +207,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
             {
                 IVYWebGotoParamEx objParam = new IVYWebGotoParamEx()
                 {
-                    _nGotoStep = IVYWebGotoStep.BUY_CLOUD_SERVICE
+                    _nGotoStep = IVYWebGotoStep.GotoBuyNow
                 };
 
                 string sOutDevKey, sOutDevName, sOutDevMac;
@@ -236,7 +236,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 // the same web target.
                 IVYWebGotoParamEx objParam = new IVYWebGotoParamEx()
                 {
-                    _nGotoStep = IVYWebGotoStep.BUY_CLOUD_SERVICE
+                    _nGotoStep = IVYWebGotoStep.GotoBuyNow
                 };
                 VMSCloudHelper.HandleCloudWebBusiness(ref objParam);
             }
@@ -322,6 +322,11 @@ namespace EvraVia.Views.MainWindowSplitDesign
 
                 Grid.SetColumn(_objPlaybackVideoList, 0);
                 Grid.SetRow(_objPlaybackVideoList, 0);
+
+                if (MainWindowModule.CheckMainModuleCanProceed(out MainWindowModule objMainWindowModule))
+                {
+                    objMainWindowModule._IsVideoListLoaded = true;
+                }
             }
             catch (Exception e)
             {

@@ -539,7 +539,7 @@ namespace EvraVia.Views.PlaybackDownload
 							continue;
 						}
 
-						objDownloadDetail.DownloadStatusUI = DownloadStatus.ReadyToDownload;
+						objDownloadDetail.DownloadStatusUI = DownloadStatus.Waiting;
 					}
 					catch (Exception e)
 					{
@@ -575,7 +575,7 @@ namespace EvraVia.Views.PlaybackDownload
 				int nResultFromSDK = 1;
 				var sCurrentDownloadPath = string.Empty;
 				var sSDKType = string.Empty;
-				DownloadStatus enumDownloadStatus = DownloadStatus.NotDownload;
+				DownloadStatus enumDownloadStatus = DownloadStatus.None;
 				DevFlagsFromVMS objDevFlagsFromVMS = null;
 
 				foreach (var objDownloadDetail in _listDownloadDetails)
@@ -604,7 +604,7 @@ namespace EvraVia.Views.PlaybackDownload
 
 						// Cleared per item so a failure status from the previous item is not
 						// carried into this one.
-						enumDownloadStatus = DownloadStatus.NotDownload; //reset the status before downloading
+						enumDownloadStatus = DownloadStatus.None; //reset the status before downloading
 						_objCurrentDownloadingItem = objDownloadDetail;
 						_nDownloadProgress = 0;
 						sSDKType = objDownloadDetail._nSDKRecordType.ToString();
@@ -732,7 +732,7 @@ namespace EvraVia.Views.PlaybackDownload
 						//we do not know when the thread downloading is waked up
 						if (_objCurrentDownloadingItem != null)
 						{
-							_objCurrentDownloadingItem.DownloadStatusUI = DownloadStatus.Finished;
+							_objCurrentDownloadingItem.DownloadStatusUI = DownloadStatus.Success;
 						}
 
 						// The notification is raised on the UI thread because this loop runs on
@@ -768,7 +768,7 @@ namespace EvraVia.Views.PlaybackDownload
 				// Reached only after a stall. At 95% or more the item is still reported Finished:
 				// stuck at 96 gives Finished, stuck at 94 gives Aborted. The device download is
 				// cancelled either way.
-				_objCurrentDownloadingItem.DownloadStatusUI = _objCurrentDownloadingItem.DownloadPercent >= 95 ? DownloadStatus.Finished : DownloadStatus.Aborted;
+				_objCurrentDownloadingItem.DownloadStatusUI = _objCurrentDownloadingItem.DownloadPercent >= 95 ? DownloadStatus.Success : DownloadStatus.Fail;
 				DevicePlaybackManager.CancelDownload(_objSelectDevKeys._objDevKeysInPlayer._sDevUniqueKey);
 			}
 			catch (Exception e)
@@ -801,7 +801,7 @@ namespace EvraVia.Views.PlaybackDownload
 
 						// Finished items are unchecked, so pressing Download again retries only
 						// the unfinished or failed ones.
-						if (objDownloadDetail.DownloadStatusUI == DownloadStatus.Finished)
+						if (objDownloadDetail.DownloadStatusUI == DownloadStatus.Success)
 						{
 							objDownloadDetail.IsSelected = false;
 						}
@@ -885,7 +885,7 @@ namespace EvraVia.Views.PlaybackDownload
 				{
 					if (_objCurrentDownloadingItem != null)
 					{
-						_objCurrentDownloadingItem.DownloadStatusUI = DownloadStatus.Finished;
+						_objCurrentDownloadingItem.DownloadStatusUI = DownloadStatus.Success;
 					}
 
 					_objOneDownloadTaskSema.Release();
@@ -912,13 +912,13 @@ namespace EvraVia.Views.PlaybackDownload
 
 						// Items not yet started revert to NotDownload, and the item in progress
 						// becomes Aborted. Finished and failed items keep their status.
-						if (objDownloadDetail.DownloadStatusUI == DownloadStatus.ReadyToDownload)
+						if (objDownloadDetail.DownloadStatusUI == DownloadStatus.Waiting)
 						{
-							objDownloadDetail.DownloadStatusUI = DownloadStatus.NotDownload;
+							objDownloadDetail.DownloadStatusUI = DownloadStatus.None;
 						}
 						else if (objDownloadDetail.DownloadStatusUI == DownloadStatus.Downloading)
 						{
-							objDownloadDetail.DownloadStatusUI = DownloadStatus.Aborted;
+							objDownloadDetail.DownloadStatusUI = DownloadStatus.Fail;
 						}
 					}
 					catch (Exception e)

@@ -219,7 +219,7 @@ namespace EvraVia.Views.PlayerWnd
                        54
                        , this.HandleNewPlayCmdSync
                        , ref _objPlayCmdSyncTask
-                       , ThreadCallBackType.Wait
+                       , ThreadCallBackType.CallBackFun1
                        , null
                        , false);
                 }
@@ -229,7 +229,7 @@ namespace EvraVia.Views.PlayerWnd
                        5
                        , this.HandleSeekPlayCmdSync
                        , ref _objPlayCmdSyncTask
-                       , ThreadCallBackType.Wait
+                       , ThreadCallBackType.CallBackFun1
                        , null
                        , false);
                 }
@@ -542,9 +542,9 @@ namespace EvraVia.Views.PlayerWnd
                     try
                     {
                         objPlayControlerUITime = PlaybackControlerView.GetFormostPlayingTime();
-                        if (objMainWindowModule._ToolBarType != ToolBarType.DevicePlaybackTime ||
+                        if (objMainWindowModule._ToolBarType != ToolBarType.PlaybackBar ||
                             _objPlaybackState._nCurrentPbPath == PlaybackPathType.DevicePlaybackLocal ||
-                            _objPlaybackState._nCurrentPbPath == PlaybackPathType.PlaybackPathNull)
+                            _objPlaybackState._nCurrentPbPath == PlaybackPathType.NonePath)
                         {
                             return 10;//exit
                         }
@@ -618,8 +618,8 @@ namespace EvraVia.Views.PlayerWnd
                 DordaNix.WriteDebugLog(1, LogWriteFilter._nPlaybackDebugLog, "++++++ FFmpeg Stop AVStream Play Task");
                 // Each play-sync queue runs its pending work once more so its loop can see the
                 // quit flags and return.
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecOnce, ref _objVideoPlaySyncTask);
-                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecOnce, ref _objAudioPlaySyncTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecTask, ref _objVideoPlaySyncTask);
+                ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecTask, ref _objAudioPlaySyncTask);
             }
             catch (Exception objException) { ExceptionHelper.ExceptionParser(false, ref objException, true); }
         }
@@ -647,14 +647,14 @@ namespace EvraVia.Views.PlayerWnd
                  25
                  , this.HandlePlayVideoStreamsSync
                  , ref _objVideoPlaySyncTask
-                 , ThreadCallBackType.Wait
+                 , ThreadCallBackType.CallBackFun1
                  , null
                  , false);
                 bAudiioSync = ThreadQueueCommonLazyInstance.StartTask(
                    26
                    , this.HandlePlayAudioStreamsSync
                    , ref _objAudioPlaySyncTask
-                   , ThreadCallBackType.Wait
+                   , ThreadCallBackType.CallBackFun1
                    , null
                    , false);
             }
@@ -766,7 +766,7 @@ namespace EvraVia.Views.PlayerWnd
                         23
                         , this.HandleBatteryTimerTaskSync
                         , ref _objBatteryTimerTask
-                        , ThreadCallBackType.Wait
+                        , ThreadCallBackType.CallBackFun1
                         , null
                         , false);
                 }
@@ -1324,7 +1324,7 @@ namespace EvraVia.Views.PlayerWnd
                     return bIsPlaySuccessEver;
                 }
 
-                if (objMainWindowModule == null || objMainWindowModule._ToolBarType != ToolBarType.DevicePlaybackTime)
+                if (objMainWindowModule == null || objMainWindowModule._ToolBarType != ToolBarType.PlaybackBar)
                 {
                     return bIsPlaySuccessEver;
                 }
@@ -1963,7 +1963,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 if (objDevFlagsFromVMS._nSDKDefinedDevType == SDKDefinedDevType.DevTypeH265IPC)
                 {
-                    SwitchPlayerWnd(PlaybackPathType.PlaybackPathNull/*stop*/, false, false, false);
+                    SwitchPlayerWnd(PlaybackPathType.NonePath/*stop*/, false, false, false);
                     return true;
                 }
             }
@@ -2028,7 +2028,7 @@ namespace EvraVia.Views.PlayerWnd
                 bool bIsQuit = true;
                 SetWorkerThreadQuitFlag(bIsQuitFlag, bIsQuit, "Stop Playback Worker");
 
-                PlaybackPathType nLastPlaybackPath = PlaybackPathType.PlaybackPathNull;
+                PlaybackPathType nLastPlaybackPath = PlaybackPathType.NonePath;
                 if (_objLastPlaybackInfos != null)
                 {
                     // The path is read from _objPlaybackState even though the guard checks
@@ -2036,7 +2036,7 @@ namespace EvraVia.Views.PlayerWnd
                     nLastPlaybackPath = _objPlaybackState._nCurrentPbPath;
                 }
 
-                if (nLastPlaybackPath != PlaybackPathType.PlaybackPathNull)
+                if (nLastPlaybackPath != PlaybackPathType.NonePath)
                 {
                     bIsPlaying = _objPlaybackState._bIsPlaying;
                 }
@@ -2323,7 +2323,7 @@ namespace EvraVia.Views.PlayerWnd
 
                     if (_objPlaybackWndModule != null)
                     {
-                        _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.BlackScreen;
+                        _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.NonePlay;
                         _objPlaybackWndModule._BlackgroundAtStreamPlay = false;
                     }
                     return;
@@ -2336,7 +2336,7 @@ namespace EvraVia.Views.PlayerWnd
                         {
                             if (_objPlaybackWndModule != null)
                             {
-                                _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.Direct3D;
+                                _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.StreamPlay;
                                 _objPlaybackWndModule._BlackgroundAtStreamPlay = true;
                             }
                         }
@@ -2346,7 +2346,7 @@ namespace EvraVia.Views.PlayerWnd
                         {
                             if (_objPlaybackWndModule != null)
                             {
-                                _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.VLC;
+                                _objPlaybackWndModule._PlaybackWndMode = PlaybackWndMode.VLCPlay;
                             }
                             InitVLCPlayer();
                         }
@@ -2745,7 +2745,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 // The path is reset before the UI switch, but the switch uses the path captured
                 // before the reset.
-                DeviceHelper.SetPlaybackPath(ref _objPlaybackState, PlaybackPathType.PlaybackPathNull);
+                DeviceHelper.SetPlaybackPath(ref _objPlaybackState, PlaybackPathType.NonePath);
                 DeviceHelper.ResetFlagsAtPlaybackExit(ref _objPlayingCtrlTimes, ref _objPlayingCtrlFlags, ref _objPlaybackState, ref _objLastPlaybackInfos);
 
                 //ui
@@ -2818,7 +2818,7 @@ namespace EvraVia.Views.PlayerWnd
                 {
                     try
                     {
-                        if (objMainWindowModule._ToolBarType != ToolBarType.DevicePlaybackTime)
+                        if (objMainWindowModule._ToolBarType != ToolBarType.PlaybackBar)
                         {
                             Thread.Sleep(55);
                             continue; //preview playback
@@ -3031,7 +3031,7 @@ namespace EvraVia.Views.PlayerWnd
                 {
                     int nStatusCode = 0;
                     string sResponseMsg = string.Empty;
-                    if (!EvraVia.ViewsModule.WebModule.CloudBusinessModule.GetRecordPlayUrl(
+                    if (!EvraVia.ViewsModule.WebModule.CloudBusiness.CloudRecordBusiness.GetRecordPlayUrl(
                         true,
                             objDevInfoInDb.Mac,
                             objRecordAboutToPlay._nBeginTimeTicks.ToString(),
@@ -3352,7 +3352,7 @@ namespace EvraVia.Views.PlayerWnd
                 // The play tasks stop first, then the device is closed, then the UI is reset, so
                 // no frame arrives after the player has been reset.
                 this.StopAVStreamPlayTask();
-                PlaybackPathType nLastPlaybackPath = PlaybackPathType.PlaybackPathNull;
+                PlaybackPathType nLastPlaybackPath = PlaybackPathType.NonePath;
                 if (_objLastPlaybackInfos != null)
                 {
                     nLastPlaybackPath = _objPlaybackState._nCurrentPbPath;

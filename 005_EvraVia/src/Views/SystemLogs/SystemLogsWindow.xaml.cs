@@ -21,6 +21,7 @@ namespace EvraVia.Views.SystemLogs
 
         private DateTime _objBeginSearchTime;
         private DateTime _objEndSearchTime;
+        private ObservableCollection<LogInfosInDb> _dicVmsLogs;
         #endregion
 
         #region 类构造函数

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using VMSDatabase.Model.Database;
+using EvraVia.ViewsModule.WebModule.CloudBusiness;
 
 namespace EvraVia.ViewsModule.DataBaseModule
 {
@@ -698,7 +699,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
             sErrorMsg = string.Empty;
             try
             {
-                CloudBusinessModule.QueryAccountInfo(out _objUserAccessUniqueModule._objAccountInfoInCloud, out nResult, out sErrorMsg);
+                CloudAccountBusiness.QueryAccountInfo(out _objUserAccessUniqueModule._objAccountInfoInCloud, out nResult, out sErrorMsg);
                 objAccountInfoInCloud = _objUserAccessUniqueModule._objAccountInfoInCloud;
             }
             catch(Exception exc)
@@ -950,7 +951,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 {
                     int nResult;
                     string sErrorMsg;
-                    bIsLogoutSuccess = CloudBusinessModule.LogoutCertification(ref objAccountInfoInDb, out nResult, out sErrorMsg);
+                    bIsLogoutSuccess = CloudAccountBusiness.LogoutCertification(ref objAccountInfoInDb, out nResult, out sErrorMsg);
                 }
             }
             catch (Exception exc)
@@ -990,7 +991,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 bool bCheckOperateKeyNotUniqueKey = true;
                 bool bIsAccountExited = CheckAccountIfExist(sAccountUser, bCheckOperateKeyNotUniqueKey, out objDstAccountInfo);
 
-                bIsLoginSuccess = CloudBusinessModule.LoginCertification(bIsAutoLogin, bIsRemeberLogin,
+                bIsLoginSuccess = CloudAccountBusiness.LoginCertification(bIsAutoLogin, bIsRemeberLogin,
                     sAccountUser, sAccountPwd, ref objDstAccountInfo, out nResult, out sErrorMsg);
                 if (objDstAccountInfo == null || bIsLoginSuccess == false)
                     return false;

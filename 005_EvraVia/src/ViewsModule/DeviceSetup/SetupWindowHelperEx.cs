@@ -8,6 +8,8 @@ using CynoNia.SDK;
 using EvraVia.ViewsModule.WebModule;
 using EvraVia.Views.MainWindowSplitDesign;
 using System;
+using EvraVia.ViewsModule.WebModule.CloudBusiness;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.ViewsModule.DeviceSetup
 {
@@ -64,11 +66,11 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 // and not a copy.
                 ref DevBaseInfos objDevBaseInfos = ref objDevParams._objDeviceInfo._objBaseInfos;
 
-                if (CloudBusinessModule.IsCanAccess(CloudUsageType.UpdateDevName_10004))
+                if (CloudBusinessModule.IsCanAccess(CloudUsageType.Device))
                 {
                     bool bIsCloudDev = objDevBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.CLOUDDEV ? true : false;
                     string sDevCloudID = objDevBaseInfos._objInfoInDb.DevIDInCloud.ToString();
-                    CloudBusinessModule.UpdateDevNameToCloud(bIsCloudDev, sDevCloudID, objDevBaseInfos._objInfoInDb.Mac, sSetDeviceName,
+                    CloudDevBusiness.UpdateDevNameToCloud(bIsCloudDev, sDevCloudID, objDevBaseInfos._objInfoInDb.Mac, sSetDeviceName,
                         out nResult, out sNotification);
                     // A cloud failure ends the method before the device or local record changes,
                     // so the three places stay in step.
@@ -131,7 +133,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
             bool bIsOK = false;
             try
             {
-                if (CloudBusinessModule.IsCanAccess(CloudUsageType.UpdateDevName_10004))
+                if (CloudBusinessModule.IsCanAccess(CloudUsageType.Device))
                 {
                     // 云接口最长可以有50个字符串
                     if (!TextCommonValidationRule.CheckLengthOnlyRegex(bIsCallByUI,

@@ -120,7 +120,7 @@ namespace EvraVia.ViewsModule.DeviceUIModule
                 // and still returns 0.
                 if (_dicIPCInfoWnd != null && _dicIPCInfoWnd.ContainsKey(sDevUniqueKey))
                 {
-                    _dicIPCInfoWnd[sDevUniqueKey].StartDeviceDataAndUIGuardianTask();
+                    _dicIPCInfoWnd[sDevUniqueKey].StartDeviceDataAndUIGuardianTask(false);
                 }
             }
             catch (Exception ex)
@@ -142,7 +142,7 @@ namespace EvraVia.ViewsModule.DeviceUIModule
                 }
                 if (_dicIPCInfoWnd != null && _dicIPCInfoWnd.ContainsKey(sDevUniqueKey))
                 {
-                    _dicIPCInfoWnd[sDevUniqueKey].RefreshPlayerUpgradingUI();
+                    _dicIPCInfoWnd[sDevUniqueKey].RefreshPlayerUpgradingUI(false);
                 }
                 else if (_dicNVRInfoWnd != null && _dicNVRInfoWnd.ContainsKey(sDevUniqueKey))
                 {

@@ -102,7 +102,7 @@ namespace EvraVia.Views.AddDevice.AddDevToWiFi
                     if (WiFiQrCodePic == null || StringHelper.IsEmpty(ref sInputWiFiName))
                     {
                         string sErrorMsg = LanguageDefines._objWiFiName + LanguageDefines._sSplitColon + LanguageDefines._objOperateInputError;
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Message, sErrorMsg);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sErrorMsg);
                         return;
                     }
                     int nSecType = 0;

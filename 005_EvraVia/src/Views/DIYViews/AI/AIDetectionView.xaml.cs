@@ -255,7 +255,7 @@ namespace EvraVia.Views.DIYViews.AI
                 }
 
                 //只有本地播放或是预览播放界面采用这个工具栏
-                if (!(_objPlayingType == ToolBarType.Local || _objPlayingType == ToolBarType.Live))
+                if (!(_objPlayingType == ToolBarType.PlaybackBar || _objPlayingType == ToolBarType.LiveBar))
                 {
                     return;
                 }

@@ -123,6 +123,7 @@ namespace EvraVia.Views.DIYViews.Calendar
         private bool _bIsThisDateInSelectedMon;
         private bool _bIsCurrentUIHasItem;
         private int _nTagInCalendarView;
+        private string _sNameInCalendarView;
         private DateTime _objDateForThisUI;
         private IVYCalendarView _objParentView;
         public event NotifyCalendarClickedDayEvent HandleNotifyClickedDay;

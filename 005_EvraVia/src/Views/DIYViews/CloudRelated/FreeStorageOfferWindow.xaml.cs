@@ -14,6 +14,9 @@ namespace EvraVia.Views.DIYViews.CloudRelated
         private readonly bool _bIsSmartCloudOffer;
         //for VMS windows control, a sepecific free offer window for single device, at there can be one window in popping up in all windows
         private static ConcurrentDictionary<string, bool> _dicCurrentPopupFreeOfferView;
+        private string _sDevUniqueKey;
+        private string _sDevMac;
+        private string _sDevName;
 
         /// <summary>
         /// Constructing the window registers sDevUniqueKey as having an open offer, before the
@@ -181,7 +184,7 @@ namespace EvraVia.Views.DIYViews.CloudRelated
                 }
                 if (bNoNeed)
                 {
-                    objDevInfo._objBaseInfos._objInfoInDb.DevOtherAbility |= (uint)DevAbilityFlags.NoNeedUpgradeCloud;
+                    objDevInfo._objBaseInfos._objInfoInDb.DevOtherAbility |= 1u << (int)CynoNia.SDK.DevOtherAbilityOffset.NoPopupFreeOffer;
                     // The record is marked so the database write includes the changed
                     // DevOtherAbility value.
                     objDevInfo._objBaseInfos._objDevFlagsFromVMS._bOtherNeedUpgradeToDbSet = true;

@@ -161,7 +161,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                         {
                             try
                             {
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.API_FUNCTION_EVENT_MODIFY_DEVICE_PASSWORD,
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask,
                                     LanguageDefines._objDeviceNotFind.ToString(), 0);
                             }
                             catch (Exception ex)
@@ -217,7 +217,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                 bIsNeedModifyAccount = false;
                 // Try login
                 bool bCanCreateDeviceByCloudAccess = CloudBusinessModule.IsCanAccess(
-                    CloudUsageType.CloudUsageType_CreateDeviceByCloudAccess,
+                    CloudUsageType.Device,
                     out AccountInfoInDb objAccInfoInDb);
                 nResult = DeviceInfoManager.TestLoginDevice(bCanCreateDeviceByCloudAccess, true,
                     bIsUiTestLogin, bIsDifferentAccount, ref objDevBaseInfo, ref objDeviceAbilities,
@@ -295,7 +295,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                     _objCheckLoginParentView.Hide();
 
                     var objModifyView = new ModifyAccountView(objDevBaseInfo._objInfoInDb.DevMapUniqueKey,
-                        objDevBaseInfo, AccountModifyType.ACCOUNT_MODIFY_TYPE_NOMAL, _objRootWnd);
+                        objDevBaseInfo, AccountModifyType.HandleDeviceWarnInfo, _objRootWnd);
                     objModifyView.ShowDialog();
 
                     if (objModifyView.GetIfCreateSuccess())
@@ -324,13 +324,13 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                             if (bIsSaveToVMSDevDic)
                             {
                                 NotificationViewModule.TranslateMsgToNotify(
-                                VMSTaskType.API_FUNCTION_EVENT_MODIFY_DEVICE_PASSWORD,
+                                VMSTaskType.AccountTask,
                                 LanguageDefines._objDeviceModifySuc.ToString(), 0);
                             }
                             else
                             {
                                 NotificationViewModule.TranslateMsgToNotify(
-                                VMSTaskType.API_FUNCTION_EVENT_MODIFY_DEVICE_PASSWORD,
+                                VMSTaskType.AccountTask,
                                 LanguageDefines._objDeviceModifyFail.ToString(), 0);
                                 _bHasTestLoginSuccess = false;
                             }
@@ -393,7 +393,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                 }
 
                 DialogHelperEx.PopupOperateConfirmWnd(_sDevUniqueKey,
-                    VMSTaskType.API_FUNCTION_EVENT_REMOVE_SELECTED_DEVICE, sMsg, "", "", true);
+                    VMSTaskType.DevDeleteTask, sMsg, "", "", true);
                 _objCheckLoginParentView.HandleCloseView(_sDeviceUser, _sDevicePassword);
             }
             catch (Exception ex)
@@ -404,6 +404,8 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
         #endregion
 
         private DeviceInfo _objRefCurrDevInfo;
+
+        private string _sDevUniqueKey;
 
         private ModifyAccountView _objCheckLoginParentView;
 

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using Vlc.DotNet.Core;
-using Vlc.DotNet.Wpf;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using EvraVia.ViewsModule;
@@ -135,16 +133,16 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                 // Common is the default rule. HighChip cameras use LowPower for the
                 // DEV_KIT_HH_IPC_I01_HW_PIR kit. Other HighChip cameras use NorvenixNative when
                 // their VMS type is not the default. Every other camera keeps Common.
-                RegexRuleType nRuleType = RegexRuleType.RegexRuleTypeCommon;
+                RegexRuleType nRuleType = RegexRuleType.DevPwd;
                 if (_objOriginalDeviceInfo._objDevFlagsFromVMS._nDevSDKType == DevSDKType.DevSDKTypeHighChip)
                 {
-                    if (_objOriginalDeviceInfo._objDevFlagsFromVMS._nDevKitType == DEVKIT_TYPE.DEV_KIT_HH_IPC_I01_HW_PIR)
+                    if (_objOriginalDeviceInfo._objDevFlagsFromVMS._nDevKitType == DevKitType.DEV_KIT_HH_IPC_I01_HW_PIR)
                     {
-                        nRuleType = RegexRuleType.RegexRuleTypeLowPower;
+                        nRuleType = RegexRuleType.LowerPowerDevPwd;
                     }
                     else if (_objOriginalDeviceInfo._objDevFlagsFromVMS._nVMSDevType != default(VMSDevType))
                     {
-                        nRuleType = RegexRuleType.RegexRuleTypeNorvenixNative;
+                        nRuleType = RegexRuleType.HHDevPwd;
                     }
                 }
                 // The 6 to 12 length range matches the PasswordBox MaxLength of 12 and the rule
@@ -157,7 +155,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                 // because the password has already passed the minimum length check.
                 if (!CreateDevPasswordText.Password.Equals(CreateDevPasswRecheckText.Password))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_SDK_CREATE_ACCOUNT, LanguageDefines._objReputPasswordNotOK.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objReputPasswordNotOK.ToString());
 
                     return bRet;
                 }
@@ -216,10 +214,10 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
 
                 // Creates the account on the camera. If the first attempt fails and the SDK asks
                 // for a retry, it tries once more. Only that second result is kept.
-                int nResult = SDKHelper.DeviceInfoManager.TestCreateAccountAtReset(ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, out bool bIsNeedRetry);
+                int nResult = CyvaRia.SDKHelper.DeviceInfoManager.TestCreateAccountAtReset(ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, out bool bIsNeedRetry);
                 if (bIsNeedRetry && nResult != 0)
                 {
-                    nResult = SDKHelper.DeviceInfoManager.TestCreateAccountAtReset(ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, out bIsNeedRetry);
+                    nResult = CyvaRia.SDKHelper.DeviceInfoManager.TestCreateAccountAtReset(ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, out bIsNeedRetry);
                 }
 
                 // Invoke blocks until the notification has been queued on the UI thread. The user
@@ -230,11 +228,11 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                     {
                         if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.VMS_TASK_SDK_CREATE_ACCOUNT, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.AccountTask, nResult);
                         }
                         else
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_SDK_CREATE_ACCOUNT, LanguageDefines._objDeviceModifySuc.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objDeviceModifySuc.ToString());
                         }
                     }
                     catch (Exception exp)
@@ -253,7 +251,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                 _bHasCreateSuccess = true;
                 // This stores the new user, password and unchanged name on the device, so later
                 // logins use the created credentials.
-                SDKHelper.DeviceInfosModule.FindNModifyDevice(true, ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, null, 0, _sDeviceName);
+                CyvaRia.SDKHelper.DeviceInfosModule.FindNModifyDevice(true, ref _objOriginalDeviceInfo, _sDeviceUser, _sDevicePassword, null, 0, _sDeviceName);
                 _objCreateAccountParentView.HandleCloseView (_sDeviceUser, _sDevicePassword);
             }
             catch (Exception exp)

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using VMSDatabase.Model.Database;
 using CynoNia.Defines.DeviceDefines;
+using EvraVia.ViewsModule.WebModule.CloudBusiness;
 
 namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
 {

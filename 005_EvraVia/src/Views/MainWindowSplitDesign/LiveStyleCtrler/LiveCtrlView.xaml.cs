@@ -52,7 +52,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
                     MoreHandler.ContextMenu.DataContext = objLiveCtrlViewModule;
                 }
 
-                int nModel = IVYPublishDefines._nVMSOemCode;
+                int nModel = (int)IVYPublishDefines._nVMSOemCode;
 
 
                 //==>默认左下角的直接页面切换按钮暂时不显示
@@ -342,7 +342,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
         {
             try
             {
-                LiveWndManager.ExcuteBatchCommandTask(VMSTaskType.VMSTaskType_BatchStopAllLive);
+                LiveWndManager.ExcuteBatchCommandTask(VMSTaskType.StopLiveThreadTask);
             }
             catch (System.Exception ex)
             {

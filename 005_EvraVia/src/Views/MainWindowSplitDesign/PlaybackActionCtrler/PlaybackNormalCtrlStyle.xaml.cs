@@ -95,7 +95,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 {
                     // NVR playback with the speed flag unset does not change speed at all; the
                     // notice is shown instead and the rate is left as it was.
-                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.IVYNVR_PLAYBACK_PATH)
+                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.NVRPath)
                         && !objPlaybackUICtrlModule._bIsIVYNVRPlaybackSpeedFlag)
                     {
                         IVYNVRSpeedPlaybackNotice.CheckIfShowSpeedNoticeUI();
@@ -107,7 +107,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
 
                     // For NVR playback a new rate only takes effect after re-jumping to the
                     // current time.
-                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.IVYNVR_PLAYBACK_PATH))
+                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.NVRPath))
                     {
                         // IVYNVR回放需要重新跳转
                         PlaybackControlerView.JumpPlayToDateTime();
@@ -127,7 +127,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 {
                     // Same gate as increasing the speed: NVR playback without the speed flag shows
                     // the notice and returns without touching the rate.
-                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.IVYNVR_PLAYBACK_PATH)
+                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.NVRPath)
                         && !objPlaybackUICtrlModule._bIsIVYNVRPlaybackSpeedFlag)
                     {
                         IVYNVRSpeedPlaybackNotice.CheckIfShowSpeedNoticeUI();
@@ -135,7 +135,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                     }
                     PlaybackUICtrlModule.DecreasePlaybackSpeedRate(out objPlaybackUICtrlModule);
 
-                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.IVYNVR_PLAYBACK_PATH))
+                    if (objPlaybackUICtrlModule._PlaybackPathTypeForShow == (PlaybackPathType.NVRPath))
                     {
                         // IVYNVR回放需要重新跳转
                         PlaybackControlerView.JumpPlayToDateTime();

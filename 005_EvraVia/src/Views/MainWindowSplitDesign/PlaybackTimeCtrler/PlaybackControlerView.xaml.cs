@@ -56,6 +56,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 		private ConcurrentDictionary<int, DeviceViewKeys> _dicDevViewKeysForSearch = null;
 
 		private double _nTimeSliderListGridWidth = 0;
+		private double _nPlaybackRadio;
+		private TimeContainerInfos _objTimeContainerInfos;
 
 		/// <summary>
 		/// 构造
@@ -133,7 +135,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 		{
 			try
 			{
-				if (nRecordToViewerType == PlaybackPathType.CloudVms)
+				if (nRecordToViewerType == PlaybackPathType.CloudPath)
 				{
 					DialogHelper.RefreshUIVisibility(CloudRecordColorNoticeGrid, true);
 					// A 20 px row makes room for the cloud color help button; other paths collapse
@@ -365,8 +367,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				}
 
 
-				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalDev ||
-					_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudVms)
+				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalPath ||
+					_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudPath)
 				{
 					//播放列表若为空， 则直接退出
 					if (_objPlaybackElements._dicDevPlaybackFiles == null ||
@@ -379,7 +381,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					// replaced by the Generate call is seen through the entry.
 					ref SortedList<DateTime, DevPlaybackInfos> listRecord = ref _objPlaybackElements._dicDevPlaybackFiles[objDevViewKeys1st].listRecordInfos;
 					// 如果是SD卡录像 则需要分割连续录像
-					if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalDev)
+					if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalPath)
 					{
 						VMSExpandBarView.GenerateSdFileStyleRecordList(_objPlaybackElements._objUIBeginTime, ref listRecord);
 						// For SD card playback the dictionary is cleared after splitting, and the
@@ -387,7 +389,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 						_objPlaybackElements._dicDevPlaybackFiles.Clear();
 					}
 					// 如果是云录像
-					else if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudVms)
+					else if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudPath)
 					{
 						VMSExpandBarView.GenerateCloudFileStyleRecordList(_objPlaybackElements._objUIBeginTime, ref listRecord);
 
@@ -400,13 +402,13 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					}
 				}
 
-				if (_objPlaybackElements._objPlaybackPathType != PlaybackPathType.LocalDev)
+				if (_objPlaybackElements._objPlaybackPathType != PlaybackPathType.LocalPath)
 				{
 					GenerateRecordList();
 				}
 
 				// 如果是云录像， 则直接播放
-				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudVms)
+				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudPath)
 				{
 					CloudPlaybackExpandView.PlayImmediately();
 				}
@@ -853,9 +855,9 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 				// WebCloud playback opens the downloader without the confirmation prompt. For
 				// every other path, a declined prompt aborts.
-				if (objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.WebCloud)//Web云录像不生效
+				if (objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.CloudPath)//Web云录像不生效
 				{
-					if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackDownload, strNotice))
+					if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackDownloadTask, strNotice))
 					{
 						return;
 					}

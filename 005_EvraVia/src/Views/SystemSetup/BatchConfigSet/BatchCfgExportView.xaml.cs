@@ -173,7 +173,7 @@ namespace EvraVia.Views.SystemSetup.BatchConfigSet
                 string sSelectDevKey = DevConfigSetModule._ExportSelectedDevKey;
                 if (StringHelper.IsEmpty(ref sSelectDevKey))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Error, LanguageDefines._objSelDevFirst.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objSelDevFirst.ToString(), 0);
                     return;
                 }
                 

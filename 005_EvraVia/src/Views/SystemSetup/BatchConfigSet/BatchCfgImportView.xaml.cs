@@ -168,7 +168,7 @@ namespace EvraVia.Views.SystemSetup.BatchConfigSet
                 string sSelectDevTypeName = DevConfigSetModule._FirstlySelectedDevTypeName;
                 if (StringHelper.IsEmpty(ref sSelectDevTypeName))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Error, LanguageDefines._objSelDevFirst.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objSelDevFirst.ToString(), 0);
                     return;
                 }
                 SetImportingUI(true);

@@ -48,7 +48,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
 
                 if (sDstFileFullPath.Contains(".bin") == false)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.COMMAND_HINT,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask,
                         LanguageDefines._objSelectAFile.ToString(), 0);
                     return;
                 }
@@ -70,7 +70,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 // picked. Both cases show the same hint as a bad pick and open no dialog.
                 if (StringHelper.IsEmpty(ref sFileName) == true || File.Exists(ImportSysInfosFile.Text) == false)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.COMMAND_HINT,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask,
                         LanguageDefines._objSelectAFile.ToString(), 0);
                     return;
                 }

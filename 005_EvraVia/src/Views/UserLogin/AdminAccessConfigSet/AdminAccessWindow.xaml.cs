@@ -20,6 +20,10 @@ namespace EvraVia.Views.UserLogin.AdminAccessConfigSet
         /// dialog's outcome and each load resets it to false.
         /// </summary>
         public static bool _bIsCheckAdminAccessOk;
+        /// <summary>
+        /// User name of the administrator account that must be entered.
+        /// </summary>
+        private string _sAdminAccountUser;
         #endregion
 
         #region 类构造函数
@@ -100,11 +104,11 @@ namespace EvraVia.Views.UserLogin.AdminAccessConfigSet
                     {
                         string sTips = LanguageDefines._objAccountLock.ToString() + " " + LanguageDefines._objAccountUnLock.ToString();
                         sTips += ExipryTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Fail, sTips);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sTips);
                     }
                     else
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Fail, LanguageDefines._objAccountErr.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objAccountErr.ToString());
                     }
                     return;
                 }

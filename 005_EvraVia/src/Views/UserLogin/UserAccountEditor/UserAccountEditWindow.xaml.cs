@@ -148,10 +148,10 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                     // 创建账户的分支，要预先检查账户是否已经存在了
                     if (_bIsCreateAccount && UserAccessUniqueModule.CheckAccountIfExist(this.UserAccountText.Text, true, out _))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.ERROR, LanguageDefines._objAlreadyExists.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objAlreadyExists.ToString());
                     }
                     else if (RegexValidationRule.DoRegex(true, string.Empty,
-                        RegexRuleType.PASSWORD_IVYHOME, this.UserAccountPasswordText.Password, 6, 12))
+                        RegexRuleType.VMSPwd, this.UserAccountPasswordText.Password, 6, 12))
                     {
                         bool bInfosReady = true;
 
@@ -162,7 +162,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                         {
                             if (!this.UserAccountPasswordText.Password.Equals(this.RecheckUserAccountPasswordText.Password))
                             {
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.ERROR, LanguageDefines._objReputPasswordNotOK.ToString());
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objReputPasswordNotOK.ToString());
                                 bInfosReady = false;
                             }
                             else
@@ -196,7 +196,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                                 // fields. If that fails, nothing is sent to the server.
                                 if (!objAccountInfoInDb.GenerateRelatedInfos())
                                 {
-                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.WARNING, LanguageDefines._objOperateIsEmpty.ToString());
+                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objOperateIsEmpty.ToString());
                                     bInfosReady = false;
                                 }
                                 else
@@ -220,7 +220,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                             }
                             else if (!bHasAccountTrigger)
                             {
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.ERROR, LanguageDefines._objFail.ToString());
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objFail.ToString());
                             }
                         }
                     }
@@ -232,7 +232,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                 if (_bIsCreateAccount)
                 {
                     // 完成之后要呼叫刷新列表
-                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bModifyed);
+                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bModifyed, bModifyed ? 0 : 1);
                     if (bModifyed)
                     {
                         ResetCreateAccountInfos();
@@ -293,7 +293,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                     this.UserAccountMarkText.Text = this._objAccountInfoInDb.PcMac;
 
                     // 权限等级
-                    if (this._objAccountInfoInDb.Privilege == VMSUserPrivilege.VMS_TYPE_ADMIN)
+                    if (this._objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Privilege_Admin)
                     {
                         DialogHelper.RefreshUIVisibility(AdminPrivilege, true, false);
                         DialogHelper.RefreshUIVisibility(OperatorPrivilege, false, false);
@@ -304,7 +304,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                         DialogHelper.RefreshUIVisibility(AdminPrivilege, false, false);
                         DialogHelper.RefreshUIVisibility(OperatorPrivilege, true, false);
                         DialogHelper.RefreshUIVisibility(VisitorPrivilege, true, false);
-                        if (this._objAccountInfoInDb.Privilege == VMSUserPrivilege.VMS_TYPE_OPERATOR)
+                        if (this._objAccountInfoInDb.Privilege == (int)VMSLoginPrivilege.Privilege_Operator)
                         {
                             this.OperatorPrivilege.IsChecked = true;
                         }
@@ -324,7 +324,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                     // Creating an account requires a signed-in administrator. Without one the
                     // dialog closes right after loading.
                     if (UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objLoginedAccount, out _) &&
-                        objLoginedAccount.Privilege == VMSUserPrivilege.VMS_TYPE_ADMIN)
+                        objLoginedAccount.Privilege == (int)VMSLoginPrivilege.Privilege_Admin)
                     {
                         // 再初始化一份空的，用来填充表单，创建根据唯一Key判断的
                         _objAccountInfoInDb = new AccountInfoInDb();
@@ -372,7 +372,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
             // default unless a button is clicked.
             if (_objAccountInfoInDb != null)
             {
-                _objAccountInfoInDb.Privilege = VMSUserPrivilege.VMS_TYPE_OPERATOR;
+                _objAccountInfoInDb.Privilege = (int)VMSLoginPrivilege.Privilege_Operator;
             }
         }
 
@@ -385,7 +385,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
         {
             if (_objAccountInfoInDb != null)
             {
-                _objAccountInfoInDb.Privilege = VMSUserPrivilege.VMS_TYPE_VISITOR;
+                _objAccountInfoInDb.Privilege = (int)VMSLoginPrivilege.Privilege_Visitor;
             }
         }
 

@@ -5,6 +5,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.WebModule;
+using EvraVia.ViewsModule.WebModule.CloudBusiness;
 
 namespace EvraVia.Views.UserLogin.UserAccountManage
 {
@@ -114,7 +115,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
 
                 //update cloud
                 int nErrorCode;
-                bIsRuning = CloudBusinessModule.ModifyAccountInfo( ref _objAccountInfoInCloud , out nErrorCode , out sErrorMsg );
+                bIsRuning = CloudAccountBusiness.ModifyAccountInfo( ref _objAccountInfoInCloud , out nErrorCode , out sErrorMsg );
                 // A notification is shown only when the error code is nonzero and a message was
                 // returned; a failure without a message gives no notice.
                 if ( nErrorCode != 0 && sErrorMsg != null && sErrorMsg.Length > 0 )
@@ -124,7 +125,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                         //tip
                         this.Dispatcher.Invoke( new System.Action( ( ) =>
                         {
-                            NotificationViewModule.TranslateMsgToNotify( VMSTaskType.EditAccountTask , sErrorMsg );
+                            NotificationViewModule.TranslateMsgToNotify( VMSTaskType.AccountTask , sErrorMsg );
                         } ) );
                     }
                     catch ( Exception objEx )

@@ -109,21 +109,21 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                     string sCurrentPwd = CurrentPwdText.Password;
                     if (StringHelper.IsEmpty(ref sCurrentPwd))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, LanguageDefines._objInputPwdFirst.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objInputPwdFirst.ToString());
                         return;
                     }
 
                     string sNewPwd = NewPwdText.Password;
                     if (StringHelper.IsEmpty(ref sNewPwd))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, LanguageDefines._objInputNewPwdFirst.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objInputNewPwdFirst.ToString());
                         return;
                     }
 
                     string sConfirmNewPwd = ConfirmNewPwdText.Password;
                     if (StringHelper.IsEmpty(ref sConfirmNewPwd))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, LanguageDefines._objReInputNewPwdFirst.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objReInputNewPwdFirst.ToString());
                         return;
                     }
 
@@ -147,22 +147,22 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                     if (!sNewPwd.Equals(sConfirmNewPwd))
                     {
                         DialogHelper.RefreshUIVisibility(ErrPwd2NoticeLine, true);
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, LanguageDefines._objReputPasswordNotOK.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objReputPasswordNotOK.ToString());
                         return;
                     }
 
                     int retCode;
                     string sErrMsg;
-                    bIsOK = WebModule.CloudBusinessModule.ModifyAccountPwd(sCurrentPwd, sNewPwd, out retCode, out sErrMsg);
+                    bIsOK = ViewsModule.WebModule.CloudBusiness.CloudAccountBusiness.ModifyAccountPwd(sCurrentPwd, sNewPwd, out retCode, out sErrMsg);
                     // An error text is shown only when both a nonzero code and a non-empty message
                     // come back; a failure with no message falls through to the success notice.
                     if(retCode != 0 && sErrMsg != null && sErrMsg.Length > 0)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, sErrMsg);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, sErrMsg);
                     }
                     else
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.EditUserCloudInfor, LanguageDefines._objChgPwdSuccess.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objChgPwdSuccess.ToString());
                     }
                 }
                 catch (Exception ex)

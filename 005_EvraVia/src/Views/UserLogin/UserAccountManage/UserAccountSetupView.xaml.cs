@@ -49,6 +49,11 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
         ThreadQueueCommonLazyInstance _objAccountSetupRelatedTask = null;
 
         /// <summary>
+        /// Local accounts shown in the account list.
+        /// </summary>
+        ObservableCollection<AccountInfoInDb> _dicAccountInfoInDb;
+
+        /// <summary>
         /// common view init
         /// </summary>
         public UserAccountSetupView()
@@ -185,7 +190,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                 // _objAccountSetupRelatedTask; the ref lets StartTask create and store it on first
                 // use.
                 ThreadQueueCommonLazyInstance.StartTask(1, new ThreadCallBackFun1(ShowDbRelatedAccessInfoSync),
-                                                        ref _objAccountSetupRelatedTask, ThreadCallBackType.Loop, null, false);
+                                                        ref _objAccountSetupRelatedTask, ThreadCallBackType.CallBackFun1, null, false);
             }
             catch (Exception ex)
             {
@@ -233,7 +238,7 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                         {
                             this.Dispatcher.Invoke(new Action(() =>
                             {
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.ShowCloudBalanceInfo, sErrorMsg, 0);
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudRefSrvInfosTask, sErrorMsg, 0);
                             }));
                         }
                         catch (Exception ex)

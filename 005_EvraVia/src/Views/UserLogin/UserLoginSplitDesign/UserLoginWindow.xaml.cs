@@ -39,6 +39,13 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
         private bool _bIsJumpToCloudLoginFromLocal = false;
 
         private DateTime _objLockTimeout = DateTime.Now;
+        /// <summary>
+        /// What the user typed and chose, handed to the login.
+        /// </summary>
+        private bool _bIsAutoLogin;
+        private bool _bIsRemeberLogin;
+        private string _sUserName;
+        private string _sPassword;
         private static UserLoginWindow _objUserLoginWindow = null;
         #endregion
 
@@ -365,7 +372,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
 
                 CynoNia.Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask(16,
                HandleLoginUserSync, ref _objLoginRelatedTask,
-               CynoNia.Model.TaskDispatcher.ThreadCallBackType.QueueWait,
+               CynoNia.Model.TaskDispatcher.ThreadCallBackType.CallBackFun1,
                null, false);
             }
             catch (System.Exception ex)
@@ -424,7 +431,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign
                     {
                         if (nResult != 0 && sErrorMsg != null && sErrorMsg.Length > 0)//根据返回的错误提示框架提示信息
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SplitSetting, sErrorMsg, 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sErrorMsg, 0);
                         }
                         else
                         {

@@ -245,7 +245,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
             }
         }
 
-        private PlaybackPathType _nPlaybackPathTypeInPlaying = PlaybackPathType.None;
+        private PlaybackPathType _nPlaybackPathTypeInPlaying = PlaybackPathType.NonePath;
         public PlaybackPathType _PlaybackPathTypeInPlaying
         {
             get { return _nPlaybackPathTypeInPlaying; }
@@ -256,7 +256,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                     // Starting a playback on a path also switches the shown page to that path.
                     // That can show the switch confirmation and stop all playback. Setting None
                     // leaves the shown path as it is.
-                    if (PlaybackPathType.None != value && _PlaybackPathTypeForShow != value)
+                    if (PlaybackPathType.NonePath != value && _PlaybackPathTypeForShow != value)
                         _PlaybackPathTypeForShow = value;
 
                     _nPlaybackPathTypeInPlaying = value;   
@@ -273,7 +273,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                         OnPropertyChanged("_PlaybackPathTypeInPlaying");
 
                         // When nothing is playing, speed control is re-enabled.
-                        if (PlaybackPathType.None == _nPlaybackPathTypeInPlaying)
+                        if (PlaybackPathType.NonePath == _nPlaybackPathTypeInPlaying)
                             _IsPlaybackUseSpeedControl = true;
                     }
                     catch (Exception ex)
@@ -328,7 +328,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
             }
         }
 
-        private PlaybackPathType _nPlaybackPathTypeForShow = PlaybackPathType.None;
+        private PlaybackPathType _nPlaybackPathTypeForShow = PlaybackPathType.NonePath;
         public PlaybackPathType _PlaybackPathTypeForShow
         {
             get { return _nPlaybackPathTypeForShow; }
@@ -348,8 +348,8 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                     // is not granted, so the shown path is never Cloud without access.
                     if (!IVYPublishDefines._bIsShowCloudUI || !bIsCloudAccessible )
                     {
-                        if (PlaybackPathType.Cloud == value)
-                            value = PlaybackPathType.SD;
+                        if (PlaybackPathType.CloudPath == value)
+                            value = PlaybackPathType.SdPath;
                     }
 
                     // Re-selecting the current path returns before any confirmation or stop.
@@ -363,23 +363,23 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
 
                     switch (value)
                     {
-                        case PlaybackPathType.Local:
+                        case PlaybackPathType.LocalPath:
                             if (null != objMainWindowModule)
                                 objMainWindowModule._VMSPageNames = VMSPageNames.LocalPlayback;
                             break;
 
-                        case PlaybackPathType.NVR:
+                        case PlaybackPathType.NVRPath:
                             if (null != objMainWindowModule)
-                                objMainWindowModule._VMSPageNames = VMSPageNames.NVR;
+                                objMainWindowModule._VMSPageNames = VMSPageNames.NVRPlayback;
                             break;
 
-                        case PlaybackPathType.SD:
+                        case PlaybackPathType.SdPath:
                             if (null != objMainWindowModule)
-                                objMainWindowModule._VMSPageNames = VMSPageNames.Playback;
+                                objMainWindowModule._VMSPageNames = VMSPageNames.SdPlayback;
                             break;
-                        case PlaybackPathType.Cloud:
+                        case PlaybackPathType.CloudPath:
                             if (null != objMainWindowModule)
-                                objMainWindowModule._VMSPageNames = VMSPageNames.CloudStorage;
+                                objMainWindowModule._VMSPageNames = VMSPageNames.Cloudlayback;
                             break;
                     }
 
@@ -402,8 +402,8 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                         {
                             ResetPlaybackSpeedRate();
 
-                            _IsOneHourPlaybackMode = (_nPlaybackPathTypeForShow == PlaybackPathType.SD);
-                            _IsPlaybackUseSpeedRate = (_nPlaybackPathTypeForShow == PlaybackPathType.SD) || (_nPlaybackPathTypeForShow == PlaybackPathType.Cloud);
+                            _IsOneHourPlaybackMode = (_nPlaybackPathTypeForShow == PlaybackPathType.SdPath);
+                            _IsPlaybackUseSpeedRate = (_nPlaybackPathTypeForShow == PlaybackPathType.SdPath) || (_nPlaybackPathTypeForShow == PlaybackPathType.CloudPath);
                         }
 
                         // The force-refresh flag is passed once and cleared, so it affects only
@@ -422,7 +422,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
             }
         }
 
-        public static PlaybackPathType _nDefaultPbPath = PlaybackPathType.Cloud; // default playback path for first playback UI: 0-local; 1-SD; 2-NVR; 3-Cloud
+        public static PlaybackPathType _nDefaultPbPath = PlaybackPathType.CloudPath; // default playback path for first playback UI: 0-local; 1-SD; 2-NVR; 3-Cloud
         public bool _IsTestUI
         {
             get { return false; }
@@ -764,21 +764,21 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
 
                 // A lock-account click skips the confirmation. Otherwise a refused confirmation
                 // leaves the window without stopping anything and returns false.
-                if (!bIsClickLockAccount && PlaybackPathType.None != objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
+                if (!bIsClickLockAccount && PlaybackPathType.NonePath != objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
                 {
                     string sNotification = string.Empty;
                     if (!GetPlayingNotice(objPlaybackUICtrlModule._PlaybackPathTypeInPlaying, out sNotification))
                         return bRes;
                 }
 
-                if (PlaybackPathType.None != objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
+                if (PlaybackPathType.NonePath != objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
                     PlaybackCtrlView.StopAllPlayback(true, true);
 
-                if (PlaybackPathType.None != objPlaybackUICtrlModule._PlaybackPathTypeForShow)
+                if (PlaybackPathType.NonePath != objPlaybackUICtrlModule._PlaybackPathTypeForShow)
                 {
                     // The playback list is cleared only when nothing was playing; StopAllPlayback
                     // handles the playing case.
-                    if (PlaybackPathType.None == objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
+                    if (PlaybackPathType.NonePath == objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
                     {
                         PlaybackCtrlView.ClearPlaybackList(true);
                     }
@@ -788,7 +788,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
 
                 // The backing field is written directly, so no confirmation, page change, speed
                 // reset or property notification happens here.
-                objPlaybackUICtrlModule._nPlaybackPathTypeForShow = PlaybackPathType.None;
+                objPlaybackUICtrlModule._nPlaybackPathTypeForShow = PlaybackPathType.NonePath;
 
                 bRes = true;
 
@@ -808,16 +808,16 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
             {
                 switch (nPlaybackPathType)
                 {
-                    case PlaybackPathType.Local:
+                    case PlaybackPathType.LocalPath:
                         sNotification = LanguageDefines._objLocalPlaying.ToString();
                         break;
-                    case PlaybackPathType.NVR:
+                    case PlaybackPathType.NVRPath:
                         sNotification = LanguageDefines._objNVRPlaying.ToString();
                         break;
-                    case PlaybackPathType.SD:
+                    case PlaybackPathType.SdPath:
                         sNotification = LanguageDefines._objSdPlaying.ToString();
                         break;
-                    case PlaybackPathType.Cloud:
+                    case PlaybackPathType.CloudPath:
                         sNotification = LanguageDefines._objCloudPlaying.ToString();
                         break;
 
@@ -827,7 +827,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                 // appended.
                 sNotification += "\n\r" + LanguageDefines._objPlaybackSwitchNotice.ToString();
 
-                if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackSwitch, sNotification, "", "", true))
+                if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackTask, sNotification, "", "", true))
                     return bRes;
 
                 bRes = true;
@@ -849,7 +849,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                 // Confirmation is asked only when moving between two real paths while something
                 // plays. Playback is stopped whenever the switch is allowed, even when nothing was
                 // playing.
-                if (nNewPlaybackPath != nLastPlaybackPath && PlaybackPathType.None != nLastPlaybackPath && PlaybackPathType.None != _PlaybackPathTypeInPlaying)
+                if (nNewPlaybackPath != nLastPlaybackPath && PlaybackPathType.NonePath != nLastPlaybackPath && PlaybackPathType.NonePath != _PlaybackPathTypeInPlaying)
                 {
                     string sNotification = string.Empty;
                     if (!GetPlayingNotice(_PlaybackPathTypeInPlaying, out sNotification))
@@ -1096,7 +1096,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
 
                     // Only on the SD page does setting the index start that record and clear the
                     // changed flag.
-                    if (_nPlaybackPathTypeForShow == PlaybackPathType.SD)
+                    if (_nPlaybackPathTypeForShow == PlaybackPathType.SdPath)
                     {
                         _nLastFileStyleRecordPlayIndex = _nFileStyleRecordPlayIndex;
                         _bIsPlaybackIndexChanged = false;
@@ -1311,13 +1311,13 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                 double nMaxSpeedRate = _nNormalSpeedRate;
                 switch (objPlaybackUICtrlModule._PlaybackPathTypeForShow)
                 {
-                    case PlaybackPathType.SD:
+                    case PlaybackPathType.SdPath:
                         nMaxSpeedRate = _nSDPbMaxSpeedRate;
                         break;
-                    case PlaybackPathType.NVR:
+                    case PlaybackPathType.NVRPath:
                         nMaxSpeedRate = _nNVRPbMaxSpeedRate;
                         break;
-                    case PlaybackPathType.Cloud:
+                    case PlaybackPathType.CloudPath:
                         nMaxSpeedRate = _nCloudPbMaxSpeedRate;
                         break;
                 }
@@ -1354,13 +1354,13 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                 double nMinSpeedRate = _nNormalSpeedRate;
                 switch (objPlaybackUICtrlModule._PlaybackPathTypeForShow)
                 {
-                    case PlaybackPathType.SD:
+                    case PlaybackPathType.SdPath:
                         nMinSpeedRate = _nSDPbMinSpeedRate;
                         break;
-                    case PlaybackPathType.NVR:
+                    case PlaybackPathType.NVRPath:
                         nMinSpeedRate = _nNVRPbMinSpeedRate;
                         break;
-                    case PlaybackPathType.Cloud:
+                    case PlaybackPathType.CloudPath:
                         nMinSpeedRate = _nCloudPbMinSpeedRate;
                         break;
                 }
@@ -1396,13 +1396,13 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
                 double nMaxSpeedRate = _nNormalSpeedRate;
                 switch (objPlaybackUICtrlModule._PlaybackPathTypeForShow)
                 {
-                    case PlaybackPathType.SD:
+                    case PlaybackPathType.SdPath:
                         nMaxSpeedRate = _nSDPbMaxSpeedRate;
                         break;
-                    case PlaybackPathType.NVR:
+                    case PlaybackPathType.NVRPath:
                         nMaxSpeedRate = _nNVRPbMaxSpeedRate;
                         break;
-                    case PlaybackPathType.Cloud:
+                    case PlaybackPathType.CloudPath:
                         nMaxSpeedRate = _nCloudPbMaxSpeedRate;
                         break;
                 }

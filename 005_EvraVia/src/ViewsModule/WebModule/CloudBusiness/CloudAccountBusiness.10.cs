@@ -255,7 +255,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             sErrorMsg = string.Empty;
             try
             {
-                if (!CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.forBindDevice))
+                if (!CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.Device))
                     return bResult;
 
                 AccountInfoInDb objAFrontInDb = null;

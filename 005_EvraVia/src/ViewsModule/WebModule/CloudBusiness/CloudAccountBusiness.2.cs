@@ -28,7 +28,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             sErrorMsg = string.Empty;
             try
             {
-                if(!CloudBusinessModule.IsCanAccess(CloudUsageType.AccountLogin))
+                if(!CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness))
                     return bResult;
                 // The zone lookup runs first with true, then again with false if that fails. Only
                 // when both attempts fail does the method give up. nResult and sErrorMsg are
@@ -57,7 +57,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 Dictionary<string, string> dicDstParas = new Dictionary<string, string>
                     {
                         { "username", sAccountUser },
-                        { "password", MD5Helper.GenerateMD5(sAccountPwd) },
+                        { "password", StringHelper.GenerateMD5(sAccountPwd) },
                         { "grantType", "password" },
                         { "clientId", "YOUR_CLIENT_ID" },
                         { "clientSecret", "YOUR_CLIENT_SECRET" },

@@ -31,7 +31,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             {
                 // When cloud access for account info is not allowed, return false with nResult 0
                 // and an empty error message.
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.ACCOUNT_INFO))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness))
                 { return bRtnValue; }
 
                 //是否是正常登录账号

@@ -32,7 +32,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             try
             {
 
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.User))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness))
                 {
                     return bRet;
                 }
@@ -54,8 +54,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     {"clientId", "<client-id>" },
                     { "accessToken", currentAccount.AccessToken},
                     { "openId", currentAccount.UniqueKey},
-                    { "oldPassword", MD5Helper.GenerateMD5(sCurrentPwdInput)},
-                    { "newPassword", MD5Helper.GenerateMD5(sNewPwd)},
+                    { "oldPassword", StringHelper.GenerateMD5(sCurrentPwdInput)},
+                    { "newPassword", StringHelper.GenerateMD5(sNewPwd)},
                 };
                 Exception exHttp;
                 string sHttpResult = HttpWebSockHelper.HttpRequestContent(bHttps,

@@ -30,7 +30,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 #region CloudDevs
                 //设备在账号中的绑定情况
                 recvJson = null;
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.IVMS))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMS))
                 {
                     return bRet;
                 }

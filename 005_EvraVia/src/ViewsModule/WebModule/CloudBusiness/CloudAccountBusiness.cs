@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Text;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {

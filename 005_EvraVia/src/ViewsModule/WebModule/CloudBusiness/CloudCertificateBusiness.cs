@@ -116,7 +116,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             try
             {
                 // Without cloud access or a logged-in account this returns false with nResult 0.
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CloudUsage_SSL))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSCommService))
                     return bResult;
 
                 AccountInfoInDb cAcountInfo = null;
@@ -183,7 +183,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             sErrorMsg = string.Empty;
             try
             {
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CloudUsage_SSL))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSCommService))
                     return bResult;
 
                 AccountInfoInDb cAcountInfo = null;

@@ -351,7 +351,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 // Login is optional here, so a failed access check or lookup does not end the call
                 // as it does in the other methods.
-                if (CloudBusinessModule.IsCanAccess(CloudUsageType.Logined)
+                if (CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness)
                     && UserAccessUniqueModule.GetAlreadyLoginedAccount(ref loginedAccount, out var _))
                 {
                     bLoggedIn = true;

@@ -8,6 +8,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using VMSDatabase.Model.Database;
 using TaskDispatcher = CynoNia.Model.TaskDispatcher;
+using CloudDefines = CynoNia.Defines.CloudDefines;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 {
@@ -80,7 +81,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 bool bIsFindNewestDevInfoFromRecycleBin;
                 string strResponse;
                 // The first argument is passed as true, and the filter starts as null.
-                SDKHelper.DeviceInfoManager.JudgeNUseCorrectUid(true, ref objNewestDevInfoFilter, out bIsFindNewestDevInfoFromRecycleBin, out strResponse);
+                CyvaRia.SDKHelper.DeviceInfoManager.JudgeNUseCorrectUid(true, ref objNewestDevInfoFilter, out bIsFindNewestDevInfoFromRecycleBin, out strResponse);
             }
             catch (Exception exp)
             {

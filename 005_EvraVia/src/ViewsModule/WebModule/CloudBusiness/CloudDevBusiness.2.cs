@@ -20,7 +20,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (objDeviceInfo is null) return bIsSuccess;
                 #region 检证可否访问 + 语言校验
 
-                if (!CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.Query,
+                if (!CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.DeviceInfo,
                     out VMSDatabase.Model.Database.AccountInfoInDb objAccountInDb))
                     return bIsSuccess;
 

@@ -274,7 +274,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 bool bIsQueryIOTDevOpenId = false;
                 string sIOTDevUserOpenId = string.Empty;
-                if (objDevVMSFlags._nVMSDevType == VMSDevType.IOTDev)
+                if (objDevVMSFlags._nVMSDevType == VMSDevType.VMS_DEV_Other)
                 {
                     string sIVID = string.Empty;
                     // The same call fills nResult and sErrorMsg. If it fails, the non-IoT path

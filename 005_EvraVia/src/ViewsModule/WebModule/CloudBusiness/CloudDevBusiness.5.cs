@@ -43,7 +43,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 //判断当前云业务模块信息是否可用
                 AccountInfoInDb accountInfoModel;
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.IFOS, out accountInfoModel))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.ForestDev, out accountInfoModel))
                 {
                     return bRet;
                 }
@@ -72,7 +72,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string resultJson = HttpWebSockHelper.HttpRequestContent(isHttps, requestType, sUrlBody, headersD, parametersD, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref resultJson))
                 {
-                    DordaNix.WriteDebugLog(LOG_Module.Norvenix_Cloud, "Cloud-call VMS-BoundedDevs none response");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-BoundedDevs none response");
                     return bRet;
                 }
 
@@ -83,7 +83,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // the identifier and server settings are left unchanged.
                 if (nResult != 0 || jsonResult.data == null || jsonResult.data.devServerInfo == null)
                 {
-                    DordaNix.WriteDebugLog(LOG_Module.Norvenix_Cloud, "VMS-BoundedDevs error");
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs error");
                     return bRet;
                 }
 

@@ -144,7 +144,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 dicKeyValue4Bodys.Add("password", sEncodedPwd);              
 
                 //
-                if (NetworkSetValidationRule.CheckNetURLRegex(objDevInfoInDb.IP, LanguageDefines._objDDNS.ToString()))
+                if (NetworkSetValidationRule.CheckNetURLRegex(objDevInfoInDb.IP, LanguageDefines._objDDNS.ToString(), false))
                 {
                     dicKeyValue4Bodys.Add("ddns", objDevInfoInDb.IP);
                     switch (objDevFlagsFromVMS._nVMSDevType)
@@ -185,7 +185,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     dicKeyValue4Bodys.Add("jkacsqir", "21845");
                     // The signature is the MD5 of Mac, the salt and the same value sent in
                     // "jkacsqir". Change both values together or the signature will not match.
-                    dicKeyValue4Bodys.Add("sbvzggsw", MD5Helper.GenerateMD5(objDevInfoInDb.Mac + "SIGN_SALT_PLACEHOLDER" + "21845"));
+                    dicKeyValue4Bodys.Add("sbvzggsw", StringHelper.GenerateMD5(objDevInfoInDb.Mac + "SIGN_SALT_PLACEHOLDER" + "21845"));
                     // The reset flag is cleared here, before the request is sent. A later call
                     // therefore sends the ordinary "0" values whatever this request's outcome.
                     objDevFlagsFromVMS._bIsUploadCloudAtReset = false;
@@ -195,7 +195,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     // This is the ordinary path. The "0" here must equal the "0" hashed into the
                     // signature on the next line.
                     dicKeyValue4Bodys.Add("jkacsqir", "0");
-                    dicKeyValue4Bodys.Add("sbvzggsw", MD5Helper.GenerateMD5(objDevInfoInDb.Mac + "SIGN_SALT_PLACEHOLDER" + "0"));
+                    dicKeyValue4Bodys.Add("sbvzggsw", StringHelper.GenerateMD5(objDevInfoInDb.Mac + "SIGN_SALT_PLACEHOLDER" + "0"));
                 }
 
                 //
@@ -321,7 +321,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 //
-                if (NetworkSetValidationRule.CheckNetURLRegex(objDevBaseInfo._objInfoInDb.IP, LanguageDefines._objDDNS.ToString()))
+                if (NetworkSetValidationRule.CheckNetURLRegex(objDevBaseInfo._objInfoInDb.IP, LanguageDefines._objDDNS.ToString(), false))
                 {
                     dicKeyValue4Bodys.Add("ddns", objDevBaseInfo._objInfoInDb.IP);
                     switch (objDevBaseInfo._objDevFlagsFromVMS._nVMSDevType)

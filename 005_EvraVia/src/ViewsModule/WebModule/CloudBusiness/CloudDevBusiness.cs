@@ -81,7 +81,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIIniteStatus none response");
                     return isSucceeded;
                 }
@@ -168,7 +168,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         if (!DeviceInfo.CheckDevInfoNotNull(ref objDevInfo))
                             continue;
 
-                        if (objDevInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType != VMSDevType.None)
+                        if (objDevInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType != VMSDevType.NONE)
                             continue;
 
                         if (objDevInfo._objBaseInfos._objDevFlagsFromCloud._bIsSharedDev)
@@ -334,7 +334,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
@@ -412,7 +412,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
@@ -485,7 +485,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -551,7 +551,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -620,7 +620,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -653,7 +653,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 // Only low-power kits are ever woken. Any other kit type returns false and is
                 // never queued.
-                if (objDevFlagsFromVMS._nDevKitType != CloudDefines.DevKitType.LowPower)
+                if (objDevFlagsFromVMS._nDevKitType != CynoNia.SDK.DevKitType.LowPower)
                     return isSucceeded;
 
                 // When the wakeup is not for live view, the call is skipped and reported as
@@ -712,7 +712,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // Returns false if the task could not be started. The Uid stays in the shared
                 // queue and is taken by the next task that does start.
                 if (!ThreadQueueCommonLazyInstance.StartTask(5, WakeupLowPowerDeviceBusinessSync, ref objTmpThreadQueueInstance,
-                                                             ThreadCallBackType.BackNone_ForQueueTask, null, false))
+                                                             ThreadCallBackType.CallBackFun1, null, false))
                     return isSucceeded;
 
                 isSucceeded = true;
@@ -795,7 +795,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-WakeupLowPowerDeviceBusiness none response");
                     return isSucceeded;
                 }
@@ -856,7 +856,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog((int)ModuleWriteType.MainModule,
+                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateDevCloudBusiness none response");
                     return isSucceeded;
                 }

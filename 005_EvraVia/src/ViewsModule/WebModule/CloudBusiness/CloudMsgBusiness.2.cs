@@ -40,7 +40,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             sErrorMsg = string.Empty;
             try
             {
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.OnlyVMS))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMS))
                     return false;
 
                 string sTag;

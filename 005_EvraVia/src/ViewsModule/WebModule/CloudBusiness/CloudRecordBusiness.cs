@@ -59,7 +59,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 /* 可细分的云存储类型的处理
                  */
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CLOUD_LIVE_STORAGE))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return bResult;
                 }
@@ -189,7 +189,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                             int nResult2;
                             string sErrorMsg2;
                             CynoNia.Defines.CloudDefines.DevCloudMultiServiceInfo objDevMultiSrvs;
-                            CloudBusinessModule.GetDevMultiSupportedSrvInfos(sDevMac, ref objDeviceInfo, out nResult2, out sErrorMsg2, out objDevMultiSrvs);
+                            CloudDevBusiness.GetDevMultiSupportedSrvInfos(sDevMac, ref objDeviceInfo, out nResult2, out sErrorMsg2, out objDevMultiSrvs);
                         }
                     }
                 }
@@ -225,7 +225,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 /* 可细分的云存储类型的处理
                  */
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CLOUD_LIVE_STORAGE))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return bResult;
                 }
@@ -409,7 +409,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                         listRecordInfos.Add(objBeginTime, new DevPlaybackInfos
                         {
-                            _nPlaybackPathType = PlaybackPathType.PLAYBACK_CLOUD,
+                            _nPlaybackPathType = PlaybackPathType.CloudPath,
                             _nVMSRecordType = (RecordType)nRecordType,
                             _nSDKRecordType = nRecordType,
 
@@ -475,7 +475,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 /* 可细分的云存储类型的处理
                  */
-                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.CLOUD_LIVE_STORAGE))
+                if (!CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     sErrorMsg = string.Format("Can not Access");
                     return bResult;

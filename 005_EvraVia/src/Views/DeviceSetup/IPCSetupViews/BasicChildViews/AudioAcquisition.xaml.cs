@@ -172,7 +172,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 // Clicking "off" asks for confirmation; if the user declines, the "on" button is
                 // checked again, which unchecks this one through the shared group name.
                 bool bIsPopup =
-                    DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SDKLIB_NONE_TASK_TYPE,
+                    DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.DefaultTask,
                         LanguageDefines._objAudioAcquisitionOffNotice.ToString(),
                         sTemp, sTemp, false);
                 if (!bIsPopup)

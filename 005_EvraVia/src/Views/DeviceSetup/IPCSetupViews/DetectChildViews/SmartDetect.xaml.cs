@@ -539,7 +539,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             {
                 IVYWebGotoParamEx objIvyWebGotoParam = new()
                 {
-                    _nGotoStep = CyvaRia.Protocol.Defines.IVYWebGotoStep.GotoStep_BeginBuy
+                    _nGotoStep = CyvaRia.Protocol.Defines.IVYWebGotoStep.GotoBuyNow
                 };
                 // The purchase page still opens without device details when the device info is
                 // missing. The MAC and name are added only when it is present.

@@ -258,12 +258,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // For server type 2 the port row is hidden and its text is not refreshed.
                     if (_objNetworkP2PConfigs._nP2PServerType == 2)
                     {
-                        DialogHelper.RefreshUIVisibility(P2PPortGrid, false, isUIOpacityAnimation:false);
+                        DialogHelper.RefreshUIVisibility(P2PPortGrid, false);
                         return;
                     }
 
 
-                    DialogHelper.RefreshUIVisibility(P2PPortGrid, true, isUIOpacityAnimation: false);
+                    DialogHelper.RefreshUIVisibility(P2PPortGrid, true);
                     P2PPortText.Text = _objNetworkP2PConfigs._nP2PPort.ToString();
                     // Dims the port row when P2P is off, matching HandleP2PEnableChg, which does
                     // not fire during loading before the control is marked loaded.

@@ -82,7 +82,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 if (this._objDevSetupParams._nDevSDKType == DevSDKType.DEVSDK_TYPE_H3C)
                 {
                     // 隐藏https
-                    DialogHelper.RefreshUIVisibility(this.HttpsPortGrid, isEnableOutline: false);
+                    DialogHelper.RefreshUIVisibility(this.HttpsPortGrid, bIsEnable: false);
                 }
                 else
                 {

@@ -134,7 +134,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                         // accept in HandleAcceptAuthCode.
                         if (true == StringHelper.IsEmpty(ref _objCloudServerConfigs.code))
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LOCALCONFIG_SHOW_COMMON_NOTIFY, AuthCodeTitle.Text + LanguageDefines._sSplitColon 
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, AuthCodeTitle.Text + LanguageDefines._sSplitColon 
                                 + LanguageDefines._objOperateIsEmpty);
                             return;
                         }

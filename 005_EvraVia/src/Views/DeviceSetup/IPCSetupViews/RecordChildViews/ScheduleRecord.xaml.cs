@@ -15,6 +15,7 @@ using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
 using EvraVia.Views.DIYViews.SetupRelated;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
 {

@@ -18,6 +18,7 @@ using CynoNia.Model.WinApi;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Model.Wins;
 using EvraVia.ViewsModule.DeviceSetup;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
 {

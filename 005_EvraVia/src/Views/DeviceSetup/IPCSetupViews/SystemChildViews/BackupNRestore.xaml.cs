@@ -34,7 +34,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -49,7 +49,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -72,24 +72,24 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
         public bool GetUICfgs()
         {
-            bool bIsOK = C.F;
+            bool bIsOK = false;
             try
             {
                 this.Dispatcher.Invoke(delegate
                 {
-                    bIsOK = C.T;
+                    bIsOK = true;
                 }
                 );
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return bIsOK;
         }
@@ -144,7 +144,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -156,7 +156,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         {
             try
             {
-                bool bIsOK = C.F;
+                bool bIsOK = false;
                 string sChooseFile = System.String.Empty;
                 CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.CalreTix._sChooseBinFile, ref bIsOK, ref sChooseFile);
                 if (!bIsOK) { return; }
@@ -170,7 +170,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -188,12 +188,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     // on this path. HandleSetting also ignores this return value.
                     return 267386882;
                 }
-                CyvaRia.SDKHelper.DeviceInfoManager.GetDeviceInfos(sDevUnikey, C.T, C.F, C.F);
-                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetSystemBusiness.HandleBackupConfigsInfos(ref nResult, ref sNotification, ref _objDevParams, _sDevSysTaskFile, C.F);
+                CyvaRia.SDKHelper.DeviceInfoManager.GetDeviceInfos(sDevUnikey, true, false, false);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetSystemBusiness.HandleBackupConfigsInfos(ref nResult, ref sNotification, ref _objDevParams, _sDevSysTaskFile, false);
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }
@@ -210,7 +210,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }

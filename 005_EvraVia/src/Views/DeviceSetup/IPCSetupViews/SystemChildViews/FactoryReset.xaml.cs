@@ -26,7 +26,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -41,7 +41,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -57,24 +57,24 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
         public bool GetUICfgs()
         {
-            bool bIsOK = C.F;
+            bool bIsOK = false;
             try
             {
                 this.Dispatcher.Invoke(delegate
                 {
-                    bIsOK = C.T;
+                    bIsOK = true;
                 }
                 );
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return bIsOK;
         }
@@ -90,7 +90,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 var changeCfgsBtn = sender as Button;
                 if (changeCfgsBtn == null) { return; }
                 if (!EvraVia.Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, 
-                    CynoNia.Defines.VMSTaskType.FACTORY_DEVICE, LanguageDefines._objConfirmFactory.ToString(), "", "", C.T))
+                    CynoNia.Defines.VMSTaskType.FACTORY_DEVICE, LanguageDefines._objConfirmFactory.ToString(), "", "", true))
                 {
                     return;
                 }
@@ -101,7 +101,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
         /// <summary>
@@ -116,7 +116,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }

@@ -30,7 +30,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -50,7 +50,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -69,24 +69,24 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
         public bool GetUICfgs()
         {
-            bool bIsOK = C.F;
+            bool bIsOK = false;
             try
             {
                 this.Dispatcher.Invoke(delegate
                 {
-                    bIsOK = C.T;
+                    bIsOK = true;
                 }
                 );
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return bIsOK;
         }
@@ -104,16 +104,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 if (_objDevParams != null && _objDevParams._objDeviceInfo != null 
                     && StringHelper.Contains(_objDevParams._objDeviceInfo._objBaseInfos._objInfoInDb.FirmwareVersion, "p", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    DialogHelper.RefreshUIVisibility(UninstallPatch, C.T, C.T, 0.4);
+                    DialogHelper.RefreshUIVisibility(UninstallPatch, true, true, 0.4);
                 }
                 else
                 {
-                    DialogHelper.RefreshUIVisibility(UninstallPatch, C.F, C.T, 0.4);
+                    DialogHelper.RefreshUIVisibility(UninstallPatch, false, true, 0.4);
                 }
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -149,7 +149,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -157,7 +157,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         {
             try
             {
-                bool bIsOK = C.F;
+                bool bIsOK = false;
                 string sChooseFile = System.String.Empty;
                 CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.CalreTix._sChooseBinFile, ref bIsOK, ref sChooseFile);
                 if (!bIsOK) { return; }
@@ -173,7 +173,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -190,18 +190,18 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     if (_objDevParams != null && _objDevParams._objDeviceInfo != null
                     && StringHelper.Contains(_objDevParams._objDeviceInfo._objBaseInfos._objInfoInDb.FirmwareVersion, "p", System.StringComparison.OrdinalIgnoreCase))
                     {
-                        DialogHelper.RefreshUIVisibility(UninstallPatch, C.T, C.T, 0.4);
+                        DialogHelper.RefreshUIVisibility(UninstallPatch, true, true, 0.4);
                     }
                     else
                     {
-                        DialogHelper.RefreshUIVisibility(UninstallPatch, C.F, C.T, 0.4);
+                        DialogHelper.RefreshUIVisibility(UninstallPatch, false, true, 0.4);
                     }
                 }
                );
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -214,7 +214,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }
@@ -227,7 +227,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }

@@ -182,7 +182,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     // removed after it was picked.
                     if (StringHelper.IsEmpty(UpgradeFileText.Text) || !File.Exists(UpgradeFileText.Text))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MSG_TYPE_GENERAL,
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask,
                             LanguageDefines._objSelectAFile.ToString());
                         return;
                     }
@@ -234,7 +234,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 if (_objDevSetupParams._nDevSDKType == DevSDKType.IVY)
                 {
                     DevSetSystemBusiness.HandleIVYUpgrade(
-                        PrivProtocolSdkCmdEx.PRIV_PROTOCOL_SDK_CMD_EX_UPGRADE_FIRMWARE, ALVOVIA_UPGRADE_TYPE.APP,
+                        PrivProtocolSdkCmdEx.IVYUpgrade, ALVOVIA_UPGRADE_TYPE.APP,
                         _sDevSysTaskFile, ref nResult, ref sNotification, ref _objDevParams);
                 }
                 else
@@ -264,7 +264,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 // extension.
                 if (!sSelectedFile.Contains(".bin",StringComparison.OrdinalIgnoreCase))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MSG_TYPE_GENERAL,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask,
                         LanguageDefines._objSelectAFile.ToString());
                     return;
                 }

@@ -12,6 +12,7 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using EvraVia.Model.VMSHelper;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 {

@@ -34,7 +34,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -53,7 +53,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T); // if exception, then call this.
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true); // if exception, then call this.
             }
         }
 
@@ -84,7 +84,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
         }
 
@@ -94,18 +94,18 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         /// </summary>
         public bool GetUICfgs()
         {
-            bool bIsOK = C.F;
+            bool bIsOK = false;
             try
             {
                 this.Dispatcher.Invoke(delegate
                 { 
-                   bIsOK = C.T;   
+                   bIsOK = true;   
                 }
                 );
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return bIsOK;
         }
@@ -122,7 +122,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }
@@ -155,19 +155,19 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             }
             catch (System.Exception objException)
             {
-                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(C.F, ref objException, C.T);
+                CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref objException, true);
             }
             return nResult;
         }
 
         private void HandleSelectWDROff(object sender, RoutedEventArgs e)
         {
-            _objDevLightState.bIsWdrOn = C.F; 
+            _objDevLightState.bIsWdrOn = false; 
         }
 
         private void HandleSelectWDROn(object sender, RoutedEventArgs e)
         {
-            _objDevLightState.bIsWdrOn = C.T;
+            _objDevLightState.bIsWdrOn = true;
         }
     }
 }

@@ -520,7 +520,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 if (!OsdAvailableCheck(ref sNotification))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Null, sNotification);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sNotification);
                     return;
                 }
 
@@ -639,7 +639,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
             {
                 if (false == OsdAvailableCheck(ref sNotification))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Null, sNotification);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sNotification);
                     return bRet;
                 }
 
@@ -676,7 +676,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 //2.检查获取配置前设备状态
                 if (!OsdAvailableCheck(ref sNotification))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Null, sNotification);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sNotification);
                     return bRet;
                 }
 

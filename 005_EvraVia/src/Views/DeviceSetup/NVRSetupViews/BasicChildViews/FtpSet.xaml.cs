@@ -16,6 +16,7 @@ using CynoNia.Model.Wins;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 {

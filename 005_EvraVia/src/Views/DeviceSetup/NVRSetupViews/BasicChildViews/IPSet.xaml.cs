@@ -14,6 +14,7 @@ using CyvaRia.SDKHelper;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CynoNia.Model.Others;
 using System.Threading;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 {

@@ -145,7 +145,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 {
                     string sMsg = LanguageDefines._objHttpPort.ToString() + " " + LanguageDefines._objAnd.ToString()
                                   + " " + LanguageDefines._objHttpsPort.ToString() + " " + LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Tips, sMsg);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, sMsg);
                     return true;
                 }
             }

@@ -15,6 +15,7 @@ using EvraVia.ViewsModule.DeviceSetup;
 using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Views.DeviceInfoRelated;
 using Newtonsoft.Json.Linq;
+using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 {
@@ -394,7 +395,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 }
 
                 DevSetSystemBusiness.HandleIVYUpgrade(
-                    PrivProtocolSdkCmdEx.IVYSDKCMD_DEV_UPGRADE_EX, ALVOVIA_UPGRADE_TYPE.ALVOVIA_UPGRADE_TYPE_SYS,
+                    PrivProtocolSdkCmdEx.IVYUpgradeEx, ALVOVIA_UPGRADE_TYPE.ALVOVIA_UPGRADE_TYPE_SYS,
                     _sDevSysRestoreFile,
                     ref nResult, ref sNotification, ref _objDevParams, nChanSel);
             }

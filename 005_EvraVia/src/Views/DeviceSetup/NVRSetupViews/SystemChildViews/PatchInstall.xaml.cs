@@ -98,7 +98,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // is notified and the operate type is left unchanged.
                     if(StringHelper.IsEmpty(ref delsTempDir) || !System.IO.File.Exists(PatchFileText.Text))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.POPUP_MSG, LanguageDefines._objSelectAFile.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objSelectAFile.ToString());
                         return false;
                     }
 
@@ -165,7 +165,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // ".bin" anywhere passes, ignoring case.
                 if (!StringHelper.Contains(delsChooseFile, ".bin", StringComparison.OrdinalIgnoreCase))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.POPUP_MSG, LanguageDefines._objSelectAFile.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objSelectAFile.ToString());
                     return;
                 }
 

@@ -148,7 +148,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // ".bin" anywhere is accepted.
                 if (!CynoNia.Model.WinApi.StringHelper.Contains(sDstDir, ".bin", StringComparison.OrdinalIgnoreCase))
                 {
-                    EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.TipOut, CynoNia.Defines.LanguageDefines._objSelectAFile.ToString());
+                    EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objSelectAFile.ToString());
                     return;
                 }
 
@@ -179,7 +179,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // paths that end with it.
                 if (!CynoNia.Model.WinApi.StringHelper.Contains(sDstDir, ".update", StringComparison.OrdinalIgnoreCase))
                 {
-                    EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.TipOut, CynoNia.Defines.LanguageDefines._objSelectAFile.ToString());
+                    EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objSelectAFile.ToString());
                     return;
                 }
 
@@ -258,7 +258,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // path; a path to a file that no longer exists is also rejected.
                     if (StringHelper.IsEmpty(ref sSelectFile) || !File.Exists(this.UpgradeFileText.Text))
                     {
-                        EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.TipOut, CynoNia.Defines.LanguageDefines._objSelectUpdateFile.ToString());
+                        EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objSelectUpdateFile.ToString());
                         return bCanProcess;
                     }
                     _objDevSetupParams._nOperateType = SetupOperateType.UpgradeFirmware;
@@ -273,7 +273,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // here.
                     if (StringHelper.IsEmpty(ref sSelectFile))
                     {
-                        EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.TipOut, CynoNia.Defines.LanguageDefines._objInputUpgradeUrl.ToString());
+                        EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objInputUpgradeUrl.ToString());
                         return bCanProcess;
                     }
                     _objDevSetupParams._nOperateType = SetupOperateType.OnlineUpgradeFirmware;
@@ -412,7 +412,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 }
                 else if (_objDevSetupParams._nDevSDKType == DevSDKType.RENNOREXType)
                 {
-                    DevSetSystemBusiness.HandleIVYUpgrade(PrivProtocolSdkCmdEx.NVRSDK_IOCTRL_ALVOVIA_DEV_FILE_TRANSFER,
+                    DevSetSystemBusiness.HandleIVYUpgrade(PrivProtocolSdkCmdEx.IVYUpgrade,
                         ALVOVIA_UPGRADE_TYPE.ALVOVIA_UT_MAIN_SOFTWARE, _sDevSysRestoreFile, ref nResult, ref sNotification, ref _objDevParams
                         , (int)ALVOVIA_UPGRADE_RESULT_TYPE.ALVOVIA_TRANSFER_CONFIRMED);
                 }

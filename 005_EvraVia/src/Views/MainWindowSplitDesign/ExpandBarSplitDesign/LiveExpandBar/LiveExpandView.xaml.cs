@@ -30,6 +30,9 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
     public partial class LiveExpandView : UserControl
     {
         private ThreadQueueCommonLazyInstance _objGenDevToUITask = null;
+        private ConcurrentQueue<DevInfosToGenUI> _queueDevUniqueKeyToGroupId;
+        private ConcurrentDictionary<string, UIElement> _dicUIElement;
+        private ConcurrentDictionary<string, RowDefinition> _dicDeviceTableListRow;
 
         public LiveExpandView()
         {
@@ -533,7 +536,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                 //handle as group-removed if needed
                 if (_dicDeviceTableListRow != null && _dicDeviceTableListRow.ContainsKey(nGroupId.ToString()))
                 {
-                    DialogHelper.RefreshUIVisibility(_dicDeviceTableListRow[nGroupId.ToString()], false, false, 0.4);
+                    // A row is no UIElement: hiding it means a zero height.
+                    _dicDeviceTableListRow[nGroupId.ToString()].Height = new GridLength(0);
                 }
             }
             catch (Exception objEx)
@@ -607,7 +611,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                 ThreadQueueCommonLazyInstance.StartTask(
                     5,
                     GenerateToDeviceListUISync,
-                    ref _objGenDevToUITask, ThreadCallBackType.ActionCallBack,
+                    ref _objGenDevToUITask, ThreadCallBackType.CallBackFun1,
                     null, false);
 
             }

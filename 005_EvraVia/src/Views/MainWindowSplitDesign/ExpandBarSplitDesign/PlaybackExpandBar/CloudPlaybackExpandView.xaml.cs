@@ -53,6 +53,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
         private ObservableCollection<CloudDefines.CloudRecordInfos> _listCloudRecordInfos = null; // list to show records
         private ConcurrentDictionary<string, CloudDefines.CloudRecordDateInfos> _dicUpperMacToRecordDateInfos = null; // dictionary to get record date infos by dev mac
         private Views.DIYViews.Calendar.IVYCalendarView _objCalendarWnd = null;
+        private DateTime _objTimeFilterForShow; // date the record list shows
+        private DateTime _objNextQuitNoticeTime; // no quit notice before this time
 
         public CloudPlaybackExpandView()
         {
@@ -177,7 +179,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     return;
                 }
-                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.CloudPlayback))
+                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return;
                 }
@@ -512,7 +514,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     return;
                 }
-                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.CloudPlayback))
+                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return;
                 }
@@ -953,7 +955,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     // The SDK writes the per-day record map straight into this MAC's entry. A
                     // failed call or a nonzero result marks the load as failed and skips the
                     // latest-date update.
-                    if (!ViewsModule.WebModule.CloudBusinessModule.GetRecordDateList(sUpperMac, ref objDeviceInfo, out nResult, out sResponse, out objLatestRecordTime, out _dicUpperMacToRecordDateInfos[sUpperMac]._dicRecordDateInfos) || nResult != 0)
+                    if (!ViewsModule.WebModule.CloudBusiness.CloudRecordBusiness.GetRecordDateList(sUpperMac, ref objDeviceInfo, out nResult, out sResponse, out objLatestRecordTime, out _dicUpperMacToRecordDateInfos[sUpperMac]._dicRecordDateInfos) || nResult != 0)
                     {
                         bIsCloudVideoFailToLoad = true;
                         return;
@@ -1095,12 +1097,12 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
 
             // configs
             ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackUICtrlModule objPlaybackUICtrlModule = null;
-            PlaybackPathType nFromRecordType = PlaybackPathType.FromCloud;
+            PlaybackPathType nFromRecordType = PlaybackPathType.CloudPath;
 
             try
             {
                 // check
-                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.CloudPlayback))
+                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return bHasBeginThread;
                 }
@@ -1148,7 +1150,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // support playback.
                 if (bIsSharedDevNotSupportPb)
                 {
-                    ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SearchRecord, LanguageDefines._objShareDevNotSupportPb.ToString());
+                    ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackSearchTask, LanguageDefines._objShareDevNotSupportPb.ToString());
                 }
 
                 // search where records
@@ -1492,7 +1494,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
             try
             {
                 // 开始任务
-                Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudPlaybackDownloadRecord, DownloadRecordSync, ref _objCloudRelatedTask);
+                Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudDownloadRecordsTask, DownloadRecordSync, ref _objCloudRelatedTask);
             }
             catch (Exception ex)
             {
@@ -1598,7 +1600,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // get download url
                 Model.Log.DordaNix.WriteLog("== Get record download Url ==");
                 bHasShowNotice = true;
-                if (!ViewsModule.WebModule.CloudBusinessModule.GetRecordPlayUrl(false, objDevKeys._sDevMac, nRecordStartTime.ToString(), out int nResult, out string sResponse, out string sDownloadUrl))
+                if (!ViewsModule.WebModule.CloudBusiness.CloudRecordBusiness.GetRecordPlayUrl(false, objDevKeys._sDevMac, nRecordStartTime.ToString(), out int nResult, out string sResponse, out string sDownloadUrl))
                 {
                     sNotification = LanguageDefines._objFail.ToString() + sResponse + "_" + nResult.ToString();
                     return;
@@ -1638,11 +1640,11 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                             sNotification += ": \n" + sLocalFileFullName;
                             if (bIsOK)
                             {
-                                ViewsModule.NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.CloudPlaybackDownloadRecord, sNotification, ref sLocalFileFullName);
+                                ViewsModule.NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.CloudDownloadRecordsTask, sNotification, ref sLocalFileFullName);
                             }
                             else
                             {
-                                ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudPlaybackDownloadRecord, sNotification);
+                                ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudDownloadRecordsTask, sNotification);
                             }
                         });
                     }
@@ -1663,7 +1665,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
             try
             {
                 // check
-                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.CloudPlayback))
+                if (!ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.Playback))
                 {
                     return;
                 }
@@ -1779,7 +1781,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 else
                 {
                     // if not playing, do nothing
-                    if (objCtrlModule._PlaybackStateUI == PlaybackStateUI.PlaybackStop)
+                    if (objCtrlModule._PlaybackStateUI == PlaybackStateUI.ShowStopUI)
                     {
                         return;
                     }
@@ -1870,7 +1872,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     return;
                 }
 
-                Model.Wins.DialogHelper.RefreshUIVisibility(CloudViewGrid, ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.CloudPlayback), false);
+                Model.Wins.DialogHelper.RefreshUIVisibility(CloudViewGrid, ViewsModule.WebModule.CloudBusinessModule.IsCanAccess(CloudUsageType.Playback), false);
             }
             catch (Exception ex)
             {

@@ -141,7 +141,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // device list is read.
                 if (!objPlaybackUICtrlModule._IsSelectManualType && !objPlaybackUICtrlModule._IsSelectScheduleType && !objPlaybackUICtrlModule._IsSelectAlarmType)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PboxSearch, LanguageDefines._objNoRecordTypeSelected.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackSearchTask, LanguageDefines._objNoRecordTypeSelected.ToString(), 0);
                     return;
                 }
 
@@ -153,7 +153,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // would hit a null list.
                 _listDevKeysToSearchRecords.Clear();
 
-                if (PlaybackPathType.NvrFilePath == nPlaybackPathType)
+                if (PlaybackPathType.NVRPath == nPlaybackPathType)
                 {
                     bool bIsReWind = false;
                     NVRPbDevListView.GetSelectedDevChans(ref nNVRDevDefaultActivieChanId, ref _listDevKeysToSearchRecords, out bIsReWind, out nNVRDefaultChannelNums);
@@ -171,27 +171,27 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     objPlaybackUICtrlModule._IsPlaybackUseSpeedRate = true;
                     objPlaybackUICtrlModule._IsPlaybackUseRewind = bIsReWind;
                 }
-                else if (PlaybackPathType.DevNormalPath == nPlaybackPathType)
+                else if (PlaybackPathType.LocalPath == nPlaybackPathType)
                 {
                     NormalPbDevListView.GetSelectedDevChans(ref nNVRDevDefaultActivieChanId, ref _listDevKeysToSearchRecords, out nNVRDefaultChannelNums);
                 }
-                else if (PlaybackPathType.DevSdCardPath == nPlaybackPathType)
+                else if (PlaybackPathType.SdPath == nPlaybackPathType)
                 {
                     SdPbDevListView.GetSelectedDevChans(ref nNVRDevDefaultActivieChanId, ref _listDevKeysToSearchRecords);
                 }
 
                 if ((null == _listDevKeysToSearchRecords) || (_listDevKeysToSearchRecords.Count <= 0))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PboxSearch, LanguageDefines._objRecordNoDeviceSelected.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackSearchTask, LanguageDefines._objRecordNoDeviceSelected.ToString(), 0);
                     return;
                 }
 
                 objPlaybackUICtrlModule._IsPlaybackUseSpeedControl = true;
-                SearchUIRecordType nSearchUIRecordType = SearchUIRecordType.RT_ALL;
+                SearchUIRecordType nSearchUIRecordType = SearchUIRecordType.AllRecord;
 
                 if (true == objPlaybackUICtrlModule._IsSelectManualType && true == objPlaybackUICtrlModule._IsSelectScheduleType && true == objPlaybackUICtrlModule._IsSelectAlarmType)
                 {
-                    nSearchUIRecordType = SearchUIRecordType.RT_ALL;
+                    nSearchUIRecordType = SearchUIRecordType.AllRecord;
                 }
                 else
                 {

@@ -129,7 +129,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
         /// </summary>
         static private void GetPlaybackPathType(out PlaybackPathType nPlaybackPathType)
         {
-            nPlaybackPathType = PlaybackPathType.NVR;
+            nPlaybackPathType = PlaybackPathType.NVRPath;
             try
             {
                 if (false == PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out PlaybackUICtrlModule objPlaybackUICtrlModule))
@@ -154,7 +154,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
             try
             {
                 GetPlaybackPathType(out PlaybackPathType nPlaybackPathType);
-                if (PlaybackPathType.SdCard == nPlaybackPathType)
+                if (PlaybackPathType.SdPath == nPlaybackPathType)
                 {
                     return SdPlaybackExpandView.GetPlaybackDevKeys();
                 }
@@ -246,15 +246,15 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
 
                 // The memory-card list is cleared only when actually leaving that source; staying
                 // on it keeps the found recordings.
-                if (PlaybackPathType.SdCard == nLastPlaybackPath &&
-                    PlaybackPathType.SdCard != nPlaybackPathAboutToSet)
+                if (PlaybackPathType.SdPath == nLastPlaybackPath &&
+                    PlaybackPathType.SdPath != nPlaybackPathAboutToSet)
                 {
                     // 将局域网 SD 卡录像列表清空
                     SdPlaybackExpandView.ClearFileStylePlaybackList();
                 }
 
-                if (PlaybackPathType.Cloud == nLastPlaybackPath &&
-                    PlaybackPathType.Cloud != nPlaybackPathAboutToSet)
+                if (PlaybackPathType.CloudPath == nLastPlaybackPath &&
+                    PlaybackPathType.CloudPath != nPlaybackPathAboutToSet)
                 {
                     // 将云录像列表清空
                     CloudPlaybackExpandView.ClearFileStylePlaybackList();
@@ -263,7 +263,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 switch (nPlaybackPathAboutToSet)
                 {
                     case PlaybackPathType.CloudFlowSubUser:
-                    case PlaybackPathType.NVR:
+                    case PlaybackPathType.NVRPath:
                         {
                             // The double-click mode is set only on a real source change. Recorder
                             // and cloud-flow sub-user pass true; memory card and cloud pass false.
@@ -275,8 +275,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                         }
                         break;
 
-                    case PlaybackPathType.SdCard:
-                    case PlaybackPathType.Cloud:
+                    case PlaybackPathType.SdPath:
+                    case PlaybackPathType.CloudPath:
                         {
                             if (nPlaybackPathAboutToSet != nLastPlaybackPath)
                             {
@@ -286,7 +286,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                         break;
                 }
 
-                if (PlaybackPathType.Cloud != nPlaybackPathAboutToSet)
+                if (PlaybackPathType.CloudPath != nPlaybackPathAboutToSet)
                 {
                     // 只有在云录像查询路径时，才需要刷新绑定设备时的无录像相关信息
                     objMainWindowModule._DevNoCloudRecordUI = false;

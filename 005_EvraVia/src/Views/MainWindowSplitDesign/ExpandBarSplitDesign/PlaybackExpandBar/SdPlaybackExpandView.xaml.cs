@@ -559,11 +559,11 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     if (bChannelShare)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackActionAudio, _objShareDevNotSupportPb.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AudioTask, _objShareDevNotSupportPb.ToString());
                     }
                     else
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackActionAudio, _objNotOnline.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AudioTask, _objNotOnline.ToString());
                     }
                     return;
                 }
@@ -575,17 +575,17 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     // Case 3 is unreachable from this combo, which only holds indexes 0 to 2; any
                     // other index, including -1, falls to All.
                     case 3:
-                        nSearchFileStyleRecordType = SearchUIRecordType.Manual;
+                        nSearchFileStyleRecordType = SearchUIRecordType.ManualRecord;
                         break;
                     case 1:
-                        nSearchFileStyleRecordType = SearchUIRecordType.Schedule;
+                        nSearchFileStyleRecordType = SearchUIRecordType.ScheduleRecord;
                         break;
                     case 2:
-                        nSearchFileStyleRecordType = SearchUIRecordType.Alarm;
+                        nSearchFileStyleRecordType = SearchUIRecordType.AlarmRecord;
                         break;
                     case 0:
                     default:
-                        nSearchFileStyleRecordType = SearchUIRecordType.All;
+                        nSearchFileStyleRecordType = SearchUIRecordType.AllRecord;
                         break;
                 }
 
@@ -669,7 +669,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 }
 
                 //SD Record
-                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow != PlaybackPathType.SdRecord)
+                if (objPlaybackUICtrlModule._PlaybackPathTypeForShow != PlaybackPathType.SdPath)
                 {
                     return;
                 }
@@ -757,7 +757,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 }
                 // Asks for confirmation unless a PC video file is playing; cancelling leaves
                 // everything as it was.
-                if(objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.PcVideoFile)
+                if(objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.LocalPath)
                 {
                     if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.NoticeSwitchPlaybackSelect, sSwitchPlaybackSelectNotify))
                     {

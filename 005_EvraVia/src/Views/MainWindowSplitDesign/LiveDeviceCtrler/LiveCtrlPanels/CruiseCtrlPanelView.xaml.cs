@@ -1,3 +1,4 @@
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CyvaRia.Defines;
 using CyvaRia.Model.Device;
 using CyvaRia.StreamPlayer.LiveWndHelper;

@@ -1,3 +1,4 @@
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -318,7 +319,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 EvraVia.ViewsModule.MainWindowModule.GetSetupViewDevParams(out objSetupViewDevParams);
                 // The request and response are exchanged off the UI thread; only the list rebuild
                 // below goes through the dispatcher.
-                DevSetPTZBusiness.GetPresetPointListInfos(sOutRequestCmdString, ref nResult, ref sOutRespBuffer, ref objSetupViewDevParams, ref objRespArray);
+                DevSetPTZBusiness.GetPresetPointListInfos(sOutRequestCmdString, ref nResult, ref sOutRespBuffer, ref objSetupViewDevParams, out objRespArray);
 
                 this.Dispatcher.Invoke(() =>
                 {

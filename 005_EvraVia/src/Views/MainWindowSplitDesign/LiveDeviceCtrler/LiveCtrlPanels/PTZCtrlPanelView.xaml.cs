@@ -1,3 +1,5 @@
+using CyvaRia.Defines;
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,3 +1,4 @@
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CyvaRia.Defines;
 using CyvaRia.Model.Device;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
@@ -173,7 +174,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 MainWindowModule.GetSetupViewDevParams(out objSetupViewDevParams);
                 // nResult is passed by ref and starts at 1, so it stays non-zero unless this call
                 // sets it to zero.
-                DevSetPTZBusiness.GetPresetPointListInfos(string.Empty, ref nResult, ref sErrorCode, ref objSetupViewDevParams, ref objRespArray);
+                DevSetPTZBusiness.GetPresetPointListInfos(string.Empty, ref nResult, ref sErrorCode, ref objSetupViewDevParams, out objRespArray);
                 Dispatcher.Invoke(
                 () =>
                 {
@@ -207,7 +208,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 //预置点个数最大支持16个
                 if (_dicPresetList != null && _dicPresetList.Count >= 16)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEVICE_SETUP_SERVICE, LanguageDefines._objMaxPresetNum.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objMaxPresetNum.ToString());
                     return;
                 }
                 // Switches the panel into name-entry mode by changing the list's visibility; the
@@ -246,7 +247,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                         this.Dispatcher.Invoke(
                         () =>
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEVICE_SETUP_SERVICE, LanguageDefines._objAlreadyExists.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objAlreadyExists.ToString());
                         }, DispatcherPriority.ApplicationIdle);
                         return;
                     }
@@ -330,7 +331,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 _objPresetCtrlPanelView.Dispatcher.Invoke(
                 () =>
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEVICE_SETUP_SERVICE, sError);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sError);
                 }, DispatcherPriority.ApplicationIdle);
             }
             catch (Exception ex)
@@ -442,7 +443,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                     this.Dispatcher.Invoke(
                     () =>
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEVICE_SETUP_SERVICE, LanguageDefines._objPresetDelNotice.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objPresetDelNotice.ToString());
                     }, DispatcherPriority.ApplicationIdle);
                     return;
                 }

@@ -1,3 +1,4 @@
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using CyvaRia.StreamPlayer.LiveWndHelper;
@@ -9,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using static CynoNia.Model.Wins.ExceptionHelper;
+using CynoNia.Model.Wins;
 
 namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 {
@@ -180,7 +182,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 }
                 else
                 {
-                    DevSetVideoBusiness.HandleGetIVYLightVisionMode(ref nRefreshState, ref strLastGetErrMsg, ref _objDevParams, ref _objIVYLightVisionModeConfig);
+                    DevSetVideoBusiness.HandleGetIVYLightVisionMode(ref nRefreshState, ref strLastGetErrMsg, ref _objDevParams, out _objIVYLightVisionModeConfig);
                     _objDevLightState.nLedMode = _objIVYLightVisionModeConfig.lightVisionMode;
                 }
             }
@@ -227,7 +229,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                             {
                                 // Devices flagged for full colour do not offer the all-close
                                 // option.
-                                RefreshUIVisibility(AllCloseModeBtn, false);
+                                DialogHelper.RefreshUIVisibility(AllCloseModeBtn, false);
                             }
 
                             // With ?. a null abilities object compares as not-true, so it counts
@@ -238,7 +240,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                                 IsAutoNightModeBtn.IsChecked = true;
                                 IsAutoIVYNightModeBtn.IsChecked = true;
 
-                                RefreshUIVisibility(NotAutoLedModeGrid, false);
+                                DialogHelper.RefreshUIVisibility(NotAutoLedModeGrid, false);
 
                                 // An auto-LED device only shows the auto choice checked. Returning
                                 // here skips both mode-specific blocks below, so their grids keep
@@ -248,8 +250,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 
                             if (false == bIsSupportFullColorLEDMode)
                             {
-                                RefreshUIVisibility(NotAutoLedModeGrid, true);
-                                RefreshUIVisibility(NormalLEDModeGrid, true);
+                                DialogHelper.RefreshUIVisibility(NotAutoLedModeGrid, true);
+                                DialogHelper.RefreshUIVisibility(NormalLEDModeGrid, true);
 
                                 // nLedMode 0 is auto, 1 is manual and 2 is schedule. For manual,
                                 // bIsLedOn picks between the on and off buttons; for example,
@@ -263,8 +265,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 
                             if (true == bIsSupportFullColorLEDMode)
                             {
-                                RefreshUIVisibility(NotAutoLedModeGrid, true);
-                                RefreshUIVisibility(NormalLEDModeGrid, false);
+                                DialogHelper.RefreshUIVisibility(NotAutoLedModeGrid, true);
+                                DialogHelper.RefreshUIVisibility(NormalLEDModeGrid, false);
 
                                 // lightVisionMode 1 is auto, 2 is full colour, 4 is infrared and 0
                                 // is all-close. If the config is null, every comparison is false

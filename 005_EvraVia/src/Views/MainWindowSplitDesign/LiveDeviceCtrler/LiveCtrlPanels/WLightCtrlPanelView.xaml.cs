@@ -1,3 +1,4 @@
+using EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler;
 using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CyvaRia.StreamPlayer.LiveWndHelper;

@@ -34,7 +34,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
             try
             {
                 InitializeComponent();
-                if (IVYPublishDefines._nVMSOemCode == VMSDictionaryOemCode.OEM_CODE_WINDY_CLOUD)
+                if (IVYPublishDefines._nVMSOemCode == VMSOemCode.OEM_CODE_WINDY_CLOUD)
                 {
                     // 视觉上的覆盖，第三方定制版不显示尝试登入云平台的提示和入口
                     DialogHelper.RefreshUIVisibility(this.JumpRegistGrid, false, false);
@@ -88,7 +88,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
                 if (!UserAccessUniqueModule.CreateOrModifyAfterAdminCertificated(true,
                     ref _objAccountAboutToCreated._objAccountInfoInDb, out bool bHasAccountTrigger) && !bHasAccountTrigger)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.ERROR, LanguageDefines._objFail.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objFail.ToString());
                 }
 
                 // 创建成功后调用登入，后续的库表初始化的动作交由登入流程统一做

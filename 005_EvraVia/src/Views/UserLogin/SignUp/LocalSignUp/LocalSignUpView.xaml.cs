@@ -56,7 +56,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
                 }
                 // Password must pass the password rule with length 6 to 12; only the red line
                 // under the first box is shown here.
-                if (!RegexValidationRule.DoRegex(true, string.Empty, RegexRuleType.Password, UserPassword.Password, 6, 12))
+                if (!RegexValidationRule.DoRegex(true, string.Empty, RegexRuleType.VMSPwd, UserPassword.Password, 6, 12))
                 {
                     DialogHelper.RefreshUIVisibility(ErrPwdNoticeLine, true);
                     return;
@@ -66,7 +66,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
                 if (!UserPassword.Password.Equals(RecheckUserPassword.Password))
                 {
                     DialogHelper.RefreshUIVisibility(ErrPwd2NoticeLine, true);
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LocalSignUpTask, LanguageDefines._objReputPasswordNotOK.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objReputPasswordNotOK.ToString());
                     return;
                 }
                 // The first local account is always created with admin privilege and
@@ -84,7 +84,7 @@ namespace EvraVia.Views.UserLogin.SignUp.LocalSignUp
                 // step stays unchanged.
                 if (!_objAccount.GenerateRelatedInfos())
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Fail, LanguageDefines._objOperateIsEmpty.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objOperateIsEmpty.ToString());
                     return;
                 }
                 // Store the account before changing the step, so the confirm step finds it when it

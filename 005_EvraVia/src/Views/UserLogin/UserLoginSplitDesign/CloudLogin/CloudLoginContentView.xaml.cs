@@ -32,6 +32,17 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
         /// nothing was remembered.
         /// </summary>
         private AccountInfoInDb _objAccountInfoInDb;
+        /// <summary>
+        /// What the user typed and chose, handed to the login.
+        /// </summary>
+        private bool _bIsAutoLogin;
+        private bool _bIsRemeberLogin;
+        private string _sUserName;
+        private string _sPassword;
+        /// <summary>
+        /// Wait mask shown over the view while the login runs.
+        /// </summary>
+        private OperateSyncMaskView _objOperateSyncMaskView;
         public CloudLoginContentView( )
         {
             // Remember and auto login both start on, so a login triggered before any user input
@@ -96,7 +107,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
                 }
                 else
                 {
-                    _objOperateSyncMaskView.RemoveWaitAWhileMask( bIsLoginsuccess );
+                    _objOperateSyncMaskView.RemoveWaitAWhileMask( bIsLoginsuccess, bIsLoginsuccess ? 0 : 1 );
                 }
             }
             catch ( Exception objEx )
@@ -279,13 +290,13 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
                 // checked before the password.
                 if ( StringHelper.IsEmptyOrSpace( ref _sUserName ) )
                 {
-                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.EmptyTask , LanguageDefines._objEmptyUser.ToString( ) );
+                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.DefaultTask , LanguageDefines._objEmptyUser.ToString( ) );
                     return;
                 }
 
                 if ( StringHelper.IsEmptyOrSpace( ref _sPassword ) )
                 {
-                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.EmptyTask , LanguageDefines._objEmptyPassw.ToString( ) );
+                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.DefaultTask , LanguageDefines._objEmptyPassw.ToString( ) );
                     return;
                 }
 

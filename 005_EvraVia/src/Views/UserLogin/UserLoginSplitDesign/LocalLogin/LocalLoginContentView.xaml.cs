@@ -95,7 +95,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LocalLogin
                 }
                 else
                 {
-                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bIsLoginsuccess);
+                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bIsLoginsuccess, bIsLoginsuccess ? 0 : 1);
                     this.UserLoginGrid.IsEnabled = true;
                 }
             }
@@ -259,14 +259,14 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LocalLogin
                 if (StringHelper.IsEmptyOrSpace(ref _sUserName))
                 {
                     ViewsModule.NotificationViewModule.TranslateMsgToNotify(
-                        VMSTaskType.Notification,
+                        VMSTaskType.DefaultTask,
                         LanguageDefines._objEmptyUser.ToString());
                     return;
                 }
                 if (StringHelper.IsEmptyOrSpace(ref _sPassword))
                 {
                     ViewsModule.NotificationViewModule.TranslateMsgToNotify(
-                        VMSTaskType.Notification,
+                        VMSTaskType.DefaultTask,
                         LanguageDefines._objEmptyPassw.ToString());
                     return;
                 }
@@ -434,5 +434,16 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LocalLogin
         //Var List ==============================================================================================//
         private bool                                                _bIsInited;
         private AccountInfoInDb                                     _objAccountInfoInDb;
+        /// <summary>
+        /// What the user typed and chose, handed to the login.
+        /// </summary>
+        private bool _bIsAutoLogin;
+        private bool _bIsRemeberLogin;
+        private string _sUserName;
+        private string _sPassword;
+        /// <summary>
+        /// Wait mask shown over the view while the login runs.
+        /// </summary>
+        private OperateSyncMaskView _objOperateSyncMaskView;
     }
 }
