@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using EvraVia.Model;
 using VMSDatabase.Model.DatabaseBusiness;
 using Xunit;
@@ -17,25 +15,6 @@ namespace VMS.Tests.EvraVia
     /// </summary>
     public class VMSDbManagerTests
     {
-        /// <summary>
-        /// Mono has no WPF: CynoNia's VMSViewDefines (read by LocalConfigHelper._IsBadDatabase) declares
-        /// SolidColorBrush fields, so its type only loads when a PresentationCore is found. Stand-in: a
-        /// PresentationCore.dll beside the tests holding just that type (the fields stay null). Windows
-        /// binds the strong-named one from the GAC and never reads this file.
-        /// </summary>
-        static VMSDbManagerTests()
-        {
-            string sDir = AppDomain.CurrentDomain.BaseDirectory;
-            if (Type.GetType("Mono.Runtime") == null || File.Exists(Path.Combine(sDir, "PresentationCore.dll")))
-            {
-                return;
-            }
-            AssemblyBuilder objAssembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore, Version=4.0.0.0"), AssemblyBuilderAccess.Save, sDir);
-            ModuleBuilder objModule = objAssembly.DefineDynamicModule("PresentationCore", "PresentationCore.dll");
-            objModule.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public | TypeAttributes.Sealed).CreateType();
-            objAssembly.Save("PresentationCore.dll");
-        }
-
         [Fact]
         public void CheckInitCreatesLocalAndCloudDatabasesWithTheirTables()
         {

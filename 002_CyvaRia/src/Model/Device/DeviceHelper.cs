@@ -173,11 +173,26 @@ namespace CyvaRia.Model.Device
 
         #region Account
         /// <summary>
-        /// Stand-in: the password the device derives from its UID is a hidden rule of the maker,
-        /// so none is derived here; returns false and leaves sPwd as given.
+        /// The password a device derives from its UID, computed by the crypto SDK (IvyCryptoRtl);
+        /// returns false and leaves sPwd as given when the SDK computes none.
         /// </summary>
         public static bool GeneratePwdFromComputingUID(string sUid, ref string sPwd)
         {
+            try
+            {
+                byte[] byteComputedPwd = new byte[256];
+                RennoRexHandler.IVYCrypto_GeneratePassword(System.Text.Encoding.UTF8.GetBytes(sUid + "\0"), byteComputedPwd);
+                string sComputedPwd = System.Text.Encoding.UTF8.GetString(byteComputedPwd).TrimEnd('\0');
+                if (sComputedPwd.Length > 0)
+                {
+                    sPwd = sComputedPwd;
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
             return false;
         }
         #endregion

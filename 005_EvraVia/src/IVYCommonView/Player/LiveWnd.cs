@@ -95,6 +95,7 @@ namespace IVYCommonView.Player
                     LiveWndManager.LoseLastFocusLine();
                     LiveWndManager.SetFocusChan(_nPlayerChan);
                 };
+                this.MouseLeftButtonUp += HandleDropDevice;
             }
             catch (Exception ex)
             {
@@ -388,6 +389,28 @@ namespace IVYCommonView.Player
         #endregion public function
 
         #region private function
+
+        /// <summary>
+        /// A device dragged from the device list and released here plays in this tile.
+        /// </summary>
+        private void HandleDropDevice(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            try
+            {
+                DevInfoInPlayer objDevInfoInPlayer = LiveWndManager.GetPlayAtPosition();
+                if (objDevInfoInPlayer == null)
+                {
+                    return;
+                }
+
+                objDevInfoInPlayer._nPlayerChan = _nPlayerChan;
+                LiveWndManager.PlayLiveDirectly(ref objDevInfoInPlayer, VMSTaskType.OpenVideoTask);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
 
         private void RefreshUpgradeUI()
         {

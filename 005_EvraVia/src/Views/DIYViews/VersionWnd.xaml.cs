@@ -72,7 +72,7 @@ namespace EvraVia.Views.DIYViews
                 // text. Any language not listed here gets 227.
                 switch(objLanType)
                 {
-                    case LocalLanguage.LOCAL_LAN_TURKEY:
+                    case LocalLanguage.Language_Tr:
                         {
                             MailSupportTimeText.Width = 190;
                         }
@@ -83,7 +83,7 @@ namespace EvraVia.Views.DIYViews
                             MailSupportTimeText.Width = 200;
                         }
                         break;
-                    case LocalLanguage.LOCAL_LAN_PORTUGUESE:
+                    case LocalLanguage.Language_Pt:
                         {
                             MailSupportTimeText.Width = 203;
                         }
@@ -94,7 +94,7 @@ namespace EvraVia.Views.DIYViews
                             MailSupportTimeText.Width = 230;
                         }
                         break;
-                    case LocalLanguage.LOCAL_LAN_RUSSIA:
+                    case LocalLanguage.Language_Ru:
                         {
                             MailSupportTimeText.Width = 240;
                         }

@@ -9,6 +9,7 @@ using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using CyvaRia.Model.FileRelated;
+using CyvaRia.SDKHelper;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.LiveWndHelper;
 using IVYCommonView.Player;
@@ -49,6 +50,7 @@ namespace EvraVia.Views.VideoListFormat
                 LiveWndManager.HandlePlayLiveDirectlyFun = HandlePlayLiveDirectly;
                 LiveWndManager.HandleDoSnapShotFun = HandleDoSnapShot;
                 LiveWndManager.HandleSetDevConnectStatusFun = HandleSetDevConnectStatus;
+                LiveWndManager.HandleRecordLiveFun = HandleRecordLive;
                 LivePlayerModule.HandleRefreshPlayerUIIconFun = (bHasLiveStream, objDevInfoInPlayer) =>
                 {
                     // A shown frame means online; a lost stream shows the connecting mark again.
@@ -382,6 +384,37 @@ namespace EvraVia.Views.VideoListFormat
                     _objLiveVideoFreeGenList.GetOrCreateLiveWnd(nChan).PlayLive(ref objToPlay);
                 }));
                 DordaNix.WriteLog($"Live play at window {nPlayerChan} ({nVMSTaskType})");
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Starts or stops (bIsStopOnly) recording the live stream of a device to a local file.
+        /// </summary>
+        private static void HandleRecordLive(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsStopOnly, bool bIsManualOperate)
+        {
+            try
+            {
+                DevKeysInPlayer objDevKeysInPlayer = DevInfoInPlayer.GetDevKeysInPlayer(in objDevInfoInPlayer);
+                if (objDevKeysInPlayer == null)
+                {
+                    return;
+                }
+
+                DeviceInfo objDevice = DeviceInfosModule.FindDevice(objDevKeysInPlayer._sDevUniqueKey);
+                if (!DeviceInfo.CheckDevInfoNotNull(ref objDevice, false))
+                {
+                    return;
+                }
+                bool bIsIPC = objDevice._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC;
+
+                int nRet = bIsStopOnly
+                    ? DeviceRecordManager.StopRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC, out _, out _)
+                    : DeviceRecordManager.StartRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC);
+                DordaNix.WriteLog($"Live {(bIsStopOnly ? "stop" : "start")} {nRecordType} record (manual {bIsManualOperate}): {nRet}");
             }
             catch (Exception ex)
             {

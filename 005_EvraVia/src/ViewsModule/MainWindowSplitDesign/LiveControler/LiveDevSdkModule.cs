@@ -63,7 +63,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
         }
 
         /// <summary>
-        /// Reads the cruise routes of the device as a JSON array (points of the reply).
+        /// Reads the cruise routes of the device as a JSON array (the "list" of the reply).
         /// </summary>
         public static int HandleGetCruiseMapList(out bool bIsNeedClearCurrentThreadTasks, out JArray objRespArray)
         {
@@ -94,9 +94,9 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
                 {
                     nResult = (int)objResp.ret;
                 }
-                if (nResult == 0 && objResp.point != null)
+                if (nResult == 0 && objResp.list != null)
                 {
-                    StringHelper.ParseDynamicToJArray(objResp.point, out objRespArray);
+                    StringHelper.ParseDynamicToJArray(objResp.list, out objRespArray);
                 }
             }
             catch (Exception ex)

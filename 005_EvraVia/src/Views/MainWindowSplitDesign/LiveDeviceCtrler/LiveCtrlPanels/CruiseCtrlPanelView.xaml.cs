@@ -154,7 +154,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 #region 调用对应功能
                 // The same goto call is used for presets with false and an SDK name, so true here
                 // is what separates a cruise start from a preset goto.
-                LiveDevSdkModule.HandleGoToTask(IVY_PTZ_CMD.IVY_PTZ_BIOS, true, _sGotoCruiseName);
+                LiveDevSdkModule.HandleGoToTask(IVY_PTZ_CMD.IVY_START_CRUISE, true, _sGotoCruiseName);
                 #endregion
 
             }

@@ -255,7 +255,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
         {
             try
             {
-                LiveDevSdkModule.HandleCommPTZTask(IVY_PTZ_CMD.IVY_PTZ_CMD_RESET);
+                LiveDevSdkModule.HandleCommPTZTask(IVY_PTZ_CMD.IVY_PTZ_RESET);
             }
             catch (Exception exception)
             {

@@ -124,7 +124,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 #region 调用对应功能
                 // False selects the preset goto path, not the cruise path; the SDK name is sent,
                 // never the display name.
-                LiveDevSdkModule.HandleGoToTask(IVY_PTZ_CMD.IVY_PTZ_GOTO_PRESET_NO, false, _sGotoPresetName);
+                LiveDevSdkModule.HandleGoToTask(IVY_PTZ_CMD.IVY_GOTO_PRESET_POINT, false, _sGotoPresetName);
                 #endregion
             }
             catch (Exception ex)
@@ -267,7 +267,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 #region 调用对应功能
                 // This sends only the request. The local list grows later through
                 // HandleAddNewPresetToList, so a failed add leaves the list unchanged.
-                LiveDevSdkModule.HandleNewOrDelPresetTask(IVY_PTZ_CMD.GUARD_PT_REV_NEW, true, _sNewPresetName);
+                LiveDevSdkModule.HandleNewOrDelPresetTask(IVY_PTZ_CMD.IVY_ADD_PRESET_POINT, true, _sNewPresetName);
                 #endregion
             }
             catch (Exception ex)
@@ -451,7 +451,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
                 #region 调用对应功能
                 // Only the request is sent here. The entry leaves the list later through
                 // HandleDelPresetFromList, and failures are reported through PopupDeleteNotice.
-                LiveDevSdkModule.HandleNewOrDelPresetTask(IVY_PTZ_CMD.GUARD_PT_DEL, false, _sDelPresetName);
+                LiveDevSdkModule.HandleNewOrDelPresetTask(IVY_PTZ_CMD.IVY_DEL_PRESET_POINT, false, _sDelPresetName);
                 #endregion
 
             }
