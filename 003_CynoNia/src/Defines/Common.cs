@@ -130,6 +130,7 @@ namespace CynoNia.Defines
         Language_Tr,
         Language_Pt,
         Language_Ru,
+        kr_ko,
     }
 
     public enum OemDesignedType
@@ -155,6 +156,8 @@ namespace CynoNia.Defines
         TopStudent = 7,
         CYNOLIO = 8, 
         NorreLix = 9,
+        PR = 10,
+        VMSBegin = 11,
     }
 
     public enum RecordChanAbility
@@ -341,6 +344,7 @@ namespace CynoNia.Defines
         WarnningKillTaskSelfForCommomn,
         PopupPluginUpdateErr,
         PopupPluginInstallErr,
+        TASKTYPE_RTMP_SERVERBLOCK,
         DoNothingTask = 0x0FFFFFFF,
     }
 
@@ -687,6 +691,10 @@ namespace CynoNia.Defines
         TorvevexDeviceUid = 26,
         JaltetoDeviceUid,
         Mac,
+        /// <summary>
+        /// Letters, digits and Chinese characters only.
+        /// </summary>
+        AlphaNumberZHCN,
     }
 
     public enum HourSelectionMode
@@ -736,6 +744,15 @@ namespace CynoNia.Defines
         FishEyeResources,
         DEVICE_PATH,
         GLOBAL_PATH,
+        /// <summary>
+        /// Worker paths of a playback window, set from the source shown in the playback bar.
+        /// </summary>
+        DevicePlaybackAudioVideo,
+        DevicePlaybackOnlyVideo,
+        DevicePlaybackLocal,
+        VMSCloudCPURecord,
+        CloudFlowSubUser,
+        DOWNLOAD_VIDEO,
     }
 
     public enum PlaybackStateUI
@@ -743,6 +760,7 @@ namespace CynoNia.Defines
         ShowOpenUI = 0,
         ShowPauseUI,
         ShowStopUI,
+        PLAYBACK_STATE_UI_Resume,
     }
 
     public enum RowColumnBlockDataType
@@ -750,6 +768,22 @@ namespace CynoNia.Defines
         FromSundayToSaturday = 0,
         FromMondayToSunday,
         FromDetection,
+        SupportBothHorzVert,
+        BlockOf8By18,
+        BlockOf4By18,
+        Bools,
+        DEFAULT,
+        EachDataTypeDone,
+        ImageZone,
+        MulitRecordConfigs,
+        RCDT_WhiteLightSchedule,
+        ROW_COLUMN_BLOCK_DATA_TYPE_NVR,
+        RedScheduleRecord,
+        RowColumnBlockDataType_Schedule,
+        SeperateStorage,
+        SingleClick,
+        Snap,
+        Alarm,
     }
 
     public enum TestDebugLogCallAtStep

@@ -26,6 +26,14 @@ namespace CynoNia.Defines
             VIDEO_RESOLUTION_30KD_5M,       //IPC
             VIDEO_RESOLUTION_4K,            //IPC:3840*2160
             VIDEO_RESOLUTION_NULL = 100,
+            /// <summary>
+            /// Resolution kinds the encode views use. Their device numbers are not known here; these
+            /// values are placeholders above VIDEO_RESOLUTION_NULL until confirmed.
+            /// </summary>
+            Res_5MP_NoSub = 101,
+            Res_5MP_SubHD = 102,
+            Res_5MP_SubVGA = 103,
+            EMRT_6558x3024 = 104,
         }
 
         public enum JalvirexResolutionType
@@ -64,6 +72,8 @@ namespace CynoNia.Defines
             Motion_Coordinate,
             RowColumnNewMDetect,
             ThreeBlockMDetect,
+            CustomHumanDetection,
+            DevDetectionTypeNoArea,
         }
 
         /// <summary>

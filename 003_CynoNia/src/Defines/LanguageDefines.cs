@@ -82,6 +82,8 @@ namespace CynoNia.Defines
         public static object _objDiskType1 => GetLanguageResource("DiskType1", "DiskType1");
         public static object _objDiskType2 => GetLanguageResource("DiskType2", "DiskType2");
         public static object _objAllChildConnFailToolTip => GetLanguageResource("AllChildConnFailToolTip", "AllChildConnFailToolTip");
+        public static object _objEmptyNameNotice => GetLanguageResource("EmptyNameNotice", "EmptyNameNotice");
+        public static object _objNotOnline => GetLanguageResource("NotOnline", "NotOnline");
         public static object _objNVROfflineToolTip => GetLanguageResource("NVROfflineToolTip", "NVROfflineToolTip");
         public static object _objNoNVRChildToolTip => GetLanguageResource("NoNVRChildToolTip", "NoNVRChildToolTip");
         public static object _objAPIError => GetLanguageResource("APIError", "APIError");
@@ -342,7 +344,9 @@ namespace CynoNia.Defines
         public static object _objPrivAdministrator => GetLanguageResource("PrivAdministrator", "PrivAdministrator");
         public static object _objPrivOperator => GetLanguageResource("PrivOperator", "PrivOperator");
         public static object _objPrivVisitor => GetLanguageResource("PrivVisitor", "PrivVisitor");
+        public static object _objRtmpCodeMaxLenNotice => GetLanguageResource("RtmpCodeMaxLenNotice", "RtmpCodeMaxLenNotice");
         public static object _objRTMPLiveStreamingNotice => GetLanguageResource("RTMPLiveStreamingNotice", "RTMPLiveStreamingNotice");
+        public static object _objRtmpNameMaxLenNotice => GetLanguageResource("RtmpNameMaxLenNotice", "RtmpNameMaxLenNotice");
         public static object _objRTMPRegexFailNotice => GetLanguageResource("RTMPRegexFailNotice", "RTMPRegexFailNotice");
         public static object _objRTMPServerBlockNotice => GetLanguageResource("RTMPServerBlockNotice", "RTMPServerBlockNotice");
         public static object _objRTMPSolutionFHDNotice => GetLanguageResource("RTMPSolutionFHDNotice", "RTMPSolutionFHDNotice");
@@ -350,6 +354,8 @@ namespace CynoNia.Defines
         public static object _objRTMPSolutionQHDNotice => GetLanguageResource("RTMPSolutionQHDNotice", "RTMPSolutionQHDNotice");
         public static object _objRTMPSolutionUHDNotice => GetLanguageResource("RTMPSolutionUHDNotice", "RTMPSolutionUHDNotice");
         public static object _objRTMPStopLiveNotice => GetLanguageResource("RTMPStopLiveNotice", "RTMPStopLiveNotice");
+        public static object _objRTMPUrlEmptyNotice => GetLanguageResource("RTMPUrlEmptyNotice", "RTMPUrlEmptyNotice");
+        public static object _objRtmpUrlMaxLenNotice => GetLanguageResource("RtmpUrlMaxLenNotice", "RtmpUrlMaxLenNotice");
         public static object _objRTMPUrlRepeatedNotice => GetLanguageResource("RTMPUrlRepeatedNotice", "RTMPUrlRepeatedNotice");
         public static object _objRUIDFAddNotice => GetLanguageResource("RUIDFAddNotice", "RUIDFAddNotice");
         public static object _objRUIDFConnectNotice => GetLanguageResource("RUIDFConnectNotice", "RUIDFConnectNotice");
@@ -393,6 +399,7 @@ namespace CynoNia.Defines
         public static object _objSuccess => GetLanguageResource("Success", "Success");
         public static object _objTalk => GetLanguageResource("Talk", "Talk");
         public static object _objTalkOpendByOthers => GetLanguageResource("TalkOpendByOthers", "TalkOpendByOthers");
+        public static object _objTime => GetLanguageResource("Time", "Time");
         public static object _objTimeMaxUnSelectInterval => GetLanguageResource("TimeMaxUnSelectInterval", "TimeMaxUnSelectInterval");
         public static object _objTimeout => GetLanguageResource("Timeout", "Timeout");
         public static object _objTopMost => GetLanguageResource("TopMost", "TopMost");

@@ -961,9 +961,19 @@ namespace CynoNia.SDK
 
         IVY_CTRL_MSG_LIVECARMERA_RTMP_STATUS_CHG = 42066,
         /// <summary>
-        /// 42067 is the highest value in the enum. The next pushed message would be 42068.
+        /// 42067 is the highest known pushed message; the placeholders below follow it.
         /// </summary>
         IVY_CTRL_MSG_LIVECAMERA_RTMP_PUSHING_CHG = 42067,
+
+        /// <summary>
+        /// Pushed events the device windows handle that have no id above. Their protocol numbers are
+        /// not known here: 42068.. are placeholders after the last known pushed message until confirmed.
+        /// </summary>
+        COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS = 42068,
+        COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT = 42069,
+        COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS = 42070,
+        COMMAND_ID_DEV_EVENT_CPC_GET_CFG_EXCHANGE = 42071,
+        COMMAND_ID_DEV_EVENT_PTZ_LEVEL_CHANGE_RESPONSE = 42072,
     };   //  ALVOVIA_COMMAND_ID
 
 }

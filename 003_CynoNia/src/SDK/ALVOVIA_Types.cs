@@ -34,6 +34,12 @@ namespace CynoNia.SDK
         IVY_RESULT_DEVICE_REMOTE_DIS = -22,
         IVY_RESULT_SYSTEM_UPGRADING = -23,
         IVY_RESULT_CLOUD_STORAGE_UPLOADING = -24,
+        /// <summary>
+        /// P2P login errors the device window tells apart. The SDK's numbers for them are not known
+        /// here; -25 and -26 are placeholders after the last known result until confirmed.
+        /// </summary>
+        IRET_PPPP_INVALID_ID = -25,
+        GetBindedList_post_post_fail = -26,
     }
 
     /// <summary>
@@ -72,6 +78,22 @@ namespace CynoNia.SDK
         NVR_OR_SHARE,
         NVR_SUPERVISION,
         SDKDefinedDevType__NVD,
+        /// <summary>
+        /// Device kinds the views test for. The numbers the SDK reports for them are not known here;
+        /// these follow the VMS-side tail above and match no SDK value until confirmed.
+        /// </summary>
+        DevTypePVMS,
+        DevTypeH265IPC,
+        DEV_TYPE_WALLMONT,
+        ENUM_LIVECT,
+        ENUM_NVRDVR,
+        EncoderDevice,
+        MonitoringPcIp,
+        NVRIp,
+        NvrDemoIp,
+        NORVENIX_HDMI_004,
+        NVR_VMS,
+        IVY_DEV,
     }
 
     /// <summary>
@@ -94,6 +116,11 @@ namespace CynoNia.SDK
         DoorBell = 8,
         Lock = 9,
         Site = 10,
+        CLOUDDEV = 11,
+        CPURecord = 12,
+        LC_IVY_DEV = 13,
+        VMS_MainWinsDevItem = 14,
+        kVMSDevRawDeviceType = 15,
     }
 
     /// <summary>

@@ -258,5 +258,32 @@ namespace CynoNia.SDK
                 Model.Wins.ExceptionHelper.ExceptionParser(false, in ex, true);
             }
         }
+
+        /// <summary>
+        /// Disks (SD/HD) and disk record settings of the recorder, read when its channel list
+        /// arrives (IVYStaticMotheds.ParseDisk / RecordingSetting).
+        /// </summary>
+        public NVRHardDiskInfos _objNVRHardDiskInfos { get; set; } = new NVRHardDiskInfos();
+
+        /// <summary>
+        /// Whether the recorder holds a disk: one in the disk list (with space, when asked) or a
+        /// channel whose abilities report an SD card.
+        /// </summary>
+        public bool GetSDInfosViaNVRChanInfos(bool bIsNeedDiskSpace)
+        {
+            try
+            {
+                if (_objNVRHardDiskInfos?.info?.Any(objDisk => !bIsNeedDiskSpace || objDisk.totalSpace > 0) == true)
+                {
+                    return true;
+                }
+                return _dicNVRChildAbilities != null && _dicNVRChildAbilities.Values.Any(objAbility => objAbility != null && objAbility._bSDFlag);
+            }
+            catch (Exception ex)
+            {
+                Model.Wins.ExceptionHelper.ExceptionParser(false, in ex, true);
+            }
+            return false;
+        }
     }
 }

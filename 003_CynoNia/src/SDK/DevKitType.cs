@@ -18,5 +18,17 @@ namespace CynoNia.SDK
         FirmwareNVR = 1003,
         DEV_KIT_HH_IPC_I01_HW_PIR = 1004,
         _720p_SD_EZVIZ = 1005,
+        /// <summary>
+        /// Kit kinds the setup views test for. Their numbers come from the device data and are not
+        /// known here, so these values are placeholders that match no real kit until confirmed.
+        /// </summary>
+        DEVKIT_TYPE_AIWATCHER = 1006,
+        DEV_KITTYPE_OTHER_MID_NVR = 1007,
+        DevNVROneChannle = 1008,
+        SmartWire = 1009,
+        k2MP30FPS = 1010,
+        sf42p = 1011,
+        Playback202208 = 1012,
+        _DEVKITTYPE_VMS_INDIGO = 1013,
     }
 }

@@ -47,6 +47,11 @@ namespace CynoNia.SDK
         IVYJalteto = 5,
         ObleRen = 6,
         SharedMemory = 7,
+        /// <summary>
+        /// Brands the setup views test for; their numbers in the device data are not known here (placeholders).
+        /// </summary>
+        DEV_BRANDTYPE_CHENFU = 8,
+        HHBrandType = 9,
     }
 
     public enum DevUpgradeStatus
@@ -89,6 +94,33 @@ namespace CynoNia.SDK
         SDK_VER_NVR,
         DevSDKTypeHighChip,
         DEV_SDK_TYPE_MNYDD,
+        /// <summary>
+        /// SDK kinds the views test for. RennoRexConverter sets only JalvirexDev or IVYDev, so these
+        /// are VMS-side names with no SDK number behind them.
+        /// </summary>
+        IPC,
+        P2P,
+        NORMAL,
+        VAL5,
+        SDKLight,
+        Standard,
+        Private,
+        NewSDK,
+        ForeignDevSDK,
+        eBaseSDK,
+        IvyTask,
+        JalvirexN1Market,
+        RENNOREXType,
+        NORVENIX_SDK1_8103_V12_DOWN,
+        DevSDKType_IVY_YUNHE,
+        DevIPC_XiongMai,
+        DEVSDK_TYPE_H3C,
+        E_DEVSDK_TYPE_IVMS,
+        E_DEVSDK_TYPE_LSVMS,
+        GWell,
+        VMSV2,
+        VXG,
+        XM,
     }
 
     /// <summary>

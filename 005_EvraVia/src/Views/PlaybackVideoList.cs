@@ -46,6 +46,17 @@ namespace EvraVia.Views
         private System.Threading.Semaphore _objVideoRfhedSemaphore;
         private static System.ComponentModel.BackgroundWorker _objAIBkgDetector;
         private EvraVia.ViewsModule.MainWindowModule _objMainWindowModule;
+        /// <summary>
+        /// The four playback panes (channels 1 to 4).
+        /// </summary>
+        private EvraVia.Views.PlayerWnd.PlaybackWnd _objPlaybackWnd1;
+        private EvraVia.Views.PlayerWnd.PlaybackWnd _objPlaybackWnd2;
+        private EvraVia.Views.PlayerWnd.PlaybackWnd _objPlaybackWnd3;
+        private EvraVia.Views.PlayerWnd.PlaybackWnd _objPlaybackWnd4;
+        /// <summary>
+        /// AI detection overlay of the playback grid.
+        /// </summary>
+        private EvraVia.Views.DIYViews.AI.AIDetectionView _objAIDetectionView;
 
         /// <summary>
         /// The four panes and the detection view are created before InitializeComponent, so they
@@ -154,7 +165,7 @@ namespace EvraVia.Views
         {
             try
             {
-                if (!EvraVia.Manager.Manager.ManagerAI.HasInitedAIWorker || _objAIDetectionView == null) return;
+                if (!EvraVia.Model.AIDetect.AIFaceRecognizeHelper._bIsInitHelper || _objAIDetectionView == null) return;
 
                 _objAIDetectionView.StartDetectWorker();
 

@@ -15,6 +15,7 @@ using System.Threading;
 using CynoNia.Model.Log;
 using System.Windows.Controls;
 using CyvaRia.Defines;
+using EvraVia.ViewsModule.SystemSetupModule;
 using EvraVia.ViewsModule.DeviceInfoModule;
 
 namespace EvraVia.ViewsModule

@@ -350,5 +350,85 @@ namespace CyvaRia.Model.Device
             }
         }
         #endregion
+
+        #region Setup views
+        /// <summary>
+        /// Block layout of the NVR schedule grids: a channel that is a Norvenix camera with its
+        /// own abilities keeps the camera's 4 by 18 layout, other channels use 8 by 18.
+        /// </summary>
+        public static RowColumnBlockDataType GetRowColumnBlockDataType(ref CyvaRia.Defines.SetupViewDevParams objDevParams,
+            ref CyvaRia.Defines.SetupViewCommonParams objDevSetupParams)
+        {
+            RowColumnBlockDataType nRowColumnBlockDataType = RowColumnBlockDataType.BlockOf8By18;
+            try
+            {
+                if (objDevParams != null && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
+                {
+                    nRowColumnBlockDataType = RowColumnBlockDataType.BlockOf4By18;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return nRowColumnBlockDataType;
+        }
+
+        /// <summary>
+        /// Whether the radar range of this camera model starts at 4 m. No model list for it is
+        /// known here, so every model keeps the default range labels.
+        /// </summary>
+        public static bool IsRadarSensityStartBy4Meter(string sUid)
+        {
+            return false;
+        }
+        #endregion
+
+        #region Low power
+        /// <summary>
+        /// Shown seconds of the dormancy countdown of a playback window.
+        /// </summary>
+        private const int _nBatteryDormantShowSecs = 10;
+
+        /// <summary>
+        /// Runs the dormancy countdown of a low-power device until it is due or the user leaves the
+        /// timer: the window shows the last seconds before the device sleeps. The live module has
+        /// no countdown of its own.
+        /// </summary>
+        public static void HandleBatteryTimerTaskSync(ref DevFlagsFromVMS objDevFlagsFromVMS, ref bool bIsUserExitDomainTimer,
+            ref CyvaRia.StreamPlayer.LiveWndHelper.LiveWndModule objLiveWndModule,
+            ref CyvaRia.StreamPlayer.PlaybackWndHelper.PlaybackWndModule objPlaybackWndModule)
+        {
+            try
+            {
+                if (objDevFlagsFromVMS == null)
+                {
+                    return;
+                }
+                while (!bIsUserExitDomainTimer)
+                {
+                    int nLeftSecs = (int)Math.Ceiling((objDevFlagsFromVMS._objNextDormantTime - DateTime.Now).TotalSeconds);
+                    if (nLeftSecs <= 0)
+                    {
+                        break;
+                    }
+                    if (objPlaybackWndModule != null)
+                    {
+                        objPlaybackWndModule._IsDoDormantTimer = nLeftSecs <= _nBatteryDormantShowSecs;
+                        objPlaybackWndModule._BatteryDormantTimer = Math.Min(nLeftSecs, _nBatteryDormantShowSecs);
+                    }
+                    System.Threading.Thread.Sleep(1000);
+                }
+                if (objPlaybackWndModule != null)
+                {
+                    objPlaybackWndModule._IsDoDormantTimer = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
     }
 }

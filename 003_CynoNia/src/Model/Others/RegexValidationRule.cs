@@ -163,6 +163,10 @@ namespace CynoNia.Model.Others
                         sExpression = @"[\u4e00-\u9FFF]";
                         break;
 
+                    case RegexRuleType.AlphaNumberZHCN:
+                        sExpression = @"^[\da-zA-Z\u4e00-\u9FFF]" + sLimitedLength;
+                        break;
+
                     case RegexRuleType.Mac:
                         // Exactly 12 hex digits with no separators. The length arguments are
                         // ignored.

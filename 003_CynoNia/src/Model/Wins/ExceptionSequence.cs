@@ -9,5 +9,10 @@ namespace CynoNia.Model.Wins
         DLLMiss,
         InvalidOption,
         XExceptionBeforeCallingSDK,
+        /// <summary>
+        /// Search steps of the add-device view: every cause to check, and the last one.
+        /// </summary>
+        Exception_Sequence_ALL,
+        Exception_Sequence_Final,
     }
 }

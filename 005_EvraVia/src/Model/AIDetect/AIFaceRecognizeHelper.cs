@@ -4,6 +4,8 @@ using CynoNia.Model.Log;
 using CynoNia.Model.VMSHelper;
 using CynoNia.Model.Wins;
 using EvraVia.Model.FaceEntity;
+using EvraVia.SDK.FaceSDKUtils;
+using EvraVia.Util.FaceUtils;
 using EvraVia.Model.Wins;
 using System;
 using System.Collections.Generic;
@@ -245,9 +247,9 @@ namespace EvraVia.Model.AIDetect
                 int nIndex = 0;
                 foreach (var file in objDirectory.GetFiles())
                 {
-                    if (file.Name.Contains(".png", StringComparison.OrdinalIgnoreCase)
-                        && file.Name.Contains("_", StringComparison.OrdinalIgnoreCase)
-                        && file.Name.Contains("+", StringComparison.OrdinalIgnoreCase)
+                    if (file.Name.IndexOf(".png", StringComparison.OrdinalIgnoreCase) >= 0
+                        && file.Name.IndexOf("_", StringComparison.OrdinalIgnoreCase) >= 0
+                        && file.Name.IndexOf("+", StringComparison.OrdinalIgnoreCase) >= 0
                         )
                     {
                         ASF_SingleFaceInfo singleFaceInfo = new ASF_SingleFaceInfo();

@@ -46,14 +46,14 @@ namespace EvraVia.Model.VMSHelper
                 // type uses the NVR menu tree.
                 if (objDevFlags._nVMSDevType == CynoNia.SDK.VMSDevType.VMS_DEV_IPC)
                 {
-                    DeviceSetupModule.SetJumpToIPCMenu(DeviceSetupMenu.DEVICE_SETUP_MENU_ADVANCE,
-                        DeviceSetupMenu.DEVICE_SETUP_MENU_ADVANCE_FIRMWARE_UPDATE); // 设置设备升级菜单项 
+                    DeviceSetupModule.SetJumpToIPCMenu(DeviceSetupMenu.SystemSetting,
+                        DeviceSetupMenu.SystemUpgrade); // 设置设备升级菜单项 
                 }
                 else
                 {
                     DeviceSetupModule.SetJumpToNVRMenu(
-                        DeviceSetupMenu.DEVICE_SETUP_MENU_NVR_ADVANCE,
-                        DeviceSetupMenu.DEVICE_SETUP_MENU_NVR_ADVANCE_FIRMWARE_UPDATE); // 设置设备升级菜单项 
+                        DeviceSetupMenu.NVRSystemSet,
+                        DeviceSetupMenu.NVRUpgrade); // 设置设备升级菜单项 
                 }
             }
             catch (Exception ex)
@@ -260,7 +260,7 @@ namespace EvraVia.Model.VMSHelper
                 // The player key built here is the channel plus the device map key. It must match
                 // the key the live window uses to find the stream.
                 objDevChanInfo.SetPlayKeyInfos(nCurrentChannel, objBaseInfo._objInfoInDb.DevMapUniqueKey);
-                LiveWndHelper.LiveWndManager
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndManager
                     .DoSnapShot(ref objDevChanInfo, 15000); //去视频截图
 
                 // There is an initial 500 ms pause before the status flag is polled, so the
@@ -399,7 +399,7 @@ namespace EvraVia.Model.VMSHelper
                 }
 
                 // Devices with SDK type OTHER skip every storage check and always continue.
-                if (objDevFlags._nSDKDefinedDevType == SDKDefinedDevType.DEV_SDK_TYPE_OTHER)
+                if (objDevFlags._nSDKDefinedDevType == SDKDefinedDevType.XP2P)
                 {
                     //p2p和FOSP2P摄像机，直接返回true
                     return true;
@@ -408,7 +408,7 @@ namespace EvraVia.Model.VMSHelper
                 // When the caller is about to set the record path itself
                 // (bIsAboutToSetRecordPath), an unset location is allowed. Otherwise the user is
                 // notified and the save is blocked.
-                if (!bIsAboutToSetRecordPath && nDevRecordPath == RECORD_STORE_LOCATION_PATH.RECORD_LOCATION_UNSET)
+                if (!bIsAboutToSetRecordPath && nDevRecordPath == RECORD_STORE_LOCATION_PATH.NONE)
                 {
                     var menuStr = LanguageDefines._objRecordSetWithNoPath;
                     // 当前未设置录像存储位置，现在的情况下，无法进行录像计划的设置!请先设置录像存储位置！
@@ -419,7 +419,7 @@ namespace EvraVia.Model.VMSHelper
 
                 // SD and ALL both need a card: the device must advertise SD ability and report a
                 // card as present. If either is false, the save is blocked.
-                if (nDevRecordPath == RECORD_STORE_LOCATION_PATH.RECORD_LOCATION_SD ||
+                if (nDevRecordPath == RECORD_STORE_LOCATION_PATH.SD ||
                     nDevRecordPath == RECORD_STORE_LOCATION_PATH.RECORD_LOCATION_ALL)
                 {
                     if (!objDeviceInfo._objAbilities._bSDFlag || !objDevFlags._bIsSDExisited)
@@ -433,7 +433,7 @@ namespace EvraVia.Model.VMSHelper
                 }
 
                 // Host storage is only accepted once an FTP path has been set.
-                if (nDevRecordPath == RECORD_STORE_LOCATION_PATH.RECORD_LOCATION_HOST && !bIsFtpPathSet)
+                if (nDevRecordPath == RECORD_STORE_LOCATION_PATH.FTP && !bIsFtpPathSet)
                 {
                     var menuStr = LanguageDefines._objFtpPathNotExits;
                     //当前未设存储位置仅能设置FTP功能，请先设置FTP路径，随后设置FTP上传计划。
@@ -538,7 +538,7 @@ namespace EvraVia.Model.VMSHelper
                 {
                     // Free-block detection fills only the JALVIREX free-block structure. Its area list
                     // is parsed after the scalar fields.
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_JALVIREX_FREE_BLOCK: //自由进区移动侦测
+                    case DeviceDefines.DevDetectionType.FreeBlock: //自由进区移动侦测
 
                         if (null != objJalvirexFreeBlockMDInfos)
                         {
@@ -588,9 +588,9 @@ namespace EvraVia.Model.VMSHelper
                         break;
                     // JALVIREX and IVY row/column types share one path. The SDK type and the
                     // NVR-channel flag decide which structure is filled.
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_JALVIREX_ROW_COLUMN: //行列侦测
+                    case DeviceDefines.DevDetectionType.RowColumn: //行列侦测
 
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_IVY_ROW_COLUMN: //行列侦测
+                    case DeviceDefines.DevDetectionType.RowColumnNewMDetect: //行列侦测
 
                         // The area helper returns at once when objJalvirexRowColumnMDInfos is null. In
                         // that case the IVY structure is not filled either.
@@ -864,7 +864,7 @@ namespace EvraVia.Model.VMSHelper
 
                 switch (objDevDetectAreaStyle._nDevDetectionType)
                 {
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_JALVIREX_FREE_BLOCK: //自由进区移动侦测
+                    case DeviceDefines.DevDetectionType.FreeBlock: //自由进区移动侦测
 
                         if (null != objJalvirexFreeBlockMDInfos)
                         {
@@ -934,9 +934,9 @@ namespace EvraVia.Model.VMSHelper
                         }
 
                         break;
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_JALVIREX_ROW_COLUMN: //Fos行列侦测
+                    case DeviceDefines.DevDetectionType.RowColumn: //Fos行列侦测
 
-                    case DeviceDefines.DevDetectionType.DEV_DETECTION_IVY_ROW_COLUMN: //Ivy行列侦测
+                    case DeviceDefines.DevDetectionType.RowColumnNewMDetect: //Ivy行列侦测
 
                         // The IVY layout is read only for pure IVY devices. NVR channels with
                         // their own camera abilities fall through to the JALVIREX layout.

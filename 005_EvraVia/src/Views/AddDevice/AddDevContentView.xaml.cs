@@ -398,7 +398,7 @@ namespace EvraVia.Views.AddDevice
                     {
                         _bNeedShowUserSearchResult = false;
                         string nTip = LanguageDefines._objDevSearchResult1.ToString() + "  " + DevicesCountText.Text + " " + LanguageDefines._objDevSearchResult2.ToString();
-                        _= DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.VMS_BTN_REFRESH_DEV, nTip, "");
+                        _= DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.DevSearchTask, nTip, "");
                     }
                 });
             }
@@ -606,7 +606,7 @@ namespace EvraVia.Views.AddDevice
                 UIForDispatchItem?.Dispatcher.Invoke(() =>
                 {
                     bool bIsAddDevSuccess = bIsAddDeviceSuccess;
-                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bIsAddDevSuccess);
+                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(bIsAddDevSuccess, 0);
                     AddDeviceRelatedGrid.Opacity = 1;
                     AddDeviceRelatedGrid.IsEnabled = true;
                 });
@@ -968,7 +968,7 @@ namespace EvraVia.Views.AddDevice
                 }
                 if (VMSExpandBarView.CheckIfDevExists(_objDevInfoFromAddUI._objInfoInDb.Mac, _objDevInfoFromAddUI._objInfoInDb.Uid))
                 {
-                    TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceHasAdded.ToString());
+                    TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceHasAdded.ToString());
                     return;
                 }
                 HandleCheckLoginDevice(ref bIsDevTypeNotConfirmTrue, out bool bLoginOK, out DeviceAbilities? objDeviceAbilities);
@@ -983,7 +983,7 @@ namespace EvraVia.Views.AddDevice
                 }
                 if (VMSExpandBarView.CheckIfDevExists(_objDevInfoFromAddUI._objInfoInDb.Mac, _objDevInfoFromAddUI._objInfoInDb.Uid))
                 {
-                    TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceHasAdded.ToString());
+                    TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceHasAdded.ToString());
                     return;
                 }
                 // From this point on the mask is released by SetLoginResult, not by the finally
@@ -1081,15 +1081,15 @@ namespace EvraVia.Views.AddDevice
             {
                 if (ManualSelectIPC.IsChecked.GetValueOrDefault())
                 {
-                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.DEVICE_TYPE_ADVANCED_GAOKE_IPC;
+                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
                 }
                 else if (ManualSelectNVR.IsChecked.GetValueOrDefault())
                 {
-                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.DEVICE_TYPE_ADVANCED_GAOKE_NVR;
+                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_NVR;
                 }
                 else if (ManualSelectIVYNVR.IsChecked.GetValueOrDefault())
                 {
-                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.DEVICE_TYPE_IVY;
+                    _objDevInfoFromAddUI._objInfoInDb.DevType = (uint)SDKDefinedDevType.IVY;
                 }
                 bool bUsingUID = false;
                 if (ManualUIDBtn.IsChecked.GetValueOrDefault())
@@ -1115,7 +1115,7 @@ namespace EvraVia.Views.AddDevice
                     // IP mode also takes the UID path below, so the local-match lookup runs for it
                     // too. DDNS mode does not; it only refreshes the device type.
                     bUsingUID = true;
-                    if (NetworkSetValidationRule.CheckIPAddressRegex(ManuIPText.Text, LanguageDefines._objIP.ToString()))
+                    if (NetworkSetValidationRule.CheckIPAddressRegex(ManuIPText.Text, LanguageDefines._objIP.ToString(), true))
                     {
                         _objDevInfoFromAddUI._objInfoInDb.DdnsIP = CynoNia.Model.WinApi.StringHelper.CutNetUrlHttpHead(ManuIPText.Text);
                     }
@@ -1123,7 +1123,7 @@ namespace EvraVia.Views.AddDevice
                     {
                         return bRet;
                     }
-                    if (CynoNia.Model.Others.NumberValidationRule.CheckNetPortRegex(ManuIPPortText.Text, LanguageDefines._objPort.ToString()))
+                    if (CynoNia.Model.Others.NumberValidationRule.CheckNetPortRegex(ManuIPPortText.Text, LanguageDefines._objPort.ToString(), true))
                     {
                         // The conversion comes after the port check, so Convert.ToInt32 only gets
                         // text that passed validation.
@@ -1139,7 +1139,7 @@ namespace EvraVia.Views.AddDevice
                     _objDevInfoFromAddUI._objInfoInDb.DevOtherAbility = (uint)CynoNia.Model.WinApi.NumberHelper.SetBitValue((int)_objDevInfoFromAddUI._objInfoInDb.DevOtherAbility, 2, true);
                     _objDevInfoFromAddUI._objInfoInDb.DevOtherAbility = (uint)CynoNia.Model.WinApi.NumberHelper.SetBitValue((int)_objDevInfoFromAddUI._objInfoInDb.DevOtherAbility, 3, true);
                     string sDDNS = ManuDDNSText.Text;
-                    if (NetworkSetValidationRule.CheckNetURLRegex(sDDNS, LanguageDefines._objDDNS.ToString()))
+                    if (NetworkSetValidationRule.CheckNetURLRegex(sDDNS, LanguageDefines._objDDNS.ToString(), true))
                     {
                         _objDevInfoFromAddUI._objInfoInDb.DdnsIP = CynoNia.Model.WinApi.StringHelper.CutNetUrlHttpHead(sDDNS);
                     }
@@ -1148,7 +1148,7 @@ namespace EvraVia.Views.AddDevice
                         return bRet;
                     }
                     string sDDNSPort = ManuDDNSPortText.Text;
-                    if (CynoNia.Model.Others.NumberValidationRule.CheckNetPortRegex(sDDNSPort, LanguageDefines._objPort.ToString()))
+                    if (CynoNia.Model.Others.NumberValidationRule.CheckNetPortRegex(sDDNSPort, LanguageDefines._objPort.ToString(), true))
                     {
                         _objDevInfoFromAddUI._objInfoInDb.DdnsPort = Convert.ToInt32(sDDNSPort);
                     }
@@ -1169,7 +1169,7 @@ namespace EvraVia.Views.AddDevice
                     FindLocalDevice(bHasDetectedUidRepeated, ref listLoginUID!, out bool bKnown);
                     if (bKnown)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceHasAdded.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceHasAdded.ToString());
                         return bRet;
                     }
                 }
@@ -1303,7 +1303,7 @@ namespace EvraVia.Views.AddDevice
                 // Generates the lookup key for a manually entered device before the login runs.
                 _objDevInfoFromAddUI.GenKeyForSearchDevFunOnly();
                 _bIsManualAddDevMode = true;
-                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
+                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.LoginTask, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
             }
             catch (Exception ex)
             {
@@ -1520,7 +1520,7 @@ namespace EvraVia.Views.AddDevice
 
                     this.Dispatcher.BeginInvoke((System.Action)(() =>
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objAddLowPowerDeviceNotice.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objAddLowPowerDeviceNotice.ToString());
                     }), DispatcherPriority.Background);
                     bRet = false;
                     return bRet;
@@ -1573,7 +1573,7 @@ namespace EvraVia.Views.AddDevice
                 }
                 if (DeviceListUI.SelectedItem == null || DeviceListUI.SelectedIndex < 0)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceSelect.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceSelect.ToString());
                     return bRet;
                 }
                 var listViewItem = (DevInfoInAddView)DeviceListUI.SelectedItem;
@@ -1584,12 +1584,12 @@ namespace EvraVia.Views.AddDevice
                 _objDevInfoFromAddUI = _dicDeviceListTotal[listViewItem.DevMapUniqueKey];
                 if (_objDevInfoFromAddUI == null)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceSelect.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceSelect.ToString());
                     return bRet;
                 }
                 if (listViewItem.IsAddedToDb)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_LOGIN_DEVICE, LanguageDefines._objDeviceHasAdded.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.LoginTask, LanguageDefines._objDeviceHasAdded.ToString());
                     return bRet;
                 }
                 if (!CheckInitDevAccount(_objDevInfoFromAddUI._objInfoInDb.Uid, _objDevInfoFromAddUI._objInfoInDb.Mac, true))
@@ -1598,7 +1598,7 @@ namespace EvraVia.Views.AddDevice
                 }
                 SetWaitAWhileMask();
                 _bIsManualAddDevMode = false;
-                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.VMS_TASK_LOGIN_DEVICE, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
+                return ThreadQueueCommonLazyInstance.StartTask((ushort)VMSTaskType.LoginTask, CheckNAddDeviceSync, ref _objDevAddTask, ThreadCallBackType.CallBackFun1, null, false) | bRet;
             }
             catch (Exception ex)
             {
@@ -1855,7 +1855,7 @@ namespace EvraVia.Views.AddDevice
         {
             try
             {
-                _ = DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.VMS_BTN_ADD_DEV_NOTICE, (LanguageDefines._objAddDevNotice.ToString()), "");
+                _ = DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.DevAddNoticeTask, (LanguageDefines._objAddDevNotice.ToString()), "");
             }
             catch (Exception ex)
             {

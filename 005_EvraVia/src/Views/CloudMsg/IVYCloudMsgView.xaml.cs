@@ -83,6 +83,12 @@ namespace EvraVia.Views.CloudMsg
         private ConcurrentDictionary<CloudMsgTypeInVMS, List<long>> _dicAllTypeToMsgId;
         private ConcurrentDictionary<DateTime, List<long>> _dicDateToMsgId;
         private ConcurrentQueue<string> _queuePushCloudMsgs;
+        private LocalLanguage _nLocalLanguage;
+        private DateTime _objTimeFilterForShow;
+        private DateTime _objLatestMsgDate;
+        private DateTime _objRefreshMsgNumsInternalByPusher;
+        private string _sUpperMacOfSelectedDev;
+        private string _sLastLoginedAccount;
 
         public static ConcurrentDictionary<long, CloudMessageInfos> _dicMsgIdToCloudMessageInfos = null;
         public static SortedDictionary<long, VMSDatabase.Model.Database.CloudMsgInfoInDb> _dicAllMsgIdToInfos = null;
@@ -396,121 +402,121 @@ namespace EvraVia.Views.CloudMsg
             {
                 _objMsgTypeAllToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.All,
+                    nType = CloudMsgTypeInVMS.AllAlarm,
                     sType = LanguageDefines._objCloudMsgTypeAll.ToString()
                 };
 
                 _objMsgTypeMotionToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Motion,
+                    nType = CloudMsgTypeInVMS.MotionAlarm,
                     sType = LanguageDefines._objCloudMsgTypeMotion.ToString()
                 };
 
                 _objMsgTypeHumanToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Person,
+                    nType = CloudMsgTypeInVMS.HumanAlarm,
                     sType = LanguageDefines._objCloudMsgTypeHuman.ToString()
                 };
 
                 _objMsgTypeSmartHumanToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.SmartPerson,
+                    nType = CloudMsgTypeInVMS.SmartAIHumanAlarm,
                     sType = LanguageDefines._objCloudMsgTypeHuman.ToString()
                 };
 
                 _objMsgTypeSoundToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Sound,
+                    nType = CloudMsgTypeInVMS.SoundAlarm,
                     sType = LanguageDefines._objCloudMsgTypeSound.ToString()
                 };
 
                 _objMsgTypeSmartAIFaceToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.SmartFace,
+                    nType = CloudMsgTypeInVMS.SmartAIFaceAlarm,
                     sType = LanguageDefines._objCloudMsgTypeFace.ToString()
                 };
 
                 _objMsgTypeVideoCallToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.VideoCall,
+                    nType = CloudMsgTypeInVMS.VideoCallAlarm,
                     sType = LanguageDefines._objCloudMsgTypeVideoCall.ToString()
                 };
 
                 _objMsgTypeVideoMsgToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.VideoMsg,
+                    nType = CloudMsgTypeInVMS.VideoMsgAlarm,
                     sType = LanguageDefines._objCloudMsgTypeVideoMsg.ToString()
                 };
 
                 _objMsgTypeDevFaceToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Face,
+                    nType = CloudMsgTypeInVMS.DevFaceAlarm,
                     sType = LanguageDefines._objCloudMsgTypeDevFace.ToString()
                 };
 
                 _objMsgTypeIOToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.IO,
+                    nType = CloudMsgTypeInVMS.IOAlarm,
                     sType = LanguageDefines._objCloudMsgTypeIO.ToString()
                 };
 
                 _objMsgTypeTemperatureToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Temperature,
+                    nType = CloudMsgTypeInVMS.TemperatureAlarm,
                     sType = LanguageDefines._objCloudMsgTypeTemperature.ToString()
                 };
 
                 _objMsgTypeHumidityToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Humidity,
+                    nType = CloudMsgTypeInVMS.HumidityAlarm,
                     sType = LanguageDefines._objCloudMsgTypeHumidity.ToString()
                 };
 
                 _objMsgTypeInterConnectToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Linkage,
+                    nType = CloudMsgTypeInVMS.InterConnectionMsg,
                     sType = LanguageDefines._objCloudMsgTypeLinkage.ToString()
                 };
 
                 _objMsgTypeDevPetToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.PetDetection,
+                    nType = CloudMsgTypeInVMS.DevPetAlarm,
                     sType = LanguageDefines._objPetDetection.ToString()
                 };
 
                 _objMsgTypeSmartAnimalToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Animal,
+                    nType = CloudMsgTypeInVMS.SmartAIAnimalAlarm,
                     sType = LanguageDefines._objCloudMsgTypeAnimal.ToString()
                 };
 
                 _objMsgTypeSmartVehicleToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Vehicle,
+                    nType = CloudMsgTypeInVMS.SmartAIVehicleAlarm,
                     sType = LanguageDefines._objCloudMsgTypeVehicle.ToString()
                 };
 
                 _objMsgTypeSmartPackageToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Package,
+                    nType = CloudMsgTypeInVMS.SmartAIPackageAlarm,
                     sType = LanguageDefines._objCloudMsgTypePackage.ToString()
                 };
 
                 _objMsgTypeLowBatteryToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.LowBattery,
+                    nType = CloudMsgTypeInVMS.BPIBatteryAlarm,
                     sType = LanguageDefines._objCloudMsgTypeLowBattery.ToString()
                 };
 
                 _objMsgTypeAIPushToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Guider,
+                    nType = CloudMsgTypeInVMS.AIPushMsgAlarm,
                     sType = LanguageDefines._objCloudMsgTypeAIPush.ToString()
                 };
 
                 _objMsgTypeOtherToString = new CloudMsgTypeToString()
                 {
-                    nType = CloudMsgTypeInVMS.Other,
+                    nType = CloudMsgTypeInVMS.OtherAlarm,
                     sType = LanguageDefines._objCloudMsgTypeOther.ToString()
                 };
             }
@@ -583,7 +589,7 @@ namespace EvraVia.Views.CloudMsg
                 this.HandleShowFilterUI(false);
 
                 _sUpperMacOfSelectedDev = string.Empty;
-                _nMsgTypeToShow = CloudMsgTypeInVMS.All;
+                _nMsgTypeToShow = CloudMsgTypeInVMS.AllAlarm;
             }
             catch (Exception ex)
             {
@@ -1250,7 +1256,7 @@ namespace EvraVia.Views.CloudMsg
 
                 long nMsgId = 0;
                 string sMsgInDatabaseTitle = string.Empty;
-                CloudMsgTypeInVMS nLastMsgType = CloudMsgTypeInVMS.Other;
+                CloudMsgTypeInVMS nLastMsgType = CloudMsgTypeInVMS.OtherAlarm;
 
                 Dictionary<long, bool> dicTempMsgIds = new Dictionary<long, bool>();
 
@@ -1575,7 +1581,7 @@ namespace EvraVia.Views.CloudMsg
             {
                 switch (nMsgType)
                 {
-                    case CloudMsgTypeInVMS.All:
+                    case CloudMsgTypeInVMS.AllAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeAllToString);
@@ -1589,7 +1595,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Motion:
+                    case CloudMsgTypeInVMS.MotionAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeMotionToString);
@@ -1603,8 +1609,8 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Person:
-                    case CloudMsgTypeInVMS.SmartPerson:
+                    case CloudMsgTypeInVMS.HumanAlarm:
+                    case CloudMsgTypeInVMS.SmartAIHumanAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSmartHumanToString);
@@ -1618,7 +1624,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Sound:
+                    case CloudMsgTypeInVMS.SoundAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSoundToString);
@@ -1632,8 +1638,8 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Face:
-                    case CloudMsgTypeInVMS.SmartFace:
+                    case CloudMsgTypeInVMS.DevFaceAlarm:
+                    case CloudMsgTypeInVMS.SmartAIFaceAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSmartAIFaceToString);
@@ -1647,7 +1653,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.VideoCall:
+                    case CloudMsgTypeInVMS.VideoCallAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeVideoCallToString);
@@ -1661,7 +1667,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.VideoMsg:
+                    case CloudMsgTypeInVMS.VideoMsgAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeVideoMsgToString);
@@ -1675,7 +1681,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.IO:
+                    case CloudMsgTypeInVMS.IOAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeIOToString);
@@ -1689,7 +1695,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Temperature:
+                    case CloudMsgTypeInVMS.TemperatureAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeTemperatureToString);
@@ -1703,7 +1709,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Humidity:
+                    case CloudMsgTypeInVMS.HumidityAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeHumidityToString);
@@ -1717,7 +1723,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Linkage:
+                    case CloudMsgTypeInVMS.InterConnectionMsg:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeInterConnectToString);
@@ -1731,7 +1737,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                        case CloudMsgTypeInVMS.PetDetection:
+                        case CloudMsgTypeInVMS.DevPetAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeDevPetToString);
@@ -1745,7 +1751,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Animal:
+                    case CloudMsgTypeInVMS.SmartAIAnimalAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSmartAnimalToString);
@@ -1759,7 +1765,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Vehicle:
+                    case CloudMsgTypeInVMS.SmartAIVehicleAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSmartVehicleToString);
@@ -1773,7 +1779,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
 
-                    case CloudMsgTypeInVMS.Package:
+                    case CloudMsgTypeInVMS.SmartAIPackageAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeSmartPackageToString);
@@ -1787,7 +1793,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
                         
-                    case CloudMsgTypeInVMS.LowBattery:
+                    case CloudMsgTypeInVMS.BPIBatteryAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeLowBatteryToString);
@@ -1801,7 +1807,7 @@ namespace EvraVia.Views.CloudMsg
                         }
                         break;
                         
-                    case CloudMsgTypeInVMS.Guider:
+                    case CloudMsgTypeInVMS.AIPushMsgAlarm:
                         if (bIsDeleteNotAttach)
                         {
                             _listCloudMsgTypesStringOnShow.Remove(_objMsgTypeAIPushToString);
@@ -2229,7 +2235,7 @@ namespace EvraVia.Views.CloudMsg
                 {
                     try
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PushMsgID, objCloudMsgInfoInDb.MsgId.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudPushMsgTask, objCloudMsgInfoInDb.MsgId.ToString());
                     }
                     catch (Exception ex)
                     {
@@ -2343,7 +2349,7 @@ namespace EvraVia.Views.CloudMsg
             bHasNewMsg = false;
             try
             {
-                CloudMsgTypeInVMS nMsgType = CloudMsgTypeInVMS.All;
+                CloudMsgTypeInVMS nMsgType = CloudMsgTypeInVMS.AllAlarm;
                 string sMsgInDatabaseTitle = string.Empty;
                 foreach (KeyValuePair<DateTime, List<long>> objDateTime in _dicDateToMsgId)
                 {
@@ -2381,7 +2387,7 @@ namespace EvraVia.Views.CloudMsg
                                     {
                                         continue;
                                     }
-                                    if(_nMsgTypeToShow != CloudMsgTypeInVMS.All)
+                                    if(_nMsgTypeToShow != CloudMsgTypeInVMS.AllAlarm)
                                     {
                                         if(!VMSCloudHelper.IsSameCloudMsgTypeInVMS(_nMsgTypeToShow, nMsgType))
                                         {
@@ -2476,7 +2482,7 @@ namespace EvraVia.Views.CloudMsg
 
                 _queuePushCloudMsgs.Enqueue(sCloudMsg);
 
-                ThreadQueueDispatcher.PushCloudPushMsgNotifierTask((int)VMSTaskType.PushMsgID, new ThreadCallBackFun1(this.HandlePushCloudMsgAsync));
+                ThreadQueueDispatcher.PushCloudPushMsgNotifierTask((int)VMSTaskType.CloudPushMsgTask, new ThreadCallBackFun1(this.HandlePushCloudMsgAsync));
             }
             catch (Exception ex)
             {
@@ -2502,7 +2508,7 @@ namespace EvraVia.Views.CloudMsg
 
                 this.GenerateDevListUI();
 
-                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.GetMsgID, new ThreadCallBackFun1(this.HandleGetAccountNewestMsgAsync));
+                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.CloudGetMsgTask, new ThreadCallBackFun1(this.HandleGetAccountNewestMsgAsync));
             }
             catch (Exception ex)
             {
@@ -2527,7 +2533,7 @@ namespace EvraVia.Views.CloudMsg
                 }
 
                 _bIsNewGenerateUITask = true;
-                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.GenerateMsgUIID, new ThreadCallBackFun1(this.HandleGenerateMsgListUISync));
+                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.CloudMsgUITask, new ThreadCallBackFun1(this.HandleGenerateMsgListUISync));
             }
             catch (Exception ex)
             {
@@ -2590,7 +2596,7 @@ namespace EvraVia.Views.CloudMsg
                     _sUpperMacOfSelectedDev = sDevMac;
                 }
 
-                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.GetMsgID, new ThreadCallBackFun1(this.HandleDevNewestMsgAsync));
+                ThreadQueueDispatcher.PushCloudMsgTask((int)VMSTaskType.CloudGetMsgTask, new ThreadCallBackFun1(this.HandleDevNewestMsgAsync));
             }
             catch (Exception ex)
             {
@@ -2631,7 +2637,7 @@ namespace EvraVia.Views.CloudMsg
             try
             {
                 uint nPageNum = Convert.ToUInt32(this.GoToPageNumber.Text);
-                this._objCloudMsgUIModule._LogCurrentPage = nPageNum;
+                this._objCloudMsgUIModule._LogCurrentPage = (int)nPageNum;
 
                 this.GenerateCloudMsgToUIListTask(true);
             }

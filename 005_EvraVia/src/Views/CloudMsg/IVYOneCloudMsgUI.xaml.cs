@@ -337,7 +337,7 @@ namespace EvraVia.Views.CloudMsg
                 // The media folder path ends with a separator, so temp.file lands inside that
                 // folder.
                 string sRichMediaDataFile = _sRichMediaDataPath + "temp.file";
-                if (!VMSFileHelper.JudgeNCreateDirectory(sRichMediaDataFile, string.Empty, VMSTaskType.QueryCloudRichMediaPic, false))
+                if (!VMSFileHelper.JudgeNCreateDirectory(sRichMediaDataFile, string.Empty, VMSTaskType.CloudGetMsgPicTask, false))
                 {
                     return false;
                 }
@@ -422,7 +422,7 @@ namespace EvraVia.Views.CloudMsg
                 // 一定要使用同步的方式读取
                 bIsPicSourceReqFail = !HttpWebSockHelper.RequestToFile(false, ref sRichMediaUrlReqTemp, ref sRichMediaDataFile);
                 DordaNix.WriteDebugLog(0,
-                  (LogWriteFilter)LogFilterDefines._nNormalCloudRichMediaFilter96,
+                  LogWriteFilter._nCloudMsgDebugLog,
                   $"@@@@@@ PicSourceNetLoad msg_id[{_nMsgId}], id[{_objDevRichMediaReqInfoHere?.id}] is_fail_flag[{bIsPicSourceReqFail}]");
                 return true;
             }
@@ -539,7 +539,7 @@ namespace EvraVia.Views.CloudMsg
                     DateTime objMsgTime = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(
                        Convert.ToUInt32(_objCloudMsgInfoInDb.TimeStamp));
                     DordaNix.WriteDebugLog(0,
-                       (LogWriteFilter)LogFilterDefines._nNormalCloudRichMediaFilter96,
+                       LogWriteFilter._nCloudMsgDebugLog,
                       $"+++New Msg3{nMsgId}-{_objDevRichMediaReqInfoHere?.id}, time{objMsgTime.ToString("yyyy-MM-dd__HH_mm_ss")}, isDeleted{_objCloudMsgInfoInDb.IsDeleted}");
                 }
                 else
@@ -570,7 +570,7 @@ namespace EvraVia.Views.CloudMsg
                     }
                 }
                 DordaNix.WriteDebugLog(0,
-                        (LogWriteFilter)LogFilterDefines._nDetailCloudRichMediaFilter97,
+                        LogWriteFilter._nCloudMsgDebugLog,
                        nMsgId, sRichMediaDataPath);
             }
             catch (Exception e)
@@ -838,7 +838,7 @@ namespace EvraVia.Views.CloudMsg
                         waveOutEvent.Play();
                         // Blocks the calling worker until playback ends, so that disposing the
                         // output does not cut the sound short.
-                        while (waveOutEvent.PlaybackState == PlaybackState.Playing)
+                        while (waveOutEvent.PlaybackState == NAudio.Wave.PlaybackState.Playing)
                         {
                             Task.Delay(100).Wait();
                         }

@@ -65,8 +65,11 @@ namespace EvraVia.Views.DeviceInfoRelated
                         }
                         break;
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SDCARD_STATE_CHG:
+                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
                         LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
+                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT:
+                    case ALVOVIA_COMMAND_ID.COMMAND_ID_NVR_EVENT_CHANNEL_IPC_SDCARD_FILE_COUNT_BEHIND_ANALYSIS:
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SD_RECORD_STATE_CHG:
                         var objDevBaseInfos = (DevBaseInfos)null;
                         // Breaks when _objDevParams is null, when GetDevBaseInfos returns null, or
@@ -124,7 +127,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_LIVECARMERA_RTMP_STATUS_CHG:
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VideoTask,
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASKTYPE_RTMP_SERVERBLOCK,
                                 LanguageDefines._objRTMPServerBlockNotice.ToString(), 0);
                         }), DispatcherPriority.ApplicationIdle);
                         break;
@@ -142,6 +145,11 @@ namespace EvraVia.Views.DeviceInfoRelated
                             objDevFlagsFromVMS._bIsRTMPLivePushing = nPushing == 1;
                             LiveWndManager.RefreshPlayerUIIcon(ref _objDevInfoInPlayer);
                         }
+                        break;
+                    // Both of these ids are recognised and deliberately ignored here.
+                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_CPC_GET_CFG_EXCHANGE:
+                        break;
+                    case ALVOVIA_COMMAND_ID.COMMAND_ID_DEV_EVENT_PTZ_LEVEL_CHANGE_RESPONSE:
                         break;
                 }
             }

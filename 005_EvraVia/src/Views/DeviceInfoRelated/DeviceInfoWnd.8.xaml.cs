@@ -200,8 +200,8 @@ namespace EvraVia.Views.DeviceInfoRelated
                     // objDevKeysInPlayer is still null if the data check or the key check returned
                     // early; this dereference then throws and is caught below, and the status UI
                     // refresh is skipped.
-                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey, false);
-                    RefreshDevStatusUI(DevConnectStatus.IsOffline);
+                    DeviceInfoManager.LogoutDevice(LoginMode.Final, objDevKeysInPlayer._sDevUniqueKey, false);
+                    RefreshDevStatusUI(DevConnectStatus.IsLogouted);
                     if (objDevKeysInPlayer != null)
                     {
                         DordaNix.WriteLog(0, "== Exit Device Info Worker ==", objDevKeysInPlayer.GetDevOperateKeyForLog());
@@ -277,7 +277,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 string sDevKeyForPlayer = objDevKeysInPlayer?._sDevUniqueKey;
-                if (IsEmpty(ref sDevKeyForPlayer) || _nLatestDevConnectStatus == DevConnectStatus.NoneSet)
+                if (IsEmpty(ref sDevKeyForPlayer) || _nLatestDevConnectStatus == DevConnectStatus.Closed)
                 {
                     // No device key, or the connection is closed: a short wait of 100 ms after
                     // success or 200 ms otherwise. Offline waits 500 ms; any other status waits 1
@@ -531,7 +531,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 if (!DeviceInfoManager.CheckIsLoginedByIntervalRefresh(_objDevParams?._sDevUniqueKey, ref _objCheckDevLoginInterval,
-                    ref _objDevParams._objDeviceInfo, LoginMode.LoginForPlay, false))
+                    ref _objDevParams._objDeviceInfo, LoginMode.Final, false))
                 {
                     DevFlagsFromVMS objDevFlags = null;
                     _objDevParams?.GetDevFlagsFromVMS(ref objDevFlags);
@@ -586,7 +586,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         }
                     }), DispatcherPriority.Background);
                 }
-                else  if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR || nResult == (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR)
+                else  if (nResult == (int)ALVOVIA_RESULT.IRET_PPPP_INVALID_ID || nResult == (int)ALVOVIA_RESULT.GetBindedList_post_post_fail)
                 {
                     // These two codes are treated as credential failures. Setting the flag pauses
                     // both worker loops until it is cleared, and the low-power dormant check below
@@ -704,7 +704,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // is rebuilt after the device is woken again.
                 if (_objDevConnectStatus._bIsNeedReconnect)
                 {
-                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, _objDevParams?._sDevUniqueKey, true);
+                    DeviceInfoManager.LogoutDevice(LoginMode.Final, _objDevParams?._sDevUniqueKey, true);
                     _objDevInfoWndDatas._bHasGetNewDevUI = false;
                     _objDevConnectStatus._bIsNeedReconnect = false;
                     bool bIsForLive = false;

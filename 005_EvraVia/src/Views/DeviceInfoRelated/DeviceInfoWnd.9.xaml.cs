@@ -21,7 +21,6 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using VMSDatabase.Model.Database;
-using EvraVia.ViewsModule.WebModule.CloudBusiness;
 using DeviceDefines = CynoNia.Defines.DeviceDefines;
 using DeviceSetupBusiness = CyvaRia.SDKHelper.DeviceSetupBusiness;
 
@@ -82,7 +81,7 @@ namespace EvraVia.Views.DeviceInfoRelated
           bool bIsForceUpgradeFlag;
           string sDevOnlineUpgradeDetails;
           string sNVRChanOnlineUpgradeDetails;
-          CloudDevBusiness.QueryIfDevHasNewUpgradeVersion(in this._objDevParams, in objDevFlagsFromVMS, in objDevInfoInDb, out nCloudErrCode, out sDevNewUpgradeVersion, out sDevOnlineUpgradeDetails, out sNVRChanOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsNVRChanRefreshUIFlag, out bIsForceUpgradeFlag);
+          CloudBusinessModule.QueryIfDevHasNewUpgradeVersion(in this._objDevParams, in objDevFlagsFromVMS, in objDevInfoInDb, out nCloudErrCode, out sDevNewUpgradeVersion, out sDevOnlineUpgradeDetails, out sNVRChanOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsNVRChanRefreshUIFlag, out bIsForceUpgradeFlag);
           objDevFlagsFromVMS._sDevOnlineUpgradeDetails = sDevOnlineUpgradeDetails;
           objDevFlagsFromVMS._sNVRChanOnlineUpgradeDetails = sNVRChanOnlineUpgradeDetails;
           objDevFlagsFromVMS._bIsDetectNewUpgradeVersion = bIsDetectNewUpgradeVersion;
@@ -107,7 +106,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           if (flag1)
           {
-            objDevFlagsFromVMS._nDevUpgradeStatus = DevUpgradeStatus.None;
+            objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.None);
             if (nCloudErrCode == 1)
               this._objCloudUpgradeDetectInterval = DateTime.Now.AddMinutes(5.0);
             else if (nCloudErrCode == 65825)
@@ -154,9 +153,9 @@ namespace EvraVia.Views.DeviceInfoRelated
           if (flag)
             nDevConnectStatus = DevConnectStatus.IsOnline;
           else if (nDevConnectStatus == DevConnectStatus.NoneSet || nDevConnectStatus == DevConnectStatus.IsOnline)
-            nDevConnectStatus = DevConnectStatus.IsOffline;
-          else if (nDevConnectStatus == DevConnectStatus.IsOffline || nDevConnectStatus == DevConnectStatus.IsOffline)
-            nDevConnectStatus = DevConnectStatus.IsOffline;
+            nDevConnectStatus = DevConnectStatus.IsDisconnected;
+          else if (nDevConnectStatus == DevConnectStatus.IsDisconnected || nDevConnectStatus == DevConnectStatus.IsLogouted)
+            nDevConnectStatus = DevConnectStatus.IsLogouted;
         }
         catch (Exception ex)
         {
@@ -361,6 +360,89 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           ExceptionHelper.ExceptionParser(false, ref ex, true);
         }
+      }
+    }
+
+    [DebuggerNonUserCode]
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    public void InitializeComponent()
+    {
+      if (this._contentLoaded)
+        return;
+      this._contentLoaded = true;
+      Application.LoadComponent(this, new Uri("/EvraVia;component/views/deviceinforelated/deviceinfownd.xaml", UriKind.Relative));
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [DebuggerNonUserCode]
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    [SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
+    [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+    [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
+    void IComponentConnector.Connect(int connectionId, object target)
+    {
+      switch (connectionId)
+      {
+        case 1:
+          ((FrameworkElement) target).Loaded += new RoutedEventHandler(this.UserControlLoaded);
+          ((UIElement) target).MouseEnter += new MouseEventHandler(this.HandleMouseEnterUI);
+          ((UIElement) target).MouseLeave += new MouseEventHandler(this.HandleMouseLeaveUI);
+          ((UIElement) target).PreviewMouseLeftButtonUp += new MouseButtonEventHandler(this.HandleDragDeviceToGroup);
+          break;
+        case 2:
+          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleReconnect);
+          break;
+        case 3:
+          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleSDManager);
+          break;
+        case 4:
+          ((MenuItem) target).Click += new RoutedEventHandler(this.HandleDeleteDevice);
+          break;
+        case 5:
+          ((MenuItem) target).Click += new RoutedEventHandler(this.DealDeviceSetupBusiness);
+          break;
+        case 6:
+          this.DevInfoGrid = (Grid) target;
+          break;
+        case 7:
+          this.UIForDispatchItem = (Line) target;
+          break;
+        case 8:
+          this.DeviceInfoRelated = (Grid) target;
+          break;
+        case 9:
+          ((UIElement) target).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.HandleLeftButtonDown);
+          break;
+        case 10:
+          ((UIElement) (IVYAppSkin.Controls.Button.IVYSysNormalBtn) target).PreviewMouseDown += new MouseButtonEventHandler(this.HandleDevicePictureDoubleClick);
+          break;
+        case 11:
+          this.DevicePictureImgUI = (Image) target;
+          this.DevicePictureImgUI.PreviewMouseDown += new MouseButtonEventHandler(this.HandleDevicePictureDoubleClick);
+          break;
+        case 12:
+          this.IsDevConnectedBtn = (CheckBox) target;
+          break;
+        case 13:
+          ((ButtonBase) (IVYAppSkin.Controls.Button.IVYSysNormalBtn) target).Click += new RoutedEventHandler(this.HandleLowPowerDeviceConnectAndPlay);
+          break;
+        case 14:
+          this.CameraOperation = (StackPanel) target;
+          break;
+        case 15:
+          this.CameraNameText = (TextBox) target;
+          break;
+        case 16:
+          this.SetupDeviceBtn = (ToggleButton) target;
+          this.SetupDeviceBtn.Click += new RoutedEventHandler(this.HandleIPCMoreOption);
+          break;
+        case 17:
+          this.UpgradeDeviceBtn = (ToggleButton) target;
+          this.UpgradeDeviceBtn.Click += new RoutedEventHandler(this.HandleDeviceUpgrade);
+          break;
+        default:
+          this._contentLoaded = true;
+          break;
       }
     }
 

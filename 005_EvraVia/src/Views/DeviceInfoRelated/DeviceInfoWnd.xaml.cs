@@ -112,6 +112,20 @@ namespace EvraVia.Views.DeviceInfoRelated
         /// </summary>
         private ConcurrentDictionary<int, string> _dicTempOnlineChansByNVRChanListEvent = null;
 
+		internal Grid DevInfoGrid;
+		internal Line UIForDispatchItem;
+		internal Grid DeviceInfoRelated;
+		internal Image DevicePictureImgUI;
+		internal CheckBox IsDevConnectedBtn;
+		internal StackPanel CameraOperation;
+		internal TextBox CameraNameText;
+		internal ToggleButton SetupDeviceBtn;
+		internal ToggleButton UpgradeDeviceBtn;
+        /// <summary>
+        /// Set once InitializeComponent has loaded the markup (read by the pasted part in DeviceInfoWnd.9).
+        /// </summary>
+        private bool _contentLoaded;
+
         #region Tile state the pieces share
         private SetupViewDevParams    _objDevParams          = new SetupViewDevParams();
         private DevInfoInPlayer       _objDevInfoInPlayer    = new DevInfoInPlayer();

@@ -333,26 +333,26 @@ namespace EvraVia.Views.DeviceSetup
                 // nothing.
                 switch (objCurModule._SelectPage)
                 {
-                    case DeviceSetupMenu.IPC_BASICSETTINGS:
+                    case DeviceSetupMenu.BasicSetting:
                         // Qualified because the NVR namespace has a BasicSettings name too.
                         IPCSetupViews.BasicSettings.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_DETECTSETTINGS:
+                    case DeviceSetupMenu.DetectorSetting:
                         DetectSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_NETWORKSETTINGS:
+                    case DeviceSetupMenu.NetworkSetting:
                         NetworkSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_PTZSETTINGS:
+                    case DeviceSetupMenu.PTZSetting:
                         PTZSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_RECORDSETTINGS:
+                    case DeviceSetupMenu.RecordSetting:
                         RecordSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_SYSTEMSETTINGS:
+                    case DeviceSetupMenu.SystemSetting:
                         SystemSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.IPC_VIDEOSETTINGS:
+                    case DeviceSetupMenu.VideoSetting:
                         VideoSettingsView.HandleSaveConfigs();
                         break;
                     default:

@@ -151,10 +151,10 @@ namespace EvraVia.Views.DeviceSetup
                 switch (nCompany)
                 {
                     case VMSCompany.PR:
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Onvif);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevOnvif);
                         DialogHelper.RefreshUIVisibility(OnvifMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSupport);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSwitch);
                         DialogHelper.RefreshUIVisibility(NVRSwitchMenu, bIsShow: false);
                         break;
 
@@ -166,7 +166,7 @@ namespace EvraVia.Views.DeviceSetup
                             // failed flags lookup leaves both menus visible.
                             if (_objDevParams?.GetDevFlagsFromVMS(ref pDevFlags) != null && pDevFlags._nDevKitType == DevKitType.SmartWire)
                             {
-                                DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartAI);
+                                DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartDetect);
                                 DialogHelper.RefreshUIVisibility(SmartAIMenu, bIsShow: false);
 
                                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MotionDetect);
@@ -183,7 +183,7 @@ namespace EvraVia.Views.DeviceSetup
                 // case above.
                 if (nCompany!= VMSCompany.VMSBegin)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.OnlineUpgrade);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemOnlineUpgrade);
                     DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, bIsShow: false);
                 }
             }
@@ -222,64 +222,64 @@ namespace EvraVia.Views.DeviceSetup
                     DialogHelper.RefreshUIVisibility(UserAccessMenu, bIsShow: false);
 
                     // Disable Logs Menu
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Logs);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.IPCLogs);
                     DialogHelper.RefreshUIVisibility(LogsMenu, bIsShow: false);
 
                     // Disable P2P Menu
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.P2P);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevP2P);
                     DialogHelper.RefreshUIVisibility(P2PMenu, bIsShow: false);
 
                     // Disable Mail Menu
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Mail);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevMail);
                     DialogHelper.RefreshUIVisibility(MailMenu, bIsShow: false);
 
                     // Disable FTP Menu
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.FTP);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevFtp);
                     DialogHelper.RefreshUIVisibility(FtpMenu, bIsShow: false);
 
                     // Disable DDNS Menu
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DDNS);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevDDNS);
                     DialogHelper.RefreshUIVisibility(DDNSMenu, bIsShow: false);
 
                     // Disable SnapShot Menu
                     DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SnapShot);
                     DialogHelper.RefreshUIVisibility(SnapShotMenu, bIsShow: false);
 
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZPresetCruise);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.CruiseSet);
                     DialogHelper.RefreshUIVisibility(CruiseMenu, bIsShow: false);
 
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlermLinkage);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmLinkage);
                     DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, bIsShow: false);
 
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsBackup);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.BackupAndRestore);
                     DialogHelper.RefreshUIVisibility(BackupMenu, bIsShow: false);
 
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsPatchInstall);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PatchInstall);
                     DialogHelper.RefreshUIVisibility(PatchInstallMenu, bIsShow: false);
 
                     // SmartWire kits lose these extra menus only on the SDKLight path; SmartWire
                     // with another SDK type keeps them.
                     if (pDevFlagsFromVMS._nDevKitType == DevKitType.SmartWire)
                     {
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DeviceStatus);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevStatus);
                         DialogHelper.RefreshUIVisibility(DeviceStatusMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsAccount);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.UserAccounts);
                         DialogHelper.RefreshUIVisibility(UserAccountMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsP2P);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevPort);
                         DialogHelper.RefreshUIVisibility(PortMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZMainMenu);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZSetting);
                         DialogHelper.RefreshUIVisibility(PTZMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.VideoSettingsStreaming);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.VideoEncode);
                         DialogHelper.RefreshUIVisibility(EncodeMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RecordScheduleRecordSetting);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.ScheduleRecord);
                         DialogHelper.RefreshUIVisibility(ScheduleRecordMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemSettingsMaintenance);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemUpgrade);
                         DialogHelper.RefreshUIVisibility(UpgradeMenu, bIsShow: false);
                     }
                 }
@@ -289,10 +289,10 @@ namespace EvraVia.Views.DeviceSetup
                     // SDKLight cameras.
                     if (_objDevParams._objDeviceInfo._objBaseInfos.IsNorvenixC2E())
                     {
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Mail);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevMail);
                         DialogHelper.RefreshUIVisibility(MailMenu, bIsShow: false);
 
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.FTP);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevFtp);
                         DialogHelper.RefreshUIVisibility(FtpMenu, bIsShow: false);
                     }
                 }
@@ -334,7 +334,7 @@ namespace EvraVia.Views.DeviceSetup
 
                 if (!pDeviceAbilities._bPTFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZMainMenu);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZSetting);
                     DialogHelper.RefreshUIVisibility(PTZMenu, bIsShow: false);
                 }
 
@@ -353,12 +353,12 @@ namespace EvraVia.Views.DeviceSetup
                 // access, it stays visible whatever the host lookup returns.
                 if (!bCanAccessIntelligentStore || !bCanAccessTTS)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.OnlineUpgrade);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SystemOnlineUpgrade);
                     DialogHelper.RefreshUIVisibility(OnlineUpgradeMenu, bIsShow: false);
 
                     if (!bHasWebBrowserHost)
                     {
-                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartAI);
+                        DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SmartDetect);
                         DialogHelper.RefreshUIVisibility(SmartAIMenu, bIsShow: false);
                     }
                 }
@@ -377,7 +377,7 @@ namespace EvraVia.Views.DeviceSetup
 
                 if (!pDeviceAbilities._bPresetFlag || !pDeviceAbilities._bPresetCruiseFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PTZPresetCruise);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.CruiseSet);
                     DialogHelper.RefreshUIVisibility(CruiseMenu, bIsShow: false);
                 }
 
@@ -389,7 +389,7 @@ namespace EvraVia.Views.DeviceSetup
 
                 if (!pDeviceAbilities._bSoundMediaFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmSoundMedia);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.SoundDetect);
                     DialogHelper.RefreshUIVisibility(SoundDetectMenu, bIsShow:false);
                 }
 
@@ -397,7 +397,7 @@ namespace EvraVia.Views.DeviceSetup
                 // ability has the manual LED menu hidden.
                 if (pDeviceAbilities._bAutoLedFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.LED);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.IRLED);
                     DialogHelper.RefreshUIVisibility(LEDMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bIOAlarmFlag)
@@ -407,7 +407,7 @@ namespace EvraVia.Views.DeviceSetup
                 }
 
                 // 先全部屏蔽
-                DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MultiSensorConfig);
+                DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RadarDetect);
                 DialogHelper.RefreshUIVisibility(RadarMenu, bIsShow: false);
                 DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.HumanTrack);
                 DialogHelper.RefreshUIVisibility(HumanTrackMenu, bIsShow: false);
@@ -420,25 +420,25 @@ namespace EvraVia.Views.DeviceSetup
 
                 if (!pDeviceAbilities._bLedFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.StatusLightControl);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.StatusLight);
                     DialogHelper.RefreshUIVisibility(StatusLightMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bDropBoxCloudFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RecordDropboxCloudSetting);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevCloudSrv);
                     DialogHelper.RefreshUIVisibility(CloudServerMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bSmartLinkageFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlermLinkage);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmLinkage);
                     DialogHelper.RefreshUIVisibility(AlarmLinkageMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bAlarmPushCfgFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmPushConfig);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmPush);
                     DialogHelper.RefreshUIVisibility(AlarmPushMenu, false);
                 }
 
@@ -446,37 +446,37 @@ namespace EvraVia.Views.DeviceSetup
                 // record time ability; other SDK types keep it even without that ability.
                 if (pDevFlagsFromVMS._nDevSDKType == DevSDKType.SDKLight && !pDeviceAbilities._bAlarmRecordTimeFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmRecordSetting);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.AlarmRecord);
                     DialogHelper.RefreshUIVisibility(AlarmRecordMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bPir1V1Flag && !pDeviceAbilities._bPir1V3Flag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PIRSensitivity);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.PIRArea);
                     DialogHelper.RefreshUIVisibility(PirSetMenu, bIsShow: false);
                 }
 
                 if (!pDeviceAbilities._bNAAFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NAA);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NAASet);
                     DialogHelper.RefreshUIVisibility(NAAMenu, bIsShow: false);
                 }
 
                 //LiveRTMP 通路
                 if (!pDeviceAbilities._bLiveRTMPFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RTMP);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.RTMPSet);
                     DialogHelper.RefreshUIVisibility(RtmpMenu, bIsShow: false);
                 }
                 // A WiFi type of zero hides the WiFi menu; any other value keeps it.
                 if (pBaseInfosFromDev.WiFiType is 0)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NetworkSettingsWiFi);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevWiFi);
                     DialogHelper.RefreshUIVisibility(WiFiMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bOnvifFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.Onvif);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.DevOnvif);
                     DialogHelper.RefreshUIVisibility(OnvifMenu, bIsShow: false);
                 }
                 if (!pDeviceAbilities._bWDRFlag)
@@ -491,7 +491,7 @@ namespace EvraVia.Views.DeviceSetup
                 }
                 if (!pDeviceAbilities._bH264H265SwitchFlag)
                 {
-                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSupport);
+                    DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRSwitch);
                     DialogHelper.RefreshUIVisibility(NVRSwitchMenu, bIsShow: false);
                 }
             }
@@ -518,7 +518,7 @@ namespace EvraVia.Views.DeviceSetup
                 // only a second click on the already selected entry reloads the page. While
                 // _nCurrentMenu is still Default, the first click is treated as a repeat and falls
                 // through to the refresh.
-                if (_nCurrentMenu != DeviceSetupMenu.Default && _nCurrentMenu != objDSM._SelectMenu)
+                if (_nCurrentMenu != DeviceSetupMenu.None && _nCurrentMenu != objDSM._SelectMenu)
                 {
                     _nCurrentMenu = objDSM._SelectMenu;
                     return;
@@ -541,25 +541,25 @@ namespace EvraVia.Views.DeviceSetup
                     case DeviceSetupMenu.BasicSetting:
                         BasicSettings.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.DetectSettingNotification:
+                    case DeviceSetupMenu.DetectorSetting:
                         DetectSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.NetworkSettings:
+                    case DeviceSetupMenu.NetworkSetting:
                         NetworkSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.PTZMainMenu:
+                    case DeviceSetupMenu.PTZSetting:
                         PTZSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.RecordSettings:
+                    case DeviceSetupMenu.RecordSetting:
                         RecordSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.Status:
+                    case DeviceSetupMenu.StatusSetting:
                         StatusView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.SystemSettings:
+                    case DeviceSetupMenu.SystemSetting:
                         SystemSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.VideoSettings:
+                    case DeviceSetupMenu.VideoSetting:
                         VideoSettingsView.HandleRefreshDeviceInfos();
                         break;
                     default:

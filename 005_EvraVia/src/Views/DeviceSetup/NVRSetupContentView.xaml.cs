@@ -341,16 +341,16 @@ namespace EvraVia.Views.DeviceSetup
                 // to default, so Save does nothing there.
                 switch (objCurModule._NVRSelectPage)
                 {
-                    case DeviceSetupMenu.NVR_BASICSETTINGS:
+                    case DeviceSetupMenu.NVRBasicSetting:
                         BasicSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.NVR_MANAGEDEVICE:
+                    case DeviceSetupMenu.NVRManager:
                         DeviceManagerView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.NVR_APPSETTINGS:
+                    case DeviceSetupMenu.NVRApplication:
                         ApplicationSettingsView.HandleSaveConfigs();
                         break;
-                    case DeviceSetupMenu.NVR_SYSTEMSETTINGS:
+                    case DeviceSetupMenu.NVRSystemSet:
                         SystemSettingsView.HandleSaveConfigs();
                         break;
                     default:

@@ -22,7 +22,7 @@ namespace EvraVia.Views.DeviceSetup
         private SetupViewDevParams _objDevParams = null;
         private SetupViewCommonParams _objDevSetupParams = null;
 
-        private DeviceSetupMenu _nCurrentMenu = DeviceSetupMenu.MENU_UNKOWN;
+        private DeviceSetupMenu _nCurrentMenu = DeviceSetupMenu.None;
 
         public NVRSetupListView()
         {
@@ -129,66 +129,66 @@ namespace EvraVia.Views.DeviceSetup
                     // Each hidden control is paired with a pushed menu id so the module also
                     // treats that page as unavailable, not only the visible button.
                     DialogHelper.RefreshUIVisibility(this.OnlineUpgradeMenu, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_ONLINE_UPGRADE);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVROnlineUpgrade);
                     DialogHelper.RefreshUIVisibility(this.NVRChannelOnlineUpgrade, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_NVRCHANNEL_ONLINE_UPGRADE);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChannelOnlineUpgrade);
                 }
                 DialogHelper.RefreshUIVisibility(this.NVRChannelOnlineUpgrade, false, false, 0.4);
-                ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_NVRCHANNEL_ONLINE_UPGRADE);
+                ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChannelOnlineUpgrade);
                 var nDevBrandType = objDevFlagsFromVMS._nDevBrandType;
                 var nDevKitType = objDevFlagsFromVMS._nDevKitType;
                 // NVR devices lose the entries listed below; other device types take the product
                 // name branch instead.
-                if (SDKDefinedDevType.SDK_DEV_TYPE_NVR == objDevFlagsFromVMS._nSDKDefinedDevType)
+                if (SDKDefinedDevType.ALVOVIA_DEV_NVR == objDevFlagsFromVMS._nSDKDefinedDevType)
                 {
                     DialogHelper.RefreshUIVisibility(this.FtpSettings, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_FTP_SETTINGS);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRFtp);
                     // This brand also loses port settings, bound cameras, HDD and video alarm and
                     // video encode.
                     if (nDevBrandType == DevBrandType.DEV_BRANDTYPE_CHENFU)
                     {
                         DialogHelper.RefreshUIVisibility(this.PortSettings, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_PORT_CONFIGURE);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRPort);
                     }
                     DialogHelper.RefreshUIVisibility(this.SetNVRAccount, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_SET_NVR_ACCOUNT);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRAccount);
                     if (nDevBrandType == DevBrandType.DEV_BRANDTYPE_CHENFU)
                     {
                         DialogHelper.RefreshUIVisibility(this.SetBoundedIPC, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_DEL_BOUNDED_IPC);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRIPCamera);
                     }
                     DialogHelper.RefreshUIVisibility(this.ChannelSelection, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_CHANNEL_SELECTION);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChannelSelection);
                     DialogHelper.RefreshUIVisibility(this.SmartRecord, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_SMART_RECORD);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRRecord);
                     DialogHelper.RefreshUIVisibility(this.OtherAlarm, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_OTHERS_ALARM);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVROtherAlarm);
                     if (nDevBrandType == DevBrandType.DEV_BRANDTYPE_CHENFU)
                     {
                         DialogHelper.RefreshUIVisibility(this.HDDAlarm, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_HDD_ALARM);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRHDDAlarm);
                         DialogHelper.RefreshUIVisibility(this.VideoAlarm, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_VIDEO_ALARM);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRVideoAlarm);
                         DialogHelper.RefreshUIVisibility(this.VideoEncode, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_VIDEO_ENCODE);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRVideoEncode);
                     }
                     else if (nDevKitType == DevKitType.DEV_KITTYPE_OTHER_MID_NVR)
                     {
                         DialogHelper.RefreshUIVisibility(this.VideoEncode, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_VIDEO_ENCODE);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRVideoEncode);
                         DialogHelper.RefreshUIVisibility(this.OsdSet, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_OSD_SET);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVROSD);
                     }
                     else
                     {
                         DialogHelper.RefreshUIVisibility(this.OsdSet, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_OSD_SET);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVROSD);
                     }
                     
                     DialogHelper.RefreshUIVisibility(this.SystemBackup, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_SYSTEM_BACKUP);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRBackupRestore);
                     DialogHelper.RefreshUIVisibility(this.PatchInstall, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_PATCH_INSTALL);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRPatch);
                 }
                 else
                 {
@@ -197,23 +197,23 @@ namespace EvraVia.Views.DeviceSetup
                     if (objDevInfoInDb.ProductName.ToUpper() != "FN3104W")
                     {
                         DialogHelper.RefreshUIVisibility(this.ChannelSelection, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_CHANNEL_SELECTION);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChannelSelection);
                     }
                     // Smart record stays visible for only two product names; channel selection
                     // stays for only the first of them.
                     if (objDevInfoInDb.ProductName.ToUpper() != "FN3104W" && objDevInfoInDb.ProductName.ToUpper() != "FN7108HE")
                     {
                         DialogHelper.RefreshUIVisibility(this.SmartRecord, false, false, 0.4);
-                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_SMART_RECORD);
+                        ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRRecord);
                     }
                     DialogHelper.RefreshUIVisibility(this.NVRChanColorAdjust, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_NVRCHANNEL_COLOR_ADJUST);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChanColorAdjust);
                     DialogHelper.RefreshUIVisibility(this.HDDAlarm, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_HDD_ALARM);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRHDDAlarm);
                     DialogHelper.RefreshUIVisibility(this.VideoAlarm, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_VIDEO_ALARM);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRVideoAlarm);
                     DialogHelper.RefreshUIVisibility(this.NVRChanLocalUpgrade, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_NVRCHANNEL_LOCAL_UPGRADE);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChanLocalUpgrade);
                 }
 
                 // OEM builds hide both online upgrade entries whatever the cloud access check
@@ -222,9 +222,9 @@ namespace EvraVia.Views.DeviceSetup
                 {
                    
                     DialogHelper.RefreshUIVisibility(this.OnlineUpgradeMenu, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_ONLINE_UPGRADE);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVROnlineUpgrade);
                     DialogHelper.RefreshUIVisibility(this.NVRChannelOnlineUpgrade, false, false, 0.4);
-                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.MENU_NVRCHANNEL_ONLINE_UPGRADE);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.PushOneDisabledMenu(DeviceSetupMenu.NVRChannelOnlineUpgrade);
                 }
             }
             catch (Exception ex)
@@ -256,7 +256,7 @@ namespace EvraVia.Views.DeviceSetup
                 // so only the new menu is remembered and no refresh is sent. Refreshing happens
                 // only when the clicked menu equals the one already open, or when nothing was
                 // recorded yet.
-                if (DeviceSetupMenu.MENU_UNKOWN != this._nCurrentMenu &&
+                if (DeviceSetupMenu.None != this._nCurrentMenu &&
                     this._nCurrentMenu != objDeviceSetupModule._NVRSelectMenu)
                 {
                     this._nCurrentMenu = objDeviceSetupModule._NVRSelectMenu;
@@ -269,16 +269,16 @@ namespace EvraVia.Views.DeviceSetup
                 // here.
                 switch (ViewsModule.DeviceSetup.DeviceSetupModule._objDeviceSetupModule._NVRSelectPage)
                 {
-                    case DeviceSetupMenu.MENU_BASIC_SETTINGS:
+                    case DeviceSetupMenu.NVRBasicSetting:
                         Views.DeviceSetup.NVRSetupViews.BasicSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.MENU_DEVICE_SETTINGS:
+                    case DeviceSetupMenu.NVRManager:
                         Views.DeviceSetup.NVRSetupViews.DeviceManagerView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.MENU_APPLICATION_SETTINGS:
+                    case DeviceSetupMenu.NVRApplication:
                         Views.DeviceSetup.NVRSetupViews.ApplicationSettingsView.HandleRefreshDeviceInfos();
                         break;
-                    case DeviceSetupMenu.MENU_SYSTEM_SETTINGS:
+                    case DeviceSetupMenu.NVRSystemSet:
                         Views.DeviceSetup.NVRSetupViews.SystemSettingsView.HandleRefreshDeviceInfos();
                         break;
                     default:

@@ -25,6 +25,11 @@ namespace EvraVia.Views.PlaybackDevList
 
         private bool _bIsLoaded;
 
+        /// <summary>
+        /// Devices of the combo list.
+        /// </summary>
+        private ObservableCollection<FileStyleRecordDevKey> _listComboStyleDevs = null;
+
         #endregion
 
         public CloudPbDevListView()

@@ -34,6 +34,19 @@ namespace EvraVia.Views.PlaybackDevList
         [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
         internal Grid PlaybackDevListView;
 
+        /// <summary>
+        /// Cameras and recorders in the list by device key, list order to device key, and the
+        /// list row of each device.
+        /// </summary>
+        private ConcurrentDictionary<string, DeviceSimpleInfoView> _dicTimeStyleIPCDevs = null;
+        private ConcurrentDictionary<string, NVRSimpleInfoView> _dicTimeStyleNVRDevs = null;
+        private ConcurrentDictionary<int, string> _dicPlaybackSequences = null;
+        private ConcurrentDictionary<string, RowDefinition> _dicDevInListToRowDef = null;
+        /// <summary>
+        /// True until the list is first shown.
+        /// </summary>
+        private bool _bIsFirstShowThisPbList = false;
+
         #endregion variables
 
         #region construction function

@@ -284,7 +284,7 @@ namespace EvraVia.Views.PlaybackDevList
                 // added.
                 if (dicDevInListToRowDef != null && dicDevInListToRowDef.ContainsKey(sDeviceKey))
                 {
-                    DialogHelper.RefreshUIVisibility(dicDevInListToRowDef[sDeviceKey], false);
+                    dicDevInListToRowDef[sDeviceKey].Height = new GridLength(0);
                 }
             }
             catch (Exception ex)
@@ -656,7 +656,7 @@ namespace EvraVia.Views.PlaybackDevList
                 bIsSupportCloudStorage = objDevInDb.SupportStore;
                 // Order and free-offer flags are read only when the device supports cloud storage
                 // and passes the proceed check. Otherwise they keep their false defaults.
-                if (bIsSupportCloudStorage && DeviceInfo.CheckDevInfoIfCanProceed(ref objDev, ref nCheckErrCode, false))
+                if (bIsSupportCloudStorage && DeviceInfo.CheckDevInfoIfCanProceed(ref objDev, out nCheckErrCode, false))
                 {
                     bHasStorageOrder = objDevFlagsFromCloud._bHasStorageOrder;
                     bHasFreeStorageSrvOffer = objDevFlagsFromCloud._bHasFreeStorageSrvOffer;
@@ -677,12 +677,12 @@ namespace EvraVia.Views.PlaybackDevList
                 objDevViewKeys._sDevShowName = objDevInDb.Name;
                 if (bIsNeedCheckDevOnline)
                 {
-                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDev, ref nCheckErrCode, false)
+                    if (!DeviceInfo.CheckDevInfoIfCanProceed(ref objDev, out nCheckErrCode, false)
                         || objDev._nConnectStatus != DevConnectStatus.IsOnline)
                     {
                         // A device that is offline or cannot proceed still counts as playable when
                         // its kit type is Playback202208. Every other device returns false here.
-                        if (objDevFlagsFromVMS != null && objDevFlagsFromVMS._nDevKitType == DevAISoftStatus.Playback202208)
+                        if (objDevFlagsFromVMS != null && objDevFlagsFromVMS._nDevKitType == DevKitType.Playback202208)
                         {
                             bResult = true;
                         }

@@ -344,9 +344,9 @@ namespace EvraVia.Views.PlaybackDevList
 
                 _objSdPbDevListView.HandleGetComboSelectedDevInfo(out objDevViewKeys);
                 // The return value comes only from GetDstDevInfo; the selected keys may still be
-                // set when it returns false, and the NVR and status outputs are discarded.
+                // set when it returns false, and the cloud storage outputs are discarded.
                 bRet = PlaybackDevListHelper.GetDstDevInfo(true, ref objDevViewKeys, out _, out bIsSharedDevNotSupportPb,
-                        out NVRSimpleInfoView _, out NVRDeviceInfo _, out DevStatus _);
+                        out bool _, out bool _, out bool _);
             }
             catch (Exception ex)
             {

@@ -377,7 +377,7 @@ namespace EvraVia.Views.PlaybackDownload
 				if (_listDownloadDetails == null ||
 				    _listDownloadDetails.Count <= 0)
 				{
-					NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackDownload,
+					NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackDownloadTask,
 					                                            LanguageDefines._objDownlPbNoFileNotice.ToString());
 					return bResult;
 				}
@@ -398,7 +398,7 @@ namespace EvraVia.Views.PlaybackDownload
 
 				if (!bIsHaveSelected)
 				{
-					NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackDownload,
+					NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackDownloadTask,
 					                                            LanguageDefines._objDownlPbSelectFileNotice.ToString());
 					return bResult;
 				}
@@ -740,7 +740,7 @@ namespace EvraVia.Views.PlaybackDownload
 						Dispatcher.Invoke(() =>
 							{
 								var sDstPath = _objCurrentDownloadingItem._sDownloadDstPath;
-								NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.LinkFile,
+								NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.PlaybackDownloadTask,
 								                                                LanguageDefines._objSuccess + ", " + LanguageDefines._objRecord + ": \n" +
 								                                                _objCurrentDownloadingItem._sDownloadDstName, ref sDstPath);
 							});
@@ -992,7 +992,7 @@ namespace EvraVia.Views.PlaybackDownload
 					return;
 				}
 
-				if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.CancelPbUI, LanguageDefines._objCancelPbDlNotice.ToString()))
+				if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackDownloadStopTask, LanguageDefines._objCancelPbDlNotice.ToString()))
 				{
 					e.Cancel = true;
 					_bIsUserCloseWnd = false;

@@ -7,6 +7,7 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 
 using CyvaRia.Model.Device;
+using CyvaRia.Model.Device.Child;
 using CyvaRia.Model.FileRelated;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
@@ -19,6 +20,7 @@ using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
 using EvraVia.ViewsModule.DeviceUIModule;
 using EvraVia.Defines;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
+using EvraVia.ViewsModule.PlayerWndManager;
 using VMSDatabase.Model.Database;
 using IVYCommonHelper;
 using System;
@@ -269,7 +271,7 @@ namespace EvraVia.Views.PlayerWnd
                 Int32 nStreamType = 0;
                 // Audio is fetched before video on each pass, into a buffer of up to 8388608 bytes
                 // (8 MiB) per frame.
-                if (DevicePlaybackManager.GetPlaybackAudioStream(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, objDevFlagsFromVMS.LoginHandle, ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_AUDIO_PLAYBACK, 8388608, ref _objAVStreamParams._objAudioFrame, ref nStreamOutLen, ref nStreamType, _objDevParams._nOperateChannel) == 0)
+                if (DevicePlaybackManager.GetPlaybackAudioStream(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, objDevFlagsFromVMS.LoginHandle, ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_AUDIO, 8388608, ref _objAVStreamParams._objAudioFrame, ref nStreamOutLen, ref nStreamType, _objDevParams._nOperateChannel) == 0)
                 {
                     char* pData = null;
                     _objAVStreamParams._objAudioFrame.GetBufferPtr(ref pData);
@@ -286,7 +288,7 @@ namespace EvraVia.Views.PlayerWnd
                 }
 
                 //视频
-                if (DevicePlaybackManager.GetPlaybackVideoStream(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, objDevFlagsFromVMS.LoginHandle, ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_VIDEO_HD, 8388608, ref _objAVStreamParams._objVideoFrame, ref nStreamOutLen, ref nStreamType, _objDevParams._nOperateChannel) == 0)
+                if (DevicePlaybackManager.GetPlaybackVideoStream(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, objDevFlagsFromVMS.LoginHandle, ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_VIDEO, 8388608, ref _objAVStreamParams._objVideoFrame, ref nStreamOutLen, ref nStreamType, _objDevParams._nOperateChannel) == 0)
                 {
                     char* pData = null;
                     _objAVStreamParams._objVideoFrame.GetBufferPtr(ref pData);
@@ -760,7 +762,7 @@ namespace EvraVia.Views.PlayerWnd
                 }
 
                 //Timer for Dormant Playback
-                if (objDevFlagsFromVMS != null && objDevFlagsFromVMS._nDevKitType == DevKitType.LowPowerDevice)
+                if (objDevFlagsFromVMS != null && objDevFlagsFromVMS._nDevKitType == DevKitType.LowPower)
                 {
                     ThreadQueueCommonLazyInstance.StartTask(
                         23
@@ -794,7 +796,7 @@ namespace EvraVia.Views.PlayerWnd
                     return;
                 }
 
-                ConnectUIStatus emConnectUIStatus = ConnectUIStatus.Connecting;
+                ConnectUIStatus emConnectUIStatus = ConnectUIStatus.CONNECTING;
                 DeviceHelper.RefreshDevConnectUIStatus(nDevConnectStatus, null, ref objDevFlagsFromVMS, out emConnectUIStatus);
                 _objPlaybackWndModule._ConnectUIStatus = emConnectUIStatus;
                 if (emConnectUIStatus == ConnectUIStatus.Sleeping)
@@ -847,7 +849,7 @@ namespace EvraVia.Views.PlayerWnd
                     return;
                 }
 
-                LiveWndHelper.LiveWndModule objLiveWndModule = null;
+                CyvaRia.StreamPlayer.LiveWndHelper.LiveWndModule objLiveWndModule = null;
                 DeviceHelper.HandleBatteryTimerTaskSync(ref objDevFlagsFromVMS, ref _bIsUserExitDomainTimer, ref objLiveWndModule, ref _objPlaybackWndModule);
             }
             catch (Exception objException) { ExceptionHelper.ExceptionParser(false, ref objException, true); }
@@ -912,7 +914,7 @@ namespace EvraVia.Views.PlayerWnd
                 _nSDKDefinedDevType = objDevFlagsFromVMS._nSDKDefinedDevType;
                 _nDevSDKType = objDevFlagsFromVMS._nDevSDKType;
                 _nVMSDevType = objDevFlagsFromVMS._nVMSDevType;
-                DeviceHelper.IsPlaybackOperateChan(_nSDKDefinedDevType, _objPlaybackState._nCurrentPbPath, ref _objDeviceViewKeys, out _objPlayingCtrlFlags._bIsOperateChan);
+                PlaybackHelper.IsPlaybackOperateChan(_nSDKDefinedDevType, _objPlaybackState._nCurrentPbPath, ref _objDeviceViewKeys, out _objPlayingCtrlFlags._bIsOperateChan);
                 return true;
             }
             catch (Exception objException) { ExceptionHelper.ExceptionParser(false, ref objException, true); } //offline
@@ -1097,7 +1099,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 // Only device-recorded IPC streams that take the ALVOVIA path, or audio-video device
                 // playback, go on to read the device frame totals.
-                if (_nVMSDevType != VMSDevType.IPCMeansDVR && _objPlaybackState._nCurrentPbPath != PlaybackPathType.DevicePlaybackAudioVideo)
+                if (_nVMSDevType != VMSDevType._DVR && _objPlaybackState._nCurrentPbPath != PlaybackPathType.DevicePlaybackAudioVideo)
                 {
                     return;
                 }
@@ -1126,7 +1128,7 @@ namespace EvraVia.Views.PlayerWnd
                     _objPlaybackUICtrlModule._PlaybackTotalFrames = objNewIPCDynamicDatas.IPCPlaybackTotalFrames;
                 }
 
-                if (_nSDKDefinedDevType == SDKDefinedDevType.DevTypeIPC)
+                if (_nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_IPC)
                 {
                     // For this device type the end time is rebuilt as the begin time plus the
                     // device-reported total length in milliseconds. For example, a 10:00:00 begin
@@ -1234,7 +1236,7 @@ namespace EvraVia.Views.PlayerWnd
                 // This combination of device kind and SDK takes its frame period from the
                 // device-reported milliseconds per frame instead of from PTS. The period is only
                 // known after CalcAVSpeedInfos has set _bIPCHasSetFrameRate.
-                if (_nDevSDKType == DevSDKType.ForeignDevSDK && _nVMSDevType == VMSDevType.IPCMeansDVR && _objPlayingCtrlFlags._bIPCHasSetFrameRate)
+                if (_nDevSDKType == DevSDKType.ForeignDevSDK && _nVMSDevType == VMSDevType._DVR && _objPlayingCtrlFlags._bIPCHasSetFrameRate)
                 {
                     bool bIsRewindPlayback, bIsNaturalPlaybackOrFalseBlackPlayback;
                     // The speed is re-read from the shared UI state on every frame, so a speed
@@ -1280,7 +1282,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 if (bIsPlaySuccess)
                 {
-                    if (_nDevSDKType == DevSDKType.VMSSDK) //cloud platform!
+                    if (_nDevSDKType == DevSDKType.SDKType_VMS) //cloud platform!
                     {
                         // For this SDK the position is measured in PTS units since the record
                         // start, using _nBeginTimeTicks * 1000 as the PTS of the record's first
@@ -1295,7 +1297,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 nPlayedFrames = _objPlaybackUICtrlModule._PlaybackCurrentFrames;
                 //no ending frame
-                if (_nVMSDevType == VMSDevType.IPCMeansDVR && _objPlayingCtrlFlags._objDevDynamicDatas.IPCPlaybackTotalFrames > 0 &&
+                if (_nVMSDevType == VMSDevType._DVR && _objPlayingCtrlFlags._objDevDynamicDatas.IPCPlaybackTotalFrames > 0 &&
                     _objPlayingCtrlFlags._objDevDynamicDatas.IPCPlaybackTotalFrames <= nPlayedFrames + 20)
                 {
                     if (_objPlayingCtrlFlags._objDevDynamicDatas.IPCPlayingFrames != nPlayedFrames)
@@ -1806,7 +1808,7 @@ namespace EvraVia.Views.PlayerWnd
                 UInt64 nTimeSpans = TimeHelper.GetTwoTimeContainMillSecs(_objLastPlaybackInfos._objPlayingBeginTime, _objLastPlaybackInfos._objPlayingEndTime);
                 // A span of more than one day is treated as invalid and gives 0, so every
                 // percentage seeks to the begin time.
-                if (nTimeSpans > CalreTix._nOneDayMillSecTicks)
+                if (nTimeSpans > (UInt64)CalreTix._nOneDayMillSecTicks)
                 {
                     nTimeSpans = 0;
                 }
@@ -1938,7 +1940,7 @@ namespace EvraVia.Views.PlayerWnd
                 //2
                 foreach (var objPair in _objDeviceViewKeys._dicNVRUniqueOperateChans)
                 {
-                    if (objPair.Value != RecordChanAbility.Unable)
+                    if (objPair.Value != RecordChanAbility.NoRecord)
                     {
                         // Each usable NVR channel sets bit (1 << channel number) in a mask. For
                         // example, channels 0 and 2 give 5. A duplicate key cannot occur in a
@@ -2147,7 +2149,7 @@ namespace EvraVia.Views.PlayerWnd
                 // A seek keeps the current path, and only a new play switches it.
                 if (!bIsSeekPlayNotStartNewPlay)
                 {
-                    DeviceHelper.SetPlaybackPath(ref _objPlaybackState, nPlaybackPath);
+                    PlaybackHelper.SetPlaybackPath(ref _objPlaybackState, nPlaybackPath);
                 }
                 this.ResetFlagsBeforePlay(bIsSeekPlayNotStartNewPlay);
                 this.ResetPlayUIZoomRateNMargin(true, 0, 0, 0, 0);
@@ -2518,7 +2520,7 @@ namespace EvraVia.Views.PlayerWnd
         {
             try
             {
-                DeviceHelper.ResetFlagsBeforePlayback(bIsSeekPlayNotStartNewPlay, ref _objPlayingCtrlTimes, ref _objPlayingCtrlFlags, ref _objPlaybackState, ref _objLastPlaybackInfos);
+                PlaybackHelper.ResetFlagsBeforePlayback(bIsSeekPlayNotStartNewPlay, ref _objPlayingCtrlTimes, ref _objPlayingCtrlFlags, ref _objPlaybackState, ref _objLastPlaybackInfos);
                 // A new play sets the new-task flag and a seek clears it. The stream loop uses
                 // this to choose which command to queue.
                 this.SetNewTaskFlag(!bIsSeekPlayNotStartNewPlay);
@@ -2702,7 +2704,7 @@ namespace EvraVia.Views.PlayerWnd
                     return;
                 }
                 sPicPath = string.Empty;
-                bool bIsForeignIPC = objDevFlagsFromVMS._nVMSDevType == VMSDevType.IPCMeansDVR;
+                bool bIsForeignIPC = objDevFlagsFromVMS._nVMSDevType == VMSDevType._DVR;
                 sPictureName = VMSFileHelper.GetSnapFileFullName(true, objDevInfo.DevOperateUniqueKey, _objDevParams._nOperateChannel, bIsForeignIPC, out sPicPath);
 
 #pragma warning disable CA2000 // Dispose objects before losing scope
@@ -2711,7 +2713,7 @@ namespace EvraVia.Views.PlayerWnd
                     if (_objPlaybackUICtrlModule._PlaybackPathTypeInPlaying == PlaybackPathType.DevicePlaybackLocal || 
                     _objPlaybackUICtrlModule._PlaybackPathTypeInPlaying == PlaybackPathType.VMSCloudCPURecord)
                     {
-                        if (!DialogHelper.CaptureBitmap(VLCMediaItem, sPictureName, 0, 0, 0, 0))
+                        if (!DialogHelper.CaptureBitmap(sPictureName, string.Empty, VLCMediaItem.SourceProvider.VideoSource))
                         {
                             return;
                         }
@@ -2727,7 +2729,7 @@ namespace EvraVia.Views.PlayerWnd
                         };
                         _objD3DPlayerHelper.SetPlayerExCmdParams(ref objPlayerExCmdParams);
                     }
-                    NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.SnapShot_Play,
+                    NotificationViewModule.TranslateLinkMsgToNotify(VMSTaskType.SnapShotTask,
                         LanguageDefines._objSuccess.ToString() + ", "
                        + LanguageDefines._objPicture.ToString() + ": \n"
                        + sPictureName, ref sPicPath);
@@ -2745,8 +2747,8 @@ namespace EvraVia.Views.PlayerWnd
 
                 // The path is reset before the UI switch, but the switch uses the path captured
                 // before the reset.
-                DeviceHelper.SetPlaybackPath(ref _objPlaybackState, PlaybackPathType.NonePath);
-                DeviceHelper.ResetFlagsAtPlaybackExit(ref _objPlayingCtrlTimes, ref _objPlayingCtrlFlags, ref _objPlaybackState, ref _objLastPlaybackInfos);
+                PlaybackHelper.SetPlaybackPath(ref _objPlaybackState, PlaybackPathType.NonePath);
+                PlaybackHelper.ResetFlagsAtPlaybackExit(ref _objPlayingCtrlTimes, ref _objPlayingCtrlFlags, ref _objPlaybackState, ref _objLastPlaybackInfos);
 
                 //ui
                 bool bIsNeedSwitchPlayerWndStyleToResetDevice = true;
@@ -3098,7 +3100,7 @@ namespace EvraVia.Views.PlayerWnd
                     long nNewPbTime = objSeekOrPlayingTime.Ticks / TimeSpan.TicksPerSecond;
                     // Resets and this device type bypass the timeline's own check and set the
                     // position directly.
-                    if (bIsCanResetTimePos || _nVMSDevType == VMSDevType.IPCMeansDVR)
+                    if (bIsCanResetTimePos || _nVMSDevType == VMSDevType._DVR)
                     {
                         PlaybackUICtrlModule.SetForemostPbDateTimeNoCheck(nNewPbTime);
                     }
@@ -3224,7 +3226,7 @@ namespace EvraVia.Views.PlayerWnd
                     DevUIRelatedStatus objDevUIRelatedStatus = null;
                     _objDevParams.GetDevUIRelatedStatus(ref objDevUIRelatedStatus);
                     int nCount = _objDevParams._nOperateChannel;
-                    nSearchResult = DeviceHelper.SearchNearestInFileLoopPlayMode(_objPlaybackState._nCurrentPbPath, nCount, objPlayControlerUITime, objAvailableMaxPlayTime, ref bIsOverAllPlaybackTime, ref bIsCanFindProperNextItem,
+                    nSearchResult = PlaybackHelper.SearchNearestInFileLoopPlayMode(_objPlaybackState._nCurrentPbPath, nCount, objPlayControlerUITime, objAvailableMaxPlayTime, ref bIsOverAllPlaybackTime, ref bIsCanFindProperNextItem,
                         ref _objLastPlaybackInfos, ref objDevUIRelatedStatus,
                         ref _listPlaybackFileInfos,
                         out nAboutToPlayAtListIndex, out objAboutToPlayTime, out objRecordAboutToPlay, out objLastPlayedRecord);
@@ -3262,13 +3264,13 @@ namespace EvraVia.Views.PlayerWnd
 
                 _objPlayingCtrlFlags._bIsRecordCanPlay = true;
                 bool bIsMP4Record = false;
-                if (_nDevSDKType == DevSDKType.ForeignDevSDK && _nVMSDevType == VMSDevType.IPCMeansDVR)
+                if (_nDevSDKType == DevSDKType.ForeignDevSDK && _nVMSDevType == VMSDevType._DVR)
                 {
                     bIsMP4Record = StringHelper.Contains(objRecordAboutToPlay?._sFileName, ".mp4", StringComparison.OrdinalIgnoreCase);
                 }
                 // Video PTS is trusted for this SDK, and for foreign IPC recordings only when the
                 // file is MP4.
-                _bHasVideoPTS = _nDevSDKType == DevSDKType.VMSSDK ? true : bIsMP4Record;
+                _bHasVideoPTS = _nDevSDKType == DevSDKType.SDKType_VMS ? true : bIsMP4Record;
 
 
                 //5_correct seek time
@@ -3578,7 +3580,7 @@ namespace EvraVia.Views.PlayerWnd
                             // time.
                             if (bIsNaturalPlaybackOrFalseBlackPlayback)
                             {
-                                if (_nDevSDKType == DevSDKType.VMSSDK && _nVMSDevType == VMSDevType.CPURecord)
+                                if (_nDevSDKType == DevSDKType.SDKType_VMS && _nVMSDevType == VMSDevType.CPURecord)
                                 {
                                     // For this SDK and type, the seek begins at the target time
                                     // itself, and the device gets 500 ms before the speed or seek
@@ -3615,7 +3617,7 @@ namespace EvraVia.Views.PlayerWnd
                                         nStartChan,
                                         _objDeviceViewKeys._objDevKeysInPlayer);
 #pragma warning restore CA2000 // Dispose objects before losing scope
-                                if (_nDevSDKType == DevSDKType.VMSSDK && _nVMSDevType == VMSDevType.CPURecord)
+                                if (_nDevSDKType == DevSDKType.SDKType_VMS && _nVMSDevType == VMSDevType.CPURecord)
                                 {
                                     Thread.Sleep(_nMinFrameNum);
                                 }

@@ -50,15 +50,15 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 // Only the listed SDK device types continue; every other type returns before any
                 // cloud query.
                 var tmpDevType = BBSdvrFlags._nSDKDefinedDevType;
-                var bIsNVR = tmpDevType == SDKDefinedDevType.DEV_TYPE_NVR_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_DVR_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_IPC_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_IPC_2 ||
+                var bIsNVR = tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_IPC ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC ||
                              tmpDevType == SDKDefinedDevType.DEV_TYPE_WALLMONT;
-                var bIsIPC = tmpDevType == SDKDefinedDevType.DEV_TYPE_NVR_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_DVR_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_IPC_1 ||
-                             tmpDevType == SDKDefinedDevType.DEV_TYPE_IPC_2;
+                var bIsIPC = tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_IPC ||
+                             tmpDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC;
                 if (!bIsNVR && !bIsIPC)
                 {
                     return;

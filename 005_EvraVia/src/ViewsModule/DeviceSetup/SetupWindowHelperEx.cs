@@ -26,11 +26,11 @@ namespace EvraVia.ViewsModule.DeviceSetup
             try
             {
                 DeviceDefines.DevStatusInfos objDevStatusInfos = default;
-                DeviceInfoManager.GetDeviceStatus(ref nResult, ref sNotification, ref objDevParams, ref objDevStatusInfos);
+                DeviceInfoManager.GetDeviceStatus(ref nResult, ref sNotification, in objDevParams, out objDevStatusInfos);
 
                 // NVR devices skip the storage path and FTP queries and keep their previous
                 // values.
-                if (objDevSetupParams._nDevSDKType != DevSDKType.NVR)
+                if (objDevSetupParams._nDevSDKType != DevSDKType.SDK_VER_NVR)
                 {
                     // The path query reports into its own result variable, so a failure there does
                     // not overwrite nResult; only the FTP query's result is returned.
@@ -74,7 +74,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                         out nResult, out sNotification);
                     // A cloud failure ends the method before the device or local record changes,
                     // so the three places stay in step.
-                    if (nResult != (int)CRoomMsg.MSG_EX_SUCCESS)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
                     }
@@ -89,7 +89,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                     DevSetBasicBusiness.HandleSetDevShowName(ref nResult, ref sNotification, ref objDevParams, sSetDeviceName, nChannel);
                 }
 
-                if (nResult == (int)CRoomMsg.MSG_EX_SUCCESS)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     DeviceInfosModule.FindNModifyDevice(true
                         , ref objDevBaseInfos
@@ -111,7 +111,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 {
                     // Runs in finally, so the view refresh also happens after a caught exception
                     // if nResult had already been set to success.
-                    if (nResult == (int)CRoomMsg.MSG_EX_SUCCESS)
+                    if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         VMSExpandBarView.RefreshNameByInfos(objDevParams._sDevUniqueKey, sSetDeviceName);
                     }

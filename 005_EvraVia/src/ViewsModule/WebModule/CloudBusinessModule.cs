@@ -1,7 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Text;
+using CynoNia.Model.Http;
+using CyvaRia.SDKHelper;
+using EvraVia.Model.WebJobs;
+using Newtonsoft.Json;
 using CynoNia.Defines;
 using CynoNia.Defines.CloudDefines;
+using CynoNia.Defines.DeviceDefines;
+using CyvaRia.Defines;
 using CynoNia.Model.Log;
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;
@@ -198,6 +206,202 @@ namespace EvraVia.ViewsModule.WebModule
             {
                 ExceptionHelper.ExceptionParser(false, ref ex);
             }
+        }
+
+        /// <summary>
+        /// The device's storage grant: the first of its auth keys whose record carries a stream id
+        /// (sMapInfo); false when the grants read last hold none for it.
+        /// </summary>
+        public static bool QueryDevStorageServices(ref DevBaseInfos objDevBaseInfos, out string sMapInfo)
+        {
+            sMapInfo = string.Empty;
+            try
+            {
+                string sUpperMac = objDevBaseInfos?._objInfoInDb?.Mac?.ToUpper();
+                if (StringHelper.IsEmpty(ref sUpperMac) || !_dicUpperMacToUpperAuthKeys.TryGetValue(sUpperMac, out PushNStorageAuthKeyNInfos objInfos) || objInfos?.listAllAuthKeys == null)
+                {
+                    return false;
+                }
+                foreach (string sAuthKey in objInfos.listAllAuthKeys.ToArray())
+                {
+                    if (IsCloudAuthKeyToRecordsContainsKey(sAuthKey, out DevCloudAuthRecords objRecord) && !string.IsNullOrEmpty(objRecord.streamId))
+                    {
+                        sMapInfo = sAuthKey;
+                        return true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Activates the device's free storage offer with its activation code
+        /// (CloudHostUrlHelper._sActivateFree); on success the offer flag is cleared.
+        /// </summary>
+        public static bool ActivateFreeService(ref DeviceInfo objDevInfo, out int nResult, out string sErrorMsg)
+        {
+            nResult = -1;
+            sErrorMsg = string.Empty;
+            try
+            {
+                if (objDevInfo?._objBaseInfos?._objInfoInDb == null || !IsCanAccess(CloudUsageType.VMSCommService, out AccountInfoInDb objAccountInfo))
+                {
+                    return false;
+                }
+                DevFlagsFromCloud objDevFlagsFromCloud = objDevInfo._objBaseInfos._objDevFlagsFromCloud;
+                bool bIsHttps = true;
+                string sApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsHttps, false, CloudHostUrlHelper._sActivateFree, out HttpRequestType eRequestType);
+                Dictionary<string, string> dicHeaders = new Dictionary<string, string>();
+                Dictionary<string, string> dicPostDatas = new Dictionary<string, string>
+                {
+                    {"clientId", "YOUR_CLIENT_ID"},
+                    {"accessToken", objAccountInfo.AccessToken},
+                    {"openId", objAccountInfo.UniqueKey},
+                    {"ipcMac", objDevInfo._objBaseInfos._objInfoInDb.Mac},
+                    {"activityCode", objDevFlagsFromCloud?._sFreeActivateCode ?? string.Empty}
+                };
+                string sReply = HttpWebSockHelper.HttpRequestContent(bIsHttps, eRequestType, sApiHost, dicHeaders, dicPostDatas, Encoding.UTF8,
+                    "application/x-www-form-urlencoded;charset=utf-8", out Exception _, out sErrorMsg);
+                if (StringHelper.IsEmpty(ref sReply))
+                {
+                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateFreeService none response");
+                    return false;
+                }
+                object objReply = JsonConvert.DeserializeObject<dynamic>(sReply);
+                AnalysisErrorCode(CloudHostUrlHelper._sActivateFree, ref objReply, ref nResult, ref sErrorMsg);
+                if (nResult != 0)
+                {
+                    return false;
+                }
+                if (objDevFlagsFromCloud != null)
+                {
+                    objDevFlagsFromCloud._bHasFreeStorageSrvOffer = false;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Task of the delayed cloud dispatcher (after a cloud page step): reads again the cloud
+        /// service state of every device of the account.
+        /// </summary>
+        public static void RecheckDevCloudSrvInfoUseUniqueThread(out bool bIsNeedClearCurrentThreadTasks)
+        {
+            bIsNeedClearCurrentThreadTasks = false;
+            try
+            {
+                if (!IsCanAccess(CloudUsageType.VMSCommService))
+                {
+                    return;
+                }
+                foreach (string sDevUniqueKey in DeviceInfosModule.GetOwnedDevUniqueKeys())
+                {
+                    DeviceInfo objDevInfo = DeviceInfosModule.FindDevice(sDevUniqueKey);
+                    string sDevMac = objDevInfo?._objBaseInfos?._objInfoInDb?.Mac;
+                    if (StringHelper.IsEmpty(ref sDevMac))
+                    {
+                        continue;
+                    }
+                    CloudDevBusiness.GetDevMultiSupportedSrvInfos(sDevMac, ref objDevInfo, out int nResult, out string sErrorMsg, out DevCloudMultiServiceInfo _);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+        #endregion
+
+        #region Online upgrade
+        /// <summary>
+        /// Asks the cloud whether the device has newer firmware (a recorder: firmware.nvr-upgrade;
+        /// a camera: firmware.latest), and for a recorder also for its channels' cameras when their
+        /// lowest versions are known. nCloudErrCode is the cloud's code (1 = not asked).
+        /// </summary>
+        public static void QueryIfDevHasNewUpgradeVersion(in SetupViewDevParams objDevParams, in DevFlagsFromVMS objDevFlagsFromVMS, in DevInfoInDb objDevInfoInDb,
+            out int nCloudErrCode, out string sDevNewUpgradeVersion, out string sDevOnlineUpgradeDetails, out string sNVRChanOnlineUpgradeDetails,
+            out bool bIsDetectNewUpgradeVersion, out bool bIsNVRChanRefreshUIFlag, out bool bIsForceUpgradeFlag)
+        {
+            nCloudErrCode = 1;
+            sDevNewUpgradeVersion = string.Empty;
+            sDevOnlineUpgradeDetails = string.Empty;
+            sNVRChanOnlineUpgradeDetails = string.Empty;
+            bIsDetectNewUpgradeVersion = false;
+            bIsNVRChanRefreshUIFlag = false;
+            bIsForceUpgradeFlag = false;
+            try
+            {
+                if (objDevFlagsFromVMS == null || objDevInfoInDb == null)
+                {
+                    return;
+                }
+                string sErrorMsg;
+                if (objDevFlagsFromVMS._nVMSDevType != VMSDevType.VMS_DEV_NVR)
+                {
+                    if (CloudDevBusiness.QueryIfDevHasNewUpgradeVersion(objDevInfoInDb.Mac, objDevInfoInDb.ProductName, objDevInfoInDb.HardwareVersion, objDevInfoInDb.FirmwareVersion,
+                        out nCloudErrCode, out sErrorMsg, out sDevOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsForceUpgradeFlag) && bIsDetectNewUpgradeVersion)
+                    {
+                        sDevNewUpgradeVersion = GetActiveFirmwareVersion(sDevOnlineUpgradeDetails);
+                    }
+                    return;
+                }
+
+                if (CloudDevBusiness.QueryIfNVRHasNewUpgradeVersion(objDevInfoInDb.ProductName, objDevInfoInDb.HardwareVersion, objDevInfoInDb.FirmwareVersion,
+                    out nCloudErrCode, out sErrorMsg, out sDevOnlineUpgradeDetails, out bIsDetectNewUpgradeVersion, out bIsForceUpgradeFlag) && bIsDetectNewUpgradeVersion)
+                {
+                    IVYNVROnlineUpgradeCloudInfos objNVRInfos = JsonConvert.DeserializeObject<IVYNVROnlineUpgradeCloudInfos>(sDevOnlineUpgradeDetails);
+                    sDevNewUpgradeVersion = objNVRInfos?.firmware?.version ?? string.Empty;
+                }
+
+                // The recorder's channels: the cloud answers in the camera format.
+                string sChanHardwareVersion = objDevFlagsFromVMS._sNVRChanLowestHardwareVersion;
+                string sChanFirmwareVersion = objDevFlagsFromVMS._sNVRChanLowestFirmwareVersion;
+                if (!StringHelper.IsEmpty(ref sChanHardwareVersion) && !StringHelper.IsEmpty(ref sChanFirmwareVersion))
+                {
+                    CloudDevBusiness.QueryIfDevHasNewUpgradeVersion(objDevInfoInDb.Mac, objDevInfoInDb.ProductName, sChanHardwareVersion, sChanFirmwareVersion,
+                        out int nChanErrCode, out sErrorMsg, out sNVRChanOnlineUpgradeDetails, out bIsNVRChanRefreshUIFlag, out bool _);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// "v1.v2.v3.v4" of the first active entry of a camera firmware list reply; empty when none.
+        /// </summary>
+        private static string GetActiveFirmwareVersion(string sOnlineUpgradeDetails)
+        {
+            try
+            {
+                IVYOnlineUpgradeCloudInfos objInfos = JsonConvert.DeserializeObject<IVYOnlineUpgradeCloudInfos>(sOnlineUpgradeDetails);
+                if (objInfos?.firmwareList == null)
+                {
+                    return string.Empty;
+                }
+                foreach (IVYOnlineUpgradeCloudInfo objInfo in objInfos.firmwareList)
+                {
+                    if (objInfo != null && objInfo.active)
+                    {
+                        return $"{objInfo.version1}.{objInfo.version2}.{objInfo.version3}.{objInfo.version4}";
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+            return string.Empty;
         }
         #endregion
 

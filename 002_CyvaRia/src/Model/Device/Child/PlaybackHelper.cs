@@ -7,7 +7,7 @@ namespace CyvaRia.Model.Device.Child
     /// Stateless helpers that keep playback state, per-channel operate rights and the loop-mode
     /// search for the next recording consistent; every method logs exceptions instead of throwing.
     /// </summary>
-    internal class PlaybackHelper
+    public class PlaybackHelper
     {
         public static void SetPlaybackPath(ref CynoNia.Defines.PlaybackState objPlaybackState, CynoNia.Defines.PlaybackPathType nPlaybackPath = CynoNia.Defines.PlaybackPathType.NonePath)
 		{

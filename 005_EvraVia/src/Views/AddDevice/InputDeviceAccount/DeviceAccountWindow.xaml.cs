@@ -19,6 +19,16 @@ namespace EvraVia.Views.AddDevice.InputDeviceAccount
         public bool _bIsClickConfirm;
 
         /// <summary>
+        /// User name entered in the dialog.
+        /// </summary>
+        public string _sUserName;
+
+        /// <summary>
+        /// Password entered in the dialog.
+        /// </summary>
+        public string _sPassword;
+
+        /// <summary>
         /// Both values start empty so that a dialog closed without confirming leaves an empty
         /// account.
         /// </summary>

@@ -46,6 +46,16 @@ namespace EvraVia.Views.DIYViews.Player
         
         private LocalPlayerModule       _objLocalPlayerModule;
 
+        /// <summary>
+        /// Number of recordings in the play list.
+        /// </summary>
+        private int                     _nPlayNums;
+
+        /// <summary>
+        /// Folder of the recordings, opened by HandleOpenLocalPath.
+        /// </summary>
+        private string                  _sLocalPath;
+
         #endregion
 
         #region 公共函数

@@ -75,7 +75,7 @@ namespace EvraVia.Views.DIYViews.SetupRelated
 
                 // The target menu is set before the settings window is built so that it opens on
                 // the smart-track page.
-                DeviceSetupModule.SetJumpToIPCMenu(DeviceSetupMenu.IP_PRO_DISK, DeviceSetupMenu.IP_PRO_USER_SMART_TRACK);
+                DeviceSetupModule.SetJumpToIPCMenu(DeviceSetupMenu.DetectorSetting, DeviceSetupMenu.AutoTrack);
                 DevSetupWindow objIPCDevSetupView = new DevSetupWindow(_sDevUniqueKey);
                 objIPCDevSetupView.ShowDialog();
                 // This dialog closes only after the modal settings window returns.

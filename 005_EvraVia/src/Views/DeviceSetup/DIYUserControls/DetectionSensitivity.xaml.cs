@@ -118,7 +118,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             {
                 if (!bIsUse3Level)
                 {
-                    SetupWindowHelper.TransSDKToUISensitivity(nSensitivity, out nSensitivity);
+                    SetupWindowHelper.TransSDKToUISensitivity(nSensitivity, ref nSensitivity);
                 }
                 // Copied to a local so the lambda below captures the converted value rather than
                 // the out-reassigned parameter.

@@ -134,10 +134,10 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
 
                 switch (_objDevDetectAreaStyle._nDevDetectionType)
                 {
-                    case DevDetectionType.kBlockCoverAndBlueRed:
-                    case DevDetectionType.kX0ToX15Zones:
+                    case DevDetectionType.FreeBlock:
+                    case DevDetectionType.X0ToX15Block:
                         {
-                            if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kBlockCoverAndBlueRed)
+                            if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.FreeBlock)
                             {
                                 //设置区域编码最多区域数目
                                 _objMultiSelectZoneStyle.ResetLimitedZoneMax((uint)_objDevDetectAreaStyle._nFreeBlockNum);
@@ -151,7 +151,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                                     DialogHelper.RefreshUIVisibility(Zone2SensitivityGrid, false);
                                 }
                             }
-                            else if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kX0ToX15Zones)
+                            else if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.X0ToX15Block)
                             {
                                 //设置区域编码最多区域数目
                                 _objMultiSelectZoneStyle.ResetLimitedZoneMax(2);
@@ -539,18 +539,18 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
 
                 switch (_objDevDetectAreaStyle._nDevDetectionType)
                 {
-                    case DevDetectionType.kBlockCoverAndBlueRed:
+                    case DevDetectionType.FreeBlock:
                         {
                             //开始录制
                             RecordFreeBlockZones();
                             break;
                         }
-                    case DevDetectionType.kOnlyBlockCover:
+                    case DevDetectionType.RowColumn:
                         {
                             RecordRowColumnZones();
                             break;
                         }
-                    case DevDetectionType.kX0ToX15Zones:
+                    case DevDetectionType.X0ToX15Block:
                         {
                             RecordX0ToX15Zones();
                             break;
@@ -570,7 +570,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             ulong[] szRowColumnZoneArray = null;
             try
             {
-                if (_objDevDetectAreaStyle._nDevDetectionType != DevDetectionType.kOnlyBlockCover) return null;
+                if (_objDevDetectAreaStyle._nDevDetectionType != DevDetectionType.RowColumn) return null;
                 int nRowCount, nColumnCount;
                 _objDevDetectAreaStyle.GetRowColumnNum(out nRowCount, out nColumnCount);
 
@@ -944,7 +944,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 if (_objDevParams == null || _objDevParams._objDeviceInfo == null) return;
                 // X0..X15 zones come from _objX0ToX15Zones, not from _sZoneArea, so that string is
                 // not parsed here.
-                if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kX0ToX15Zones)
+                if(_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.X0ToX15Block)
                 {
                     SetX0ToX15ZoneArea();
                     return;
@@ -963,7 +963,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
 
                 switch (_objDevDetectAreaStyle._nDevDetectionType)
                 {
-                    case DevDetectionType.kBlockCoverAndBlueRed:
+                    case DevDetectionType.FreeBlock:
                         {
                             List<JalvirexFreeBlockMDetectArea> listFreeBlockZones = JsonConvert.DeserializeObject<List<JalvirexFreeBlockMDetectArea>>(_sZoneArea);
                             SetFreeBlockZoneArea(ref listFreeBlockZones);
@@ -987,7 +987,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                             }
                         }
                         break;
-                    case DevDetectionType.kOnlyBlockCover:
+                    case DevDetectionType.RowColumn:
                         {
                             List<int> listRowColumnArea = JsonConvert.DeserializeObject<List<int>>(_sZoneArea);
                             if (StringHelper.IsEmpty(ref _sZoneAreaInBackgroundToShowInvalidZones))
@@ -1056,7 +1056,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             try
             {
                 if (_listDateOneGridStyle == null) return;
-                if (_objDevDetectAreaStyle == null || _objDevDetectAreaStyle._nDevDetectionType != DevDetectionType.kOnlyBlockCover) return;
+                if (_objDevDetectAreaStyle == null || _objDevDetectAreaStyle._nDevDetectionType != DevDetectionType.RowColumn) return;
 
                 // Rebuilding clears the old cells, so the list stays one entry per grid cell in
                 // row-major order.
@@ -1131,7 +1131,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 if (_objDevParams == null || _objDevParams._objDeviceInfo == null) return;
                 // Free rectangle mode takes no grid mouse input here, and the free zone grid
                 // handles its own drawing.
-                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kBlockCoverAndBlueRed) return;
+                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.FreeBlock) return;
                 _ZonePosition = e.GetPosition(this.RowColumnDetectionZoneSetGrid);
                 // Sending an up before the down clears any drag left over from an earlier one.
                 _objSingleSelectZoneStyle?.SetLeftMouseUp(e);
@@ -1148,7 +1148,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             try
             {
                 if (_objDevParams == null || _objDevParams._objDeviceInfo == null) return;
-                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kBlockCoverAndBlueRed) return;
+                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.FreeBlock) return;
                 switch (_nMouseClickStatus)
                 {
                     case Defines.MouseClickStatus.LeftButtonDown:
@@ -1170,7 +1170,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             try
             {
                 if (_objDevParams == null || _objDevParams._objDeviceInfo == null) return;
-                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kBlockCoverAndBlueRed) return;
+                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.FreeBlock) return;
                 bool bIsCancel = true;
                 OneBlockPosition objClickDownPos = new OneBlockPosition();
                 OneBlockPosition objClickUpPos = new OneBlockPosition();
@@ -1206,7 +1206,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             try
             {
                 if (_objDevParams == null || _objDevParams._objDeviceInfo == null) return;
-                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.kBlockCoverAndBlueRed) return;
+                if (_objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.FreeBlock) return;
                 _objSingleSelectZoneStyle?.SetLeftMouseUp(e);
                 if (BlockSelectionModule._objWeekDateSelectModule != null)
                 {

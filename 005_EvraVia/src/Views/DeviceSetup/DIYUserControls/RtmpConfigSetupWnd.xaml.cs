@@ -32,6 +32,10 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
         /// </summary>
         public DeviceRTMPConfigInfo? _objRTMPConfig;
         private DevBaseInfos? _objDevBaseInfos;
+        /// <summary>
+        /// Sequence of the RTMP entry edited, for the uniqueness check.
+        /// </summary>
+        private int _nViewSequence;
 
         public RtmpConfigSetupWnd()
         {
@@ -296,7 +300,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 string strAccount = RtmpAccountText.Text;
                 if (StringHelper.IsEmpty(ref strAccount))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Exception, _objEmptyNameNotice.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSExceptionTask, _objEmptyNameNotice.ToString());
                     return;
                 }
                 // Limit is MaxLength - 1, so with MaxLength 64 a 64-character name is refused and
@@ -306,7 +310,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 bool bIsFlag = nLength > nMaxLen;
                 if (bIsFlag == true)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Exception, _objRtmpNameMaxLenNotice.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSExceptionTask, _objRtmpNameMaxLenNotice.ToString());
                     return;
                 }
                 else
@@ -324,7 +328,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 string strUrl = RtmpUrlText.Text;
                 if (StringHelper.IsEmpty(ref strUrl))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Exception, _objRTMPUrlEmptyNotice.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSExceptionTask, _objRTMPUrlEmptyNotice.ToString());
                     return;
                 }
                 nLength = RtmpUrlText.Text.Length;
@@ -334,7 +338,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 bIsFlag = nLength > nMaxLen;
                 if (bIsFlag == true)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Exception, _objRtmpUrlMaxLenNotice.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSExceptionTask, _objRtmpUrlMaxLenNotice.ToString());
                     return;
                 }
                 else
@@ -354,7 +358,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 bIsFlag = nLength > nMaxLen;
                 if (bIsFlag == true)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Exception, _objRtmpCodeMaxLenNotice.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMSExceptionTask, _objRtmpCodeMaxLenNotice.ToString());
                     return;
                 }
                 else

@@ -132,7 +132,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
         {
             try
             {
-                if (_nStyleMode != ZoneStyleMode.ZoneStyle_Free)
+                if (_nStyleMode != ZoneStyleMode.ZoneStyle_FreeSelectZone)
                     return;
 
                 MenuItem objMenuItem = new MenuItem();
@@ -346,7 +346,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 // While a right press is being handled in free mode the in-progress block is kept,
                 // so opening the context menu does not delete it; the finally below still drops
                 // the reference.
-                if (_nStyleMode == ZoneStyleMode.ZoneStyle_Free && _bIsHandlingRightBtnMenu)
+                if (_nStyleMode == ZoneStyleMode.ZoneStyle_FreeSelectZone && _bIsHandlingRightBtnMenu)
                 {
                     return;
                 }
@@ -394,7 +394,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 if (e.LeftButton != MouseButtonState.Pressed && e.RightButton!= MouseButtonState.Pressed)
                     return;
 
-                if (_nStyleMode == ZoneStyleMode.ZoneStyle_Free && _bIsHandlingRightBtnMenu)
+                if (_nStyleMode == ZoneStyleMode.ZoneStyle_FreeSelectZone && _bIsHandlingRightBtnMenu)
                 {
                     return;
                 }
@@ -453,7 +453,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             {
                 _objZoneDownPosition = e.GetPosition(Zone);
 
-                if (_nStyleMode == ZoneStyleMode.ZoneStyle_Free)
+                if (_nStyleMode == ZoneStyleMode.ZoneStyle_FreeSelectZone)
                 {
                     _bIsHandlingRightBtnMenu = true;
                 }
@@ -645,7 +645,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
         {
             try
             {
-                if (_nStyleMode != ZoneStyleMode.ZoneStyle_Free)
+                if (_nStyleMode != ZoneStyleMode.ZoneStyle_FreeSelectZone)
                     return;
 
                 Dispatcher.Invoke(() =>
@@ -787,7 +787,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                     // Only free-style blocks are tracked in _dicZoneAreas; in the other modes
                     // blocks are added to the canvas but never counted against the cap or reported
                     // by the getters.
-                    if (_nStyleMode == ZoneStyleMode.ZoneStyle_Free)
+                    if (_nStyleMode == ZoneStyleMode.ZoneStyle_FreeSelectZone)
                         _dicZoneAreas.Add(objNewFreeBlock, true);
                 }
             }

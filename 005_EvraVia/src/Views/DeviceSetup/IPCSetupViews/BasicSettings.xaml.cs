@@ -13,6 +13,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 {
     public partial class BasicSettings : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(BasicSettings), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as BasicSettings)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         /// <summary>
         /// Holds the most recently constructed view. The static entry points below act on this
         /// instance and do nothing while it is still null.
@@ -55,10 +84,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         break;
                     // Both time menus use the same child view for loading.
                     case DeviceSetupMenu.MasterTimeSettings:
-                    case DeviceSetupMenu.TimeSettings:
+                    case DeviceSetupMenu.DeviceTime:
                         DeviceTimeGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.DeviceAccounts:
+                    case DeviceSetupMenu.UserAccounts:
                         DeviceAccountsGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
                     case DeviceSetupMenu.StatusLight:
@@ -96,7 +125,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 // Yields the current menu only when it falls between BasicSettings and
                 // BasicSettingsEnd. Otherwise nShowPage stays None, so callers can test for None
                 // alone.
-                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.BasicSettings, DeviceSetupMenu.BasicSettingsEnd, out nShowPage);
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.BasicSetting, DeviceSetupMenu.BasicSetting_End, out nShowPage);
                 if (nShowPage != DeviceSetupMenu.None)
                 {
                     return true;
@@ -132,10 +161,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         // any task is queued. No mask is shown and nothing is sent.
                         if(CameraNameGrid.GetUICfgs() != true) { return; }
                         break;
-                    case DeviceSetupMenu.TimeSettings:
+                    case DeviceSetupMenu.DeviceTime:
                         if (DeviceTimeGrid.GetUICfgs() != true) { return; }
                         break;
-                    case DeviceSetupMenu.DeviceAccounts:
+                    case DeviceSetupMenu.UserAccounts:
                         if (DeviceAccountsGrid.GetUICfgs() != true) { return; }
                         break;
                     case DeviceSetupMenu.StatusLight:
@@ -170,10 +199,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     case DeviceSetupMenu.CameraName:
                         CameraNameGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.TimeSettings:
+                    case DeviceSetupMenu.DeviceTime:
                         DeviceTimeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.DeviceAccounts:
+                    case DeviceSetupMenu.UserAccounts:
                         DeviceAccountsGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                     case DeviceSetupMenu.StatusLight:
@@ -197,11 +226,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DeviceSetting, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.DeviceSetting, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.SetupTask, nResult);
                         }
                     });
                 }
@@ -244,7 +273,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 IsSelfSetupMenu(out nCurDevSetupMenu);
                 if (nCurDevSetupMenu == DeviceSetupMenu.None) { return; }
                 // Device accounts offers no Save button. Every other page in this range shows one.
-                if (nCurDevSetupMenu == DeviceSetupMenu.DeviceAccounts)
+                if (nCurDevSetupMenu == DeviceSetupMenu.UserAccounts)
                 {
                     objDevSetupMod._IsShowSaveBtn = false;
                 }
@@ -304,7 +333,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 // The mask goes up before the task is queued. HandleSettings takes it down when
                 // the task finishes, whatever the outcome.
-                IPCSetupContentView.SetWaitAWhileMask();
+                IPCSetupContentView.SetWaitAWhileMask(false, true, 0);
                 // The task is keyed by the menu's integer value. HandleSettings receives the
                 // cancellation token and the menu.
                 ThreadQueueDispatcher.PushDevSetupBusinessTask((int)nDeviceSetupMenu, HandleSettings);

@@ -25,6 +25,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class DetectSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(DetectSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as DetectSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         /// <summary>
         /// The single live instance. The static entry points below do nothing while it is null, and
         /// each new view replaces it.
@@ -58,7 +87,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 if (this._objDevParams._objDeviceInfo.GetDevFlagsFromVMS(ref objDevFlags) != null)
                 {
                     this._bIsLowPowerDevice = ((int)objDevFlags._nDevKitType ==
-                            (int)IPCDeviceKit.OriginLowpower);
+                            (int)DevKitType.LowPower);
                 }
             }
             catch (Exception ex)
@@ -107,16 +136,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.AiSetup:
+                    case DeviceSetupMenu.SmartDetect:
                         this.SmartDetectGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
                     // Auto track gets only the detection schedule, not sensitivity or the push
                     // schedule.
-                    case DeviceSetupMenu.Intelligent_Ai_Follow:
+                    case DeviceSetupMenu.AutoTrack:
                         this.AutoTrackView.InitView(this._objDevParams,
                                 ref this._objDevSetupParams, ref this._objWeekDateSelect);
                         break;
-                    case DeviceSetupMenu.MotionDetectSetup:
+                    case DeviceSetupMenu.MotionDetect:
                         if (!this._bIsLowPowerDevice)
                         {
                             this.MotionDetectGrid.InitView(this._objDevParams, ref this._objDevSetupParams,
@@ -128,28 +157,28 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                             this.ActivityDetectGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         }
                         break;
-                    case DeviceSetupMenu.SoundAlarmSetup:
+                    case DeviceSetupMenu.SoundDetect:
                         this.SoundDetectGrid.InitView(this._objDevParams, ref this._objDevSetupParams,
                                 ref this._objDetectionSensitivity, ref this._objWeekDateSelect,
                                 ref this._objWeekDateSelectEx);
                         break;
                     // Both I/O menus share one child view. In HandleSettings, the menu value is
                     // passed on to tell alarm input from normally-open.
-                    case DeviceSetupMenu.IO_SetupAlarm:
-                    case DeviceSetupMenu.IO_SetupNormalOpen:
+                    case DeviceSetupMenu.IODetect:
+                    case DeviceSetupMenu.IODetectEx:
                         this.IODetectGrid.InitView(this._objDevParams, ref this._objDevSetupParams,
                                 ref this._objWeekDateSelect);
                         break;
-                    case DeviceSetupMenu.PIR_Setup:
+                    case DeviceSetupMenu.PIRArea:
                         this.PIRAreaCtrlView.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.AlarmLinkage_ManagerSetup:
+                    case DeviceSetupMenu.AlarmLinkage:
                         this.AlarmLinkageView.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.AlarmPushSetup:
+                    case DeviceSetupMenu.AlarmPush:
                         this.AlarmPushView.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.LowPowerDevMacSetup:
+                    case DeviceSetupMenu.LowPowerDevMac:
                         this.LowPowerDevMacGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
                     default:
@@ -265,12 +294,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
         /// </summary>
         private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu.Starter;
+            nShowPage = DeviceSetupMenu.None;
             try
             {
-                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.DetectSetup,
-                        DeviceSetupMenu.DetectSetupEnd, out nShowPage);
-                if (nShowPage != DeviceSetupMenu.Starter)
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.DetectorSetting,
+                        DeviceSetupMenu.DetectorSetting_End, out nShowPage);
+                if (nShowPage != DeviceSetupMenu.None)
                     return true;
             }
             catch (Exception ex)
@@ -301,12 +330,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             {
                 DeviceSetupMenu nCurrMenu;
                 DetectSettingsView.IsSelfSetupMenu(out nCurrMenu);
-                if (nCurrMenu == DeviceSetupMenu.Starter)
+                if (nCurrMenu == DeviceSetupMenu.None)
                     return;
                 if (bIsClickAtSaveBtn == true)
                 {
                     // 保存按钮被点击的配置保存接口，非此窗口数据也可能被保存，也可以由保存接口进行调用
-                    this._objDevSetupParams._nOperateType = SetupOperateType.SetConfigInfos;
+                    this._objDevSetupParams._nOperateType = SetupOperateType.SaveConfig;
                     // Set by the child view's GetUICfgs; true means that page shows the arm/disarm
                     // schedule, so an empty schedule must be rejected.
                     bool bIsWeekSelectOutUI = false;         // 撤布防
@@ -315,14 +344,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     bool bIsWeekSelectOutUI2 = false;        // 布防时间段
                     switch (nCurrMenu)
                     {
-                        case DeviceSetupMenu.AiSetup:
+                        case DeviceSetupMenu.SmartDetect:
                             this.SmartDetectGrid.GetUICfgs(out bIsWeekSelectOutUI);
                             break;
-                        case DeviceSetupMenu.Intelligent_Ai_Follow:
+                        case DeviceSetupMenu.AutoTrack:
                             bIsWeekSelectOutUI2 = true;
                             this.AutoTrackView.GetUICfgs(out bIsWeekSelectOutUI);
                             break;
-                        case DeviceSetupMenu.MotionDetectSetup:
+                        case DeviceSetupMenu.MotionDetect:
                             // 移动侦测（布防，敏感度）
                             bIsWeekSelectOutUI2 = true;
                             if (!this._bIsLowPowerDevice)
@@ -339,31 +368,31 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                     return;
                             }
                             break;
-                        case DeviceSetupMenu.SoundAlarmSetup:
+                        case DeviceSetupMenu.SoundDetect:
                             // 声音侦测（布防，敏感度, 撤防）
                             bIsWeekSelectOutUI2 = true;
                             this.SoundDetectGrid.GetUICfgs(out bIsWeekSelectOutUI);
                             break;
-                        case DeviceSetupMenu.IO_SetupAlarm:
+                        case DeviceSetupMenu.IODetect:
                             // IO布防（布防）
                             bIsWeekSelectOutUI2 = true;
                             this.IODetectGrid.GetUICfgs(out bIsWeekSelectOutUI);
                             break;
-                        case DeviceSetupMenu.AlarmLinkage_ManagerSetup:
+                        case DeviceSetupMenu.AlarmLinkage:
                             // 报警联动管理(报警输出，唤醒区域)
                             if (!this.AlarmLinkageView.GetAlarmLinkageUICfgs())
                                 return;
                             break;
-                        case DeviceSetupMenu.AlarmPushSetup:
+                        case DeviceSetupMenu.AlarmPush:
                             // 报警推送
                             if (!this.AlarmPushView.GetUICfgs())
                                 return;
                             break;
-                        case DeviceSetupMenu.PIR_Setup:
+                        case DeviceSetupMenu.PIRArea:
                             if (!this.PIRAreaCtrlView.HandleGetPirConfigsUI())
                                 return;
                             break;
-                        case DeviceSetupMenu.LowPowerDevMacSetup:
+                        case DeviceSetupMenu.LowPowerDevMac:
                             if (!this.LowPowerDevMacGrid.GetUICfgs())
                                 return;
                             break;
@@ -377,19 +406,19 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         /*保存操作的话，只保存移动侦测下时间面板的设置，撤布防的时间*/
                         long[] nCurrClickdAreas = this._objWeekDateSelect.GetClickedArea(false);
-                        if (nCurrMenu == DeviceSetupMenu.MotionDetectSetup)
+                        if (nCurrMenu == DeviceSetupMenu.MotionDetect)
                         {
                             this.MotionDetectGrid.SetWeekDateSelectedArea(ref nCurrClickdAreas);
                         }
-                        else if (nCurrMenu == DeviceSetupMenu.SoundAlarmSetup)
+                        else if (nCurrMenu == DeviceSetupMenu.SoundDetect)
                         {
                             this.SoundDetectGrid.SetWeekDateSelectedArea(ref nCurrClickdAreas);
                         }
-                        else if (nCurrMenu == DeviceSetupMenu.IO_SetupAlarm)
+                        else if (nCurrMenu == DeviceSetupMenu.IODetect)
                         {
                             this.IODetectGrid.SetWeekDateSelectedArea(ref nCurrClickdAreas);
                         }
-                        else if (nCurrMenu == DeviceSetupMenu.Intelligent_Ai_Follow)
+                        else if (nCurrMenu == DeviceSetupMenu.AutoTrack)
                         {
                             this.AutoTrackView.SetWeekDateSelectedArea(ref nCurrClickdAreas);
                         }
@@ -413,7 +442,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                             if (bIsHasClickTime == false)
                             {
                                 // 时间选择框设置布防撤防时间默认为空，无数据，让他提示检测设置部分没有设置。
-                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GetSetDeviceConfig,
+                                NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                                         LanguageDefines._objDetectTimeNotSet.ToString(), 0);
                                 // Returning here skips HandleTaskManagePatcher, so nothing is
                                 // queued and the wait mask is never shown.
@@ -479,7 +508,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 objDeviceModule._IsShowCloseBtn = true;
                 objDeviceModule._IsShowSaveBtn = true;
                 DetectSettingsView.IsSelfSetupMenu(out DeviceSetupMenu nCurrMenu);
-                if (nCurrMenu == DeviceSetupMenu.Starter)
+                if (nCurrMenu == DeviceSetupMenu.None)
                     return;
                 this.InitView(nCurrMenu);
                 this.InitViewUI();
@@ -487,21 +516,21 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     objDeviceModule._IsShowDetectionSchedule = false;
                 switch (nCurrMenu)
                 {
-                    case DeviceSetupMenu.MotionDetectSetup:
+                    case DeviceSetupMenu.MotionDetect:
                         this.MotionDetectGrid.InitSensitivityView();
                         this.MotionDetectGrid.InitWeekSelectGrid();
                         break;
-                    case DeviceSetupMenu.SoundAlarmSetup:
+                    case DeviceSetupMenu.SoundDetect:
                         this.SoundDetectGrid.InitSensitivityView();
                         this.SoundDetectGrid.InitWeekSelectGrid();
                         break;
-                    case DeviceSetupMenu.IO_SetupAlarm:
+                    case DeviceSetupMenu.IODetect:
                         this.IODetectGrid.InitWeekSelectGrid();
                         break;
-                    case DeviceSetupMenu.Intelligent_Ai_Follow:
+                    case DeviceSetupMenu.AutoTrack:
                         this.AutoTrackView.InitWeekSelectGrid();
                         break;
-                    case DeviceSetupMenu.AlarmPushSetup:
+                    case DeviceSetupMenu.AlarmPush:
                         break;
                     default:
                         break;
@@ -549,31 +578,31 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             try
             {
                 if (this._objDevSetupParams == null)
-                    return (int)JalvirexErrorType.OPERATION_FAIL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_OPT_ERROR;
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.AiSetup:
+                    case DeviceSetupMenu.SmartDetect:
                         this.SmartDetectGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.Intelligent_Ai_Follow:
+                    case DeviceSetupMenu.AutoTrack:
                         this.AutoTrackView.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.MotionDetectSetup:
+                    case DeviceSetupMenu.MotionDetect:
                         if (!this._bIsLowPowerDevice)
                             this.MotionDetectGrid.HandleSetting(ref nResult, ref sNotification);
                         else
                             this.ActivityDetectGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SoundAlarmSetup:
+                    case DeviceSetupMenu.SoundDetect:
                         this.SoundDetectGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.IO_SetupAlarm:
-                    case DeviceSetupMenu.IO_SetupNormalOpen:
+                    case DeviceSetupMenu.IODetect:
+                    case DeviceSetupMenu.IODetectEx:
                         /*需要获取两种状态保存页面的IO时间数据，界面左右选择太方便，不用交错这种方式，区分操作不同的IO
                         获取最近操作的IO状态，首先是先获取，然后是保存，数据没区分，不如设置和保存的时候区分来。*/
                         this.IODetectGrid.HandleSetting(nSetupMenuName, ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.AlarmLinkage_ManagerSetup:
+                    case DeviceSetupMenu.AlarmLinkage:
                         // Alarm linkage and PIR pick get or set from _bIsSaveConfigs. The other
                         // child views receive only the result references and must read the same
                         // flag themselves.
@@ -582,16 +611,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         else
                             this.AlarmLinkageView.HandleSetAlarmLinkageInfos(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.AlarmPushSetup:
+                    case DeviceSetupMenu.AlarmPush:
                         this.AlarmPushView.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.PIR_Setup:
+                    case DeviceSetupMenu.PIRArea:
                         if (!this._objDevSetupParams._bIsSaveConfigs)
                             this.PIRAreaCtrlView.HandleGetPirInfos(ref nResult, ref sNotification);
                         else
                             this.PIRAreaCtrlView.HandleSetPirInfos(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.LowPowerDevMacSetup:
+                    case DeviceSetupMenu.LowPowerDevMac:
                         this.LowPowerDevMacGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                     default:
@@ -599,7 +628,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 // A text message takes priority over the error code, so one notice is shown per
                 // task, never both.
-                if (sNotification.Length > 0 || nResult != (int)JalvirexErrorType.SUCCESS)
+                if (sNotification.Length > 0 || nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     // Invoke blocks the worker until the notice is posted, so the mask is removed
                     // only after the message is queued on the UI thread.
@@ -607,11 +636,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GetSetDeviceConfig, sNotification, 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification, 0);
                         }
-                        else if (nResult != (int)JalvirexErrorType.SUCCESS)
+                        else if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.GetSetDeviceConfig, nResult, 0);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult, 0);
                         }
                     });
                 }

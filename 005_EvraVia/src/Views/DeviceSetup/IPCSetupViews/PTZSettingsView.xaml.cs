@@ -25,6 +25,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class PTZSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(PTZSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as PTZSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         #region FIELD
         /// <summary>
         /// Static handle to the most recently constructed view. The static entry points below act
@@ -116,16 +145,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
         private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu._enUnkownDevSetupPage;
+            nShowPage = DeviceSetupMenu.None;
             try
             {
                 // Pages from _enShowPTZSet through _enShowPTZCruiseSet5 count as this view's own.
                 // Any other page comes back as _enUnkownDevSetupPage, and callers treat that as
                 // "not ours".
-                const DeviceSetupMenu minDeviceSetupMenu = DeviceSetupMenu._enShowPTZSet;
-                const DeviceSetupMenu maxDeviceSetupMenu = DeviceSetupMenu._enShowPTZCruiseSet5;
+                const DeviceSetupMenu minDeviceSetupMenu = DeviceSetupMenu.PTZSetting;
+                const DeviceSetupMenu maxDeviceSetupMenu = DeviceSetupMenu.PTZSetting_End;
                 DeviceSetupModule.IsSelfSetupMenu(true, minDeviceSetupMenu, maxDeviceSetupMenu, out nShowPage);
-                if (nShowPage != DeviceSetupMenu._enUnkownDevSetupPage)
+                if (nShowPage != DeviceSetupMenu.None)
                 {
                     return true;
                 }
@@ -160,7 +189,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 DeviceSetupMenu nSetupMenu;
 
                 IsSelfSetupMenu(out nSetupMenu);
-                if (nSetupMenu == DeviceSetupMenu._enUnkownDevSetupPage)
+                if (nSetupMenu == DeviceSetupMenu.None)
                 {
                     return;
                 }
@@ -170,7 +199,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 bool bRet = false;
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu._enShowPTZPanTiltSet:
+                    case DeviceSetupMenu.PTZParams:
 
                         // A false result means the UI values failed validation. The method returns
                         // before anything is queued, so no wait mask is shown.
@@ -180,7 +209,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu._enShowPTZCruiseSet0:
+                    case DeviceSetupMenu.CruiseSet:
 
                         if (!CruiseSetGrid.GetUICfgs())
                         {
@@ -236,7 +265,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 DeviceSetupMenu nSetupMenu;
 
                 IsSelfSetupMenu(out nSetupMenu);
-                if (nSetupMenu == DeviceSetupMenu._enUnkownDevSetupPage)
+                if (nSetupMenu == DeviceSetupMenu.None)
                 {
                     return;
                 }
@@ -286,7 +315,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu._enShowPTZPanTiltSet:
+                    case DeviceSetupMenu.PTZParams:
 
                         // Sub-pages report through nResult and sNotification. A non-empty
                         // notification takes priority over the numeric error code when the user is
@@ -294,11 +323,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         PanTiltSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
 
-                    case DeviceSetupMenu._enShowPTZCruiseSet0:
-                    case DeviceSetupMenu._enShowPTZCruiseSet1:
-                    case DeviceSetupMenu._enShowPTZCruiseSet2:
-                    case DeviceSetupMenu._enShowPTZCruiseSet3:
-                    case DeviceSetupMenu._enShowPTZCruiseSet4:
+                    case DeviceSetupMenu.CruiseSet:
+                    case DeviceSetupMenu.CruiseGetExtend:
+                    case DeviceSetupMenu.CruiseSetExtend:
+                    case DeviceSetupMenu.CruiseDelExtend:
+                    case DeviceSetupMenu.ResetFocus:
 
                         CruiseSetGrid.HandleSetting(nSetupMenuName, ref nResult, ref sNotification);
                         break;
@@ -313,11 +342,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType._enUIPTZSet, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PTZTask, sNotification);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType._enUIPTZSet, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.PTZTask, nResult);
                         }
                     }));
                 }
@@ -373,7 +402,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 // The mask goes up on the calling thread before the task is pushed. HandleSettings
                 // always tries to take it down when the task finishes.
-                IPCSetupContentView.SetWaitAWhileMask();
+                IPCSetupContentView.SetWaitAWhileMask(false, true, 0);
 
                 // The task is keyed by the page's integer value, so each setup page gets its own
                 // task key.
@@ -546,7 +575,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 // This calls the device synchronously on the caller's thread, with an empty first
                 // argument. Only the collection updates below are moved to the UI thread.
-                DevSetPTZBusiness.GetPresetPointListInfos("", ref _nResult, ref _sNotification, ref _objDevParams, ref objRespArray);
+                DevSetPTZBusiness.GetPresetPointListInfos("", ref _nResult, ref _sNotification, ref _objDevParams, out objRespArray);
 
                 // The bound ObservableCollections must be changed on the dispatcher thread. The
                 // guard list is rebuilt from the freshly parsed presets, so it has to be copied

@@ -17,6 +17,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class RecordSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(RecordSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as RecordSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         #region Constructor
 
         /// <summary>
@@ -85,16 +114,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.RECORD_ALARM:
+                    case DeviceSetupMenu.AlarmRecord:
                         this.AlarmRecordGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.RECORD_CLOUD_SRV:
+                    case DeviceSetupMenu.DevCloudSrv:
                         this.CloudSrvSetGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.RECORD_SCHEDULE:
+                    case DeviceSetupMenu.ScheduleRecord:
                         this.ScheduleRecordGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.RECORD_STORAGE:
+                    case DeviceSetupMenu.StorageManage:
                         this.StorageManageGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
                 }
@@ -125,14 +154,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
         /// </summary>
         private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu.OTHER;
+            nShowPage = DeviceSetupMenu.None;
 
             try
             {
                 DeviceSetupModule.IsSelfSetupMenu(
-                true, DeviceSetupMenu.RECORD_BEGIN, DeviceSetupMenu.RECORD_END, out nShowPage);
+                true, DeviceSetupMenu.RecordSetting, DeviceSetupMenu.RecordSetting_End, out nShowPage);
 
-                if (nShowPage != DeviceSetupMenu.OTHER)
+                if (nShowPage != DeviceSetupMenu.None)
                 {
                     return true;
                 }
@@ -169,27 +198,27 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
         {
             try
             {
-                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.OTHER;
+                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.None;
                 // The boolean result is ignored; the OTHER check below carries the same
                 // information.
                 IsSelfSetupMenu(out nDeviceSetupMenu);
-                if (nDeviceSetupMenu == DeviceSetupMenu.OTHER)
+                if (nDeviceSetupMenu == DeviceSetupMenu.None)
                 {
                     return;
                 }
 
                 switch (nDeviceSetupMenu)
                 {
-                    case DeviceSetupMenu.RECORD_STORAGE:
+                    case DeviceSetupMenu.StorageManage:
                         if (!this.StorageManageGrid.GetUICfgs()) { return; }
                         break;
-                    case DeviceSetupMenu.RECORD_SCHEDULE:
+                    case DeviceSetupMenu.ScheduleRecord:
                         if (!this.ScheduleRecordGrid.GetUICfgs()) { return; }
                         break;
                     // The operate type has to be set before GetUICfgs, so the cloud grid reads and
                     // saves its settings as a cloud-record operation.
-                    case DeviceSetupMenu.RECORD_CLOUD_SRV:
-                        _objDevSetupParams._nOperateType = SetupOperateType.DEV_CLOUD_RECORD;
+                    case DeviceSetupMenu.DevCloudSrv:
+                        _objDevSetupParams._nOperateType = SetupOperateType.SaveCloudSrv;
                         if (!this.CloudSrvSetGrid.GetUICfgs()) { return; }
                         break;
                 }
@@ -234,9 +263,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 objHandleVM._IsShowCloseBtn = true;
                 objHandleVM._IsShowSaveBtn = true;
-                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.OTHER;
+                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.None;
                 IsSelfSetupMenu(out nDeviceSetupMenu);
-                if (nDeviceSetupMenu == DeviceSetupMenu.OTHER)
+                if (nDeviceSetupMenu == DeviceSetupMenu.None)
                 {
                     return;
                 }
@@ -293,19 +322,19 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 {
                     // All three storage menus go to the storage grid, which receives the menu so
                     // it can tell them apart.
-                    case DeviceSetupMenu.RECORD_STORAGE:
-                    case DeviceSetupMenu.RECORD_STORAGE_ALARM:
-                    case DeviceSetupMenu.RECORD_STORAGE_SCHEDULE:
+                    case DeviceSetupMenu.StorageManage:
+                    case DeviceSetupMenu.FormatSDCardExtend:
+                    case DeviceSetupMenu.SDCardManageExtend:
                         this.StorageManageGrid.HandleSetting(
                             nSetupMenuName, ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.RECORD_CLOUD_SRV:
+                    case DeviceSetupMenu.DevCloudSrv:
                         this.CloudSrvSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.RECORD_ALARM:
+                    case DeviceSetupMenu.AlarmRecord:
                         this.AlarmRecordGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.RECORD_SCHEDULE:
+                    case DeviceSetupMenu.ScheduleRecord:
                         this.ScheduleRecordGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                 }
@@ -319,11 +348,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.DEV_SETUP, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult);
                         }
                     }));
                 }
@@ -389,7 +418,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 _objDevSetupParams._bIsSaveConfigs = bIsSave;
                 // The mask goes up before the task is pushed, so the worker's RemoveWaitAWhileMask
                 // always follows the matching SetWaitAWhileMask.
-                IPCSetupContentView.SetWaitAWhileMask();
+                IPCSetupContentView.SetWaitAWhileMask(false, true, 0);
                 // The menu value cast to int is passed as the task key, and HandleSettings later
                 // receives the menu as its argument.
                 ThreadQueueDispatcher.PushDevSetupBusinessTask((int)nDeviceSetupMenu, HandleSettings);

@@ -76,16 +76,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.STATUS_DEV_INFORMATION:
+                    case DeviceSetupMenu.DevInformation:
                         this.DevInformationGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.STATUS_SYSTEM_STATUS:
+                    case DeviceSetupMenu.DevStatus:
                         this.DevStatusGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.STATUS_ACCESS_RIGHTS:
+                    case DeviceSetupMenu.UserAccess:
                         this.UserAccessGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.STATUS_DEV_LOG:
+                    case DeviceSetupMenu.IPCLogs:
                         this.DevLogGrid.InitView(this._objDevParams, ref this._objDevSetupParams);
                         break;
                 }
@@ -131,16 +131,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.STATUS_DEV_INFORMATION:
+                    case DeviceSetupMenu.DevInformation:
                         this.DevInformationGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.STATUS_SYSTEM_STATUS:
+                    case DeviceSetupMenu.DevStatus:
                         this.DevStatusGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.STATUS_DEV_LOG:
+                    case DeviceSetupMenu.IPCLogs:
                         this.DevLogGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.STATUS_ACCESS_RIGHTS:
+                    case DeviceSetupMenu.UserAccess:
                         this.UserAccessGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                 }
@@ -153,11 +153,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.DEV_SETUP, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult);
                         }
                     }));
                 }
@@ -204,14 +204,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
         /// </summary>
         private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu.OTHER;
+            nShowPage = DeviceSetupMenu.None;
 
             try
             {
                 DeviceSetupModule.IsSelfSetupMenu(
-                true, DeviceSetupMenu.STATUS_BEGIN, DeviceSetupMenu.STATUS_END, out nShowPage);
+                true, DeviceSetupMenu.StatusSetting, DeviceSetupMenu.StatusSetting_End, out nShowPage);
 
-                if (nShowPage != DeviceSetupMenu.OTHER)
+                if (nShowPage != DeviceSetupMenu.None)
                 {
                     return true;
                 }
@@ -238,9 +238,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 objHandleVM._IsShowSaveBtn = false;
                 objHandleVM._IsShowCloseBtn = true;
-                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.OTHER;
+                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.None;
                 IsSelfSetupMenu(out nDeviceSetupMenu);
-                if (nDeviceSetupMenu == DeviceSetupMenu.OTHER)
+                if (nDeviceSetupMenu == DeviceSetupMenu.None)
                 {
                     return;
                 }
@@ -308,7 +308,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 _objDevSetupParams._bIsSaveConfigs = false;
                 // The mask goes up before the task is pushed, so the worker's RemoveWaitAWhileMask
                 // always follows the matching SetWaitAWhileMask.
-                IPCSetupContentView.SetWaitAWhileMask();
+                IPCSetupContentView.SetWaitAWhileMask(false, true, 0);
                 ThreadQueueDispatcher.PushDevSetupBusinessTask((int)nDeviceSetupMenu, HandleSettings);
             }
             catch (Exception ex)

@@ -23,6 +23,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class SystemSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(SystemSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as SystemSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         /// <summary>
         /// Holds the most recently constructed view. The static Handle* entry points act only
         /// through this instance and do nothing while it is null.
@@ -69,22 +98,22 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 // shared params through the ref argument.
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.SystemSettingsOfBackup_Restore:
+                    case DeviceSetupMenu.BackupAndRestore:
                         this.BackupNRestoreGrid.InitView(_objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
+                    case DeviceSetupMenu.SystemUpgrade:
                         this.SystemUpgradeGrid.InitView(_objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+                    case DeviceSetupMenu.PatchInstall:
                         this.PatchInstallGrid.InitView(_objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+                    case DeviceSetupMenu.FactoryReset:
                         this.FactoryResetGrid.InitView(_objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
+                    case DeviceSetupMenu.RebootDevice:
                         this.RebootDeviceGrid.InitView(_objDevParams, ref this._objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                    case DeviceSetupMenu.SystemOnlineUpgrade:
                         this.SystemOnlineUpgradeGrid.InitView(_objDevParams, ref this._objDevSetupParams, false);
                         break;
                     default:
@@ -122,7 +151,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 // The two bounds sit one step outside Backup_Restore and RebootDevice. This relies
                 // on all of this page's menus lying between those two values in the enum's order,
                 // so reordering the enum changes which pages count as this one.
-                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.SystemSettingsOfBackup_Restore - 1, DeviceSetupMenu.SystemSettingsOfRebootDevice + 1, out nShowPage);
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.BackupAndRestore - 1, DeviceSetupMenu.RebootDevice + 1, out nShowPage);
 
                 // None means the menu currently shown belongs to another page.
                 if (nShowPage != DeviceSetupMenu.None) return true;
@@ -175,17 +204,17 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 if (bIsClickAtSaveBtn)
                 {
-                    this._objDevSetupParams._nOperateType = SetupOperateType.ApplyAndSave;
+                    this._objDevSetupParams._nOperateType = SetupOperateType.SaveConfig;
 
 
                     // The reboot page reads its UI choices first and then runs with its own
                     // operation type instead of ApplyAndSave.
-                    if (nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice)
+                    if (nShowPage == DeviceSetupMenu.RebootDevice)
                     {
                         this.RebootDeviceGrid.GetUICfgs();
                         // HandleSettings reads this type to decide whether to wait for the device
                         // to come back.
-                        this._objDevSetupParams._nOperateType = SetupOperateType.Custom_SystemSettingsOfResetNRebootDev; //附加配置
+                        this._objDevSetupParams._nOperateType = SetupOperateType.AutoReboot; //附加配置
                     }
                 }
 
@@ -225,23 +254,23 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 if (nShowPage == DeviceSetupMenu.None) return;
 
-                objDeviceSetupModule._IsShowSaveBtn = nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice;
+                objDeviceSetupModule._IsShowSaveBtn = nShowPage == DeviceSetupMenu.RebootDevice;
 
                 InitView(nShowPage);
 
-                if(nShowPage == DeviceSetupMenu.SystemSettingsOfOnlineUpgrade)
+                if(nShowPage == DeviceSetupMenu.SystemOnlineUpgrade)
                 {
                     // The online upgrade view has to reset its state display each time it is
                     // entered.
                     this.SystemOnlineUpgradeGrid.InitViewUI();//状态需初始化
                 }
-                else if(nShowPage == DeviceSetupMenu.SystemSettingsOfRebootDevice)
+                else if(nShowPage == DeviceSetupMenu.RebootDevice)
                 {
                     // The reboot page starts its job on entry with no operation type set, so
                     // HandleSettings waits for a reconnect only if a child view changes the type
                     // to ResetNRebootDev.
-                    this._objDevSetupParams._nOperateType = SetupOperateType.None;
-                    this.HandleTaskManagePatcher(DeviceSetupMenu.SystemSettingsOfRebootDevice);//一进来就执行
+                    this._objDevSetupParams._nOperateType = SetupOperateType.GetConfig;
+                    this.HandleTaskManagePatcher(DeviceSetupMenu.RebootDevice);//一进来就执行
                 }
 
             }
@@ -286,27 +315,27 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 // and online upgrade always count.
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
-                        if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetAtUpgradeSuccessfully_SystemSettingsOfSystemUpgrade)
+                    case DeviceSetupMenu.SystemUpgrade:
+                        if (this._objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware)
                         {
                             bIsCustomResetNRebootDev = true;
                         }
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+                    case DeviceSetupMenu.PatchInstall:
 
                         bIsCustomResetNRebootDev = true;
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+                    case DeviceSetupMenu.FactoryReset:
 
                         bIsCustomResetNRebootDev = true;
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
-                        if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetNRebootDev_SystemSettingsOfRebootDevice)
+                    case DeviceSetupMenu.RebootDevice:
+                        if (this._objDevSetupParams._nOperateType == SetupOperateType.Reboot)
                         {
                             bIsCustomResetNRebootDev = true;
                         }
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                    case DeviceSetupMenu.SystemOnlineUpgrade:
                         bIsCustomResetNRebootDev = true;
                         break;
                     default:
@@ -315,22 +344,22 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.SystemSettingsOfBackup_Restore:
+                    case DeviceSetupMenu.BackupAndRestore:
                         this.BackupNRestoreGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfSystemUpgrade:
+                    case DeviceSetupMenu.SystemUpgrade:
                         this.SystemUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfPatchInstall:
+                    case DeviceSetupMenu.PatchInstall:
                         this.PatchInstallGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfFactoryReset:
+                    case DeviceSetupMenu.FactoryReset:
                         this.FactoryResetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfRebootDevice:
+                    case DeviceSetupMenu.RebootDevice:
                         this.RebootDeviceGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SystemSettingsOfOnlineUpgrade:
+                    case DeviceSetupMenu.SystemOnlineUpgrade:
                         this.SystemOnlineUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                     default:
@@ -347,7 +376,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 if (bIsCustomResetNRebootDev)
                 {
-                    if (nSetupMenuName == DeviceSetupMenu.SystemSettingsOfOnlineUpgrade)
+                    if (nSetupMenuName == DeviceSetupMenu.SystemOnlineUpgrade)
                     {
                         // The post-upgrade job always runs, but its result replaces nResult only
                         // when the upgrade itself succeeded, so the first failure is the one
@@ -371,14 +400,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         // values.
                         DeviceInfoManager.GetDeviceInfos(this._objDevParams._sDevUniqueKey, true, false, false);
 
-                        if (nSetupMenuName == DeviceSetupMenu.SystemSettingsOfPatchInstall)
+                        if (nSetupMenuName == DeviceSetupMenu.PatchInstall)
                         {
                             PatchInstallGrid.RefreshPatchedFirmwareUI();
                         }
                     }
 
                     // Checked whether or not the reconnect succeeded.
-                    if (this._objDevSetupParams._nOperateType == SetupOperateType.ResetAtUpgradeSuccessfully_SystemSettingsOfSystemUpgrade)
+                    if (this._objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware)
                     {
                         this.SystemUpgradeGrid.RefreshUpgradeNoticeUI();
                     }
@@ -405,11 +434,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DevConfigSettings, sNotification, 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification, 0);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.DevConfigSettings, nResult, 0);
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.SetupTask, nResult, 0);
                         }
                     });
                 }

@@ -18,10 +18,43 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class VideoSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(VideoSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as VideoSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         public static VideoSettingsView _objDeviceSettingsView;
         SetupViewDevParams _objDevParams;
         SetupViewCommonParams _objDevSetupParams;
         DeviceSetupModule _objDeviceSetupModule;
+        /// <summary>
+        /// 是否显示Norvenix视频编码界面
+        /// </summary>
+        private bool _bIsShowNorvenixVideoEncodeUI = false;
 
         public VideoSettingsView()
         {
@@ -53,27 +86,27 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.SETUP_MENU_PICTURESET:
-                    case DeviceSetupMenu.SETUP_MENU_VIDEOADJUST: ColorAdjustGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_HDR: HDRGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_STROBELIGHT: LightCtrlGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_THERMOMENTRY: NAAGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_PRIVATEZONE: PrivacyZoneGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_SCREENDISPLAY: ScreenDisplayGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_SNAP: SnapShotGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_RTMP: RtmpSetGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.ColorAdjustmentEx:
+                    case DeviceSetupMenu.ColorAdjustment: ColorAdjustGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.HDR: HDRGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.IRLED: LightCtrlGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.NAASet: NAAGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.PrivacyZone: PrivacyZoneGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.ScreenDisplay: ScreenDisplayGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.SnapShot: SnapShotGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.RTMPSet: RtmpSetGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
                     // Only one of the two encode grids is loaded, chosen by
                     // _bIsShowNorvenixVideoEncodeUI, and the save path and the task body use the
                     // same flag. If it changed between load and save, the values would be read
                     // from one grid and written by the other.
-                    case DeviceSetupMenu.SETUP_MENU_VIDEO:
+                    case DeviceSetupMenu.VideoEncode:
                         if (_bIsShowNorvenixVideoEncodeUI)
                             VideoEncodeGrid.InitView(_objDevParams, ref _objDevSetupParams);//Foscam协议相关参数
                         else
                             IVYVideoEncodeGrid.InitView(_objDevParams, ref _objDevSetupParams);//IVY协议相关参数
                         break;
-                    case DeviceSetupMenu.SETUP_MENU_WDR: WDRGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
-                    case DeviceSetupMenu.SETUP_MENU_NVRSWITCH: NVRSwitchGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.WDR: WDRGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
+                    case DeviceSetupMenu.NVRSwitch: NVRSwitchGrid.InitView(_objDevParams, ref _objDevSetupParams); break;
                     default: break;
                 }
             }
@@ -100,7 +133,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 {
                     // The flag keeps its constructor value of true when no device flags come back,
                     // so the Norvenix encode grid is the fallback.
-                    _bIsShowNorvenixVideoEncodeUI = objFlags._nDevSDKType == DevSDKType.DEVSDKTYPE_NORVENIX_SDK;
+                    _bIsShowNorvenixVideoEncodeUI = objFlags._nDevSDKType == DevSDKType.SDK_DEV_NORVENIX;
                 }
                 // Exactly one of the two stacked encode grids is made visible, and it is the same
                 // one that InitView and HandleSettings pick.
@@ -115,14 +148,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
         static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu.SETUP_MENU_NOT;
+            nShowPage = DeviceSetupMenu.None;
             try
             {
                 // The menu currently shown counts as belonging to this view only when it falls in
                 // the range from SETUP_MENU_VIDEOSET to SETUP_MENU_SUBWIFIQULITY. Anything else
                 // comes back as SETUP_MENU_NOT, and the caller then does nothing.
-                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.SETUP_MENU_VIDEOSET, DeviceSetupMenu.SETUP_MENU_SUBWIFIQULITY, out nShowPage);
-                if (DeviceSetupMenu.SETUP_MENU_NOT != nShowPage) return true;
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.VideoSetting, DeviceSetupMenu.VideoSetting_End, out nShowPage);
+                if (DeviceSetupMenu.None != nShowPage) return true;
             }
             catch (Exception error)
             {
@@ -160,19 +193,19 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 // The return value is ignored, because nShowPage alone tells whether the page
                 // belongs here.
                 IsSelfSetupMenu(out nShowPage);
-                if (DeviceSetupMenu.SETUP_MENU_NOT == nShowPage)
+                if (DeviceSetupMenu.None == nShowPage)
                     return;
                 switch (nShowPage)
                 {
                     // Pages that have a GetUICfgs step read and check their controls on the UI
                     // thread before the save task is queued. A false result cancels the save
                     // without queuing anything. The other pages go straight to the default case.
-                    case DeviceSetupMenu.SETUP_MENU_SNAP:
+                    case DeviceSetupMenu.SnapShot:
                         {
                             if (!SnapShotGrid.GetUICfgs()) return;
                             goto default;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_VIDEO:
+                    case DeviceSetupMenu.VideoEncode:
                         {
                             if (_bIsShowNorvenixVideoEncodeUI)
                             {
@@ -186,17 +219,17 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                             }
                             goto default;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_STROBELIGHT:
+                    case DeviceSetupMenu.IRLED:
                         {
                             if (!LightCtrlGrid.GetUICfgs()) return;
                             goto default;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_NVRSWITCH:
+                    case DeviceSetupMenu.NVRSwitch:
                         {
                             if (!NVRSwitchGrid.GetUICfgs()) return;
                             goto default;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_RTMP:
+                    case DeviceSetupMenu.RTMPSet:
                         {
                             if (!RtmpSetGrid.GetUICfgs()) return;
                             goto default;
@@ -241,7 +274,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 objDeviceSetupModule._IsShowCloseBtn = true;
                 DeviceSetupMenu nSetupMenu;
                 IsSelfSetupMenu(out nSetupMenu);
-                if (DeviceSetupMenu.SETUP_MENU_NOT == nSetupMenu)
+                if (DeviceSetupMenu.None == nSetupMenu)
                     return;
 
                 // The child grid is initialised on the UI thread first, and only then is the
@@ -288,7 +321,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.SETUP_MENU_VIDEO://视频设置
+                    case DeviceSetupMenu.VideoEncode://视频设置
                         {
                             if (_bIsShowNorvenixVideoEncodeUI)
                             {
@@ -300,49 +333,49 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                             }
                         }
                         break;
-                    case DeviceSetupMenu.SETUP_MENU_SCREENDISPLAY:
+                    case DeviceSetupMenu.ScreenDisplay:
                         {
                             ScreenDisplayGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_PRIVATEZONE:
+                    case DeviceSetupMenu.PrivacyZone:
                         {
                             PrivacyZoneGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_SNAP:
+                    case DeviceSetupMenu.SnapShot:
                         {
                             SnapShotGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_STROBELIGHT:
+                    case DeviceSetupMenu.IRLED:
                         {
                             LightCtrlGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_WDR:
+                    case DeviceSetupMenu.WDR:
                         {
                             WDRGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_HDR:
+                    case DeviceSetupMenu.HDR:
                         {
                             HDRGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
                     // The picture, video-adjust, camera-core and IR-cut menus are all handled by
                     // the colour-adjust grid. It gets the menu value so it can tell which one to
                     // process.
-                    case DeviceSetupMenu.SETUP_MENU_PICTURESET:
-                    case DeviceSetupMenu.SETUP_MENU_VIDEOADJUST:
-                    case DeviceSetupMenu.SETUP_MENU_CAMERACORE:
-                    case DeviceSetupMenu.SETUP_MENU_IRCUT:
+                    case DeviceSetupMenu.ColorAdjustmentEx:
+                    case DeviceSetupMenu.ColorAdjustment:
+                    case DeviceSetupMenu.MirrorFlip:
+                    case DeviceSetupMenu.PowerMode:
                         {
                             ColorAdjustGrid.HandleSetting(nSetupMenuName, ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_THERMOMENTRY:
+                    case DeviceSetupMenu.NAASet:
                         {
                             NAAGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_NVRSWITCH:
+                    case DeviceSetupMenu.NVRSwitch:
                         {
                             NVRSwitchGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
-                    case DeviceSetupMenu.SETUP_MENU_RTMP:
+                    case DeviceSetupMenu.RTMPSet:
                         {
                             RtmpSetGrid.HandleSetting(ref nResult, ref sNotification); break;
                         }
@@ -357,11 +390,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.IpcSet_MsgTypes, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         }
                         else if (0 != nResult)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.IpcSet_MsgTypes, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.SetupTask, nResult);
                         }
                     });
                 }

@@ -25,6 +25,35 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
     /// </summary>
     public partial class NetworkSettingsView : UserControl
     {
+        #region LoadOldDataType
+        /// <summary>
+        /// 加载设备数据的标志(由设置模块绑定), 变化时按 HandleDeviceInfos 的规则刷新当前页
+        /// </summary>
+        public static readonly DependencyProperty LoadOldDataTypeProperty = DependencyProperty.Register(
+            nameof(LoadOldDataType), typeof(bool), typeof(NetworkSettingsView), new PropertyMetadata(false, HandleLoadOldDataTypeChg));
+
+        /// <summary>
+        /// 加载设备数据的标志
+        /// </summary>
+        public bool LoadOldDataType
+        {
+            get { return (bool)GetValue(LoadOldDataTypeProperty); }
+            set { SetValue(LoadOldDataTypeProperty, value); }
+        }
+
+        /// <summary>
+        /// 加载标志变化时刷新当前页
+        /// </summary>
+        private static void HandleLoadOldDataTypeChg(DependencyObject objSender, DependencyPropertyChangedEventArgs e)
+        {
+            try
+            {
+                (objSender as NetworkSettingsView)?.HandleDeviceInfos(objSender, e);
+            }
+            catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
+        }
+        #endregion
+
         /// <summary>
         /// This holds the last constructed instance, which the static entry points use. They do
         /// nothing while it is null.
@@ -72,7 +101,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             nShowPage = DeviceSetupMenu.None;
             try
             {
-                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.Network, DeviceSetupMenu.NetworkEnd, out nShowPage);
+                DeviceSetupModule.IsSelfSetupMenu(true, DeviceSetupMenu.NetworkSetting, DeviceSetupMenu.NetworkSetting_End, out nShowPage);
                 if (nShowPage != DeviceSetupMenu.None) return true;
             }
             catch (Exception objException)
@@ -109,31 +138,31 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 if (nShowPage == DeviceSetupMenu.None) return;
                 switch (nShowPage)
                 {
-                    case DeviceSetupMenu.IP:
+                    case DeviceSetupMenu.DevIP:
                         if (!IPSetGrid.GetUICfgs()) return;
                         break;
-                    case DeviceSetupMenu.Wireless:
+                    case DeviceSetupMenu.DevWiFi:
                         if (!WirelessSetGrid.GetUICfgs()) return;
                         break;
-                    case DeviceSetupMenu.DDNS:
+                    case DeviceSetupMenu.DevDDNS:
                         if (!DDNSSetGrid.GetUICfgs()) return;
                         break;
-                    case DeviceSetupMenu.Port:
+                    case DeviceSetupMenu.DevPort:
                         if (!PortSetGrid.GetUICfgs(ref _objDevNetPortInfo)) return;
                         break;
-                    case DeviceSetupMenu.Email:
+                    case DeviceSetupMenu.DevMail:
                         if (!MailSetGrid.GetUICfgs(true)) return;
                         break;
                     case DeviceSetupMenu.IntelligentSpeaker:
                         if (!IntelligentSpeakerGrid.GetUICfgs()) return;
                         break;
-                    case DeviceSetupMenu.FTP:
+                    case DeviceSetupMenu.DevFtp:
                         if (!FtpSetGrid.GetUICfgs(true)) return;
                         break;
-                    case DeviceSetupMenu.P2P:
+                    case DeviceSetupMenu.DevP2P:
                         if (!P2PSetGrid.GetUICfgs()) return;
                         break;
-                    case DeviceSetupMenu.ONVIF:
+                    case DeviceSetupMenu.DevOnvif:
                         if (!OnvifSetGrid.GetUICfgs(ref _objDevNetPortInfo)) return;
                         break;
 
@@ -163,28 +192,28 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 }
                 switch (nSetupMenu)
                 {
-                    case DeviceSetupMenu.IP:
+                    case DeviceSetupMenu.DevIP:
                         IPSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.DDNS:
+                    case DeviceSetupMenu.DevDDNS:
                         DDNSSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.UPnP:
+                    case DeviceSetupMenu.DevUPnp:
                         UPnpSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
                     case DeviceSetupMenu.IntelligentSpeaker:
                         IntelligentSpeakerGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.Email:
+                    case DeviceSetupMenu.DevMail:
                         MailSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
-                    case DeviceSetupMenu.FTP:
+                    case DeviceSetupMenu.DevFtp:
                         FtpSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
 
-                    case DeviceSetupMenu.Port:
-                    case DeviceSetupMenu.P2P:
-                    case DeviceSetupMenu.ONVIF:
+                    case DeviceSetupMenu.DevPort:
+                    case DeviceSetupMenu.DevP2P:
+                    case DeviceSetupMenu.DevOnvif:
                         PortSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         P2PSetGrid.InitView(in _objDevParams, ref _objDevSetupParams, ref _objNetworkP2PConfigs);
 
@@ -195,9 +224,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         OnvifSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
 
-                    case DeviceSetupMenu.Wireless:
-                    case DeviceSetupMenu.QRCode:
-                    case DeviceSetupMenu.WifiStrength:
+                    case DeviceSetupMenu.DevWiFi:
+                    case DeviceSetupMenu.DevWiFiExtend:
+                    case DeviceSetupMenu.DevWiFiTestExtend:
                         WirelessSetGrid.InitView(in _objDevParams, ref _objDevSetupParams);
                         break;
                 }
@@ -245,36 +274,36 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
 
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.IP:
+                    case DeviceSetupMenu.DevIP:
                         // Saving IP settings can change the device address, so the device must be
                         // awaited until it reconnects before it can be used again.
                         if (_objDevSetupParams._bIsSaveConfigs) bIsNeedWaitDevReconnect = true;
                         IPSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.Wireless:
-                    case DeviceSetupMenu.QRCode:
-                    case DeviceSetupMenu.WifiStrength:
+                    case DeviceSetupMenu.DevWiFi:
+                    case DeviceSetupMenu.DevWiFiExtend:
+                    case DeviceSetupMenu.DevWiFiTestExtend:
                         WirelessSetGrid.HandleSetting(nSetupMenuName, ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.DDNS:
+                    case DeviceSetupMenu.DevDDNS:
                         DDNSSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.UPnP:
+                    case DeviceSetupMenu.DevUPnp:
                         UPnpSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                     case DeviceSetupMenu.IntelligentSpeaker:
                         IntelligentSpeakerGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.Email:
+                    case DeviceSetupMenu.DevMail:
                         MailSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.FTP:
+                    case DeviceSetupMenu.DevFtp:
                         FtpSetGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
 
-                    case DeviceSetupMenu.Port:
-                    case DeviceSetupMenu.P2P:
-                    case DeviceSetupMenu.ONVIF:
+                    case DeviceSetupMenu.DevPort:
+                    case DeviceSetupMenu.DevP2P:
+                    case DeviceSetupMenu.DevOnvif:
                         HandlePortRelatedSettings(nSetupMenuName, ref bIsNeedWaitDevReconnect, ref nResult, ref sNotification);
                         break;
                 }
@@ -285,11 +314,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     {
                         if (sNotification.Length > 0)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sNotification, 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification, 0);
                         }
                         else if (nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetDeviceParams, nResult, 0);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult, 0);
                         }
                     });
                 }
@@ -348,15 +377,15 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 if (_objDevSetupParams._bIsSaveConfigs)
                 {
                     bIsNeedWaitDevReconnect = true;
-                    if (nSetupMenuName == DeviceSetupMenu.Port)
+                    if (nSetupMenuName == DeviceSetupMenu.DevPort)
                     {
                         PortSetGrid.HandleSetting(ref _objDevNetPortInfo, ref nResult, ref sNotification);
                     }
-                    else if (nSetupMenuName == DeviceSetupMenu.P2P)
+                    else if (nSetupMenuName == DeviceSetupMenu.DevP2P)
                     {
                         P2PSetGrid.HandleSetting(ref nResult, ref sNotification);
                     }
-                    else if (nSetupMenuName == DeviceSetupMenu.ONVIF)
+                    else if (nSetupMenuName == DeviceSetupMenu.DevOnvif)
                     {
                         OnvifSetGrid.HandleSetting(ref _objDevNetPortInfo, ref nResult, ref sNotification);
                     }
@@ -370,14 +399,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     int nInnerResult = 0;
                     string sInnerNotification = string.Empty;
                     PortSetGrid.HandleSetting(ref _objDevNetPortInfo, ref nInnerResult, ref sInnerNotification);
-                    if (nSetupMenuName == DeviceSetupMenu.Port)
+                    if (nSetupMenuName == DeviceSetupMenu.DevPort)
                     {
                         nResult = nInnerResult;
                         sNotification = sInnerNotification;
                     }
 
                     P2PSetGrid.HandleSetting(ref nInnerResult, ref sInnerNotification);
-                    if (nSetupMenuName == DeviceSetupMenu.P2P)
+                    if (nSetupMenuName == DeviceSetupMenu.DevP2P)
                     {
                         nResult = nInnerResult;
                         sNotification = sInnerNotification;
@@ -388,7 +417,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     if (_objDevSetupParams._nDevSDKType == DevSDKType.Standard)
                     {
                         OnvifSetGrid.HandleSetting(ref _objDevNetPortInfo, ref nInnerResult, ref sInnerNotification);
-                        if (nSetupMenuName == DeviceSetupMenu.ONVIF)
+                        if (nSetupMenuName == DeviceSetupMenu.DevOnvif)
                         {
                             nResult = nInnerResult;
                             sNotification = sInnerNotification;
@@ -486,9 +515,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                 _objDevSetupParams._bIsSaveConfigs = bIsSave;
                 // These pages (and IP only when saving) can restart or reconnect the device, so
                 // the first SetWaitAWhileMask flag is set to true for them.
-                if (nDeviceSetupMenu == DeviceSetupMenu.P2P ||
-                    nDeviceSetupMenu == DeviceSetupMenu.ONVIF ||
-                    ((nDeviceSetupMenu == DeviceSetupMenu.IP) && bIsSave != false))
+                if (nDeviceSetupMenu == DeviceSetupMenu.DevP2P ||
+                    nDeviceSetupMenu == DeviceSetupMenu.DevOnvif ||
+                    ((nDeviceSetupMenu == DeviceSetupMenu.DevIP) && bIsSave != false))
                 { 
                     // 保存操作的进度调用更换key
                     IPCSetupContentView.SetWaitAWhileMask(true, true, 0);
@@ -543,7 +572,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                   LanguageDefines._objHttpsPort.ToString() + " " +
                                   LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
                 //HTTP不能和ONVIF相同
@@ -553,7 +582,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                   LanguageDefines._objOnvifPort.ToString() + " " +
                                    LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
                 //HTTPS不能和ONVIF相同
@@ -563,7 +592,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                   LanguageDefines._objOnvifPort.ToString() + " " +
                                    LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
                 //HTTP和P2P不能相同
@@ -573,7 +602,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                     LanguageDefines._objP2PPort.ToString() + " " +
                                    LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
                 //HTTPS和P2P不能相同
@@ -583,7 +612,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                   LanguageDefines._objP2PPort.ToString() + " " +
                                    LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
                 //ONVIF和P2P不能相同
@@ -593,7 +622,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                                   LanguageDefines._objAnd.ToString() + " " +
                                   LanguageDefines._objP2PPort.ToString() + " " +
                                    LanguageDefines._objCannotBeTheSame.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetDeviceParams, sMsg, 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return true;
                 }
             }

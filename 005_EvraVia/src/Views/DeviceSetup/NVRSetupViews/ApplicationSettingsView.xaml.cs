@@ -31,6 +31,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
         private readonly NVRDeviceInfoWnd _objNVRDevInfoWnd = null;
         private WeekDateSelect _objWeekDateSelect;        // motion detect and video alarm use same week-date control
         private WeekDateSelect _objScheduleRecordWeekDateSelect;    // schedule record
+
+        /// <summary>
+        /// Channels of the recorder, shared with the child views' channel lists
+        /// </summary>
+        private ObservableCollection<NVRChannelInfos> _dicNVRChannels;
         #endregion
 
         #region Constructor
@@ -47,7 +52,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 DevSetupWindow.GetSetupDevParams(out _objDevParams, out _objDevSetupParams);
                 if (_objDevParams != null)
                 {
-                    _objNVRDevInfoWnd = DeviceUIModule.LiveDevListModule.GetNVRDeviceInfoWnd(_objDevParams._sDevUniqueKey);
+                    _objNVRDevInfoWnd = ViewsModule.DeviceUIModule.LiveDevListModule.GetNVRDeviceInfoWnd(_objDevParams._sDevUniqueKey);
                 }
                 // The static entry points below all route through this last constructed instance.
                 // A newer view replaces the older one.
@@ -141,19 +146,19 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 // alarm ignore their result and always fetch.
                 switch (nShowPage)
                 {
-                    case DeviceSetupMenu.ScreenDisplay:
+                    case DeviceSetupMenu.NVROSD:
                         if (!ScreenDisplayGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage, ref sNotification))
                         {
                             return;
                         }
                         break;
-                    case DeviceSetupMenu.MotionDetection:
+                    case DeviceSetupMenu.NVRDetection:
                         if (!MotionDetectGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage))
                         {
                             return;
                         }
                         break;
-                    case DeviceSetupMenu.RecordSchedule:
+                    case DeviceSetupMenu.NVRSchedule:
                         if (_objDevSetupParams._bUnsupportSeperateRecordAndDetectDate)
                         {
                             OldScheduleRecordGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage);
@@ -163,22 +168,22 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                             ScheduleRecordGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage);
                         }
                         break;
-                    case DeviceSetupMenu.VideoAlarm:
+                    case DeviceSetupMenu.NVRVideoAlarm:
                         VideoAlarmGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage);
                         break;
-                    case DeviceSetupMenu.VideoEncode:
+                    case DeviceSetupMenu.NVRVideoEncode:
                         if (!VideoEncodeGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage, ref sNotification))
                         {
                             return;
                         }
                         break;
-                    case DeviceSetupMenu.ColorAdjustment:
+                    case DeviceSetupMenu.NVRChanColorAdjust:
                         if (!ColorAdjustGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage, ref sNotification))
                         {
                             return;
                         }
                         break;
-                    case DeviceSetupMenu.LightControl:
+                    case DeviceSetupMenu.NVRIRLED:
                         if (!LightCtrlGrid.CheckNVRChanInfosBeforeGetConfigsUI(nShowPage, ref sNotification))
                         {
                             return;
@@ -188,7 +193,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                 // Marks the task as a read. HandleSettings gets bIsSave left at false through the
                 // default argument.
-                _objDevSetupParams._nOperateType = SetupOperateType.GetConfigs;
+                _objDevSetupParams._nOperateType = SetupOperateType.GetConfig;
                 HandleTaskManagePatcher(nShowPage);
             }
             catch (Exception ex)
@@ -222,20 +227,20 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 }
                 switch (nShowPage)
                 {
-                    case DeviceSetupMenu.MotionDetection:
+                    case DeviceSetupMenu.NVRDetection:
                         MotionDetectGrid.GetMotionDetectionUICfgs(ref bIsNeedCheckDate);
                         // Motion detection and video alarm read the same week-date control. Its
                         // clicked area reflects whichever of the two pages last loaded it.
                         lSelectedDatas = _objWeekDateSelect.GetClickedArea(false);
                         break;
-                    case DeviceSetupMenu.ScreenDisplay:
+                    case DeviceSetupMenu.NVROSD:
                         if (!ScreenDisplayGrid.GetOsdCfgsUI(ref sNotification))
                         {
                             return;
                         }
 
                         break;
-                    case DeviceSetupMenu.RecordSchedule:
+                    case DeviceSetupMenu.NVRSchedule:
                         // Schedule saves always require at least one selected time block, though
                         // the old grid may still change the flag through its ref argument.
                         bIsNeedCheckDate = true;
@@ -250,21 +255,21 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                             lSelectedDatas = _objScheduleRecordWeekDateSelect.GetClickedArea(false);
                         }
                         break;
-                    case DeviceSetupMenu.OtherAlarm:
+                    case DeviceSetupMenu.NVROtherAlarm:
                         if (!OtherAlarmGrid.GetOtherAlarmUICfgs())
                         {
                             return;
                         }
 
                         break;
-                    case DeviceSetupMenu.HDDAlarm:
+                    case DeviceSetupMenu.NVRHDDAlarm:
                         if (!HDDAlarmGrid.GetHDDAlarmUICfgs())
                         {
                             return;
                         }
 
                         break;
-                    case DeviceSetupMenu.VideoAlarm:
+                    case DeviceSetupMenu.NVRVideoAlarm:
                         if (!VideoAlarmGrid.GetVideoAlarmUICfgs(ref bIsNeedCheckDate))
                         {
                             return;
@@ -272,13 +277,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                         lSelectedDatas = _objWeekDateSelect.GetClickedArea(false);
                         break;
-                    case DeviceSetupMenu.VideoEncode:
+                    case DeviceSetupMenu.NVRVideoEncode:
                         if (!VideoEncodeGrid.GetVideoEncodeUICfgs())
                         {
                             return;
                         }
                         break;
-                    case DeviceSetupMenu.LightControl:
+                    case DeviceSetupMenu.NVRIRLED:
                         if (!LightCtrlGrid.GetUICfgs())
                         {
                             return;
@@ -304,13 +309,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                     {
                         // Video alarm shares the record wording here; only motion detection gets
                         // the detect-time message.
-                        if (nShowPage == DeviceSetupMenu.MotionDetection)
+                        if (nShowPage == DeviceSetupMenu.NVRDetection)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP_UI, LanguageDefines._objDetectTimeNotSet.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objDetectTimeNotSet.ToString());
                         }
                         else
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP_UI, LanguageDefines._objRecordSetWithNoDate.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objRecordSetWithNoDate.ToString());
                         }
                         return;
                     }
@@ -363,7 +368,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
             {
                 // Only menus between ApplicationSettings and ApplicationSettingsEnd belong to this
                 // view; anything else is handled elsewhere.
-                nShowPage = DeviceSetupModule.GetNVRShowingMenu(DeviceSetupMenu.ApplicationSettings, DeviceSetupMenu.ApplicationSettingsEnd);
+                nShowPage = DeviceSetupModule.GetNVRShowingMenu(DeviceSetupMenu.NVRApplication, DeviceSetupMenu.NVRApplication_End);
                 if (0 != nShowPage)
                 {
                     return true;
@@ -485,7 +490,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 // arguments.
                 _objDevSetupParams._objDeviceSetupMenu = nDeviceSetupMenu;
                 _objDevSetupParams._bIsSaveConfigs = bIsSave;
-                NVRSetupContentView.SetWaitAWhileMask();
+                NVRSetupContentView.SetWaitAWhileMask(false, true, 0);
 
                 // The menu value doubles as the task key, and the dispatcher passes it back to
                 // HandleSettings as nSetupMenuName.
@@ -511,28 +516,28 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.MotionDetection:
+                    case DeviceSetupMenu.NVRDetection:
                         MotionDetectGrid.HandleMotionDetectSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.ScreenDisplay:
+                    case DeviceSetupMenu.NVROSD:
                         ScreenDisplayGrid.HandleOSDSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.OtherAlarm:
+                    case DeviceSetupMenu.NVROtherAlarm:
                         OtherAlarmGrid.HandleOtherAlarmSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.HDDAlarm:
+                    case DeviceSetupMenu.NVRHDDAlarm:
                         HDDAlarmGrid.HandleHDDAlarmSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.VideoAlarm:
+                    case DeviceSetupMenu.NVRVideoAlarm:
                         VideoAlarmGrid.HandleVideoAlarmSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.VideoEncode:
+                    case DeviceSetupMenu.NVRVideoEncode:
                         VideoEncodeGrid.HandleVideoEncoderSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.SmartRecord:
+                    case DeviceSetupMenu.NVRRecord:
                         SmartRecordGrid.HandleIntelligetRecordSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.RecordSchedule:
+                    case DeviceSetupMenu.NVRSchedule:
                         if (_objDevSetupParams._bUnsupportSeperateRecordAndDetectDate)
                         {
                             OldScheduleRecordGrid.HandleScheduleRecordSetting(ref nResult, ref sNotification);
@@ -542,13 +547,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                             ScheduleRecordGrid.HandleScheduleRecordSetting(ref nResult, ref sNotification);
                         }
                         break;
-                    case DeviceSetupMenu.RadioChanSelect:
+                    case DeviceSetupMenu.NVRChannelSelection:
                         RadioChanSelectGrid.HandleChannelSelectionSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.ColorAdjustment:
+                    case DeviceSetupMenu.NVRChanColorAdjust:
                         ColorAdjustGrid.HandleColorAdjustmentSettings(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.LightControl:
+                    case DeviceSetupMenu.NVRIRLED:
                         LightCtrlGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
                 }
@@ -564,13 +569,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                             {
                                 if (0 < sNotification.Length)
                                 {
-                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP_UI, sNotification);
+                                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                                     return;
                                 }
 
                                 if (0 != nResult)
                                 {
-                                    NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.DEV_SETUP_UI, nResult);
+                                    NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.SetupTask, nResult);
                                 }
                             }
                     );
@@ -624,7 +629,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 {
                     // NVR devices use hour-wide schedule blocks, and other device types use
                     // half-hour blocks.
-                    _objWeekDateSelect = _objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.NVR
+                    _objWeekDateSelect = _objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR
                         ? new WeekDateSelect(_objDevSetupParams._bUnsupportSeperateRecordAndDetectDate, nRowColumnBlockDataType, WeekDateUIMode.AnHour)
                         : new WeekDateSelect(_objDevSetupParams._bUnsupportSeperateRecordAndDetectDate, nRowColumnBlockDataType, WeekDateUIMode.HalfAnHour);
                 }
@@ -750,11 +755,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 objNVRChannelInfo = objDevBaseInfose?.GetNVRChanInfos(_objDevParams._nOperateChannel);
 
                 // Channel no ipc-cam channel
-                if (nShowPage == DeviceSetupMenu.MotionDetection
-                    || nShowPage == DeviceSetupMenu.ScreenDisplay
-                    || nShowPage == DeviceSetupMenu.VideoEncode
-                    || nShowPage == DeviceSetupMenu.ColorAdjustment
-                    || nShowPage == DeviceSetupMenu.LightControl)
+                if (nShowPage == DeviceSetupMenu.NVRDetection
+                    || nShowPage == DeviceSetupMenu.NVROSD
+                    || nShowPage == DeviceSetupMenu.NVRVideoEncode
+                    || nShowPage == DeviceSetupMenu.NVRChanColorAdjust
+                    || nShowPage == DeviceSetupMenu.NVRIRLED)
                 {
                     // These five pages read or write settings on the camera behind the channel, so
                     // they are refused when the NVR info window is missing, the channel has no
@@ -765,7 +770,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         // The message is both shown here and returned through sNotification, so a
                         // caller that shows sNotification again would notify twice.
                         sNotification = LanguageDefines._objNVRChanNoIPC.ToString();
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DEV_SETUP_UI, sNotification);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         return bIsPermitToGetInfos;
                     }
                 }

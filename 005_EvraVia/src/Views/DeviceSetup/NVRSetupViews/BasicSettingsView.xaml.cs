@@ -114,7 +114,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
             try
             {
                 nShowPage = DeviceSetupModule.GetNVRShowingMenu(
-                            DeviceSetupMenu.BASIC_SETTING_START, DeviceSetupMenu.BASIC_SETTING_END);
+                            DeviceSetupMenu.NVRBasicSetting, DeviceSetupMenu.NVRBasicSetting_End);
 
                 if (nShowPage != 0)
                 {
@@ -168,7 +168,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 bool bIsNeedTriggerTask = true;
                 switch (nDeviceSetupMenu)
                 {
-                    case DeviceSetupMenu.DEVICE_INFORMATION_SETTING:
+                    case DeviceSetupMenu.NVRInformation:
                         {
                             if (!DevInformationGrid.GetNCheckNVRNameUI())
                             {
@@ -177,7 +177,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.NETWORK_ADDRESS_SETTING:
+                    case DeviceSetupMenu.NVRIP:
                         {
                             if (!IPSetGrid.GetNCheckNetworkParamsUI())
                             {
@@ -186,7 +186,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.NETWORK_PORT_SETTING:
+                    case DeviceSetupMenu.NVRPort:
                         {
                             if (!PortSetGrid.GetNCheckPortParamsUI())
                             {
@@ -195,11 +195,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.EMAIL_SETTING:
+                    case DeviceSetupMenu.NVRMail:
                         {
                             // The operate type is switched to single-menu before the check runs,
                             // so it stays switched even when the check fails.
-                            _objDevSetupParams!._nOperateType = SetupOperateType.SETUP_OPERATE_TYPE_SINGLE_MENU;
+                            _objDevSetupParams!._nOperateType = SetupOperateType.SaveConfig;
                             if (!MailSetGrid.GetNCheckMailConfigsUI())
                             {
                                 return;
@@ -207,11 +207,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.FTP_SETTING:
+                    case DeviceSetupMenu.NVRFtp:
                         {
                             // Same as the e-mail page: single-menu mode is set before the check
                             // and is kept on failure.
-                            _objDevSetupParams!._nOperateType = SetupOperateType.SETUP_OPERATE_TYPE_SINGLE_MENU;
+                            _objDevSetupParams!._nOperateType = SetupOperateType.SaveConfig;
                             if (!FtpSetGrid.GetNCheckFtpConfigsUI())
                             {
                                 return;
@@ -219,7 +219,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.DEVICE_TIME_SETTING:
+                    case DeviceSetupMenu.NVRTime:
                         {
                             if (!DevTimeGrid.GetNCheckTimeCfgsUI())
                             {
@@ -288,7 +288,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 InitView();
                 // A plain load switches back to all-menus mode, undoing the single-menu mode that
                 // a mail or FTP save left behind.
-                _objDeviceSettingsView!._objDevSetupParams!._nOperateType = SetupOperateType.SETUP_OPERATE_TYPE_ALL_MENUS;
+                _objDeviceSettingsView!._objDevSetupParams!._nOperateType = SetupOperateType.GetConfig;
                 objDeviceSetupModule._IsShowSaveBtn = true;
                 HandleTaskManagePatcher(nDeviceSetupMenu);
             }
@@ -359,7 +359,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                 // The network address page passes true as the first mask argument, while all other
                 // pages pass false.
-                if(nDeviceSetupMenu == DeviceSetupMenu.NETWORK_ADDRESS_SETTING)
+                if(nDeviceSetupMenu == DeviceSetupMenu.NVRIP)
                 {
                     NVRSetupContentView.SetWaitAWhileMask(true, true, 0);
                 }
@@ -393,19 +393,19 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 bool bIsReboot = false;
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.DEVICE_INFORMATION_SETTING:
+                    case DeviceSetupMenu.NVRInformation:
                         {
                             DevInformationGrid.HandleDeviceInformationSetting(ref nResult, ref sNotification);
                         }
                         break;
 
-                    case DeviceSetupMenu.DEVICE_TIME_SETTING:
+                    case DeviceSetupMenu.NVRTime:
                         {
                             DevTimeGrid.HandleDeviceTimeSetting(ref nResult, ref sNotification);
                         }
                         break;
 
-                    case DeviceSetupMenu.NETWORK_ADDRESS_SETTING:
+                    case DeviceSetupMenu.NVRIP:
                         {
                             // The reconnect wait follows only an address save; loading the page
                             // never waits.
@@ -417,7 +417,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.NETWORK_PORT_SETTING:
+                    case DeviceSetupMenu.NVRPort:
                         {
                             // Same as the address page: only a port save leads to the reconnect
                             // wait.
@@ -429,13 +429,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.FTP_SETTING:
+                    case DeviceSetupMenu.NVRFtp:
                         {
                             FtpSetGrid.HandleDeviceFtpSetting(ref nResult, ref sNotification);
                         }
                         break;
 
-                    case DeviceSetupMenu.EMAIL_SETTING:
+                    case DeviceSetupMenu.NVRMail:
                         {
                             MailSetGrid.HandleDeviceEmailSetting(ref nResult, ref sNotification);
                         }
@@ -456,11 +456,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         if (sNotification.Length > 0)
                         {
                             NotificationViewModule.TranslateMsgToNotify(
-                                VMSTaskType.VMS_TASK_DEVICE_SETUP, sNotification, (int)MsgParamsIndex.MSG_PARAMS_INDEX_NONE);
+                                VMSTaskType.SetupTask, sNotification, 0);
                         }
                         else if(nResult != 0)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.VMS_TASK_DEVICE_SETUP, nResult, (int)MsgParamsIndex.MSG_PARAMS_INDEX_NONE);
+                            NotificationViewModule.TranslateSDKErrorToNotify((int)VMSTaskType.SetupTask, nResult, 0);
                         }
 
                     });

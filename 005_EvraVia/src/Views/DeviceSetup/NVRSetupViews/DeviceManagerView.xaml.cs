@@ -29,6 +29,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
 
+        /// <summary>
+        /// True: channel manager layout; false: channel pairing layout (AI watcher kit NVR)
+        /// </summary>
+        private bool _bIsDevChanManageStyle;
+
         #endregion
 
         #region Constructor
@@ -60,7 +65,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 // objects; a null inner object throws and is caught below, leaving the default
                 // layout.
                 if (null != _objDevParams && null != _objDevSetupParams
-                    && _objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.NVR
+                    && _objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR
                     && _objDevParams._objDeviceInfo._objBaseInfos._objDevFlagsFromVMS._nDevKitType == DevKitType.DEVKIT_TYPE_AIWATCHER)
                 {
                     _bIsDevChanManageStyle = false;
@@ -98,13 +103,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
         /// </summary>
         private static bool IsSelfSetupMenu(out DeviceSetupMenu nShowPage)
         {
-            nShowPage = DeviceSetupMenu.MENU_NULL;
+            nShowPage = DeviceSetupMenu.None;
 
             try
             {
-                nShowPage = DeviceSetupModule.GetNVRShowingMenu(DeviceSetupMenu.PAGE_SET_DEVICE_MANAGER_BEGIN, DeviceSetupMenu.PAGE_SET_DEVICE_MANAGER_END);
+                nShowPage = DeviceSetupModule.GetNVRShowingMenu(DeviceSetupMenu.NVRManager, DeviceSetupMenu.NVRManager_End);
 
-                if (DeviceSetupMenu.MENU_NULL != nShowPage)
+                if (DeviceSetupMenu.None != nShowPage)
                 {
                     return true;
                 }
@@ -144,7 +149,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 bool bIsSave = true;
                 switch (nShowPage)
                 {
-                    case DeviceSetupMenu.PAGE_SET_ACCOUNT:
+                    case DeviceSetupMenu.NVRAccount:
 
                         // The account page validates its UI values first; a non-zero result is
                         // reported and the save task is not queued.
@@ -153,14 +158,14 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                     // This page collects nothing here; saving still queues the task with the save
                     // flag set.
-                    case DeviceSetupMenu.PAGE_SET_NVR_SETTING:
+                    case DeviceSetupMenu.NVRIPCamera:
 
                         break;
                 }
 
                 if (0 != nResult)
                 {
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.UI_DEVICE_SETUP_NVR_CONFIGS, nResult);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult);
                     return;
                 }
                 else if (bIsSave)
@@ -203,8 +208,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                 switch (nShowPage)
                 {
-                    case DeviceSetupMenu.PAGE_SET_NVR_SETTING:
-                    case DeviceSetupMenu.PAGE_SET_NVR_LOGS:
+                    case DeviceSetupMenu.NVRIPCamera:
+                    case DeviceSetupMenu.NVRLogs:
 
                         // Channel and log pages have no save action, so the save button is hidden
                         // for them.
@@ -301,12 +306,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.PAGE_SET_ACCOUNT:
+                    case DeviceSetupMenu.NVRAccount:
 
                         DevAccountGrid.HandleAccountInformation(ref nResult, ref sNotification);
                         break;
 
-                    case DeviceSetupMenu.PAGE_SET_NVR_SETTING:
+                    case DeviceSetupMenu.NVRIPCamera:
 
                         if (_bIsDevChanManageStyle)
                         {
@@ -318,12 +323,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         }
                         break;
 
-                    case DeviceSetupMenu.PAGE_SET_HDD_MANGE:
+                    case DeviceSetupMenu.NVRHardDisk:
 
                         DiskManagerGrid.HandleDeviceHardDiskSetting(ref nResult, ref sNotification);
                         break;
 
-                    case DeviceSetupMenu.PAGE_SET_NVR_LOGS:
+                    case DeviceSetupMenu.NVRLogs:
 
                         DevLogsGrid.HandleDeviceLogs(ref nResult, ref sNotification);
                         break;
@@ -337,11 +342,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                         if (0 < sNotification.Length)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UI_DEVICE_SETUP_NVR_CONFIGS, sNotification);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                         }
                         else if (0 != nResult)
                         {
-                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.UI_DEVICE_SETUP_NVR_CONFIGS, nResult);
+                            NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, nResult);
                         }
                     });
                 }

@@ -79,7 +79,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
             try
             {
                 nShowPage = DeviceSetupModule.GetNVRShowingMenu(
-                    DeviceSetupMenu._objNVRSystemSettings, DeviceSetupMenu._objNVRSystemSettingsEnd);
+                    DeviceSetupMenu.NVRSystemSet, DeviceSetupMenu.NVRSystemSet_End);
 
                 if (nShowPage != 0) return true;
             }
@@ -107,10 +107,10 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                     return;
                 }
 
-                if (nMenu == DeviceSetupMenu._objUpdatePatch)
+                if (nMenu == DeviceSetupMenu.NVRReboot)
                 {
                     _objDeviceSettingsView._objDevSetupParams._nOperateType
-                        = SetupOperateType._objPatchInstall;
+                        = SetupOperateType.AutoReboot;
                     _objDeviceSettingsView.HandleTaskManagePatcher(nMenu);
                 }
             }
@@ -160,20 +160,20 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                 switch (nMenu)
                 {
-                    case DeviceSetupMenu._objUpdatePatch:
+                    case DeviceSetupMenu.NVRReboot:
                         objSetupModule._IsShowSaveBtn = true;
                         // The operate type is reset to none, so a refresh-triggered task is never
                         // treated as a reboot request.
-                        _objDevSetupParams._nOperateType = SetupOperateType._objNone;
-                        HandleTaskManagePatcher(DeviceSetupMenu._objUpdatePatch);
+                        _objDevSetupParams._nOperateType = SetupOperateType.GetConfig;
+                        HandleTaskManagePatcher(DeviceSetupMenu.NVRReboot);
                         break;
-                    case DeviceSetupMenu._objPatchInstall:
+                    case DeviceSetupMenu.NVRPatch:
                         PatchInstallGrid.RefreshDeviceInfosSync();
                         break;
-                    case DeviceSetupMenu._objSystemOnlineUpgrade:
+                    case DeviceSetupMenu.NVROnlineUpgrade:
                         SystemOnlineUpgradeGrid.InitViewUI();
                         break;
-                    case DeviceSetupMenu._objNVRChanUpgrade:
+                    case DeviceSetupMenu.NVRChannelOnlineUpgrade:
                         NVRChanSystemUpgradeGrid.InitViewUI();
                         break;
                 }
@@ -271,49 +271,49 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 {
                     // Backup alone does not reboot. Only a restore operation makes the recorder
                     // restart.
-                    case DeviceSetupMenu._objConfigBackup:
-                        if (_objDevSetupParams._nOperateType == SetupOperateType._objConfigRestore)
+                    case DeviceSetupMenu.NVRBackupRestore:
+                        if (_objDevSetupParams._nOperateType == SetupOperateType.ImportConfig)
                         {
                             doRebootDev = true;
                         }
                         BackupNRestoreGrid.HandleBackupNRestoreSettings(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu._objNVRChanLocalUpgrade:
+                    case DeviceSetupMenu.NVRChanLocalUpgrade:
                         NVRChanLocalUpgrade.HandleUpgradeSettings(ref nResult, ref sNotification);
                         break;
 
                     // A plain local upgrade does not wait here. Only the online and logo upgrade
                     // types count as rebooting.
-                    case DeviceSetupMenu._objSystemUpgrade:
-                        if (_objDevSetupParams._nOperateType == SetupOperateType._objUpgradeOnLine
-                            || _objDevSetupParams._nOperateType == SetupOperateType._objUpgradeKLogo)
+                    case DeviceSetupMenu.NVRUpgrade:
+                        if (_objDevSetupParams._nOperateType == SetupOperateType.SetOnlineUpgrade
+                            || _objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware)
                         {
                             doRebootDev = true;
                         }                        
                         SystemUpgradeGrid.HandleUpgradeSettings(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu._objPatchInstall:
+                    case DeviceSetupMenu.NVRPatch:
                         doRebootDev = true;
                         PatchInstallGrid.HandlePatchSettings(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu._objDevReset:
+                    case DeviceSetupMenu.NVRFactorySet:
                         doRebootDev = true;
                         FactoryResetGrid.HandleFactoryResetInfos(ref nResult, ref sNotification);
                         break;
                     // The patch menu doubles as the reboot page. The recorder is expected to
                     // restart only when the operate type is the reboot-set operation.
-                    case DeviceSetupMenu._objUpdatePatch:
-                        if (_objDevSetupParams._nOperateType == SetupOperateType._objRebootSetGrid)
+                    case DeviceSetupMenu.NVRReboot:
+                        if (_objDevSetupParams._nOperateType == SetupOperateType.Reboot)
                         {
                             doRebootDev = true;
                         }
                         RebootSetGrid.HandleRebootSettings(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu._objSystemOnlineUpgrade:
+                    case DeviceSetupMenu.NVROnlineUpgrade:
                         doRebootDev = true;
                         SystemOnlineUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu._objNVRChanUpgrade:
+                    case DeviceSetupMenu.NVRChannelOnlineUpgrade:
                         doRebootDev = true;
                         NVRChanSystemUpgradeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
@@ -335,7 +335,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                     // Only the online and channel upgrades post a follow-up job here. Its result
                     // replaces nResult only when the main task returned 0, so an earlier error
                     // code is kept and not overwritten.
-                    if (nSetupMenuName == DeviceSetupMenu._objSystemOnlineUpgrade || nSetupMenuName == DeviceSetupMenu._objNVRChanUpgrade)
+                    if (nSetupMenuName == DeviceSetupMenu.NVROnlineUpgrade || nSetupMenuName == DeviceSetupMenu.NVRChannelOnlineUpgrade)
                     {
                         int nTmpResult = DeviceSetupModule.PostJobAfterUpgradCmd(in _objDevParams);
                         if (nResult == 0)
@@ -359,8 +359,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                     // page keeps its busy state for the whole reboot. This checks the operate
                     // type, not the menu, so it runs for any rebooting task left with an online or
                     // logo upgrade type.
-                    if (_objDevSetupParams._nOperateType == SetupOperateType._objUpgradeOnLine
-                          || _objDevSetupParams._nOperateType == SetupOperateType._objUpgradeKLogo)
+                    if (_objDevSetupParams._nOperateType == SetupOperateType.SetOnlineUpgrade
+                          || _objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware)
                     {
                         SystemUpgradeGrid.ClearUpgradingFlag();
                     }
@@ -388,12 +388,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                         if (sNotification.Length > 0)
                         {
                             NotificationViewModule.TranslateMsgToNotify(
-                                VMSTaskType._nSetDevDefine, sNotification, 0);
+                                VMSTaskType.SetupTask, sNotification, 0);
                         }
                         else if (nResult != 0)
                         {
                             NotificationViewModule.TranslateSDKErrorToNotify(
-                                (int)VMSTaskType._nSetDevDefine, nResult, 0);
+                                (int)VMSTaskType.SetupTask, nResult, 0);
                         }
                     });
                 }
@@ -486,7 +486,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 // told the operation is empty and nothing is queued.
                 if (_objDevParams._sDevUniqueKey == null || _objDevParams._objDeviceInfo == null)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType._nSetDevDefine, 
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, 
                         LanguageDefines._objOperateIsEmpty.ToString(), 0);
                     return bResult;
                 }
@@ -509,26 +509,26 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
 
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu._objConfigBackup:
+                    case DeviceSetupMenu.NVRBackupRestore:
                         if (!BackupNRestoreGrid.CheckIfCanProcess(sNameValue))
                         {
                             return bResult;
                         }
                         break;
 
-                    case DeviceSetupMenu._objPatchInstall:
+                    case DeviceSetupMenu.NVRPatch:
                         if (!PatchInstallGrid.CheckIfCanProcess(sNameValue)) return bResult;
                         break;
 
-                    case DeviceSetupMenu._objUpdatePatch:
+                    case DeviceSetupMenu.NVRReboot:
                         if (!RebootSetGrid.CheckIfCanProcess(sNameValue)) return bResult;
                         break;
 
-                    case DeviceSetupMenu._objSystemUpgrade:
+                    case DeviceSetupMenu.NVRUpgrade:
                         if (!SystemUpgradeGrid.CheckIfCanProcess(sNameValue)) return bResult;
                         break;
 
-                    case DeviceSetupMenu._objDevReset:
+                    case DeviceSetupMenu.NVRFactorySet:
                         if (!FactoryResetGrid.CheckIfCanProcess(sNameValue)) return bResult;
                         break;
                     default:
@@ -573,11 +573,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews
                 bIsEvriRelDesignedView = false;
                 bIsHideAutoRebootView = false;
 
-                if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.NVR) return;
-                if (_objDevSetupParams._nDevBrandType == DevBrandType.IVY) bIsEvriRelDesignedView = true;
+                if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.ALVOVIA_DEV_NVR) return;
+                if (_objDevSetupParams._nDevBrandType == DevBrandType.EvriRel) bIsEvriRelDesignedView = true;
                 else bIsHideAutoRebootView = true;
 
-                if (_objDevSetupParams._nDevBrandType == DevBrandType.IVY)
+                if (_objDevSetupParams._nDevBrandType == DevBrandType.EvriRel)
                 {
                     if (_objDevParams._objDeviceInfo != null && _objDevParams._objDeviceInfo._objBaseInfos != null)
                     {

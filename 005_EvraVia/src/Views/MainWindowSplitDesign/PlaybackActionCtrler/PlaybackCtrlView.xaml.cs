@@ -10,6 +10,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
+using EvraVia.ViewsModule.PlayerWndManager;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
 
@@ -135,13 +136,13 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 {
                     // An Undefined state means nothing is paused, so the click forces a start or
                     // pause and the UI shows the pause state.
-                    case PlaybackStateUI.PLAYBACK_STATE_UI_Undefined:
+                    case PlaybackStateUI.ShowOpenUI:
                         bPlayForceOperation = true;
 
                         SetPlayActionUI(true, true);
 
                         break;
-                    case PlaybackStateUI.PLAYBACK_STATE_UI_Pause:
+                    case PlaybackStateUI.ShowPauseUI:
                     case PlaybackStateUI.PLAYBACK_STATE_UI_Resume:
                         SetPlayActionUI(false, true);
                         break;
@@ -189,7 +190,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 if (!PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out PlaybackUICtrlModule objPlaybackUICtrlModule))
                     return;
 
-                objPlaybackUICtrlModule._PlaybackStateUI = bIsPauseUI ? PlaybackStateUI.PLAYBACK_STATE_UI_Pause : PlaybackStateUI.PLAYBACK_STATE_UI_Undefined;
+                objPlaybackUICtrlModule._PlaybackStateUI = bIsPauseUI ? PlaybackStateUI.ShowPauseUI : PlaybackStateUI.ShowOpenUI;
                 objPlaybackUICtrlModule._bIsJumpPlayActionOnly = bIsJumpPlayActionOnly;
                 if (bIsClickAtStopAll)
                 {

@@ -291,7 +291,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
         {
             try
             {
-                PreviewWindowModule.SwitchPlaybackWndStretchMode();
+                ViewsModule.MainWindowModule.SwitchPlaybackWndStretchMode();
             }
             catch (Exception exception)
             {

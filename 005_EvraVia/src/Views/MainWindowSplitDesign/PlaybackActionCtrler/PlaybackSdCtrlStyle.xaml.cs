@@ -11,6 +11,7 @@ using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
+using EvraVia.ViewsModule.PlayerWndManager;
 using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar;
 using EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler;
 using System.Collections.Generic;
@@ -241,7 +242,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
 
                 PlaybackExpandView.SetSdRecordPlayIndex(nFirstFindPlayIndex);
 
-                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter._nPlaybackDebugLog, "About To Play-Index", nFirstFindPlayIndex);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "About To Play-Index", nFirstFindPlayIndex);
             }
 
             catch (Exception objException)
@@ -329,7 +330,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 double nRate = _nPlaybackSetSeekPos / SdPlaybackPlayPercent.Maximum;
                 PlaybackWndManager.PlaybackSeekToTime(nRate);
 
-                DordaNix.WriteDebugLog((int)IVYLogWriteType.LOG_TYPE_TEXT, LogWriteFilter._nPlaybackDebugLog, nRate);
+                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, nRate);
             }
 
             catch (Exception objException)

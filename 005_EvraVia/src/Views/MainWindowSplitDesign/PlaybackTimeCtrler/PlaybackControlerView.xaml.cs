@@ -11,6 +11,7 @@ using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpandBar
 using EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler;
 using EvraVia.Views.PlaybackDownload;
 using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
+using EvraVia.ViewsModule.PlayerWndManager;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -40,6 +40,21 @@ namespace EvraVia.Views.SystemSetup.BatchConfigSet
         /// </summary>
         private bool _bIsCancelClicked;
 
+        /// <summary>
+        /// Device group views by group id, filled by DevConfigSetModule.InitExportOrImportViewUI.
+        /// </summary>
+        private Dictionary<long, DevConfigSetGroupView> _dicDevGroups;
+
+        /// <summary>
+        /// Group UI elements by key, filled with the group views.
+        /// </summary>
+        private ConcurrentDictionary<string, UIElement> _dicUIElement;
+
+        /// <summary>
+        /// Grid rows of the group list by key.
+        /// </summary>
+        private ConcurrentDictionary<string, RowDefinition> _dicRowList;
+
         #region Constructor
 
         public BatchCfgImportView()
@@ -308,7 +323,7 @@ namespace EvraVia.Views.SystemSetup.BatchConfigSet
             try
             {
                 if (!DialogHelperEx.PopupOperateConfirmWnd("", 
-                        VMSTaskType.OperateRecord,
+                        VMSTaskType.DevCfgImportCancelTask,
                         LanguageDefines._objCancelImportNotice.ToString()))
                 {
                     return bIsNeedCancel;

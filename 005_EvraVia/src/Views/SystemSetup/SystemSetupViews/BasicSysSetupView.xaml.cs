@@ -6,6 +6,7 @@ using CynoNia.Model.Others;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.WebModule.CloudBusiness;
+using EvraVia.ViewsModule.SystemSetupModule;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -129,12 +130,12 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 string recordPathText = RecordPath?.Text;
                 if (RecordPath == null || IsEmpty(ref recordPathText))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType._VMSTaskType_Format_Check_Failed, LanguageDefines._objOperateIsEmpty + "", 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objOperateIsEmpty + "", 0);
                     return isSuccess;
                 }
                 string newRecordPath = RecordPath.Text;
                 //校验文件夹是否存在
-                if (!VMSFileHelper.JudgeNCreateDirectory(newRecordPath, RecordPathText.Text, VMSTaskType._VMSTaskType_Format_Check_Failed, true))
+                if (!VMSFileHelper.JudgeNCreateDirectory(newRecordPath, RecordPathText.Text, VMSTaskType.DefaultTask, true))
                 {
                     return isSuccess;
                 }
@@ -162,12 +163,12 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 string snapPathText = SnapCapturePath?.Text;
                 if (SnapCapturePath == null || IsEmpty(ref snapPathText))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType._VMSTaskType_Format_Check_Failed, LanguageDefines._objOperateIsEmpty + "", 0);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask, LanguageDefines._objOperateIsEmpty + "", 0);
                     return isSuccess;
                 }
                 string newSnapPath = SnapCapturePath.Text;
                 //校验文件夹是否存在
-                if (!VMSFileHelper.JudgeNCreateDirectory(newSnapPath, SnapCapturePath.Text, VMSTaskType._VMSTaskType_Format_Check_Failed, true))
+                if (!VMSFileHelper.JudgeNCreateDirectory(newSnapPath, SnapCapturePath.Text, VMSTaskType.DefaultTask, true))
                 {
                     return isSuccess;
                 }

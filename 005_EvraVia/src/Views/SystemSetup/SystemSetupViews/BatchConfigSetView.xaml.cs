@@ -12,6 +12,7 @@ using CyvaRia;
 
 using EvraVia.ViewsModule;
 using EvraVia.Views.SystemSetup.BatchConfigSet;
+using DeviceUIModule = EvraVia.ViewsModule.DeviceUIModule;
 
 using CynoNia.Model.WinApi;
 using CynoNia.Model.Wins;

@@ -19,6 +19,21 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
     {
         private delegate Point GetDragDropPosition(IInputElement theElement);
 
+        /// <summary>
+        /// Row index where the current drag started; -1 when no drag is running.
+        /// </summary>
+        private int _nPreRowIndex;
+
+        /// <summary>
+        /// Groups shown in the z-index list, in display order.
+        /// </summary>
+        private ObservableCollection<GroupInfosInDb> _dicGroupInfosInDb;
+
+        /// <summary>
+        /// Time before which a new drag or drop is ignored.
+        /// </summary>
+        private DateTime _objDragInterval;
+
         public GroupSysSetup()
         {
             _nPreRowIndex = -1;

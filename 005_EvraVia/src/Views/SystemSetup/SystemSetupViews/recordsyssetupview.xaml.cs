@@ -28,6 +28,14 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
         private string _sIndependentRecLastModifiedDevKey = null;
         private UriView _UriView = null;
         private List<DevInfoInDb> _listDBDevices = null;
+        /// <summary>
+        /// Week schedule grid shown in WeekSelectGrid.
+        /// </summary>
+        private WeekDateSelect _objWeekDateSelect = null;
+        /// <summary>
+        /// Record status rows shown in ScheduleRecordList.
+        /// </summary>
+        private ObservableCollection<DeviceRecordStatus> _listDevRecordStatus = null;
         public RecordSysSetupView()
         {
             // The week grid must exist before InitializeComponent and InitView, because InitView
@@ -124,9 +132,9 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
 
                 long[] arrWeekTimeUI = null;
                 arrWeekTimeUI = _objWeekDateSelect.GetClickedArea();
-                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.AbilityRecord, objDeviceRecordStatus.IsNeedRecord);
-                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.AbilityRecordWithAlarm, objDeviceRecordStatus.IsNeedAlarmRecord);
-                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.AbilityCaptureWithAlarm, objDeviceRecordStatus.IsNeedAlarmSnapShot);
+                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.ScheduleRecordAbility, objDeviceRecordStatus.IsNeedRecord);
+                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.AlarmRecordAbility, objDeviceRecordStatus.IsNeedAlarmRecord);
+                objDbDevInfoShell.SetLocalAbilities(LocalAbilityType.AlarmSnapShotAbility, objDeviceRecordStatus.IsNeedAlarmSnapShot);
                 // The schedule is always taken from the week grid, so it belongs to the device
                 // whose schedule is currently displayed.
                 objDbDevInfoShell._objDevInfoInDb.RecordSchedule = StringHelper.TranslateRecordSchedulesToStr(arrWeekTimeUI);;
@@ -231,9 +239,9 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                         Sequence = ++iSeq,
                         Name = objDBDevInfo.Name,
                         ProductName = objDBDevInfo.ProductName,
-                        IsNeedRecord = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AbilityRecord),
-                        IsNeedAlarmRecord = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AbilityRecordWithAlarm),
-                        IsNeedAlarmSnapShot = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AbilityCaptureWithAlarm)
+                        IsNeedRecord = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.ScheduleRecordAbility),
+                        IsNeedAlarmRecord = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AlarmRecordAbility),
+                        IsNeedAlarmSnapShot = objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AlarmSnapShotAbility)
                     };
                     _listDevRecordStatus?.Add(objDeviceRecordStatus);
                 }
@@ -305,14 +313,14 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     // is not enough.
                     if (!bIsEnableScheduleRecord && !bIsAlarmRecord)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MainUser, LanguageDefines._objRecordSetWithNoType.ToString(), GeneralReceivedFlag.NoAck);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordTask, LanguageDefines._objRecordSetWithNoType.ToString(), 0);
                         return bIsTrue;
                     }
                     long[] arrWeekTimeUI = null;
                     arrWeekTimeUI = _objWeekDateSelect.GetClickedArea();
                     if (arrWeekTimeUI == null)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MainUser, LanguageDefines._objRecordSetWithNoDate.ToString(), GeneralReceivedFlag.NoAck);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordTask, LanguageDefines._objRecordSetWithNoDate.ToString(), 0);
                         return bIsTrue;
                     }
                     bool bIsFound = false;
@@ -330,7 +338,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     // schedule decides.
                     if (bIsEnableLocalRecord && !bIsFound)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MainUser, LanguageDefines._objRecordSetWithNoDate.ToString(), GeneralReceivedFlag.NoAck);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordTask, LanguageDefines._objRecordSetWithNoDate.ToString(), 0);
                         return bIsTrue;
                     }
                     LocalConfigHelper._IsEnableLocalRecord = bIsEnableLocalRecord;
@@ -354,8 +362,8 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     foreach (DevInfoInDb objDBDevInfo in _listDBDevices)
                     {
                         objDbDevInfoShell.SetDevInfoInDb(objDBDevInfo);
-                        if (objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AbilityRecord)
-                            || objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AbilityRecordWithAlarm))
+                        if (objDbDevInfoShell.GetLocalAbility(LocalAbilityType.ScheduleRecordAbility)
+                            || objDbDevInfoShell.GetLocalAbility(LocalAbilityType.AlarmRecordAbility))
                         {
                             bIsEnabled = true;
                             // A device with schedule or alarm recording switched on but an empty
@@ -368,7 +376,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     }
                     if (!bIsEnabled)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.MainUser, LanguageDefines._objRecordSetWithNoType.ToString(), GeneralReceivedFlag.NoAck);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordTask, LanguageDefines._objRecordSetWithNoType.ToString(), 0);
                         return bIsTrue;
                     }
                     LocalConfigHelper._IsEnableLocalRecord = bIsEnableLocalRecord;

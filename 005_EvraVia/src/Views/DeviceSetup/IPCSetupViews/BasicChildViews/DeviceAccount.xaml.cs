@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using CynoNia.Defines.DeviceDefines;
+using EvraVia.Views.DeviceSetup.IpcNvrCommonViews;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 {
@@ -25,6 +26,34 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
         private int _nSelectedAccountIndex;
+        /// <summary>
+        /// 是否显示管理员权限
+        /// </summary>
+        private bool _bIsShowAdminPrivilege = false;
+        /// <summary>
+        /// 是否显示操作员权限
+        /// </summary>
+        private bool _bIsShowOperatorPrivilege = false;
+        /// <summary>
+        /// 是否显示访客权限
+        /// </summary>
+        private bool _bIsShowVisitorPrivilege = false;
+        /// <summary>
+        /// 待添加的用户账号
+        /// </summary>
+        private DevUserAccounts _objAddDevUserAccount = null;
+        /// <summary>
+        /// 待删除的用户账号
+        /// </summary>
+        private DevUserAccounts _objDelDevUserAccount = null;
+        /// <summary>
+        /// 用户账号列表
+        /// </summary>
+        private ObservableCollection<DevUserAccounts> _dicUserAccounts = null;
+        /// <summary>
+        /// 权限列表
+        /// </summary>
+        private ObservableCollection<PrivilegeInfos> _dicPrivilegeInfos = null;
 
         public DeviceAccount()
         {
@@ -152,15 +181,15 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             {
                 if (_objDevSetupParams._bIsSaveConfigs == true)
                 {
-                    if (_objDevSetupParams._nOperateType == SetupOperateType.AddAccount)
+                    if (_objDevSetupParams._nOperateType == SetupOperateType.AddDevAccount)
                     {
                         HandleAddDevAccount(ref nResult, ref sNotification);
                     }
-                    else if (_objDevSetupParams._nOperateType == SetupOperateType.SetAccount)
+                    else if (_objDevSetupParams._nOperateType == SetupOperateType.ModifyDevAccount)
                     {
                         HandleSetDevAccount(ref nResult, ref sNotification);
                     }
-                    else if (_objDevSetupParams._nOperateType == SetupOperateType.DelAccount)
+                    else if (_objDevSetupParams._nOperateType == SetupOperateType.DelDevAccount)
                     {
                         HandleDelDevAccount(ref nResult, ref sNotification);
                     }
@@ -241,7 +270,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 
                 // The operation type is set to SetAccount even when validation fails, so the next
                 // save sends a modify request.
-                _objDevSetupParams._nOperateType = SetupOperateType.SetAccount;
+                _objDevSetupParams._nOperateType = SetupOperateType.ModifyDevAccount;
             }
             catch(Exception ex)
             {
@@ -456,7 +485,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
 
                 if (_dicUserAccounts == null)
                 {
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.DEVICESETUP, 4);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, 4);
                     return;
                 }
 
@@ -523,10 +552,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 _objAddDevUserAccount.Privilege = (int)objAccountManagerView._nAccountPrivilage;
 
                 // The operation type tells HandleSetting which request to send when the save runs.
-                _objDevSetupParams._nOperateType = SetupOperateType.AddAccount;
+                _objDevSetupParams._nOperateType = SetupOperateType.AddDevAccount;
                 // Starts the save through the settings task, which reaches HandleSetting on this
                 // panel.
-                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.Account, true);
+                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.UserAccounts, true);
             }
             catch (Exception ex)
             {
@@ -541,7 +570,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             {
                 if(_dicUserAccounts == null)
                 {
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.DEVICESETUP, 4);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, 4);
                     return;
                 }
 
@@ -573,8 +602,8 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 // so only the account name changes.
                 _dicUserAccounts[_nSelectedAccountIndex].DevNewPassword = (objAccountManagerView._sAccountModifyNewPwd.Length > 0)? objAccountManagerView._sAccountModifyNewPwd:objAccountManagerView._sAccountOriginalPwd;
 
-                _objDevSetupParams._nOperateType = SetupOperateType.SetAccount;
-                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.Account, true);
+                _objDevSetupParams._nOperateType = SetupOperateType.ModifyDevAccount;
+                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.UserAccounts, true);
             }
             catch (Exception ex)
             {
@@ -588,7 +617,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             {
                 if (_dicUserAccounts == null)
                 {
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.DEVICESETUP, 4);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, 4);
                     return;
                 }
 
@@ -615,8 +644,8 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                     return;
                 }
 
-                _objDevSetupParams._nOperateType = SetupOperateType.DelAccount;
-                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.Account, true);
+                _objDevSetupParams._nOperateType = SetupOperateType.DelDevAccount;
+                BasicSettings.DoTaskManagePatcher(DeviceSetupMenu.UserAccounts, true);
             }
             catch (Exception ex)
             {

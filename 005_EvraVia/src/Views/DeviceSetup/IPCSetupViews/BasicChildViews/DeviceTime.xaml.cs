@@ -78,7 +78,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 // DST is hidden for this kit type, and GetDeviceTimeUI then always sends DST as
                 // off.
-                if (_objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) != null && objDevFlagsFromVMS._nDevKitType == DevKitFromVMSType._DEVKITTYPE_VMS_INDIGO)
+                if (_objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) != null && objDevFlagsFromVMS._nDevKitType == DevKitType._DEVKITTYPE_VMS_INDIGO)
                 {
                     DialogHelper.RefreshUIVisibility(DSTStackPanel, false);
                     _bIsNotSupportDst = true;
@@ -112,7 +112,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                         // When DST is off, the months are not checked.
                         if (_bIsDSTEnable && fromMonthIndex == toMonthIndex)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType._VMS_TASK_DEVICE_SETUP_AUDIO, LanguageDefines._objDSTMonthCannotBeSame.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objDSTMonthCannotBeSame.ToString());
                             return;
                         }
                     }
@@ -538,7 +538,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                         if (!_bIsBeginAutoTimer)
                         {
                             _bIsBeginAutoTimer = true;
-                            ThreadQueueDispatcher.PushDevSetupBusinessTask((int)DeviceSetupMenu._BASIC_DEVTIME, HandleTimer);
+                            ThreadQueueDispatcher.PushDevSetupBusinessTask((int)DeviceSetupMenu.DeviceAutoTimer, HandleTimer);
                         }
                     }
                     catch (Exception exception)
@@ -566,7 +566,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             try
             {
                 // A task queued for another menu exits at once and allows a later restart.
-                if (nSetupMenuName != DeviceSetupMenu._BASIC_DEVTIME)
+                if (nSetupMenuName != DeviceSetupMenu.DeviceAutoTimer)
                 {
                     _bIsBeginAutoTimer = false;
                     return nResult;
@@ -589,7 +589,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                         {
                             // After a PC sync, the next tick takes its time from TimeHelper once
                             // and then returns to local ticking.
-                            _ = TimeHelper.GetDeviceTime(_objTimeParams._bIsDst, _bLastDSTIsDisable, nTimeZoneOffsetSeconds, out _objTimeParams._objDevTime);
+                            TimeHelper.GetDeviceTime(_objTimeParams._bIsDst, _bLastDSTIsDisable, nTimeZoneOffsetSeconds, out _objTimeParams._objDevTime);
                             _bIsSyncWithTerminal = false;
                         }
 

@@ -225,16 +225,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 //设置移动侦测配置
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetPirAlarmInfos(true, ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmConfig);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetPirAlarmInfos(true, ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmConfig);
                 //设置移动侦测次数（录像时间）
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetPirAlarmTimeInfos(true, ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmTimeConfig);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetPirAlarmTimeInfos(true, ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmTimeConfig);
 
                 //设置移动侦测联动Siren配置
                 int nSirenLinkageResult = 0;
                 // Siren linkage results stay in locals, so a linkage failure never changes the
                 // nResult or sNotification reported for the save.
                 string sSirenLinkageNotification = string.Empty;
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetSirenLinkageInfos(_bIsSirLinkageEnable, ref nSirenLinkageResult, ref sSirenLinkageNotification, ref _objDevParams);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleSetSirenLinkageInfos(_bIsSirLinkageEnable, ref nSirenLinkageResult, ref sSirenLinkageNotification, ref _objDevParams);
             }
             catch (Exception ex)
             {
@@ -251,16 +251,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 //获取移动侦测配置
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetPirAlarmInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmConfig);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetPirAlarmInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmConfig);
                 //获取移动侦测次数（录像时间）
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetPirAlarmTimeInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmTimeConfig);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetPirAlarmTimeInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objPIRAlarmTimeConfig);
 
                 //获取移动侦测联动声光报警配置
                 int nSirenLinkageResult = 0;
                 // As with the save path, the siren linkage read reports into locals and cannot
                 // change the caller's result.
                 string sSirenLinkageNotification = string.Empty;
-                DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetSirenLinkageInfos(ref nSirenLinkageResult, ref sSirenLinkageNotification, ref _objDevParams, ref _bIsSirLinkageEnable);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetDetectionBusiness.HandleGetSirenLinkageInfos(ref nSirenLinkageResult, ref sSirenLinkageNotification, ref _objDevParams, ref _bIsSirLinkageEnable);
 
                 //切换到UIthread进行Slider的值的填充
                 Dispatcher.BeginInvoke((Action)(() =>
@@ -322,7 +322,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 //弹出确认弹窗
-                if (!Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.VMSTaskType_Disarming, sPopupConfirmNotice, string.Empty, string.Empty, true))
+                if (!Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.SetupTask, sPopupConfirmNotice, string.Empty, string.Empty, true))
                 {
                     //重置原样
                     IsEnableMotionDetect.IsChecked = true;

@@ -107,7 +107,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 }
 
                 // Door bell row           — iDoorbell kit only (type 1000)
-                if ((CynoNia.SDK.Enums.DEV_KIT_TYPE)objFocusDevFlagsFromVMS._nDevKitType == CynoNia.SDK.Enums.DEV_KIT_TYPE.iDoorbell)
+                if (objFocusDevFlagsFromVMS._nDevKitType == CynoNia.SDK.DevKitType.DoorBell)
                 {
                     DialogHelper.RefreshUIVisibility(DoorBellLinkageGrid, true, false, 0.4);
                 }

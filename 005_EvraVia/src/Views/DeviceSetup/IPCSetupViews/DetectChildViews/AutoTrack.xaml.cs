@@ -58,6 +58,36 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
         }
 
         /// <summary>
+        /// 初始化视图: 记录设备参数与共用的布防时间选择器, 按设备能力确定可配置项, 再初始化雷达与追踪子视图
+        /// </summary>
+        /// <param name="objDevParams">设备视图独立参数块</param>
+        /// <param name="objSetupViewCommonParams">设备视图公共参数块</param>
+        /// <param name="objWeekDateSelect">共用的布防时间选择器</param>
+        public void InitView(in SetupViewDevParams objDevParams, ref SetupViewCommonParams objSetupViewCommonParams, ref WeekDateSelect objWeekDateSelect)
+        {
+            try
+            {
+                _objDevParams = objDevParams;
+                _objDevSetupParams = objSetupViewCommonParams;
+                _objWeekDateSelect = objWeekDateSelect;
+                DeviceAbilities objDevAbility = null;
+                _objDevParams?.GetDeviceAbilities(ref objDevAbility);
+                if (objDevAbility != null)
+                {
+                    _bRadarDetectFlag = objDevAbility._bRadarDetectFlag;
+                    _bHumanTrackFlag = objDevAbility._bHumanTrackFlag;
+                    _bRadarHumanTrackScheduleFlag = objDevAbility._bRadarHumanTrackScheduleFlag;
+                }
+                RadarDetectGrid.InitView(objDevParams, ref objSetupViewCommonParams, this);
+                HumanTrackGrid.InitView(objDevParams, ref objSetupViewCommonParams, this);
+            }
+            catch (Exception e)
+            {
+                ExceptionHelper.ExceptionParser(false, ref e);
+            }
+        }
+
+        /// <summary>
         /// 获取UI上的配置
         /// </summary>
         /// <param name="bIsEnableDetect"></param>
@@ -155,7 +185,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                     return;
                 }
                 //处理云台自检
-                if (_objDevSetupParams._nOperateType == SetupOperateType.TEST)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.PTZSelfTest)
                 {
                     // In test mode only the self test runs; radar, tracking and schedule are
                     // neither read nor written on this pass.

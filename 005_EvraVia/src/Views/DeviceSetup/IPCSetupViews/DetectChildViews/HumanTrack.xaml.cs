@@ -99,11 +99,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 //只有单纯 点击 设置按钮, 才判断
-                if(_objDevSetupParams._nOperateType == SetupOperateType.TEST)
+                if(_objDevSetupParams._nOperateType == SetupOperateType.PTZSelfTest)
                 {
                     // Reset before the self test runs, so the next HandleSetting goes back to
                     // normal read or save even if the test call throws.
-                    _objDevSetupParams._nOperateType = SetupOperateType.NONE;
+                    _objDevSetupParams._nOperateType = SetupOperateType.GetConfig;
                     //判断是否支持设置PTZ自检, 最低优先级
                     if (_bIsPTZSelfTestFlag)
                     {
@@ -219,7 +219,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 //自检优先级最低
-                this._objDevSetupParams._nOperateType = SetupOperateType.TEST;
+                this._objDevSetupParams._nOperateType = SetupOperateType.PTZSelfTest;
                 DetectSettingsView.HandleClickSetupBtn();
             }
             catch (Exception ex)

@@ -28,6 +28,14 @@ public partial class IODetect : UserControl
     private bool _bIsInitedView = false;
     private SetupViewDevParams _objDevParams;
     private SetupViewCommonParams _objDevSetupParams;
+    /// <summary>
+    /// 侦测界面参数
+    /// </summary>
+    private DetectionRelatedParam _objVMSDetectUIParam = null;
+    /// <summary>
+    /// 电脑声音报警信息
+    /// </summary>
+    private PCAudioAlarmInfos _objPCAudioAlarmInfos = null;
     private UriView _UriView = null;  //显示布防的byte数组
     private WeekDateSelect _objWeekDateSelect = null;  //布防控件
     private DetectionSensitivity _objDetectionSensitivity = null;  //共用的灵敏度UserControl控件（高中低）
@@ -96,7 +104,7 @@ public partial class IODetect : UserControl
         {
             switch (nSetupMenuName)
             {
-                case DeviceSetupMenu.DeviceSetupMenu_GetIODetectInfos:
+                case DeviceSetupMenu.IODetect:
                     {
                         // When the shared flag says configs are being saved, this menu means save
                         // and then reload. Otherwise it only reads from the device.
@@ -124,7 +132,7 @@ public partial class IODetect : UserControl
                         break;
                     }
 
-                case DeviceSetupMenu.DeviceSetupMenu_ClearIOOutputInfos:
+                case DeviceSetupMenu.IODetectEx:
                     {
                         //报警请求
                         this.HandleClearIOOutputInfos(ref nResult, ref sNotification);
@@ -264,7 +272,7 @@ public partial class IODetect : UserControl
             DetectSettingsView.GetDetectionParamInInit(ref this._objDetectionSensitivity, out this._bIsShow3LevelSenstivity, out this._objPCAudioAlarmInfos._bCanSendPCAudioAlarm);
 
             //设备支持PC声音选项，展示之，反之，不显示
-            _ = DialogHelper.RefreshUIVisibility(this.IOPCSound, this._objPCAudioAlarmInfos._bCanSendPCAudioAlarm);
+            DialogHelper.RefreshUIVisibility(this.IOPCSound, this._objPCAudioAlarmInfos._bCanSendPCAudioAlarm);
         }
         catch (Exception ex)
         {
@@ -442,7 +450,7 @@ public partial class IODetect : UserControl
                 return;
 
             //处理清除IO侦测回调的信息
-            _ = DetectSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DeviceSetupMenu_ClearIOOutputInfos);
+            DetectSettingsView.DoTaskManagePatcher(DeviceSetupMenu.IODetectEx);
         }
         catch (Exception ex)
         {

@@ -200,7 +200,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 
                             // The siren linkage option applies only to NVR devices; other devices
                             // leave the field untouched.
-                            if (DeviceAbilities.DevNVR == objDevFlagsFromVMS._nDevKitType) 
+                            if (DevKitType.FirmwareNVR == objDevFlagsFromVMS._nDevKitType) 
                             { 
                                 _objVMSDetectUIParam._bIsSirLinkageEnable =
                                     IsEnableSirLinkage.IsChecked.GetValueOrDefault();
@@ -214,7 +214,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                             _objVMSDetectUIParam._bIsCarDetectEnable = false;
                             _objVMSDetectUIParam._bIsPetDetectEnable = false;
 
-                            if (DeviceAbilities.DevNVR == objDevFlagsFromVMS._nDevKitType)
+                            if (DevKitType.FirmwareNVR == objDevFlagsFromVMS._nDevKitType)
                             {
                                 _objVMSDetectUIParam._bIsSirLinkageEnable = false;
                             }
@@ -310,7 +310,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                                 9,
                                 true);
 
-                        if (DeviceAbilities.DevNVR == objDevFlagsFromVMS._nDevKitType)
+                        if (DevKitType.FirmwareNVR == objDevFlagsFromVMS._nDevKitType)
                         {
                             // OR-assigns the whole linkage word rewritten with bit 0 set to the
                             // siren checkbox, so on an NVR a checked siren box forces bit 0 on and
@@ -549,7 +549,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 string sAPICode = default;
                 DevSetDetectionBusiness.HandleGetAlgorithmLicense(
                     ref nResult, ref sNotification,
-                    ref _objDevParams, ref sAPICode);
+                    ref _objDevParams, out sAPICode);
 
                 CloudDevBusiness.QueryDevPedestrianLicense("2",
                     sDevMac, sAPICode, out result, out resultInfo);
@@ -599,7 +599,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                     ref _objJalvirexFreeBlockMDInfos,
                     ref _objJalvirexRowColumnMDInfos,
                     ref _objIvyRowColumnMDInfos,
-                    ref _objX0ToX15ZoneAreaParams);
+                    out _objX0ToX15ZoneAreaParams);
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
 
@@ -656,10 +656,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 
                 //----------------------------------------------------
                 //Refresh detection area form detection parameters
-                _objImageZoneSelect.SetDetectionAreaStyle(ref _objDevDetectAreaStyle);
+                _objImageZoneSelect.SetDetectionAreaStyle(ref _objDevDetectAreaStyle, _objDevParams._nOperateChannel);
                 // Style C devices use the X0–X15 zone parameters, while all other styles use the
                 // area string prepared for the UI.
-                if (_objDevDetectAreaStyle != null && _objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.DevDetectionAreaStyleC)
+                if (_objDevDetectAreaStyle != null && _objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.X0ToX15Block)
                 {
                     _objImageZoneSelect.SetZoneArea(ref this._objX0ToX15ZoneAreaParams);
                 }
@@ -671,7 +671,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 // be compared against the motion area.
                 if (this._objBlueRedImageZoneSelect is not null)
                 {
-                    this._objBlueRedImageZoneSelect.SetDetectionAreaStyle(ref _objDevDetectAreaStyle);
+                    this._objBlueRedImageZoneSelect.SetDetectionAreaStyle(ref _objDevDetectAreaStyle, _objDevParams._nOperateChannel);
                     this._objBlueRedImageZoneSelect.SetZoneArea(_objDevDetectAreaStyle._sBlueRedLightArea,
                         _objDevDetectAreaStyle._sDetectionAreaUsedInUI);
                 }
@@ -687,7 +687,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 
                 if (objDevAbilities._bOMLFaceFlag)
                 {
-                    DevSetDetectionBusiness.HandleGetOMLFaceInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objOMLFaceParams);
+                    DevSetDetectionBusiness.HandleGetOMLFaceInfos(ref nResult, ref sNotification, ref _objDevParams, out _objOMLFaceParams);
                 }
 
                 // Every control is written on the UI thread because this reload can run off it
@@ -755,7 +755,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                     IsEnablePetDetect.IsChecked = _objVMSDetectUIParam._bIsPetDetectEnable;
                     // On NVRs the siren checkbox mirrors linkage bit 0, the same bit the camera
                     // sound checkbox shows.
-                    if (DeviceAbilities.DevNVR == objDevFlagsFromVMS._nDevKitType)
+                    if (DevKitType.FirmwareNVR == objDevFlagsFromVMS._nDevKitType)
                     {
                         IsEnableSirLinkage.IsChecked = NumberHelper.GetBitValue(
                         _objVMSDetectUIParam._nDetectLinkage, 0);
@@ -870,7 +870,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                         ref _objDevDetectAreaStyle);
                 }
 
-                if (_objDevDetectAreaStyle != null && _objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.DevDetectionAreaStyleC)
+                if (_objDevDetectAreaStyle != null && _objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.X0ToX15Block)
                 {
                     DevSetDetectionBusiness.HandleSetX0ToX15ZoneArea(
                         ref nSubResult,
@@ -948,7 +948,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                     // The blue/red area is worked out against the newly read motion area, so the
                     // motion area has to be read first.
                     this._objDevDetectAreaStyle._sBlueRedLightArea = this._objBlueRedImageZoneSelect?.GetZoneAreaComparingWithNewestMotionArea(this._objDevDetectAreaStyle._sMotionDetectArea);
-                    if (this._objDevDetectAreaStyle != null && this._objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.DevDetectionAreaStyleC)
+                    if (this._objDevDetectAreaStyle != null && this._objDevDetectAreaStyle._nDevDetectionType == DevDetectionType.X0ToX15Block)
                     {
                         this._objX0ToX15ZoneAreaParams = this._objImageZoneSelect?.GetDoorBellZoneArea();
                     }

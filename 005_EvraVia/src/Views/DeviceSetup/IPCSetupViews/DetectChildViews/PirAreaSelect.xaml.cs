@@ -40,6 +40,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
         /// display text.
         /// </summary>
         public static Dictionary<int, string> _dicPirTimeForLights = new Dictionary<int, string>();
+        /// <summary>
+        /// 白光灯亮度
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.WhiteLightBrightness _objWhiteLightBrightness = null;
         #endregion
 
         #region Constructor Region
@@ -205,7 +209,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 string sTempNotification = string.Empty;
 
                 //红外灯使能状态
-                DevSetVideoBusiness.HandleGetPIREnableStatus(ref nTempResult, ref sTempNotification, ref _objDevParams, ref _nPirEnableStatus);
+                DevSetVideoBusiness.HandleGetPIREnableStatus(ref nTempResult, ref sTempNotification, ref _objDevParams, out _nPirEnableStatus);
                 if (nTempResult != 0 || (sTempNotification != null && sTempNotification.Length > 0))
                 {
                     nResult = nTempResult;
@@ -213,7 +217,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 }
 
                 //灵敏度
-                DevSetVideoBusiness.HandleGetPIRSensitivity(ref nTempResult, ref sTempNotification, ref _objDevParams, ref _nPirSensitivity);
+                DevSetVideoBusiness.HandleGetPIRSensitivity(ref nTempResult, ref sTempNotification, ref _objDevParams, out _nPirSensitivity);
                 if (nTempResult != 0 || (sTempNotification != null && sTempNotification.Length > 0))
                 {
                     nResult = nTempResult;

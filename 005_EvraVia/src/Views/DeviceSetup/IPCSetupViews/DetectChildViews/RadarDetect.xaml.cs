@@ -217,7 +217,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 // The left/right zone controls are shown only for models whose abilities set
                 // _bRadarLeftRightSplitSetFlag. They start collapsed in the markup.
                 DialogHelper.RefreshUIVisibility(LeftRightRadarModeGrid, objDeviceAbilities._bRadarLeftRightSplitSetFlag, false);
-                DialogHelper.RefreshUIVisibility(IndoorCameraTypeGrid, false == DeviceHelper.IsOutdoorCameraType(objDevInfoInDb.Uid), false);
+                DialogHelper.RefreshUIVisibility(IndoorCameraTypeGrid, false == objDeviceAbilities._bOutdoorFlag, false);
 
                 // Models whose range starts at 4 m get labels from 4m to 8m, one per slider step 1
                 // to 5. For example, a value of 3 shows under "6m". Other models keep whatever

@@ -146,7 +146,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 else
                 {
                     // 启用智能侦测
-                    if (_objDevSetupParams._nOperateType == SetupOperateType.ActivateOMLAI)
+                    if (_objDevSetupParams._nOperateType == SetupOperateType.ActivateSmartAI)
                     {
                         HandleActivateSmartDetectInfos(ref nResult, ref sNotification);
                     }
@@ -391,13 +391,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                                                                    ref _objJalvirexFreeBlockMDInfos,
                                                                    ref _objJalvirexRowColumnMDInfos,
                                                                    ref _objIvyRowColumnMDInfos,
-                                                                   ref objAreaZoneTpl);
+                                                                   out objAreaZoneTpl);
 
                 // OML已启用智能人脸侦测
                 var bHasEnableFace = false;
                 if (_objDevParams._objDeviceInfo._objAbilities._bOMLFaceFlag)
                 {
-                    DevSetDetectionBusiness.HandleGetOMLFaceInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objOMLFaceParams);
+                    DevSetDetectionBusiness.HandleGetOMLFaceInfos(ref nResult, ref sNotification, ref _objDevParams, out _objOMLFaceParams);
                     // Only the value 1 counts as enabled. A null parameter object counts as
                     // disabled.
                     bHasEnableFace = _objOMLFaceParams != null && _objOMLFaceParams.isEnable == 1;
@@ -567,7 +567,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
             try
             {
                 // 标记正在处理启用智能侦测
-                _objDevSetupParams._nOperateType = SetupOperateType.ActivateOMLAI;
+                _objDevSetupParams._nOperateType = SetupOperateType.ActivateSmartAI;
 
                 // 开通按钮
                 DetectSettingsView.HandleClickSetupBtn();

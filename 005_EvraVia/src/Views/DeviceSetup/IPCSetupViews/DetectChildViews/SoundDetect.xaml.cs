@@ -479,7 +479,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                 if (objCurDeviceAbilities._bMuteFlag && !objDevFlagsFromVMS._bIsAudioAcquisitionEnable)
                 {
                     string sNotice = LanguageDefines._objAudioAcquisitionIsOffNotice.ToString();
-                    DialogHelperEx.PopupOperateConfirmWnd(_objDevParams?._sDevUniqueKey, VMSTaskType.TaskType_CloseMI, sNotice);
+                    DialogHelperEx.PopupOperateConfirmWnd(_objDevParams?._sDevUniqueKey, VMSTaskType.SetupTask, sNotice);
                     IsEnableSoundDetect.IsChecked = false;
                 }
             }

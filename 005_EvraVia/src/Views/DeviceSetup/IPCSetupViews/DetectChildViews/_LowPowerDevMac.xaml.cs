@@ -146,5 +146,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 		private bool _bIsInitedView = false;
 		private SetupViewDevParams _objDevParams;
 		private SetupViewCommonParams _objDevSetupParams;
+		/// <summary>
+		/// 低功耗设备第三方MAC
+		/// </summary>
+		private LowPowerDevThirdMac _objLowPowerDevThirdMac = null;
 	}
 }

@@ -26,6 +26,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// DDNS配置
+        /// </summary>
+        private NetworkDDNSConfig _objNetworkDDNSConfig = null;
+        /// <summary>
+        /// DDNS服务器列表
+        /// </summary>
+        private Dictionary<int, string> _dicDDNSServerList = null;
 
         #endregion
 

@@ -26,6 +26,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// FTP配置
+        /// </summary>
+        private NetworkFtpConfigs _objNetworkFtpConfigs = null;
 
         #endregion
 
@@ -309,7 +313,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                     // The test itself runs through the network settings task dispatcher, which
                     // later calls HandleSetting on this control.
-                    NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.TabType_Network_Ftp_TestFtp, true);
+                    NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevFtp, true);
                 } while (false);
             }
             catch (Exception oException)

@@ -10,6 +10,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews {
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 设备IP设置参数
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.DevIPSetParams _objDevIPSetParams = null;
 
         public IPSet() {
             // The params object is created before InitializeComponent, so Click handlers raised

@@ -169,7 +169,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 JsonChanEnable objJsonChanEnable = null;
                 // The switch is accepted only when an object is returned. The nResult code is not
                 // checked here.
-                DevSetVideoBusiness.HandleGetAlexaSwitch(ref nResult, ref sNotification, ref _objDevParams, ref objJsonChanEnable);
+                DevSetVideoBusiness.HandleGetAlexaSwitch(ref nResult, ref sNotification, ref _objDevParams, out objJsonChanEnable);
                 // If no object is returned, the radio buttons and _nIsEnableSwitch keep their
                 // previous values.
                 if (objJsonChanEnable == null)

@@ -285,7 +285,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // gives a notification and a false result.
                     if (!bNoNeedAuth2 && !bIsReciverNotNull)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.Setup, LanguageDefines._objOutlookReceiver1CannotEmpty.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objOutlookReceiver1CannotEmpty.ToString());
                         return;
                     }
                     bIsOK = true;
@@ -435,7 +435,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 }
                 // Queue the mail task for this device. HandleSetting later runs it with the test
                 // flag that was just set.
-                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.Task_DeviceNet_Mail, true);
+                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevMail, true);
             }
             catch (Exception ex)
             {

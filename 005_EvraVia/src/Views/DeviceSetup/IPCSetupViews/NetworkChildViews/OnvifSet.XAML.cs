@@ -142,7 +142,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                         return;
                     nOnvifPort = Convert.ToInt32(OnvifPortText.Text);
                     //检测是否存在存在相同端口
-                    if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.Onvif))
+                    if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.DevOnvif))
                         return;
                     bIsOK = true;
                 });
@@ -168,11 +168,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
             try
             {
                 if (_objDevParams == null)
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 if (StringHelper.IsEmpty(ref _objDevParams._sDevUniqueKey))
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 if (_objDevParams._objDeviceInfo == null)
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 var nModelType = _objDevParams._objDeviceInfo._objBaseInfos._objInfoInDb.Model;
                 //原界面配置对象为null，则视为打开主界面配置
                 if (objDevNetPortInfo == null)
@@ -201,7 +201,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     }
                     else
                     {
-                        nResult = (int)MakerErrorCode.SUCCESS;
+                        nResult = (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                         nEnable = onvifState;
                         
                     }
@@ -327,13 +327,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
             try
             {
                 // Start from success so that later steps only need to set failures.
-                nResult = (int)MakerErrorCode.SUCCESS;
+                nResult = (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 //检测参数
                 #region 参数判断
                 if (_objDevParams == null)
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 if (StringHelper.IsEmpty(ref _objDevParams._sDevUniqueKey))
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 //是否和HTTP,HTTPS...等端口重复
                 if (!CheckOnvifConfig(ref objDevNetPortInfo, ref sNotification))
                 {
@@ -341,7 +341,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     return nResult;
                 }
                 if (_objDevParams._objDeviceInfo == null)
-                    return (int)MakerErrorCode.APP_ERROR_ARGUMENTS;
+                    return (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 var nModelType = _objDevParams._objDeviceInfo._objBaseInfos._objInfoInDb.Model;
                 #endregion               
                 //保存ONVIF验证信息

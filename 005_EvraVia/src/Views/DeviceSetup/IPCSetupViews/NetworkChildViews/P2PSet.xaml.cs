@@ -8,7 +8,6 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using EvraVia.Model.Wins;
 using Newtonsoft.Json;
-using Vlc.DotNet.Core.Interops.Signatures;
 using System;
 using System.Text;
 using System.Threading;
@@ -106,7 +105,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                     //获取
 
-                    int retCmd = (int)ClientRetValues.RET_VALUES_SUCCEED;
+                    int retCmd = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                     string sRetError = string.Empty;
 
                     // The device needs time to apply the new P2P settings before the read-back;
@@ -154,7 +153,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // confirmation. Declining switches back to On and saves as enabled.
                     if (IsDisableP2P.IsChecked == true)
                     {
-                        if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SET_CONFIG_NETWORK_P2P, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
+                        if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
                         {
                             IsEnableP2P.IsChecked = true;
                             _objNetworkP2PConfigs._bIsEnableP2P = true;
@@ -166,14 +165,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // An invalid port stops here with bIsOK still false, so nothing is sent. This
                     // check runs even when P2P is off, because the port is always written to the
                     // device.
-                    if (NumberValidationRule.CheckNetPortRegex(sPort, ((object)LanguageDefines._objP2PPort).ToString()) == false)
+                    if (NumberValidationRule.CheckNetPortRegex(sPort, ((object)LanguageDefines._objP2PPort).ToString(), true) == false)
                         return;
                     _objNetworkP2PConfigs._nP2PPort = Convert.ToInt32(sPort);
                     if (IsEnableP2P.IsChecked == true)
                     {
                         // The port clash check against the other network pages only matters while
                         // P2P is on; a clash leaves bIsOK false.
-                        if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.MENUCONTENT_NETWORK_P2P_SET) == true)
+                        if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.DevP2P) == true)
                             return;
                     }
 
@@ -204,15 +203,15 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 #region 参数检查及验证
 
                 if (_objDevParams == null)
-                    return (int)ClientRetValues.RET_VALUES_ARGUMENT_NULL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 if (StringHelper.IsEmpty(ref _objDevParams._sDevUniqueKey) == true)
-                    return (int)ClientRetValues.RET_VALUES_ARGUMENT_NULL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
 
                 #endregion
 
                 #region 下发命令(C)
 
-                uint nCmd = (uint)OtherPublicCmdID.CGI_CMD_PROTOCOL_GET_P2P_SERVER_TYPE;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_P2P_INFO;
                 string sRetJson = "";
 
                 // The request body carries only the channel count, for example {"channel":4}.
@@ -221,7 +220,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 nResult = DeviceCmdManager.SetDevCommand(ref _objDevParams, nCmd, bytes, ref sRetJson);
                 // On failure or an empty reply the controls are still refreshed below from the
                 // values already held in _objNetworkP2PConfigs.
-                if (nResult == (int)ClientRetValues.RET_VALUES_SUCCEED && sRetJson.Length > 0)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS && sRetJson.Length > 0)
                 {
                     dynamic jsonObj = JsonConvert.DeserializeObject<dynamic>(sRetJson);
                     if (null == jsonObj)
@@ -231,7 +230,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     if (jsonObj.ret != null)
                         nResult = (int)jsonObj.ret;
 
-                    if (nResult != (int)ClientRetValues.RET_VALUES_SUCCEED)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
 
                     // Only fields present in the reply are copied; missing ones keep their earlier
@@ -291,15 +290,15 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 #region 参数检查及验证
 
                 if (_objDevParams == null)
-                    return (int)ClientRetValues.RET_VALUES_ARGUMENT_NULL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 if (StringHelper.IsEmpty(ref _objDevParams._sDevUniqueKey) == true)
-                    return (int)ClientRetValues.RET_VALUES_ARGUMENT_NULL;
+                    return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
 
                 #endregion
 
                 #region 下发命令(C)
 
-                uint nCmd = (uint)OtherPublicCmdID.CGI_CMD_PROTOCOL_SET_P2P_CFG;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_P2P_INFO;
                 string sRetJson = "";
 
                 // Sends isEnable as 1 or 0 rather than a JSON boolean, for example
@@ -308,12 +307,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 sJson += "\"port\":" + _objNetworkP2PConfigs._nP2PPort.ToString() + "}";
                 Byte[] bytes = System.Text.Encoding.Default.GetBytes(sJson);
                 nResult = DeviceCmdManager.SetDevCommand(ref _objDevParams, nCmd, bytes, ref sRetJson);
-                if (nResult == (int)ClientRetValues.RET_VALUES_SUCCEED && sRetJson.Length > 0)
+                if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS && sRetJson.Length > 0)
                 {
                     dynamic jsonObj = JsonConvert.DeserializeObject<dynamic>(sRetJson);
                     if (jsonObj.ret != null)
                         nResult = (int)jsonObj.ret;
-                    if (nResult != (int)ClientRetValues.RET_VALUES_SUCCEED)
+                    if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
 
 
@@ -321,7 +320,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                     // Logs out the LAN session so that the device's P2P service is refreshed with
                     // the new settings; this only happens after the device reports success.
-                    DeviceInfoManager.LogoutDevice(LoginMode.LAN_LOGIN, _objDevParams._sDevUniqueKey, true, false);
+                    DeviceInfoManager.LogoutDevice(LoginMode.Final, _objDevParams._sDevUniqueKey, true, false);
 
                     #endregion
 
@@ -370,7 +369,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                 // Declining the confirmation turns On back on in both the UI and the config, so
                 // the two stay in step.
-                if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SET_CONFIG_NETWORK_P2P, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
+                if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
                 {
                     IsEnableP2P.IsChecked = true;
                     _objNetworkP2PConfigs._bIsEnableP2P = true;

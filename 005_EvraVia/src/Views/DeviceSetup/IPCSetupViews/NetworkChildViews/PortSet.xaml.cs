@@ -165,7 +165,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 this.Dispatcher.Invoke(() =>
                 {
                     // check port settings. 
-                    if (!NumberValidationRule.CheckNetPortRegex(this.HttpPortText.Text, LanguageDefines._objHttpPort.ToString()))
+                    if (!NumberValidationRule.CheckNetPortRegex(this.HttpPortText.Text, LanguageDefines._objHttpPort.ToString(), true))
                     {
                         // Returning from the lambda leaves bIsOK false, so the method reports
                         // failure.
@@ -174,7 +174,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // The HTTPS text is checked only when the row is visible. The hidden box is
                     // still converted two lines below, so it must hold a number; the last
                     // read-back fills it.
-                    if(this._bHasHttpsPort && !NumberValidationRule.CheckNetPortRegex(this.HttpsPortText.Text, LanguageDefines._objHttpsPort.ToString()))
+                    if(this._bHasHttpsPort && !NumberValidationRule.CheckNetPortRegex(this.HttpsPortText.Text, LanguageDefines._objHttpsPort.ToString(), true))
                     {
                         return;
                     }
@@ -184,7 +184,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     nHttpsPort = Convert.ToInt32(this.HttpsPortText.Text);
 
                     // Check the ports have already exits 
-                    if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.PORT_SETTINGS))
+                    if (NetworkSettingsView.CheckPortExitsAfterUI(DeviceSetupMenu.DevPort))
                     {
                         // If have equals port is already exist, hides message. 
                         return;
@@ -306,7 +306,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 // The local is needed because HandleAppendNumber takes the TextBox by ref, and
                 // sender cannot be passed as TextBox by ref.
                 TextBox objTextBox = sender as TextBox;
-                DialogHelper.HandleAppendNumber(ref objTextBox, ref e, ref nEnterInt, ref nInputCeilingInt, stepValueInt: -1);
+                DialogHelper.HandleAppendNumber(ref objTextBox, ref e, ref nEnterInt, ref nInputCeilingInt, nMinValue: -1);
 
             }
             catch (Exception ex)

@@ -30,6 +30,18 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
         private bool _bIsInitedView = false;
         private SetupViewDevParams _objDevParams = null;
         private SetupViewCommonParams _objDevSetupParams = null;
+        /// <summary>
+        /// 无线网络配置
+        /// </summary>
+        private DeviceDefines.NetworkWiFiConfigs _objNetworkWiFiConfigs = null;
+        /// <summary>
+        /// 无线切换分析信息
+        /// </summary>
+        private DeviceDefines.WiFiSwitchAnalysisInfo _objWiFiSwitchAnalysisInfo = null;
+        /// <summary>
+        /// 无线网络列表
+        /// </summary>
+        private ObservableCollection<DeviceDefines.WirelessInfos> _dicWirelessList = null;
         public WirelessSet()
         {
             _objNetworkWiFiConfigs = new DeviceDefines.NetworkWiFiConfigs();
@@ -68,7 +80,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
             try
             {
                 WiFiList.ItemsSource = _dicWirelessList;
-                if (_objDevSetupParams._nDevSDKType == DevSDKType.IVY)
+                if (_objDevSetupParams._nDevSDKType == DevSDKType.IVYDev)
                 {
                     // IVY devices don't offer None or WEP, so only the WPA entries remain
                     // selectable.
@@ -88,7 +100,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.WIFI_PARAMS:
+                    case DeviceSetupMenu.DevWiFi:
                         {
                             // One menu serves both directions: the shared save flag picks writing
                             // the config over reading it.
@@ -98,10 +110,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                                 HandleGetWiFiParamInfos(ref nResult, ref sNotification);
                         }
                         break;
-                    case DeviceSetupMenu.WIFI_REFRESH_INFOS:
+                    case DeviceSetupMenu.DevWiFiExtend:
                         HandleGetWirelessInfos(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.WIFI_TEST_INFOS:
+                    case DeviceSetupMenu.DevWiFiTestExtend:
                         HandleSetWirelessTestInfos(ref nResult, ref sNotification);
                         break;
                 }
@@ -160,7 +172,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 List<DeviceDefines.WirelessInfos> listWiFiInfos = null;
                 // The business call fills listWiFiInfos. The loop below throws if the list is
                 // still null, and the catch only logs that.
-                DevSetNetworkBusiness.HandleGetWirelessInfos(ref nResult, ref sNotification, ref _objDevParams, ref nTotalWiFiNumber, ref listWiFiInfos);
+                DevSetNetworkBusiness.HandleGetWirelessInfos(ref nResult, ref sNotification, ref _objDevParams, out nTotalWiFiNumber, out listWiFiInfos);
 
                 Dispatcher.Invoke(() =>
                 {
@@ -219,7 +231,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
             {
                 // Norvenix devices use the combo index as the encryption code directly. Reordering
                 // the combo items changes which type is shown.
-                if (_objDevSetupParams._nDevSDKType == DevSDKType.Norvenix)
+                if (_objDevSetupParams._nDevSDKType == DevSDKType.SDK_DEV_NORVENIX)
                 {
                     EncryptionComboBox.SelectedIndex = nWiFiEncryptType;
                     return;
@@ -303,7 +315,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 }
                 this.Dispatcher.Invoke(() =>
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SEND_TEST_WIFI, LanguageDefines._objWiFiTestSucc.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objWiFiTestSucc.ToString());
                 });
             }
             catch (Exception ex)
@@ -354,7 +366,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 int nEncryptType = EncryptionComboBox.SelectedIndex;
                 // For Norvenix the combo index is the device code itself, so the item order in the
                 // XAML must match the device's encryption codes.
-                if (_objDevSetupParams._nDevSDKType == DevSDKType.Norvenix)
+                if (_objDevSetupParams._nDevSDKType == DevSDKType.SDK_DEV_NORVENIX)
                 {
                     _objNetworkWiFiConfigs._nWiFiEncryptType = nEncryptType;
                     return;
@@ -419,7 +431,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                 // runs.
                 if (_dicWirelessList.Count > 0)
                     _dicWirelessList.Clear();
-                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.WIFI_REFRESH_INFOS, false);
+                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevWiFiExtend, false);
             }
             catch (Exception ex)
             {
@@ -446,7 +458,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     return;
 
                 _objNetworkWiFiConfigs._sWiFiWPAExPassword = NormamlEncryptPwdText.Password;
-                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.WIFI_TEST_INFOS, true);
+                NetworkSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevWiFiTestExtend, true);
             }
             catch (Exception ex)
             {

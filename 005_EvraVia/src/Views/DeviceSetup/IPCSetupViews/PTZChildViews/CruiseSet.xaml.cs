@@ -40,6 +40,22 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
         int _nCruiseLoopCustomTime;
         int _nCruiseLoopCount;
         string _sSelectedCruiseName;
+        /// <summary>
+        /// 是否显示巡航循环视图
+        /// </summary>
+        private bool _bIsShowCruiseLoopView = false;
+        /// <summary>
+        /// 巡航循环时间列表
+        /// </summary>
+        private Dictionary<int, string> _dicPTZLoopTime = null;
+        /// <summary>
+        /// 巡航点列表
+        /// </summary>
+        private ObservableCollection<CynoNia.Defines.DeviceDefines.PTZPointInfo> _dicCruiseList = null;
+        /// <summary>
+        /// 自定义预置点列表
+        /// </summary>
+        private ObservableCollection<CynoNia.Defines.DeviceDefines.PTZPointInfo> _dicCustomedPresetPoints = null;
 
         #endregion
 
@@ -91,7 +107,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
             {
                 switch (nSetupMenuName)
                 {
-                    case CynoNia.Defines.DeviceSetupMenu.GetPTZCruise:
+                    case CynoNia.Defines.DeviceSetupMenu.CruiseSet:
                         // The same menu entry both loads and saves. The shared _bIsSaveConfigs
                         // flag decides which one runs.
                         if (!_objDevSetupParams._bIsSaveConfigs)
@@ -110,16 +126,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                             HandleGetCruiseInfos(ref nTmpResult, ref sTmpNotification);
                         }
                         break;
-                    case CynoNia.Defines.DeviceSetupMenu.GetPTZPreset:
+                    case CynoNia.Defines.DeviceSetupMenu.CruiseGetExtend:
                         HandleGetCruiseMapInfos(ref nResult, ref sNotification);
                         break;
-                    case CynoNia.Defines.DeviceSetupMenu.SetPTZPreset:
+                    case CynoNia.Defines.DeviceSetupMenu.CruiseSetExtend:
                         HandleSetCruiseMapInfos(ref nResult, ref sNotification);
                         break;
-                    case CynoNia.Defines.DeviceSetupMenu.DelPTZPreset:
+                    case CynoNia.Defines.DeviceSetupMenu.CruiseDelExtend:
                         HandleDelCruiseMapInfos(ref nResult, ref sNotification);
                         break;
-                    case CynoNia.Defines.DeviceSetupMenu.ResetPTZFocus:
+                    case CynoNia.Defines.DeviceSetupMenu.ResetFocus:
                         HandleResetFocusInfos(ref nResult, ref sNotification);
                         break;
                 }
@@ -217,7 +233,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 // page, so the track edits are not silently dropped.
                 if (_bIsNeedSaveNewCruise)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UserSettings, LanguageDefines._objSaveCruiseFirst.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objSaveCruiseFirst.ToString());
                     return false;
                 }
 
@@ -269,20 +285,20 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
 
                 bool bIsCustomTimeEnable = false;
                 int nTmpRes = 0;
-                DevSetPTZBusiness.GetCruiseCtrlMode(ref nResult, ref sNotification, ref _objDevParams, ref _nCruiseCtrlMode);
+                DevSetPTZBusiness.GetCruiseCtrlMode(ref nResult, ref sNotification, ref _objDevParams, out _nCruiseCtrlMode);
                 // nTmpRes keeps only the first failure among the several device queries. Later
                 // calls overwrite nResult, but a failure from an earlier step is not lost.
                 if (nResult != 0 && nTmpRes == 0)
                     nTmpRes = nResult;
                 if (_nCruiseCtrlMode == 0)
                 {
-                    DevSetPTZBusiness.GetCruiseLoopCustomTime(ref nResult, ref sNotification, ref _objDevParams, ref bIsCustomTimeEnable, ref _nCruiseLoopCustomTime);
+                    DevSetPTZBusiness.GetCruiseLoopCustomTime(ref nResult, ref sNotification, ref _objDevParams, out bIsCustomTimeEnable, out _nCruiseLoopCustomTime);
                     if (nResult != 0 && nTmpRes == 0)
                         nTmpRes = nResult;
 
                     if (!bIsCustomTimeEnable)
                     {
-                        DevSetPTZBusiness.GetCruiseLoopTime(ref nResult, ref sNotification, ref _objDevParams, ref _nCruiseLoopTimeIndex);
+                        DevSetPTZBusiness.GetCruiseLoopTime(ref nResult, ref sNotification, ref _objDevParams, out _nCruiseLoopTimeIndex);
                         if (nResult == 0)
                         {
                             // The combo holds keys 0, 1, 2, 3 and 5, so no key is 4. If the device
@@ -300,7 +316,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 }
                 else
                 {
-                    DevSetPTZBusiness.GetCruiseLoopCount(ref nResult, ref sNotification, ref _objDevParams, ref _nCruiseLoopCount);
+                    DevSetPTZBusiness.GetCruiseLoopCount(ref nResult, ref sNotification, ref _objDevParams, out _nCruiseLoopCount);
                     if (nResult != 0 && nTmpRes == 0)
                         nTmpRes = nResult;
 
@@ -856,11 +872,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                     // of a delete, the user gets a notice.
                     if (_sSelectedCruiseName.Equals("Vertical") || _sSelectedCruiseName.Equals("Horizontal"))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UserSettings, LanguageDefines._objCruiseDelNotice.ToString());
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objCruiseDelNotice.ToString());
                     }
                     else
                     {
-                        PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.DelPTZPreset, true);
+                        PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.CruiseDelExtend, true);
                     }
 
                 }
@@ -887,7 +903,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 // skipped without a message.
                 if (_dicCustomedPresetPoints.Count >= 8)
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UserSettings, LanguageDefines._objCruiseTrackMapCountNotice1.ToString());
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objCruiseTrackMapCountNotice1.ToString());
                     return;
                 }
 
@@ -960,7 +976,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
 
                 //改变巡航线路
                 _sSelectedCruiseName = _dicCruiseList[CruiseList.SelectedIndex].PTZPointNameInSDK;
-                PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.GetPTZPreset, false);
+                PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.CruiseGetExtend, false);
             }
             catch (Exception ex)
             {
@@ -987,7 +1003,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                         if (objPresetPoint.PTZPointNameInSDK.Equals(_sSelectedCruiseName))
                         {
                             string sMsg = CruiseTracksStaticText.Text + CynoNia.Defines.LanguageDefines._sSplitColon + LanguageDefines._objAlreadyExists.ToString();
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UserSettings, sMsg);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg);
                             return;
                         }
                     }
@@ -1006,7 +1022,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 if (_dicCustomedPresetPoints.Count <= 1)
                 {
                     string sMsg = CruiseTrackText.Text + CynoNia.Defines.LanguageDefines._sSplitColon + LanguageDefines._objAddPresetPoint.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.UserSettings, sMsg);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg);
                     return;
                 }
 
@@ -1021,7 +1037,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 // The pending-new-track flag is cleared before the save task is queued, so
                 // page-level validation no longer blocks.
                 _bIsNeedSaveNewCruise = false;
-                PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.SetPTZPreset, true);
+                PTZSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.CruiseSetExtend, true);
             }
             catch (Exception ex)
             {

@@ -45,6 +45,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
         private int _nPTZSpeed;
         private int _nZoomFocusSpeed;
         private int _nGuardStartupTime;
+        /// <summary>
+        /// 看守位名称
+        /// </summary>
+        private string _sGuardPositionName = string.Empty;
+        /// <summary>
+        /// 开机位名称
+        /// </summary>
+        private string _sPTZStartupName = string.Empty;
 
         public PanTileSet()
         {
@@ -156,7 +164,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                         int nPresetIndex = StartupPresetList.SelectedIndex;
                         if (nPresetIndex < 0 || dicPresetPoints == null || dicPresetPoints.Count <= nPresetIndex)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PTZInfo, LanguageDefines._objOperateIsEmpty.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PTZTask, LanguageDefines._objOperateIsEmpty.ToString());
                             // Returning here leaves only the delegate, so bIsOK stays false. The
                             // startup name then keeps its earlier value.
                             return;
@@ -204,7 +212,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
 
                 int nPanTileSpeed = 0;
                 dynamic objDevNodeJson = null;
-                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPanTileSpeed, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPanTileSpeed, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                 if (objDevNodeJson != null 
                     && objDevNodeJson.speed != null)
                 {
@@ -217,14 +225,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 _nGuardStartupTime = 0;
                 if (PTZSettingsView.IsSupportPTZAutoFocus())
                 {
-                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPTZZoomFocusSpeedInfo, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPTZZoomFocusSpeedInfo, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                     if (objDevNodeJson != null
                         && objDevNodeJson.speed != null)
                     {
                         _nZoomFocusSpeed = (int) objDevNodeJson.speed;
                     }
 
-                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPTZAutoFocus, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPTZAutoFocus, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                     if (objDevNodeJson != null
                         && objDevNodeJson.isEnable != null)
                     {
@@ -234,14 +242,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
 
                 if (PTZSettingsView.IsUsePTZGuardRelated())
                 {
-                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPTZGuardInfo, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPTZGuardInfo, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                     if (objDevNodeJson != null
                         && objDevNodeJson.name != null)
                     {
                         _sGuardPositionName = objDevNodeJson.name;
                     }
 
-                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetIdleTriggerGuardTimeInMins, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                    DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetIdleTriggerGuardTimeInMins, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                     if (objDevNodeJson != null
                         && objDevNodeJson.minutes != null)
                     {
@@ -346,7 +354,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 }
 
 
-                uint nCmdID = (uint) ALVOVIA_COMMAND_ID.ALVOVIA_CMD_SET_DEVINFO_REQ;
+                uint nCmdID = (uint) ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEVINFO;
                 string sRequestResponseInfo = string.Empty;
 
                 string sReqJsonStr = "{";
@@ -499,7 +507,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 dynamic objDevNodeJson = null;
                 // The mode arrives as a string and is converted to an int. If it is missing, mode
                 // 0 is kept, which is shown as Disable.
-                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPTZStartupMode, ref nResult, ref sNotification, ref _objDevParams, ref objDevNodeJson);
+                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPTZStartupMode, ref nResult, ref sNotification, ref _objDevParams, out objDevNodeJson);
                 if (objDevNodeJson != null
                     && objDevNodeJson.mode != null)
                 {
@@ -507,7 +515,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 }
 
                 dynamic objDynamicStartupPreset = null;
-                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.ALVOVIA_CMD_GET_DEVINFO_REQ, (int) GetDevInfosType.GetPTZPositionAtStartup, ref nResult, ref sNotification, ref _objDevParams, ref objDynamicStartupPreset);
+                DevSetBasicBusiness.GetDevInfosUsingJsonChanCmd(ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, (int) GetDevInfosType.GetPTZPositionAtStartup, ref nResult, ref sNotification, ref _objDevParams, out objDynamicStartupPreset);
 
 
                 Dispatcher.Invoke(
@@ -582,7 +590,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 }
 
 
-                uint nCmdID = (uint) ALVOVIA_COMMAND_ID.ALVOVIA_CMD_SET_DEVINFO_REQ;
+                uint nCmdID = (uint) ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEVINFO;
                 string sRequestResponseInfo;
 
 
@@ -809,7 +817,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
             {
                 // The reset is handed to the PTZ settings view's task patcher rather than sent
                 // from this panel.
-                PTZSettingsView.DoTaskManagePatcher(DeviceSetupMenu.PTZResetFocus, true, 0);
+                PTZSettingsView.DoTaskManagePatcher(DeviceSetupMenu.ResetFocus, true, 0);
             }
             catch (Exception ex)
             {

@@ -21,6 +21,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
         private bool _bIsInitedView;                               // 是否已经初始化视图
         private SetupViewDevParams _objDevParams;                  // 当前设备参数
         private SetupViewCommonParams _objDevSetupParams;          // 设备配置通用参数       
+        /// <summary>
+        /// 报警预录参数
+        /// </summary>
+        private RecordPrerecords _objRecordPrerecords = null;
 
         #endregion // 私有变量
 
@@ -144,7 +148,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     ref _objRecordPrerecords);
                 // On failure the view stays as it was, so the page keeps showing the last values
                 // it read.
-                if (nResult != (int)CyvaRia.Defines.SDKReturnCode.Operate_Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

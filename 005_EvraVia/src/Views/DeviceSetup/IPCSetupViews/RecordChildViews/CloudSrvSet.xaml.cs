@@ -26,6 +26,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
         private bool _bIsInitedView;                               // 是否已经初始化视图
         private SetupViewDevParams _objDevParams;                  // 当前设备参数
         private SetupViewCommonParams _objDevSetupParams;          // 设备配置通用参数       
+        /// <summary>
+        /// 云服务配置
+        /// </summary>
+        private CloudServerConfigs _objCloudServerConfigs = null;
+        /// <summary>
+        /// 云服务扩展配置
+        /// </summary>
+        private CloudServerCfgEx _objCloudServerCfgEx = null;
 
         #endregion // 私有变量
 
@@ -84,7 +92,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                 // code, or open the code page. Any other type does nothing.
                 if (true == _objDevSetupParams._bIsSaveConfigs)
                 {                    
-                    if (SetupOperateType.SetCloudSrvCfg == _objDevSetupParams._nOperateType)
+                    if (SetupOperateType.SaveCloudSrv == _objDevSetupParams._nOperateType)
                     {
                         HandleSetCloudSrvInfos(ref nResult, ref sNotification);
                     }
@@ -92,7 +100,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     {
                         HandleAcceptCloudSrvAuth(ref nResult, ref sNotification);
                     }
-                    else if (SetupOperateType.GetCloudSrvAuthCode == _objDevSetupParams._nOperateType)
+                    else if (SetupOperateType.GetCloudAuthCode == _objDevSetupParams._nOperateType)
                     {
                         HandleGetCloudSrvAuthCode(ref nResult, ref sNotification);
                     }                    
@@ -141,7 +149,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
 
                         // The storage path check can prompt the user. Declining leaves bIsOK
                         // false.
-                        if (false == VMSDeviceUIHelper.PopupRecordSetCheckPathNotice(_objDevSetupParams._bIsFtpPathSet, RECORD_STORE_LOCATION_PATH.REMOTE_CLOUD_PATH,
+                        if (false == VMSDeviceUIHelper.PopupRecordSetCheckPathNotice(_objDevSetupParams._bIsFtpPathSet, RECORD_STORE_LOCATION_PATH.CLOUD,
                             ref _objDevParams._objDeviceInfo, false))
                         {
                             return;
@@ -204,7 +212,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
             {
                 DevSetRecordBusiness.HandleGetCloudCfgs(ref nResult, ref sNotification, ref _objDevParams,
                     ref _objCloudServerConfigs);
-                if (nResult != (int)SDKReturnCode.Operate_Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -247,7 +255,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
             {
                 DevSetRecordBusiness.HandleSetCloudCfgs(ref nResult, ref sNotification, ref _objDevParams,
                     ref _objCloudServerConfigs, ref _objCloudServerCfgEx);
-                if (nResult != (int)SDKReturnCode.Operate_Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -278,7 +286,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
             {
                 DevSetRecordBusiness.HandleAcceptCloudSrvAuth(ref nResult, ref sNotification, ref _objDevParams,
                     ref _objCloudServerConfigs, ref _objCloudServerCfgEx);
-                if (nResult != (int)SDKReturnCode.Operate_Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -368,10 +376,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
         {
             try
             {
-                _objDevSetupParams._nOperateType = SetupOperateType.GetCloudSrvAuthCode;
+                _objDevSetupParams._nOperateType = SetupOperateType.GetCloudAuthCode;
                 // This handler only records the operation. The page task then calls HandleSetting
                 // in save mode, which opens the address.
-                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DEV_SETUP_MENU_RECORD, true);
+                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevCloudSrv, true);
             }
             catch (Exception excp)
             {
@@ -391,7 +399,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                 }
 
                 _objDevSetupParams._nOperateType = SetupOperateType.AcceptCloudSrvAuth;
-                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DEV_SETUP_MENU_RECORD, true);
+                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.DevCloudSrv, true);
             }
             catch (Exception excp)
             {

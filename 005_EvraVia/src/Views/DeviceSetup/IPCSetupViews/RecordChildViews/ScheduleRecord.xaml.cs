@@ -35,6 +35,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
         private SetupViewCommonParams _objDevSetupParams;
         private UriView _UriView;
         private WeekDateSelect _objWeekDateSelect;
+        /// <summary>
+        /// 是否需要检查录像路径
+        /// </summary>
+        private bool _bIsNeedCheckRecordPath = false;
+        /// <summary>
+        /// 定时录像信息
+        /// </summary>
+        private DeviceDefines.RecordScheculeInfos _objRecordScheculeInfos = null;
 
         public ScheduleRecord()
         {
@@ -186,7 +194,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     // full-strategy and stream fields are then left unchanged.
                     if (!bIsRecord)
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordSetting,
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.RecordTask,
                             LanguageDefines._objRecordSetWithNoDate.ToString(),
                             0
                         );
@@ -401,7 +409,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     var sFormatString = LanguageDefines._objAudioAcquisitionIsOffNotice.ToString();
 
                     DialogHelperEx.PopupOperateConfirmWnd(_objDevParams?._sDevUniqueKey,
-                        VMSTaskType.ScheduleRecord,
+                        VMSTaskType.SetupTask,
                         sFormatString
                     );
 

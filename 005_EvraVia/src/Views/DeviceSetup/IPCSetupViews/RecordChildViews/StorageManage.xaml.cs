@@ -22,6 +22,7 @@ using DeviceDefines = CynoNia.Defines.DeviceDefines;
 
 namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
 {
+    using SDK = CynoNia.SDK;
     /// <summary>
     /// StorageManage.xaml 的交互逻辑
     /// </summary>
@@ -33,6 +34,22 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
         private bool _bIsSupportSDManage;
         private bool _bIsSupportFtpStorage;
         private SDK.DevSDKType _nSDKType;
+        /// <summary>
+        /// 待设置的存储路径
+        /// </summary>
+        private SDK.RECORD_STORE_LOCATION_PATH _nStoragePathAboutToSet;
+        /// <summary>
+        /// SD卡信息
+        /// </summary>
+        private DeviceDefines.SDCardInfos _objSDCardInfos = null;
+        /// <summary>
+        /// FTP配置
+        /// </summary>
+        private DeviceDefines.NetworkFtpConfigs _objNetworkFtpConfigs = null;
+        /// <summary>
+        /// 定时录像信息
+        /// </summary>
+        private DeviceDefines.RecordScheculeInfos _objRecordScheculeInfos = null;
 
         public StorageManage()
         {
@@ -81,7 +98,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
             {
                 switch (nSetupMenuName)
                 {
-                    case DeviceSetupMenu.SET_RECORD_PATH:
+                    case DeviceSetupMenu.StorageManage:
                         // When the save flag is off, this menu only reloads the current path from
                         // the device and sends nothing.
                         if (_objDevSetupParams._bIsSaveConfigs == true)
@@ -102,10 +119,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                             HandleGetRecordPathInfos(ref nResult, ref sNotification, true);
                         }
                         break;
-                    case DeviceSetupMenu.HANDLE_FORMAT_SDCARD:
+                    case DeviceSetupMenu.FormatSDCardExtend:
                         HandleFormatSDCardInfos(ref nResult, ref sNotification);
                         break;
-                    case DeviceSetupMenu.HANDLE_MANAGE_SDCARD:
+                    case DeviceSetupMenu.SDCardManageExtend:
                         HandleManageSDCardInfos(ref nResult, ref sNotification);
                         break;
                     default:
@@ -479,7 +496,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
             {
                 // The work is queued through the record settings dispatcher, which calls back into
                 // HandleSetting with this menu.
-                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.HANDLE_MANAGE_SDCARD, true);
+                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SDCardManageExtend, true);
             }
             catch (Exception ex)
             {
@@ -494,14 +511,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                 // Formatting happens only after the user confirms. Cancelling returns without
                 // queuing the task.
                 if (!Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey
-                    , VMSTaskType.SET_FORMATSd_IPC
+                    , VMSTaskType.SetupTask
                     , LanguageDefines._objDiskFormatNotice.ToString()
                     , "", ""))
                 {
                     return;
                 }
 
-                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.HANDLE_FORMAT_SDCARD, true);
+                RecordSettingsView.DoTaskManagePatcher(DeviceSetupMenu.FormatSDCardExtend, true);
             }
             catch (Exception ex)
             {

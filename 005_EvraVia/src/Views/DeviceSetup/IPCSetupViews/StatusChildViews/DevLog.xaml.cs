@@ -214,7 +214,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
 
                 // Paging re-runs the status log task instead of querying here, so the fetch goes
                 // through HandleSetting.
-                StatusView.DoTaskManagePatcher(DeviceSetupMenu.DevStatusLog);
+                StatusView.DoTaskManagePatcher(DeviceSetupMenu.IPCLogs);
             }
             catch (Exception ex)
             {
@@ -232,7 +232,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
                 DeviceSetupModule._objDeviceSetupModule._LogCurrentPage += 1;
                 _objDevLogs.nCurrentPage = DeviceSetupModule._objDeviceSetupModule._LogCurrentPage;
 
-                StatusView.DoTaskManagePatcher(DeviceSetupMenu.DevStatusLog);
+                StatusView.DoTaskManagePatcher(DeviceSetupMenu.IPCLogs);
             }
             catch (Exception ex)
             {
@@ -261,7 +261,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
                 DeviceSetupModule._objDeviceSetupModule._LogCurrentPage = nCurrentPage;
                 _objDevLogs.nCurrentPage = DeviceSetupModule._objDeviceSetupModule._LogCurrentPage;
 
-                StatusView.DoTaskManagePatcher(DeviceSetupMenu.DevStatusLog);
+                StatusView.DoTaskManagePatcher(DeviceSetupMenu.IPCLogs);
             }
             catch (Exception ex)
             {

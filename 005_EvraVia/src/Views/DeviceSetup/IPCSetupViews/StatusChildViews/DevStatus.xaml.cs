@@ -38,6 +38,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
         /// 设备UI参数
         /// </summary>
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 设备状态信息
+        /// </summary>
+        private DevStatusInfos _objDevStatusInfos = null;
 
         #endregion
 
@@ -247,7 +251,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
 
                 // When the fetch fails, the texts keep their previous values and the error result
                 // is handed back to the caller.
-                if (nResult != (int)DeviceReturnInfo.Success)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -265,7 +269,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
                     string sHumanDetectLink = string.Empty;
                     DevDetectAreaStyle objHumanStyle = new DevDetectAreaStyle();
 
-                    DevSetDetectionBusiness.HandleGetPedestrianInfos(bIsAllInfo, (int)HumanAlarmLinkMode.Normal, ref nHumanDetectMinSensitive,
+                    DevSetDetectionBusiness.HandleGetPedestrianInfos(bIsAllInfo, 0, ref nHumanDetectMinSensitive,
                                                                                           ref sHumanDetectLink, ref _objDevParams,
                                                                                           ref objDetectionRelatedParam, ref objHumanStyle);
 

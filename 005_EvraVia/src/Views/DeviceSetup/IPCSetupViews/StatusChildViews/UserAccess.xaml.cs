@@ -31,6 +31,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
         /// 设备UI参数
         /// </summary>
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 访问用户列表
+        /// </summary>
+        private ObservableCollection<UserAccessInfos> _dicAccessList = null;
 
         #endregion
 
@@ -178,7 +182,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.StatusChildViews
                 DevSetBasicBusiness.HandleDeviceUserAccess(ref nResult, ref sNotification, ref _objDevParams, ref listAccessList);
 
                 // If the fetch fails, the grid keeps showing the previous list.
-                if (nResult != (int)DeviceReturnInfo.Success)
+                if (nResult != (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }

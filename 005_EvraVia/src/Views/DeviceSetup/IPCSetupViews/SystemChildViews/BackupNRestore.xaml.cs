@@ -20,6 +20,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         private bool _bIsInitedView;
         private CyvaRia.Defines.SetupViewDevParams _objDevParams;
         private CyvaRia.Defines.SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 备份或导入的文件路径
+        /// </summary>
+        private string _sDevSysTaskFile = string.Empty;
 
         /// <summary>
         /// An empty task file stays in place until the Backup or Restore button succeeds in setting
@@ -61,11 +65,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         {
             try
             {
-                if (_objDevSetupParams._nOperateType == SetupOperateType.DEV_SET_BACKUP_CONFIGS_INFOS)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.BackupConfig)
                 {
                     HandleBackupConfigsInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.DEV_SET_IMPORT_CONFIGS_INFOS)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.ImportConfig)
                 {
                     HandleImportConfigsInfos(ref nResult, ref sNotification);
                 }
@@ -120,7 +124,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     {
                         return;
                     }
-                    _objDevSetupParams._nOperateType = SetupOperateType.DEV_SET_BACKUP_CONFIGS_INFOS;
+                    _objDevSetupParams._nOperateType = SetupOperateType.BackupConfig;
                     _sDevSysTaskFile = sSavePath;
                 }
                 else if (changeCfgsBtn.Name.Equals(ImportSysInfos.Name))
@@ -130,11 +134,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     // may not hold a file that Browse picked.
                     if (StringHelper.IsEmpty(ref sText) || !File.Exists(ImportSysInfosFile.Text))
                     { // not exist file or file path is empty.
-                        NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.UPGRADE_FIRMWARE,
+                        NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.SetupTask,
                         LanguageDefines._objSelectAFile.ToString(),0);
                         return;
                     }
-                    _objDevSetupParams._nOperateType = SetupOperateType.DEV_SET_IMPORT_CONFIGS_INFOS;
+                    _objDevSetupParams._nOperateType = SetupOperateType.ImportConfig;
                     // The typed path is used as is; only the .bin check in Browse looks at the
                     // extension.
                     _sDevSysTaskFile = ImportSysInfosFile.Text;
@@ -162,7 +166,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 if (!bIsOK) { return; }
                 if (!sChooseFile.Contains(".bin"))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.UPGRADE_FIRMWARE,
+                    NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.SetupTask,
                     LanguageDefines._objSelectAFile.ToString(), 0);
                     return;
                 }

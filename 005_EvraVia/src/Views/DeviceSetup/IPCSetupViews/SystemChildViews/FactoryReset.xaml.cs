@@ -90,13 +90,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 var changeCfgsBtn = sender as Button;
                 if (changeCfgsBtn == null) { return; }
                 if (!EvraVia.Model.Wins.DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, 
-                    CynoNia.Defines.VMSTaskType.FACTORY_DEVICE, LanguageDefines._objConfirmFactory.ToString(), "", "", true))
+                    CynoNia.Defines.VMSTaskType.DevResetTask, LanguageDefines._objConfirmFactory.ToString(), "", "", true))
                 {
                     return;
                 }
                 // The operate type must be set before the shared setup flow starts, so the parent
                 // dispatches to this panel.
-                _objDevSetupParams._nOperateType = SetupOperateType.DEV_SET_RESET_FACTORY;
+                _objDevSetupParams._nOperateType = SetupOperateType.FactoryReset;
                 SystemSettingsView.HandleClickSetupBtn();
             }
             catch (System.Exception objException)

@@ -20,6 +20,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         private bool _bIsInitedView;
         private CyvaRia.Defines.SetupViewDevParams _objDevParams;
         private CyvaRia.Defines.SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 补丁文件路径
+        /// </summary>
+        private string _sDevSysTaskFile = string.Empty;
 
         public PatchInstall()
         {
@@ -58,11 +62,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         {
             try
             {
-                if (_objDevSetupParams._nOperateType == SetupOperateType.DEV_SET_PATCH_INSTALL)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.PatchInstall)
                 {
                     HandlePatchInstallInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.DEV_SET_PATCH_UNINSTALL)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.PatchUninstall)
                 {
                     HandlePatchUninstallInfos(ref nResult, ref sNotification);
                 }
@@ -134,16 +138,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     // after Browse.
                     if (StringHelper.IsEmpty(ref sText) || !File.Exists(PatchFileText.Text))
                     { // not exist file or file path is empty.
-                        NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.UPGRADE_FIRMWARE,
+                        NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.SetupTask,
         LanguageDefines._objSelectAFile.ToString(), 0);
                         return;
                     }
-                    _objDevSetupParams._nOperateType = SetupOperateType.DEV_SET_PATCH_INSTALL;
+                    _objDevSetupParams._nOperateType = SetupOperateType.PatchInstall;
                     _sDevSysTaskFile = PatchFileText.Text;
                 }
                 else if (changeCfgsBtn.Name.Equals(UninstallPatch.Name))
                 {
-                    _objDevSetupParams._nOperateType = SetupOperateType.DEV_SET_PATCH_UNINSTALL;
+                    _objDevSetupParams._nOperateType = SetupOperateType.PatchUninstall;
                 }
                 SystemSettingsView.HandleClickSetupBtn();
             }
@@ -165,7 +169,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 // substring test, not an extension test.
                 if (!StringHelper.Contains(sChooseFile, ".bin", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.UPGRADE_FIRMWARE,
+                    NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.SetupTask,
                     LanguageDefines._objSelectAFile.ToString(), 0);
                     return;
                 }

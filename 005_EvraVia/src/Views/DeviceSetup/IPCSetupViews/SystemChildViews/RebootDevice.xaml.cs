@@ -24,6 +24,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 定时重启信息
+        /// </summary>
+        private RebootScheduleInfos _objRebootScheduleInfos = null;
 
         #endregion
 
@@ -68,16 +72,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 // The operation type is set before this runs: by the reboot button for a manual
                 // reboot, otherwise by the surrounding settings view.
-                if (_objDevSetupParams._nOperateType == SetupOperateType.COMMON) //get page cfgs
+                if (_objDevSetupParams._nOperateType == SetupOperateType.GetConfig) //get page cfgs
                 {
                     _objDevSetupParams._bIsSaveConfigs = false;
                     HandleGetRebootScheduleInfos(ref nResult,ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.REBOOT_MANUALY) //set cfgs
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.Reboot) //set cfgs
                 {
                     HandleSetRebootInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.SAVE_REBOOT_SCHEDULE) //save cfgs
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.AutoReboot) //save cfgs
                 {
                     HandleSaveRebootScheduleInfos(ref nResult,ref sNotification);
                     int nResultGet = 0;
@@ -150,13 +154,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 // Nothing is sent when the user declines the reboot confirmation.
                 if (!DialogHelperEx.PopupOperateConfirmWnd(
                         _objDevParams._sDevUniqueKey,
-                        VMSTaskType.MSG_TYPE_SET_DEVICE_OTHER,
+                        VMSTaskType.DevRebootTask,
                         LanguageDefines._objConfirmReboot.ToString()))
                 { return; }
 
                 // The operation type must be set before handing over to the settings view, which
                 // reads it to pick the reboot branch in HandleSetting.
-                _objDevSetupParams._nOperateType = SetupOperateType.REBOOT_MANUALY;
+                _objDevSetupParams._nOperateType = SetupOperateType.Reboot;
                 SystemSettingsView.HandleClickSetupBtn();
             }
             catch (Exception ex)

@@ -32,6 +32,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
 
         private DispatcherTimer _objUpgradeTimer;
         private const int _nUpgradingShowMaxSecs = 300;
+        /// <summary>
+        /// 升级剩余显示秒数
+        /// </summary>
+        private int _nUpgradingShowingSecs = 0;
+        /// <summary>
+        /// 升级文件路径
+        /// </summary>
+        private string _sDevSysTaskFile = string.Empty;
         #endregion
         
         #region Constructor
@@ -74,11 +82,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
         {
             try
             {
-                if (_objDevSetupParams._nOperateType == SetupOperateType.DOWNLOAD_FIRMWARE)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.DownloadFirmware)
                 {
                     HandleDownloadFirmwareInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.UPGRADE_FIRMWARE) //set cfgs
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware) //set cfgs
                 {
                     // The countdown starts before the upgrade call because that call may block
                     // until the device finishes.
@@ -164,14 +172,15 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                 {
                     bool bIsSelectOK = false;
                     string sSelectedFile = "";
-                    _objDevParams.GetDevInfoInDb(out VMSDatabase.Model.Database.DevInfoInDb? objDevInfoInDb);
+                    VMSDatabase.Model.Database.DevInfoInDb objDevInfoInDb = null;
+                    _objDevParams.GetDevInfoInDb(ref objDevInfoInDb);
                     FilesManager.GetSaveFilePath(
                         CalreTix._sChooseZipFile, objDevInfoInDb?.DevOperateUniqueKey,
-                        out bIsSelectOK, out sSelectedFile);
+                        ref bIsSelectOK, ref sSelectedFile);
                     // Cancelling the save dialog leaves the operation type and target file
                     // unchanged.
                     if (!bIsSelectOK) { return;}
-                    _objDevSetupParams._nOperateType = SetupOperateType.DOWNLOAD_FIRMWARE;
+                    _objDevSetupParams._nOperateType = SetupOperateType.DownloadFirmware;
                     // The chosen path is kept in a field because HandleSetting runs later and
                     // reads it from there.
                     _sDevSysTaskFile = sSelectedFile;
@@ -187,7 +196,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                         return;
                     }
                     
-                    _objDevSetupParams._nOperateType = SetupOperateType.UPGRADE_FIRMWARE;
+                    _objDevSetupParams._nOperateType = SetupOperateType.UpdateFirmware;
                     _sDevSysTaskFile = UpgradeFileText.Text;
                     
                     // The upgrading notice appears before the request is handed over;
@@ -231,10 +240,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 // Devices on the IVY SDK are upgraded through the private protocol command with
                 // the application upgrade type; all others use the generic upgrade call.
-                if (_objDevSetupParams._nDevSDKType == DevSDKType.IVY)
+                if (_objDevSetupParams._nDevSDKType == DevSDKType.IVYDev)
                 {
                     DevSetSystemBusiness.HandleIVYUpgrade(
-                        PrivProtocolSdkCmdEx.IVYUpgrade, ALVOVIA_UPGRADE_TYPE.APP,
+                        PrivProtocolSdkCmdEx.IVYUpgrade, ALVOVIA_UPGRADE_TYPE.ALVOVIA_UT_MAIN_SOFTWARE,
                         _sDevSysTaskFile, ref nResult, ref sNotification, ref _objDevParams);
                 }
                 else
@@ -257,12 +266,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 bool bIsGetFile = false;
                 string sSelectedFile = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, out bIsGetFile, out sSelectedFile);
+                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref bIsGetFile, ref sSelectedFile);
                 if (!bIsGetFile) { return; }
 
                 // A case-insensitive ".bin" anywhere in the path is accepted, not only as the
                 // extension.
-                if (!sSelectedFile.Contains(".bin",StringComparison.OrdinalIgnoreCase))
+                if (sSelectedFile.IndexOf(".bin", StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     NotificationViewModule.TranslateMsgToNotify(VMSTaskType.DefaultTask,
                         LanguageDefines._objSelectAFile.ToString());

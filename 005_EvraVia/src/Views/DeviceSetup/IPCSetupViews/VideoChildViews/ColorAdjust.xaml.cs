@@ -33,6 +33,10 @@ public partial class ColorAdjust
     private SetupViewCommonParams _objDevSetupParams;
 
     private bool _bHasColorAdjustAbility;
+    /// <summary>
+    /// 视频颜色参数
+    /// </summary>
+    private VideoColorParam _objVideoColorParam;
 
     #endregion
 
@@ -87,7 +91,7 @@ public partial class ColorAdjust
         {
             switch (nSetupMenuName)
             {
-                case DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST:
+                case DeviceSetupMenu.ColorAdjustment:
                 {
                     // Once any set path has raised _bIsSaveConfigs, this menu skips reloading from
                     // the device until something clears the flag. This keeps a refresh from
@@ -97,7 +101,7 @@ public partial class ColorAdjust
                     break;
                 }
 
-                case DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_SET:
+                case DeviceSetupMenu.ColorAdjustmentEx:
                 {
                     _objDevSetupParams._bIsSaveConfigs = true;
                     HandleSetColorAdjustmentInfos(ref nResult, ref sNotification);
@@ -112,12 +116,12 @@ public partial class ColorAdjust
                 }
                     break;
 
-                case DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_FLIP_MIRROR_SET:
+                case DeviceSetupMenu.MirrorFlip:
                     _objDevSetupParams._bIsSaveConfigs = true;
                     HandleSetFlipMirrorInfos(ref nResult, ref sNotification);
                     break;
 
-                case DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_POWER_MODE_SET:
+                case DeviceSetupMenu.PowerMode:
                     _objDevSetupParams._bIsSaveConfigs = true;
                     HandleSetPowerModeInfos(ref nResult, ref sNotification);
                     break;
@@ -172,7 +176,7 @@ public partial class ColorAdjust
                 DialogHelper.RefreshUIVisibility(VideoHueGrid, true);
 
             // 更新左右镜像，上下翻转和亮度对比度和饱和度
-            if (_objDevSetupParams._nDevSDKType == DevSDKType.NVR_SDK)
+            if (_objDevSetupParams._nDevSDKType == DevSDKType.SDK_VER_NVR)
                 DialogHelper.RefreshUIVisibility(ColorAdjustGrid, false);
             else
                 _bHasColorAdjustAbility = true;
@@ -322,7 +326,7 @@ public partial class ColorAdjust
                 // drag-completed can fire for one gesture, this check also drops the second call.
                 if (_objVideoColorParam.HueValue == HueSlider.Value)
                     return;
-                _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_HUE;
+                _objVideoColorParam._nColorAdjustType = ColorAdjustType.Hue;
                 // The slider value is truncated, not rounded. For example, 42.7 is stored and sent
                 // as 42.
                 nValue = _objVideoColorParam.HueValue = (int) HueSlider.Value;
@@ -331,28 +335,28 @@ public partial class ColorAdjust
             {
                 if (_objVideoColorParam.BrightnessValue == BrightnessSlider.Value)
                     return;
-                _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_BRIGHTNESS;
+                _objVideoColorParam._nColorAdjustType = ColorAdjustType.Brightness;
                 nValue = _objVideoColorParam.BrightnessValue = (int) BrightnessSlider.Value;
             }
             else if (objThisSlider.Name.Equals(ContrastSlider.Name))
             {
                 if (_objVideoColorParam.ContrastValue == ContrastSlider.Value)
                     return;
-                _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_CONTRAST;
+                _objVideoColorParam._nColorAdjustType = ColorAdjustType.Contrast;
                 nValue = _objVideoColorParam.ContrastValue = (int) ContrastSlider.Value;
             }
             else if (objThisSlider.Name.Equals(SaturationSlider.Name))
             {
                 if (_objVideoColorParam.SaturationValue == SaturationSlider.Value)
                     return;
-                _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_SATURATION;
+                _objVideoColorParam._nColorAdjustType = ColorAdjustType.Saturation;
                 nValue = _objVideoColorParam.SaturationValue = (int) SaturationSlider.Value;
             }
             else if (objThisSlider.Name.Equals(SharpnessSlider.Name))
             {
                 if (_objVideoColorParam.SharpnessValue == SharpnessSlider.Value)
                     return;
-                _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_SHARPNESS;
+                _objVideoColorParam._nColorAdjustType = ColorAdjustType.Sharpness;
                 nValue = _objVideoColorParam.SharpnessValue = (int) SharpnessSlider.Value;
             }
             else
@@ -362,8 +366,8 @@ public partial class ColorAdjust
 
             // Queues the colour set. Any other control sharing these handlers falls into the else
             // branch and sends nothing.
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_SET);
-            DordaNix.WriteDebugLog(IVYPrefix.Ctrl, LogFilter.Common, nameof(HandleChgColorAdjustValue),
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.ColorAdjustmentEx);
+            DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, nameof(HandleChgColorAdjustValue),
                 objThisSlider.Name,
                 nValue);
         }
@@ -383,10 +387,10 @@ public partial class ColorAdjust
             // ADJUST_NONE serves as the request to restore defaults. When the type is already
             // ADJUST_NONE, pressing the button again sends nothing until a slider has been
             // changed.
-            if (_objVideoColorParam._nColorAdjustType == ColorAdjustType.ADJUST_NONE) return;
+            if (_objVideoColorParam._nColorAdjustType == ColorAdjustType.Default) return;
 
-            _objVideoColorParam._nColorAdjustType = ColorAdjustType.ADJUST_NONE;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_SET);
+            _objVideoColorParam._nColorAdjustType = ColorAdjustType.Default;
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.ColorAdjustmentEx);
         }
         catch (Exception ex)
         {
@@ -406,7 +410,7 @@ public partial class ColorAdjust
             if (_objVideoColorParam.bIsFlip == bSelectedFlip)
                 return;
             _objVideoColorParam.bIsFlip = bSelectedFlip;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_FLIP_MIRROR_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.MirrorFlip);
         }
         catch (Exception ex)
         {
@@ -424,7 +428,7 @@ public partial class ColorAdjust
             if (_objVideoColorParam.bIsMirror == bSelectedMirror)
                 return;
             _objVideoColorParam.bIsMirror = bSelectedMirror;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_FLIP_MIRROR_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.MirrorFlip);
         }
         catch (Exception ex)
         {
@@ -442,7 +446,7 @@ public partial class ColorAdjust
             // stored mode. Every click queues a write, even for the option that is already
             // selected.
             _objVideoColorParam.nPowerMode = 0;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_POWER_MODE_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.PowerMode);
         }
         catch (Exception ex)
         {
@@ -457,7 +461,7 @@ public partial class ColorAdjust
             if (_objDevSetupParams == null) return;
             if (Hz60Selection == null) return;
             _objVideoColorParam.nPowerMode = 1;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_POWER_MODE_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.PowerMode);
         }
         catch (Exception ex)
         {
@@ -472,7 +476,7 @@ public partial class ColorAdjust
             if (_objDevSetupParams == null) return;
             if (HzOutdoorSeletion == null) return;
             _objVideoColorParam.nPowerMode = 2;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_POWER_MODE_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.PowerMode);
         }
         catch (Exception ex)
         {
@@ -487,7 +491,7 @@ public partial class ColorAdjust
             if (_objDevSetupParams == null) return;
             if (HzNightSelection == null) return;
             _objVideoColorParam.nPowerMode = 3;
-            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SETUP_VIDEO_COLOR_ADJUST_POWER_MODE_SET);
+            VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.PowerMode);
         }
         catch (Exception ex)
         {

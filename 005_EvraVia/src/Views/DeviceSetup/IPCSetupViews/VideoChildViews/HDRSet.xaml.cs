@@ -16,12 +16,16 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
     public partial class HDRSet : UserControl
     {
         /// <summary>
-        /// Partial class; _objDevLightState is declared in another part and is created in the
+        /// _objDevLightState is created in the
         /// constructor, before InitializeComponent.
         /// </summary>
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams = null;
+        /// <summary>
+        /// 设备灯光状态
+        /// </summary>
+        private DevLightState _objDevLightState;
 
         public HDRSet()
         {

@@ -18,13 +18,32 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
     public partial class IVYVideoEncode : UserControl
     {
         /// <summary>
-        /// Partial class; _objVideoEncodeParams, _nMaxResolutionType, _objStreamEncodeParams,
-        /// _objVideoStreamModeQueryInputs and _objVideoStreamModeInfos are declared in another part
-        /// and created in the constructor.
+        /// _objVideoEncodeParams, _nMaxResolutionType, _objStreamEncodeParams,
+        /// _objVideoStreamModeQueryInputs and _objVideoStreamModeInfos are created in the constructor.
         /// </summary>
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams = null;
+        /// <summary>
+        /// 视频编码参数
+        /// </summary>
+        private VideoEncodeParams _objVideoEncodeParams = null;
+        /// <summary>
+        /// 设备支持的最大分辨率
+        /// </summary>
+        private ResolutionTypeInOrder _nMaxResolutionType;
+        /// <summary>
+        /// 码流编码界面选项列表
+        /// </summary>
+        private StreamEncodeParams _objStreamEncodeParams = null;
+        /// <summary>
+        /// 码流模式查询参数
+        /// </summary>
+        private VideoStreamModeQueryInputs _objVideoStreamModeQueryInputs = null;
+        /// <summary>
+        /// 码流模式信息
+        /// </summary>
+        private VideoStreamModeInfos _objVideoStreamModeInfos = null;
 
         /// <summary>
         /// Maps a stream-mode index to a resolution. It stays null until the first read, and
@@ -274,7 +293,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // are then read from whatever _objVideoEncodeParams holds.
                 DevSetVideoBusiness.HandleGetVideoEncodeInfos(ref nResult, ref sNotification, ref _objDevParams,0, 
                                                               ref _objVideoEncodeParams, 
-                                                              ref _nMaxResolutionType, ref _dicResolutionsInOrder);
+                                                              ref _nMaxResolutionType, out _dicResolutionsInOrder);
 
                 int nFrameRate = 0;
                 int nBitRate = 0;

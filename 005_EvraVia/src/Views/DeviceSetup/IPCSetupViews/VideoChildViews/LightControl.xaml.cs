@@ -340,14 +340,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
           return;
 
         string sNotification = string.Empty;
-        if(!this.CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVR_LightControl, ref sNotification))
+        if(!this.CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVRIRLED, ref sNotification))
           return;
 
         // The abilities are rebuilt only after the channel check succeeds, because the LED,
         // full-colour and white-light choice depends on the newly selected channel's abilities.
         this.InitViewUI();
 
-        ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVR_LightControl, false);
+        ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRIRLED, false);
       }
       catch (Exception ex)
       {

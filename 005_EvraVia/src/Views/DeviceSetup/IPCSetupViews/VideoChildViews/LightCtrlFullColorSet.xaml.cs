@@ -23,6 +23,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 		private SetupViewDevParams _objDevParams;
 		private SetupViewCommonParams _objDevSetupParams;
 		/// <summary>
+		/// 时间相关参数
+		/// </summary>
+		private TimeRelatedParams _objTimeRelatedParams;
+		/// <summary>
+		/// 设备灯光状态
+		/// </summary>
+		private DevLightState _objDevLightState;
+		/// <summary>
 		/// Static, so every instance of this panel shares one config object. It is filled by
 		/// HandleGetNightVisionInfos, so GetUICfgs depends on a successful read having happened
 		/// first.
@@ -57,7 +65,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 				// Devices with full-colour night vision hide the "off" choice.
 				if (pDeviceAbilities?._bFullColorFlag == true)
 				{
-					_ = DialogHelper.RefreshUIVisibility(AllCloseModeBtn, false);
+					DialogHelper.RefreshUIVisibility(AllCloseModeBtn, false);
 				}
 
 				if (!_bIsInitedView)
@@ -161,7 +169,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 		{
 			try
 			{
-				DevSetVideoBusiness.HandleGetIVYLightVisionMode(ref nResult, ref sNotification, ref _objDevParams, ref _objIVYLightVisionModeConfig);
+				DevSetVideoBusiness.HandleGetIVYLightVisionMode(ref nResult, ref sNotification, ref _objDevParams, out _objIVYLightVisionModeConfig);
 				// A null config means the read failed, so the buttons keep their current state and
 				// only the result code is returned.
 				if (_objIVYLightVisionModeConfig == null)

@@ -216,7 +216,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                         GetIRLedUIInfos(ref sOut, out bIsCorrectFormat);
                         if (!bIsCorrectFormat)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.taskSetRemoteSDAllCfg, sOut, 0);
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sOut, 0);
                             // This return only leaves the delegate, so bIsOK stays false and the
                             // caller gets a failure.
                             return;
@@ -639,7 +639,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // The result of the schedule read goes into nTimeOutput and is not checked. The UI
                 // below is updated from whatever the schedule structures hold.
                 DevSetVideoBusiness.HandleGetLightSchedules(bIsGetOperation, ref nTimeOutput, ref sNotification,
-                    ref _objDevParams, ref _objLightSchedule1Cfgs, ref _objLightSchedule2Cfgs, ref _bTrueIsSchedule1FalseIsSchedule2);
+                    ref _objDevParams, ref _objLightSchedule1Cfgs, ref _objLightSchedule2Cfgs, out _bTrueIsSchedule1FalseIsSchedule2);
 
                 #region update UI
                 Dispatcher.Invoke(delegate

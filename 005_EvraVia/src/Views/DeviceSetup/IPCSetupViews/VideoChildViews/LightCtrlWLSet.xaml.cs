@@ -190,7 +190,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 
                         if (!bIsCorrectFormat)
                         {
-                            VMSNotificationMgrInstance.TranslateMsgToNotify(VMSTaskType.EPTZ, sNotification, 0);
+                            VMSNotificationMgrInstance.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification, 0);
                             // Leaving the lambda here skips the assignment below, so bIsOK stays
                             // false and the user sees the validation message.
                             return;
@@ -294,7 +294,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 AutoLight.IsChecked = false;
 
                 DialogHelper.RefreshUIVisibility(
-                    ScheduleLight, true, isfade:false);
+                    ScheduleLight, true);
 
                 if (_objDevLightState != null)
                 {
@@ -311,7 +311,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // from the device's base info.
                 if (_objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                 {
-                    bIsNorvenixF41 = (_objDevParams._objNVRChannelInfo.model == (int)DeviceDefines.DevModelGroups.DMG_F41);
+                    bIsNorvenixF41 = (_objDevParams._objNVRChannelInfo.model == CynoNia.SDK.DevBaseInfos._nF41Model);
                 }
                 else
                 {
@@ -319,7 +319,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 }
 
                 DialogHelper.RefreshUIVisibility(
-                      FloodLightModeText, bIsNorvenixF41, isfade:false);
+                      FloodLightModeText, bIsNorvenixF41);
 
             }
             catch (Exception ex)
@@ -590,7 +590,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             try
             {
                 DevSetVideoBusiness.HandleGetWhiteLightMode(ref nResult, ref sNotification, ref _objDevParams,
-                    ref nWhiteLightMode);
+                    out nWhiteLightMode);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -602,7 +602,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // The schedule read reports into its own result, so a failure here does not change
                 // nResult. The UI is refreshed from whatever the config holds afterwards.
                 DevSetVideoBusiness.HandleGetLightSchedules(false, ref nStandard, ref sNotification, ref _objDevParams,
-                    ref _objLightSchedule1Cfgs, ref _objLightSchedule2Cfgs, ref _bTrueIsSchedule1FalseIsSchedule2);
+                    ref _objLightSchedule1Cfgs, ref _objLightSchedule2Cfgs, out _bTrueIsSchedule1FalseIsSchedule2);
 
 
                 // The device calls may run off the UI thread, so control updates are marshalled
@@ -723,6 +723,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         private bool _bIsInitedView;
         CyvaRia.Defines.SetupViewDevParams _objDevParams;
         CyvaRia.Defines.SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 时间相关参数
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.TimeRelatedParams _objTimeRelatedParams;
+        /// <summary>
+        /// 设备灯光状态
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.DevLightState _objDevLightState;
 
         /// <summary>
         /// Tells the schedule get and set calls which of the two config structures is in use. The

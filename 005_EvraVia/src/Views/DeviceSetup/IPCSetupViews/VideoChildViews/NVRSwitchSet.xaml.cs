@@ -151,7 +151,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     ref nResult,
                     ref sNotification,
                     ref _objDevParams,
-                    ref objJsonChanStreamFormat);
+                    out objJsonChanStreamFormat);
 
                 // 没拿到就结束业务
                 if (objJsonChanStreamFormat == null)
@@ -208,7 +208,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             try
             {
                 // 开启NVR连接需要用户确认
-                if (!DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, VMSTaskType.ipc_stream_lv, LanguageDefines._objConfirmNVRSwitch.ToString(), "", "", true))
+                if (!DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, VMSTaskType.SetupTask, LanguageDefines._objConfirmNVRSwitch.ToString(), "", "", true))
                 {
                     // If the user declines, the on button is unchecked again. Nothing else in the
                     // group gets checked, so GetUICfgs then reads this as off (2).

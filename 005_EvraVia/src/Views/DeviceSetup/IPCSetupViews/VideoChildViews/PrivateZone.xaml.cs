@@ -38,6 +38,14 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         /// dereference it without a null check.
         /// </summary>
         private ZoneSelectStyle _objMultiSelectZoneStyle = null;
+        /// <summary>
+        /// 播放窗口句柄
+        /// </summary>
+        private IntPtr _ptrPlayerWndHandle = IntPtr.Zero;
+        /// <summary>
+        /// 预览通道信息
+        /// </summary>
+        private DevInfoInPlayer _objLiveDevChanInfos = null;
 
         /// <summary>
         /// This is view initializer.
@@ -262,7 +270,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     ref objPrivacyZoneArea);
 
                 // 错误码
-                if (nResult != (int)PublicDefines.OperationResultNums.SUCCESS)
+                if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     // On failure the UI is left as it was, including the drawn zones and the radio
                     // buttons.

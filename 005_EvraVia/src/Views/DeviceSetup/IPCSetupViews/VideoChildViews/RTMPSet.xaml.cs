@@ -181,13 +181,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     if (StringHelper.Compare(_objDeviceRTMPConfig.info[nIndex - 1].name, sRTMPName, true))
                     {
                         string sTitle = LanguageDefines._objRepeatedNameNotice.ToString();
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_GET_DEV_INDICATOR, sTitle);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sTitle);
                         return false;
                     }
                     if (StringHelper.Compare(StringHelper.DecodeUrlToString(_objDeviceRTMPConfig.info[nIndex - 1].url), sRTMPUrl, true))
                     {
                         string sTitle = LanguageDefines._objRTMPUrlRepeatedNotice.ToString();
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_GET_DEV_INDICATOR, sTitle);
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sTitle);
                         return false;
                     }
                 }
@@ -382,12 +382,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // last showed.
                 if (null == _objDevBaseInfos || null == _objDeviceAbilities)
                 {
-                    return nResult = (int) VMSResult.RESULT_INVALID_PARAM;
+                    return nResult = (int) ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                 }
 
                 if (!_objDeviceAbilities._bLiveRTMPFlag)
                 {
-                    return nResult = (int) VMSResult.RESULT_UNSUPPORT;
+                    return nResult = (int) ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT;
                 }
 
                 int nResult1 = 0;
@@ -545,7 +545,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 if (_bIsLiveBroadcasting && null != _objDevFlagsFromVMS && _objDevFlagsFromVMS._bIsRTMPLivePushing)
                 {
                     string sNotification1 = LanguageDefines._objRTMPLiveStreamingNotice.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_GET_DEV_INDICATOR, sNotification1);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification1);
                     return;
                 }
 
@@ -559,7 +559,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 if (nAvailableNums >= 3)
                 {
                     string sNotification = LanguageDefines._objReachMaxNumberNotice.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_GET_DEV_INDICATOR, sNotification);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                     return;
                 }
                 // The first slot with a blank URL is reused for the new target. Entries are
@@ -625,7 +625,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     _nSelectedRTMPConfigIndexUI != _nView1Index && _nSelectedRTMPConfigIndexUI != _nView2Index && _nSelectedRTMPConfigIndexUI != _nView3Index)
                 {
                     string sNotification = LanguageDefines._objSelectRTMPNotice.ToString();
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_GET_DEV_INDICATOR, sNotification);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sNotification);
                     return;
                 }
                 // The command type is what HandleSetRtmpInfos reads when the save reaches this
@@ -644,7 +644,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             try
             {
                 // Stopping requires confirmation. Cancelling leaves the command type unchanged.
-                if (!DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.TASK_TYPE_KILL_TIMER, LanguageDefines._objRTMPStopLiveNotice.ToString()))
+                if (!DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.SetupTask, LanguageDefines._objRTMPStopLiveNotice.ToString()))
                 {
                     return;
                 }

@@ -26,6 +26,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         private SetupViewDevParams _objDevParams;
 
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 设备OSD信息
+        /// </summary>
+        private DevOSDInfos _objDevOSDInfos = null;
 
         public ScreenDisplay()
         {

@@ -169,7 +169,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 
                         if (!bValidity)
                         {
-                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_CHECK_PARAM,LanguageDefines._objSnapTimeNotSet.ToString());
+                            NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,LanguageDefines._objSnapTimeNotSet.ToString());
                             return;
                         }
                     }
@@ -180,7 +180,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     _nStoragePathAboutToSet = SnapSaveToFtp.IsChecked.GetValueOrDefault()
                         ? CynoNia.SDK.RECORD_STORE_LOCATION_PATH.RECORD_STORE_LOCATION_IPC_PATH
                         : SnapSaveToSD.IsChecked.GetValueOrDefault()
-                            ? CynoNia.SDK.RECORD_STORE_LOCATION_PATH.RECORD_STORE_LOCATION_SD_FOLDER
+                            ? CynoNia.SDK.RECORD_STORE_LOCATION_PATH.SD
                             : SnapSaveToCloudNSD.IsChecked.GetValueOrDefault()
                                 ? CynoNia.SDK.RECORD_STORE_LOCATION_PATH.RECORD_STORE_LOCATION_DIY
                                 : CynoNia.SDK.RECORD_STORE_LOCATION_PATH.RECORD_STORE_LOCATION_GLOBAL;
@@ -353,7 +353,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     EnableSnapPath.IsChecked = _objDevSnapInfos._bIsEnableFileName;
 
                     if (_objDevSetupParams._nStoragePath ==
-                        CynoNia.SDK.RECORD_STORE_LOCATION_PATH.RECORD_STORE_LOCATION_SD_FOLDER)
+                        CynoNia.SDK.RECORD_STORE_LOCATION_PATH.SD)
                     {
                         SnapSaveToSD.IsChecked = true;
                     }

@@ -47,6 +47,34 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         /// 是否开启夜视增强
         /// </summary>
         private int _nIsEnableNightVision = 0;
+        /// <summary>
+        /// 是否支持夜视增强
+        /// </summary>
+        private bool _bSupportEnchaneNightVison = false;
+        /// <summary>
+        /// 设备支持的最大分辨率
+        /// </summary>
+        private ResolutionTypeInOrder _nMaxResolutionType;
+        /// <summary>
+        /// 主码流编码类型
+        /// </summary>
+        private VideoEncodeType _objVideoEncodeType = null;
+        /// <summary>
+        /// 子码流编码类型
+        /// </summary>
+        private VideoEncodeType _objVideoEncodeSubType = null;
+        /// <summary>
+        /// 主码流编码参数
+        /// </summary>
+        private VideoEncodeParam _objVideoEncodeParam = null;
+        /// <summary>
+        /// 子码流编码参数
+        /// </summary>
+        private VideoEncodeParam _objVideoEncodeSubParam = null;
+        /// <summary>
+        /// 码流编码界面选项列表
+        /// </summary>
+        private StreamEncodeParams _objStreamEncodeParams = null;
 
         /// 主码流控件
         internal ComboBox StreamModeSelection;
@@ -369,7 +397,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 // LBR is added as mode 2 only for 5000-6000 models. Other code treats index 2 as
                 // LBR.
                 if (this._objDevParams._objDeviceInfo != null &&
-                    objDevBaseInfos.IsModelBetween(5000, 6000))
+                    objDevBaseInfos.IsModelBetween(5000, 6000, false))
                 {
                     this._objStreamEncodeParams._dicBitRateMode.Add(2, LanguageDefines._objLBR.ToString());
                 }
@@ -533,7 +561,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     this.LBRRatioSlider.Value = objVideoEncodeParam.param[nStreamType].lbrRatio;
                     // On 5000-6000 models the device mode (0, 1 or 2) is used as the index as is.
                     // Other models only offer CBR and VBR, so any non-zero value becomes 1.
-                    this.BitrateControler.SelectedIndex = this._objDevParams._objDeviceInfo != null && objDevBaseInfos.IsModelBetween(5000, 6000) ? nIsVBR : nIsVBR == 0 ? 0 : 1;
+                    this.BitrateControler.SelectedIndex = this._objDevParams._objDeviceInfo != null && objDevBaseInfos.IsModelBetween(5000, 6000, false) ? nIsVBR : nIsVBR == 0 ? 0 : 1;
                 }
                 /// <summary>
                 /// 子码流详情（分辨率/码率/帧率）
@@ -551,7 +579,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     /// GOP处理============
                     DialogHelper.SelectComboBoxItemIndex(ref this.SubKeyFrameIntervalSelection, nGOP);
                     this.SubLBRRatioSlider.Value = objVideoEncodeParam.param[nStreamType].lbrRatio;
-                    this.SubBitrateControler.SelectedIndex = this._objDevParams._objDeviceInfo != null && objDevBaseInfos.IsModelBetween(5000, 6000) ? nIsVBR : nIsVBR == 0 ? 0 : 1;
+                    this.SubBitrateControler.SelectedIndex = this._objDevParams._objDeviceInfo != null && objDevBaseInfos.IsModelBetween(5000, 6000, false) ? nIsVBR : nIsVBR == 0 ? 0 : 1;
                 }
             }
             catch (Exception er)
@@ -601,7 +629,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 {
                     return;
                 }
-                string sModelName = devBaseInfos._objInfoInDb.Model;
+                string sModelName = devBaseInfos._objInfoInDb.Model.ToString();
                 /// 机型：1000-2000，移除720P与2M,1M
                 if (devBaseInfos.IsModel1000To2000())
                 {
@@ -907,7 +935,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                         nMaxFrameRate = 19;
                     }
                 }
-                else if (objDevBaseInfos.IsModelBetween(7006, 7009))
+                else if (objDevBaseInfos.IsModelBetween(7006, 7009, true))
                 {
                     // Models 7006-7009 only change the limit for resolution key 9, which gets 20
                     // fps. Every other resolution keeps the initial 30.
@@ -1009,7 +1037,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     nMaxFrameRate = 15;
                 }
                 /// 其它机型，VGA(1-20fps)
-                else if (objDevBaseInfos.IsModelBetween(1001, 1053) || objDevBaseInfos.IsModelBetween(1111, 1113))
+                else if (objDevBaseInfos.IsModelBetween(1001, 1053, true) || objDevBaseInfos.IsModelBetween(1111, 1113, true))
                 {
                     nMaxFrameRate = 20;
                 }
@@ -1367,7 +1395,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 
                 this._bIsNotPermitChgDetails = !objDevBaseInfos.IsModel6000To7000() && !objDevBaseInfos.IsModel8000To9000();
 
-                DevSetVideoBusiness.HandleGetVideoEncodeType(ref nResult, ref sNotification, ref this._objDevParams, ref this._objVideoEncodeType, ref this._objVideoEncodeSubType);
+                DevSetVideoBusiness.HandleGetVideoEncodeType(ref nResult, ref sNotification, ref this._objDevParams, out this._objVideoEncodeType, out this._objVideoEncodeSubType);
                 // The resolution before the read is recorded only when the cached list has an
                 // entry for the current stream type. Otherwise it stays 0 and is compared against
                 // the value read back.
@@ -1375,7 +1403,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 {
                     nLastResolution = this._objVideoEncodeParam.param[this._objVideoEncodeType.streamType].resolution;
                 }
-                DevSetVideoBusiness.HandleGetVideoEncodeInfos(ref nResult, ref sNotification, ref this._objDevParams, ref this._objVideoEncodeParam, ref this._objVideoEncodeSubParam, ref this._bDisplaySubStreamInfo);
+                DevSetVideoBusiness.HandleGetVideoEncodeInfos(ref nResult, ref sNotification, ref this._objDevParams, out this._objVideoEncodeParam, out this._objVideoEncodeSubParam, out this._bDisplaySubStreamInfo);
                 // The auto-fix runs after the encode read so it can compare the resolution before
                 // and after the read.
                 if (this._bIsAutoFix5MPResolutionFlag)

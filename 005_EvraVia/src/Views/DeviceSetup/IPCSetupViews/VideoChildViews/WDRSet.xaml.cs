@@ -22,6 +22,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
         private bool _bIsInitedView;
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+        /// <summary>
+        /// 设备灯光状态
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.DevLightState _objDevLightState;
 
         public WDRSet()
         {

@@ -24,6 +24,10 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
         private ObservableCollection<NVRChannelInfos> _dicNVRChannels;
+        /// <summary>
+        /// Colour values of the selected channel, read from and sent to the device.
+        /// </summary>
+        private VideoColorParam _objVideoColorParam;
         #region UIInit
         public ColorAdjust()
         {
@@ -167,14 +171,14 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 // Get Configs get NVRChannel Infos
                 String sNotification = string.Empty;
-                if (CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.COLOR_ADJUST_PAGE, ref sNotification) == false)
+                if (CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVRChanColorAdjust, ref sNotification) == false)
                 {
                     return;
                 }
 
                 // read the configs
-                _objDevSetupParams._nOperateType = SetupOperateType.GET;
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.COLOR_ADJUST_PAGE, false);
+                _objDevSetupParams._nOperateType = SetupOperateType.GetConfig;
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRChanColorAdjust, false);
             }
             catch (Exception ex)
             {
@@ -317,7 +321,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     {
                         return;
                     }
-                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.HUE;
+                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.Hue;
                     // The stored parameter is updated before the SET task runs, because
                     // HandleSetColorAdjustmentInfos sends the whole _objVideoColorParam.
                     // _nColorAdjustType tells it which field changed. The snapped slider value is
@@ -330,7 +334,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     {
                         return;
                     }
-                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.BRIGHTNESS;
+                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.Brightness;
                     nValue         = _objVideoColorParam.BrightnessValue = (int)BrightnessSlider.Value;
                 }
                 else if (sldr.Name.Equals(ContrastSlider.Name))
@@ -339,7 +343,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     {
                         return;
                     }
-                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.CONTRAST;
+                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.Contrast;
                     nValue         = _objVideoColorParam.ContrastValue = (int)ContrastSlider.Value;
                 }
                 else if (sldr.Name.Equals(SaturationSlider.Name))
@@ -348,7 +352,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     {
                         return;
                     }
-                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.SATURATION;
+                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.Saturation;
                     nValue         = _objVideoColorParam.SaturationValue = (int)SaturationSlider.Value;
                 }
                 else if (sldr.Name.Equals(SharpnessSlider.Name))
@@ -357,7 +361,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     {
                         return;
                     }
-                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.SHARPNESS;
+                    _objVideoColorParam._nColorAdjustType = ColorAdjustType.Sharpness;
                     nValue         = _objVideoColorParam.SharpnessValue = (int)SharpnessSlider.Value;
                 }
                 else
@@ -366,8 +370,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 }
 
                 // do set configs to device.
-                _objDevSetupParams._nOperateType = SetupOperateType.SET;
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.COLOR_ADJUST_PAGE, true);
+                _objDevSetupParams._nOperateType = SetupOperateType.SaveConfig;
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRChanColorAdjust, true);
 
                 DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "HandleChgColorAdjustValue", sldr.Name, nValue);
             }
@@ -385,7 +389,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                if (_objDevSetupParams._nOperateType == SetupOperateType.GET)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.GetConfig)
                 {
                     HandleGetColorAdjustmentInfos(ref nResult, ref sNotification);
                 }

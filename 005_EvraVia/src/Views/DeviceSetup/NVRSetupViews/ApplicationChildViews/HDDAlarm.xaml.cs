@@ -30,6 +30,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         private SetupViewCommonParams _objDevSetupParams;
 
         /// <summary>
+        /// HDD error/lost/full alarm settings read from and sent to the device
+        /// </summary>
+        private NVROtherAlarmStatus _objHDDAlarmStatus;
+
+        /// <summary>
         /// constructor
         /// </summary>
         public AlarmLinkage()
@@ -124,7 +129,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 // The first argument, 255, is passed through unchanged. The device's reply
                 // overwrites the whole status object, including the enable flags and any linkage
                 // bits this panel does not show.
-                DevSetDetectionBusiness.HandleGetOtherAlarm(255, DeviceSetupMenu.DevOther, ref nResult, ref sNotification, ref _objDevParams, ref _objHDDAlarmStatus);
+                DevSetDetectionBusiness.HandleGetOtherAlarm(255, DeviceSetupMenu.NVRHDDAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objHDDAlarmStatus);
                 
                 HDDLostAlarm.Dispatcher.Invoke(new Action(() =>
                 {
@@ -157,7 +162,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                DevSetDetectionBusiness.HandleSetOtherAlarm(DeviceSetupMenu.DevOther, ref nResult, ref sNotification, ref _objDevParams, ref _objHDDAlarmStatus);
+                DevSetDetectionBusiness.HandleSetOtherAlarm(DeviceSetupMenu.NVRHDDAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objHDDAlarmStatus);
             }
             catch (Exception ex)
             {

@@ -133,12 +133,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                _ = DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, false);
-                _ = DialogHelper.RefreshUIVisibility(CarDetectRelatedGrid, false);
-                _ = DialogHelper.RefreshUIVisibility(PetDetectRelatedGrid, false);
-                _ = DialogHelper.RefreshUIVisibility(MotionLinkageGrid, false);
-                _ = DialogHelper.RefreshUIVisibility(BodyRectangleGrid, false);
-                _ = DialogHelper.RefreshUIVisibility(MotionDetectionWeekGrid, !_bIsNewScheduleRecordAbilityAndNVRSelfIPC);
+                DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, false);
+                DialogHelper.RefreshUIVisibility(CarDetectRelatedGrid, false);
+                DialogHelper.RefreshUIVisibility(PetDetectRelatedGrid, false);
+                DialogHelper.RefreshUIVisibility(MotionLinkageGrid, false);
+                DialogHelper.RefreshUIVisibility(BodyRectangleGrid, false);
+                DialogHelper.RefreshUIVisibility(MotionDetectionWeekGrid, !_bIsNewScheduleRecordAbilityAndNVRSelfIPC);
             }
             catch (Exception ex)
             {
@@ -153,7 +153,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                _ = DialogHelper.RefreshUIVisibility(IVYConflitNotice, _objDevSetupParams._bUnsupportSeperateRecordAndDetectDate);
+                DialogHelper.RefreshUIVisibility(IVYConflitNotice, _objDevSetupParams._bUnsupportSeperateRecordAndDetectDate);
             }
             catch (Exception ex)
             {
@@ -176,13 +176,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     _ = MDSensitivityView.Children.Add(_objDetectionSensitivity);
                     // IVY2 NVRs hide the trigger interval, record time, FTP and camera buzzer, and
                     // use three sensitivity levels. Every other type uses five levels.
-                    if (SDKDefinedDevType.E_SDK_DEVTYPE_IVY2_NVR == _objDevSetupParams._nSDKDefinedDevType)//IVY2 NVR
+                    if (SDKDefinedDevType.ALVOVIA_DEV_NVR == _objDevSetupParams._nSDKDefinedDevType)//IVY2 NVR
                     {
-                        _ = DialogHelper.RefreshUIVisibility(MDTriggerIntervalGrid, false);
-                        _ = DialogHelper.RefreshUIVisibility(NorvenixNVRRecordTimeGrid, false);
+                        DialogHelper.RefreshUIVisibility(MDTriggerIntervalGrid, false);
+                        DialogHelper.RefreshUIVisibility(NorvenixNVRRecordTimeGrid, false);
 
-                        _ = DialogHelper.RefreshUIVisibility(ActionFtpBtn, false);
-                        _ = DialogHelper.RefreshUIVisibility(ActionIPCBuzzerBtn, false);
+                        DialogHelper.RefreshUIVisibility(ActionFtpBtn, false);
+                        DialogHelper.RefreshUIVisibility(ActionIPCBuzzerBtn, false);
 
                         DevFlagsFromVMS objDevFlagsFromVMS = null;
                         _objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
@@ -254,7 +254,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     _objWeekDateSelect.SetRowColumnBlockSelectMode(false, _objDevSetupParams._bUnsupportSeperateRecordAndDetectDate, _nRowColumnBlockDataType);
                     _objWeekDateSelect.ClearAllSelected();
                     MotionDetectionWeekGrid.Children.Clear();
-                    if (DeviceSetupMenu.S_03_NVR_TimingRec == nCurrentMenu)
+                    if (DeviceSetupMenu.NVRDetection == nCurrentMenu)
                     {
                         _ = MotionDetectionWeekGrid.Children.Add(_objWeekDateSelect);
                     }
@@ -351,12 +351,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     return;
                 }
 
-                if (false == CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.S_03_NVR_TimingRec))
+                if (false == CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVRDetection))
                 {
                     return;
                 }
 
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.S_03_NVR_TimingRec, false);
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRDetection, false);
             }
             catch (Exception ex)
             {
@@ -380,7 +380,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 // details panel is hidden when the lookup fails, so no stale settings stay
                 // editable.
                 bIsChannelOk = ApplicationSettingsView.GetSelectedNVRChan(_nSelectedChannel, nShowPage, ref sNotification, out _objDevParams._objNVRChannelInfo);
-                _ = DialogHelper.RefreshUIVisibility(DetectionDetailSettingsGrid, bIsChannelOk);
+                DialogHelper.RefreshUIVisibility(DetectionDetailSettingsGrid, bIsChannelOk);
             }
             catch (Exception ex)
             {
@@ -402,7 +402,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 _objVMSDetectUIParam._nSenstivity = _objDetectionSensitivity.GetSensitivity();
                 // Only devices other than IVY2 NVR need the UI sensitivity mapped to the SDK
                 // scale. The IVY2 NVR value is sent as the UI gives it.
-                if (_objDevSetupParams._nSDKDefinedDevType is not SDKDefinedDevType.E_SDK_DEVTYPE_IVY2_NVR)//非IVY2 NVR
+                if (_objDevSetupParams._nSDKDefinedDevType is not SDKDefinedDevType.ALVOVIA_DEV_NVR)//非IVY2 NVR
                 {
                     SetupWindowHelper.TransUIToSDKSensitivity(ref _objVMSDetectUIParam._nSenstivity);
                 }
@@ -507,7 +507,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     _ = DevSetDetectionBusiness.HandleGetMotionDetectInfos(false, nNVRChanModel,
                                                                        ref nResult, ref sNotification,
                                                                        ref _objDevParams, ref _objDevDetectAreaStyle,
-                                                                       ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, ref x0ToX15ZoneArea);
+                                                                       ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, out x0ToX15ZoneArea);
                     // On IVMS, if the first read fails, it is retried with the channel's own
                     // model, which may be 0. Only the result of the retry is kept in nResult.
                     if ((nResult != 0) && (DevSDKType.E_DEVSDK_TYPE_IVMS == nDevSDKType))//不支持时老protocol要用.
@@ -515,7 +515,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                         _ = DevSetDetectionBusiness.HandleGetMotionDetectInfos(false, _objDevParams._objNVRChannelInfo.model,
                                                                            ref nResult, ref sNotification,
                                                                            ref _objDevParams, ref _objDevDetectAreaStyle,
-                                                                           ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, ref x0ToX15ZoneArea);
+                                                                           ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, out x0ToX15ZoneArea);
                     }
 
                     if (_bPedestrianAlarmFlagInTotal)
@@ -532,7 +532,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     _ = DevSetDetectionBusiness.HandleGetMotionDetectInfos(_bNVRChanIsNorvenixIPCNHasAbilities, _objDevParams._objNVRChannelInfo.model,
                                                                        ref nResult, ref sNotification,
                                                                        ref _objDevParams, ref _objDevDetectAreaStyle,
-                                                                       ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, ref x0ToX15ZoneArea);
+                                                                       ref _objJalvirexFreeBlockMDInfos, ref _objJalvirexRowColumnMDInfos, ref _objIvyRowColumnMDInfos, out x0ToX15ZoneArea);
 
                     if (_bPedestrianAlarmFlagInTotal)
                     {
@@ -651,22 +651,22 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 {
                     if (_bNVRChanIsNorvenixIPCNHasAbilities)
                     {
-                        _ = DialogHelper.RefreshUIVisibility(MotionLinkageGrid, true);
-                        _ = DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bHumanBodyAlarmFlagInTotal);
-                        _ = DialogHelper.RefreshUIVisibility(CarDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bCarAlarmFlag);
-                        _ = DialogHelper.RefreshUIVisibility(WhiteLightGrid, _objDevParams._objNVRChanAbilities._bWhiteLightUIFlag);
-                        _ = DialogHelper.RefreshUIVisibility(PetDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bPetAlarmFlag);
-                        _ = DialogHelper.RefreshUIVisibility(FloodlightFlagCheckBox, 10003 == _objDevParams._objNVRChannelInfo.model);
+                        DialogHelper.RefreshUIVisibility(MotionLinkageGrid, true);
+                        DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bHumanBodyAlarmFlagInTotal);
+                        DialogHelper.RefreshUIVisibility(CarDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bCarAlarmFlag);
+                        DialogHelper.RefreshUIVisibility(WhiteLightGrid, _objDevParams._objNVRChanAbilities._bWhiteLightUIFlag);
+                        DialogHelper.RefreshUIVisibility(PetDetectRelatedGrid, _objDevParams._objNVRChanAbilities._bPetAlarmFlag);
+                        DialogHelper.RefreshUIVisibility(FloodlightFlagCheckBox, 10003 == _objDevParams._objNVRChannelInfo.model);
                     }
                     else
                     {
-                        _ = DialogHelper.RefreshUIVisibility(BodyRectangleGrid, true);
-                        _ = DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, true);
-                        _ = DialogHelper.RefreshUIVisibility(WhiteLightGrid, false);
+                        DialogHelper.RefreshUIVisibility(BodyRectangleGrid, true);
+                        DialogHelper.RefreshUIVisibility(HumanDetectRelatedGrid, true);
+                        DialogHelper.RefreshUIVisibility(WhiteLightGrid, false);
                     }
                 }
 
-                _ = DialogHelper.RefreshUIVisibility(MDSensitivityGrid, bIsNeedSetSensity);
+                DialogHelper.RefreshUIVisibility(MDSensitivityGrid, bIsNeedSetSensity);
                 _objDetectionSensitivity.SetSensitivity(_bIsShow3LevelSenstivity, _objVMSDetectUIParam._nSenstivity);
                 // This is the reverse of the read in GetMotionDetectionUICfgs, so the base time
                 // has to be added here. A stored 2 shows as 7 seconds. If the stored value falls
@@ -861,7 +861,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     // This runs in finally, so the week grid is reset and hidden or shown even
                     // when the channel check fails.
                     ResetWeekSelectionRelated(nShowPage);
-                    _ = DialogHelper.RefreshUIVisibility(MotionDetectionWeekGrid, !_bIsNewScheduleRecordAbilityAndNVRSelfIPC);
+                    DialogHelper.RefreshUIVisibility(MotionDetectionWeekGrid, !_bIsNewScheduleRecordAbilityAndNVRSelfIPC);
                 }
                 catch (Exception ex)
                 {

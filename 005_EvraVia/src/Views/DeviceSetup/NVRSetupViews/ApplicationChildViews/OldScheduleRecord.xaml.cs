@@ -36,6 +36,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         SetupViewCommonParams _objDevSetupParams;
         ObservableCollection<NVRChannelInfos> _dicNVRChannels;
 
+        /// <summary>
+        /// Schedule record settings of the selected channel
+        /// </summary>
+        NVRScheduleRecord _objScheduleRecordParams;
+
         public OldScheduleRecord()
         {
             _objScheduleRecordParams = new NVRScheduleRecord();
@@ -355,8 +360,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 }
 
                 // Nums appears to mean the current page, refreshed without saving.
-                CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.Nums);
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.Nums, false);
+                CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVRSchedule);
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRSchedule, false);
             }
             catch (System.Exception objEx)
             {

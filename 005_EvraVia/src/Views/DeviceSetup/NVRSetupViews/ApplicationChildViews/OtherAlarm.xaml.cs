@@ -19,6 +19,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         SetupViewDevParams _objDevParams;
         SetupViewCommonParams _objDevSetupParams;
 
+        /// <summary>
+        /// HDD and video-lost alarm settings read from and sent to the device
+        /// </summary>
+        NVROtherAlarmStatus _objAlarmStatus;
+
         public OtherAlarm()
         {
             // Created up front so reads and writes always have an object to fill, even before the
@@ -88,7 +93,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                DevSetDetectionBusiness.HandleSetOtherAlarm(DeviceSetupMenu.NumsDetectionOtherAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objAlarmStatus);
+                DevSetDetectionBusiness.HandleSetOtherAlarm(DeviceSetupMenu.NVROtherAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objAlarmStatus);
             }
             catch (System.Exception objEx)
             {
@@ -105,7 +110,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
             {
                 // The enable flags are tested for exactly 1, so any other device value shows as
                 // unchecked.
-                DevSetDetectionBusiness.HandleGetOtherAlarm(255, DeviceSetupMenu.NumsDetectionOtherAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objAlarmStatus);
+                DevSetDetectionBusiness.HandleGetOtherAlarm(255, DeviceSetupMenu.NVROtherAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objAlarmStatus);
 
                 // The checkboxes are refreshed even when the read failed, showing whatever the
                 // status object already held.

@@ -26,6 +26,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
     {
         private SetupViewDevParams _objDevParams = null;
         private SetupViewCommonParams _objDevSetupParams = null;
+
+        /// <summary>
+        /// Channel numbers shown in the channel list (key: channel, value: its label)
+        /// </summary>
+        private System.Collections.Generic.Dictionary<int, string> _dicChannelSelection;
         public RadioChanSelection()
         {
             _dicChannelSelection = new System.Collections.Generic.Dictionary<int, string>();

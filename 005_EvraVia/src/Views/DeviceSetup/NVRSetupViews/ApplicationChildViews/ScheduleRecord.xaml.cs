@@ -41,6 +41,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         private SetupViewDevParams _objDevParams = null;
         private SetupViewCommonParams _objDevSetupParams = null;
         private ObservableCollection<CynoNia.Defines.DeviceDefines.NVRChannelInfos> _dicNVRChannels = null;
+
+        /// <summary>
+        /// Schedule record settings of the selected channel
+        /// </summary>
+        private CynoNia.Defines.DeviceDefines.NVRScheduleRecordEx _objNVRScheduleRecordEx = null;
         public ScheduleRecord()
         {
             _objNVRScheduleRecordEx = new CynoNia.Defines.DeviceDefines.NVRScheduleRecordEx();
@@ -150,7 +155,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 }
                 // Runs in both modes; in read mode it rewrites the same content.
                 System.IO.File.WriteAllText(sRecordListFileFullPath, sSelectAllFlag);
-                bFlag = sSelectAllFlag.IsTrueOrNumber1();
+                bFlag = StringHelper.IsTrueOrNumber1(sSelectAllFlag);
             }
             catch (Exception ex)
             {
@@ -324,8 +329,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 {
                     return;
                 }
-                CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.OPT_GetNVRScheduleRecord);
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.OPT_GetNVRScheduleRecord, false);
+                CheckNVRChanInfosBeforeGetConfigsUI(DeviceSetupMenu.NVRSchedule);
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRSchedule, false);
             }
             catch (Exception ex)
             {

@@ -152,7 +152,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                     // Position pickers are only offered for the JalvirexNVR type. For it, they are
                     // hidden unless the kit type is the one-channel one.
-                    if (this._objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.JalvirexNVR)
+                    if (this._objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                     {
                         //FOS暂时无此参数：此处写死，后续设备支持需要根据传参来确认时间/通道名称的位置信息
                         //需求为：时间<通道名称
@@ -345,7 +345,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 // channel protocol is neither of the two excluded ones. Every other case skips the
                 // privacy request completely.
                 if ((int)this._objDevSetupParams._nSDKDefinedDevType == c_nJalvirexNVRDevTypeValue &&
-                    this._objNVRChanInfo.protocol != (int)CynoNia.SDK.APICGINVR.VLDEVICE_NVR_ONVIF &&
+                    this._objNVRChanInfo.protocol != (int)NVRChanProtocol.Onvif &&
                     this._objNVRChanInfo.protocol != (int)CynoNia.SDK.APICGINVR.JALVIREX_VMS_NVR
                     )
                 {
@@ -366,9 +366,9 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                     // NVR存在混合添加了多种协议的设备，需要兼容部分设备不支持隐私遮挡功能
                     // 在严格模式下，NVR返回-9以外错误值都不会通知外部依赖，这会导致整个OSD设置功能不可用
                     // 宽惰模式下，遇到NVR返回-9时，UI上隐藏隐私遮蔽功能，但刷新其余OSD设置功能
-                    if (retVal == (int)ReturnCode.NOT_SUPPORTED)
+                    if (retVal == (int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT)
                     {
-                        nResult = (int)ReturnCode.IVY_S_OK;
+                        nResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                         bSupportPrivacy = false;
                     }
                 }
@@ -394,7 +394,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                     //调整时间及通道名称的位置
                     //仅FOS NVR支持
-                    if (this._objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.JalvirexNVR)
+                    if (this._objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                     {
                         const int c_nMask = 0x3;
                         // This is the reverse of the packing done in GetOsdUICfgs: bits 0-1 hold
@@ -513,7 +513,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 string sNotification = string.Empty;
 
-                if (!GetChannelForOsdUI(DeviceSetupMenu.OsdDisplaySettings, ref sNotification))
+                if (!GetChannelForOsdUI(DeviceSetupMenu.NVROSD, ref sNotification))
                 {
                     return;
                 }
@@ -529,7 +529,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                                                             ref this._objLiveDevChanInfos,
                                                             ref this.FirstScreenVideoUIElement,
                                                             ref this.SecondScreenVideoUIElement);
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.OsdDisplaySettings);
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVROSD);
             }
             catch (Exception ex)
             {

@@ -47,6 +47,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
 
+        /// <summary>
+        /// Video-lost alarm settings of the selected channel
+        /// </summary>
+        private NVROtherAlarmStatus _objVideoAlarmStatus;
+
         public VideoAlarm()
         {
             // _objVideoAlarmStatus is created before InitializeComponent, so it exists even if
@@ -274,8 +279,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 // The channel is resolved and the week grid reset before the patcher is asked to
                 // fetch Menu_VideoAlarm settings for that channel.
-                CheckNVRChanInfosBeforeGetConfigsUI(CynoNia.Defines.DeviceSetupMenu.Menu_VideoAlarm);
-                ApplicationSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.Menu_VideoAlarm, false);
+                CheckNVRChanInfosBeforeGetConfigsUI(CynoNia.Defines.DeviceSetupMenu.NVRVideoAlarm);
+                ApplicationSettingsView.DoTaskManagePatcher(CynoNia.Defines.DeviceSetupMenu.NVRVideoAlarm, false);
             }
             catch (Exception ex)
             {
@@ -327,7 +332,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
         {
             try
             {
-                DevSetDetectionBusiness.HandleGetOtherAlarm(_objNVRChanInfo.Channel, CynoNia.Defines.DeviceSetupMenu.Menu_VideoAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objVideoAlarmStatus);
+                DevSetDetectionBusiness.HandleGetOtherAlarm(_objNVRChanInfo.Channel, CynoNia.Defines.DeviceSetupMenu.NVRVideoAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objVideoAlarmStatus);
 
                 int nIndex = 0;
                 long[] szRecordScheduleTime = new long[7];
@@ -373,7 +378,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
             {
                 // Sends the _objVideoAlarmStatus last filled by GetVideoAlarmUICfgs; no channel is
                 // passed here, unlike the get call.
-                DevSetDetectionBusiness.HandleSetOtherAlarm(CynoNia.Defines.DeviceSetupMenu.Menu_VideoAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objVideoAlarmStatus);
+                DevSetDetectionBusiness.HandleSetOtherAlarm(CynoNia.Defines.DeviceSetupMenu.NVRVideoAlarm, ref nResult, ref sNotification, ref _objDevParams, ref _objVideoAlarmStatus);
             }
             catch (Exception ex)
             {

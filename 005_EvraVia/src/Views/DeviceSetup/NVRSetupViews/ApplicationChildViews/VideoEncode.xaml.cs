@@ -296,8 +296,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                         // The list shows frame rates from 1 upward, but the NVR SDK counts from 0.
                         // For NVR devices the chosen value is shifted down by one, so "25" is sent
                         // as 24.
-                        if (_objDevSetupParams._nSDKDefinedDevType == (int)CynoNia.Defines.NetDefines.NVRDeviceCommands
-                            .SDKDefinedDevType.NDT_NVRSys)
+                        if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR)
                         {
                             //对与NVR SDK 帧率是从0开始
                             frameRate--;
@@ -354,7 +353,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 // The stream capability set is requested only for NVR-type devices. For any other
                 // type objStreamAbilities stays null and the list is built from the resolutions in
                 // the encode info.
-                if (_objDevSetupParams._nSDKDefinedDevType == (int)NVRDeviceCommands.SDKDefinedDevType.NDT_NVRSys)
+                if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     //获取码流能力集
                     objStreamAbilities = new NVRStreamAbilities();
@@ -363,10 +362,10 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 }
 
                 //获取码率 帧率等
-                var resolutionType = ResolutionTypeInOrder.ResoIndex_End;
+                var resolutionType = ResolutionTypeInOrder.VIDEO_RESOLUTION_NULL;
                 var objVideoEncodeParams = new VideoEncodeParams();
                 DevSetVideoBusiness.HandleGetVideoEncodeInfos(ref nResult, ref sNotification, ref _objDevParams,
-                    _nSelectedStreamType, ref objVideoEncodeParams, ref resolutionType, ref _dicResolutionsInOrder);
+                    _nSelectedStreamType, ref objVideoEncodeParams, ref resolutionType, out _dicResolutionsInOrder);
 
                 // On a failed read the method returns here, leaving the lists and selections from
                 // the previous load unchanged.
@@ -889,7 +888,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 var sNotification = string.Empty;
 
-                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.MainStreamEnable;
+                DeviceSetupMenu nDeviceSetupMenu = DeviceSetupMenu.NVRVideoEncode;
 
                 if (!CheckNVRChanInfosBeforeGetConfigsUI(nDeviceSetupMenu, ref sNotification))
                 {
@@ -900,7 +899,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
 
                 // Changing either the channel or the stream type re-runs the same task that loads
                 // the encode settings.
-                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.MainStreamEnable, false);
+                ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRVideoEncode, false);
 
             }
             catch (Exception ex)

@@ -93,7 +93,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.IVY_DEV)
                 {
                     //NVR individual configuration
-                    if (_objDevSetupParams._nDevBrandType == DevBrandType.NORVENIX)
+                    if (_objDevSetupParams._nDevBrandType == DevBrandType.Norvenix)
                     {
                         // For this brand on IVY devices, DST, camera sync and the split format
                         // panels are hidden, so the combined format panel is the only one shown.
@@ -503,7 +503,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     int nDSTToMonthIdx = DSTToMonth.SelectedIndex;
                     if (nDSTFromMonthIdx == nDSTToMonthIdx)
                     {
-                        ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_CHECK_INPUT,
+                        ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                             LanguageDefines._objDSTMonthCannotBeSame.ToString());
                         return bResult;
                     }
@@ -672,7 +672,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     if (!_bIsBeginAutoTimer)
                     {
                         _bIsBeginAutoTimer = true;
-                        ThreadQueueDispatcher.PushDevSetupBusinessTask((int)(DeviceSetupMenu.DEV_TIMME), HandleTimer);
+                        ThreadQueueDispatcher.PushDevSetupBusinessTask((int)(DeviceSetupMenu.DeviceAutoTimer), HandleTimer);
                     }
 
                     _bIsDSTEnable = _objTimeParams._bIsDst;
@@ -899,7 +899,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
             {
                 // Returns right away for any other menu, and clears the flag so the timer can be
                 // queued again.
-                if (nSetupMenuName != DeviceSetupMenu.DEV_TIMME)
+                if (nSetupMenuName != DeviceSetupMenu.DeviceAutoTimer)
                 {
                     _bIsBeginAutoTimer = false;
                     return nResult;

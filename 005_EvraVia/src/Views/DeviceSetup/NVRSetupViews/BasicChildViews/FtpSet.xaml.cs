@@ -36,6 +36,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
         private SetupViewCommonParams _objDevSetupParams;
 
         /// <summary>
+        /// FTP settings read from and sent to the device
+        /// </summary>
+        private DeviceDefines.NVRFtpInfos _objFtpConfigs;
+
+        /// <summary>
         /// The config object is created before the UI so the getters and setters never see a null
         /// config even if InitializeComponent fails.
         /// </summary>
@@ -200,7 +205,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
             try
             {
                 DevSetNetworkBusiness.HandleGetFtp(ref nResult, ref sNotification, ref _objDevParams, ref _objFtpConfigs);
-                if (nResult != (int)SDKGeneralDefines.APIResult.Successful)
+                if (nResult != (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
                 }
@@ -248,7 +253,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
             {
                 // The operation type is set before validation so the later set step knows to run
                 // the connectivity test.
-                _objDevSetupParams._nOperateType = SetupOperateType.TEST_FTP;
+                _objDevSetupParams._nOperateType = SetupOperateType.TestFtp;
 
                 if (!GetNCheckFtpConfigsUI())
                 {
@@ -257,7 +262,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                 // Saving and testing run through the shared task patcher, which ends in
                 // HandleDeviceFtpSetting.
-                BasicSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NET_CONFIG_TEST_FTP_SERVER, true);
+                BasicSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRFtp, true);
             }
             catch (Exception es)
             {
@@ -278,11 +283,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 DevSetNetworkBusiness.HandleSetFtp(ref nResult, ref sNotification, ref _objDevParams, ref _objFtpConfigs);
 
                 //设置FTP参数后，如果操作类型为测试FTP，则测试FTP连通性
-                if (_objDevSetupParams._nOperateType == SetupOperateType.TEST_FTP)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.TestFtp)
                 {
-                    int tempResulut = (int)SDKGeneralDefines.APIResult.Successful;
+                    int tempResulut = (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                     DevSetNetworkBusiness.HandleTestFtp(ref nResult, ref tempResulut, ref sNotification, ref _objDevParams, ref _objFtpConfigs);
-                    if (tempResulut != (int)SDKGeneralDefines.APIResult.Successful)
+                    if (tempResulut != (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         sNotification = LanguageDefines._objFail.ToString();
                         nResult = tempResulut;
@@ -314,11 +319,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     HandleSetDeviceFtpSetting(ref nResult, ref sNotification);
 
                     //如果操作类型不为测试FTP，则进行读取FTP配置参数
-                    if (_objDevSetupParams._nOperateType != SetupOperateType.TEST_FTP)
+                    if (_objDevSetupParams._nOperateType != SetupOperateType.TestFtp)
                     {
                         // Reload results go to locals so a readback failure does not overwrite the
                         // save result shown to the user.
-                        int getNResult = (int)SDKGeneralDefines.APIResult.Successful;
+                        int getNResult = (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                         string getSNotification = String.Empty;
                         // Gives the device a second to apply the new config before reading it
                         // back.

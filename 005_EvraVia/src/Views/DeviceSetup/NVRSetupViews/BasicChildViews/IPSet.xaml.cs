@@ -26,6 +26,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
 
+        /// <summary>
+        /// Network settings read from and sent to the device
+        /// </summary>
+        private DeviceDefines.DevIPSetParams _objNetParams;
+
         public IPSet()
         {
             // Created before the UI so the null check in GetNCheckNetworkParamsUI passes on a
@@ -186,7 +191,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                     // Reload results go to locals so the save result returned to the caller is not
                     // replaced.
-                    int getNResult = (int)SDKGeneralDefines.APIResult.Successful;
+                    int getNResult = (int)CynoNia.SDK.ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                     string getSNotification = String.Empty;
                     // Waits a second so the device can apply the new network settings before they
                     // are read back.

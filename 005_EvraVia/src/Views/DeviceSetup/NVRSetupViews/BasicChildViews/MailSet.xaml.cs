@@ -132,26 +132,26 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 sValue = MailPortText.Text;
                 // Checks run in a fixed order, and the first failure returns false. The port is
                 // checked before line 221, which relies on it being numeric for Convert.ToInt32.
-                if (!sValue.CheckNetPortRegex(LanguageDefines._objMailPort.ToString(), true))
+                if (!NumberValidationRule.CheckNetPortRegex(sValue, LanguageDefines._objMailPort.ToString(), true))
                 {
                     return false;
                 }
 
                 sValue = MailUserNameText.Text;
-                if (!sValue.CheckMailAccountRegex(LanguageDefines._objMailName.ToString(), true))
+                if (!NetworkSetValidationRule.CheckMailAccountRegex(sValue, LanguageDefines._objMailName.ToString(), true))
                 {
                     return false;
                 }
 
                 sValue = MailPasswordText.Password;
                 // A password length of 1 to 16 matches the PasswordBox MaxLength of 16.
-                if (!sValue.CheckNetMailPwdRegex(1, 16, true))
+                if (!PasswordValidationRule.CheckNetMailPwdRegex(sValue, 1, 16, true))
                 {
                     return false;
                 }
 
                 sValue = MailServerText.Text;
-                if (!sValue.CheckMailServerRegex(true))
+                if (!NetworkSetValidationRule.CheckMailServerRegex(sValue, true))
                 {
                     return false;
                 }
@@ -181,7 +181,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 // In test mode the method returns here, before the receiver list is rebuilt, so a
                 // test sends whatever receivers the object already holds from the last load or
                 // save.
-                if (_objDevSetupParams._nOperateType == SetupOperateType.TEST)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.TestMail)
                 {
                     return true;
                 }
@@ -196,7 +196,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                         // An empty receiver is allowed and skips the account check. Only non-empty
                         // text has to pass CheckMailAccountRegex.
                         if (MailReceiver1Text.Text != null && MailReceiver1Text.Text.Length > 0
-                            && !MailReceiver1Text.Text.CheckMailAccountRegex(LanguageDefines._objMailReceiver1.ToString(), true))
+                            && !NetworkSetValidationRule.CheckMailAccountRegex(MailReceiver1Text.Text, LanguageDefines._objMailReceiver1.ToString(), true))
                         {
                             return false;
                         }
@@ -215,7 +215,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     {
                         // ------------------------- reciever2 ----------------
                         if (MailReceiver2Text.Text != null && MailReceiver2Text.Text.Length > 0
-                            && !MailReceiver2Text.Text.CheckMailAccountRegex(LanguageDefines._objMailReceiver2.ToString(), true))
+                            && !NetworkSetValidationRule.CheckMailAccountRegex(MailReceiver2Text.Text, LanguageDefines._objMailReceiver2.ToString(), true))
                         {
                             return false;
                         }
@@ -234,7 +234,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     {
                         // ------------------------- reciever3 ----------------
                         if (MailReceiver3Text.Text != null && MailReceiver3Text.Text.Length > 0
-                            && !MailReceiver3Text.Text.CheckMailAccountRegex(LanguageDefines._objMailReceiver3.ToString(), true))
+                            && !NetworkSetValidationRule.CheckMailAccountRegex(MailReceiver3Text.Text, LanguageDefines._objMailReceiver3.ToString(), true))
                         {
                             return false;
                         }
@@ -253,7 +253,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     {
                         // ------------------------- reciever4 ----------------
                         if (MailReceiver4Text.Text != null && MailReceiver4Text.Text.Length > 0
-                            && !MailReceiver4Text.Text.CheckMailAccountRegex(LanguageDefines._objMailReceiver4.ToString(), true))
+                            && !NetworkSetValidationRule.CheckMailAccountRegex(MailReceiver4Text.Text, LanguageDefines._objMailReceiver4.ToString(), true))
                         {
                             return false;
                         }
@@ -290,13 +290,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
             {
                 // The mode is set to TEST before validation so that GetNCheckMailConfigsUI stops
                 // before the receivers. Nothing here sets the mode back afterwards.
-                _objDevSetupParams._nOperateType = SetupOperateType.TEST;
+                _objDevSetupParams._nOperateType = SetupOperateType.TestMail;
                 if (!GetNCheckMailConfigsUI())
                 {
                     return;
                 }
 
-                BasicSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVR_MAILSET, true);
+                BasicSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRMail, true);
             }
             catch (Exception ex)
             {
@@ -379,7 +379,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     return;
                 }
 
-                if (_objDevSetupParams._nOperateType == SetupOperateType.TEST)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.TestMail)
                 {
                     int nRetValue = 0;
                     DevSetNetworkBusiness.HandleTestMail(ref nResult, ref nRetValue, ref sNotification, ref _objDevParams, ref _objMailConfigs);

@@ -29,6 +29,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
         private SetupViewCommonParams _objDevSetupParams;
 
         /// <summary>
+        /// Network settings (ports) read from and sent to the device
+        /// </summary>
+        private DevIPSetParams _objNetParams;
+
+        /// <summary>
         /// constructor
         /// </summary>
         public PortSet()
@@ -87,7 +92,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
             bool bIsPortParamsGet = false;
             try
             {
-                if (!NumberValidationRule.CheckNetPortRegex(HttpPortText.Text, LanguageDefines._objHttpPort.ToString()))
+                if (!NumberValidationRule.CheckNetPortRegex(HttpPortText.Text, LanguageDefines._objHttpPort.ToString(), true))
                 {
                     return bIsPortParamsGet;
                 }
@@ -96,7 +101,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 // never blocks the save.
                 if (HttpsPortSetGrid.Visibility == System.Windows.Visibility.Visible)
                 {
-                    if (!NumberValidationRule.CheckNetPortRegex(HttpsPortText.Text, LanguageDefines._objHttpsPort.ToString()))
+                    if (!NumberValidationRule.CheckNetPortRegex(HttpsPortText.Text, LanguageDefines._objHttpsPort.ToString(), true))
                     {
                         return bIsPortParamsGet;
                     }
@@ -104,7 +109,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                 // The same-port check runs after both regex checks, so the user sees a format
                 // message before a duplicate message.
-                if (CheckIfPortExits(DeviceSetupMenu.DevSetNetPort))
+                if (CheckIfPortExits(DeviceSetupMenu.NVRPort))
                 {
                     return bIsPortParamsGet;
                 }
@@ -132,7 +137,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
         {
             // Only the network port menu gets the duplicate check. Every other caller gets false,
             // meaning no clash.
-            if (nOperateType != DeviceSetupMenu.DevSetNetPort)
+            if (nOperateType != DeviceSetupMenu.NVRPort)
             {
                 return false;
             }

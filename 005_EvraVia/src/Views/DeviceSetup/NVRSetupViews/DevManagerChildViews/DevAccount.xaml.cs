@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using EvraVia.Views.DeviceSetup.DIYUserControls;
+using EvraVia.Views.DeviceSetup.IpcNvrCommonViews;
 
 namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 {
@@ -211,7 +212,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     //管理员
                     PrivilegeInfos tempAdministrator = new PrivilegeInfos
                     {
-                        PrivilegeIndex = PrivilegeIndexValue.eAdministratorPriv,
+                        PrivilegeIndex = PrivilegeIndexValue.Admin,
                         Privilege = LanguageDefines._objPrivAdministrator.ToString()
                     };
                     _dicPrivilegeInfos.Add(tempAdministrator);
@@ -219,7 +220,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     //操作员
                     PrivilegeInfos tempOperator = new PrivilegeInfos
                     {
-                        PrivilegeIndex = PrivilegeIndexValue.eOperatorPriv,
+                        PrivilegeIndex = PrivilegeIndexValue.Operator,
                         Privilege = LanguageDefines._objPrivOperator.ToString()
                     };
                     _dicPrivilegeInfos.Add(tempOperator);
@@ -227,7 +228,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     //访客
                     PrivilegeInfos tempVisitor = new PrivilegeInfos
                     {
-                        PrivilegeIndex = PrivilegeIndexValue.eVisitorPriv,
+                        PrivilegeIndex = PrivilegeIndexValue.Visitor,
                         Privilege = LanguageDefines._objPrivVisitor.ToString()
                     };
                     _dicPrivilegeInfos.Add(tempVisitor);
@@ -314,7 +315,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 
                     // Only an administrator sees the editing controls. If the signed-in name
                     // matches no account, the privilege keeps its previous value.
-                    if (_objLoginedPrivilege.PrivilegeIndex != PrivilegeIndexValue.eAdministratorPriv)
+                    if (_objLoginedPrivilege.PrivilegeIndex != PrivilegeIndexValue.Admin)
                     {
                         DialogHelper.RefreshUIVisibility(AccountDetailSettingsGrid, false, true, 0.4);
                     }
@@ -382,7 +383,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (false == bResult)
                 {
                     //传入账号错误
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eAuthenticateFailed);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR);
                     return;
                 }
 
@@ -430,7 +431,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 }
 
                 //提交设置
-                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.SYSTEM_NVR_ACCOUNT_STATUS,
+                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRAccount,
                     true);
             }
             catch (Exception exception)
@@ -507,12 +508,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (false == bResult)
                 {
                     //传入账号错误
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eAuthenticateFailed);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR);
                     return;
                 }
 
                 //提交修改
-                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.SYSTEM_NVR_ACCOUNT_STATUS,
+                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRAccount,
                     true);
             }
             catch (Exception exception)
@@ -532,7 +533,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (null == _objNVRAccounts)
                 {
                     //传入账号错误
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eAuthenticateFailed);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR);
                     return;
                 }
 
@@ -541,14 +542,14 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (nIndex >= _objNVRAccounts.accounts.Count)
                 {
                     //账户列表已经满
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eListFull);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_REACH_MAX);
                     return;
                 }
 
                 //用户添加新加账户
                 var accountMng = new AccountManagerView(true, true, true);
                 accountMng.SetNVRAccountParams(true,
-                                         PrivilegeIndexValue.eOperatorPriv,
+                                         PrivilegeIndexValue.Operator,
                                          _objDevParams._objDeviceInfo._objBaseInfos._objInfoInDb.DevMapUniqueKey,
                                          string.Empty, string.Empty, _dicNVRAccounts);
                 accountMng.ShowDialog();
@@ -568,7 +569,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 _objNVRAccounts.accounts[nIndex].enable = (IsEnableAccount.IsChecked.GetValueOrDefault()) ? 1 : 0;
 
                 //提交设置
-                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.SYSTEM_NVR_ACCOUNT_STATUS,
+                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRAccount,
                     true);
             }
             catch (Exception exception)
@@ -599,7 +600,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (false == bResult)
                 {
                     //传入账号错误
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eAuthenticateFailed);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR);
                     return;
                 }
 
@@ -654,7 +655,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (false == bResult)
                 {
                     //传入账号错误
-                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SETUPVIEW_UI_OPERATION, (uint)ClientDefines.EmJalvirexAppErrorDefine.eAuthenticateFailed);
+                    NotificationViewModule.TranslateSDKErrorToNotify(VMSTaskType.SetupTask, (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR);
                     return;
                 }
 

@@ -26,6 +26,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 		private SetupViewDevParams _objDevParams;
 		private SetupViewCommonParams _objDevSetupParams;
 
+		/// <summary>
+		/// Rows bound to the channel pairing list
+		/// </summary>
+		private ObservableCollection<NVRChanPairStatus> _listNVRChanPairStatus;
+
 		public DevChannelMakePair()
 		{
 			this._listNVRChanPairStatus = new ObservableCollection<NVRChanPairStatus>();
@@ -314,7 +319,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 			{
 				// false requests a read-only refresh through the same task path, so no add or
 				// delete is run.
-				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.MENU_NVR_CHANNEL_MANAGER, false);
+				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRIPCamera, false);
 			}
 			catch (Exception ex)
 			{
@@ -331,7 +336,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 
 				string sPromptInfo = LanguageDefines._objDelPairDevNotice1 + "\n" + LanguageDefines._objDelPairDevNotice2;
 				// Deleting asks for confirmation first. Adding only posts a notice.
-				if (!DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.TaskDeletePairDev, sPromptInfo, string.Empty, string.Empty, false))
+				if (!DialogHelperEx.PopupOperateConfirmWnd(string.Empty, VMSTaskType.SetupTask, sPromptInfo, string.Empty, string.Empty, false))
 					return;
 
 				this._nSubExcuteType = SubOperateType.DelDevFromNVR;
@@ -346,7 +351,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 				// isEnable 0 asks the recorder to unpair the channel. Pairing sends 1.
 				this._objNVRChanInfoAboutToDelete.isEnable = 0;
 
-				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.MENU_NVR_CHANNEL_MANAGER, true);
+				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRIPCamera, true);
 			}
 			catch (Exception ex)
 			{
@@ -361,7 +366,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 				if (this.DevChannelPairList.SelectedIndex < 0)
 					return;
 
-				NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TaskPairDev, LanguageDefines._objPairDevNotice.ToString(), 0);
+				NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, LanguageDefines._objPairDevNotice.ToString(), 0);
 
 				this._nSubExcuteType = SubOperateType.AddDevToNVR;
 
@@ -371,7 +376,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 				this._objNVRChanInfoAboutToPair.channel = nChan;
 				this._objNVRChanInfoAboutToPair.isEnable = 1;
 
-				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.MENU_NVR_CHANNEL_MANAGER, true);
+				DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRIPCamera, true);
 			}
 			catch (Exception ex)
 			{

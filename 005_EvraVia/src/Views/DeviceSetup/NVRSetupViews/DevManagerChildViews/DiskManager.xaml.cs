@@ -41,6 +41,16 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
         private SetupViewDevParams _objDevParams;
 
         private SetupViewCommonParams _objDevSetupParams;
+
+        /// <summary>
+        /// Disks of the last query, same order as the rows of DiskList
+        /// </summary>
+        private List<StorageInfos> _listStorageInfos;
+
+        /// <summary>
+        /// Rows bound to DiskList
+        /// </summary>
+        private ObservableCollection<StorageInfos> _dicNVRDiskInfos;
         #endregion
 
         public DiskManager()
@@ -330,7 +340,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // On P2P devices the format command returns before the disk is done, so the thread
                 // waits 60 s before the disks are re-queried; otherwise the query would still show
                 // unformatted values. This blocks the calling thread for the whole wait.
-                if (nResult == 0 && this._objDevSetupParams._nDevSDKType == DevSDKType.DEV_SDK_TYPE_P2P)
+                if (nResult == 0 && this._objDevSetupParams._nDevSDKType == DevSDKType.P2P)
                 {
                     //由于给NVR下的格式化磁盘命令是异步命令，成功返回时磁盘尚未格式化成功，查询实际的磁盘状态会是未格式化的（此时查出来的diskInfo.value.diskID等值都有问题，也是未格式化前的值） 
                     //需要等待（测试NVR视频磁盘为1TB时，需要30s以下，SD卡磁盘需要15s左右，故等待60s）
@@ -374,11 +384,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // without asking for confirmation.
                 if (!this._objSelectedDisk.bCanFormat)
                 {
-                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.DeviceFormatDiskFail, LanguageDefines._objDiskNoFormat.ToString(), 0);
+                    NotificationViewModule.TranslateMsgToNotify( VMSTaskType.SetupTask, LanguageDefines._objDiskNoFormat.ToString(), 0);
                     return;
                 }
 
-                if (!DialogHelperEx.PopupOperateConfirmWnd(this._objDevParams._sDevUniqueKey, VMSTaskType.DeviceHardDiskSetting,
+                if (!DialogHelperEx.PopupOperateConfirmWnd(this._objDevParams._sDevUniqueKey, VMSTaskType.SetupTask,
                     LanguageDefines._objDiskFormatNotice.ToString(), "", "", true))
                 {
                     return;
@@ -388,7 +398,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // into HandleDeviceHardDiskSetting.
                 this._bExecForamtDiskt = true;
 
-                DeviceManagerView.DoTaskManagePatcher( DeviceSetupMenu.DeviceMenu_VMSDisk, true );
+                DeviceManagerView.DoTaskManagePatcher( DeviceSetupMenu.NVRHardDisk, true );
             }
             catch (Exception exception)
             {

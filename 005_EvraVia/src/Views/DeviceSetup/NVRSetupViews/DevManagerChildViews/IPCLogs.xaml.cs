@@ -21,7 +21,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
     public partial class IPCLogs : UserControl
     {
         private NVRLogReqParams _objNVRLogParams = new NVRLogReqParams();
-        private NVRLogSearchType _nCurrentLogSearchType = NVRLogSearchType.LOG_LOCK_NONE;
+        private NVRLogSearchType _nCurrentLogSearchType = NVRLogSearchType.AllLogs;
         private DateTime _objLastQueryBTime = DateTime.Now;
         private DateTime _objLastQueryETime = DateTime.Now;
         private int _nLogPageSearchIndex = 0;
@@ -55,7 +55,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     nEndT = TimeHelper.TransformTimeTo1970Secs(DateTime.Now.Date.AddHours(24).AddSeconds(-1));
                     _objNVRLogParams.startTime  = (long)nStartT;
                     _objNVRLogParams.endTime    = (long)nEndT;
-                    _objNVRLogParams.logType    = (int)NVRLogSearchType.LOG_LOCK_NONE;
+                    _objNVRLogParams.logType    = (int)NVRLogSearchType.AllLogs;
                 }
                 InitViewUI();
             }
@@ -80,7 +80,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                         NVRChannelInfos obj = new NVRChannelInfos
                         {
                             ChannelIndex = nIndex,
-                            ShowChannel = nIndex == 0 ? (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.Nvr ? LanguageDefines._objNVRName + "" : LanguageDefines._objAllChannel + "") : nIndex + "",
+                            ShowChannel = nIndex == 0 ? (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR ? LanguageDefines._objNVRName + "" : LanguageDefines._objAllChannel + "") : nIndex + "",
                         };
                         _dicNVRChannels.Add(obj);
                     }
@@ -183,19 +183,19 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 }
                 if (AlarmLogs.IsChecked == true)
                 {
-                    _nCurrentLogSearchType = NVRLogSearchType.LOG_LOCK_ALARM;
+                    _nCurrentLogSearchType = NVRLogSearchType.AlarmLogs;
                 }
                 else if (OperationLogs.IsChecked == true)
                 {
-                    _nCurrentLogSearchType = NVRLogSearchType.LOG_LOCK_OPERATION;
+                    _nCurrentLogSearchType = NVRLogSearchType.OperationLogs;
                 }
                 else if (SystemLogs.IsChecked == true)
                 {
-                    _nCurrentLogSearchType = NVRLogSearchType.LOG_LOCK_SYSTEM;
+                    _nCurrentLogSearchType = NVRLogSearchType.SystemLogs;
                 }
                 else
                 {
-                    _nCurrentLogSearchType = NVRLogSearchType.LOG_LOCK_NONE;
+                    _nCurrentLogSearchType = NVRLogSearchType.AllLogs;
                 }
                 _objNVRLogParams.logType = (int)_nCurrentLogSearchType;
             }
@@ -220,7 +220,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // NVRs take the 1-based current page as the request page, so a page of 0 is raised
                 // to 1. Other devices take a 0-based index (current page - 1, floored at 0). For
                 // example, page 3 is sent as 3 to an NVR and as 2 to anything else.
-                if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.Nvr)
+                if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     _nLogPageSearchIndex = (int)DeviceSetupModule._objDeviceSetupModule._LogCurrentPage;
                     if (_nLogPageSearchIndex <= 0)
@@ -311,7 +311,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
             {
                 // The text must pass the number check, up to the given length of 4, before it is
                 // converted, so Convert.ToUInt32 only sees accepted input.
-                if (!NumberValidationRule.CheckNumberRegex(GoToPageNumber.Text, 4, LanguageDefines._objLogQuery + ""))
+                if (!NumberValidationRule.CheckNumberRegex(GoToPageNumber.Text, 4, LanguageDefines._objLogQuery + "", true))
                     return;
 
                 uint nPage = Convert.ToUInt32(GoToPageNumber.Text);
@@ -337,7 +337,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     return;
                 }
 
-                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.DEVICE_MENU_TYPE_NVR_SYSLOG_INFO, true);
+                DeviceManagerView.DoTaskManagePatcher(DeviceSetupMenu.NVRLogs, true);
             }
             catch (Exception ex)
             {
@@ -373,7 +373,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (ETimeHourList.SelectedIndex < STimeHourList.SelectedIndex || (ETimeHourList.SelectedIndex == STimeHourList.SelectedIndex && ETimeMinuteList.SelectedIndex < STimeMinuteList.SelectedIndex) || (ETimeHourList.SelectedIndex == STimeHourList.SelectedIndex && ETimeMinuteList.SelectedIndex == STimeMinuteList.SelectedIndex && ETimeSecondList.SelectedIndex < STimeSecondList.SelectedIndex))
                 {
                     string sMsg = LogsStartTimeTitle.Text + "|" + LogsEndTimeTitle.Text + LanguageDefines._sSplitColon + LanguageDefines._objOperateInputError + "";
-                    ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.TASK_TYPE_NVR_SYSLOGS, sMsg, 0);
+                    ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask, sMsg, 0);
                     return bResult;
                 }
                 // The old rows are cleared before the query is built, so a failed search shows an
@@ -422,7 +422,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // null. nResult is then returned unchanged.
                 if (_objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
                     return;
-                var bIsIPCDev = (objDevFlagsFromVMS._nDevSDKType == DevSDKType.Ipc);
+                var bIsIPCDev = (objDevFlagsFromVMS._nDevSDKType == DevSDKType.IPC);
                 bool bIsFirstQueryALP = false;
                 // An IPC whose index is still 0 is switched to page 1 and flagged as a first
                 // query. FillNVRLogsToUISource later subtracts one again for IPCs, so its offset
@@ -445,7 +445,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBasicBusiness.HandleGetDeviceTime(ref nResult, ref sNotification, ref _objDevParams, ref objDevTime);      
                 NVRLogInfos objNVRLogInfos = new NVRLogInfos();                
                 bool bIsUserInterruptTaskProcess = false;                
-                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBasicBusiness.HandleGetNVRLogs(bIsIPCDev, bIsFirstQueryALP, ref nResult, ref sNotification, ref _objDevParams, ref _objNVRLogParams, ref objNVRLogInfos, ref bIsUserInterruptTaskProcess);
+                CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBasicBusiness.HandleGetNVRLogs(bIsIPCDev, bIsFirstQueryALP, ref nResult, ref sNotification, ref _objDevParams, ref _objNVRLogParams, ref objNVRLogInfos, out bIsUserInterruptTaskProcess);
                 if (nResult != 0)
                 {
                     // A failed query forces one page with the current page at 1. Both paging
@@ -493,7 +493,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     string sTimeZone = CommonDictionary._dicTimeZone[nTimeZoneIndex];
                     // IPC page indexes were made 1-based for the request, so one is subtracted
                     // here to get the local page offset used when filling rows.
-                    if (objDevFlagsFromVMS._nDevSDKType == DevSDKType.Ipc)
+                    if (objDevFlagsFromVMS._nDevSDKType == DevSDKType.IPC)
                     {
                         nChkFirstPage = _nLogPageSearchIndex - 1;
                     }
@@ -533,13 +533,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 AllLogs.IsChecked = true;
                 // The System category is hidden for devices that are not NVRs, and the IP column
                 // is hidden for NVRs.
-                if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.Nvr)
+                if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {
                     DialogHelper.RefreshUIVisibility(this.SystemLogs, false);
                 }
                 else
                 {
-                    DialogHelper.RefreshUIVisibility(LogsIPColumn, false);
+                    LogsIPColumn.Visibility = System.Windows.Visibility.Collapsed;
                 }
             }
             catch (Exception ex)

@@ -24,6 +24,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
 
+        /// <summary>
+        /// Path or address of the file chosen for the device
+        /// </summary>
+        private string _sDevSysRestoreFile;
+
         public BackupNRestore()
         {
             // Holds the backup destination or the restore source, depending on which button last
@@ -110,7 +115,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                     // The operation type must be set before returning true, because
                     // HandleBackupNRestoreSettings later dispatches on it.
-                    _objDevSetupParams._nOperateType = SetupOperateType.SetupOperateType_BACKUP_CONFIG;
+                    _objDevSetupParams._nOperateType = SetupOperateType.BackupConfig;
                     _sDevSysRestoreFile = filePath;
                     bCanReboot = true;
                 }
@@ -121,12 +126,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // may have been typed over or the file removed.
                     if (StringHelper.IsEmpty(ref sNotification) || !File.Exists(ImportSysInfosFile.Text))
                     {
-                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_PARAMETER_INVALID,
+                        NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                             LanguageDefines._objSelectAFile.ToString());
                         return bCanReboot;
                     }
 
-                    _objDevSetupParams._nOperateType = SetupOperateType.SetupOperateType_IMPORT_CONFIG;
+                    _objDevSetupParams._nOperateType = SetupOperateType.ImportConfig;
                     // The path is captured now, so edits to the text box after the check do not
                     // change which file is imported.
                     _sDevSysRestoreFile = ImportSysInfosFile.Text;
@@ -161,7 +166,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // Only a substring match, so a name merely containing ".bin" also passes.
                 if (!StringHelper.Contains(filePath, ".bin", StringComparison.OrdinalIgnoreCase))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_PARAMETER_INVALID,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                         LanguageDefines._objSelectAFile.ToString());
                     return;
                 }
@@ -229,12 +234,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // Dispatches on the type set by CheckIfCanProcess; any other operation type leaves
                 // nResult and sNotification unchanged.
                 if (_objDevSetupParams._nOperateType ==
-                    SetupOperateType.SetupOperateType_BACKUP_CONFIG)
+                    SetupOperateType.BackupConfig)
                 {
                     HandleBackupConfigsInfos(ref nResult, ref sNotification);
                 }
                 else if (_objDevSetupParams._nOperateType ==
-                         SetupOperateType.SetupOperateType_IMPORT_CONFIG)
+                         SetupOperateType.ImportConfig)
                 {
                     HandleImportConfigsInfos(ref nResult, ref sNotification);
                 }

@@ -92,12 +92,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // The reset is destructive, so it proceeds only after the user confirms; declining
                 // leaves the operation type untouched.
                 if (!DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey,
-                    VMSTaskType.VMS_TASK_RESET_FACTORY, LanguageDefines._objConfirmFactory.ToString()))
+                    VMSTaskType.DevResetTask, LanguageDefines._objConfirmFactory.ToString()))
                 {
                     return bCanReboot;
                 }
 
-                _objDevSetupParams._nOperateType = SetupOperateType.SetupOperateType_RESET_FACTORY;
+                _objDevSetupParams._nOperateType = SetupOperateType.FactoryReset;
                 bCanReboot = true;
             }
             catch (Exception ex)

@@ -32,6 +32,16 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
         private NVRDeviceInfoWnd _objNVRDevInfoWnd;
+
+        /// <summary>
+        /// Path or address of the file chosen for the device
+        /// </summary>
+        private string _sDevSysRestoreFile;
+
+        /// <summary>
+        /// Channels of the recorder shown in the channel list
+        /// </summary>
+        private System.Collections.ObjectModel.ObservableCollection<NVRChannelInfo> _listNVRChanInfos;
         private ConcurrentDictionary<int, NVRChannelInfo> _dicNVRChanList;
 
         public NVRChanLocalUpgrade()
@@ -157,7 +167,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                 if (!StringHelper.Contains(filePath, ".bin", StringComparison.OrdinalIgnoreCase))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_PARAMETER_INVALID,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                         LanguageDefines._objSelectAFile.ToString());
                     return;
                 }
@@ -184,14 +194,14 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // to .bin paths.
                 if (StringHelper.IsEmpty(ref _sDevSysRestoreFile))
                 {
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.VMS_TASK_PARAMETER_INVALID,
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.SetupTask,
                         LanguageDefines._objSelectUpdateFile.ToString());
                     return;
                 }
 
                 // Set before forwarding the click so UpgradeSettings later dispatches to the
                 // firmware upgrade.
-                _objDevSetupParams._nOperateType = SetupOperateType.SetupOperateType_LOCAL_UPGRADE;
+                _objDevSetupParams._nOperateType = SetupOperateType.NVRChanLocalUpgrade;
                 SystemSettingsView.HandleClickSetupBtn(sender);
             }
             catch (Exception ex)
@@ -243,11 +253,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     return nResult;
                 }
 
-                if (_objDevSetupParams._nOperateType == SetupOperateType.SetupOperateType_LOCAL_UPGRADE)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.NVRChanLocalUpgrade)
                 {
                     HandleUpgradeFirmwareInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.SetupOperateType_DOWNLOAD_FIRMWARE)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.DownloadFirmware)
                 {
                     HandleDownloadFirmwareInfos(ref nResult, ref sNotification);
                 }
@@ -319,7 +329,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     return;
                 }
 
-                _objDevSetupParams._nOperateType = SetupOperateType.SetupOperateType_DOWNLOAD_FIRMWARE;
+                _objDevSetupParams._nOperateType = SetupOperateType.DownloadFirmware;
                 _sDevSysRestoreFile = filePath;
                 SystemSettingsView.HandleClickSetupBtn(sender);
             }

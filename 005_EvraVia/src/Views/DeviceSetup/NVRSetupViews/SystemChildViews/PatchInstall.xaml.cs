@@ -23,6 +23,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+
+        /// <summary>
+        /// Path or address of the file chosen for the device
+        /// </summary>
+        private string _sDevSysRestoreFile;
         #endregion
 
 
@@ -105,7 +110,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // The operate type and the file path are recorded here. HandlePatchSettings
                     // later acts only on this operate type, so this check must have passed first
                     // or nothing is done.
-                    _objDevSetupParams._nOperateType = SetupOperateType.SETUP_PATCH_INSTALL;
+                    _objDevSetupParams._nOperateType = SetupOperateType.PatchInstall;
                     // The path is captured at check time. Install uses this captured path, not
                     // whatever the text box holds afterwards.
                     _sDevSysRestoreFile = PatchFileText.Text;
@@ -113,7 +118,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 }
                 else if (sButtonName.Equals(UninstallPatch.Name))
                 {
-                    _objDevSetupParams._nOperateType = SetupOperateType.SETUP_PATCH_UNINSTALL;
+                    _objDevSetupParams._nOperateType = SetupOperateType.PatchUninstall;
                     delbRet = true;
                 }
             }
@@ -182,11 +187,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
             try
             {
                 // Any other operate type does nothing and returns nResult as it was passed in.
-                if (_objDevSetupParams._nOperateType == SetupOperateType.SETUP_PATCH_INSTALL)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.PatchInstall)
                 {
                     HandlePatchInstallInfos(ref nResult, ref sNotification);
                 }
-                else if(_objDevSetupParams._nOperateType == SetupOperateType.SETUP_PATCH_UNINSTALL)
+                else if(_objDevSetupParams._nOperateType == SetupOperateType.PatchUninstall)
                 {
                     HandlePatchUninstallInfos(ref nResult, ref sNotification);
                 }

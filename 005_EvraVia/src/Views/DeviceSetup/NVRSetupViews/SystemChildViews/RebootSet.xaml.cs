@@ -24,6 +24,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
         private SetupViewDevParams _objDevParams;
         private SetupViewCommonParams _objDevSetupParams;
+
+        /// <summary>
+        /// Reboot schedule sent to the device
+        /// </summary>
+        private DeviceDefines.RebootScheduleInfos _objRebootScheduleInfos;
         #endregion
 
 
@@ -104,7 +109,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     delobjReboot.hour = RebootHour.SelectedIndex;
                     // For IPC devices the minute and second combos are hidden and never filled, so
                     // zero is sent for both instead.
-                    if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.IPC)
+                    if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_IPC)
                     {
                         delobjReboot.minute = 0;
                         delobjReboot.second = 0;
@@ -183,17 +188,17 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
         {
             try
             {
-                if (_objDevSetupParams._nOperateType == SetupOperateType.SETUP_INFO_GET)
+                if (_objDevSetupParams._nOperateType == SetupOperateType.GetConfig)
                 {
                     // A read is flagged as not saving configs.
                     _objDevSetupParams._bIsSaveConfigs = false;
                     HandleGetAutoReboot(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.SETUP_REBOOT_MANUAL)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.Reboot)
                 {
                     HandleSetRebootInfos(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.SETUP_REBOOT_AUTO)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.AutoReboot)
                 {
                     HandleSetAutoReboot(ref nResult, ref sNotification);
 
@@ -225,14 +230,14 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 {
                     // If the user declines the confirmation, the method returns false and leaves
                     // the operate type unchanged, so no reboot is requested.
-                    if (!DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, VMSTaskType.REQUEST_REBOOT, LanguageDefines._objConfirmReboot.ToString(), "", "", true))
+                    if (!DialogHelperEx.PopupOperateConfirmWnd(_objDevParams._sDevUniqueKey, VMSTaskType.DevRebootTask, LanguageDefines._objConfirmReboot.ToString(), "", "", true))
                     {
                         return delbRet;
                     }
 
                     // The reboot button is the only one that sets an operate type here. Other
                     // names return false.
-                    _objDevSetupParams._nOperateType = SetupOperateType.SETUP_REBOOT_MANUAL;
+                    _objDevSetupParams._nOperateType = SetupOperateType.Reboot;
                     delbRet = true;
                 }
             }
@@ -310,7 +315,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                     // IPC devices get an hour selector only. Minute and second are shown and
                     // filled for every other device type.
-                    if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.IPC)
+                    if (_objDevSetupParams._nSDKDefinedDevType != SDKDefinedDevType.ALVOVIA_DEV_IPC)
                     {
                         DialogHelper.RefreshUIVisibility(RebootMinuteNSecSettings, true, false, 0.4);
                         RebootMinute.ItemsSource = CommonDictionary._dic0To59Number;

@@ -37,6 +37,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
         CyvaRia.Defines.SetupViewCommonParams _objDevSetupParams = null;
 
+        /// <summary>
+        /// Path or address of the file chosen for the device
+        /// </summary>
+        string _sDevSysRestoreFile;
+
         public SystemUpgrade()
         {
             _sDevSysRestoreFile = string.Empty;
@@ -261,7 +266,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                         EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objSelectUpdateFile.ToString());
                         return bCanProcess;
                     }
-                    _objDevSetupParams._nOperateType = SetupOperateType.UpgradeFirmware;
+                    _objDevSetupParams._nOperateType = SetupOperateType.UpdateFirmware;
                     _sDevSysRestoreFile = this.UpgradeFileText.Text;
 
                     bCanProcess = true;
@@ -276,7 +281,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                         EvraVia.ViewsModule.NotificationViewModule.TranslateMsgToNotify(CynoNia.Defines.VMSTaskType.DefaultTask, CynoNia.Defines.LanguageDefines._objInputUpgradeUrl.ToString());
                         return bCanProcess;
                     }
-                    _objDevSetupParams._nOperateType = SetupOperateType.OnlineUpgradeFirmware;
+                    _objDevSetupParams._nOperateType = SetupOperateType.SetOnlineUpgrade;
                     _sDevSysRestoreFile = this.OnlineUpgradeAddress.Text;
 
                     bCanProcess = true;
@@ -306,6 +311,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
 
         const int _nUpgradingShowMaxSecs = 120;
+
+        /// <summary>
+        /// Seconds left in the upgrading countdown
+        /// </summary>
+        int _nUpgradingShowingSecs;
         DispatcherTimer _objUpgradeTimer = null;
 
         /// <summary>
@@ -327,8 +337,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 {
                     HandleNVROnlineUpgradeWeb(ref nResult, ref sNotification);
                 }
-                else if (_objDevSetupParams._nOperateType == SetupOperateType.UpgradeFirmware
-                    || _objDevSetupParams._nOperateType == SetupOperateType.OnlineUpgradeFirmware)
+                else if (_objDevSetupParams._nOperateType == SetupOperateType.UpdateFirmware
+                    || _objDevSetupParams._nOperateType == SetupOperateType.SetOnlineUpgrade)
                 {
                     // For file and address upgrades the countdown panel is shown and the timer
                     // restarted before the device request is sent, so the notice is already
@@ -400,12 +410,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // IVY type; the selected path or address is passed on in either case.
                 if (_objDevParams._objDeviceInfo._objBaseInfos._objDevFlagsFromVMS._nDevBrandType == CynoNia.SDK.DevBrandType.HHBrandType)
                 {
-                    DevSetSystemBusiness.HandleOnlineUpgrade((int)DevSetupBtnActionType.OnlineUpgrade, _sDevSysRestoreFile,
+                    DevSetSystemBusiness.HandleOnlineUpgrade(0, _sDevSysRestoreFile,
                             ref nResult, ref sNotification, ref _objDevParams);
 
                     // Only a successful result has its notification replaced with the "upgrading"
                     // text; failures keep whatever message the business call set.
-                    if (nResult == (int)VMSTaskResult.Sucess)
+                    if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         sNotification = CynoNia.Defines.LanguageDefines._objOnlineUpgrading.ToString();
                     }
@@ -524,7 +534,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                 // routes the reply to the browser-opening branch.
                 _objDevSetupParams._nOperateType = SetupOperateType.NVROnlineUpgradeWeb;
 
-                SystemSettingsView.DoTaskManagePatcher(DeviceSetupMenu.SystemNVROnlineUpgrade);
+                SystemSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRUpgrade);
             }
             catch (Exception ex)
             {

@@ -1186,7 +1186,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     // start search
                     if (objPlaybackUICtrlModule != null)
                     {
-                        PlaybackExpandView.HandleSearchRecord(SearchUIRecordType.ClickSearchCloudRecord, nFromRecordType, _objSearchBTime, _objSearchETime, ref bHasBeginThread, ref _listDevKeysToSearchRecords);
+                        PlaybackExpandView.HandleSearchRecord(SearchUIRecordType.AllRecord, nFromRecordType, _objSearchBTime, _objSearchETime, ref bHasBeginThread, ref _listDevKeysToSearchRecords);
                     }
                 }
                 catch (Exception ex)

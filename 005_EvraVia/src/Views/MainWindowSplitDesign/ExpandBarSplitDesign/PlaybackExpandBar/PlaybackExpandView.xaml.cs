@@ -401,7 +401,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                     // Keys are always enqueued, but the drain task only starts when
                     // bIsNeedRefreshToUI is true; callers can batch several devices with false and
                     // start the drain with the last one.
-                    ThreadQueueCommonLazyInstance.StartTask(ThreadQueueNames.GenerateDeviceToLiveListUISync, GenerateDeviceToLiveListUISync, ref _objGenDevToUITask);
+                    ThreadQueueCommonLazyInstance.StartTask(5, GenerateDeviceToLiveListUISync, ref _objGenDevToUITask);
                 }
             }
             catch (Exception ex)

@@ -518,7 +518,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     // Notice reads "From <time>&To <time>: <input error>" in the current language.
                     string sFailReason = SdSearchFrom.Text + " " + _objTime + "&" + SdSearchTo.Text + " " + _objTime + _sSplitColon + _objOperateInputError;
-                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.NoticeSwitchPlaybackSelect, sFailReason);
+                    NotificationViewModule.TranslateMsgToNotify(VMSTaskType.PlaybackTask, sFailReason);
                     return false;
                 }
                 return true;
@@ -759,7 +759,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // everything as it was.
                 if(objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.LocalPath)
                 {
-                    if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.NoticeSwitchPlaybackSelect, sSwitchPlaybackSelectNotify))
+                    if (!DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.PlaybackTask, sSwitchPlaybackSelectNotify))
                     {
                         return;
                     }
