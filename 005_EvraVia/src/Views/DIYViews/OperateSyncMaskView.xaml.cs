@@ -13,6 +13,7 @@ using CynoNia.Model.Wins;
 using WinForms = System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 
+using EvraVia.Model.AIDetect;
 using System.Runtime.Remoting.Messaging;
 using CyvaRia.StreamPlayer;
 using static System.Net.WebRequestMethods;
