@@ -13,7 +13,7 @@ namespace VMS.Tests.EvraVia
     /// and a cloud database with their tables. Paths point at a scratch folder; the hidden connection values
     /// come back empty from the stand-ins, so the files are opened without a password.
     /// </summary>
-    public class VMSDbManagerTests
+    public class VMSDbManagerTests : IDisposable
     {
         [Fact]
         public void CheckInitCreatesLocalAndCloudDatabasesWithTheirTables()
@@ -54,9 +54,20 @@ namespace VMS.Tests.EvraVia
             Assert.Equal(objCloudWritten, File.GetLastWriteTimeUtc(VMSDbManager._sCloudDatabaseFile));
         }
 
-        private static void UseScratchDatabaseFolder()
+        private string _sScratchRoot;
+
+        public void Dispose()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"), "Data");
+            if (_sScratchRoot != null && Directory.Exists(_sScratchRoot))
+            {
+                Directory.Delete(_sScratchRoot, true);
+            }
+        }
+
+        private void UseScratchDatabaseFolder()
+        {
+            _sScratchRoot = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"));
+            string sDir = Path.Combine(_sScratchRoot, "Data");
             VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
             VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
             VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");

@@ -35,6 +35,11 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
         /// </summary>
         private static int _nLiveCruiseLoopPages = 1;
         private static readonly object _objLivePagesLock = new object();
+
+        /// <summary>
+        /// Until when a new focus on the same device channel does not set the operating device again.
+        /// </summary>
+        private static DateTime _objNextForceRefreshTime = DateTime.MinValue;
         #endregion
 
         #region Properties
@@ -633,6 +638,46 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
                 };
                 objAboutToShowFlags._bIsShowPTZCommPanel = objAboutToShowFlags._bIsShowCruisePanel || objAboutToShowFlags._bIsShowPresetPanel;
                 HandleSwitchLiveCtrlShowPageIndexFun?.Invoke(nPageShowIndex, ref objAboutToShowFlags);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// A live window got the focus: its device channel becomes the operating device, the
+        /// control panels follow the device's abilities, and the shown panels refresh.
+        /// </summary>
+        public static void SetFocusChanAbility(int nDevOperateChan, string sDevUniqueKey)
+        {
+            try
+            {
+                VMSLoginPrivilege nVMSLoginPrivilege = VMSLoginPrivilege.Privilege_Visitor;
+                HandleSetFocusChanAbilityUIFun?.Invoke(nDevOperateChan, sDevUniqueKey, ref _objNextForceRefreshTime, ref nVMSLoginPrivilege);
+
+                CynoNia.SDK.DeviceInfo objDeviceInfo = SDKHelper.DeviceInfosModule.FindDevice(sDevUniqueKey);
+                if (objDeviceInfo?._objAbilities == null || !GetLiveCtrlViewModuleInstance(out LiveCtrlViewModule objModule))
+                {
+                    return;
+                }
+
+                CynoNia.SDK.DeviceAbilities objAbilities = objDeviceInfo._objAbilities;
+                objModule._IsPresetUI = objAbilities._bPresetFlag;
+                objModule._IsCruiseUI = objAbilities._bPresetCruiseFlag;
+                objModule._IsPTZGuardUI = objDeviceInfo.IsUsePTZGuardRelated();
+                objModule._IsWhiteLightOrSirenUI = objAbilities._bWhiteLightUIFlag || objAbilities._bSirenLinkageFlag;
+                objModule._IsVisionUI = objAbilities._bNightVisionFlag;
+                objModule._IsWdrUI = objAbilities._bWDRFlag;
+                objModule._IsHdrUI = objAbilities._bHDRFlag;
+                objModule._IsMirrorUI = objAbilities._bMirrorFlag;
+                objModule._IsFlipUI = objAbilities._bFlipFlag;
+                objModule._IsVisionCtrlUI = objModule._IsWdrUI || objModule._IsHdrUI || objModule._IsMirrorUI || objModule._IsFlipUI;
+                objModule._CanSetAudioVolumeUI = objAbilities._bTalkVolumeFlag;
+
+                SwitchLiveCtrlShowPageIndex(1);
+                HandleSwitchLiveCtrlUIFun?.Invoke(objModule._IsPresetUI || objModule._IsCruiseUI, objModule._IsPTZGuardUI,
+                    objModule._IsVisionUI || objModule._IsVisionCtrlUI, objModule._IsWhiteLightOrSirenUI, objModule._CanSetAudioVolumeUI);
             }
             catch (Exception ex)
             {

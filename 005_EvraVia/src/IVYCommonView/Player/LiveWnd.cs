@@ -94,6 +94,11 @@ namespace IVYCommonView.Player
                 {
                     LiveWndManager.LoseLastFocusLine();
                     LiveWndManager.SetFocusChan(_nPlayerChan);
+                    DevKeysInPlayer objDevKeysInPlayer = DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer);
+                    if (objDevKeysInPlayer != null)
+                    {
+                        LiveCtrlViewModule.SetFocusChanAbility(objDevKeysInPlayer._nDevChannel, objDevKeysInPlayer._sDevUniqueKey);
+                    }
                 };
                 this.MouseLeftButtonUp += HandleDropDevice;
             }

@@ -630,7 +630,7 @@ namespace EvraVia.Views.AddDevice
                 {
                     try
                     {
-                        ModifyAccountView wnd = new ModifyAccountView(_objDevInfoFromAddUI._objInfoInDb.DevMapUniqueKey, _objDevInfoFromAddUI, AccountModifyType.HandleDeviceWarnInfo);
+                        ModifyAccountView wnd = new ModifyAccountView(_objDevInfoFromAddUI._objInfoInDb.DevMapUniqueKey, _objDevInfoFromAddUI, AccountModifyType.HandleDeviceCreateAccount);
                         _ = wnd.ShowDialog();
                         bIsAccountModifySucceed = wnd.GetIfCreateSuccess();
                         if (bIsAccountModifySucceed)

@@ -444,6 +444,18 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
+                // A double click on the header of a user group starts renaming it.
+                if (e.ClickCount == 2 && _nGroupIDInDb != VMSViewDefines._nDefaultDevGroupID
+                    && _nGroupIDInDb != VMSViewDefines._nLocalToCloudDevGroupID)
+                {
+                    DevGroupNameEdit.Text = _sGroupName;
+                    DevGroupNameText.Visibility = Visibility.Collapsed;
+                    DevGroupNameEdit.Visibility = Visibility.Visible;
+                    DevGroupNameEdit.Focus();
+                    DevGroupNameEdit.SelectAll();
+                    e.Handled = true;
+                    return;
+                }
                 MainWindow.HandleSetGroupIdInDragging(_nGroupIDInDb);
                 MainWindow.HandleSetDragViewUI(DragSourceType.LiveGroupUI);
             }
@@ -484,6 +496,71 @@ namespace EvraVia.Views.DeviceInfoRelated
             {
                 MainWindow.HandleSetGroupIdInDragging(-1);
                 MainWindow.HandleSetDragViewUI(DragSourceType.None);
+            }
+        }
+
+        private void HandleGroupNameEditKeyDown(object sender, KeyEventArgs e)
+        {
+            try
+            {
+                if (e.Key == Key.Enter)
+                {
+                    HandleRenameGroup();
+                }
+                else if (e.Key == Key.Escape)
+                {
+                    DevGroupNameEdit.Text = _sGroupName;
+                    HandleRenameGroup();
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex, true);
+            }
+        }
+
+        private void HandleGroupNameEditLostFocus(object sender, RoutedEventArgs e)
+        {
+            HandleRenameGroup();
+        }
+
+        /// <summary>
+        /// Ends the rename: the same checks as a new group (name, length 20, no other group of that
+        /// name), then the database, the group map and the header take the new name.
+        /// </summary>
+        private void HandleRenameGroup()
+        {
+            try
+            {
+                if (DevGroupNameEdit.Visibility != Visibility.Visible)
+                {
+                    return;
+                }
+                DevGroupNameEdit.Visibility = Visibility.Collapsed;
+                DevGroupNameText.Visibility = Visibility.Visible;
+
+                string sNewGroupName = DevGroupNameEdit.Text.TrimEnd();
+                if (StringHelper.IsEmpty(ref sNewGroupName) || sNewGroupName == _sGroupName)
+                {
+                    return;
+                }
+                if (!CynoNia.Model.Others.TextCommonValidationRule.CheckLengthOnlyRegex(true, sNewGroupName, LanguageDefines._objGroupTitle.ToString(), 20))
+                {
+                    return;
+                }
+                if (DevGroupUniqueModule.CheckIfGroupExists(sNewGroupName, _nGroupIDInDb, out _))
+                {
+                    ViewsModule.NotificationViewModule.TranslateMsgToNotify(VMSTaskType.GenerateDevListTask, LanguageDefines._objGroupExists.ToString());
+                    return;
+                }
+                DevGroupModule.UpdateGroupNameByID(_sGroupName, sNewGroupName, _nGroupIDInDb);
+                _sGroupName = sNewGroupName;
+                RefreshGroupUI();
+                LiveExpandView._objLiveExpandView?.UpdateDevGroupUIShowIndex();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex, true);
             }
         }
 

@@ -513,6 +513,7 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     return;
                 }
+                DeviceSetupModule.SelectTaggedMenu(true, sender);
 
                 // A click that changes the selected menu only records the new menu and returns, so
                 // only a second click on the already selected entry reloads the page. While

@@ -251,6 +251,7 @@ namespace EvraVia.Views.DeviceSetup
                 {
                     return;
                 }
+                ViewsModule.DeviceSetup.DeviceSetupModule.SelectTaggedMenu(false, sender);
 
                 // A click while a different menu was last recorded means the user switched pages,
                 // so only the new menu is remembered and no refresh is sent. Refreshing happens

@@ -118,10 +118,8 @@ namespace EvraVia.Views.MainWindowSplitDesign
                     bIsAdmin = true;
                 }
 
-                /*
-                 * 如果当前账号处于锁定状态，点击则切换到登录界面
-                 */
-                if (pMainModule._IsLoginedAccountLocked)
+                // Not locked yet: a click locks the client.
+                if (!pMainModule._IsLoginedAccountLocked)
                 {
                     pMainModule._ToolBarType = ToolBarType.LiveBar;
                     UserAccessUniqueModule.LockCertification(ref pAccountInfo, out _bIsCfgSavedAutoLogin, out _bIsCfgSavedRemeberLogin);

@@ -345,7 +345,7 @@ namespace EvraVia.Views.VideoListFormat
 
         /// <summary>
         /// Plays a device in its window (_nPlayerChan), else in the focused window, else in the
-        /// first empty one.
+        /// first empty one; closing or deleting the device stops the windows it plays in.
         /// </summary>
         private static void HandlePlayLiveDirectly(ref DevInfoInPlayer objDevInfoInPlayer, VMSTaskType nVMSTaskType)
         {
@@ -353,6 +353,25 @@ namespace EvraVia.Views.VideoListFormat
             {
                 if (_objLiveVideoFreeGenList == null || objDevInfoInPlayer == null)
                 {
+                    return;
+                }
+
+                if (nVMSTaskType == VMSTaskType.PreCloseVideoTask || nVMSTaskType == VMSTaskType.DevDeleteTask)
+                {
+                    // A close stops the device channel; a delete stops every channel of the device.
+                    DevKeysInPlayer objKeys = DevInfoInPlayer.GetDevKeysInPlayer(in objDevInfoInPlayer);
+                    _objLiveVideoFreeGenList.Dispatcher.Invoke(new Action(() =>
+                    {
+                        foreach (LiveWnd objLiveWnd in _objLiveVideoFreeGenList._dicLiveWnds.Values)
+                        {
+                            DevKeysInPlayer objWndKeys = DevInfoInPlayer.GetDevKeysInPlayer(objLiveWnd._DevInfoInPlayer);
+                            if (objKeys != null && objWndKeys?._sDevUniqueKey == objKeys._sDevUniqueKey
+                                && (nVMSTaskType == VMSTaskType.DevDeleteTask || objWndKeys._nDevChannel == objKeys._nDevChannel))
+                            {
+                                objLiveWnd.StopLive();
+                            }
+                        }
+                    }));
                     return;
                 }
 

@@ -1426,7 +1426,9 @@ namespace EvraVia.ViewsModule.DataBaseModule
                         objDstAccountInfo.FailAccessCounter = 15;
                         objNextAccessTime = objNextAccessTime.AddSeconds(30 * 60);
                     }
-                    objDstAccountInfo.NextAccessTime = objNextAccessTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    // Between the lock steps a lock already set is kept.
+                    if (objNextAccessTime > DateTime.Now)
+                        objDstAccountInfo.NextAccessTime = objNextAccessTime.ToString("yyyy-MM-dd HH:mm:ss");
                 }
 
                 objDstAccountInfo.LastAccessTime = sCurTime;

@@ -465,6 +465,9 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 {
                     _nSelectMenu = value;
                     OnPropertyChanged("_SelectMenu");
+                    // The camera pages bind _LoadOldDataType; the flip makes the page of the new menu fetch its infos.
+                    _LoadOldDataType = false;
+                    _LoadOldDataType = true;
                 }
                 catch (Exception ex)
                 {
@@ -651,6 +654,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
         {
             { DeviceSetupMenu.BasicSetting, DeviceSetupMenu.BasicSetting_End },
             { DeviceSetupMenu.NetworkSetting, DeviceSetupMenu.NetworkSetting_End },
+            { DeviceSetupMenu.StatusSetting, DeviceSetupMenu.StatusSetting_End },
             { DeviceSetupMenu.VideoSetting, DeviceSetupMenu.VideoSetting_End },
             { DeviceSetupMenu.DetectorSetting, DeviceSetupMenu.DetectorSetting_End },
             { DeviceSetupMenu.PTZSetting, DeviceSetupMenu.PTZSetting_End },
@@ -768,6 +772,11 @@ namespace EvraVia.ViewsModule.DeviceSetup
         public Visibility _NetworkSettingsVisibility
         {
             get { return GetPageVisibility(DeviceSetupMenu.NetworkSetting, null); }
+        }
+
+        public Visibility _StatusSettingsVisibility
+        {
+            get { return GetPageVisibility(DeviceSetupMenu.StatusSetting, null); }
         }
 
         public Visibility _VideoSettingsVisibility
@@ -926,6 +935,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 OnPropertyChanged("_ContentNullVisibility");
                 OnPropertyChanged("_BasicSettingsVisibility");
                 OnPropertyChanged("_NetworkSettingsVisibility");
+                OnPropertyChanged("_StatusSettingsVisibility");
                 OnPropertyChanged("_VideoSettingsVisibility");
                 OnPropertyChanged("_DetectSettingsVisibility");
                 OnPropertyChanged("_PTZSettingsVisibility");
@@ -1162,6 +1172,41 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 ExceptionHelper.ExceptionParser(false, ref ex);
             }
             return nShowPage;
+        }
+
+        /// <summary>
+        /// Opens the menu a list view entry names in its Tag, on the camera (bIsIPC) or recorder
+        /// page whose range holds it.
+        /// </summary>
+        public static void SelectTaggedMenu(bool bIsIPC, object objSender)
+        {
+            try
+            {
+                if (!((objSender as FrameworkElement)?.Tag is string sMenu) || !Enum.TryParse(sMenu, out DeviceSetupMenu nMenu))
+                {
+                    return;
+                }
+                DeviceSetupMenu[,] arrPageRanges = bIsIPC ? _arrIPCPageRanges : _arrNVRPageRanges;
+                for (int i = 0; i < arrPageRanges.GetLength(0); i++)
+                {
+                    if (nMenu > arrPageRanges[i, 0] && nMenu < arrPageRanges[i, 1])
+                    {
+                        if (bIsIPC)
+                        {
+                            SetJumpToIPCMenu(arrPageRanges[i, 0], nMenu);
+                        }
+                        else
+                        {
+                            SetJumpToNVRMenu(arrPageRanges[i, 0], nMenu);
+                        }
+                        return;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
         }
 
         /// <summary>

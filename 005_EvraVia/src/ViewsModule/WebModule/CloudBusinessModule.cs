@@ -44,11 +44,11 @@ namespace EvraVia.ViewsModule.WebModule
         #region Access
         /// <summary>
         /// True when this build offers the cloud function (IVYPublishDefines._nCloudUsageAbility)
-        /// and a cloud account is signed in.
+        /// in cloud login mode; the cloud login itself passes here before any account is signed in.
         /// </summary>
         public static bool IsCanAccess(CloudUsageType nCloudUsageType)
         {
-            return IsCanAccess(nCloudUsageType, out _);
+            return IsCanShowCloudServiceLoginEntrance(nCloudUsageType) && VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD;
         }
 
         /// <summary>

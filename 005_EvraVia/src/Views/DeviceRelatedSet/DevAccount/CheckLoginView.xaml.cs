@@ -295,7 +295,7 @@ namespace EvraVia.Views.DeviceRelatedSet.DevAccount
                     _objCheckLoginParentView.Hide();
 
                     var objModifyView = new ModifyAccountView(objDevBaseInfo._objInfoInDb.DevMapUniqueKey,
-                        objDevBaseInfo, AccountModifyType.HandleDeviceWarnInfo, _objRootWnd);
+                        objDevBaseInfo, AccountModifyType.HandleDeviceCreateAccount, _objRootWnd);
                     objModifyView.ShowDialog();
 
                     if (objModifyView.GetIfCreateSuccess())

@@ -147,7 +147,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 ExceptionHelper.ExceptionParser(false, ref ex, true);
             }
 
-            return true;
+            return isSuccess;
         }
 
         /// <summary>

@@ -107,12 +107,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                             objMsgInfo.ContentType = Convert.ToInt32(eachMsgRoot["contentType"].ToString());
                         }
 
-                        if (eachMsgRoot["msgTime"] != null)
+                        if (eachMsgRoot["msgTime2"] != null)
                         {
-                            // The presence check is on "msgTime" but the value is read from
-                            // "msgTime2"; if that key is absent the indexer yields null and
-                            // ToString throws, which drops the whole message through the outer
-                            // per-message catch.
                             objMsgInfo.TimeStamp = eachMsgRoot["msgTime2"].ToString();
                         }
 
