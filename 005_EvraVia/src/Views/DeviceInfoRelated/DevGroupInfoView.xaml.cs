@@ -48,7 +48,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         private ConcurrentDictionary<string, UIElement> _dicDevUIElement = new ConcurrentDictionary<string, UIElement>();
 
         /// <summary>
-        /// {devUniqueKey, devUniqueKey} handed out by GetDevList.
+        /// {devUniqueKey, device name} handed out by GetDevList.
         /// </summary>
         private ConcurrentDictionary<string, string> _dicDevList = new ConcurrentDictionary<string, string>();
 
@@ -191,6 +191,10 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 UIElement objTile = objDevUIElement ?? (UIElement)objDevInfo ?? objNVRDevInfo;
                 int nIndex = nGenerateToIndex;
+                // GetDevList hands the device names to the add-group dialog.
+                DevInfoInDb objDevInfoInDb = null;
+                CyvaRia.SDKHelper.DeviceInfosModule.FindDevice(sDevUniqueKey)?.GetDevInfoInDb(ref objDevInfoInDb);
+                string sDevName = (objDevInfoInDb == null || StringHelper.IsEmpty(objDevInfoInDb.Name)) ? sDevUniqueKey : objDevInfoInDb.Name;
 
                 Dispatcher.Invoke(() =>
                 {
@@ -226,7 +230,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                         DevGroupChildList.Children.Insert(nIndex, objTile);
                         _dicDevUIElement[sDevUniqueKey] = objTile;
-                        _dicDevList[sDevUniqueKey]      = sDevUniqueKey;
+                        _dicDevList[sDevUniqueKey]      = sDevName;
                         nIndex = nIndex + 1;
                     }
                     catch (Exception ex)

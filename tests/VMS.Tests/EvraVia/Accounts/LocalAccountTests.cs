@@ -11,9 +11,9 @@ using Xunit;
 namespace VMS.Tests.EvraVia.Accounts
 {
     /// <summary>
-    /// The login window's local steps as the views call them: the first sign-up (LocalSignUpView builds
-    /// an admin account, LocalSignUpConfirmView stores it) and the local login (UserLoginWindow), all
-    /// through UserAccessUniqueModule into a scratch local database.
+    /// Local accounts as the login window, the title bar's lock and the user manager use them, through
+    /// UserAccessUniqueModule into a scratch local database. Accounts are stored the way the confirmed
+    /// sign-up stores them (its duplicate check shows a WPF notice, which does not load under Mono).
     /// </summary>
     public class LocalAccountTests : IDisposable
     {
