@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using CynoNia.Model.Wins;
 using EvraVia.Model;
 using VMSDatabase.Model.DatabaseBusiness;
 using Xunit;
@@ -55,9 +56,11 @@ namespace VMS.Tests.EvraVia
         }
 
         private string _sScratchRoot;
+        private readonly string _sOldConfigFile = ConfigHelper._ConfigFilePath;
 
         public void Dispose()
         {
+            ConfigHelper._ConfigFilePath = _sOldConfigFile;
             if (_sScratchRoot != null && Directory.Exists(_sScratchRoot))
             {
                 Directory.Delete(_sScratchRoot, true);
@@ -68,6 +71,7 @@ namespace VMS.Tests.EvraVia
         {
             _sScratchRoot = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"));
             string sDir = Path.Combine(_sScratchRoot, "Data");
+            ConfigHelper._ConfigFilePath = Path.Combine(_sScratchRoot, "EvraVia.exe.config");
             VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
             VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
             VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");

@@ -1203,7 +1203,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 // 使用全局路径，因为Live里面新的设备添加，如果本地是IPC这个Playback路径是错误的
-                objPlaybackModule._PlaybackPathTypeForShow = PlaybackPathType.GLOBAL_PATH;
+                objPlaybackModule._PlaybackPathTypeForShow = PlaybackPathType.NVRPath;
                 objMainWndModule._ToolBarType = ToolBarType.PlaybackBar;
             }
             catch (Exception exc)

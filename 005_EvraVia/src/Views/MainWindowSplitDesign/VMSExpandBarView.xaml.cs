@@ -18,6 +18,7 @@ using EvraVia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.ViewsModule.DeviceInfoModule;
+using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
 using EvraVia.ViewsModule.WebModule;
 using EvraVia.ViewsModule.WebModule.CloudBusiness;
 using EvraVia.Views.AddDevice;
@@ -1766,6 +1767,10 @@ namespace EvraVia.Views.MainWindowSplitDesign
             try
             {
                 if (!DialogHelperEx.IsUIChgEnableAbilityToTrue(ref e)) return;
+                // The first shown playback bar opens on the default source.
+                if (PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out PlaybackUICtrlModule objPlaybackUICtrlModule) &&
+                    objPlaybackUICtrlModule._PlaybackPathTypeForShow == PlaybackPathType.NonePath)
+                    objPlaybackUICtrlModule._PlaybackPathTypeForShow = PlaybackUICtrlModule._nDefaultPbPath;
                 PlaybackExpandView.ShowCloudPlaybackBarUI();
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }

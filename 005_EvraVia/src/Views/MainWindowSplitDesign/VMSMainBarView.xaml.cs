@@ -137,6 +137,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 {
                     LiveViewBtn.IsChecked = true;
                 }
+                pMainModule._ToolBarType = ToolBarType.LiveBar;
 
                 CloseCloudMsgView();
             }
@@ -160,6 +161,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 {
                     RecordViewBtn.IsChecked = true;
                 }
+                pMainModule._ToolBarType = ToolBarType.PlaybackBar;
 
                 CloseCloudMsgView();
             }

@@ -54,8 +54,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LanguageSwitch
                 // though the setting is saved every time.
                 string sOldLanguage = LocalConfigHelper._SavedLanguage;
 
-                // _LocalLanguage is the index bound two-way to the ComboBox, so the item order in
-                // the XAML must match the order SelectCulture expects.
+                // _LocalLanguage is bound two-way to the selected item's Tag (its LocalLanguage).
                 LocalizationHelper.SelectCulture(
                     ViewsModule.DataBaseModule.UserAccessModuleSingleton.Instance._objUserAccessModule._LocalLanguage,
                     out string sNewLanguage);
