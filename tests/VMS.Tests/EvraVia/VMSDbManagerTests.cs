@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
-using CynoNia.Model.Wins;
 using EvraVia.Model;
 using VMSDatabase.Model.DatabaseBusiness;
 using Xunit;
@@ -19,8 +18,6 @@ namespace VMS.Tests.EvraVia
         [Fact]
         public void CheckInitCreatesLocalAndCloudDatabasesWithTheirTables()
         {
-            UseScratchDatabaseFolder();
-
             VMSDbManager.CheckInit();
 
             List<string> listLocal = ReadTableNames(VMSDbManager._sDatabaseFile);
@@ -43,7 +40,6 @@ namespace VMS.Tests.EvraVia
         [Fact]
         public void CheckInitRebuildsADamagedLocalStoreAtTheNextStartAndKeepsTheCloudStore()
         {
-            UseScratchDatabaseFolder();
             VMSDbManager.CheckInit();
             File.WriteAllText(VMSDbManager._sDatabaseFile, "not a database");
             DateTime objCloudWritten = File.GetLastWriteTimeUtc(VMSDbManager._sCloudDatabaseFile);
@@ -55,31 +51,11 @@ namespace VMS.Tests.EvraVia
             Assert.Equal(objCloudWritten, File.GetLastWriteTimeUtc(VMSDbManager._sCloudDatabaseFile));
         }
 
-        private string _sScratchRoot;
-        private readonly string _sOldConfigFile = ConfigHelper._ConfigFilePath;
+        private readonly ScratchClientFolder _objScratch = new ScratchClientFolder("vms-evravia");
 
         public void Dispose()
         {
-            ConfigHelper._ConfigFilePath = _sOldConfigFile;
-            if (_sScratchRoot != null && Directory.Exists(_sScratchRoot))
-            {
-                Directory.Delete(_sScratchRoot, true);
-            }
-        }
-
-        private void UseScratchDatabaseFolder()
-        {
-            _sScratchRoot = Path.Combine(Path.GetTempPath(), "vms-evravia-" + Guid.NewGuid().ToString("N"));
-            string sDir = Path.Combine(_sScratchRoot, "Data");
-            ConfigHelper._ConfigFilePath = Path.Combine(_sScratchRoot, "EvraVia.exe.config");
-            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
+            _objScratch.Dispose();
         }
 
         private static List<string> ReadTableNames(string sDatabaseFile)

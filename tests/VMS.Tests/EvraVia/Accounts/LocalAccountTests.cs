@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using CynoNia.Defines;
-using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.Model.Database;
 using EvraVia.ViewsModule.DataBaseModule;
@@ -17,36 +15,18 @@ namespace VMS.Tests.EvraVia.Accounts
     /// </summary>
     public class LocalAccountTests : IDisposable
     {
-        private readonly string _sDir = Path.Combine(Path.GetTempPath(), "vms-accounts-" + Guid.NewGuid().ToString("N"));
-        private readonly string _sOldConfigFile = ConfigHelper._ConfigFilePath;
+        // The settings file, where the login keeps the last account name, is in the scratch folder too.
+        private readonly ScratchClientFolder _objScratch = new ScratchClientFolder("vms-accounts");
 
         public LocalAccountTests()
         {
-            Directory.CreateDirectory(_sDir);
-            // The login keeps the last account name in the settings file.
-            ConfigHelper._ConfigFilePath = Path.Combine(_sDir, "VMS.exe.config");
-            VMSDbManager._sDatabaseFile = Path.Combine(_sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(_sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(_sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(_sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
             VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
             VMSDbManager.CheckInit();
         }
 
         public void Dispose()
         {
-            ConfigHelper._ConfigFilePath = _sOldConfigFile;
-            try
-            {
-                Directory.Delete(_sDir, true);
-            }
-            catch (Exception)
-            {
-            }
+            _objScratch.Dispose();
         }
 
         /// <summary>

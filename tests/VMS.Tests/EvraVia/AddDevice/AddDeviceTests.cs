@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using CynoNia.Defines;
 using CynoNia.SDK;
 using CyvaRia.SDKHelper;
@@ -19,58 +17,43 @@ namespace VMS.Tests.EvraVia.AddDevice
         [Fact]
         public void DeviceAddedFromTheAddViewReachesTheDeviceListAndTheLocalDatabase()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), "vms-adddev-" + Guid.NewGuid().ToString("N"));
-            try
+            using (new ScratchClientFolder("vms-adddev"))
             {
-                UseLocalDatabasesIn(sDir);
+                try
+                {
+                    VMSDbManager.CheckInit();
+                    VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
 
-                // As HandleManualAddDevice fills it for a UID entered by hand.
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos.SetDeviceUid("LOCALCAM000000000005");
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "cam-pass-5";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
-                DeviceAbilities objAbilities = new DeviceAbilities();
-                bool bIsDSTSupported = false;
+                    // As HandleManualAddDevice fills it for a UID entered by hand.
+                    DevBaseInfos objBaseInfos = new DevBaseInfos();
+                    objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+                    objBaseInfos.SetDeviceUid("LOCALCAM000000000005");
+                    objBaseInfos._objInfoInDb.User = "admin";
+                    objBaseInfos._objInfoInDb.Password = "cam-pass-5";
+                    objBaseInfos.GenKeyForSearchDevFunOnly();
+                    DeviceAbilities objAbilities = new DeviceAbilities();
+                    bool bIsDSTSupported = false;
 
-                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(true, true, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
-                string sPlayKey = string.Empty;
-                string sNewKey = DeviceInfosModule.HasNewDevice(ref sPlayKey);
+                    DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(true, true, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
+                    string sPlayKey = string.Empty;
+                    string sNewKey = DeviceInfosModule.HasNewDevice(ref sPlayKey);
 
-                Assert.False(string.IsNullOrEmpty(objBaseInfos._objInfoInDb.DevMapUniqueKey));
-                Assert.Equal(objBaseInfos._objInfoInDb.DevMapUniqueKey, sNewKey);
-                Assert.Same(objDeviceInfo, DeviceInfosModule.FindDevice(sNewKey));
-                // Added once: a second add of the same UID hands back the cached device.
-                DevBaseInfos objAgain = new DevBaseInfos();
-                objAgain.SetDeviceUid("LOCALCAM000000000005");
-                Assert.Same(objDeviceInfo, DeviceInfosModule.AddOneDevice(true, true, ref objAgain, ref objAbilities, ref bIsDSTSupported));
+                    Assert.False(string.IsNullOrEmpty(objBaseInfos._objInfoInDb.DevMapUniqueKey));
+                    Assert.Equal(objBaseInfos._objInfoInDb.DevMapUniqueKey, sNewKey);
+                    Assert.Same(objDeviceInfo, DeviceInfosModule.FindDevice(sNewKey));
+                    // Added once: a second add of the same UID hands back the cached device.
+                    DevBaseInfos objAgain = new DevBaseInfos();
+                    objAgain.SetDeviceUid("LOCALCAM000000000005");
+                    Assert.Same(objDeviceInfo, DeviceInfosModule.AddOneDevice(true, true, ref objAgain, ref objAbilities, ref bIsDSTSupported));
 
-                Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(true, false, ref objDeviceInfo._objBaseInfos, ""));
-                Assert.Contains(DevDatabaseManager.GetDeviceRecords(), o => o.Uid == "LOCALCAM000000000005" && o.Password == "cam-pass-5");
+                    Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(true, false, ref objDeviceInfo._objBaseInfos, ""));
+                    Assert.Contains(DevDatabaseManager.GetDeviceRecords(), o => o.Uid == "LOCALCAM000000000005" && o.Password == "cam-pass-5");
+                }
+                finally
+                {
+                    DeviceInfosModule.ClearOwnedDevList();
+                }
             }
-            finally
-            {
-                DeviceInfosModule.ClearOwnedDevList();
-                try { Directory.Delete(sDir, true); } catch (IOException) { }
-            }
-        }
-
-        /// <summary>
-        /// Points the client's databases at sDir, creates them (App start) and uses the local one.
-        /// </summary>
-        internal static void UseLocalDatabasesIn(string sDir)
-        {
-            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
-            VMSDbManager.CheckInit();
-            VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
         }
     }
 }

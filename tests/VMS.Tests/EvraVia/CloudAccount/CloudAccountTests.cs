@@ -18,17 +18,12 @@ namespace VMS.Tests.EvraVia.CloudAccount
         [Fact]
         public void CloudLoginPassesTheGateBeforeSignInAndReadsTheReplyCode()
         {
-            DbLoginType nSavedMode = VMSDbManager._nDbLoginMode;
-            try
+            using (new ScratchClientFolder("vms-cloudacct"))
             {
                 VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_CLOUD;
                 Assert.True(CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness));
                 VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
                 Assert.False(CloudBusinessModule.IsCanAccess(CloudUsageType.CloudAccountBusiness));
-            }
-            finally
-            {
-                VMSDbManager._nDbLoginMode = nSavedMode;
             }
 
             int nResult = 0;

@@ -15,19 +15,23 @@ namespace VMS.Tests.EvraVia.CloudMsg
         [Fact]
         public void PushedAlarmIsReadIntoTheRecordTheNoticeShows()
         {
-            string sPushed = "{\"msgId\":\"90017\",\"nvrMac\":\"AABBCCDDEEFF\",\"mac\":\"112233445566\",\"msgTime\":\"1700000000\","
-                + "\"msg_type\":\"1\",\"modelId\":\"human_detec\",\"title\":\"Front door\",\"aps\":{\"alert\":\"Person\"}}";
+            // Reading a setting creates a missing settings file: keep it in a scratch folder.
+            using (new ScratchClientFolder("vms-cloudmsg"))
+            {
+                string sPushed = "{\"msgId\":\"90017\",\"nvrMac\":\"AABBCCDDEEFF\",\"mac\":\"112233445566\",\"msgTime\":\"1700000000\","
+                    + "\"msg_type\":\"1\",\"modelId\":\"human_detec\",\"title\":\"Front door\",\"aps\":{\"alert\":\"Person\"}}";
 
-            CloudMsgUIModule.SavePushCloudMsg(sPushed, out CloudMsgInfoInDb objMsg);
+                CloudMsgUIModule.SavePushCloudMsg(sPushed, out CloudMsgInfoInDb objMsg);
 
-            Assert.Equal("90017", objMsg.MsgId);
-            Assert.Equal("AABBCCDDEEFF", objMsg.DevMac);
-            Assert.Equal("1700000000", objMsg.TimeStamp);
-            Assert.Equal("Person", objMsg.AlertText);
-            Assert.Equal(1, objMsg.ContentAvailable);
-            // The IoT model id overrides msg_type.
-            Assert.Equal(CloudMsgTypeInVMS.HumanAlarm, CloudMsgUIModule.TranslateMsgToVMSType(objMsg.MsgType, objMsg.Title, out string sDescription));
-            Assert.Equal("Front door", sDescription);
+                Assert.Equal("90017", objMsg.MsgId);
+                Assert.Equal("AABBCCDDEEFF", objMsg.DevMac);
+                Assert.Equal("1700000000", objMsg.TimeStamp);
+                Assert.Equal("Person", objMsg.AlertText);
+                Assert.Equal(1, objMsg.ContentAvailable);
+                // The IoT model id overrides msg_type.
+                Assert.Equal(CloudMsgTypeInVMS.HumanAlarm, CloudMsgUIModule.TranslateMsgToVMSType(objMsg.MsgType, objMsg.Title, out string sDescription));
+                Assert.Equal("Front door", sDescription);
+            }
         }
     }
 }

@@ -1,11 +1,9 @@
-using System;
-using System.IO;
 using System.Linq;
 using CynoNia.Defines;
 using CynoNia.SDK;
 using CyvaRia.SDKHelper;
+using EvraVia.Model;
 using EvraVia.Model.Database;
-using VMS.Tests.EvraVia.AddDevice;
 using Xunit;
 
 namespace VMS.Tests.EvraVia.DeviceTiles
@@ -20,37 +18,39 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         [Fact]
         public void ChangedLoginReachesTheCachedDeviceAndRewritesItsOneRecord()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), "vms-devtile-" + Guid.NewGuid().ToString("N"));
-            try
+            using (new ScratchClientFolder("vms-devtile"))
             {
-                AddDeviceTests.UseLocalDatabasesIn(sDir);
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos.SetDeviceUid("LOCALCAM000000000007");
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "old-pass-7";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
-                DeviceAbilities objAbilities = new DeviceAbilities();
-                bool bIsDSTSupported = false;
-                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, true, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
-                Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(false, false, ref objDeviceInfo._objBaseInfos, ""));
+                try
+                {
+                    VMSDbManager.CheckInit();
+                    VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
+                    DevBaseInfos objBaseInfos = new DevBaseInfos();
+                    objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+                    objBaseInfos.SetDeviceUid("LOCALCAM000000000007");
+                    objBaseInfos._objInfoInDb.User = "admin";
+                    objBaseInfos._objInfoInDb.Password = "old-pass-7";
+                    objBaseInfos.GenKeyForSearchDevFunOnly();
+                    DeviceAbilities objAbilities = new DeviceAbilities();
+                    bool bIsDSTSupported = false;
+                    DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, true, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
+                    Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(false, false, ref objDeviceInfo._objBaseInfos, ""));
 
-                // The tile's dialog holds its own copy of the device's infos (same key).
-                DevBaseInfos objFromDialog = new DevBaseInfos();
-                objFromDialog._objInfoInDb.DevMapUniqueKey = objBaseInfos._objInfoInDb.DevMapUniqueKey;
-                DeviceInfosModule.FindNModifyDevice(false, ref objFromDialog, "keeper", "new-pass-7");
-                Assert.Same(objDeviceInfo._objBaseInfos, objFromDialog);
-                Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(false, false, ref objFromDialog, ""));
+                    // The tile's dialog holds its own copy of the device's infos (same key).
+                    DevBaseInfos objFromDialog = new DevBaseInfos();
+                    objFromDialog._objInfoInDb.DevMapUniqueKey = objBaseInfos._objInfoInDb.DevMapUniqueKey;
+                    DeviceInfosModule.FindNModifyDevice(false, ref objFromDialog, "keeper", "new-pass-7");
+                    Assert.Same(objDeviceInfo._objBaseInfos, objFromDialog);
+                    Assert.True(DevDatabaseManager.InsertNUpdateDeviceRecords(false, false, ref objFromDialog, ""));
 
-                var listRecords = DevDatabaseManager.GetDeviceRecords().Where(o => o.Uid == "LOCALCAM000000000007").ToList();
-                Assert.Single(listRecords);
-                Assert.Equal("keeper", listRecords[0].User);
-                Assert.Equal("new-pass-7", listRecords[0].Password);
-            }
-            finally
-            {
-                DeviceInfosModule.ClearOwnedDevList();
-                try { Directory.Delete(sDir, true); } catch (IOException) { }
+                    var listRecords = DevDatabaseManager.GetDeviceRecords().Where(o => o.Uid == "LOCALCAM000000000007").ToList();
+                    Assert.Single(listRecords);
+                    Assert.Equal("keeper", listRecords[0].User);
+                    Assert.Equal("new-pass-7", listRecords[0].Password);
+                }
+                finally
+                {
+                    DeviceInfosModule.ClearOwnedDevList();
+                }
             }
         }
     }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CynoNia.Defines;
-using CynoNia.Model.Wins;
 using EvraVia.Model;
 using EvraVia.Model.Database;
 using EvraVia.ViewsModule.DeviceUIModule;
@@ -19,36 +17,18 @@ namespace VMS.Tests.EvraVia.Groups
     /// </summary>
     public class DevGroupTests : IDisposable
     {
-        private readonly string _sDir = Path.Combine(Path.GetTempPath(), "vms-groups-" + Guid.NewGuid().ToString("N"));
-        private readonly string _sOldConfigFile = ConfigHelper._ConfigFilePath;
+        private readonly ScratchClientFolder _objScratch = new ScratchClientFolder("vms-groups");
         private readonly DevGroupUniqueModule _objModule = DevGroupUniqueModuleSingleton.Instance._objDevGroupUniqueModule;
 
         public DevGroupTests()
         {
-            Directory.CreateDirectory(_sDir);
-            ConfigHelper._ConfigFilePath = Path.Combine(_sDir, "VMS.exe.config");
-            VMSDbManager._sDatabaseFile = Path.Combine(_sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(_sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(_sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(_sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
             VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
             VMSDbManager.CheckInit();
         }
 
         public void Dispose()
         {
-            ConfigHelper._ConfigFilePath = _sOldConfigFile;
-            try
-            {
-                Directory.Delete(_sDir, true);
-            }
-            catch (Exception)
-            {
-            }
+            _objScratch.Dispose();
         }
 
         private static void AddGroup(string sName, long nGroupId, int nUIShowIndex)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using CynoNia.Defines;
 using EvraVia.Model;
 using EvraVia.Model.Database;
@@ -18,11 +17,8 @@ namespace VMS.Tests.EvraVia.SystemLogs
         [Fact]
         public void LoginLogIsListedByTheWindowsTimeRangeFromTheStoreOfItsLoginMode()
         {
-            string sRoot = Path.Combine(Path.GetTempPath(), "vms-evravia-logs-" + Guid.NewGuid().ToString("N"));
-            DbLoginType nSavedMode = VMSDbManager._nDbLoginMode;
-            try
+            using (new ScratchClientFolder("vms-evravia-logs"))
             {
-                UseScratchDatabaseFolder(Path.Combine(sRoot, "Data"));
                 VMSDbManager.CheckInit();
                 VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_LOCAL;
                 LogInfosInDb objLog = new LogInfosInDb()
@@ -43,13 +39,6 @@ namespace VMS.Tests.EvraVia.SystemLogs
                 Assert.Empty(listYesterday);
                 Assert.Empty(listCloud);
             }
-            finally
-            {
-                VMSDbManager._nDbLoginMode = nSavedMode;
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                try { Directory.Delete(sRoot, true); } catch (IOException) { }
-            }
         }
 
         /// <summary>
@@ -58,18 +47,6 @@ namespace VMS.Tests.EvraVia.SystemLogs
         private static string TimeRange(DateTime objBegin, DateTime objEnd)
         {
             return "'" + objBegin.ToString("yyyy-MM-dd HH:mm:ss") + "'" + " and " + "'" + objEnd.ToString("yyyy-MM-dd HH:mm:ss") + "'";
-        }
-
-        private static void UseScratchDatabaseFolder(string sDir)
-        {
-            VMSDbManager._sDatabaseFile = Path.Combine(sDir, "VMS.db");
-            VMSDbManager._sSqliteConnString = "Data Source=" + VMSDbManager._sDatabaseFile;
-            VMSDbManager._sTestDatabaseFile = Path.Combine(sDir, "VMS-Test.db");
-            VMSDbManager._sSqliteTestConnString = "Data Source=" + VMSDbManager._sTestDatabaseFile;
-            VMSDbManager._sCloudDatabaseFile = Path.Combine(sDir, "VMSCloud.db");
-            VMSDbManager._sCloudSqliteConnString = "Data Source=" + VMSDbManager._sCloudDatabaseFile;
-            VMSDbManager._sCloudTestDatabaseFile = Path.Combine(sDir, "VMSCloud_Test.db");
-            VMSDbManager._sCloudTestSqliteConnString = "Data Source=" + VMSDbManager._sCloudTestDatabaseFile;
         }
     }
 }
