@@ -76,14 +76,6 @@ namespace Vlc.DotNet.Core
             set { lock (_objStateLock) { _nPosition = Math.Max(0, Math.Min(1, value)); } }
         }
 
-        public Uri GetMedia()
-        {
-            lock (_objStateLock)
-            {
-                return _objMedia;
-            }
-        }
-
         public void SetMedia(Uri objMedia, params string[] sOptions)
         {
             lock (_objStateLock)
