@@ -400,12 +400,8 @@ namespace VMSDatabase.Model.DatabaseBusiness
                     }
                 }
 
-                // A caller may pass an existing list, and rows are appended to it, not replacing
-                // it. Callers that refresh must expect the list to grow unless they pass null.
-                if (listDevInfosFromDb == null)
-                {
-                    listDevInfosFromDb = new List<DevInfoInDb>();
-                }
+                // The list is replaced, so a reread holds each row once.
+                listDevInfosFromDb = new List<DevInfoInDb>();
                 foreach (DevInfoInDb devInfoInDb in list)
                 {
                     try

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using VMSDatabase.Model.Database;
 using VMSDatabase.Model.DatabaseBusiness;
 using Xunit;
@@ -10,7 +11,7 @@ namespace VMS.Tests.VMSDatabase
     public class DeviceTableTests
     {
         [Fact]
-        public void StoredDeviceIsReadBackFromNewTable()
+        public void StoredDevicesAreReadBackOnceWithUpperKeys()
         {
             string sDir = Path.Combine(Path.GetTempPath(), "vms-db-" + Guid.NewGuid().ToString("N"));
             string sFile = Path.Combine(sDir, "VMS.db");
@@ -24,15 +25,22 @@ namespace VMS.Tests.VMSDatabase
             Assert.True(objDb.CheckNEnsureDbSecurity());
             Assert.True(objDb.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames));
 
-            DevInfoInDb objDev = new DevInfoInDb { DevMapUniqueKey = "KEY-1", Uid = "UID0001", Mac = "AA:BB", Name = "Door", IP = "127.0.0.1", Port = 8000, User = "admin", CloudUserID = "" };
-            List<DevInfoInDb> listDevs = new List<DevInfoInDb> { objDev };
+            List<DevInfoInDb> listDevs = new List<DevInfoInDb>();
+            for (int i = 1; i <= 3; i++)
+            {
+                listDevs.Add(new DevInfoInDb { DevMapUniqueKey = "KEY-" + i, Uid = "UID000" + i, Mac = "AA:0" + i, Name = "Door", IP = "127.0.0.1", Port = 8000, User = "admin", CloudUserID = "" });
+            }
+            Assert.True(DevDatabaseHelper.InsertNUpdateDeviceRecords(ref objDb, ref objDbEx, ref listDevs));
+            listDevs = new List<DevInfoInDb> { new DevInfoInDb { DevMapUniqueKey = "key-4", Uid = "UID0004", Mac = "AA:04", CloudUserID = "" } };
             Assert.True(DevDatabaseHelper.InsertNUpdateDeviceRecords(ref objDb, ref objDbEx, ref listDevs));
 
             List<DevInfoInDb> listRead = DevDatabaseHelper.GetDeviceRecords("", ref objDb, ref objDbEx);
-            DevInfoInDb objRead = Assert.Single(listRead);
+            Assert.Equal(new[] { "KEY-1", "KEY-2", "KEY-3", "KEY-4" }, listRead.Select(x => x.DevMapUniqueKey).OrderBy(x => x));
+            DevInfoInDb objRead = listRead.Single(x => x.DevMapUniqueKey == "KEY-1");
             Assert.Equal("UID0001", objRead.Uid);
             Assert.Equal("Door", objRead.Name);
             Assert.Equal(8000, objRead.Port);
+            Assert.Equal(4, DevDatabaseHelper.GetDeviceRecords("", ref objDb, ref objDbEx).Count);
         }
     }
 }
