@@ -54,10 +54,11 @@ namespace WeltaRia.Defines
 
         public const string _sNewestAppDownloadUrl = "https://updates.example/packages/upgrade.zip";
         /// <summary>
-        /// This must equal a key of _dicStaticServerInfos, or GetFirstRemoteAgentServerAddressEx
-        /// leaves both outputs empty.
+        /// Default of the caller's setting _sMainAgentServiceAddressKey (its .exe.config), which
+        /// GetFirstRemoteAgentServerAddressEx reads as the main agent-service address.
         /// </summary>
         public const string _sMainAgentServiceAddress = "203.0.113.11";
+        public const string _sMainAgentServiceAddressKey = "MainAgentService.IPAddress";
 
         public const string _sBlockFlagAtEndString = "【请拦截】";
         public const string _sUpgradeHeaderString = "请升级生产工具";
@@ -89,27 +90,29 @@ namespace WeltaRia.Defines
 
         /// <summary>
         /// Always reads the IVYCommonSelfUniqueServer entry, whatever _nSelfUniqueServerType says.
-        /// Both outputs stay empty when the table or the main agent address is missing.
+        /// The net address is the main agent address setting; the local address stays empty when
+        /// the table has no entry for it.
         /// </summary>
         public static void GetFirstRemoteAgentServerAddressEx(out string sRemoteIVYAgentServerNetAddress, 
             out string sRemoteIVYAgentServerLocalAddress)
         {
-            // The out values are set before the try, so callers get empty strings on every early
+            // The out values are set before the try, so the local address is empty on every early
             // return or exception.
             sRemoteIVYAgentServerNetAddress = string.Empty;
             sRemoteIVYAgentServerLocalAddress = string.Empty;
 
             try
             {
+                sRemoteIVYAgentServerNetAddress = ConfigHelper.GetShortcutConfig(_sMainAgentServiceAddressKey, false) ?? _sMainAgentServiceAddress;
                 if (_dicSelfUniqueServers == null || 
                     !_dicSelfUniqueServers.ContainsKey(SelfUniqueServerType.IVYCommonSelfUniqueServer))
                     return;
 
                 foreach (KeyValuePair<string, string> kvp in _dicSelfUniqueServers[SelfUniqueServerType.IVYCommonSelfUniqueServer]._dicServerInfos)
                 {
-                    // Only the entry whose key matches _sMainAgentServiceAddress is taken. The key
+                    // Only the entry whose key matches the main agent address is taken. The key
                     // is the net address and the value is the local address.
-                    if (!StringHelper.Compare(_sMainAgentServiceAddress, kvp.Key, true)) continue;
+                    if (!StringHelper.Compare(sRemoteIVYAgentServerNetAddress, kvp.Key, true)) continue;
 
                     sRemoteIVYAgentServerNetAddress = kvp.Key;
                     sRemoteIVYAgentServerLocalAddress = kvp.Value;

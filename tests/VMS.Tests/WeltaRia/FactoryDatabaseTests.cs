@@ -53,9 +53,10 @@ namespace VMS.Tests.WeltaRia
         [Fact]
         public void QueryReachesAgentServiceWithSqlAndPcMac()
         {
-            // This machine is the agent: no factory server entry may be dialled.
-            Dictionary<string, string> dicSavedServers = new Dictionary<string, string>(SelfUniqueServerInfos._dicStaticServerInfos);
-            SelfUniqueServerInfos._dicStaticServerInfos.Clear();
+            // This machine is the agent, the main one too (the caller's setting): the fixed one is never dialled.
+            string sOldConfigFile = ConfigHelper._ConfigFilePath;
+            ConfigHelper._ConfigFilePath = Path.Combine(Path.GetTempPath(), "weltaria-" + Guid.NewGuid().ToString("N") + ".exe.config");
+            ConfigHelper.UpdateShortcutConfig(IVYPublisherDefines._sMainAgentServiceAddressKey, "127.0.0.1");
             FactoryLoginType nSavedLoginType = CalreTix._nFactoryLoginType;
             TcpListener objTcpAgent = new TcpListener(IPAddress.Loopback, 9015);
             HttpListener objHttpAgent = new HttpListener();
@@ -96,14 +97,13 @@ namespace VMS.Tests.WeltaRia
                 Assert.Contains("'SN0001'", listSql[1]);
                 Assert.Matches("^[0-9A-F]{12}$", listMac[1]);
                 Assert.Equal(WindowInfos.GetMacByNetworkInterface(), listMac[1]);
+                Assert.Equal("http://127.0.0.1:9017/", IVYFactoryDatabaseHelper.GetAgentServiceHttpUrl(true));
             }
             finally
             {
                 CalreTix._nFactoryLoginType = nSavedLoginType;
-                foreach (KeyValuePair<string, string> kvp in dicSavedServers)
-                {
-                    SelfUniqueServerInfos._dicStaticServerInfos[kvp.Key] = kvp.Value;
-                }
+                File.Delete(ConfigHelper._ConfigFilePath);
+                ConfigHelper._ConfigFilePath = sOldConfigFile;
                 objHttpAgent.Close();
                 objTcpAgent.Stop();
             }
