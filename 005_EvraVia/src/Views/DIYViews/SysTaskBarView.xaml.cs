@@ -46,6 +46,9 @@ namespace EvraVia.Views.DIYViews
                     (_objTaskbarMenu != null))
                 {
                     _objTaskbarMenu.DataContext = TaskBarViewModuleSingleton.Instance._objTaskBarViewModule;
+                    // The icon hands its own DataContext to the menu whenever that changes, and binds
+                    // its double-click: it takes the same one.
+                    IVYVmsTaskbar.DataContext = TaskBarViewModuleSingleton.Instance._objTaskBarViewModule;
                 }
             }
             catch (Exception ex)

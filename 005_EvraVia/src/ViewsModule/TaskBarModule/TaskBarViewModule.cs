@@ -1,4 +1,6 @@
+using System.Windows.Input;
 using CynoNia.MVVM;
+using EvraVia.ViewsModule.DeviceSetup;
 
 namespace EvraVia.ViewsModule.TaskBarModule
 {
@@ -21,6 +23,16 @@ namespace EvraVia.ViewsModule.TaskBarModule
                 OnPropertyChanged("_IsAdminLogined");
             }
         }
+
+        /// <summary>
+        /// Tray "Open" and double-click: shows the main window hidden to the tray again.
+        /// </summary>
+        public ICommand _CommandShowMainWindow { get; } = new DeviceSetupCommand(objParameter => MainWindow.HideMainWindow(false));
+
+        /// <summary>
+        /// Tray "Exit": the main window's exit command (confirm, then quit or hide).
+        /// </summary>
+        public ICommand _CommandExitVMS { get; } = new DeviceSetupCommand(objParameter => MainWindow.CloseMainWindow(true));
         #endregion
     }
 }
