@@ -279,9 +279,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
             try
             {
                 // Assumes _objDevSetupParams was set in the constructor. If it is null, the
-                // exception is logged and the grid visibility is not refreshed.
+                // exception is logged and the grid visibility is not refreshed. One motion page shows:
+                // the normal or the low-power one.
                 this._objDevSetupParams._bIsUserControlLoaded = true;
                 DialogHelper.RefreshUIVisibility(this.NormalDesignDetectGrid, !this._bIsLowPowerDevice, false, 0.4);
+                DialogHelper.RefreshUIVisibility(this.LowPowerDevDesignDetectGrid, this._bIsLowPowerDevice);
             }
             catch (Exception ex)
             {
