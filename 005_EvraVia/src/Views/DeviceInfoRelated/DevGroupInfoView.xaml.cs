@@ -337,14 +337,19 @@ namespace EvraVia.Views.DeviceInfoRelated
                 else if (bIsNVR)
                 {
                     // The NVR tile takes its status module from its DataContext when loaded.
-                    objTile = new NVRDeviceInfoWnd(ref sDevUniqueKey)
+                    NVRDeviceInfoWnd objNVRTile = new NVRDeviceInfoWnd(ref sDevUniqueKey)
                     {
                         DataContext = new CyvaRia.StreamPlayer.DevWndHelper.DeviceUIStatusModule()
                     };
+                    // Registered so status, rename and delete reach it and its channels find it.
+                    LiveDevListModule.AddOneDevToLiveNVRList(sDevUniqueKey, ref objNVRTile);
+                    objTile = objNVRTile;
                 }
                 else
                 {
-                    objTile = new DeviceInfoWnd(ref sDevUniqueKey, 0U);
+                    DeviceInfoWnd objIPCTile = new DeviceInfoWnd(ref sDevUniqueKey, 0U);
+                    LiveDevListModule.AddOneDevToLiveIPCList(sDevUniqueKey, ref objIPCTile);
+                    objTile = objIPCTile;
                 }
             }
             catch (Exception ex)
