@@ -12,6 +12,7 @@ using CyvaRia.Model.FileRelated;
 using CyvaRia.SDKHelper;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.LiveWndHelper;
+using EvraVia.ViewsModule;
 using IVYCommonView.Player;
 
 namespace EvraVia.Views.VideoListFormat
@@ -51,6 +52,18 @@ namespace EvraVia.Views.VideoListFormat
                 LiveWndManager.HandleDoSnapShotFun = HandleDoSnapShot;
                 LiveWndManager.HandleSetDevConnectStatusFun = HandleSetDevConnectStatus;
                 LiveWndManager.HandleRecordLiveFun = HandleRecordLive;
+                // Close all stops every window; a reset (preferences, resume) lays the page out
+                // again; notices (snapshot, talk) show as notification windows on the UI thread.
+                LiveWndManager.HandleExcuteBatchCommandFun = nVMSTaskType => Dispatcher.Invoke(new Action(() =>
+                {
+                    foreach (LiveWnd objLiveWnd in _dicLiveWnds.Values)
+                    {
+                        objLiveWnd.StopLive();
+                    }
+                }));
+                LiveWndManager.HandleResetAllLiveUIStatusFun = (bIsReConnect, bIsTriggerRecord, bIsTakeCapture) => SetupVideoListEx(_nCurrentPageNo);
+                LiveWndManager.HandlePushNotifyMessageFun = (VMSTaskType nVMSTaskType, ref DevInfoInPlayer objDevInfoInPlayer, string sMessage) =>
+                    Dispatcher.BeginInvoke(new Action(() => NotificationViewModule.TranslateMsgToNotify(nVMSTaskType, sMessage)));
                 LivePlayerModule.HandleRefreshPlayerUIIconFun = (bHasLiveStream, objDevInfoInPlayer) =>
                 {
                     // A shown frame means online; a lost stream shows the connecting mark again.
