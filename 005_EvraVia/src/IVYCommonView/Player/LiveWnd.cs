@@ -12,6 +12,7 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.LiveWndHelper;
+using EvraVia.Views.DIYViews.Player;
 
 namespace IVYCommonView.Player
 {
@@ -165,7 +166,7 @@ namespace IVYCommonView.Player
 
                 if (_bIsManualRecording)
                 {
-                    LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, true, true);
+                    LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                     _bIsManualRecording = false;
                 }
                 LivePlayerManager.StopLivePlayerRelated(PlayerOperateType._Stop, ref _objDevInfoInPlayer, false);
@@ -219,7 +220,8 @@ namespace IVYCommonView.Player
         }
 
         /// <summary>
-        /// Starts or stops the manual recording of the device in this tile.
+        /// Starts or stops the manual recording of the device in this tile; a stop shows the
+        /// recordings in the local player.
         /// </summary>
         public void HandleManualRecord(object sender, RoutedEventArgs e)
         {
@@ -230,8 +232,24 @@ namespace IVYCommonView.Player
                     return;
                 }
 
-                LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, _bIsManualRecording, true);
+                LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, _bIsManualRecording);
                 _bIsManualRecording = !_bIsManualRecording;
+                if (_bIsManualRecording)
+                {
+                    return;
+                }
+
+                // A stop opens the local player on the device's manual recordings (each stop stores
+                // one: DeviceRecordManager.StopRecord -> StoreManualRecord).
+                DevFlagsFromVMS objDevFlagsFromVMS = null;
+                CyvaRia.SDKHelper.DeviceInfosModule.FindDevice(DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer)?._sDevUniqueKey)?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
+                if (objDevFlagsFromVMS?._dicOnceTriggerManualRecords == null)
+                {
+                    return;
+                }
+                LocalPlayerWnd objLocalPlayerWnd = new LocalPlayerWnd();
+                objLocalPlayerWnd.SetPlaybackFileList(ref objDevFlagsFromVMS._dicOnceTriggerManualRecords);
+                objLocalPlayerWnd.ShowDialog();
             }
             catch (Exception ex)
             {

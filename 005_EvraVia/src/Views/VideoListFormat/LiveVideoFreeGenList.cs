@@ -424,9 +424,10 @@ namespace EvraVia.Views.VideoListFormat
         }
 
         /// <summary>
-        /// Starts or stops (bIsStopOnly) recording the live stream of a device to a local file.
+        /// Starts or stops (bIsStopOnly) recording the live stream of a device to a local file; the
+        /// stop flag comes last, as the callers pass it and ILiveWnd.HandleRecordInLive names it.
         /// </summary>
-        private static void HandleRecordLive(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsStopOnly, bool bIsManualOperate)
+        private static void HandleRecordLive(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsAutoRecordMode, bool bIsStopOnly)
         {
             try
             {
@@ -446,7 +447,7 @@ namespace EvraVia.Views.VideoListFormat
                 int nRet = bIsStopOnly
                     ? DeviceRecordManager.StopRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC, out _, out _)
                     : DeviceRecordManager.StartRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC);
-                DordaNix.WriteLog($"Live {(bIsStopOnly ? "stop" : "start")} {nRecordType} record (manual {bIsManualOperate}): {nRet}");
+                DordaNix.WriteLog($"Live {(bIsStopOnly ? "stop" : "start")} {nRecordType} record (auto {bIsAutoRecordMode}): {nRet}");
             }
             catch (Exception ex)
             {
