@@ -19,7 +19,16 @@
  *   "cmd=<name>&field=value..." and answers <CGI_Result> XML. An id or name the file lacks gives
  *   IVY_RESULT_NOT_SUPPORT (-9).
  * - Live, talk and playback opens succeed on a logged-in handle; the camera sends no frames.
- * - IVYCommonDll's CheckFVStatus/GetFVString* are hidden strings: they return false and write nothing.
+ * - IVYCommonDll's GetFVString* are hidden strings. Only A, B and C, the keys that parent and child
+ *   processes share for their pipes (A seals the child's start values, B and C are AESHelper's default
+ *   key and vector, with which the device user and password cross), get a value: letters and digits
+ *   made at random from /dev/urandom once per run (32, 32 and 16 characters: an AES-256 key and the
+ *   16-byte vector AESHelper takes), handed back as hex text as StringHelper.GetFVString reads it.
+ *   A process takes its parent's value, inherited in the environment variable CAMERA_SDK_RUN_KEY
+ *   with the parent's process id, or else makes its own at the first ask and puts it there, so the
+ *   children it starts afterwards read the same (ChildProcessManager asks before it starts one).
+ *   Nothing is fixed, stored or decoded; values sealed with these keys do not read back in the next
+ *   run. CheckFVStatus and every other GetFVString* return false and write nothing.
  * - Everything else the SDK offers returns a plain failure (IVY_RESULT_FAILED) or zero.
  */
 #include <arpa/inet.h>
@@ -28,6 +37,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <unistd.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -968,11 +978,83 @@ EXPORT int ALVOVIA_GetModel(unsigned int nHandle, int *piModel, int iTimeout)
     return IVY_RESULT_SUCCESS;
 }
 
-/* ================================================================ IVYCommonDll: hidden strings, nothing handed back */
+/* ================================================================ IVYCommonDll: hidden strings */
 
+/* The run key: A (32 characters), B (32) and C (16) one after the other, letters and digits made at
+   random once per run. It is handed down through the environment as "<pid>:<key>", pid being the
+   process that made it: only that process's own children take it, never a value set in a shell. */
+#define RUN_KEY_ENV "CAMERA_SDK_RUN_KEY"
+#define RUN_KEY_LEN 80
+
+static char g_sRunKey[RUN_KEY_LEN + 1];
+
+/* The run key: the parent's, else a new one, put into the environment for the children. */
+static const char *GetRunKey(void)
+{
+    static const char sChars[] = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+    pthread_mutex_lock(&g_objLock);
+    if (!g_sRunKey[0])
+    {
+        const char *sInherited = getenv(RUN_KEY_ENV);
+        char *sKey = NULL;
+        if (sInherited && strtol(sInherited, &sKey, 10) == (long)getppid() && sKey != sInherited && *sKey == ':' &&
+            strlen(sKey + 1) == RUN_KEY_LEN && strspn(sKey + 1, sChars) == RUN_KEY_LEN)
+        {
+            memcpy(g_sRunKey, sKey + 1, RUN_KEY_LEN);
+        }
+        else
+        {
+            FILE *f = fopen("/dev/urandom", "rb");
+            char sValue[RUN_KEY_LEN + 32];
+            size_t n = 0;
+            unsigned char c;
+            /* 248 = 4 * 62: larger bytes are dropped so that every character is as likely. */
+            while (f && n < RUN_KEY_LEN && 1 == fread(&c, 1, 1, f))
+            {
+                if (c < 248)
+                {
+                    g_sRunKey[n++] = sChars[c % 62];
+                }
+            }
+            if (f)
+            {
+                fclose(f);
+            }
+            snprintf(sValue, sizeof(sValue), "%ld:%s", (long)getpid(), g_sRunKey);
+            if (n < RUN_KEY_LEN || setenv(RUN_KEY_ENV, sValue, 1))
+            {
+                memset(g_sRunKey, 0, sizeof(g_sRunKey));
+            }
+        }
+    }
+    pthread_mutex_unlock(&g_objLock);
+    return g_sRunKey[0] ? g_sRunKey : NULL;
+}
+
+/* Writes part of the run key as hex text, as StringHelper.GetFVString reads it. */
+static int GetRunKeyPart(size_t nOffset, size_t nLen, unsigned char *p, int n)
+{
+    const char *sKey = GetRunKey();
+    size_t i;
+    if (!sKey || !p || n < 0 || (size_t)n < nLen * 2 + 1)
+    {
+        return 0;
+    }
+    for (i = 0; i < nLen; i++)
+    {
+        snprintf((char *)p + i * 2, 3, "%02X", (unsigned char)sKey[nOffset + i]);
+    }
+    return 1;
+}
+
+EXPORT int GetFVStringA(unsigned char *p, int n) { return GetRunKeyPart(0, 32, p, n); }
+EXPORT int GetFVStringB(unsigned char *p, int n) { return GetRunKeyPart(32, 32, p, n); }
+EXPORT int GetFVStringC(unsigned char *p, int n) { return GetRunKeyPart(64, 16, p, n); }
+
+/* Every other hidden string: nothing handed back. */
 EXPORT int CheckFVStatus(unsigned char *p, int n) { (void)p; (void)n; return 0; }
 #define NO_FV_STRING(X) EXPORT int GetFVString##X(unsigned char *p, int n) { (void)p; (void)n; return 0; }
-NO_FV_STRING(A) NO_FV_STRING(B) NO_FV_STRING(C) NO_FV_STRING(D) NO_FV_STRING(E)
+NO_FV_STRING(D) NO_FV_STRING(E)
 NO_FV_STRING(F) NO_FV_STRING(G) NO_FV_STRING(H) NO_FV_STRING(I) NO_FV_STRING(J)
 NO_FV_STRING(K) NO_FV_STRING(L) NO_FV_STRING(M) NO_FV_STRING(N) NO_FV_STRING(O)
 NO_FV_STRING(P) NO_FV_STRING(Q) NO_FV_STRING(R) NO_FV_STRING(S) NO_FV_STRING(T)

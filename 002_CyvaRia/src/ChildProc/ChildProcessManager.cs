@@ -746,6 +746,9 @@ namespace CyvaRia.ChildProc
                                 break;
                         }
                         objChildProcess.StartInfo.Verb = "runas";
+                        // The pipe keys are read before the start, so keys the SDK makes for this
+                        // run are in the environment the child inherits.
+                        IVYProtocolDefines.GetFVStringA();
                         objChildProcess.Start();
                         // The local copy of the client handle is dropped after Start. From then on
                         // only the child holds the read end, so the pipe breaks if the child

@@ -50,12 +50,13 @@ namespace CynoNia.Defines
         DbConnections11,
         DbConnections20,
         DbConnections21,
-        AccessControl,
         FV_SSL_KEY,
         FV_SSL_CONTENT,
         FV_SSL_CONTENT_TEST,
         FV_SSL_PWD,
         FV_SSL_PWD_TEST,
+        // Read by IVYProtocolDefines.GetFVStringA: hidden string A (last: placed before others it would renumber them).
+        AccessControl = FVStringA,
     }
 
     public enum FactoryLoginTypeEx

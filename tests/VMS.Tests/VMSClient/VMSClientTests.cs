@@ -3,8 +3,8 @@ using CyvaRia.Protocol.Defines;
 using CyvaRia.Protocol.Translate;
 using CynoNia.SDK;
 using System;
-using System.Diagnostics;
 using System.Reflection;
+using System.Text;
 using Xunit;
 
 namespace VMS.Tests.SdkClient
@@ -69,19 +69,37 @@ namespace VMS.Tests.SdkClient
         }
 
         [Fact]
-        public void ChildStartedByChildProcessManagerExitsAtOnceWhenItsStartValuesCannotBeRead()
+        public void ChildStartedByTheParentLogsInToTheCameraOnlyWithItsPassword()
         {
-            // The start values are AES'd with a hidden key, absent here: the child reads the block
-            // through the handle it was given, finds no usable value, and exits instead of waiting.
-            UseTestFolderAsAppPath();
-            Assert.NotNull(ChildProcessManagerSingleton.Instance);
-            ChildProcessParams objParams = new ChildProcessParams { nChildProcType = PrivChildProcType.SDKProc };
-            bool bIsStarted = ChildProcessManager.CreateProcessInChildManager(objParams, "DEV1", SdkChildProcessManager.GetChildStartupID(),
-                out int nChildSequence, out Process objChild);
+            // The parent starts VMSClient.exe and seals its start values and the device account with
+            // the run's pipe keys; the child reads them, connects its pipes and asks the camera stand-in.
+            string sSettingsFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vms-child-camera-" + Guid.NewGuid().ToString("N") + ".json");
+            System.IO.File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"cam-pass-1\" }");
+            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
+            try
+            {
+                UseTestFolderAsAppPath();
+                Assert.Equal((int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR, LoginThroughChild("wrong-pass"));
+                Assert.Equal((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS, LoginThroughChild("cam-pass-1"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
+                System.IO.File.Delete(sSettingsFile);
+            }
+        }
 
-            Assert.True(bIsStarted);
-            Assert.True(nChildSequence > 0);
-            Assert.True(objChild.WaitForExit(20000));
+        /// <summary>
+        /// An IP login as DeviceInfoManager makes it: ensure the device's child (started at the first
+        /// login, checked and kept at the next), create a handle in it, then log in.
+        /// </summary>
+        private static int LoginThroughChild(string sPassword)
+        {
+            ChildProcessManager.EnsureSDKChildProcess(SDKDefinedDevType.ALVOVIA_DEV_IPC, VMSDevType.VMS_DEV_IPC, false, "DEV1");
+            ALVOVIA_URL objUrl = new ALVOVIA_URL { szUrl = "127.0.0.1", usPort = 18800 };
+            uint nHandle = SdkProtocolCaller.ALVOVIA_CreateEx("DEV1", ref objUrl, new byte[0], new byte[0], Encoding.Default.GetBytes("admin"),
+                Encoding.Default.GetBytes(sPassword), ALVOVIA_P2P_MODE.IO_MODE_LOCAL_REMOTE_RELAY, (int)SDKDefinedDevType.ALVOVIA_DEV_IPC, 0, PrivProtocolSdkCmdEx.CreateEx3);
+            return SdkProtocolCaller.ALVOVIA_Login("DEV1", (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC, nHandle, 15000);
         }
 
         /// <summary>
