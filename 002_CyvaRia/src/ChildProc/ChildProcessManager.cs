@@ -410,8 +410,8 @@ namespace CyvaRia.ChildProc
                             Process focusProc = focusItem.Key;
                             if (focusProc.HasExited) { continue; }
                             if (item.Id != focusProc.Id) { continue; }
-                            //已经正常
-                            if (item.Responding && item.VirtualMemorySize64 > 0)
+                            //已经正常 (Mono always reports Responding false, so there it is not asked)
+                            if ((item.Responding || Environment.OSVersion.Platform == PlatformID.Unix) && item.VirtualMemorySize64 > 0)
                             {
                                 dicTmpRunning.TryAdd(focusItem.Key, true);
                                 break;

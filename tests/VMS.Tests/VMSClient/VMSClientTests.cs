@@ -3,6 +3,7 @@ using CyvaRia.Protocol.Defines;
 using CyvaRia.Protocol.Translate;
 using CynoNia.SDK;
 using System;
+using System.Diagnostics;
 using System.Reflection;
 using System.Text;
 using Xunit;
@@ -87,6 +88,21 @@ namespace VMS.Tests.SdkClient
                 Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
                 System.IO.File.Delete(sSettingsFile);
             }
+        }
+
+        [Fact]
+        public void ChildKeepsRunningWhenTheParentsWatchdogChecksIt()
+        {
+            // The watchdog (HandleEnsureProcRunning) kills a tracked child it finds not responding;
+            // Mono reports Responding false for every process.
+            UseTestFolderAsAppPath();
+            Assert.NotNull(ChildProcessManagerSingleton.Instance);
+            ChildProcessParams objParams = new ChildProcessParams { nChildProcType = PrivChildProcType.SDKProc };
+            Assert.True(ChildProcessManager.CreateProcessInChildManager(objParams, "DEV2", SdkChildProcessManager.GetChildStartupID(),
+                out int _, out Process objChild));
+
+            typeof(ChildProcessManager).GetMethod("HandleEnsureProcRunning", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.False(objChild.WaitForExit(1000));
         }
 
         /// <summary>
