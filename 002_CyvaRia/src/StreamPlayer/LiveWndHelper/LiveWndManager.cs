@@ -19,7 +19,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
         public delegate void LiveWndUIFun(ref DevInfoInPlayer objDevInfoInPlayer);
         public delegate void PlayLiveDirectlyFun(ref DevInfoInPlayer objDevInfoInPlayer, VMSTaskType nVMSTaskType);
         public delegate void PushNotifyMessageFun(VMSTaskType nVMSTaskType, ref DevInfoInPlayer objDevInfoInPlayer, string sMessage);
-        public delegate void HandleRecordFun(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsStopOnly, bool bIsManualOperate);
+        public delegate void HandleRecordFun(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsAutoRecordMode, bool bIsStopOnly);
         public delegate void SetFocusLineFun(int nPlayerChan, bool bIsFocus);
         public delegate object GetLiveWndFun(int nPlayerChan);
         public delegate bool DoSnapShotFun(ref DevInfoInPlayer objDevInfoInPlayer, int nMaxDelayMillsecs);
@@ -251,7 +251,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
         /// <summary>
         /// Starts or stops the window's recording of the given type.
         /// </summary>
-        public static void HandleRecord(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsStopOnly, bool bIsManualOperate)
+        public static void HandleRecord(ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType, bool bIsAutoRecordMode, bool bIsStopOnly)
         {
             try
             {
@@ -260,7 +260,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
                     return;
                 }
 
-                HandleRecordLiveFun?.Invoke(ref objDevInfoInPlayer, nRecordType, bIsStopOnly, bIsManualOperate);
+                HandleRecordLiveFun?.Invoke(ref objDevInfoInPlayer, nRecordType, bIsAutoRecordMode, bIsStopOnly);
             }
             catch (Exception ex)
             {
