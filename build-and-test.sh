@@ -7,9 +7,9 @@ sh stubs/CameraSdk/build.sh || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build VMS.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 out=tests/VMS.Tests/bin/Debug/net48
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
-mono "$runner" "$out/VMS.Tests.dll" -noshadow -parallel none | tee /tmp/vms-xunit.log
+mono "$runner" "$out/VMS.Tests.dll" -noshadow -parallel none | tee "$out/xunit.log"
 rc=${PIPESTATUS[0]}
-line=$(grep -E "=== TEST EXECUTION SUMMARY ===" -A3 /tmp/vms-xunit.log | grep -E "Total: " | tail -1)
+line=$(grep -E "=== TEST EXECUTION SUMMARY ===" -A3 "$out/xunit.log" | grep -E "Total: " | tail -1)
 total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 failed=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
 errors=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
