@@ -12,9 +12,9 @@ namespace IVYFactoryToolFixer
             try
             {
                 bool bIsAgent = true;
-                // The marker path is relative, so it resolves against the current working
-                // directory, not necessarily the executable's folder.
-                string csCheckReferFilePath = "./Is_VMS";
+                // The marker sits beside the program (FilesManager writes it into IVYFixer and
+                // starts the fixer without changing the working directory).
+                string csCheckReferFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Is_VMS");
                 string csVMSName = string.Empty;
                 if (System.IO.File.Exists(csCheckReferFilePath))
                 {

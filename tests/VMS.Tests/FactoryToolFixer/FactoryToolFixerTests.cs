@@ -78,9 +78,17 @@ namespace VMS.Tests.FactoryToolFixer
             string sRoot = Path.Combine(Path.GetTempPath(), "vms-fixer-" + Guid.NewGuid().ToString("N"));
             string sBinDir = MakeBin(sRoot, "EvraVia.exe.config", "VMSClient.exe.config",
                 "VMSWebBrowser.exe.config", "IVYAgentService.exe.config");
-            File.WriteAllText(Path.Combine(sRoot, "Is_VMS"), "EvraVia.exe");
-
-            RunFixer(sRoot, sBinDir, new[] { "EvraVia.exe", "VMSWebBrowser.exe", "IVYAgentService.exe" });
+            // The installer writes the marker beside the fixer and starts it from another folder.
+            string sMarker = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Is_VMS");
+            File.WriteAllText(sMarker, "EvraVia.exe");
+            try
+            {
+                RunFixer(sRoot, sBinDir, new[] { "EvraVia.exe", "VMSWebBrowser.exe", "IVYAgentService.exe" });
+            }
+            finally
+            {
+                File.Delete(sMarker);
+            }
 
             Assert.False(File.Exists(Path.Combine(sBinDir, "EvraVia.exe.config")));
             Assert.False(File.Exists(Path.Combine(sBinDir, "VMSClient.exe.config")));
