@@ -1189,8 +1189,7 @@ namespace CynoNia.SDK
 
         
         /// <summary>
-        /// The assembly file version is read here but not used afterwards. A missing attribute
-        /// would throw and skip the whole refresh through the catch.
+        /// The assembly file version is read here but not used afterwards.
         /// </summary>
         public void RefreshDeviceType()
         {

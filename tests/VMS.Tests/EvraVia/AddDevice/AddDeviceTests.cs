@@ -55,5 +55,18 @@ namespace VMS.Tests.EvraVia.AddDevice
                 }
             }
         }
+
+        /// <summary>
+        /// The type a LAN search row brings (FindLocalDevice) or the test login reads sets the
+        /// device's SDK family, which picks the login and setup paths.
+        /// </summary>
+        [Fact]
+        public void DeviceTypeFromTheSearchSetsItsSdkFamily()
+        {
+            DevBaseInfos objBaseInfos = new DevBaseInfos();
+            objBaseInfos.RefreshDeviceType((uint)SDKDefinedDevType.ALVOVIA_DEV_IPC);
+            Assert.Equal(SDKDefinedDevType.ALVOVIA_DEV_IPC, objBaseInfos._objDevFlagsFromVMS._nSDKDefinedDevType);
+            Assert.Equal(DevSDKType.IVYDev, objBaseInfos._objDevFlagsFromVMS._nDevSDKType);
+        }
     }
 }
