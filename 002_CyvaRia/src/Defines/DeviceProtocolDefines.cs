@@ -301,12 +301,13 @@ namespace CyvaRia.Defines
     }
 
     /// <summary>
-    /// Bits of DevInfoInDb.DevOtherAbility that steer the login route.
+    /// Bits of DevInfoInDb.DevOtherAbility that steer the login route: the ones the add view sets
+    /// for an IP or DDNS device (DevOtherAbilityOffset).
     /// </summary>
     public enum DevLoginMethodBit : ushort
     {
-        PriorTryDdnsDomainOrIp = 0,
-        DdnsRetryFlag = 1,
+        PriorTryDdnsDomainOrIp = (ushort)DevOtherAbilityOffset.LoginModeUid0IP1,
+        DdnsRetryFlag = (ushort)DevOtherAbilityOffset.IPModeLocal0Ddns1,
     }
 
     public enum VIDEO_ENCODE_TYPE

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using CynoNia.Defines;
 using CynoNia.SDK;
@@ -51,6 +53,46 @@ namespace VMS.Tests.EvraVia.DeviceTiles
                 {
                     DeviceInfosModule.ClearOwnedDevList();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Job 7, the tile's login (CheckIsLoginedByIntervalRefresh, through the VMSClient child) of
+        /// a device added by IP: it goes to the address the add view stored, though a UID is known.
+        /// </summary>
+        [Fact]
+        public void DeviceAddedByIpLogsInAtItsAddressOnceItsUidIsKnown()
+        {
+            // The camera has no UID here: only its address answers.
+            string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-devtile-camera-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"cam-pass-1\" }");
+            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
+            CalreTix._sAppPath = Path.GetDirectoryName(typeof(DeviceTilesTests).Assembly.Location) + Path.DirectorySeparatorChar;
+            try
+            {
+                // As HandlePrecheckManualLoginDeviceInfos fills an IP entry: bits 2 and 3, the address as DdnsIP.
+                DevBaseInfos objBaseInfos = new DevBaseInfos();
+                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+                objBaseInfos._objInfoInDb.DevOtherAbility = (1u << 2) | (1u << 3);
+                objBaseInfos._objInfoInDb.DdnsIP = "127.0.0.1";
+                objBaseInfos._objInfoInDb.DdnsPort = 18800;
+                objBaseInfos._objInfoInDb.User = "admin";
+                objBaseInfos._objInfoInDb.Password = "cam-pass-1";
+                objBaseInfos.SetDeviceUid("LOCALCAM000000000017");
+                objBaseInfos.GenKeyForSearchDevFunOnly();
+                DeviceAbilities objAbilities = new DeviceAbilities();
+                bool bIsDSTSupported = false;
+                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, false, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
+
+                DateTime objRefreshTime = DateTime.MinValue;
+                Assert.True(DeviceInfoManager.CheckIsLoginedByIntervalRefresh(objBaseInfos._objInfoInDb.DevMapUniqueKey, ref objRefreshTime,
+                    ref objDeviceInfo, LoginMode.Final, false));
+            }
+            finally
+            {
+                DeviceInfosModule.ClearOwnedDevList();
+                Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
+                File.Delete(sSettingsFile);
             }
         }
     }
