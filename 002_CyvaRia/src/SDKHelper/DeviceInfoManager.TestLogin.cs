@@ -164,6 +164,7 @@ namespace CyvaRia.SDKHelper
                     bIsNeedRetry = true;
                     uint nLoginHandle = objDevFlagsFromVMS.LoginHandle;
                     LogoutOneHandle(objDevInfoInDb, ref nLoginHandle, ref objDevFlagsFromVMS);
+                    objDevFlagsFromVMS.LoginHandle = nLoginHandle;
                 }
             }
             catch (Exception ex)

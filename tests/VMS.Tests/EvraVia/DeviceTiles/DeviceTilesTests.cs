@@ -57,17 +57,63 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
+        /// Points the camera stand-in at a new settings file, one camera at 127.0.0.1:18800 (user
+        /// admin, no UID: only its address answers), and CalreTix._sAppPath at VMSClient.exe's folder.
+        /// </summary>
+        private static string UseCamera(string sPassword)
+        {
+            string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-devtile-camera-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"" + sPassword + "\" }");
+            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
+            CalreTix._sAppPath = Path.GetDirectoryName(typeof(DeviceTilesTests).Assembly.Location) + Path.DirectorySeparatorChar;
+            return sSettingsFile;
+        }
+
+        private static void DropCamera(string sSettingsFile)
+        {
+            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
+            File.Delete(sSettingsFile);
+        }
+
+        /// <summary>
+        /// Job 7, change login at a default account (CreateAccountView, through the VMSClient child):
+        /// after a try that failed other than by the account, the retry logs in anew and reaches
+        /// the camera again (which has no account change: -9 both times).
+        /// </summary>
+        [Fact]
+        public void AccountCreationRetryLogsInAnewAfterAFailedTry()
+        {
+            string sSettingsFile = UseCamera("");
+            try
+            {
+                DevBaseInfos objBaseInfos = new DevBaseInfos();
+                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
+                objBaseInfos._objInfoInDb.Port = 18800;
+                objBaseInfos._objInfoInDb.Mac = "02:00:00:00:00:27";
+                objBaseInfos._objInfoInDb.User = "admin";
+                objBaseInfos._objInfoInDb.Password = "";
+                objBaseInfos.GenKeyForSearchDevFunOnly();
+
+                int nFirst = DeviceInfoManager.TestCreateAccountAtReset(ref objBaseInfos, "admin", "new-pass-7", out bool bIsNeedRetry);
+                Assert.True(bIsNeedRetry);
+                Assert.Equal((int)ALVOVIA_RESULT.IVY_RESULT_NOT_SUPPORT, nFirst);
+                Assert.Equal(nFirst, DeviceInfoManager.TestCreateAccountAtReset(ref objBaseInfos, "admin", "new-pass-7", out bIsNeedRetry));
+            }
+            finally
+            {
+                DropCamera(sSettingsFile);
+            }
+        }
+
+        /// <summary>
         /// Job 7, the tile's login (CheckIsLoginedByIntervalRefresh, through the VMSClient child) of
         /// a device added by IP: it goes to the address the add view stored, though a UID is known.
         /// </summary>
         [Fact]
         public void DeviceAddedByIpLogsInAtItsAddressOnceItsUidIsKnown()
         {
-            // The camera has no UID here: only its address answers.
-            string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-devtile-camera-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"cam-pass-1\" }");
-            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
-            CalreTix._sAppPath = Path.GetDirectoryName(typeof(DeviceTilesTests).Assembly.Location) + Path.DirectorySeparatorChar;
+            string sSettingsFile = UseCamera("cam-pass-1");
             try
             {
                 // As HandlePrecheckManualLoginDeviceInfos fills an IP entry: bits 2 and 3, the address as DdnsIP.
@@ -91,8 +137,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
             finally
             {
                 DeviceInfosModule.ClearOwnedDevList();
-                Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
-                File.Delete(sSettingsFile);
+                DropCamera(sSettingsFile);
             }
         }
     }
