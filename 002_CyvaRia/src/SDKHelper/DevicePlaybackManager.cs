@@ -309,14 +309,14 @@ namespace CyvaRia.SDKHelper
 
                 switch (nDevSDKType)
                 {
-                    case DevSDKType.SDK_V1:
+                    case DevSDKType.JalvirexDev:
 
                         if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
                             return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                         }
 
-                        // SDK_V1 cameras are searched with UTC seconds, not the converted device
+                        // JalvirexDev cameras are searched with UTC seconds, not the converted device
                         // times.
                         var nDstBeginTimeTicks =
                             (uint)TimeHelper.TransformTimeTo1970Secs(objSearchUTCBeginTime);
@@ -328,7 +328,7 @@ namespace CyvaRia.SDKHelper
                             ref dicPlaybackFiles[objDevViewKeys].listRecordInfos,
                             ref dicPlaybackFiles[objDevViewKeys].listRecordDateDetails);
                         break;
-                    case DevSDKType.SDK_V2:
+                    case DevSDKType.IVYDev:
 
                         var ullonDstBeginTimeTicks =
                             TimeHelper.TransformTimeTo1970Secs(nDstBeginTime);
@@ -342,7 +342,7 @@ namespace CyvaRia.SDKHelper
                         bool bIsTimeTicksUsingDevTime = true;
                         ulong ullonBeginTimeTicks = 0;
                         ulong ullonEndTimeTicks = 0;
-                        // Firmware NVR records are searched in UTC seconds. Every other SDK_V2
+                        // Firmware NVR records are searched in UTC seconds. Every other IVYDev
                         // device is searched in device-local seconds.
                         if (nSDKDevType == DevKitType.FirmwareNVR)
                         {
@@ -930,7 +930,7 @@ namespace CyvaRia.SDKHelper
 
                 switch (objDevFlagsFromVMS._nDevSDKType)
                 {
-                    case DevSDKType.SDK_V1:
+                    case DevSDKType.JalvirexDev:
                         if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR ||
                             nDevType == SDKDefinedDevType.JalvirexHNVR)
                         {
@@ -946,7 +946,7 @@ namespace CyvaRia.SDKHelper
                         }
                         else
                         {
-                            // Non-NVR SDK_V1 devices seek by position: the fraction of the last
+                            // Non-NVR JalvirexDev devices seek by position: the fraction of the last
                             // reported total time. Example: 0.5 × 600000 sends 300000.
                             var arrSeekTo =
                                 BitConverter
@@ -958,14 +958,14 @@ namespace CyvaRia.SDKHelper
                                 ref arrSeekTo, ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS, nPlayerChannel);
                         }
                         break;
-                    case DevSDKType.SDK_V2:
+                    case DevSDKType.IVYDev:
                         var nDevKitType = objDevFlagsFromVMS._nDevKitType;
                         var objSeekTo = new ALVOVIA_PLAY_BACK_SEEK_ARGS_TYPE0()
                         {
                             openPlaybackArgsType = 0,
                         };
                         // Firmware NVR takes the seek time in milliseconds since 1970, and other
-                        // SDK_V2 devices take it in seconds.
+                        // IVYDev devices take it in seconds.
                         if (nDevKitType == DevKitType.FirmwareNVR)
                         {
                             objSeekTo.time = nDstDevTimeMillSecTicksIn1970;
@@ -1028,7 +1028,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 // A rate below 1 always becomes SLOW_FORWARD with the inverse rate, even when
-                // rewind was asked for: 0.25 is sent as 4. Rates of 1 or more on SDK_V2 are mapped
+                // rewind was asked for: 0.25 is sent as 4. Rates of 1 or more on IVYDev are mapped
                 // to the device's speed enum value.
                 if (nSpeedRate < 1)
                 {
@@ -1037,7 +1037,7 @@ namespace CyvaRia.SDKHelper
                 }
                 else
                 {
-                    if (objDevFlagsFromVMS._nDevSDKType == DevSDKType.SDK_V2)
+                    if (objDevFlagsFromVMS._nDevSDKType == DevSDKType.IVYDev)
                         nSpeedRate = (int) DeviceHelper.TranslateUIPlaybackSpeedToIVYEnum(nSpeedRate);
                 }
 
@@ -1047,7 +1047,7 @@ namespace CyvaRia.SDKHelper
 
                 var objSpeedRateArgs = new ALVOVIA_JALVIREX_NVR_PLAY_BACK_CMD_VALUE()
                 {
-                    time = objDevFlagsFromVMS._nDevSDKType == DevSDKType.SDK_V2 ? 0 : (uint) nTime1970InTicks,
+                    time = objDevFlagsFromVMS._nDevSDKType == DevSDKType.IVYDev ? 0 : (uint) nTime1970InTicks,
                     value = (int) nSpeedRate,
                 };
                 var arrAssignedArgs = StructHelper.StructToBytes(objSpeedRateArgs);
@@ -1138,7 +1138,7 @@ namespace CyvaRia.SDKHelper
                 switch (objDevFlagsFromVMS._nDevSDKType)
                 {
                     //JALVIREX,IPC,NVR
-                    case DevSDKType.SDK_V1:
+                    case DevSDKType.JalvirexDev:
 
                         if (objDevInfoInDb.DevType == (int)SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
@@ -1178,7 +1178,7 @@ namespace CyvaRia.SDKHelper
 
                         break;
                     //IVY IPC, NVR
-                    case DevSDKType.SDK_V2:
+                    case DevSDKType.IVYDev:
 
                         switch (objDevInfoInDb.DevType)
                         {
@@ -1319,15 +1319,15 @@ namespace CyvaRia.SDKHelper
                 var nChannelIndex = 1 << objPlayKey._nDevChannel;
                 switch (objDevFlagsFromVMS._nDevSDKType)
                 {
-                    case DevSDKType.SDK_V1:
+                    case DevSDKType.JalvirexDev:
                         if (nDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                         {
                             nChannelIndex = nPartNVRUniqueOperateChan;
                         }
                         else
                         {
-                            // Jalvirex SDK_V1 devices other than the NVR take the plain channel number,
-                            // not the 1 << channel mask used by SDK_V2.
+                            // JalvirexDev devices other than the NVR take the plain channel number,
+                            // not the 1 << channel mask used by IVYDev.
                             nChannelIndex = objPlayKey._nDevChannel;
                         }
                         byte[] arrPlaybackFilesArgs = new byte[10];
@@ -1338,7 +1338,7 @@ namespace CyvaRia.SDKHelper
                         break;
 
 
-                    case DevSDKType.SDK_V2:
+                    case DevSDKType.IVYDev:
                         var arrCloseArgs = StructHelper.StructToBytes(new ALVOVIA_CLOSE_PLAY_BACK_ARGS_TYPE0()
                         {
                             openPlaybackArgsType = 0,

@@ -89,8 +89,6 @@ namespace CynoNia.SDK
         SDKType_VMS,
         SDK_DEV_EUAPRO,
         SDK_DEV_NORVENIX,
-        SDK_V1,
-        SDK_V2,
         SDK_VER_NVR,
         DevSDKTypeHighChip,
         DEV_SDK_TYPE_MNYDD,
