@@ -169,12 +169,12 @@ namespace CyvaRia.ChildProc
 
                 IVYPrivProtocolHead objPrivHead = new IVYPrivProtocolHead();
                 VMSProtocolCaller.IniteReqHead(PrivChildProcType.SDKProc, nDevType, 0, ref sDevUniqueKey, ref objPrivHead);
-                // The cancel command depends on both the SDK family and, for VMS, the device type.
-                // NVR and MM use the NVR cancel and every other VMS type uses the IPC cancel.
+                // The cancel command depends on both the SDK family and, for Jalvirex, the device type.
+                // NVR and MM use the NVR cancel and every other Jalvirex type uses the IPC cancel.
                 // Other SDK types leave the command as IniteReqHead set it.
                 switch (nSDKType)
                 {
-                    case DevSDKType.SDKType_VMS:
+                    case DevSDKType.JalvirexDev:
                         switch ((SDKDefinedDevType)nDevType)
                         {
                             case SDKDefinedDevType.ALVOVIA_DEV_NVR:
@@ -186,7 +186,7 @@ namespace CyvaRia.ChildProc
                                 break;
                         }
                         break;
-                    case DevSDKType.SDKType_Firemen:
+                    case DevSDKType.IVYDev:
                         objPrivHead.nSdkCmdEx = PrivProtocolSdkCmdEx.DownloadCancel;
                         break;
                 }

@@ -85,7 +85,6 @@ namespace CynoNia.SDK
         IVY_CGI_ABLE,
         IVY_ONLY,
         NotSpecial,
-        SDKType_Firemen,
         SDKType_VMS,
         SDK_DEV_EUAPRO,
         SDK_DEV_NORVENIX,
