@@ -215,10 +215,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         break;
                     case DevDetectionType.RowColumn:
                     case DevDetectionType.RowColumnNewMDetect:
-                        // Only devices with no special SDK type, or NVR channels with abilities,
-                        // take the row/column settings; every other device gets the NVR-format
-                        // settings instead.
-                        if (nDevSDKType == DevSDKType.NotSpecial || bNVRChanIsNorvenixIPCNHasAbilities) //确定ipc和nvr的相机都支持IVY协议 || 或者如果nvr通道1 是标准IPC但支持此特性也可设置
+                        // Jalvirex devices, or NVR channels with abilities, take the row/column
+                        // settings; IVY devices get the IVY-format settings (the models the get fills).
+                        if (nDevSDKType == DevSDKType.JalvirexDev || bNVRChanIsNorvenixIPCNHasAbilities) //确定ipc和nvr的相机都支持IVY协议 || 或者如果nvr通道1 是标准IPC但支持此特性也可设置
                         {
                             HandleSetOtherMotionDetect(bNVRChanIsNorvenixIPCNHasAbilities, nModel, ref nResult, ref sNotification, objDevParams, ref objJalvirexRowColumnMDInfos);
                             bLinkageByte = NumberHelper.GetBitValue(objJalvirexRowColumnMDInfos.linkage, 0);

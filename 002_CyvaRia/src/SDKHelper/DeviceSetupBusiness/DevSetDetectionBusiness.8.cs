@@ -184,9 +184,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 DevSDKType nDevSDKType = objDevFlagsFromVMS._nDevSDKType;
                 // The parsing model depends on the detection type and SDK type; for row/column and
-                // three-block types an IVY device or an NVR channel with IPC abilities uses the
-                // Jalvirex model, while an IVYIPC device without those abilities uses the NVR model.
-                // Other combinations leave all models untouched.
+                // three-block types a Jalvirex device or an NVR channel with IPC abilities uses the
+                // Jalvirex model, while an IVY device without those abilities uses the IVY model,
+                // as VMSDeviceUIHelper reads and writes them. Other combinations leave all models
+                // untouched.
                 switch (objDevDetectAreaStyle?._nDevDetectionType)
                 {
                     case DevDetectionType.FreeBlock:
@@ -200,7 +201,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         break;
                     case DevDetectionType.RowColumn:
                     case DevDetectionType.ThreeBlockMDetect:
-                        if (nDevSDKType == DevSDKType.IVYDev || bNVRChanIsNorvenixIPCNHasAbilities)
+                        if (nDevSDKType == DevSDKType.JalvirexDev || bNVRChanIsNorvenixIPCNHasAbilities)
                         {
                             objJalvirexRowColumnMDetectInfos = JsonConvert.DeserializeObject<JalvirexRowColumnMDetectInfos>(szCmdContent);
                             if (objDevFlagsFromVMS != null && (int)objDevFlagsFromVMS._nDevKitType == IVY_KIT_TYPE.IVY_DEV_TYPE_EE3000)
@@ -209,7 +210,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                             }
                         }
 
-                        if (nDevSDKType == DevSDKType.IVYIPC && !bNVRChanIsNorvenixIPCNHasAbilities)
+                        if (nDevSDKType == DevSDKType.IVYDev && !bNVRChanIsNorvenixIPCNHasAbilities)
                         {
                             objIVYNVRMDetectInfos = JsonConvert.DeserializeObject<IVYNVRMDetectInfos>(szCmdContent);
                         }
