@@ -152,7 +152,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     channel = objDevParams?._nOperateChannel ?? 0,
                     isEnable = objRecordScheculeInfos._bIsEnableRecordSchedule ? 1 : 0,
                 };
-                objSchedule.schedule.AddRange(objRecordScheculeInfos._szRecordScheduleTime);
+                // The views put the week grid to save in _szRecordScheduleTimeUI.
+                objSchedule.schedule.AddRange(objRecordScheculeInfos._szRecordScheduleTimeUI ?? objRecordScheculeInfos._szRecordScheduleTime);
                 HandleSetScheduleRecord(ref nResult, ref sNotification, ref objDevParams, ref objSchedule);
             }
             catch (Exception ex)
