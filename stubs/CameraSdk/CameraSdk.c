@@ -13,7 +13,7 @@
  * Only a loopback address (127.x.x.x) is served. Without the file (or with another address) there is no
  * camera: discovery finds nothing and logins time out. The file is read at each call.
  * - Discovery returns the camera as one node; login succeeds with its user and password, else
- *   IVY_RESULT_USER_ACCOUNT_ERR (-4); a handle aimed at another address/UID gets IVY_RESULT_TIMEOUT (-3).
+ *   IVY_RESULT_USER_ACCOUNT_ERR (3); a handle aimed at another address/UID gets IVY_RESULT_TIMEOUT (-3).
  * - SendCommand answers a get id with its stored reply; a set id names its get id, and the JSON sent
  *   is merged (top-level fields) into that reply and written back to the file. DoCGI does the same with
  *   "cmd=<name>&field=value..." and answers <CGI_Result> XML. An id or name the file lacks gives
@@ -46,7 +46,7 @@
 #define IVY_RESULT_FAILED           -1
 #define IVY_RESULT_HANDLE_ERR       -2
 #define IVY_RESULT_TIMEOUT          -3
-#define IVY_RESULT_USER_ACCOUNT_ERR -4
+#define IVY_RESULT_USER_ACCOUNT_ERR  3
 #define IVY_RESULT_BAD_PARAMS       -5
 #define IVY_RESULT_NOT_SUPPORT      -9
 #define IVY_RESULT_TOO_LONG_STRING  -13

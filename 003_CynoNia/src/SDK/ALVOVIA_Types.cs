@@ -13,7 +13,10 @@ namespace CynoNia.SDK
         IVY_RESULT_FAILED = -1,
         IVY_RESULT_HANDLE_ERR = -2,
         IVY_RESULT_TIMEOUT = -3,
-        IVY_RESULT_USER_ACCOUNT_ERR = -4,
+        /// <summary>
+        /// 3 and 8 are the login results the device tiles and the add view test for (account error, account max).
+        /// </summary>
+        IVY_RESULT_USER_ACCOUNT_ERR = 3,
         IVY_RESULT_BAD_PARAMS = -5,
         IVY_RESULT_API_ERR = -6,
         IVY_RESULT_USER_DENY = -7,
@@ -26,7 +29,7 @@ namespace CynoNia.SDK
         IVY_RESULT_SUBDID_FORMAT_ERR = -14,
         IVY_RESULT_RUID_N_FOUND = -15,
         IVY_RESULT_NEED_WAIT_RUID_ONLINE = -16,
-        IVY_RESULT_REACH_MAX = -17,
+        IVY_RESULT_REACH_MAX = 8,
         IVY_RESULT_LOCK = -18,
         IVY_RESULT_REMOTE_VIEW = -19,
         IVY_RESULT_DEVICE_TALK_BUSY = -20,

@@ -107,6 +107,40 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
+        /// Job 7, a tile whose camera refuses its password: the tile's login leaves the result that
+        /// DeviceInfoWnd.8 reads as "change password" (3), and the add view as "ask for the account".
+        /// </summary>
+        [Fact]
+        public void TileLoginWithAWrongPasswordLeavesTheResultTheViewsAskForANewOneOn()
+        {
+            string sSettingsFile = UseCamera("cam-pass-1");
+            try
+            {
+                DevBaseInfos objBaseInfos = new DevBaseInfos();
+                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
+                objBaseInfos._objInfoInDb.Port = 18800;
+                objBaseInfos._objInfoInDb.Mac = "02:00:00:00:00:37";
+                objBaseInfos._objInfoInDb.User = "admin";
+                objBaseInfos._objInfoInDb.Password = "wrong-pass";
+                objBaseInfos.GenKeyForSearchDevFunOnly();
+                DeviceAbilities objAbilities = new DeviceAbilities();
+                bool bIsDSTSupported = false;
+                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, false, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
+
+                DateTime objRefreshTime = DateTime.MinValue;
+                Assert.False(DeviceInfoManager.CheckIsLoginedByIntervalRefresh(objBaseInfos._objInfoInDb.DevMapUniqueKey, ref objRefreshTime,
+                    ref objDeviceInfo, LoginMode.Final, false));
+                Assert.Equal(3, objDeviceInfo._objBaseInfos._objDevFlagsFromVMS._nLoginResult);
+            }
+            finally
+            {
+                DeviceInfosModule.ClearOwnedDevList();
+                DropCamera(sSettingsFile);
+            }
+        }
+
+        /// <summary>
         /// Job 7, the tile's login (CheckIsLoginedByIntervalRefresh, through the VMSClient child) of
         /// a device added by IP: it goes to the address the add view stored, though a UID is known.
         /// </summary>
