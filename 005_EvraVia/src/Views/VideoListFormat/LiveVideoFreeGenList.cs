@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -64,6 +66,30 @@ namespace EvraVia.Views.VideoListFormat
                 LiveWndManager.HandleResetAllLiveUIStatusFun = (bIsReConnect, bIsTriggerRecord, bIsTakeCapture) => SetupVideoListEx(_nCurrentPageNo);
                 LiveWndManager.HandlePushNotifyMessageFun = (VMSTaskType nVMSTaskType, ref DevInfoInPlayer objDevInfoInPlayer, string sMessage) =>
                     Dispatcher.BeginInvoke(new Action(() => NotificationViewModule.TranslateMsgToNotify(nVMSTaskType, sMessage)));
+                // An NVR's online channels play in the empty windows, its first channel when none is listed.
+                LiveWndManager.HandleNVRUniquePlayLiveAtChanFun = (string sDevUniqueKey, ref ConcurrentDictionary<int, string> dicNVROnlineChanToName) =>
+                {
+                    List<int> listDevChannels = dicNVROnlineChanToName?.Keys.OrderBy(n => n).ToList() ?? new List<int>();
+                    if (listDevChannels.Count == 0)
+                    {
+                        listDevChannels.Add(0);
+                    }
+                    int nPlayerChan = 1;
+                    foreach (int nDevChannel in listDevChannels)
+                    {
+                        while (nPlayerChan <= IVYPublishDefines._nMaxLiveWnds && GetLiveWnd(nPlayerChan)?._DevInfoInPlayer != null)
+                        {
+                            nPlayerChan++;
+                        }
+                        if (nPlayerChan > IVYPublishDefines._nMaxLiveWnds)
+                        {
+                            break;
+                        }
+                        DevInfoInPlayer objChanInPlayer = new DevInfoInPlayer { _nPlayerChan = nPlayerChan };
+                        objChanInPlayer.SetPlayKeyInfos(nDevChannel, sDevUniqueKey);
+                        HandlePlayLiveDirectly(ref objChanInPlayer, VMSTaskType.OpenVideoTask);
+                    }
+                };
                 LivePlayerModule.HandleRefreshPlayerUIIconFun = (bHasLiveStream, objDevInfoInPlayer) =>
                 {
                     // A shown frame means online; a lost stream shows the connecting mark again.
