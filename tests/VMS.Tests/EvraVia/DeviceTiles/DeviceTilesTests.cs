@@ -69,6 +69,22 @@ namespace VMS.Tests.EvraVia.DeviceTiles
             return sSettingsFile;
         }
 
+        /// <summary>
+        /// The camera as the add view fills a LAN entry: its address, MAC and account, no UID.
+        /// </summary>
+        private static DevBaseInfos CameraByAddress(string sMac, string sPassword)
+        {
+            DevBaseInfos objBaseInfos = new DevBaseInfos();
+            objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
+            objBaseInfos._objInfoInDb.IP = "127.0.0.1";
+            objBaseInfos._objInfoInDb.Port = 18800;
+            objBaseInfos._objInfoInDb.Mac = sMac;
+            objBaseInfos._objInfoInDb.User = "admin";
+            objBaseInfos._objInfoInDb.Password = sPassword;
+            objBaseInfos.GenKeyForSearchDevFunOnly();
+            return objBaseInfos;
+        }
+
         private static void DropCamera(string sSettingsFile)
         {
             Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
@@ -86,14 +102,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
             string sSettingsFile = UseCamera("");
             try
             {
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
-                objBaseInfos._objInfoInDb.Port = 18800;
-                objBaseInfos._objInfoInDb.Mac = "02:00:00:00:00:27";
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
+                DevBaseInfos objBaseInfos = CameraByAddress("02:00:00:00:00:27", "");
 
                 int nFirst = DeviceInfoManager.TestCreateAccountAtReset(ref objBaseInfos, "admin", "new-pass-7", out bool bIsNeedRetry);
                 Assert.True(bIsNeedRetry);
@@ -116,14 +125,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
             string sSettingsFile = UseCamera("cam-pass-1");
             try
             {
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
-                objBaseInfos._objInfoInDb.Port = 18800;
-                objBaseInfos._objInfoInDb.Mac = "02:00:00:00:00:37";
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "wrong-pass";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
+                DevBaseInfos objBaseInfos = CameraByAddress("02:00:00:00:00:37", "wrong-pass");
                 DeviceAbilities objAbilities = new DeviceAbilities();
                 bool bIsDSTSupported = false;
                 DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, false, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
