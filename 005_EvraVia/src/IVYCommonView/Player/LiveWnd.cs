@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
 using CynoNia.Defines;
@@ -39,6 +40,7 @@ namespace IVYCommonView.Player
         private bool _bIsAudioOpened = false;
         private bool _bIsTalking = false;
         private bool _bIsManualRecording = false;
+        private bool _bIsUpgradeVersionDetected = false;
 
         /// <summary>
         /// Asks the grid to switch between the full screen and the normal layout.
@@ -95,6 +97,7 @@ namespace IVYCommonView.Player
                 {
                     LiveWndManager.LoseLastFocusLine();
                     LiveWndManager.SetFocusChan(_nPlayerChan);
+                    SetAlarmFlag(false);
                     DevKeysInPlayer objDevKeysInPlayer = DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer);
                     if (objDevKeysInPlayer != null)
                     {
@@ -176,6 +179,7 @@ namespace IVYCommonView.Player
                 _objMainScreenView.Source = null;
                 _objSecondScreenView.Source = null;
                 SetDevConnectStatus(DevConnectStatus.NoneSet);
+                SetAlarmFlag(false);
             }
             catch (Exception ex)
             {
@@ -212,6 +216,75 @@ namespace IVYCommonView.Player
             try
             {
                 _objFocusLine.BorderBrush = bIsFocus ? Brushes.Orange : Brushes.Transparent;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Redraws the tile's marks from its device: the upgrade notice (once for each new
+        /// version found), the upgrading state, and the sound button as the player has it.
+        /// </summary>
+        public void RefreshPlayerUIIcon()
+        {
+            try
+            {
+                DevKeysInPlayer objDevKeysInPlayer = DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer);
+                DeviceInfo objDevice = CyvaRia.SDKHelper.DeviceInfosModule.FindDevice(objDevKeysInPlayer?._sDevUniqueKey);
+                DevFlagsFromVMS objDevFlagsFromVMS = objDevice?._objBaseInfos?._objDevFlagsFromVMS;
+                if (objDevFlagsFromVMS == null)
+                {
+                    return;
+                }
+
+                _objLiveWndModule._IsUpgrading = objDevFlagsFromVMS.IsIPCOrNVRChanUIUpgrading();
+                if (_bIsUpgradeVersionDetected != objDevFlagsFromVMS._bIsDetectNewUpgradeVersion)
+                {
+                    _bIsUpgradeVersionDetected = objDevFlagsFromVMS._bIsDetectNewUpgradeVersion;
+                    _objLiveWndModule._IsShowUpgradeNotice = _bIsUpgradeVersionDetected && !_objLiveWndModule._IsUpgrading;
+                }
+                _bIsAudioOpened = objDevice._objDevUIStatus?.IsChannelPlayingAudio(objDevKeysInPlayer._nDevChannel) ?? false;
+                _objLiveToolView.AudioBtn.IsChecked = _bIsAudioOpened;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Blinks the picture once: a snapshot of it was saved.
+        /// </summary>
+        public void FlashSnapShot()
+        {
+            try
+            {
+                _objMainScreenView.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(0.2, 1, TimeSpan.FromMilliseconds(300)));
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// Shows (or clears) the alarm mark: the window number in red, until the tile is clicked or
+        /// emptied.
+        /// </summary>
+        public void SetAlarmFlag(bool bIsAlarm)
+        {
+            try
+            {
+                if (bIsAlarm)
+                {
+                    _objLiveLeftToolView.VideoChanText.Foreground = Brushes.Red;
+                }
+                else
+                {
+                    _objLiveLeftToolView.VideoChanText.ClearValue(TextBlock.ForegroundProperty);
+                }
             }
             catch (Exception ex)
             {

@@ -90,6 +90,10 @@ namespace EvraVia.Views.VideoListFormat
                         HandlePlayLiveDirectly(ref objChanInPlayer, VMSTaskType.OpenVideoTask);
                     }
                 };
+                // Icons, the snapshot flash and the alarm mark are drawn on the windows that play the device channel.
+                LiveWndManager.HandleRefreshPlayerUIIconFun = (ref DevInfoInPlayer objDevInfoInPlayer) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.RefreshPlayerUIIcon());
+                LiveWndManager.HandleNotifySnapShotFun = (ref DevInfoInPlayer objDevInfoInPlayer) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.FlashSnapShot());
+                LiveWndManager.HandleSetAlarmFlagFun = (ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.SetAlarmFlag(true));
                 LivePlayerModule.HandleRefreshPlayerUIIconFun = (bHasLiveStream, objDevInfoInPlayer) =>
                 {
                     // A shown frame means online; a lost stream shows the connecting mark again.
@@ -319,6 +323,29 @@ namespace EvraVia.Views.VideoListFormat
                 ExceptionHelper.ExceptionParser(false, ref ex);
             }
             return null;
+        }
+
+        /// <summary>
+        /// Runs actOnLiveWnd on the UI thread for each window that plays the device channel.
+        /// </summary>
+        private static void ForEachLiveWndOf(DevInfoInPlayer objDevInfoInPlayer, Action<LiveWnd> actOnLiveWnd)
+        {
+            DevKeysInPlayer objKeys = DevInfoInPlayer.GetDevKeysInPlayer(in objDevInfoInPlayer);
+            if (_objLiveVideoFreeGenList == null || objKeys == null)
+            {
+                return;
+            }
+            _objLiveVideoFreeGenList.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                foreach (LiveWnd objLiveWnd in _objLiveVideoFreeGenList._dicLiveWnds.Values)
+                {
+                    DevKeysInPlayer objWndKeys = DevInfoInPlayer.GetDevKeysInPlayer(objLiveWnd._DevInfoInPlayer);
+                    if (objWndKeys?._sDevUniqueKey == objKeys._sDevUniqueKey && objWndKeys._nDevChannel == objKeys._nDevChannel)
+                    {
+                        actOnLiveWnd(objLiveWnd);
+                    }
+                }
+            }));
         }
 
         private LiveWnd GetOrCreateLiveWnd(int nPlayerChan)
