@@ -4,11 +4,13 @@ using CynoNia.Defines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
 using EvraVia.Model;
+using EvraVia.Model.VMSHelper;
 
 namespace EvraVia
 {
     /// <summary>
-    /// Start of EvraVia: the database is made ready before MainWindow (StartupUri) is built;
+    /// Start of EvraVia: the libraries' callbacks are set and the database is made ready before
+    /// MainWindow (StartupUri) is built;
     /// MainWindow then checks for a running copy and pops up the login window.
     /// </summary>
     public partial class App : Application
@@ -18,6 +20,7 @@ namespace EvraVia
         {
             try
             {
+                VMSSdkHelper.InitSDKDelegateFunctions();
                 DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS starting, checking the database.");
                 VMSDbManager.CheckInit();
             }

@@ -36,6 +36,7 @@ namespace EvraVia.Model.VMSHelper
                 CyvaRia.SDKHelper.DevicePlaybackManager.HandleSetDevResetDormainTimerFun = new CyvaRia.SDKHelper.DevicePlaybackManager.SetDevResetDormantTimer(HandleSetDevResetDormantTimer);
 
                 CynoNia.Model.Wins.ExceptionHelper.HandlePopupConfirmWndFun = new CynoNia.Model.Wins.ExceptionHelper.PopupConfirmWnd(HandlePopupConfirmWnd);
+                CynoNia.Model.Wins.ExceptionHelper.HandlePopupInstallDllWndFun = new CynoNia.Model.Wins.ExceptionHelper.PopupInstallDllWnd(HandlePopupInstallDllWnd);
                 CynoNia.Model.Wins.ExceptionHelper.HandleGetVCPlusPlus10EnvInstallCmdFun = new CynoNia.Model.Wins.ExceptionHelper.GetVCPlusPlus10EnvInstallCmd(HandleGetVCPlusPlus10EnvInstallCmd);
 
                 CyvaRia.SDKHelper.DeviceRecordManager.HandleSetRecordDiskNoFreeSpaceFun = new CyvaRia.SDKHelper.DeviceRecordManager.SetRecordDiskNoFreeSpace(HandleSetRecordDiskNoFreeSpace);
@@ -60,6 +61,7 @@ namespace EvraVia.Model.VMSHelper
                 // The manager and the module use different delegate types, so each points to its
                 // own overload of HandleRefreshPlayerUIIcon.
                 CyvaRia.StreamPlayer.LivePlayerManager.HandleRefreshPlayerUIIconFun = new CyvaRia.StreamPlayer.LivePlayerManager.RefreshPlayerUIIcon(HandleRefreshPlayerUIIcon);
+                CyvaRia.StreamPlayer.RecorderModule.HandleRefreshPlayerUIIconFun = new CyvaRia.StreamPlayer.RecorderModule.RefreshPlayerUIIcon(HandleRefreshPlayerUIIcon);
                 CyvaRia.StreamPlayer.Video.FFmpegConverters.HandleNotifySnapShotFun = new CyvaRia.StreamPlayer.Video.FFmpegConverters.NotifySnapShot(HandleNotifySnapShot);
 
                 CyvaRia.StreamPlayer.LiveWndHelper.LiveCtrlViewModule.HandleSwitchAIDetectModeFun = new CyvaRia.StreamPlayer.LiveWndHelper.LiveCtrlViewModule.SwitchAIDetectModeFun(HandleSwitchAIDetectMode);

@@ -94,7 +94,7 @@ namespace EvraVia.Views.VideoListFormat
                 LiveWndManager.HandleRefreshPlayerUIIconFun = (ref DevInfoInPlayer objDevInfoInPlayer) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.RefreshPlayerUIIcon());
                 LiveWndManager.HandleNotifySnapShotFun = (ref DevInfoInPlayer objDevInfoInPlayer) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.FlashSnapShot());
                 LiveWndManager.HandleSetAlarmFlagFun = (ref DevInfoInPlayer objDevInfoInPlayer, RecordType nRecordType) => ForEachLiveWndOf(objDevInfoInPlayer, objLiveWnd => objLiveWnd.SetAlarmFlag(true));
-                LivePlayerModule.HandleRefreshPlayerUIIconFun = (bHasLiveStream, objDevInfoInPlayer) =>
+                LivePlayerModule.HandleRefreshPlayerUIIconFun += (bHasLiveStream, objDevInfoInPlayer) =>
                 {
                     // A shown frame means online; a lost stream shows the connecting mark again.
                     DevInfoInPlayer objDevInfo = objDevInfoInPlayer;
