@@ -742,6 +742,7 @@ namespace CyvaRia.StreamPlayer
         {
             try
             {
+                Audio.WaveInHelper.DisposeWaveIn();
                 ThreadQueueCommonLazyInstance.StartTask(23, HandleStopTalkAsync, ref _objTalkTask);
             }
             catch (Exception ex)
@@ -942,6 +943,9 @@ namespace CyvaRia.StreamPlayer
         {
             try
             {
+                // The microphone opens on the caller's (UI) thread, as NAudio's WaveIn needs; its
+                // chunks go to this player's talk.
+                Audio.WaveInHelper.IniteWaveIn(HandleWaveInData);
                 ThreadQueueCommonLazyInstance.StartTask(23, HandlePlayTalkAsync, ref _objTalkTask);
             }
             catch (Exception ex)
@@ -1392,6 +1396,35 @@ namespace CyvaRia.StreamPlayer
             }
 
             return nResult == 0;
+        }
+
+
+        /// <summary>
+        /// Sends one captured microphone chunk to the device while this player's talk is open.
+        /// </summary>
+        private void HandleWaveInData(ref byte[] byteWaveInData)
+        {
+            try
+            {
+                if (_objDevUIRelatedStatus?._bIsTalking != true || _objInfoInDb == null
+                    || !CheckIfPlayerInfoOK(out DevKeysInPlayer objDevKeysInPlayer))
+                {
+                    return;
+                }
+
+                var nSDKHandle = GetLiveRelatedSDKHandle();
+                if (nSDKHandle == uint.MaxValue)
+                {
+                    return;
+                }
+
+                DeviceLiveManager.SendTalkDatas(_objInfoInDb.DevMapUniqueKey, _objInfoInDb.DevType,
+                    nSDKHandle, ref byteWaveInData, objDevKeysInPlayer._nDevChannel);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex, true);
+            }
         }
 
 
