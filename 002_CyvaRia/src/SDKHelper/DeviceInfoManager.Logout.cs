@@ -169,7 +169,7 @@ namespace CyvaRia.SDKHelper
                         uint nLoginHandle = objDevFlagsFromVMS.LoginHandle;
                         LogoutOneHandle(objDevInfoInDb, ref nLoginHandle, ref objDevFlagsFromVMS);
                         objDevFlagsFromVMS.LoginHandle = nLoginHandle;
-                        objDevFlagsFromVMS._bIsLogout = true;
+                        objDevFlagsFromVMS.ResetAtLogout();
                     }
 
                     if (bIsLogoutAllHandles || bIsPublishMode)
