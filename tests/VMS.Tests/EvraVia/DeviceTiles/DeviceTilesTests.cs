@@ -92,6 +92,36 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
+        /// Job 7, reconnect (DeviceInfoManager.LogoutDevice, then a new login): the logout clears
+        /// what the last login learnt, so the next one reads the privilege again and an upgrade
+        /// is not taken as done from an earlier one.
+        /// </summary>
+        [Fact]
+        public void LogoutClearsWhatTheLastLoginLearnt()
+        {
+            try
+            {
+                DevBaseInfos objBaseInfos = CameraByAddress("02:00:00:00:00:47", "cam-pass-1");
+                DeviceAbilities objAbilities = new DeviceAbilities();
+                bool bIsDSTSupported = false;
+                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, false, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
+                DevFlagsFromVMS objFlags = objDeviceInfo._objBaseInfos._objDevFlagsFromVMS;
+                objFlags._bHasGetPrivilege = true;
+                objFlags._bIsNewDeviceVersionUpgraded = true;
+
+                DeviceInfoManager.LogoutDevice(LoginMode.Final, objBaseInfos._objInfoInDb.DevMapUniqueKey);
+
+                Assert.True(objFlags._bIsLogout);
+                Assert.False(objFlags._bHasGetPrivilege);
+                Assert.False(objFlags._bIsNewDeviceVersionUpgraded);
+            }
+            finally
+            {
+                DeviceInfosModule.ClearOwnedDevList();
+            }
+        }
+
+        /// <summary>
         /// Job 7, change login at a default account (CreateAccountView, through the VMSClient child):
         /// after a try that failed other than by the account, the retry logs in anew and reaches
         /// the camera again (which has no account change: -9 both times).
