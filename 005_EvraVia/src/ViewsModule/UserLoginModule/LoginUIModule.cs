@@ -3,6 +3,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using CynoNia.MVVM;
 using EvraVia.Model;
+using EvraVia.ViewsModule.DataBaseModule;
 
 namespace EvraVia.ViewsModule.UserLoginModule
 {
@@ -101,7 +102,7 @@ namespace EvraVia.ViewsModule.UserLoginModule
                 if (VMSDbManager._nDbLoginMode != nDbLoginType)
                 {
                     VMSDbManager._nDbLastLoginMode = VMSDbManager._nDbLoginMode;
-                    VMSDbManager._nDbLoginMode = nDbLoginType;
+                    UserAccessUniqueModule.SetLoginType(nDbLoginType);
                 }
             }
             catch (Exception ex)
