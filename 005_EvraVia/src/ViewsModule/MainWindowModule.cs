@@ -9,6 +9,9 @@ using CynoNia.SDK;
 using CyvaRia.Defines;
 using EvraVia.Model;
 using EvraVia.Model.WebJobs;
+using EvraVia.Views.CloudMsg;
+using EvraVia.Views.MainWindowSplitDesign;
+using EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar;
 using EvraVia.Views.UserLogin.UserLoginSplitDesign;
 using EvraVia.ViewsModule.DataBaseModule;
 using VMSDatabase.Model.Database;
@@ -118,6 +121,13 @@ namespace EvraVia.ViewsModule
 
                 objMainWindowModule._ToolBarType = ToolBarType.LiveBar;
                 objMainWindowModule._IsHideMainWindow = false;
+
+                // The bars show whether a cloud account is in, and the account's devices are listed.
+                bool bIsCloudLogined = objMainWindowModule._DbLoginType == DbLoginType.LOGIN_TYPE_CLOUD;
+                VMSTitleBarWnd.LoginCloudAccount(bIsCloudLogined, objMainWindowModule._LoginedAccount);
+                IVYCloudMsgView.RefreshIfCloudLogined(bIsCloudLogined);
+                LiveExpandView.RefreshIfIsCloudLogined(bIsCloudLogined);
+                VMSExpandBarView.RebuildDeviceTree();
             }
             catch (Exception ex)
             {
@@ -159,8 +169,10 @@ namespace EvraVia.ViewsModule
                     UserAccessModuleSingleton.Instance._objUserAccessModule._IsLogined = false;
                 }
 
-                // Devices of the old account are logged out before another account can log in.
+                // Devices of the old account are logged out and taken off the device list before
+                // another account can log in.
                 MainWindow.PopupWaitAllDeviceLogoutUI();
+                VMSExpandBarView.ResetDeviceNGroupUIAtSwitchAccount();
                 SetOperatingDevInfos(0, string.Empty);
                 objMainWindowModule._IsHideMainWindow = true;
 
