@@ -4,6 +4,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.CloudMsgModle;
+using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
 using EvraVia.ViewsModule.WebModule;
 using System;
 using System.Windows;
@@ -128,6 +129,13 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 MainWindowModule pMainModule = null;
                 if (!MainWindowModule.CheckMainModuleCanProceed(out pMainModule))
                 {
+                    return;
+                }
+
+                // Leaving the playback bar stops its playback; a refused confirmation stays there.
+                if (!PlaybackUICtrlModule.HandleLeavePbWnd(false))
+                {
+                    pMainModule._ToolBarType = ToolBarType.PlaybackBar;
                     return;
                 }
 

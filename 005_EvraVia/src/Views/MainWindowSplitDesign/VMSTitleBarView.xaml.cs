@@ -3,6 +3,7 @@ using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using EvraVia.ViewsModule;
 using EvraVia.ViewsModule.DataBaseModule;
+using EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -121,6 +122,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 // Not locked yet: a click locks the client.
                 if (!pMainModule._IsLoginedAccountLocked)
                 {
+                    PlaybackUICtrlModule.HandleLeavePbWnd(true);
                     pMainModule._ToolBarType = ToolBarType.LiveBar;
                     UserAccessUniqueModule.LockCertification(ref pAccountInfo, out _bIsCfgSavedAutoLogin, out _bIsCfgSavedRemeberLogin);
                     return;
