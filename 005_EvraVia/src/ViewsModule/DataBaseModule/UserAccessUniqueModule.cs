@@ -602,6 +602,9 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     MainWindowModule.SetIfAdminAccountAvailable(true);
                 else
                     MainWindowModule.SetIfAdminAccountAvailable(false);
+
+                // The device tiles show the actions the privilege now allows.
+                DeviceUIModule.LiveDevListModule.RefreshPrivilegeChgDevUI();
             }
             catch (Exception exc)
             {
