@@ -398,7 +398,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 if (listDevInfos.Count > 0)
                 {
-                    DevDatabaseManager.InsertNUpdateDeviceRecords(ref listDevInfos);
+                    ViewsModule.DeviceInfoModule.DeviceInfosModuleEx.FindNModifyDevGroupRelated(ref listDevInfos);
                 }
             }
             catch (Exception ex)
@@ -505,6 +505,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             {
                 MainWindow.HandleSetGroupIdInDragging(-1);
                 MainWindow.HandleSetDragViewUI(DragSourceType.None);
+                MainWindow.HandleResetDragVideoUI();
             }
         }
 
