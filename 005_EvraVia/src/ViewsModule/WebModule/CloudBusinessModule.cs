@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using CynoNia.Model.Http;
 using CyvaRia.SDKHelper;
+using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using EvraVia.Model.WebJobs;
 using Newtonsoft.Json;
 using CynoNia.Defines;
@@ -360,6 +361,18 @@ namespace EvraVia.ViewsModule.WebModule
                 {
                     IVYNVROnlineUpgradeCloudInfos objNVRInfos = JsonConvert.DeserializeObject<IVYNVROnlineUpgradeCloudInfos>(sDevOnlineUpgradeDetails);
                     sDevNewUpgradeVersion = objNVRInfos?.firmware?.version ?? string.Empty;
+                }
+
+                // The recorder's lowest channel versions, and the mask of the channels below the newest.
+                int nChanResult = 0;
+                string sChanNotification = string.Empty;
+                if (DevSetNVRChannelBusiness.HandleGetNVRCombineUpgradeInfos(ref nChanResult, ref sChanNotification, in objDevParams,
+                    out _, out _, out int nLowerFirmwareVerCombinedChan, out _, out _, out _, out _, out _, out _,
+                    out string sLowSysFirmwareVer, out string sLowAppFirmwareVer, out _) == 0)
+                {
+                    objDevFlagsFromVMS._sNVRChanLowestHardwareVersion = sLowSysFirmwareVer;
+                    objDevFlagsFromVMS._sNVRChanLowestFirmwareVersion = sLowAppFirmwareVer;
+                    objDevFlagsFromVMS._nNVRChanUpgradeCombinedChanValue = nLowerFirmwareVerCombinedChan;
                 }
 
                 // The recorder's channels: the cloud answers in the camera format.

@@ -483,6 +483,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             {
                 DevSetBasicBusiness.HandleGetDeviceTime(ref nResult, ref sNotification,
                     ref _objDevParams, ref _objNorvenixSysTime);
+                // The device's "has ahead-of-time" flag; the DST rules are taken from the clock
+                // reply below.
+                int nDSTResult = 0;
+                string sDSTNotification = string.Empty;
+                DevSetBasicBusiness.HandleGetDSTInfos(ref nDSTResult, ref sDSTNotification, in _objDevParams, ref _objTimeParams);
                 // The device's values are converted into _objTimeParams before any control is
                 // updated from them.
                 _objTimeParams.TranslateFromNorvenixDevTime(_objDevSetupParams._nSDKDefinedDevType, ref _objNorvenixSysTime);
