@@ -478,7 +478,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				DevUIRelatedStatus objDevUIRelatedStatus = null;
 				// Only playback from the device path is stopped. Playback from other path types
 				// keeps running while the device is offline.
-				if (_objDevParams?.GetDevUIRelatedStatus(ref objDevUIRelatedStatus) == null || !EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out var objPlaybackUICtrlModule) || objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.DEVICE_PATH || !CheckIfPlayerKeyInfoOK(out var objDevKeysInPlayer))
+				if (_objDevParams?.GetDevUIRelatedStatus(ref objDevUIRelatedStatus) == null || !EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out var objPlaybackUICtrlModule) || objPlaybackUICtrlModule._PlaybackPathTypeInPlaying != PlaybackPathType.SdPath || !CheckIfPlayerKeyInfoOK(out var objDevKeysInPlayer))
 				{
 					return;
 				}

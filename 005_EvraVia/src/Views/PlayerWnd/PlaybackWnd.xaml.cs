@@ -2710,8 +2710,8 @@ namespace EvraVia.Views.PlayerWnd
 #pragma warning disable CA2000 // Dispose objects before losing scope
                 UIForDispatchItem.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (_objPlaybackUICtrlModule._PlaybackPathTypeInPlaying == PlaybackPathType.DevicePlaybackLocal || 
-                    _objPlaybackUICtrlModule._PlaybackPathTypeInPlaying == PlaybackPathType.VMSCloudCPURecord)
+                    if (_objPlaybackState._nCurrentPbPath == PlaybackPathType.DevicePlaybackLocal || 
+                    _objPlaybackState._nCurrentPbPath == PlaybackPathType.VMSCloudCPURecord)
                     {
                         if (!DialogHelper.CaptureBitmap(sPictureName, string.Empty, VLCMediaItem.SourceProvider.VideoSource))
                         {

@@ -174,6 +174,7 @@ namespace EvraVia.ViewsModule.PlayerWndManager
                         DateTime objSeekTime = objBeginTime.CompareTo(objRecord._objBeginTime) < 0 ? objRecord._objBeginTime : objBeginTime;
                         objWnd.PushSeekTask(objRecord._objBeginTime, objSeekTime, objRecord._objEndTime, false);
                         objWnd.PushStartTask(nPlaybackPath);
+                        SetPathInPlaying();
                     }
                     nPlayerChan++;
                 }
@@ -280,6 +281,7 @@ namespace EvraVia.ViewsModule.PlayerWndManager
                         objWnd.SetPlaybackFileList(objRecordInfos.listRecordInfos);
                         objWnd.PushSeekTask(objRecord._objBeginTime, objSeekTime, objRecord._objEndTime, false);
                         objWnd.PushStartTask(nPlaybackPath);
+                        SetPathInPlaying();
                     }
                 }
             }
@@ -534,6 +536,18 @@ namespace EvraVia.ViewsModule.PlayerWndManager
                 }
             }
             return nPlaybackPath;
+        }
+
+        /// <summary>
+        /// A window has started: the source shown in the playback bar is the one playing, which the
+        /// leave and switch notices read.
+        /// </summary>
+        private static void SetPathInPlaying()
+        {
+            if (PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out PlaybackUICtrlModule objPlaybackUICtrlModule))
+            {
+                objPlaybackUICtrlModule._PlaybackPathTypeInPlaying = objPlaybackUICtrlModule._PlaybackPathTypeForShow;
+            }
         }
 
         /// <summary>

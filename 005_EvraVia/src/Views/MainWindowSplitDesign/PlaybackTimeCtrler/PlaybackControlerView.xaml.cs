@@ -1080,6 +1080,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				HandleStopTimer();
 
 				objPlaybackUICtrlModule._PlaybackCurrentFrames = 0;
+				objPlaybackUICtrlModule._PlaybackPathTypeInPlaying = PlaybackPathType.NonePath;
 
 				nResult = 0;
 			}
