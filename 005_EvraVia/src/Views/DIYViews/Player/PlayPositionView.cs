@@ -1,19 +1,25 @@
 using CynoNia.Model.Wins;
+using EvraVia.ViewsModule.DIYViewModule.Player;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Threading;
 
 namespace EvraVia.Views.DIYViews.Player
 {
     /// <summary>
     /// Position bar of the local player: runs along with the recording in play and reports where
-    /// the user drags it to.
+    /// the user drags it to. Its position, length and time texts are held in a PlayPositionModule.
     /// </summary>
     public class PlayPositionView : UserControl
     {
         #region Fields
+
+        private readonly PlayPositionModule _objPlayPositionModule = new PlayPositionModule();
+
+        private readonly TextBlock _objPlayTimeText = new TextBlock() { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(8, 0, 8, 0) };
 
         private readonly Slider _objPositionSlider = new Slider() { Minimum = 0, Maximum = 1, VerticalAlignment = VerticalAlignment.Center };
 
@@ -41,8 +47,16 @@ namespace EvraVia.Views.DIYViews.Player
         {
             try
             {
+                DataContext = _objPlayPositionModule;
+                _objPositionSlider.SetBinding(RangeBase.MaximumProperty, "_PlayMax");
+                _objPositionSlider.SetBinding(RangeBase.ValueProperty, new Binding("_PlayingIndex") { Mode = BindingMode.TwoWay });
+                _objPlayTimeText.SetBinding(TextBlock.TextProperty, "_PlayingTime");
+                _objPlayTimeMaxText.SetBinding(TextBlock.TextProperty, "_PlayingTimeMax");
+
                 DockPanel objPanel = new DockPanel();
+                DockPanel.SetDock(_objPlayTimeText, Dock.Left);
                 DockPanel.SetDock(_objPlayTimeMaxText, Dock.Right);
+                objPanel.Children.Add(_objPlayTimeText);
                 objPanel.Children.Add(_objPlayTimeMaxText);
                 objPanel.Children.Add(_objPositionSlider);
                 Content = objPanel;
@@ -67,9 +81,10 @@ namespace EvraVia.Views.DIYViews.Player
         {
             try
             {
-                _objPositionSlider.Maximum = nMaxPlayTime > 0 ? nMaxPlayTime : 1;
-                _objPositionSlider.Value = 0;
-                _objPlayTimeMaxText.Text = sPlayTimeMax ?? string.Empty;
+                _objPlayPositionModule._PlayMax = nMaxPlayTime > 0 ? nMaxPlayTime : 1;
+                _objPlayPositionModule._PlayingIndex = 0;
+                _objPlayPositionModule._PlayingTime = "00:00:00";
+                _objPlayPositionModule._PlayingTimeMax = sPlayTimeMax ?? string.Empty;
                 SetIsPlaying(true);
             }
             catch (Exception ex)
@@ -101,12 +116,13 @@ namespace EvraVia.Views.DIYViews.Player
         {
             try
             {
-                if (_objPositionSlider.Value >= _objPositionSlider.Maximum)
+                if (_objPlayPositionModule._PlayingIndex >= _objPlayPositionModule._PlayMax)
                 {
                     _objPositionTimer.Stop();
                     return;
                 }
-                _objPositionSlider.Value = Math.Min(_objPositionSlider.Maximum, _objPositionSlider.Value + 1);
+                _objPlayPositionModule._PlayingIndex = Math.Min(_objPlayPositionModule._PlayMax, _objPlayPositionModule._PlayingIndex + 1);
+                _objPlayPositionModule._PlayingTime = TimeSpan.FromSeconds(_objPlayPositionModule._PlayingIndex).ToString(@"hh\:mm\:ss");
             }
             catch (Exception ex)
             {
@@ -118,7 +134,7 @@ namespace EvraVia.Views.DIYViews.Player
         {
             try
             {
-                HandleNotifyPlayPosEvent?.Invoke((float)(_objPositionSlider.Value / _objPositionSlider.Maximum));
+                HandleNotifyPlayPosEvent?.Invoke((float)(_objPlayPositionModule._PlayingIndex / _objPlayPositionModule._PlayMax));
             }
             catch (Exception ex)
             {
