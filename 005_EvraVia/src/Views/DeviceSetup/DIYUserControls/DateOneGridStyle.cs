@@ -1,15 +1,19 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
+using EvraVia.ViewsModule.DeviceSetup;
 
 namespace EvraVia.Views.DeviceSetup.DIYUserControls
 {
     /// <summary>
     /// One cell of the week schedule (WeekDateSelect) or of the image zone grid (ImageZoneSelect):
     /// selected cells take the colour of their selected type, the others the brush given at creation.
+    /// A press on a cell and the cells the pointer then enters are the drag corners that
+    /// BlockSelectionModule keeps for the grid's button-up.
     /// </summary>
     public class DateOneGridStyle : Border
     {
@@ -48,6 +52,8 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 BorderThickness = new Thickness(0.5);
                 BorderBrush = VMSViewDefines._grayborderbrush;
                 RefreshGridUI();
+                MouseDown += HandleCellMouseDown;
+                MouseEnter += HandleCellMouseEnter;
             }
             catch (Exception ex)
             {
@@ -98,6 +104,40 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
             if (nDateOneGridSelectedType != DateOneGridSelectedType.UnSelected)
             {
                 _nActivatedNextSelectType = nDateOneGridSelectedType;
+            }
+        }
+
+        /// <summary>
+        /// A press starts a drag on this cell: both corners take it.
+        /// </summary>
+        private void HandleCellMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                BlockSelectionModule._objWeekDateSelectModule._ClickDownPosition = new OneBlockPosition() { _nRow = _nRow, _nColumn = _nColumn };
+                BlockSelectionModule._objWeekDateSelectModule._ClickUpPosition = new OneBlockPosition() { _nRow = _nRow, _nColumn = _nColumn };
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
+            }
+        }
+
+        /// <summary>
+        /// While a button is held, the cell the pointer enters is the drag's other corner.
+        /// </summary>
+        private void HandleCellMouseEnter(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                if (e.LeftButton == MouseButtonState.Pressed || e.RightButton == MouseButtonState.Pressed)
+                {
+                    BlockSelectionModule._objWeekDateSelectModule._ClickUpPosition = new OneBlockPosition() { _nRow = _nRow, _nColumn = _nColumn };
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHelper.ExceptionParser(false, ref ex);
             }
         }
 
