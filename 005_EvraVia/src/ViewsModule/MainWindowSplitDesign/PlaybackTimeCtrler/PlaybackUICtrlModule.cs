@@ -776,8 +776,9 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler
 
                 if (PlaybackPathType.NonePath != objPlaybackUICtrlModule._PlaybackPathTypeForShow)
                 {
-                    // The playback list is cleared only when nothing was playing; StopAllPlayback
-                    // handles the playing case.
+                    // When something played, StopAllPlayback above has cleared the list and the
+                    // path in play already, so the list is cleared here in both cases (twice after
+                    // a stop, which does no harm).
                     if (PlaybackPathType.NonePath == objPlaybackUICtrlModule._PlaybackPathTypeInPlaying)
                     {
                         PlaybackCtrlView.ClearPlaybackList(true);
