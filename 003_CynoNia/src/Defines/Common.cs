@@ -742,8 +742,6 @@ namespace CynoNia.Defines
         RecordFilesUsingTimeTicks,
         RecordFilesUsingEventTimeTicks,
         FishEyeResources,
-        DEVICE_PATH,
-        GLOBAL_PATH,
         /// <summary>
         /// Worker paths of a playback window, set from the source shown in the playback bar.
         /// </summary>
