@@ -14,6 +14,7 @@ using CynoNia.SDK;
 using CyvaRia.StreamPlayer;
 using CyvaRia.StreamPlayer.LiveWndHelper;
 using EvraVia.Views.DIYViews.Player;
+using EvraVia.ViewsModule.DIYViewModule.Player;
 
 namespace IVYCommonView.Player
 {
@@ -320,7 +321,8 @@ namespace IVYCommonView.Player
                 {
                     return;
                 }
-                LocalPlayerWnd objLocalPlayerWnd = new LocalPlayerWnd();
+                // The player's index and previous/next buttons are held in its LocalPlayerModule.
+                LocalPlayerWnd objLocalPlayerWnd = new LocalPlayerWnd { DataContext = new LocalPlayerModule() };
                 objLocalPlayerWnd.SetPlaybackFileList(ref objDevFlagsFromVMS._dicOnceTriggerManualRecords);
                 objLocalPlayerWnd.ShowDialog();
             }
