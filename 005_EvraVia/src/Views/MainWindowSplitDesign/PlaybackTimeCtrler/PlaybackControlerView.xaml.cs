@@ -368,7 +368,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				}
 
 
-				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalPath ||
+				if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.SdPath ||
 					_objPlaybackElements._objPlaybackPathType == PlaybackPathType.CloudPath)
 				{
 					//播放列表若为空， 则直接退出
@@ -382,7 +382,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					// replaced by the Generate call is seen through the entry.
 					ref SortedList<DateTime, DevPlaybackInfos> listRecord = ref _objPlaybackElements._dicDevPlaybackFiles[objDevViewKeys1st].listRecordInfos;
 					// 如果是SD卡录像 则需要分割连续录像
-					if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.LocalPath)
+					if (_objPlaybackElements._objPlaybackPathType == PlaybackPathType.SdPath)
 					{
 						VMSExpandBarView.GenerateSdFileStyleRecordList(_objPlaybackElements._objUIBeginTime, ref listRecord);
 						// For SD card playback the dictionary is cleared after splitting, and the
@@ -403,7 +403,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					}
 				}
 
-				if (_objPlaybackElements._objPlaybackPathType != PlaybackPathType.LocalPath)
+				if (_objPlaybackElements._objPlaybackPathType != PlaybackPathType.SdPath)
 				{
 					GenerateRecordList();
 				}
