@@ -257,6 +257,12 @@ namespace EvraVia.ViewsModule.PlayerWndManager
                 {
                     return;
                 }
+                // No window holds a device of these records (a new search): they are bound first.
+                if (!_dicWndDevKeys.Values.Any(dicDevPlaybackFiles.ContainsKey))
+                {
+                    StartALL(objSeekToTime, ref dicDevPlaybackFiles);
+                    return;
+                }
                 _dicDevPlaybackFiles = dicDevPlaybackFiles;
                 PlaybackPathType nPlaybackPath = GetWndPlaybackPath();
                 foreach (KeyValuePair<int, DeviceViewKeys> pair in _dicWndDevKeys)
