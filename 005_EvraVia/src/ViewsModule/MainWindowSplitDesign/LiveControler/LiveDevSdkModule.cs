@@ -152,6 +152,13 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
                 string sNotification = string.Empty;
                 DevSetVideoBusiness.HandleGetWhiteLightConfig(nDevSDKType, ref nResult, ref sNotification, in objDevParams,
                     out objWhiteLightBrightness, out bIsFloodLightModel);
+                // Other SDK kinds get nothing there: read the pair the write uses.
+                if (objWhiteLightBrightness == null)
+                {
+                    WhiteLightBrightness objReadBrightness = new WhiteLightBrightness();
+                    DevSetVideoBusiness.HandleGetWhiteLightBrightness(ref nResult, ref sNotification, in objDevParams, ref objReadBrightness);
+                    objWhiteLightBrightness = nResult == 0 ? objReadBrightness : null;
+                }
             }
             catch (Exception ex)
             {
