@@ -57,17 +57,7 @@ namespace VMS.Tests.EvraVia.LiveControls
             try
             {
                 CalreTix._sAppPath = sAppPath;
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos.SetDeviceUid("LOCALCAM000000000011");
-                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
-                objBaseInfos._objInfoInDb.Port = 18800;
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "cam-pass-1";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
-                DeviceAbilities objAbilities = new DeviceAbilities();
-                bool bIsDST = false;
-                string sKey = DeviceInfosModule.AddOneDevice(false, true, ref objBaseInfos, ref objAbilities, ref bIsDST)._objBaseInfos._objInfoInDb.DevMapUniqueKey;
+                string sKey = StandInCameraDevice.Add("LOCALCAM000000000011");
                 // The first login starts the device's child, which may not answer at once.
                 int nResult = 1;
                 Assert.True(SpinWait.SpinUntil(() => DeviceInfoManager.GuardDeviceLogin(sKey, ref nResult, LoginMode.LoginForPlay) != null && nResult == 0, 20000));

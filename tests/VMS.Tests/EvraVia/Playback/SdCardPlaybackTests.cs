@@ -25,20 +25,10 @@ namespace VMS.Tests.EvraVia.Playback
             try
             {
                 CalreTix._sAppPath = Path.GetDirectoryName(typeof(SdCardPlaybackTests).Assembly.Location) + Path.DirectorySeparatorChar;
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos.SetDeviceUid("LOCALCAM000000000010");
-                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
-                objBaseInfos._objInfoInDb.Port = 18800;
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "cam-pass-1";
-                objBaseInfos.GenKeyForSearchDevFunOnly();
-                DeviceAbilities objAbilities = new DeviceAbilities();
-                bool bIsDST = false;
-                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, true, ref objBaseInfos, ref objAbilities, ref bIsDST);
+                string sKey = StandInCameraDevice.Add("LOCALCAM000000000010");
 
                 DeviceViewKeys objKeys = new DeviceViewKeys { _nSDKDefinedDevType = SDKDefinedDevType.ALVOVIA_DEV_IPC };
-                objKeys._objDevKeysInPlayer._sDevUniqueKey = objDeviceInfo._objBaseInfos._objInfoInDb.DevMapUniqueKey;
+                objKeys._objDevKeysInPlayer._sDevUniqueKey = sKey;
                 var dicFiles = new ConcurrentDictionary<DeviceViewKeys, VMSRecordInfos>();
                 dicFiles.TryAdd(objKeys, new VMSRecordInfos());
                 DateTime objDay = DateTime.UtcNow.Date;
