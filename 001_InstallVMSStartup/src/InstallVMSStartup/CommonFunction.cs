@@ -32,11 +32,12 @@ namespace InstallVMSStartup
                     p.StartInfo.Verb = "runas";
 
                     p.Start();
+                    p.BeginErrorReadLine();
                     p.StandardInput.WriteLine(cmd);
                     p.StandardInput.AutoFlush = true;
 
                     // Standard output is read to the end before WaitForExit, so a full pipe cannot
-                    // block cmd.exe. Standard error is redirected but never read.
+                    // block cmd.exe. Standard error is drained asynchronously and discarded.
                     output = p.StandardOutput.ReadToEnd();
                     p.WaitForExit();
                     p.Close();
