@@ -302,7 +302,7 @@ public class MyInstallerClass : Installer
                                   targetdir;
             var installContentArray = new UTF8Encoding().GetBytes(sInstallContent);
             _sInstallerDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var fs = new FileStream(Path.Combine(_sInstallerDirectory, "/install.txt"), FileMode.Create);
+            var fs = new FileStream(Path.Combine(_sInstallerDirectory, "install.txt"), FileMode.Create);
             if (fs != null && fs.CanWrite)
             {
                 fs.Write(installContentArray, 0, installContentArray.Length);
@@ -496,7 +496,10 @@ public class MyInstallerClass : Installer
                                    : new string(sAppName.Where(c => "&|<>^\"%".IndexOf(c) < 0).ToArray());
             // The trailing '*' matches any process whose image name starts with the product name.
             // /T also ends its child processes.
-            CommonFunction.RunCMDCommand("TASKKILL /F /T /IM \"" + sSafeAppName + "*\"");
+            if (!string.IsNullOrEmpty(sSafeAppName))
+            {
+                CommonFunction.RunCMDCommand("TASKKILL /F /T /IM \"" + sSafeAppName + "*\"");
+            }
             // VMSClient.exe is killed by name in every case, whatever the product name is.
             CommonFunction.RunCMDCommand("TASKKILL /F /T /IM VMSClient.exe");
         }
