@@ -1495,6 +1495,12 @@ namespace CyvaRia.ChildProc
                     return;
                 }
 
+                //只处理已经登记的引擎管道连接发来的消息
+                if (_dicChildProcPipeConn == null || !_dicChildProcPipeConn.Values.Contains(objClientConnection))
+                {
+                    return;
+                }
+
                 //序列化连接类型
                 object objTransConn =
                     IVYTranslateProtocol.TransRespArrayToProtocol(in byteMessage, out IVYPrivProtocolHead stuPrivProtocolHead);
