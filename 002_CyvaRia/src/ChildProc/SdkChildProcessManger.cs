@@ -104,7 +104,7 @@ namespace CyvaRia.ChildProc
                     {
                         return bRet;
                     }
-                    EnsureChildProcessInMutex(nDevFactory, nDevType, bIsStopChildProcessCMD, sDevUniqueKey);
+                    bRet = EnsureChildProcessInMutex(nDevFactory, nDevType, bIsStopChildProcessCMD, sDevUniqueKey);
                 }
             }
             catch (Exception ex)
@@ -163,6 +163,7 @@ namespace CyvaRia.ChildProc
                         // lookup made in between never points at a slot that is being dropped.
                         UpdateProcessIndexToMap(ref sDevUniqueKey, -1);
                         UpdateChildProcessToMapInMutex(-1, nDevType, sDevUniqueKey, ref objSDKClientProcess);
+                        UpdateProcessIndexToMap(ref sDevUniqueKey, -1);
                     }
                 }
 
@@ -213,6 +214,11 @@ namespace CyvaRia.ChildProc
                             return true;
                         }
                     }
+                }
+
+                if (bIsStopChildProcessCMD)
+                {
+                    return bRet;
                 }
 
                 //准备开启子进程
