@@ -297,10 +297,10 @@ namespace CyvaRia.Model.FileRelated
                 // check only need to look for one character.
                 if (Enumerable.Contains<char>(sPath, '/'))
                     sPath = sPath.Replace('/', '\\');
-                // This folds every "\\" pair into one, which also turns a UNC prefix into a single
-                // backslash.
+                // This folds every "\\" pair into one, but a leading UNC prefix is kept as it
+                // is.
                 if (sPath.Contains(@"\\"))
-                    sPath = sPath.Replace(@"\\", @"\");
+                    sPath = sPath.StartsWith(@"\\") ? @"\\" + sPath.Substring(2).Replace(@"\\", @"\") : sPath.Replace(@"\\", @"\");
                 if (Enumerable.Contains<char>(sPath, '.'))//file name ,so ignore it
                     sPath = sPath.Substring(0, sPath.LastIndexOf('\\'));
                 if (sPath.LastIndexOf('\\') < sPath.Length - 1)
