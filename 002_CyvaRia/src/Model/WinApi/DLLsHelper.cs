@@ -213,7 +213,7 @@ namespace CyvaRia.Model.WinApi
                 }
             }
 
-            return bIsD3DEnvInstalled;
+            return !bIsD3DEnvInstalled;
         }
 
         /// <summary>
