@@ -81,6 +81,7 @@ namespace CyvaRia.Protocol.Defines
                 szOpenId = objReq.szOpenId;
                 szAccessToken = objReq.szAccessToken;
                 szCloudUrlHead = objReq.szCloudUrlHead;
+                szSupport24HStoreDevMacs = objReq.szSupport24HStoreDevMacs;
 
                 // Runs after the copy because _bHasEncoded was copied too. Decryption only happens
                 // when the source had been encrypted.
