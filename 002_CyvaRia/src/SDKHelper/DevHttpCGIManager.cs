@@ -158,8 +158,8 @@ namespace CyvaRia.SDKHelper
 
 
                 Task<string> sCGIResp = HttpWebSockHelper.HttpGetRequestNoUsingUrlEncode(sHttpRequestUrlContainsGetParameters, dicReqHeaders, dicReqParameters, Encoding.UTF8);
-                sCGIResp.Wait(nWaitMillionSeconds);
-                if (sCGIResp == null)
+                bool bCompleted = sCGIResp.Wait(nWaitMillionSeconds);
+                if (sCGIResp == null || !bCompleted)
                 {
                     return bRet;
                 }
