@@ -35,8 +35,8 @@ namespace CyvaRia.SDKHelper
                     ref strRespParams);
                 CynoNia.Model.Log.DordaNix.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
 
-                // nRet keeps the command's error code, which is also what the catch block returns
-                // if a later step throws.
+                // nRet keeps the command's error code; if a later step throws, the catch block
+                // returns nRet when it is nonzero and the initial failure value 1 otherwise.
                 if (nRet != 0)
                     return nRet;
                 object objDevInfoResult;
@@ -232,7 +232,7 @@ namespace CyvaRia.SDKHelper
             catch (System.Exception ex)
             {
                 CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref ex);
-                return nRet;
+                return nRet != 0 ? nRet : 1;
             }
             //feature_393 Here we should try to get the real Mac from SessionId (if available),
             //as cloud mode here could not know the real device mac as general UID mode not support GET_MAC(0x22069) command.
