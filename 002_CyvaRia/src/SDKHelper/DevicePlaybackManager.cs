@@ -2052,6 +2052,10 @@ namespace CyvaRia.SDKHelper
                 {
                     try
                     {
+                        if (nArrOutBytesLen - nReadIndex < nPackageSize)
+                        {
+                            break;
+                        }
                         Array.Copy(arrRecordListOutBytes, nReadIndex, arrTmpResultBytes, 0, nPackageSize);
                         nReadIndex += nPackageSize;
                         // A short final package means the out buffer ended mid-package; it is
@@ -2419,6 +2423,10 @@ namespace CyvaRia.SDKHelper
                 {
                     try
                     {
+                        if (nSegmentLength - nReadIndex < nPackageSize)
+                        {
+                            break;
+                        }
                         Array.Copy(arrRecordListOutBytes, nReadIndex, arrTmpResultBytes, 0,
                             nPackageSize);
                         nReadIndex += nPackageSize;
@@ -2563,6 +2571,10 @@ namespace CyvaRia.SDKHelper
 
                 while (nReadIndex < nSegmentLength)
                 {
+                    if (nSegmentLength - nReadIndex < nPackageSize)
+                    {
+                        break;
+                    }
                     Array.Copy(arrRecordListOutBytes, nReadIndex, arrTmpResultBytes, 0, nPackageSize);
                     nReadIndex += nPackageSize;
                     if (nReadIndex > nSegmentLength)
