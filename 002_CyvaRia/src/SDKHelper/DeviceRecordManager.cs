@@ -164,9 +164,10 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                // Exceptions are parsed and swallowed; the caller gets whatever nRet held at that
-                // point, which may still be the 0 from login.
+                // Exceptions are parsed and swallowed; the caller gets a failure code rather than
+                // the 0 from login.
                 ExceptionHelper.ExceptionParser(false, ref ex);
+                nRet = 1;
             }
 
             return nRet;
