@@ -242,7 +242,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (nNVRLogCount > 1)
                 {
                     //添加请求日志
-                    for (int nIndex = 0; nIndex < nNVRLogCount; nIndex++)
+                    for (int nIndex = 1; nIndex < nNVRLogCount; nIndex++)
                     {
                         objNVRLogReqParams.page += 1;
 
