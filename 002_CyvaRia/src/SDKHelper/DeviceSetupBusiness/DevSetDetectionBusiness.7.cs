@@ -57,6 +57,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     {
                         // The flag is set before the command is sent, so it stays true even if the
                         // command later fails.
+                        if (objDevDetectAreaStyle == null)
+                        {
+                            objDevDetectAreaStyle = new DevDetectAreaStyle();
+                        }
                         objDevDetectAreaStyle._bIsNewIVYHumanDetectMode = true;
                         uiCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_HUMAN_DECTECT_EX_CONFIG;
                     }
