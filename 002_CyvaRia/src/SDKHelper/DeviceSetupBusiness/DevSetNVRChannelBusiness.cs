@@ -68,7 +68,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				string[] arrLowestAppFirmwareVersion = sLowAppFirmwareVer.Split('.');
 				string[] arrCurAppFirmwareVersion = objDevInfosFromRequest.firmwareVersion.Split('.');
 
-				bool isHighestVersion = false, isLowestVersion = false;
+				bool isHighestVersion = false, isLowestVersion = false, isHighestDecided = false, isLowestDecided = false;
 				int intHighestSysFirmwareItem = 0, intLowestSysFirmwareItem = 0, intCurFirmwareItem = 0;
 				int intHighestAppFirmwareItem = 0, intLowestAppFirmwareItem = 0, intCurAppFirmwareItem = 0;
 				int intIndex = 0;
@@ -92,13 +92,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 							intHighestSysFirmwareItem = intCurFirmwareItem = 0;
 						else
 						{
-							// The lowest and current arrays are indexed with the highest array's
-							// length, so a current or lowest version with fewer components throws
-							// here; the inner catch logs it and the loop moves to the next
-							// component.
+							// A lowest or current version with fewer components than the highest
+							// counts as 0 past its own end.
 							intHighestSysFirmwareItem = Convert.ToInt32(arrHighestSysFirmwareVersion[intIndex]);
-							intLowestSysFirmwareItem = Convert.ToInt32(arrLowestSysFirmwareVersion[intIndex]);
-							intCurFirmwareItem = Convert.ToInt32(arrCurSysFirmwareVersion[intIndex]);
+							intLowestSysFirmwareItem = intIndex < arrLowestSysFirmwareVersion.Length ? Convert.ToInt32(arrLowestSysFirmwareVersion[intIndex]) : 0;
+							intCurFirmwareItem = intIndex < arrCurSysFirmwareVersion.Length ? Convert.ToInt32(arrCurSysFirmwareVersion[intIndex]) : 0;
 						}
 						
 						if(intIndex >= intHighestAppFirmwareLength)
@@ -106,28 +104,32 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 						else
 						{
 							intHighestAppFirmwareItem = Convert.ToInt32(arrHighestAppFirmwareVersion[intIndex]);
-							intLowestAppFirmwareItem = Convert.ToInt32(arrLowestAppFirmwareVersion[intIndex]);
-							intCurAppFirmwareItem = Convert.ToInt32(arrCurAppFirmwareVersion[intIndex]);
+							intLowestAppFirmwareItem = intIndex < arrLowestAppFirmwareVersion.Length ? Convert.ToInt32(arrLowestAppFirmwareVersion[intIndex]) : 0;
+							intCurAppFirmwareItem = intIndex < arrCurAppFirmwareVersion.Length ? Convert.ToInt32(arrCurAppFirmwareVersion[intIndex]) : 0;
 						}
 
 						// The hardware component decides first and the firmware component is only
 						// consulted on a tie, so hardware 3/firmware 1 outranks hardware
 						// 2/firmware 9.
-						if (intHighestSysFirmwareItem < intCurFirmwareItem)
+						if (!isHighestDecided && intHighestSysFirmwareItem < intCurFirmwareItem)
 							isHighestVersion = true;
-						else if (intHighestSysFirmwareItem == intCurFirmwareItem)
+						else if (!isHighestDecided && intHighestSysFirmwareItem == intCurFirmwareItem)
 						{
 							if (intHighestAppFirmwareItem < intCurAppFirmwareItem)
 								isHighestVersion = true;
 						}
+						if (intHighestSysFirmwareItem != intCurFirmwareItem || intHighestAppFirmwareItem != intCurAppFirmwareItem)
+							isHighestDecided = true;
 				
-						if (intCurFirmwareItem < intLowestSysFirmwareItem)
+						if (!isLowestDecided && intCurFirmwareItem < intLowestSysFirmwareItem)
 							isLowestVersion = true;
-						else if (intLowestSysFirmwareItem == intCurFirmwareItem)
+						else if (!isLowestDecided && intLowestSysFirmwareItem == intCurFirmwareItem)
 						{
 							if (intCurAppFirmwareItem < intLowestAppFirmwareItem)
 								isLowestVersion = true;
 						}
+						if (intLowestSysFirmwareItem != intCurFirmwareItem || intLowestAppFirmwareItem != intCurAppFirmwareItem)
+							isLowestDecided = true;
 
 						if (isHighestVersion)
 						{
