@@ -77,10 +77,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objMail);
                 if (!bTrueIsSaveMailFalseIsTest)
                 {
-                    // The replace works on the whole serialized text, so every occurrence of
-                    // "server" is renamed, in keys and values alike. Only the test command gets
-                    // "smtpServer"; the save command keeps "server".
-                    sJson = sJson.Replace("server", "smtpServer");
+                    // The replace matches the quoted key followed by its colon, so only the
+                    // "server" key is renamed and values are left as they are. Only the test
+                    // command gets "smtpServer"; the save command keeps "server".
+                    sJson = sJson.Replace("\"server\":", "\"smtpServer\":");
                 }
 
                 string sResp = string.Empty;   
