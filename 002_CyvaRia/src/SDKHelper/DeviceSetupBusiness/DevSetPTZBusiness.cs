@@ -91,8 +91,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
         /// <summary>
         /// This method reads and parses the reply itself instead of calling ParseCmdRespToResult.
-        /// It also never applies the NVR channel rewrite, so the same body and command go to an IPC
-        /// and to an NVR channel.
+        /// It applies the same NVR channel rewrite as the other methods before sending.
         /// </summary>
         public static int GetPresetPointListInfos(string sSelectedPointName, ref int nResult, ref string sNotification, in CyvaRia.Defines.SetupViewDevParams objDevParams, out JArray objRespArray)
         {
@@ -111,6 +110,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 dynamic objConfigResp = null;
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_GET_PRESET_PTINT_INFO).ToString() + "}";
+
+                if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
+                {
+                    CynoNia.SDK.JsonNVRChanCGI glnvr;
+                    DeviceCmdManager.GetJsonNVRChanCGICmd(objDevParams._objNVRChannelInfo.model,
+                        IVY_NVR_CGITYPE.IVY_CGI_DEV_PTZ, objDevParams, ref sSetPTZCommand, out uiCommand, out glnvr);
+                }
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
@@ -787,9 +793,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 object objConfigResp;
 
-                // The result of the first command is not checked here. The second command is sent
-                // regardless, and the returned nResult reflects only the second reply.
+                // The result of the first command is checked here. The second command is sent only
+                // when the first succeeds.
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
+                if (nResult != 0)
+                {
+                    return nResult;
+                }
 
                 // The response buffer is cleared so the second parse never reads the reply left
                 // over from the first command.
