@@ -142,8 +142,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_AUDIO_ENABLE_STATE;
                 string sRetData = "";
-                // The channel is fixed at 0 here, unlike the getter, which sends _nOperateChannel.
-                string sSendData = "{\"channel\": 0, \"volume\":" + nAudioVolume.ToString() + "}";
+                // The channel is _nOperateChannel here, as in the getter.
+                string sSendData = "{\"channel\": " + objDevParams._nOperateChannel + ", \"volume\":" + nAudioVolume.ToString() + "}";
                 byte[] arySendData = Encoding.Default.GetBytes(sSendData);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
