@@ -254,10 +254,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 else
                 {
-                    // If GetDevBaseInfos yields null, the null-conditional chain gives a null
-                    // bool? and this cast throws; the catch below then swallows it and nResult
-                    // keeps its incoming value.
-                    bIsFloodLightModel = (Boolean)objDevParams?.GetDevBaseInfos ( ref objDevBaseInfos )?.IsNorvenixF41();
+                    // If GetDevBaseInfos yields null, the null-conditional chain gives null and
+                    // the device is treated as not being a flood-light model.
+                    bIsFloodLightModel = (Boolean)(objDevParams?.GetDevBaseInfos ( ref objDevBaseInfos )?.IsNorvenixF41() ?? false);
                 }
                 // Recorder channels with abilities and CGI-capable devices share the JSON command
                 // path; only the command text and code differ. Any other SDK type except IVY_ONLY
