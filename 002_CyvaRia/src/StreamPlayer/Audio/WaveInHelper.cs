@@ -115,7 +115,7 @@ namespace CyvaRia.StreamPlayer.Audio
                 }
 
                 int i = 0, nCurLen = 0;
-                byte[] byCacheData = e.Buffer;
+                byte[] byCacheData = e.Buffer.Take(e.BytesRecorded).ToArray();
                 if (StringHelper.IsEmpty(ref byCacheData))
                 {
                     return;
@@ -149,8 +149,8 @@ namespace CyvaRia.StreamPlayer.Audio
 
                         // The callback gets the shared static array by ref. If it replaces the
                         // array, the next loop step overwrites that change.
-                        _WaveInDataFun?.Invoke(ref _byteWaveInData);
                         i += nCurLen;
+                        _WaveInDataFun?.Invoke(ref _byteWaveInData);
                     }
                     catch (Exception ex1)
                     {
