@@ -30,8 +30,8 @@ namespace CyvaRia.StreamPlayer.Audio
         /// </summary>
         private bool _bIsInited = false;
         /// <summary>
-        /// Stored on init but never applied to the stereo volumes here, so a new player sounds on
-        /// both sides until SetPlayChannel is called while running.
+        /// Stored on init and applied to the stereo volumes when the player is built; later
+        /// changes go through SetPlayChannel while running.
         /// </summary>
         private PCMPlayerChannel _nAudioChannel;
 
@@ -101,9 +101,11 @@ namespace CyvaRia.StreamPlayer.Audio
 
                     //声道
                     _objMonoToStereo = new MonoToStereoProvider16(_objBufferWaveProvider);
+                    _objMonoToStereo.LeftVolume = playerChannel == PCMPlayerChannel.Right ? 0 : 1;
+                    _objMonoToStereo.RightVolume = playerChannel == PCMPlayerChannel.Left ? 0 : 1;
 
                     //创建新的音频播放输出拷贝
-                    _objWaveOutPlayer = new WaveOut();
+                    _objWaveOutPlayer = new WaveOut { DeviceNumber = deviceNumber };
 
                     //设置声音播放特性
                     if (_objMonoToStereo != null)
@@ -131,8 +133,8 @@ namespace CyvaRia.StreamPlayer.Audio
         {
             try
             {
-                // deviceNumber is passed along but InitWaveoutHelper opens WaveOut with its
-                // default device.
+                // deviceNumber is passed along and InitWaveoutHelper opens WaveOut on that
+                // device.
                 InitWaveoutHelper(sampleRate, deviceNumber, playerChannel);
             }
             catch (Exception ex)
