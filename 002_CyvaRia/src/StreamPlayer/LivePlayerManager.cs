@@ -89,10 +89,10 @@ namespace CyvaRia.StreamPlayer
             {
                 foreach (string strCurDevPlayKey in listNeedDelChanKey)
                 {
-                    // Returns rather than skipping, so the first key with no player module ends
-                    // the whole loop and any later keys in the list are left untouched.
+                    // A key with no player module is skipped, so later keys in the list are still
+                    // handled.
                     if (!_dicLivePlayerModules.ContainsKey(strCurDevPlayKey))
-                        return;
+                        continue;
 
                     switch (nOperateMode)
                     {
