@@ -254,9 +254,8 @@ namespace CyvaRia.StreamPlayer.Video
                         return;
                     }
                     // The flag is still true when no decoder has been built since the last
-                    // cleanup, so a second call returns here and does nothing. This also skips
-                    // releasing the D3D image source on Dispose if no key frame was ever decoded.
-                    if (_bNeedCreateNewFFmpegFlag)
+                    // cleanup, so a second call outside disposal returns here and does nothing.
+                    if (_bNeedCreateNewFFmpegFlag && !bIsCallAtDispose)
                     {
                         return;
                     }
@@ -408,13 +407,13 @@ namespace CyvaRia.StreamPlayer.Video
                     }
 
                     bIsRendered = DoFFmpegDecodeND3DPlayInLock(bIsLiveNotPlayback, nSourceAVCodecId, in pFrame, ref byteFrameData, out bIsNeedRecreateDecoder, out bIsVideoDataNotAvaiable, out nDstRenderWidth, out nDstRenderHeight, out pDstRenderBuff);
-                }
 
-                // Drawing happens after the FFmpeg lock is released. It reads the decoded data
-                // from _objStreamFrameDatas or the returned buffer pointer.
-                if (bIsRendered)
-                {
-                    bIsRendered = RenderYUVToD3DImageSourceUsingLock(bIsVideoDataNotAvaiable, bIsNewVideoStream, nDstRenderWidth, nDstRenderHeight, in pDstRenderBuff, in pFrame);
+                    // Drawing happens while the FFmpeg read lock is still held. It reads the decoded data
+                    // from _objStreamFrameDatas or the returned buffer pointer.
+                    if (bIsRendered)
+                    {
+                        bIsRendered = RenderYUVToD3DImageSourceUsingLock(bIsVideoDataNotAvaiable, bIsNewVideoStream, nDstRenderWidth, nDstRenderHeight, in pDstRenderBuff, in pFrame);
+                    }
                 }
                 DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("#######FFmpeg Decode end with: [{0}]", bIsRendered));
             }
