@@ -224,6 +224,12 @@ namespace CyvaRia.StreamPlayer.Video
                         _ptrDecodedBufferToCapture = IntPtr.Zero;
                     }
 
+                    if (_ptrDecodedBufferToRenderScale != IntPtr.Zero)
+                    {
+                        Marshal.FreeHGlobal(_ptrDecodedBufferToRenderScale);
+                        _ptrDecodedBufferToRenderScale = IntPtr.Zero;
+                    }
+
                     if (_pHardwareAVCodecParameters != null)
                     {
                         fixed (AVCodecParameters** ppAVCodecParameters = &_pHardwareAVCodecParameters)
