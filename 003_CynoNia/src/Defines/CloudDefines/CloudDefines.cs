@@ -604,8 +604,9 @@ namespace CynoNia.Defines.CloudDefines
             {
                 switch (sResolution)
                 {
-                    // Only 3840 by 2560 maps to HIGH. The common 4K size 3840 by 2160 falls
-                    // through to PRIMARY.
+                    // Both 3840 by 2160 and 3840 by 2560 map to HIGH.
+                    case "3840*2160":
+                    case "3840x2160":
                     case "3840*2560":
                     case "3840x2560":
                         nSolutionIndex = (int)RtmpPushStreamSolutionType.RTMP_PUSH_STREAM_SOLUTION_HIGH;
