@@ -237,6 +237,7 @@ namespace CynoNia.Defines
     public class StreamFrameDatas
     {
         private bool _bIsYUVInAllocMode = false;
+        private int _nAllocVideoHeight = 0, _nAllocVideoStride = 0;
         public IntPtr _ptrY0Buffer = IntPtr.Zero, _ptrUBuffer = IntPtr.Zero, _ptrY1Buffer = IntPtr.Zero, _ptrVBuffer = IntPtr.Zero, _ptrHardwareDecodeSurface = IntPtr.Zero;
         public bool _bIsHardwareDecode = false;
         /// <summary>
@@ -261,8 +262,11 @@ namespace CynoNia.Defines
                 _nStreamUWidth = 0;
                 _nStreamVWidth = 0;
 
-                // Y0, U and V memory is freed here only after AllocBuffer has set alloc mode;
-                // otherwise the pointers are just cleared, and Y1 is left as it is.
+                // Y0, Y1, U and V memory is freed here only after AllocBuffer has set alloc mode;
+                // otherwise the pointers are just cleared.
+                if (_ptrY1Buffer != IntPtr.Zero && _bIsYUVInAllocMode)
+                    Marshal.FreeHGlobal(_ptrY1Buffer);
+                _ptrY1Buffer = IntPtr.Zero;
                 if (_ptrY0Buffer != IntPtr.Zero && _bIsYUVInAllocMode)
                     Marshal.FreeHGlobal(_ptrY0Buffer);
                 _ptrY0Buffer = IntPtr.Zero;
@@ -350,8 +354,12 @@ namespace CynoNia.Defines
                 // Alloc mode is switched on first so that ResetBufferIntPtr later releases these
                 // unmanaged planes.
                 _ptrStreamAllInOne = IntPtr.Zero;
+                bool bHeightGrown = _nAllocVideoHeight < nVideoHeight;
+                bool bStrideGrown = _nAllocVideoStride < nVideoStride;
+                _nAllocVideoHeight = nVideoHeight;
+                _nAllocVideoStride = nVideoStride;
                 //Y0
-                if (_nStreamY0Width < nYWidth)
+                if (_nStreamY0Width < nYWidth || bHeightGrown)
                 {
                     if (_ptrY0Buffer != IntPtr.Zero)
                     {
@@ -365,7 +373,7 @@ namespace CynoNia.Defines
                 }
                 _nStreamY0Width = nYWidth;
                 //Y1
-                if (_nStreamY1Width < nYWidth)
+                if (_nStreamY1Width < nYWidth || bHeightGrown)
                 {
                     if (_ptrY1Buffer != IntPtr.Zero)
                     {
@@ -378,7 +386,7 @@ namespace CynoNia.Defines
                 _nStreamY1Width = nYWidth;
 
                 //U
-                if (_nStreamUWidth < nUWidth)
+                if (_nStreamUWidth < nUWidth || bStrideGrown)
                 {
                     if (_ptrUBuffer != IntPtr.Zero)
                     {
@@ -391,7 +399,7 @@ namespace CynoNia.Defines
                 }
                 _nStreamUWidth = nUWidth;
                 //V
-                if (_nStreamVWidth < nVWidth)
+                if (_nStreamVWidth < nVWidth || bStrideGrown)
                 {
                     if (_ptrVBuffer != IntPtr.Zero)
                     {
