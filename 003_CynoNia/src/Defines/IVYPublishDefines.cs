@@ -47,9 +47,8 @@ namespace CynoNia.Defines
             sFactoryUpgradeName = "";
             try
             {
-                // The switch tests the literal Norvenix rather than _nVMSCompany, so the Norvenix
-                // name is always the one chosen whatever brand is configured.
-                switch (VMSCompany.Norvenix)
+                // The switch tests _nVMSCompany, so the name chosen follows the configured brand.
+                switch (_nVMSCompany)
                 {
                     case VMSCompany.Norvenix:
                         sFactoryUpgradeName = _sNorvenixVMSUpgradeName;
