@@ -124,8 +124,9 @@ namespace CynoNia.Model.Http
                         return true;
                     }
 
-                    if (_objAsyncDownloadClient == null)
+                    if (_objAsyncDownloadClient == null || !_objAsyncDownloadClient.IsBusy)
                     {
+                        _objAsyncDownloadClient?.Dispose();
                         _objAsyncDownloadClient = new WebClient();
                     }
 
@@ -141,6 +142,7 @@ namespace CynoNia.Model.Http
                     else { _objAsyncDownloadClient.DownloadFileCompleted += Client_DownloadFileCompleted; }
 
                     _objAsyncDownloadClient.DownloadFileAsync(new Uri(sUrlForDownload), sVMSUpgradeDownloadTempFullPath);
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -524,6 +526,7 @@ namespace CynoNia.Model.Http
                     {
                         if (_dicHttpClientCache.TryGetValue(cacheKey, out var cachedClient))
                         {
+                            cert?.Dispose();
                             return cachedClient;
                         }
 
@@ -574,6 +577,10 @@ namespace CynoNia.Model.Http
 
                     return objHttpClient.SendAsync(objHttpRequestMessage, HttpCompletionOption.ResponseHeadersRead, cts.Token).ConfigureAwait(false).GetAwaiter().GetResult();
                 }
+            }
+            catch (Exception ex) when (ex is OperationCanceledException || ex is HttpRequestException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
