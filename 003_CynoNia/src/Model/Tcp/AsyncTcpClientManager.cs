@@ -30,6 +30,11 @@ namespace CynoNia.Model.Tcp
         /// ConcurrentDictionary itself.
         /// </summary>
         private static readonly object _lockObject = new object();
+
+        /// <summary>
+        /// Clients whose connect attempt has not yet completed.
+        /// </summary>
+        private static readonly ConcurrentDictionary<AsyncTcpClient, byte> _connectingClients = new ConcurrentDictionary<AsyncTcpClient, byte>();
         
 
         /// <summary>
@@ -74,6 +79,11 @@ namespace CynoNia.Model.Tcp
                         // 连接已存在并且有效，直接返回
                         return sAsyncTcpClientOperateKey;
                     }
+                    else if (oldClient != null && _connectingClients.ContainsKey(oldClient))
+                    {
+                        // Another caller is still connecting this client
+                        return string.Empty;
+                    }
                     else
                     {
                         // 连接已断开，移除并重新创建
@@ -86,9 +96,18 @@ namespace CynoNia.Model.Tcp
                 // same key fails its TryAdd and gets an empty string instead of opening a second
                 // socket.
                 var newClient = new AsyncTcpClient(onDataReceivedCallback);
+                _connectingClients.TryAdd(newClient, 0);
                 if( _dicAsyncTcpClients.TryAdd(sAsyncTcpClientOperateKey, newClient))
                 {
-                    var isConnected = await newClient.ConnectAsync(bIsPublisherTool, sServerIPAddress, nServerPort, sAsyncTcpClientOperateKey);
+                    bool isConnected;
+                    try
+                    {
+                        isConnected = await newClient.ConnectAsync(bIsPublisherTool, sServerIPAddress, nServerPort, sAsyncTcpClientOperateKey);
+                    }
+                    finally
+                    {
+                        _connectingClients.TryRemove(newClient, out _);
+                    }
                     // On a failed connect the entry is removed again and the empty string tells
                     // the caller there is no usable key.
                     if (!isConnected)
@@ -107,6 +126,7 @@ namespace CynoNia.Model.Tcp
                 {
                     // Another caller won the TryAdd race for this key; this unused client is
                     // closed and the caller receives an empty string.
+                    _connectingClients.TryRemove(newClient, out _);
                     newClient?.AutoCloseSocketThenReconnect();
                     sAsyncTcpClientOperateKey = string.Empty;
                 }
