@@ -152,8 +152,7 @@ namespace CynoNia.Model.WinApi
                 {
                     return sUnicodeBuffer;
                 }
-                byte[] bytes = System.Text.Encoding.Unicode.GetBytes(sUnicodeBuffer);
-                return System.Text.Encoding.Unicode.GetString(bytes);
+                return System.Text.RegularExpressions.Regex.Replace(sUnicodeBuffer, @"\\u([a-fA-F0-9]{4})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
             }
             catch (Exception ex)
             {
@@ -1551,7 +1550,7 @@ namespace CynoNia.Model.WinApi
                     byte[] byNewContent = FromBase64String(sUrlEncodedStr);
                     //  先转unicode，再解码
                     string sOutput = Encoding.UTF8.GetString(byNewContent);
-                    sString = WebUtility.UrlDecode(sUrlEncodedStr);
+                    sString = WebUtility.UrlDecode(sOutput);
                 }
             }
             catch (Exception ex)
@@ -1589,10 +1588,7 @@ namespace CynoNia.Model.WinApi
                 string[] szFromVersion = sFromVersion.Split(cSplitContent);
                 string[] szToVersion = sToVersion.Split(cSplitContent);
                 //  区块数少于目标版本则返回-1
-                if (szFromVersion.Length < szToVersion.Length)
-                {
-                    return nValue = -1;
-                }
+                int nPartCountResult = szFromVersion.Length < szToVersion.Length ? -1 : (szFromVersion.Length > szToVersion.Length ? 1 : 0);
 
                 int nLoopIndex = 0, nToValue = 0, nFromValue = 0;
                 foreach (string sValue in szFromVersion)
@@ -1623,6 +1619,7 @@ namespace CynoNia.Model.WinApi
 
                     nLoopIndex++;
                 }
+                nValue = nPartCountResult;
             }
             catch (Exception ex)
             {
@@ -1857,7 +1854,7 @@ namespace CynoNia.Model.WinApi
                 {
                     strResult = (nMemorySpace / 1024 / 1024 / 1024).ToString();
                     cValue = (nMemorySpace / 1024 / 1024) % 1024;
-                    cValue = cValue * 100 / 1024;
+                    cValue = Math.Floor(cValue * 10 / 1024);
                     if (cValue > 0)
                     {
                         strResult = strResult + "." + cValue.ToString().Substring(0, 1);
@@ -1868,7 +1865,7 @@ namespace CynoNia.Model.WinApi
                 {
                     strResult = (nMemorySpace / 1024 / 1024).ToString();
                     cValue = (nMemorySpace / 1024) % 1024;
-                    cValue = cValue * 100 / 1024;
+                    cValue = Math.Floor(cValue * 10 / 1024);
                     if (cValue > 0)
                     {
                         strResult = strResult + "." + cValue.ToString().Substring(0, 1);
@@ -1879,7 +1876,7 @@ namespace CynoNia.Model.WinApi
                 {
                     strResult = (nMemorySpace / 1024).ToString();
                     cValue = nMemorySpace % 1024;
-                    cValue = cValue * 100 / 1024;
+                    cValue = Math.Floor(cValue * 10 / 1024);
                     if (cValue > 0)
                     {
                         strResult = strResult + "." + cValue.ToString().Substring(0, 1);
