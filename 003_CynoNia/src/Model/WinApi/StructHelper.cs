@@ -30,8 +30,8 @@ namespace CynoNia.Model.WinApi
                 }
             }
             /// <summary>
-            /// The char overload copies chars as two-byte units, while the allocation below is
-            /// sized in elements plus one.
+            /// The char overload copies chars as two-byte units, and the allocation below is
+            /// sized in bytes plus one.
             /// </summary>
             public BytesToIntPtrHelper(ref char[] bytesData)
             {
@@ -84,7 +84,7 @@ namespace CynoNia.Model.WinApi
 
                     // One extra byte is allocated beyond the copied length, and that byte is never
                     // written here.
-                    _ptrDstData = Marshal.AllocHGlobal(nLength + 1);
+                    _ptrDstData = Marshal.AllocHGlobal(nLength * sizeof(char) + 1);
 
                     Marshal.Copy(byteInput, 0, _ptrDstData, nLength);
                 }
