@@ -28,6 +28,8 @@ public class SystemHelper
 
     private delegate int InstallUIHandler(IntPtr context, int messageType, string message);
 
+    private static readonly InstallUIHandler _objInstallUIHandler = new InstallUIHandler(Handler);
+
     public struct SYSTEMTIME
     {
         public ushort Year;
@@ -125,9 +127,9 @@ public class SystemHelper
         bool bRes = false;
         try
         {
-            // The delegate passed to native code is not stored in a field, so it must stay
+            // The delegate passed to native code is stored in a static field, so it stays
             // reachable for as long as MSI may call back during this install.
-            MsiSetExternalUI(new InstallUIHandler(Handler), 575, IntPtr.Zero);
+            MsiSetExternalUI(_objInstallUIHandler, 575, IntPtr.Zero);
             MsiInstallProduct(sInstallSourcePath, sInstallCmd);
             return true;
         }
