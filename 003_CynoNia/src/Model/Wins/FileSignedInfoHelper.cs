@@ -21,6 +21,7 @@ namespace CynoNia.Model.Wins
                 // the catch block.
                 X509Certificate2 x509Certificate2 = new X509Certificate2(sFileFullName);
                 x509Certificate2.GetEffectiveDateString();
+                bsigned = true;
             }
             catch (Exception ex)
             {
