@@ -341,14 +341,24 @@ namespace CynoNia.Model.Wins
                     strExactStartup.Length;
                 String strConfigL = strCurrentConfig.Substring(0, nRumtimeHeaderIndex1);
                 String strConfigR = strCurrentConfig.Substring(nRumtimeHeaderIndex1);
-                // When the current config already has a closing runtime tag, the right part starts
-                // after it instead, so everything between the anchor tag and that tag is replaced.
-                // Any other section sitting between them is lost too.
+                // When the current config already has a closing runtime tag after the anchor, the
+                // right part starts after it instead, so everything between the anchor tag and that
+                // tag is replaced. Any other section sitting between them is lost too. A runtime
+                // block placed before the anchor is replaced where it stands.
                 if (strCurrentConfig.Contains(_sConfigRuntimeTail))
                 {
                     int nRumtimeTailIndex1 = strCurrentConfig.IndexOf(_sConfigRuntimeTail) +
                         _sConfigRuntimeTail.Length;
-                    strConfigR = strCurrentConfig.Substring(nRumtimeTailIndex1);
+                    int nRumtimeHeaderIndex2 = strCurrentConfig.IndexOf(_sConfigRuntimeHeader);
+                    if (nRumtimeTailIndex1 >= nRumtimeHeaderIndex1)
+                    {
+                        strConfigR = strCurrentConfig.Substring(nRumtimeTailIndex1);
+                    }
+                    else if (nRumtimeHeaderIndex2 >= 0 && nRumtimeHeaderIndex2 < nRumtimeTailIndex1)
+                    {
+                        strConfigL = strCurrentConfig.Substring(0, nRumtimeHeaderIndex2);
+                        strConfigR = strCurrentConfig.Substring(nRumtimeTailIndex1);
+                    }
                 }
                 if (File.Exists(sLogFile))
                 {
@@ -604,12 +614,16 @@ namespace CynoNia.Model.Wins
                         {// no .avi or .mp4, or formatted pattern.
                             continue;
                         }
-                        // sFileNameNew ends up holding the result for the last file checked, which
-                        // is often empty, and not necessarily the file that was renamed.
+                        // sFileNameNew keeps the new name of the file that was renamed.
+                        String sFileNameNewOne;
                         RenameOrDeleteRecordFile(pFile.Name, objFileBeginTime, objFileEndTime,
                             nStreamType,
                             ref sFileFullNameOld,
-                            out sFileNameNew);
+                            out sFileNameNewOne);
+                        if (!StringHelper.IsEmpty(sFileNameNewOne))
+                        {
+                            sFileNameNew = sFileNameNewOne;
+                        }
                     }
                     catch (Exception ex)
                     {
