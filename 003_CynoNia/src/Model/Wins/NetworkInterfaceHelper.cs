@@ -18,8 +18,8 @@ namespace CynoNia.Model.Wins
     public class NetworkInterfaceHelper
     {
         /// <summary>
-        /// Cached gateway and DNS values shared by all callers; once all three are filled, later
-        /// lookups return them without scanning adapters again.
+        /// Cached gateway and DNS values shared by all callers; once the gateway and first DNS are
+        /// filled, later lookups return them without scanning adapters again.
         /// </summary>
         private static string _sGateWay = string.Empty;
         private static string _sDNS1 = string.Empty;
@@ -283,8 +283,8 @@ namespace CynoNia.Model.Wins
 
             try
             {
-                // Returns at once when all three cached values are already set; partially filled
-                // caches trigger a fresh scan.
+                // Returns at once when the cached gateway and first DNS are already set; otherwise
+                // a fresh scan runs.
                 if (IsNetworkDetailOK(ref sGateway, ref sDNS1, ref sDNS2))
                 {
                     return true;
@@ -383,11 +383,10 @@ namespace CynoNia.Model.Wins
                 sDNS1 = _sDNS1;
                 sDNS2 = _sDNS2;
 
-                // Success requires gateway and both DNS servers; a network with a single DNS
-                // server always yields false here.
+                // Success requires gateway and the first DNS server; the second DNS server is
+                // optional.
                 if (_sGateWay != null && _sGateWay.Length > 0 &&
-                    _sDNS1 != null && _sDNS1.Length > 0 &&
-                    _sDNS2 != null && _sDNS2.Length > 0)
+                    _sDNS1 != null && _sDNS1.Length > 0)
                 {
                     return true;
                 }
