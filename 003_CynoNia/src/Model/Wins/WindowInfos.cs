@@ -213,7 +213,7 @@ namespace CynoNia.Model.Wins
             set
             {
                 _objGridLength = value;
-                this.OnPropertyChanged("objGridLength");
+                this.OnPropertyChanged("ObjGridLength");
             }
         }
         /// <summary>
@@ -394,10 +394,10 @@ namespace CynoNia.Model.Wins
             try
             {
                 string sOSVersion = string.Empty;
-                sOSVersion += Environment.OSVersion.Version.Major.ToString() + ".";
+                sOSVersion += Environment.OSVersion.Version.Major.ToString();
                 if (Environment.OSVersion.Version.Major < 10)
                 {
-                    sOSVersion += Environment.OSVersion.Version.Minor.ToString();
+                    sOSVersion += "." + Environment.OSVersion.Version.Minor.ToString();
                 }
 
                 switch (sOSVersion)
