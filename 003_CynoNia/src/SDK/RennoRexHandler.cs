@@ -314,7 +314,7 @@ namespace CynoNia.SDK
         [DllImport(_sTorroBexSdk64Dll, CharSet = CharSet.Auto, EntryPoint = "ALVOVIA_SetEventCallback")]
         public static extern int ALVOVIA_SetEventCallback(uint handle, ALVOVIA_FUN_EVENT_CB cb, IntPtr userData);
 
-        [DllImport(_sTorroBexSdk64Dll, CharSet = CharSet.Auto, EntryPoint = "ALVOVIA_CloseTalk")]
+        [DllImport(_sTorroBexSdk64Dll, CharSet = CharSet.Auto, EntryPoint = "ALVOVIA_AAC2PCM")]
         public static extern int ALVOVIA_AAC2PCM(uint handle, byte[] aac, uint aacSize, byte[] pcm, ref uint pcmSize, int channels, int bitsPerSample, int channelLayout);
 
         [DllImport(_sTorroBexSdk64Dll, CharSet = CharSet.Auto, EntryPoint = "ALVOVIA_GetPermissionLevel")]
