@@ -85,7 +85,7 @@ namespace WeltaRia.DataInterface
                 }
             }
 
-            return false;
+            return bRunValue;
         }
 
         /// <summary>
