@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Data;
 using System.Data.OleDb;
+using System.Text.RegularExpressions;
 using WeltaRia.Defines;
 using CynoNia.Model.Log;
 using CynoNia.Model.Wins;
@@ -54,11 +55,11 @@ namespace WeltaRia.DatabaseHelper
                 {
                     if (sQuerySql.IndexOf("select*", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        sQuerySql = sQuerySql.Replace("select*", TableQuerySqls._sQueryTop5000Values);
+                        sQuerySql = Regex.Replace(sQuerySql, Regex.Escape("select*"), TableQuerySqls._sQueryTop5000Values, RegexOptions.IgnoreCase);
                     }
                     else if (sQuerySql.IndexOf("select *", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        sQuerySql = sQuerySql.Replace("select *", TableQuerySqls._sQueryTop5000Values);
+                        sQuerySql = Regex.Replace(sQuerySql, Regex.Escape("select *"), TableQuerySqls._sQueryTop5000Values, RegexOptions.IgnoreCase);
                     }
                 }
                 bRet = true;
