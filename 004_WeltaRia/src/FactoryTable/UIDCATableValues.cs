@@ -197,6 +197,7 @@ namespace WeltaRia.FactoryTable
                 queueAllCSVImportHeaders.Enqueue("CA005");
                 queueAllCSVImportHeaders.Enqueue("CA006");
                 queueAllCSVImportHeaders.Enqueue("CA007");
+                return true;
             }
             catch (Exception ex)
             {
