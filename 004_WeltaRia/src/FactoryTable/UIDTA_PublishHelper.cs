@@ -616,9 +616,9 @@ namespace WeltaRia.FactoryTable
         private const string _sQueryDistinctTA007Sql = "select Top 1 * from UIDTA where TA007 like '{0}%';";
 
         private const string _sQueryUnusedTA001ByNoBurnMacNIV001Sql = "select Top 1 * from UIDTA where (TA002 is null or TA002='') and TA010='{0}';";
-        private const string _sQueryUnusedTA001ByBurnMacNIV001Sql = "select Top 1 * from UIDTA where (TA002 is not null or TA002!='') and TA010='{0}' and (TA011!='1' and TA011!='3');";
+        private const string _sQueryUnusedTA001ByBurnMacNIV001Sql = "select Top 1 * from UIDTA where (TA002 is not null and TA002!='') and TA010='{0}' and (TA011!='1' and TA011!='3');";
         private const string _sQueryUnusedTA001ByNoBurnMacSql = "select Top 1 * from UIDTA where (TA002 is null or TA002='') and (TA010 is null or TA010='');";
-        private const string _sQueryUnusedTA001ByBurnMacSql = "select Top 1 * from UIDTA where (TA002 is not null or TA002!='') and (TA010 is null or TA010='') and (TA011!='1' and TA011!='3');";
+        private const string _sQueryUnusedTA001ByBurnMacSql = "select Top 1 * from UIDTA where (TA002 is not null and TA002!='') and (TA010 is null or TA010='') and (TA011!='1' and TA011!='3');";
 
         public static bool UpdateTableInfos(string sFirstBindSNDepends,
                                             ref UIDTATableValue objTableNeedUpdateValues,
