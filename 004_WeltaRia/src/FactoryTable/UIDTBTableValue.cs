@@ -236,6 +236,7 @@ namespace WeltaRia.FactoryTable
                 _sTA017Value                = string.Empty;
                 _sTA018Value                = string.Empty;
                 _sTA019Value                = string.Empty;
+                _sTA020Value                = string.Empty;
 
                 /*
          * 同样表结构里面新增几个字段。新项目全走简易测试站web测试流程时新增以下项：！！！！！
