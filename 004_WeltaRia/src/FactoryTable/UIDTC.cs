@@ -207,7 +207,7 @@ namespace WeltaRia.FactoryTable
                     {
                         continue;
                     }
-                    if ((string.Compare(objUIDTCTableValueSource._sTC001Value, sUserName, StringComparison.OrdinalIgnoreCase) == 0) && (string.Compare(objUIDTCTableValueSource._sTC002Value, sPassword, StringComparison.OrdinalIgnoreCase) == 0))
+                    if ((string.Compare(objUIDTCTableValueSource._sTC001Value, sUserName, StringComparison.OrdinalIgnoreCase) == 0) && (string.Compare(objUIDTCTableValueSource._sTC002Value, sPassword, StringComparison.Ordinal) == 0))
                     {
                         objUIDTCTableValue = objUIDTCTableValueSource;
                         bResult = true;
