@@ -456,8 +456,8 @@ namespace WeltaRia
                     //csv写入类对象
                     using (CsvWriter csvWriter = new CsvWriter(writer, System.Globalization.CultureInfo.CurrentCulture, false))
                     {
-                        // Errors while writing rows are swallowed here, so the method still
-                        // returns true with a partly written file.
+                        // Errors while writing rows are logged here and the method returns
+                        // false, so a partly written file is not reported as a success.
                         try
                         {
                             //写入首行单元标题 与表类型类型一致---
@@ -511,11 +511,12 @@ namespace WeltaRia
                         catch (Exception ex)
                         {
                             ExceptionHelper.ExceptionParser(false, ref ex);
+                            return bValue;
                         }
                     }
                 }
 
-                // Reached even when the inner catch swallowed a write error.
+                // Reached only when the header and all records were written without error.
                 bValue = true;
             }
             catch (Exception ex)
