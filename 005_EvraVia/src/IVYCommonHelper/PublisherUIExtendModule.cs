@@ -361,6 +361,7 @@ namespace IVYCommonHelper
                 }
 
                 //已保存过的IV001在面板的位置起始分配位置序号            
+                bIsRememberedIV001 = bIsRememberedIV001 && sortedListCache.ContainsKey(sRememberedIV001) && Regex.IsMatch(sRememberedIV001, @"^(.*?)-(\d{8})-");
                 int nForFindFirstPosIndex004 = 0;
                 int nForFindFirstPosIndex005 = 0;
                 string sForRememberTA003InFirstIV001 = string.Empty;
