@@ -233,6 +233,7 @@ namespace EvraVia.Model.AIDetect
 
         public void LoadTrainFaces()
         {
+            _mutexAIEngine.WaitOne();
             try
             {
                 if (_listFeaturesOfImage == null)
@@ -283,6 +284,10 @@ namespace EvraVia.Model.AIDetect
             {
                 ExceptionHelper.ExceptionParser(false, ref ex);
             }
+            finally
+            {
+                _mutexAIEngine.ReleaseMutex();
+            }
         }
 
         public static void DoArcSoftDetect(bool bAIFaceNeedDetectAge, ref System.Drawing.Bitmap objSrcBitmap, ref List<string> listDetectedTags, ref List<MRECT> listDetectedFaceRect)
@@ -303,6 +308,7 @@ namespace EvraVia.Model.AIDetect
         private void HandleArcSoftDetect(bool bAIFaceNeedDetectAge, ref System.Drawing.Bitmap objSrcBitmap, ref List<string> listDetectedTags, ref List<MRECT> listDetectedFaceRect)
         {
             ImageInfo imageInfo = null;
+            System.Drawing.Image objScaledImage = null;
             try
             {
                 if (!_bIsInitHelper)
@@ -318,6 +324,9 @@ namespace EvraVia.Model.AIDetect
                 if (objImage.Width % 4 != 0)
                 {
                     objImage = ImageUtil.ScaleImage(objImage, objImage.Width - objImage.Width % 4, objImage.Height);//默认处理为4的倍数，需要使用者自己修改相应的调用方法，使图像符合4的倍数；
+                    // ScaleImage hands back the frame itself when it cannot scale: only a copy is disposed.
+                    if (objImage != objSrcBitmap)
+                        objScaledImage = objImage;
                 }
                 imageInfo = ImageUtil.ReadBMP(objImage);//需要图像使用buffer数据(rgb 24)的方式调用引擎，各家图像库解析数据的库不同，需要使用者自行实现；
                                                         //调用的图像库为： System.Drawing;
@@ -327,7 +336,8 @@ namespace EvraVia.Model.AIDetect
                 _mutexAIEngine.WaitOne();
                 try
                 {
-                    HandleAIAnalysisVideo(bAIFaceNeedDetectAge, ref objSrcBitmap, ref objImage, ref imageInfo, ref listDetectedTags, ref listDetectedFaceRect);
+                    if (_bIsInitHelper)
+                        HandleAIAnalysisVideo(bAIFaceNeedDetectAge, ref objSrcBitmap, ref objImage, ref imageInfo, ref listDetectedTags, ref listDetectedFaceRect);
                 }
                 catch (Exception objec)
                 {
@@ -345,6 +355,10 @@ namespace EvraVia.Model.AIDetect
             {
 
                 ExceptionHelper.ExceptionParser(false, ref objec);
+            }
+            finally
+            {
+                objScaledImage?.Dispose();
             }
         }
 
