@@ -210,7 +210,7 @@ namespace EvraVia.Model.Database
                             listDeviceInfos.Remove(listDeviceInfos[i]);
                             continue;
                         }
-                        if (!bIsInLocalMod)
+                        if (bIsInLocalMod)
                         {
                             continue;
                         }
