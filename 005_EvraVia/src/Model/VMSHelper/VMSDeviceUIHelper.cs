@@ -1263,13 +1263,19 @@ namespace EvraVia.Model.VMSHelper
 
                 if (nDevSDKType == DevSDKType.IVYDev)
                 {
-                    // Both the IVY area and the alarm area are parsed from the same detection
-                    // string. The separate blue/red area string is not used on this path.
-                    objIvyRowColumnMDInfos.area = JsonConvert
-                        .DeserializeObject<List<int>>(sRowColumnMDStyleArea);
+                    // The IVY area is parsed from the detection string and the alarm area from
+                    // the separate blue/red area string. An empty string keeps the existing value.
+                    if (!StringHelper.IsEmpty(ref sRowColumnMDStyleArea))
+                    {
+                        objIvyRowColumnMDInfos.area = JsonConvert
+                            .DeserializeObject<List<int>>(sRowColumnMDStyleArea);
+                    }
 
-                    objIvyRowColumnMDInfos.redBlueLightsFlashingAlarmArea = JsonConvert
-                        .DeserializeObject<List<int>>(sRowColumnMDStyleArea);
+                    if (!StringHelper.IsEmpty(ref sBlueRedLightRowColumnMDStyleArea))
+                    {
+                        objIvyRowColumnMDInfos.redBlueLightsFlashingAlarmArea = JsonConvert
+                            .DeserializeObject<List<int>>(sBlueRedLightRowColumnMDStyleArea);
+                    }
 
                     // A null deserialization result, for example from an empty string, is replaced
                     // with an empty list so the counts below work.
