@@ -836,9 +836,6 @@ namespace EvraVia.Model.VMSHelper
         {
             try
             {
-                // When the device is removed only from the list bar, its database record is kept.
-                if(!bIsRemoveFromDevListBarOnly) ViewsModule.DeviceInfoModule.DeviceInfosModuleEx.DeleteDeviceInDb(sDevUniqueKey);
-
                 //logout 设备拿登录信息，做登出操作
                 CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.LoginForPlay, sDevUniqueKey, false, true);
                 CyvaRia.SDKHelper.DeviceInfoManager.LogoutDevice(CynoNia.SDK.LoginMode.LoginForPublish, sDevUniqueKey, false, true);
@@ -847,6 +844,7 @@ namespace EvraVia.Model.VMSHelper
                 ViewsModule.DeviceUIModule.LiveDevListModule.DeleteDevInLiveModule(false, sDevUniqueKey);
 
                 //记录内容全部要在设备删除之后进行，否则会抛出异常
+                // When the device is removed only from the list bar, its database record is kept.
                 if(!bIsRemoveFromDevListBarOnly) ViewsModule.DeviceInfoModule.DeviceInfosModuleEx.DeleteDeviceInDb(sDevUniqueKey);
             }
             catch (Exception objException)
