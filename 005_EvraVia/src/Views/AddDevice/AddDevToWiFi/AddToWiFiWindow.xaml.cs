@@ -89,9 +89,9 @@ namespace EvraVia.Views.AddDevice.AddDevToWiFi
                     //WiFi密码加密算法
                     int nPasswordEncryption = EncryptSelection.SelectedIndex;
                     string sInputPassword = WiFiPassword.Password;
-                    // The encryption code comes from the password, not from the combo box. An
-                    // empty password gives 0 and any password gives 4.
-                    if (StringHelper.IsEmpty(ref sInputPassword))
+                    // The encryption code comes from the combo box and the password. "None" or an
+                    // empty password gives 0 and any other password gives 4.
+                    if (NoneEncryptSelected.IsSelected || StringHelper.IsEmpty(ref sInputPassword))
                     { nPasswordEncryption = 0; }
                     else
                     { nPasswordEncryption = 4; }
