@@ -766,6 +766,7 @@ namespace EvraVia.Views.CloudMsg
                         {
                             if (!bIsNeedReload)
                             {
+                                fs.Close();
                                 File.Delete(sRichMediaDataFile);
                             }
                         }
@@ -851,7 +852,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         speechSynthesizer.SelectVoiceByHints(VoiceGender.Female, VoiceAge.Teen);
                         speechSynthesizer.Rate = 0;
-                        speechSynthesizer.SpeakAsync(_objCloudMsgInfoInDb.Title);
+                        speechSynthesizer.Speak(_objCloudMsgInfoInDb.Title);
                     }
                 }
             }
