@@ -251,15 +251,18 @@ namespace EvraVia.Views.DIYViews
                         objNewTextBlock._objBeginTime = objBeginTime;
                         objNewTextBlock._objEndTime = objEndTime;
                         objNewTextBlock._objTextBlock = objNewTimeSpanBlock;
-                        // A second span with the same begin time is stored under that time plus
-                        // one minute, because Dictionary.Add throws on a duplicate key. A third
-                        // span with the same begin time can still collide with that shifted key
-                        // and then falls into the catch below, so its bar stays on the canvas but
-                        // is never rescaled later.
+                        // A span whose begin time is already a key is stored under the next free
+                        // key, found by adding one minute at a time, because Dictionary.Add throws
+                        // on a duplicate key.
                         if (_dicRecordTimeSpanList.ContainsKey(objBeginTime))
                         {
                             //实际过程中可能会出现这个集合中有重复的key，导致程序报异常，这里直接把时间往后推一分钟
-                            _dicRecordTimeSpanList.Add(objBeginTime.AddMinutes(1), objNewTextBlock);
+                            DateTime objShiftedTime = objBeginTime.AddMinutes(1);
+                            while (_dicRecordTimeSpanList.ContainsKey(objShiftedTime))
+                            {
+                                objShiftedTime = objShiftedTime.AddMinutes(1);
+                            }
+                            _dicRecordTimeSpanList.Add(objShiftedTime, objNewTextBlock);
                         }
                         else
                         {
