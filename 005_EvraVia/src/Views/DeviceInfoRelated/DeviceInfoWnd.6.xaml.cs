@@ -106,7 +106,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.LoadingProgress, ((int)obj.progress) / 2);
                 }
-                else if (obj.state == 2 || obj.Error != 0)
+                else if (obj.state == 2 || obj.Errno != 0)
                 {
                     ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.OKEnd, (int)obj.progress);
                 }
