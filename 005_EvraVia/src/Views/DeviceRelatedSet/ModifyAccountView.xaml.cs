@@ -113,9 +113,12 @@ namespace EvraVia.Views.DeviceRelatedSet
                         {
                             System.Threading.Thread.Sleep(5 * 1000);
                         }
-                        // Reached after a timeout or a manual close; empty user and password are
-                        // stored, so a timed-out dialog reports no credentials.
-                        HandleCloseView("", "");
+                        // Reached after a timeout or a manual close; only a timeout closes here and
+                        // stores empty user and password, so a timed-out dialog reports no credentials.
+                        if (!_bIsWndExit)
+                        {
+                            HandleCloseView("", "");
+                        }
                     }
                     catch (Exception ex)
                     {
