@@ -750,6 +750,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 var nNewValue = ver.SelectedIndex;
                 if (ver.Name.Equals(TimeHourList.Name))
                 {
+                    // In the 12-hour format the list index is the hour within the current half of
+                    // the day, so an afternoon time keeps its PM half.
+                    if (_bIsTimeFormat1Checked && _objTimeParams._objDevTime.Hour >= 12)
+                    {
+                        nNewValue += 12;
+                    }
                     // The date is kept and only the hour moves by the difference. For example,
                     // going from 14 to 9 adds -5 hours.
                     _objTimeParams._objDevTime = _objTimeParams._objDevTime.AddHours(nNewValue - _objTimeParams._objDevTime.Hour);
