@@ -112,9 +112,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
                         DevSetPTZBusiness.SetPTZSelfTest(ref nTempResult, ref sTempNotification, ref _objDevParams);
                         if(nTempResult != 0)
                         {
-                            // On a self test failure the message is passed on but nResult is set
-                            // to 0, so the failure is shown as text without failing the operation.
-                            nResult = 0;
+                            // On a self test failure the message and the error code are passed on,
+                            // so the operation is reported as failed.
+                            nResult = nTempResult;
                             sNotification = sTempNotification;
                         }
                     } 
