@@ -245,9 +245,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                     _objNetworkFtpConfigs._sFTPAddress = "";
                     DevSetNetworkBusiness.HandleGetFtpInfos(ref nResult, ref sNotification, ref _objDevParams, ref _objDevSetupParams,
                         ref _objNetworkFtpConfigs);
-                    // The pending selection is set to what the device reports only when FTP is
-                    // supported. Otherwise it keeps the constructor's SD default or the last radio
-                    // button click, and that value is what the next save sends.
+                }
+
+                // The pending selection is set to what the device reports for NORMAL SDK devices,
+                // whose radio buttons show that path. Otherwise it keeps the constructor's SD
+                // default or the last radio button click, and that value is what the next save sends.
+                if (_nSDKType == SDK.DevSDKType.NORMAL)
+                {
                     _nStoragePathAboutToSet = _objDevSetupParams._nStoragePath;
                 }
 
