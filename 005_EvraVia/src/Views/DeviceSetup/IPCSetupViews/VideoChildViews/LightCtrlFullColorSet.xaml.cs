@@ -31,11 +31,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
 		/// </summary>
 		private DevLightState _objDevLightState;
 		/// <summary>
-		/// Static, so every instance of this panel shares one config object. It is filled by
+		/// Each instance of this panel holds its own config object. It is filled by
 		/// HandleGetNightVisionInfos, so GetUICfgs depends on a successful read having happened
 		/// first.
 		/// </summary>
-		private static IVYLightVisionModeConfig _objIVYLightVisionModeConfig;
+		private IVYLightVisionModeConfig _objIVYLightVisionModeConfig;
 
 		public LightCtrlFullColorSet()
 		{
