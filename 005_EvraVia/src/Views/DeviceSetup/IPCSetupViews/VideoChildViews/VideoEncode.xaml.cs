@@ -844,6 +844,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
             catch (Exception er)
             {
                 ExceptionHelper.ExceptionParser(false, ref er, true);
+                throw;
             }
         }
         /// <summary>
@@ -950,12 +951,12 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     nMaxFrameRate = 25;
                 }
                 this.ResetFrameRateBinding(nMaxFrameRate);
-                // Frame rate keys are zero-based (key k shows k+1), so clamping a key to
-                // nMaxFrameRate can point one past the last entry. With a maximum of 25 the last
+                // Frame rate keys are zero-based (key k shows k+1), so a key is clamped to
+                // nMaxFrameRate - 1, the last entry. With a maximum of 25 the last
                 // key is 24.
-                if (nLastFrameRate > nMaxFrameRate)
+                if (nLastFrameRate > nMaxFrameRate - 1)
                 {
-                    nLastFrameRate = nMaxFrameRate;
+                    nLastFrameRate = nMaxFrameRate - 1;
                 }
                 DialogHelper.SelectComboBoxItemIndex(ref this.FrameRateSelection, nLastFrameRate);
 
@@ -1047,9 +1048,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     nMaxFrameRate = 15;
                 }
                 ResetSubFrameRateBinding(nMaxFrameRate);
-                if (nLastFrameRate > nMaxFrameRate)
+                if (nLastFrameRate > nMaxFrameRate - 1)
                 {
-                    nLastFrameRate = nMaxFrameRate;
+                    nLastFrameRate = nMaxFrameRate - 1;
                 }
                 DialogHelper.SelectComboBoxItemIndex(ref this.SubFrameRateSelection, nLastFrameRate);
                 /// 帧率发生改变自动恢复自定义码率
