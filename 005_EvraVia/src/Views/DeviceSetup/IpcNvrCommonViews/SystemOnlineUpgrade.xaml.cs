@@ -132,6 +132,7 @@ namespace EvraVia.Views.DeviceSetup.IpcNvrCommonViews
             // Starts as true so the "no online upgrade" item stays shown unless an analysis finds
             // an upgrade, including when parsing fails.
             var bIsNewestVersion = true;
+            _sDownloadBinUrl = string.Empty;
 
             try
             {
