@@ -418,13 +418,13 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 // time. With snapping on and a range of 5 to 15, the stored value stays between 0
                 // and 10.
                 _objVMSDetectUIParam._nTriggerInterval = Convert.ToInt32(MotionDetectTrigger.Value) - _TRIGGER_BASE_TIME;
-                // Bits 0 and 4 both take the Buzzer checkbox. The Camera Buzzer checkbox goes only
-                // to _bIPCBuzzer and does not set bit 4.
+                // Bit 0 takes the Buzzer checkbox. Bit 4 takes the Camera Buzzer checkbox, which
+                // also goes to _bIPCBuzzer.
                 _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 0, ActionBuzzerBtn.IsChecked.GetValueOrDefault());
                 _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 1, ActionEmailBtn.IsChecked.GetValueOrDefault());
                 _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 2, ActionFtpBtn.IsChecked.GetValueOrDefault());
                 _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 3, ActionRecordBtn.IsChecked.GetValueOrDefault());
-                _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 4, ActionBuzzerBtn.IsChecked.GetValueOrDefault());
+                _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 4, ActionIPCBuzzerBtn.IsChecked.GetValueOrDefault());
                 _objVMSDetectUIParam._nDetectLinkage = CynoNia.Model.WinApi.NumberHelper.SetBitValue(_objVMSDetectUIParam._nDetectLinkage, 8, FloodlightFlagCheckBox.IsChecked.GetValueOrDefault());
                 // Bit 9 is always set on every save, whatever the UI state is. Bits 5 to 7 and any
                 // bits above 9 are kept from the last value read, because SetBitValue only touches
@@ -685,14 +685,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 ActionFtpBtn.IsChecked = CynoNia.Model.WinApi.NumberHelper.GetBitValue(_objVMSDetectUIParam._nDetectLinkage, 2);
                 ActionRecordBtn.IsChecked = CynoNia.Model.WinApi.NumberHelper.GetBitValue(_objVMSDetectUIParam._nDetectLinkage, 3);
 
-                // If bit 0 is clear, the Buzzer checkbox falls back to bit 4. So a device that
-                // reports the buzzer only in bit 4 still shows it as checked.
-                if (ActionBuzzerBtn.IsChecked == false)
-                {
-                    ActionBuzzerBtn.IsChecked = CynoNia.Model.WinApi.NumberHelper.GetBitValue(_objVMSDetectUIParam._nDetectLinkage, 4);
-                }
-
-                // This overwrites the _bIPCBuzzer value assigned a few lines above, so the Camera
+                // Bit 4 is the camera buzzer, so the Buzzer checkbox above takes bit 0 only. This
+                // overwrites the _bIPCBuzzer value assigned a few lines above, so the Camera
                 // Buzzer checkbox ends up reflecting bit 4 of the linkage.
                 ActionIPCBuzzerBtn.IsChecked = CynoNia.Model.WinApi.NumberHelper.GetBitValue(_objVMSDetectUIParam._nDetectLinkage, 4);
                 FloodlightFlagCheckBox.IsChecked = CynoNia.Model.WinApi.NumberHelper.GetBitValue(_objVMSDetectUIParam._nDetectLinkage, 8);
