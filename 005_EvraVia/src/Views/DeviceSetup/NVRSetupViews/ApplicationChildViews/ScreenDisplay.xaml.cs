@@ -308,8 +308,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 string sOsdName = string.Empty;
                 sOsdName = DisplayChannelName.Text.ToString();
 
-                // The name is sent as Base64 of the system default code page bytes.
-                this._objOsdParams.name = StringHelper.ToBase64String(Encoding.Default.GetBytes(sOsdName));
+                // The name is sent as Base64 of the UTF-8 bytes.
+                this._objOsdParams.name = StringHelper.ToBase64String(Encoding.UTF8.GetBytes(sOsdName));
 
                 int iChannel = 0;
                 int isPrivacyEnable = 0;
@@ -597,6 +597,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
             {
                 if (null != this._objNVRChanInfo && 0 != _objNVRChanInfo.online)
                 {
+                    this.EnablePrivacy.IsEnabled = true;
                     return true;
                 }
 
