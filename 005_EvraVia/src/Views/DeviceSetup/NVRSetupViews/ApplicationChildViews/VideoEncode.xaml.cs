@@ -263,6 +263,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
             var frameRate = 0;
 
             var bIsLegal = false;
+            var bIsReadOk = false;
 
             try
             {
@@ -302,6 +303,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                             frameRate--;
                         }
 
+                        bIsReadOk = w > 0 && h > 0;
+
 
                     }
                     catch (Exception ex)
@@ -317,9 +320,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 _objCurrentVideoParam.bitRate = bitrate;
                 _objCurrentVideoParam.w = w;
                 _objCurrentVideoParam.h = h;
-                // Set once the outer block completes, even if the inner read logged an error and
-                // left some fields at 0.
-                bIsLegal = true;
+                // Set only when the inner read completed and gave a resolution.
+                bIsLegal = bIsReadOk;
 
             }
             catch (Exception ex)
@@ -401,12 +403,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                         //添加过滤规则
                         if (nMinRes > w * h)
                         {
-                            // The first filtered-out entry's index is kept as the selection,
-                            // unless a listed resolution matching the current width and height
-                            // replaces it later.
+                            // The combo position reached at the first filtered-out entry is kept
+                            // as the selection, unless a listed resolution matching the current
+                            // width and height replaces it later.
                             if (nSelectedIndex == -1)
                             {
-                                nSelectedIndex = index;
+                                nSelectedIndex = _objStreamEncodeParams._dicResolution.Count;
                             }
 
                             continue;
@@ -423,7 +425,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                         if (objVideoEncodeParams.curParam.w == w
                             && objVideoEncodeParams.curParam.h == h)
                         {
-                            nSelectedIndex = index;
+                            nSelectedIndex = _objStreamEncodeParams._dicResolution.Count - 1;
                         }
                     }
                 }
@@ -495,6 +497,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                                 BitrateReInit(null, objVideoEncodeParams.curParam.bitRate);
                             }
 
+                            BitrateSelection.ItemsSource = null;
+                            BitrateSelection.ItemsSource = _objStreamEncodeParams._dicBitRateMode;
                         }
 
                         //解析出码率模式
@@ -527,11 +531,16 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                             var model = new KeyValuePair<int, string>((int)nBitrate, sBitrate);
                             // This adds the device's bitrate to the list, keyed by its value in
                             // bits per second.
-                            _objStreamEncodeParams._dicBitRateMode.Add((int)nBitrate, sBitrate);
+                            _objStreamEncodeParams._dicBitRateMode[(int)nBitrate] = sBitrate;
                             BitrateSelection.SelectedItem = model;
                         }
 
                         var nFrameRate = objVideoEncodeParams.curParam.frameRate;
+                        if (_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR)
+                        {
+                            //对与NVR SDK 帧率是从0开始
+                            nFrameRate++;
+                        }
 
                         //帧率模式
                         foreach (var item in FramerateSelection.Items)
@@ -547,11 +556,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                         //SDK返回的帧率在 1-30 中 找不到 则新增 视频帧率
                         if (!bFindFrameRate)
                         {
-                            var nFrame = objVideoEncodeParams.curParam.frameRate;
+                            var nFrame = nFrameRate;
                             var model = new KeyValuePair<int, string>(nFrame, nFrame.ToString());
                             // An unlisted frame rate is added with the count as both key and text,
                             // for example 60 -> (60, "60").
-                            _objStreamEncodeParams._dicFrameRate.Add(nFrame, nFrame.ToString());
+                            _objStreamEncodeParams._dicFrameRate[nFrame] = nFrame.ToString();
                             FramerateSelection.SelectedItem = model;
                         }
                     }
