@@ -1068,13 +1068,19 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 // hour, minute and second lists are not read back for this close.
                 if (cbTime.Name.Equals(AmOrPmComboBox.Name))
                 {
-                    // Picking AM always subtracts 12 hours. Picking PM adds 12 hours only when the
-                    // device format is 12-hour.
+                    // Picking AM subtracts 12 hours from a shown afternoon time. Picking PM adds 12
+                    // hours to a shown morning time only when the device format is 12-hour.
+                    DateTime dtShown = _objTimeParams._bIsDst ?
+                        _objTimeParams._objDevTime.AddMinutes(_objTimeParams._nAheadOfTime) : _objTimeParams._objDevTime;
+
                     if (AmOrPmComboBox.SelectedIndex == 0)
                     {
-                        _objTimeParams._objDevTime = _objTimeParams._objDevTime.AddHours(-12);
+                        if (dtShown.Hour >= 12)
+                        {
+                            _objTimeParams._objDevTime = _objTimeParams._objDevTime.AddHours(-12);
+                        }
                     }
-                    else if ((int)(SupportTimeFormat.FORMAT_12_HOUR) == _objTimeParams._nTimeFormat)
+                    else if (dtShown.Hour < 12 && (int)(SupportTimeFormat.FORMAT_12_HOUR) == _objTimeParams._nTimeFormat)
                     {
                         _objTimeParams._objDevTime = _objTimeParams._objDevTime.AddHours(12);
                     }
@@ -1083,22 +1089,27 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                 }
 
                 int nHour = TimeHourList.SelectedIndex;
+                if (_bIsTimeFormat1Checked && AmOrPmComboBox.SelectedIndex == 1)
+                {
+                    nHour += 12;
+                }
                 int nMinute = TimeMinuteList.SelectedIndex;
                 int nSecond = TimeSecondList.SelectedIndex;
                
                 // The hour is rebuilt from the current device time shifted by the hour difference,
                 // so a 12-hour list index still moves the clock by whole hours without leaving the
-                // day. Example: device time 15:20 and index 3 picked gives 15 + (3 - 15) = 3, so
-                // the new hour is 03.
+                // day. Example: in 24-hour mode, device time 15:20 and index 3 picked gives
+                // 15 + (3 - 15) = 3, so the new hour is 03.
                 DateTime objTimeChged =
                     new DateTime(MonTimePicker.SelectedDate.Value.Year, MonTimePicker.SelectedDate.Value.Month, MonTimePicker.SelectedDate.Value.Day,
                     _objTimeParams._objDevTime.AddHours(nHour - _objTimeParams._objDevTime.Hour).Hour, nMinute, nSecond);
 
                 _objTimeParams._objDevTime = objTimeChged;
-                if (cbTime.Name.Equals(TimeHourList.Name))
+                if (cbTime.Name.Equals(TimeHourList.Name) || cbTime.Name.Equals(TimeMinuteList.Name)
+                    || cbTime.Name.Equals(TimeSecondList.Name))
                 {
                     // The shown hour already carries the DST lead added in RefreshDevTimeUI, so
-                    // when the user picks an hour while DST is on, the lead is taken back out to
+                    // when the user picks an hour, minute or second while DST is on, the lead is taken back out to
                     // keep _objDevTime in device time. Example: a 60 minute lead and a picked hour
                     // of 10 store 09.
                     if (bIsOpenBlock && _objTimeParams._bIsDst) // reduce DST
