@@ -171,11 +171,11 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                 // User, password, sender and receivers are stored as Base64 of their bytes, not as
                 // plain text.
-                byte[] byteTemp = Encoding.Default.GetBytes(MailUserNameText.Text);
+                byte[] byteTemp = Encoding.UTF8.GetBytes(MailUserNameText.Text);
                 _objMailConfigs.user = StringHelper.ToBase64String(byteTemp);
-                byteTemp = Encoding.Default.GetBytes(MailPasswordText.Password);
+                byteTemp = Encoding.UTF8.GetBytes(MailPasswordText.Password);
                 _objMailConfigs.password = StringHelper.ToBase64String(byteTemp);
-                byteTemp = Encoding.Default.GetBytes(MailSenderText.Text);
+                byteTemp = Encoding.UTF8.GetBytes(MailSenderText.Text);
                 _objMailConfigs.sender = StringHelper.ToBase64String(byteTemp);
 
                 // In test mode the method returns here, before the receiver list is rebuilt, so a
@@ -203,7 +203,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                         if (MailReceiver1Text.Text != null)
                         {
-                            byteTemp = Encoding.Default.GetBytes(MailReceiver1Text.Text);
+                            byteTemp = Encoding.UTF8.GetBytes(MailReceiver1Text.Text);
                             _objMailConfigs.reciever.Add(StringHelper.ToBase64String(byteTemp));
                         }
                         else
@@ -222,7 +222,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                         if (MailReceiver2Text.Text != null)
                         {
-                            byteTemp = Encoding.Default.GetBytes(MailReceiver2Text.Text);
+                            byteTemp = Encoding.UTF8.GetBytes(MailReceiver2Text.Text);
                             _objMailConfigs.reciever.Add(StringHelper.ToBase64String(byteTemp));
                         }
                         else
@@ -241,7 +241,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                         if (MailReceiver3Text.Text != null)
                         {
-                            byteTemp = Encoding.Default.GetBytes(MailReceiver3Text.Text);
+                            byteTemp = Encoding.UTF8.GetBytes(MailReceiver3Text.Text);
                             _objMailConfigs.reciever.Add(StringHelper.ToBase64String(byteTemp));
                         }
                         else
@@ -260,7 +260,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
 
                         if (MailReceiver4Text.Text != null)
                         {
-                            byteTemp = Encoding.Default.GetBytes(MailReceiver4Text.Text);
+                            byteTemp = Encoding.UTF8.GetBytes(MailReceiver4Text.Text);
                             _objMailConfigs.reciever.Add(StringHelper.ToBase64String(byteTemp));
                         }
                         else
