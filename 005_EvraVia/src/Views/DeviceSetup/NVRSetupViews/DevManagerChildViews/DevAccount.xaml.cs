@@ -558,9 +558,18 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                     return;
                 }
 
-                // Writes into the slot after the named rows. This assumes named slots come first;
-                // a blank left by a delete in the middle is not reused here.
-                nIndex = _dicNVRAccounts.Count;
+                // Writes into the first blank slot, so a blank left by a delete in the middle is
+                // reused.
+                nIndex = 0;
+                foreach (var item in _objNVRAccounts.accounts)
+                {
+                    string sName = item.name;
+                    if (StringHelper.IsEmpty(ref sName))
+                    {
+                        break;
+                    }
+                    ++nIndex;
+                }
                 _objNVRAccounts.accounts[nIndex].name = accountMng._sAccountName;
                 _objNVRAccounts.accounts[nIndex].password = accountMng._sAccountOriginalPwd;
                 _objNVRAccounts.accounts[nIndex].privilege = (int)accountMng._nAccountPrivilage;
