@@ -396,6 +396,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 if (_objLastQueryBTime.CompareTo(objSTime) != 0 || _objLastQueryETime.CompareTo(objETime) != 0)
                 {
                     ResetLogQueryResultsUI();
+                    _nLogPageSearchIndex = _objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_NVR ? 1 : 0;
                     _objLastQueryBTime = objSTime;
                     _objLastQueryETime = objETime;
                 }
