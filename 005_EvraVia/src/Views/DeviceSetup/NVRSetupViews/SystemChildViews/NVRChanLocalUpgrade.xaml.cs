@@ -386,9 +386,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // n+1: channels 0 and 2 give 2 + 8 = 10. Other SDKs use bit n: 1 + 4 = 5.
                     if (_objDevSetupParams._nDevSDKType == DevSDKType.DevSDKType_IVY_YUNHE)
                     {
-                        // Int shift: channel values of 31 and up wrap the shift count, and a bit
-                        // 31 mask goes negative.
-                        nChanSel += (1 << (objViewItem.Channel + 1));
+                        // Int mask: channel 30 takes bit 31 (a negative mask, still valid). Channel
+                        // 31 and up have no bit, and are left out rather than wrapping to bit 0.
+                        if (objViewItem.Channel + 1 < 32)
+                        {
+                            nChanSel += (1 << (objViewItem.Channel + 1));
+                        }
                     }
                     else
                     {
@@ -398,7 +401,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                 // Zero means nothing was selected; code 1 and the selection message are returned
                 // without contacting the device.
-                if (nChanSel <= 0)
+                if (nChanSel == 0)
                 {
                     sNotification = LanguageDefines._objDeviceSelect.ToString();
                     return 1;
