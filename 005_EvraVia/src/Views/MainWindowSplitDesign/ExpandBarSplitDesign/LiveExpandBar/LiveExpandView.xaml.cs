@@ -176,6 +176,13 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                 // ignored by DeleteGroupInLive.
                 foreach (KeyValuePair<string, RowDefinition> pair in _dicDeviceTableListRow)
                 {
+                    // The local-to-cloud group (id 1) is kept in LocalCamera mode, so its devices
+                    // never fall back to the default group.
+                    if (pair.Key == "1" && VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_LOCAL)
+                    {
+                        continue;
+                    }
+
                     DeleteGroupInLive(Convert.ToInt64(pair.Key), bIsDeleteAtRebuildGroupTree);
                 }
             }
