@@ -1453,7 +1453,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // 切换到选择录像播放需要进度条停止在指定时间
                 ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackUICtrlModule.GetPlaybackUICtrlModuleInstance(out ViewsModule.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackUICtrlModule objModule);
                 // _objRichMediaJumpCloudPlayTime is used in jump play
-                if (objModule != null && objModule._objRichMediaJumpCloudPlayTime != _objTimeFilterForShow)
+                if (objModule != null && objModule._objRichMediaJumpCloudPlayTime != _objTimeFilterForShow && objModule._objRichMediaJumpCloudPlayTime.Date == _objTimeFilterForShow.Date)
                 {
                     Views.MainWindowSplitDesign.PlaybackTimeCtrler.PlaybackControlerView.JumpPlayToDateTime(true, objModule._objRichMediaJumpCloudPlayTime);
                     objModule._objRichMediaJumpCloudPlayTime = _objTimeFilterForShow;
