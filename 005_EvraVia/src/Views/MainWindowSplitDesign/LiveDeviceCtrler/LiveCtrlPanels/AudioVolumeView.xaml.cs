@@ -177,10 +177,9 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
         {
             try
             {
-                // Step of 5 on the 0 to 100 range; the slider clamps its own Value, but the view
-                // model property receives the raw sum, for example 98 + 5 = 103, before any
-                // clamping reaches it.
-                _objLiveCtrlViewModule._AudioVolume += 5;
+                // Step of 5 on the 0 to 100 range; the sum is clamped to that range before it
+                // reaches the view model property.
+                _objLiveCtrlViewModule._AudioVolume = Math.Min(100, _objLiveCtrlViewModule._AudioVolume + 5);
                 HandleSetAudioVolume();
             }
             catch (Exception objException)
@@ -196,7 +195,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
         {
             try
             {
-                _objLiveCtrlViewModule._AudioVolume -= 5;
+                _objLiveCtrlViewModule._AudioVolume = Math.Max(0, _objLiveCtrlViewModule._AudioVolume - 5);
                 HandleSetAudioVolume();
             }
             catch (Exception objException)
@@ -214,7 +213,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
             {
                 // Same 5-step adjustment for the talk-back volume, followed by sending both
                 // values.
-                _objLiveCtrlViewModule._SpeakerVolume += 5;
+                _objLiveCtrlViewModule._SpeakerVolume = Math.Min(100, _objLiveCtrlViewModule._SpeakerVolume + 5);
                 HandleSetAudioVolume();
             }
             catch (Exception objException)
@@ -230,7 +229,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
         {
             try
             {
-                _objLiveCtrlViewModule._SpeakerVolume -= 5;
+                _objLiveCtrlViewModule._SpeakerVolume = Math.Max(0, _objLiveCtrlViewModule._SpeakerVolume - 5);
                 HandleSetAudioVolume();
             }
             catch (Exception objException)
