@@ -126,7 +126,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveDeviceCtrler.LiveCtrlPanels
 
             try
             {
-                DateTime dtTestEndTime = DateTime.Now.AddSeconds(5000);
+                DateTime dtTestEndTime = DateTime.Now.AddMilliseconds(5000);
 
                 // Polls once a second until the light state exists or the deadline passes; the
                 // null check below covers the timeout.
