@@ -340,13 +340,14 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
         }
 
         /// <summary>
-        /// A click on the track seeks to the position captured at mouse-down; the drag flag is
+        /// A click on the track seeks to the slider position read at mouse-up; the drag flag is
         /// cleared only after the seek is issued.
         /// </summary>
         private void HandleSeekToPlay(object sender, MouseButtonEventArgs e)
         {
             try
             {
+                _nPlaybackSetSeekPos = SdPlaybackPlayPercent.Value;
                 SeekToPlay();
 
                 if (_objPlaybackUICtrlModule != null)
