@@ -619,17 +619,31 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					{
 						var entry = itorDicDevPlaybackFiles.Current;
 
-						// Entries are matched by operate key. nChanPos counts only the matches, so
-						// the Nth match redraws bar N.
+						// Entries are matched by operate key. nChanPos is the device's search index,
+						// which is the bar that shows it.
 						if (entry.Key._sDevOperateKey == objDevViewKeys._sDevOperateKey)
 						{
 							entry.Value.listRecordInfos.Clear();
 							//生成UI
 							var sliderviewDevViewKeys = entry.Key;
-							_objPlaybackElements._dicTimeSliderView[nChanPos].GenerateTimeSpan(
-								_objPlaybackElements._objUIBeginTime, ref sliderviewDevViewKeys,
-								ref entry.Value.listRecordInfos, ref entry.Value.listAlarmLogs);
-							nChanPos++;
+							nChanPos = -1;
+							if (_dicDevViewKeysForSearch != null)
+							{
+								foreach (var pairSearch in _dicDevViewKeysForSearch)
+								{
+									if (Equals(pairSearch.Value, entry.Key))
+									{
+										nChanPos = pairSearch.Key;
+										break;
+									}
+								}
+							}
+							if (_objPlaybackElements._dicTimeSliderView.TryGetValue(nChanPos, out TimeSliderView objTimeSliderView))
+							{
+								objTimeSliderView.GenerateTimeSpan(
+									_objPlaybackElements._objUIBeginTime, ref sliderviewDevViewKeys,
+									ref entry.Value.listRecordInfos, ref entry.Value.listAlarmLogs);
+							}
 						}
 					}
 
@@ -1223,7 +1237,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				}
 
 				// The timer is stopped while offsets are rescaled so a tick cannot draw with a
-				// half-updated width, then restarted below.
+				// half-updated width, then restarted below if it was running.
+				bool bIsTimerRunning = _objPlaybackElements._timerPlayback != null && _objPlaybackElements._timerPlayback.IsEnabled;
 				RefreshTimerRelatedUI(false);
 
 				//计算换算率
@@ -1236,7 +1251,15 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				RefreshTimerLinePickerPos(nLeft, objPlaybackUICtrlModule);
 
 				_objPlaybackElements._nTimeControlerWidth = TimeLinePickerOffset.ActualWidth;
-				RefreshTimerRelatedUI(true);
+				if (bIsTimerRunning)
+				{
+					RefreshTimerRelatedUI(true);
+				}
+				else
+				{
+					// Paused or not started: only the bars are rescaled to the new width.
+					HandleSwitchTimeSlideBlock(_objTimeContainerInfos.nTimeSlideBlock);
+				}
 			}
 			catch (Exception objException)
 			{
@@ -1754,7 +1777,10 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				using (ReaderWriterLockSlimWriter objReaderWriterLockSlimWriter =
 				new ReaderWriterLockSlimWriter(ref _objPlayingTimeReaderWriterLock, 40000))
 				{
-					SetNextMovingTimerUpdateInterval();
+					if (bIsPlayingAtTime)
+					{
+						SetNextMovingTimerUpdateInterval();
+					}
 
 					if (!objReaderWriterLockSlimWriter._bHasEnterLock)
 					{
