@@ -266,9 +266,10 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 }
 
                 // Throttles the notice to one per 10 minutes. Events inside the window are dropped
-                // without clearing the flag.
+                // and the flag is cleared.
                 if (_objNextNoticeDriveSpaceTime.CompareTo(DateTime.Now) > 0)
                 {
+                    pMainModule._IsRecordDiskNoFreeSpace = false;
                     return;
                 }
 
