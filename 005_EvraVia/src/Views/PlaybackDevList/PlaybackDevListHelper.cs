@@ -89,6 +89,16 @@ namespace EvraVia.Views.PlaybackDevList
                         dicPlaybackSequence[nSequenceOld] = sDevMapUniqueKey;
                     }
 
+                    NVRSimpleInfoView objOldNVRView = dicNVRPlaybackDevs[sDevMapUniqueKey];
+                    int nOldChildIndex = objDevListGrid.Children.IndexOf(objOldNVRView);
+                    if (nOldChildIndex >= 0)
+                    {
+                        Grid.SetRow(objNVRViewModel, Grid.GetRow(objOldNVRView));
+                        Grid.SetColumn(objNVRViewModel, 0);
+                        objDevListGrid.Children.RemoveAt(nOldChildIndex);
+                        objDevListGrid.Children.Insert(nOldChildIndex, objNVRViewModel);
+                    }
+
                     dicNVRPlaybackDevs[sDevMapUniqueKey] = objNVRViewModel;
                 }
             }
@@ -209,6 +219,16 @@ namespace EvraVia.Views.PlaybackDevList
                     if (dicPlaybackSequence.ContainsKey(nSequenceOld))
                     {
                         dicPlaybackSequence[nSequenceOld] = sDevMapUniqueKey;
+                    }
+
+                    DeviceSimpleInfoView objOldIPCView = dicIPCPlaybackDevs[sDevMapUniqueKey];
+                    int nOldChildIndex = objDevListGrid.Children.IndexOf(objOldIPCView);
+                    if (nOldChildIndex >= 0)
+                    {
+                        Grid.SetRow(objIPCViewModel, Grid.GetRow(objOldIPCView));
+                        Grid.SetColumn(objIPCViewModel, 0);
+                        objDevListGrid.Children.RemoveAt(nOldChildIndex);
+                        objDevListGrid.Children.Insert(nOldChildIndex, objIPCViewModel);
                     }
 
                     dicIPCPlaybackDevs[sDevMapUniqueKey] = objIPCViewModel;
