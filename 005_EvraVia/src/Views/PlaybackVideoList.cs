@@ -193,7 +193,7 @@ namespace EvraVia.Views
         {
             try
             {
-                _objAIDetectionView?.StartDetectWorker();
+                _objAIDetectionView?.StopDetectWorker();
                 _objAIBkgDetector?.CancelAsync();
                 _bHasInitedBkgWorker = false;
 
