@@ -84,7 +84,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 AIFaceDetectToHour.SelectedIndex = LocalConfigHelper._AIFaceFullAlertEndHour;
 
                 // A radio button is set only in software mode, so with hardware decoding on none
-                // of the format buttons is checked, and a save then stores YV12 as the fallback.
+                // of the format buttons is checked, and a save then keeps the stored format.
                 if (!LocalConfigHelper._IsHardwareDecode)
                 {
                     switch ((Renderer.Core.FrameFormat)LocalConfigHelper._SoftwareType)
@@ -95,8 +95,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                         case Renderer.Core.FrameFormat.YUY2:
                             IsSoftwareYUY2DecodeBtn.IsChecked = true;
                             break;
-                        // Any stored value other than NV12 or YUY2 shows as YV12, the same default
-                        // the save path uses.
+                        // Any stored value other than NV12 or YUY2 shows as YV12.
                         default:
                             IsSoftwareYV12DecodeBtn.IsChecked = true;
                             break;
@@ -259,7 +258,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 {
                     LocalConfigHelper._SoftwareType = (int)Renderer.Core.FrameFormat.YUY2;
                 }
-                else
+                else if (IsSoftwareYV12DecodeBtn.IsChecked == true)
                 {
                     LocalConfigHelper._SoftwareType = (int)Renderer.Core.FrameFormat.YV12;
                 }
@@ -273,7 +272,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     LiveWndManager.ResetAllLiveUIStatus(needUpdateVideoStyle, needResetLiveWndView, needSetDecodeMirroForVideo);
                 }
                 bool IsAutoStartupAtBoot = true == IsAutoStartupAtBootBtn.IsChecked;
-                if (SystemSetupModuleSingleton.Instance != null)
+                if (SystemSetupModuleSingleton.Instance != null && SystemSetupModuleSingleton.Instance._objSystemSetupModule != null)
                 {
                     SystemSetupModuleSingleton.Instance._objSystemSetupModule._IsAutoStartupAtBoot = IsAutoStartupAtBoot;
                 }
