@@ -141,9 +141,9 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                 DeviceInfosModule.FindNSetDeviceLocalAbilities(objDbDevInfoShell._objDevInfoInDb.DevMapUniqueKey, objDbDevInfoShell._objDevInfoInDb.LocalAbilities, objDbDevInfoShell._objDevInfoInDb.RecordSchedule);
 
                 objDevInfoInDb = objDbDevInfoShell._objDevInfoInDb;
-                // Once the edits are stored, there are no more pending changes for the last shown
-                // device.
-                _sIndependentRecLastModifiedDevKey = null;
+                // The grid still shows this device after the edits are stored, so later edits in
+                // the grid still belong to it.
+                _sIndependentRecLastModifiedDevKey = objDeviceRecordStatus.UniqueKey;
             }
             catch (Exception ex)
             {
@@ -199,6 +199,8 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
         {
             try
             {
+                if (bIsGetFromDataBase)
+                    _sIndependentRecLastModifiedDevKey = null;
                 if (bIsGetFromDataBase || _listDBDevices == null || _listDBDevices.Count <= 0)
                     _listDBDevices = DevDatabaseManager.GetDeviceRecords(false);
                 if (_listDBDevices == null || _listDBDevices.Count <= 0)
@@ -509,8 +511,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
                     SaveSelectedDevRecordInfos(ref objDeviceRecordStatus, ref objDevInfoInDb);
                 }
                 // This remembers which device the grid now shows, so that the next selection
-                // change can save its edits. SaveSelectedDevRecordInfos clears it again after a
-                // successful save.
+                // change can save its edits. A reload from the database clears it.
                 _sIndependentRecLastModifiedDevKey = sUniqueKey;
 
                 long[] arrWeekTimeUI = null;
