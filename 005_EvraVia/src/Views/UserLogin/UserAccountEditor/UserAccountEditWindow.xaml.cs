@@ -227,8 +227,7 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                 }
 
                 // Create mode keeps the window open for the next account and refreshes the list
-                // even after a failure. Edit mode closes on every outcome, including a failed
-                // validation.
+                // even after a failure. Edit mode closes only after a successful save.
                 if (_bIsCreateAccount)
                 {
                     // 完成之后要呼叫刷新列表
@@ -239,10 +238,14 @@ namespace EvraVia.Views.UserLogin.UserAccountEditor
                     }
                     UserLogin.UserAccountManage.UserAccountSetupView._objUserAccountSetupView?.RefreshAllAccountInfos();
                 }
-                else
+                else if (bModifyed)
                 {
                     // 完成之后关闭窗体
                     Window.GetWindow(this).Close();
+                }
+                else
+                {
+                    _objOperateSyncMaskView?.RemoveWaitAWhileMask(false, 1);
                 }
             }
             catch (Exception objEx)
