@@ -146,10 +146,10 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
                     Grid.SetColumn( _objOperateSyncMaskView , 0 );
                 }
 
-                // When the access module asks for auto login from the UI, the login starts at once
-                // with whatever credentials are in the fields; otherwise the mask is cleared.
+                // When the access module asks for auto login from the UI and a user name is already
+                // set, the login starts at once with those credentials; otherwise the mask is cleared.
                 if ( UserAccessModuleSingleton.Instance != null && UserAccessModuleSingleton.Instance._objUserAccessModule != null &&
-                    UserAccessModuleSingleton.Instance._objUserAccessModule._IsAutoLoginToUI )
+                    UserAccessModuleSingleton.Instance._objUserAccessModule._IsAutoLoginToUI && !string.IsNullOrEmpty( _sUserName ) )
                 {
                     //autologin from ui
                     LoginUser( );
@@ -379,7 +379,10 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
                         InitView();
                         // This reads the remembered record, so _objAccountInfoInDb is null when no
                         // login was remembered.
-                        AutoLogin( _objAccountInfoInDb.OperateKey , _objAccountInfoInDb.Password );
+                        if ( _objAccountInfoInDb != null )
+                        {
+                            AutoLogin( _objAccountInfoInDb.OperateKey , _objAccountInfoInDb.Password );
+                        }
                     }
                 }
 
