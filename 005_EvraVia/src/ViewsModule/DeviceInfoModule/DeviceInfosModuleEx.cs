@@ -180,20 +180,18 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                             {
                                 continue;
                             }
-                            // Found devices without both a MAC and a UID are skipped, even though
-                            // a match on either one alone counts.
+                            // Found devices with neither a MAC nor a UID are skipped, and a match
+                            // on either non-empty one alone counts.
                             string sMac = item_Value?.Mac;
-                            if (StringHelper.IsEmpty(ref sMac))
-                            {
-                                continue;
-                            }
                             string sUid = item_Value?.Uid;
-                            if (StringHelper.IsEmpty(ref sUid))
+                            bool bMacEmpty = StringHelper.IsEmpty(ref sMac);
+                            bool bUidEmpty = StringHelper.IsEmpty(ref sUid);
+                            if (bMacEmpty && bUidEmpty)
                             {
                                 continue;
                             }
-                            if (item_Value?.Mac == sDeviceMac
-                                || item_Value?.Uid == sDeviceUid)
+                            if ((!bMacEmpty && item_Value?.Mac == sDeviceMac)
+                                || (!bUidEmpty && item_Value?.Uid == sDeviceUid))
                             {
                                 bIsDevOffline = true;
                                 break;
