@@ -514,7 +514,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 DevInfoInDb tmpDevConfig = null;
                 if (objDp.GetDevInfoInDb(ref tmpDevConfig) == null)
                 {
-                    return nRet;
+                    return 1;
                 }
 
                 // bIsAdvVms is true only when the VMS device type is the enum's default value.
