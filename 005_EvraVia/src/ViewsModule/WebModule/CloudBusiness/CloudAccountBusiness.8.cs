@@ -68,9 +68,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         {
                             dynamic objDevBizProperties = item_dev["bizProperties"];
 
-                            bool bIsDevBizPropertiesJsonFormat = StringHelper.ParseDynamicToJObject(objDevBizProperties, out Newtonsoft.Json.Linq.JObject _);
+                            bool bIsDevBizPropertiesJsonFormat = StringHelper.ParseDynamicToJObject(objDevBizProperties, out Newtonsoft.Json.Linq.JObject objDevBizPropertiesParsed);
                             if (bIsDevBizPropertiesJsonFormat)
                             {
+                                objDevBizProperties = objDevBizPropertiesParsed;
                                 AnalysisIlksBizProperties(ref objDevBizProperties, ref devInfoFromCloud);
                             }
                         }
