@@ -75,28 +75,27 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bResult;
 
                 //1.GET VMS SSL SECRET KEY [Attention : Secret Key != SSL Secret in Local]//
-                GetSSLCertificateInfos(true, out nResult, out sErrorMsg);
+                bResult = GetSSLCertificateInfos(true, out nResult, out sErrorMsg);
                 // Code 30093 on the key step skips the secret step and counts as success.
                 if (nErrorCode_SSL == nResult)
                 {
                     _bIsUsingNewestSSL = true;
                     return true;
                 }
-                else if (0 != nResult)
+                else if (0 != nResult || !bResult)
                     return bResult;
 
                 //2.GET SSL SECRET INFOS //
-                GetSSLCertificateInfos(false, out nResult, out sErrorMsg);
+                bResult = GetSSLCertificateInfos(false, out nResult, out sErrorMsg);
                 if (nErrorCode_SSL == nResult)
                 {
                     _bIsUsingNewestSSL = true;
                     return true;
                 }
-                else if (0 != nResult)
+                else if (0 != nResult || !bResult)
                     return bResult;
 
-                // bResult still holds the switch query's true here; the fetch results are judged
-                // only through nResult.
+                // bResult holds the secret step's result here.
                 return bResult;
             }
             catch (Exception ex)
