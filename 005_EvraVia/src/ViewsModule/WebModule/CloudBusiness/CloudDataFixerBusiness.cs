@@ -19,7 +19,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
     /// </summary>
     internal class CloudDataFixerBusiness
     {
-        private static int _nLocalTotalRecordNumber;
+        private static int _nLocalTotalRecordNumber = -1;
         private static ulong _nCurrentRepeatedUidDataTimeStamp = 0;
 
         private static TaskDispatcher.ThreadQueueCommonLazyInstance _objDataFixerTask;
@@ -48,7 +48,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string strErrorMessage;
                 CloudDefines.CloudRepeatUidInfo objCloudRepeatUidInfo;
 
-                if (!CloudCommBusiness.GetRepeatedUidInfos(_nLocalTotalRecordNumber, _nCurrentRepeatedUidDataTimeStamp, out nPageTotal, out strErrorMessage, out objCloudRepeatUidInfo))
+                // -1 only marks the first run; the cloud is told 0 local records then.
+                if (!CloudCommBusiness.GetRepeatedUidInfos(Math.Max(_nLocalTotalRecordNumber, 0), _nCurrentRepeatedUidDataTimeStamp, out nPageTotal, out strErrorMessage, out objCloudRepeatUidInfo))
                 {
                     return;
                 }
