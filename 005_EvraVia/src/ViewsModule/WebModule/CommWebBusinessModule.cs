@@ -292,11 +292,12 @@ namespace EvraVia.ViewsModule.WebModule
                         {
                             return false;
                         }
-                        // The cast only succeeds for a JSON object. Any other shape throws, the
-                        // outer catch handles it, and the method returns false.
-                        foreach (KeyValuePair<String, Object> kv in (IDictionary<String, Object>)dynamicDescriptions)
+                        // The entries are the properties of a JSON object, or the properties of
+                        // each object inside a JSON array, checked in order.
+                        JToken tokenDescriptions = (JToken)dynamicDescriptions;
+                        foreach (JProperty kv in tokenDescriptions.Type == JTokenType.Array ? tokenDescriptions.Children<JObject>().Properties() : tokenDescriptions.Children<JProperty>())
                         {
-                            if (GetVMSUpgradeDescription(kv.Key.ToString(), kv.Value.ToString(), ref sDescription))
+                            if (GetVMSUpgradeDescription(kv.Name, kv.Value.ToString(), ref sDescription))
                             {
                                 break;
                             }
