@@ -19,9 +19,9 @@ namespace IVYFactoryToolFixer
                 if (System.IO.File.Exists(csCheckReferFilePath))
                 {
                     bIsAgent = false;
-                    // The whole file text, unchanged, becomes the VMS process name; surrounding
-                    // whitespace or a newline would make the kill and config lookup miss.
-                    csVMSName = System.IO.File.ReadAllText(csCheckReferFilePath);
+                    // The file text, with surrounding whitespace and newlines trimmed, becomes
+                    // the VMS process name used by the kill and config lookup.
+                    csVMSName = System.IO.File.ReadAllText(csCheckReferFilePath).Trim();
                 }
                 if (bIsAgent)
                 {
