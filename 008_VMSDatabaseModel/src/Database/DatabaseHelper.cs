@@ -295,6 +295,7 @@ namespace VMSDatabase.Model.Database
             }
             catch (Exception)
             {
+                nCheckDBTableStatus = DatabaseDefines.CheckDBTableStatus.NeedModifyColumn;
             }
             finally
             {
@@ -1154,17 +1155,18 @@ namespace VMSDatabase.Model.Database
                         }
                         catch (Exception)
                         {
+                            tran.Rollback();
+                            return false;
                         }
 
-                        // This commits even after a failure part-way through, so the rows before
-                        // the failure stay. The method returns true unless the helper or the list
-                        // was missing.
+                        // This commits only when every row was inserted.
                         tran.Commit();
                     }
                 }
             }
             catch (Exception)
             {
+                return false;
             }
             finally
             {
