@@ -9,15 +9,15 @@ namespace VMSDatabase.Model.DatabaseBusiness
     {
         private const string _sCloudMsgSelectSql = @"SELECT * FROM t_cloudmsgs WHERE IsDeleted=false and CloudUserID=";
 
-        private const string _sCloudMaxMsgIDSql = @"SELECT Max(MsgId) FROM t_cloudmsgs WHERE CloudUserID=";
+        private const string _sCloudMaxMsgIDSql = @"SELECT Max(CAST(MsgId AS INTEGER)) FROM t_cloudmsgs WHERE CloudUserID=";
         private const string _sCloudMaxTimeStampSql = @"SELECT Max(TimeStamp) FROM t_cloudmsgs WHERE CloudUserID=";
 
         private const string _sCloudMsgDeleteSql = @"DELETE FROM t_cloudmsgs WHERE MsgId=";
 
-        private const string _sDeleteSmallIdCloudMsgsSql = @"DELETE FROM t_cloudmsgs WHERE MsgId<";
+        private const string _sDeleteSmallIdCloudMsgsSql = @"DELETE FROM t_cloudmsgs WHERE CAST(MsgId AS INTEGER)<";
 
         private const string _sFilterByMsgId = @" and MsgId=";
-        private const string _sOrderbyMsgId = @" ORDER BY MsgId DESC ";
+        private const string _sOrderbyMsgId = @" ORDER BY CAST(MsgId AS INTEGER) DESC ";
 
         private const string _sANDLimitByUserId = @" AND CloudUserID=";
         private const string _sLimitByUserId = @" WHERE CloudUserID=";
@@ -47,7 +47,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
 
         private const int _nMaxSavedNums = 10000;
         private const string _sQuerySavedNums = "SELECT COUNT(MsgId) FROM t_cloudmsgs";
-        private const string _sDeleteAtReachMaxNums = "DELETE FROM t_cloudmsgs WHERE MsgId IN (SELECT MsgId FROM t_cloudmsgs ORDER BY MsgId ASC LIMIT 0,500)";
+        private const string _sDeleteAtReachMaxNums = "DELETE FROM t_cloudmsgs WHERE MsgId IN (SELECT MsgId FROM t_cloudmsgs ORDER BY CAST(MsgId AS INTEGER) ASC LIMIT 0,500)";
 
         private const string _sBatchSetReaded = "UPDATE t_cloudmsgs SET IsReaded = REPLACE(IsReaded , '0' , '1')";
 
@@ -196,7 +196,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
         {
             try
             {
-                string sSql = _sDeleteSmallIdCloudMsgsSql + "'" + nDeleteMsgsBySmallThanId.ToString() + "'";
+                string sSql = _sDeleteSmallIdCloudMsgsSql + nDeleteMsgsBySmallThanId.ToString();
                 if (sCloudAccountUniqueKey != null)
                 {
                     sSql += _sANDLimitByUserId + @"""" + EscapeSqlText(sCloudAccountUniqueKey, "\"") + @"""";
