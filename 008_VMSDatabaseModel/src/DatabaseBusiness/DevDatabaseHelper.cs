@@ -543,14 +543,15 @@ namespace VMSDatabase.Model.DatabaseBusiness
                     try
                     {
                         bFindSameItem = false;
+                        sExistsDevUniqueKey = "";
                         sDevUid = rhs.Uid;
                         sDevMac = rhs.Mac;
 
                         string sTmpUid = rhs.Uid;
                         string sTmpMac = rhs.Mac;
                         // A row with neither Uid nor Mac counts as a duplicate. Through the
-                        // finally block its key is then set against the last matched key, so a row
-                        // with no identity can be deleted.
+                        // finally block its key is then set against an empty key, so a row
+                        // with no identity is deleted.
                         if (DBStringHelper.IsEmptyOrSpace(sTmpUid) && DBStringHelper.IsEmptyOrSpace(sTmpMac))
                         {
                             bFindSameItem = true;
