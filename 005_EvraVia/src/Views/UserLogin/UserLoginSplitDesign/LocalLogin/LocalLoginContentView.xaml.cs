@@ -366,7 +366,12 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LocalLogin
                     && ViewsModule.DataBaseModule.UserAccessModuleSingleton.Instance._objUserAccessModule._IsAutoLoginToUI)
                 {
                     InitView();
-                    AutoLogin(false, _objAccountInfoInDb.OperateKey, _objAccountInfoInDb.Password);
+                    // Without a remembered login _objAccountInfoInDb stays null and there is
+                    // nothing to log in with.
+                    if (null != _objAccountInfoInDb)
+                    {
+                        AutoLogin(false, _objAccountInfoInDb.OperateKey, _objAccountInfoInDb.Password);
+                    }
                 }
 
                 // Focus is set after a 60 ms delay on a worker task; setting it directly in the
