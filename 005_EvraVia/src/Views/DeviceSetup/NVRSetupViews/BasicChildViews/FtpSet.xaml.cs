@@ -106,9 +106,9 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     blEmpty = false;
                     ftpAddr = "";
                 }
-                // Text fields are stored Base64 encoded over the system ANSI code page, while the
-                // readback decodes as UTF-8, so non-ASCII text may not round trip.
-                byte[] bytes = Encoding.Default.GetBytes(ftpAddr);
+                // Text fields are stored as Base64 of their UTF-8 bytes, as the readback decodes
+                // them.
+                byte[] bytes = Encoding.UTF8.GetBytes(ftpAddr);
                 _objFtpConfigs.ftpAddr = bytes.ToBase64String();
 
                 ftpAddr = this.FTPUserNameText.Text.ToString();
@@ -124,7 +124,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     blEmpty = false;
                     ftpAddr = "";
                 }
-                bytes = Encoding.Default.GetBytes(ftpAddr);
+                bytes = Encoding.UTF8.GetBytes(ftpAddr);
                 _objFtpConfigs.userName = bytes.ToBase64String();
 
                 ftpAddr = this.FTPPasswordText.Password.ToString();
@@ -141,7 +141,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.BasicChildViews
                     blEmpty = false;
                     ftpAddr = "";
                 }
-                bytes = Encoding.Default.GetBytes(ftpAddr);
+                bytes = Encoding.UTF8.GetBytes(ftpAddr);
                 _objFtpConfigs.password = bytes.ToBase64String();
 
                 ftpAddr = this.FTPPortText.Text.ToString();
