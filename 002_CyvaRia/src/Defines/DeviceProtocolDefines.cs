@@ -287,9 +287,9 @@ namespace CyvaRia.Defines
     public static class LightAreaCtrlDefines
     {
         /// <summary>
-        /// Seconds taken off the trigger interval before it is sent; none.
+        /// Seconds taken off the trigger interval before it is sent; the IO detect page adds them back on load.
         /// </summary>
-        public const int MIN_DELAY_SECONDs = 0;
+        public const int MIN_DELAY_SECONDs = 5;
     }
     #endregion
 
