@@ -80,5 +80,25 @@ namespace VMS.Tests.EvraVia.Groups
             Assert.Equal(new[] { 1, 2, 3 }, listStored.Select(g => g.UIShowIndex));
             Assert.Equal(4, _objModule.GetUIShowIndexForNewGroup());
         }
+
+        /// <summary>
+        /// A group's device order (DevGroupInfoView -> DeviceInfosModuleEx.FindNModifyDevGroupRelated
+        /// -> DevDatabaseManager) is saved in local mode also for a device that carries a cloud account id.
+        /// </summary>
+        [Fact]
+        public void GroupOrderIsSavedInLocalModeForADeviceWithACloudId()
+        {
+            AddGroup("Lobby", 3001, 1);
+            List<DevInfoInDb> listDevs = new List<DevInfoInDb>
+            {
+                new DevInfoInDb { DevMapUniqueKey = "KEY-31", Uid = "LOCALCAM000000000031", Mac = "AA:31", CloudUserID = "cloud-open-id", DevGroupID = 3001, DevGroupIndex = 2 }
+            };
+
+            DevDatabaseManager.InsertNUpdateDeviceRecords(ref listDevs);
+
+            DevInfoInDb objStored = Assert.Single(DevDatabaseManager.GetDeviceRecords(), o => o.Uid == "LOCALCAM000000000031");
+            Assert.Equal(3001L, objStored.DevGroupID);
+            Assert.Equal(2, objStored.DevGroupIndex);
+        }
     }
 }
