@@ -115,6 +115,7 @@ namespace EvraVia.Util.FaceUtils
             ImageInfo objImageInfo = null;
             IntPtr ptrSingleFaceInfo = IntPtr.Zero;
             IntPtr ptrFaceFeature = IntPtr.Zero;
+            Image objSrcImage = objImage;
             try
             {
                 if (objImage == null)
@@ -170,6 +171,11 @@ namespace EvraVia.Util.FaceUtils
                 if (objImageInfo != null)
                 {
                     MemoryUtil.Free(objImageInfo.imgData);
+                }
+                // ScaleImage hands back the frame itself when it cannot scale: only a copy is disposed.
+                if (objImage != objSrcImage)
+                {
+                    objImage.Dispose();
                 }
             }
             return ptrFeatureOut;
