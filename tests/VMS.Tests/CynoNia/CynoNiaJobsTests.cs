@@ -118,6 +118,37 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void HigherVersionWithFewerPartsComparesHigher()
+        {
+            // As the NVR menu checks compare a firmware with "6.1.35.140000".
+            Assert.Equal(1, StringHelper.CompareVersion("7.0", "6.1.35.140000", '.'));
+        }
+
+        [Fact]
+        public void InstallMergeReplacesRuntimeSectionPlacedBeforeStartup()
+        {
+            string sRoot = Path.Combine(Path.GetTempPath(), "vms-merge-" + Guid.NewGuid().ToString("N"));
+            string sInstallDir = Path.Combine(sRoot, "install");
+            Directory.CreateDirectory(sInstallDir);
+            File.WriteAllText(Path.Combine(sInstallDir, "VMSClient.exe.config"),
+                "<?xml version=\"1.0\"?><configuration><startup><supportedRuntime version=\"v4.0\"/></startup><runtime><new/></runtime></configuration>");
+            string sConfig = Path.Combine(sRoot, "VMSClient.exe.config");
+            File.WriteAllText(sConfig,
+                "<?xml version=\"1.0\"?><configuration><runtime><old/></runtime><startup><supportedRuntime version=\"v4.0\"/></startup></configuration>");
+            try
+            {
+                FilesManager.CopyInstallConfigedAppRuntimeToCurrentVMS(Path.Combine(sRoot, "install.log"), sRoot, "VMSClient.exe", true);
+
+                string sMerged = File.ReadAllText(sConfig);
+                Assert.Equal("<?xml version=\"1.0\"?><configuration><runtime><new/></runtime><startup><supportedRuntime version=\"v4.0\"/></startup></configuration>", sMerged);
+            }
+            finally
+            {
+                Directory.Delete(sRoot, true);
+            }
+        }
+
+        [Fact]
         public void CloudRuleEncryptDecryptRoundTrips()
         {
             byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");

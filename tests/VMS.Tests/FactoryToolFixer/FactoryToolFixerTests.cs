@@ -96,5 +96,26 @@ namespace VMS.Tests.FactoryToolFixer
             Assert.True(File.Exists(Path.Combine(sBinDir, "IVYAgentService.exe.config")));
             Directory.Delete(sRoot, true);
         }
+
+        [Fact]
+        public void VmsModeMarkerEndingWithNewlineStillNamesTheProcess()
+        {
+            string sRoot = Path.Combine(Path.GetTempPath(), "vms-fixer-" + Guid.NewGuid().ToString("N"));
+            string sBinDir = MakeBin(sRoot, "EvraVia.exe.config");
+            // A marker saved by a text editor ends with a newline.
+            string sMarker = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Is_VMS");
+            File.WriteAllText(sMarker, "EvraVia.exe\n");
+            try
+            {
+                RunFixer(sRoot, sBinDir, new[] { "EvraVia.exe" });
+            }
+            finally
+            {
+                File.Delete(sMarker);
+            }
+
+            Assert.False(File.Exists(Path.Combine(sBinDir, "EvraVia.exe.config")));
+            Directory.Delete(sRoot, true);
+        }
     }
 }
