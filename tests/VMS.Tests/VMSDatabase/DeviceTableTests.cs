@@ -42,5 +42,39 @@ namespace VMS.Tests.VMSDatabase
             Assert.Equal(8000, objRead.Port);
             Assert.Equal(4, DevDatabaseHelper.GetDeviceRecords("", ref objDb, ref objDbEx).Count);
         }
+
+        [Fact]
+        public void DuplicateCleanupKeepsTheDeviceBeforeARowWithoutUidOrMac()
+        {
+            string sDir = Path.Combine(Path.GetTempPath(), "vms-db-" + Guid.NewGuid().ToString("N"));
+            string sFile = Path.Combine(sDir, "VMS.db");
+            string sTestFile = Path.Combine(sDir, "VMS-Test.db");
+            DatabaseHelper objDb = new DatabaseHelper();
+            DatabaseMicrosoftSqliteHelper objDbEx = null;
+            objDb.InitDbHelper(true, sFile, "Data Source=" + sFile, "", "", "", sTestFile, "Data Source=" + sTestFile);
+            bool bIsBad = false, bDeleted = false;
+            Assert.True(objDb.CheckCreateDatabaseFile(ref bIsBad, ref bDeleted));
+            Assert.True(objDb.CheckNEnsureDbSecurity());
+            Assert.True(objDb.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames));
+
+            // One camera twice (the key with the smaller byte sum stays), then a row with no Uid or Mac.
+            List<DevInfoInDb> listRows = new List<DevInfoInDb>
+            {
+                new DevInfoInDb { DevMapUniqueKey = "AAAA", Uid = "UID0001", Mac = "AA:01", CloudUserID = "" },
+                new DevInfoInDb { DevMapUniqueKey = "ZZZZ", Uid = "UID0001", Mac = "AA:01", CloudUserID = "" },
+                new DevInfoInDb { DevMapUniqueKey = "B1", Uid = "", Mac = "", CloudUserID = "" },
+            };
+            Assert.True(DatabaseHelper.BatchInsert(ref objDb, DevDatabaseHelper._sDeviceTable, listRows));
+
+            List<DevInfoInDb> listRead = DevDatabaseHelper.GetDeviceRecords("", ref objDb, ref objDbEx);
+            Assert.Equal(new[] { "AAAA" }, listRead.Select(x => x.DevMapUniqueKey));
+        }
+
+        [Fact]
+        public void TableCheckOnAHelperThatCannotOpenFails()
+        {
+            DatabaseHelper objDb = new DatabaseHelper();
+            Assert.False(objDb.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames));
+        }
     }
 }

@@ -6,12 +6,14 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using CsvHelper;
 using CynoNia.Defines;
 using CynoNia.Model.Wins;
 using WeltaRia;
+using WeltaRia.DatabaseHelper;
 using WeltaRia.Defines;
 using WeltaRia.FactoryTable;
 using Xunit;
@@ -48,6 +50,14 @@ namespace VMS.Tests.WeltaRia
             Assert.False(IVYFactoryDatabaseHelper.HandleExportDataTableToFile(FactoryTableType.UIDTA, ref queueRows, sFile, out string sError));
             Assert.Contains(sFile, sError);
             Assert.False(File.Exists(sFile));
+        }
+
+        [Fact]
+        public void UpperCaseQueryGetsTheRowLimit()
+        {
+            object[] arrArgs = { false, "SELECT * FROM UIDTA", false };
+            Assert.True((bool)typeof(OledbFunctions).GetMethod("CheckNTranslateOLEDBSql", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arrArgs));
+            Assert.Equal("select Top 5000 *  FROM UIDTA", arrArgs[1]);
         }
 
         [Fact]
