@@ -143,6 +143,7 @@ namespace VMSDatabase.Model.Database
                 objConnection = GetSQLiteConnectionEx(DbAdaptType.Type4);
                 if (objConnection == null)
                 {
+                    nCheckDBTableStatus = DatabaseDefines.CheckDBTableStatus.NeedModifyColumn;
                     return;
                 }
                 objConnection.Open();
@@ -252,6 +253,7 @@ namespace VMSDatabase.Model.Database
             }
             catch (System.Exception /*ex*/)
             {
+                nCheckDBTableStatus = DatabaseDefines.CheckDBTableStatus.NeedModifyColumn;
             }
             finally
             {
@@ -1032,6 +1034,8 @@ namespace VMSDatabase.Model.Database
                         }
                         catch (System.Exception /*ex*/)
                         {
+                            objSQLiteTransaction.Rollback();
+                            return false;
                         }
                         objSQLiteTransaction.Commit();
                     }
@@ -1039,6 +1043,7 @@ namespace VMSDatabase.Model.Database
             }
             catch (System.Exception /*ex*/)
             {
+                return false;
             }
             finally
             {
