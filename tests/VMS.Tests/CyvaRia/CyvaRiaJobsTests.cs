@@ -1,7 +1,9 @@
 using System;
+using System.Reflection;
 using CynoNia.SDK;
 using CyvaRia.Protocol.Defines;
 using CyvaRia.Protocol.Translate;
+using CyvaRia.SDKHelper.DeviceSetupBusiness;
 using Xunit;
 
 namespace VMS.Tests.CyvaRiaJobs
@@ -53,6 +55,38 @@ namespace VMS.Tests.CyvaRiaJobs
             Assert.Equal(objReq.szPassword, objReadReq.szPassword);
             Assert.Equal(objReq.nP2PMode, objReadReq.nP2PMode);
             Assert.Equal(1, objReadReq.streamType);
+        }
+
+        /// <summary>
+        /// The NVR upgrade page ranks its channels' hardware and firmware versions component by
+        /// component (DevSetNVRChannelBusiness, highest and lowest bounds seeded by the first channel).
+        /// </summary>
+        [Fact]
+        public void NvrChannelVersionsAreRankedByTheirFirstDifferingComponent()
+        {
+            // Hardware 1.5 is below 2.0 although its second component is larger.
+            string[] szBounds = RankChannel("2.0", "1.0", "1.0", "1.0", "1.5", "1.0");
+            Assert.Equal(new[] { "2.0", "1.0", "1.0", "1.0" }, szBounds);
+
+            // Firmware 2.1 has fewer components than the highest and lowest 2.1.5, and is lower.
+            szBounds = RankChannel("1.0", "2.1.5", "1.0", "2.1.5", "1.0", "2.1");
+            Assert.Equal(new[] { "1.0", "2.1.5", "1.0", "2.1" }, szBounds);
+        }
+
+        /// <summary>
+        /// Returns the highest hardware and firmware, then the lowest, after ranking one channel.
+        /// </summary>
+        private static string[] RankChannel(string sHighestHw, string sHighestFw, string sLowestHw, string sLowestFw, string sHw, string sFw)
+        {
+            CynoNia.Defines.DeviceDefines.DevInfosFromRequest objChannel = new CynoNia.Defines.DeviceDefines.DevInfosFromRequest
+            {
+                hardwareVersion = sHw,
+                firmwareVersion = sFw,
+            };
+            object[] szArgs = { sHighestHw, sLowestHw, objChannel, sHighestFw, sLowestFw, "", "", "", "" };
+            typeof(DevSetNVRChannelBusiness).GetMethod("AnalysisLowestOrHighestVersionInfos", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, szArgs);
+            return new[] { (string)szArgs[0], (string)szArgs[3], (string)szArgs[1], (string)szArgs[4] };
         }
     }
 }
