@@ -10,20 +10,29 @@ namespace VMS.Tests.VMSDatabase
 {
     public class DeviceTableTests
     {
-        [Fact]
-        public void StoredDevicesAreReadBackOnceWithUpperKeys()
+        /// <summary>
+        /// A new database file in a temporary folder, with the device table created.
+        /// </summary>
+        private static DatabaseHelper NewDeviceTable()
         {
             string sDir = Path.Combine(Path.GetTempPath(), "vms-db-" + Guid.NewGuid().ToString("N"));
             string sFile = Path.Combine(sDir, "VMS.db");
             string sTestFile = Path.Combine(sDir, "VMS-Test.db");
             DatabaseHelper objDb = new DatabaseHelper();
-            DatabaseMicrosoftSqliteHelper objDbEx = null;
             objDb.InitDbHelper(true, sFile, "Data Source=" + sFile, "", "", "", sTestFile, "Data Source=" + sTestFile);
             bool bIsBad = false, bDeleted = false;
 
             Assert.True(objDb.CheckCreateDatabaseFile(ref bIsBad, ref bDeleted));
             Assert.True(objDb.CheckNEnsureDbSecurity());
             Assert.True(objDb.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames));
+            return objDb;
+        }
+
+        [Fact]
+        public void StoredDevicesAreReadBackOnceWithUpperKeys()
+        {
+            DatabaseHelper objDb = NewDeviceTable();
+            DatabaseMicrosoftSqliteHelper objDbEx = null;
 
             List<DevInfoInDb> listDevs = new List<DevInfoInDb>();
             for (int i = 1; i <= 3; i++)
@@ -46,16 +55,8 @@ namespace VMS.Tests.VMSDatabase
         [Fact]
         public void DuplicateCleanupKeepsTheDeviceBeforeARowWithoutUidOrMac()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), "vms-db-" + Guid.NewGuid().ToString("N"));
-            string sFile = Path.Combine(sDir, "VMS.db");
-            string sTestFile = Path.Combine(sDir, "VMS-Test.db");
-            DatabaseHelper objDb = new DatabaseHelper();
+            DatabaseHelper objDb = NewDeviceTable();
             DatabaseMicrosoftSqliteHelper objDbEx = null;
-            objDb.InitDbHelper(true, sFile, "Data Source=" + sFile, "", "", "", sTestFile, "Data Source=" + sTestFile);
-            bool bIsBad = false, bDeleted = false;
-            Assert.True(objDb.CheckCreateDatabaseFile(ref bIsBad, ref bDeleted));
-            Assert.True(objDb.CheckNEnsureDbSecurity());
-            Assert.True(objDb.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames));
 
             // One camera twice (the key with the smaller byte sum stays), then a row with no Uid or Mac.
             List<DevInfoInDb> listRows = new List<DevInfoInDb>
