@@ -21,7 +21,7 @@ namespace EvraVia
             try
             {
                 VMSSdkHelper.InitSDKDelegateFunctions();
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS starting, checking the database.");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS starting, checking the database.");
                 VMSDbManager.CheckInit();
             }
             catch (Exception ex)

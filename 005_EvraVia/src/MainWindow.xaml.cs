@@ -78,7 +78,7 @@ namespace EvraVia
                 // The static reference is set before the singleton check, so static helpers can
                 // reach this window even while a second instance is shutting down.
                 _objMainWindow = this;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Welcome to VMS.");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Welcome to VMS.");
                 // The singleton check runs before the login popup, so a second instance never asks
                 // for a login.
                 if (!CheckSingletonApplication())
@@ -89,7 +89,7 @@ namespace EvraVia
 
                 MainWindowModule.PopupUserLoginWindow(null, false, false, false, false);
                 Microsoft.Win32.SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS pre-init complete, now runs major task.");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS pre-init complete, now runs major task.");
             }
             catch (Exception e)
             {
@@ -510,7 +510,7 @@ namespace EvraVia
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS loading UI.");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS loading UI.");
                 if (!MainWindowModule.CheckMainModuleCanProceed(out MainWindowModule objMainWindowModule))
                 {
                     return;
@@ -528,7 +528,7 @@ namespace EvraVia
                 // The module becomes the DataContext only after it is marked loaded and the
                 // message bar is set collapsed, so bindings first see the final startup state.
                 DataContext = objMainWindowModule;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS UI load completed.");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "VMS UI load completed.");
 
                 DebugSdkCallInfoWnd.ShowDebugWnd();
             }

@@ -13,19 +13,19 @@ namespace VMSClient {
         List<string> childProcessParams;
         CyvaRia.Protocol.Translate.IVYTranslateProtocol.ReadFromParentProc(ref args, out orgTranslateParams, out childProcessParams);
 
-        CynoNia.Model.Log.DordaNix.WriteLog("VMSCmdTasks");
+        CynoNia.Model.Log.LogHelper.WriteLog("VMSCmdTasks");
         VMSTasks.VMSCmdTasks objVMSCmdTasks = new VMSTasks.VMSCmdTasks(ref childProcessParams);
         if (objVMSCmdTasks == null)
           return;
 
-        CynoNia.Model.Log.DordaNix.WriteLog("GetIsExitedTask");
+        CynoNia.Model.Log.LogHelper.WriteLog("GetIsExitedTask");
         // Polls once a second. GetIsExitedTask returns true at once when the startup values were
         // bad or the pipes failed to connect, so the process then exits straight away.
         while (false == objVMSCmdTasks.GetIsExitedTask()){
           System.Threading.Thread.Sleep(1000);
         }
 
-        CynoNia.Model.Log.DordaNix.WriteLog("Exit Process");
+        CynoNia.Model.Log.LogHelper.WriteLog("Exit Process");
       }catch (Exception ex){
         CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref ex);
       }

@@ -57,7 +57,7 @@ namespace CyvaRia.ChildProc
                 // gives 47*5/3+1 = 79, using integer division.
                 ulong nConnBuildRuleMillsecOrier = (ulong) ((objPipeStartupTime.Ticks) % 100L);
                 this._nConnBuildRuleTimeToSeq = ((nConnBuildRuleMillsecOrier * 5)/3) + 1;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, new object[] { "ProcC, build time:", _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value" });
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, new object[] { "ProcC, build time:", _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value" });
 
                 // pipe name
                 string sStartupTimeToStr = objPipeStartupTime.ToString("yyyyMMdd_HHmmss");

@@ -76,7 +76,7 @@ namespace CyvaRia.ChildProc
                 // 每次启动SDK的PIPE名称是一样的.
                 // [每次开启一个新页面进程，PIPE主程序连接时间需要保证一致]   
                 _sPipeStartupTime = _objPipeNameAddTime.ToString("yyyyMMdd_HHmmss");
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Client Process Build Time: ", _objPipeNameAddTime.Ticks <= 0 ? "Empty" : "Value");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Client Process Build Time: ", _objPipeNameAddTime.Ticks <= 0 ? "Empty" : "Value");
                 _objChildCommunicator = new ChildProcCommunicator(ref _objPipeNameAddTime);
                 _listPassChildProcPipeNames = _objChildCommunicator.GetPassChildPipeNames();
                 bResp = true;
@@ -111,7 +111,7 @@ namespace CyvaRia.ChildProc
             try
             {
                 nLastId = ++_nChildProcessSequence;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "New Client Process Sequence Generated", DateTime.Now.ToString(), nLastId);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "New Client Process Sequence Generated", DateTime.Now.ToString(), nLastId);
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
             return nLastId;
@@ -206,7 +206,7 @@ namespace CyvaRia.ChildProc
                 if (bHasWait) Thread.Sleep(500);
                 if (bNotTimeout == false)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Client Manager not inited, wait timeout"); return false;
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Client Manager not inited, wait timeout"); return false;
                 }
                 return true;
             }
@@ -432,7 +432,7 @@ namespace CyvaRia.ChildProc
                     {
                         if (dicTmpRunning.ContainsKey(focusItem.Key)) { continue; }
                         _dicIsProcRunningOK[focusItem.Key] = false;
-                        DordaNix.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Ensure Proc Fun Cannot Find:" + focusItem.Key.Id);
+                        LogHelper.WriteDebugLog(1, LogWriteFilter._nChildInterfaceDebugLog, "Ensure Proc Fun Cannot Find:" + focusItem.Key.Id);
                     }
                     catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex, true); }
                 }
@@ -660,13 +660,13 @@ namespace CyvaRia.ChildProc
                 // writer needs the pipe startup time and the pass pipe names.
                 if (!_bHasInited)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child-Create should wait for inited", sChildProcName);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child-Create should wait for inited", sChildProcName);
                     return bResp;
                 }
                 sFullPathName = CalreTix._sAppPath + sChildProcName;
                 if (File.Exists(sFullPathName) == false)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog,
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog,
                         "Child No-Exists-File: ", ((int)(objCreateParams.nSdkDevFactory)).ToString(), sFullPathName);
                     return bResp;
                 }
@@ -686,7 +686,7 @@ namespace CyvaRia.ChildProc
                 }
                 if (bResp)
                 {
-                    DordaNix.WriteLog(0, "New Child: ",
+                    LogHelper.WriteLog(0, "New Child: ",
                         ((int)(objCreateParams.nSdkDevFactory)).ToString(),
                         nChildProcSequence, sChildProcCreator, sFullPathName, objChildProcess.Id);
                 }
@@ -794,7 +794,7 @@ namespace CyvaRia.ChildProc
                             if (bClientHasReadPipe)
                             {
                                 bResp = true;
-                                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child OK: ",
+                                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child OK: ",
                                    ((int)(objCreateParams.nSdkDevFactory)).ToString(), sChildProcName);
                             }
                             else
@@ -802,7 +802,7 @@ namespace CyvaRia.ChildProc
                                 // If the child never acknowledged its parameters it is killed, so
                                 // no half-configured child keeps running.
                                 objChildProcess.Kill();
-                                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child No Resp After Create: ",
+                                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child No Resp After Create: ",
                                    ((int)(objCreateParams.nSdkDevFactory)).ToString(), sChildProcName);
                             }
                         }

@@ -149,7 +149,7 @@ namespace CyvaRia.ChildProc
                 // bIsOpened becomes true only after Start returns without throwing. Any exception
                 // before this point leaves it false.
                 bIsOpened = true;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "Proc, build time:",
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "Proc, build time:",
                     _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value");
             }
             catch (Exception ex)
@@ -1073,7 +1073,7 @@ namespace CyvaRia.ChildProc
                 {
                     //管道读写出错
                     _dicChildProcPipeConn.TryRemove(sPipeConnKey, out _);
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nChildCommDebugLog,
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nChildCommDebugLog,
                         "## PushMsg ## error read or write tunnel", nChildProcSequence, _nPipeType,
                         nLiveStartTime.ToString("yyyyMMdd_HHmmss"),
                         nLiveFinishTime.ToString("yyyyMMdd_HHmmss"),

@@ -421,7 +421,7 @@ namespace CyvaRia.ChildProc
                         nChildSequence = oneChildProc.Key;
                         objSDKClientProcess = oneChildProc.Value._objProcess;
 
-                        DordaNix.WriteLog(0, new object[] { "Attach to Child: ", (int)nDevType, sDevUniqueKey, nChildSequence});
+                        LogHelper.WriteLog(0, new object[] { "Attach to Child: ", (int)nDevType, sDevUniqueKey, nChildSequence});
 
                         break;
 
@@ -553,7 +553,7 @@ namespace CyvaRia.ChildProc
                     // code above settled on.
                     UpdateProcessIndexToMap(ref sDevUniqueKey, nOldChildSequence);
 
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, new object[] { "Update Child: ", (int)nDevType, sDevUniqueKey, nNewChildSequence, objChildProcess.Id });
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, new object[] { "Update Child: ", (int)nDevType, sDevUniqueKey, nNewChildSequence, objChildProcess.Id });
 
 
                 }
@@ -703,7 +703,7 @@ namespace CyvaRia.ChildProc
                     cnChildList.TryRemove(nNewChildSequence, out _);
                 }
 
-                DordaNix.WriteLog(0, new object[] { "Del Child: ", (int)nDevType, nNewChildSequence, nProcessID });
+                LogHelper.WriteLog(0, new object[] { "Del Child: ", (int)nDevType, nNewChildSequence, nProcessID });
 
                
 

@@ -54,7 +54,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ALVOVIA_Upgrade-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ALVOVIA_Upgrade-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -148,7 +148,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadJalvirexIPCPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadJalvirexIPCPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -201,7 +201,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadCancel-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DownloadCancel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -233,7 +233,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StopRecord-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StopRecord-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StartRecord-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "StartRecord-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -322,7 +322,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPlaybackRecordList-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPlaybackRecordList-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -332,7 +332,7 @@ namespace CyvaRia.ChildProc
             {
                 try
                 {
-                    DordaNix.WriteDebugLog(iRet, LogWriteFilter._nSdkDebugLog, "Get-Pb-Record-List called end, recv:", byteRecordList == null ? 0 : byteRecordList.Length);
+                    LogHelper.WriteDebugLog(iRet, LogWriteFilter._nSdkDebugLog, "Get-Pb-Record-List called end, recv:", byteRecordList == null ? 0 : byteRecordList.Length);
                 }
                 catch (Exception ex)
                 {
@@ -365,7 +365,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ClosePlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ClosePlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -398,7 +398,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlayback-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlayback-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -450,7 +450,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlaybackEx-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenPlaybackEx-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -488,7 +488,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "PlaybackCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "PlaybackCmd-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -574,7 +574,7 @@ namespace CyvaRia.ChildProc
                     return;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Discovery-NoResp:", nSearchCount, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Discovery-NoResp:", nSearchCount, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -610,7 +610,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendTalkDatas-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendTalkDatas-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -735,7 +735,7 @@ namespace CyvaRia.ChildProc
                 }
                 else
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetStreamData-NoResp:", sDevUniqueKey, iRecvLen);
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetStreamData-NoResp:", sDevUniqueKey, iRecvLen);
                 }
             }
             catch (Exception ex)
@@ -839,7 +839,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenAudio-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenAudio-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -878,7 +878,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType0-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType0-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -913,7 +913,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
                 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType1-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "OpenVideoType1-NoResp:", sDevUniqueKey, iRecvLen);
 
             }
             catch (Exception ex)
@@ -1002,7 +1002,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "NetSnap-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "NetSnap-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1039,7 +1039,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1080,7 +1080,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetEvent-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1118,7 +1118,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetModel-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetModel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1201,7 +1201,7 @@ namespace CyvaRia.ChildProc
                     return Ret;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "CheckHandle-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "CheckHandle-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1235,7 +1235,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPermissionLevel-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "GetPermissionLevel-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1287,7 +1287,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendCommand-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "SendCommand-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1339,7 +1339,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DoCGI-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "DoCGI-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1375,7 +1375,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1408,7 +1408,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "Login-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1459,11 +1459,11 @@ namespace CyvaRia.ChildProc
                     // The helper's handle is cast to uint. This is the handle all other methods
                     // here take as their handle argument.
                     hDev = (uint)respObj.nLoginHandle;
-                    DordaNix.WriteLog(0, "EnsureDev-Ret:", sDevUniqueKey, hDev, iRecvLen);
+                    LogHelper.WriteLog(0, "EnsureDev-Ret:", sDevUniqueKey, hDev, iRecvLen);
                     return hDev;
                 }
                 
-                DordaNix.WriteLog(1, "EnsureDev-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteLog(1, "EnsureDev-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {
@@ -1501,7 +1501,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
                 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
                 
             }
             catch (Exception ex)
@@ -1541,7 +1541,7 @@ namespace CyvaRia.ChildProc
                     return iRet;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nSdkDebugLog, "ReqCmd-NoResp:", sDevUniqueKey, iRecvLen);
             }
             catch (Exception ex)
             {

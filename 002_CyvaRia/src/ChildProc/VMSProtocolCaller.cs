@@ -144,7 +144,7 @@ namespace CyvaRia.ChildProc
                 // which are left out of the debug log.
                 if (nChildType == PrivChildProcType.SDKProc && nCmdType > PrivProtocolSdkCmdEx.PlaybackRelated_Begin && nCmdType< PrivProtocolSdkCmdEx.PlaybackRelated_End && nCmdType != PrivProtocolSdkCmdEx.GetPlaybackStream  && nCmdType != PrivProtocolSdkCmdEx.GetPlaybackRawStream  )
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, nCmdType, "@@@[Called]@@@");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, nCmdType, "@@@[Called]@@@");
                 }
                 return objRetInfo;
             }

@@ -417,7 +417,7 @@ namespace CyvaRia.SDKHelper
                           );
 
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
-                DordaNix.WriteDebugLog(nResult,
+                LogHelper.WriteDebugLog(nResult,
                                        LogWriteFilter._nSdkDebugLog,
                                        "SendCommand:",
                                        objDevInfoInDb.DevOperateUniqueKey);
@@ -624,7 +624,7 @@ namespace CyvaRia.SDKHelper
                 );
 
                 //--------------
-                DordaNix.WriteDebugLog(nResult,
+                LogHelper.WriteDebugLog(nResult,
                                        LogWriteFilter._nSdkDebugLog,
                                        "SET_SLEEP_TIMER:",
                                        objDevBaseInfos._objInfoInDb.DevOperateUniqueKey,
@@ -762,7 +762,7 @@ namespace CyvaRia.SDKHelper
                     nTimeOut
                 );
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
-                DordaNix.WriteDebugLog( nResult,
+                LogHelper.WriteDebugLog( nResult,
                                         LogWriteFilter._nSdkDebugLog,
                                         "SendCommand:",
                                         objDevInfoInDb.DevOperateUniqueKey,
@@ -878,7 +878,7 @@ namespace CyvaRia.SDKHelper
                               nTimeOut
                           );
                 //@2021.1.26 in order to find out the response of ivyclientsdk.dll when setup the device.
-                DordaNix.WriteDebugLog( nResult,
+                LogHelper.WriteDebugLog( nResult,
                                         LogWriteFilter._nSdkDebugLog,
                                         "SendCommand:",
                                         objDevInfoInDb.DevOperateUniqueKey,

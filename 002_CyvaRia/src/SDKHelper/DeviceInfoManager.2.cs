@@ -135,7 +135,7 @@ namespace CyvaRia.SDKHelper
 
                 string sDevIPNameInLog = IVYCommonFunction.OutputUserNameInPublish(objDevBaseInfo._objInfoInDb.User);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Get Dev Privilege", sDevIPNameInLog, objDevBaseInfo._objDevFlagsFromVMS.LoginHandle);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Get Dev Privilege", sDevIPNameInLog, objDevBaseInfo._objDevFlagsFromVMS.LoginHandle);
 
                 int nPrivilegeValue = 0;
                 // Refreshes the type first because DevType is passed to the permission query.
@@ -147,7 +147,7 @@ namespace CyvaRia.SDKHelper
                     objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege = (PrivilegeIndexValue)(nPrivilegeValue);
                     objDevBaseInfo._objDevFlagsFromVMS._bHasGetPrivilege = true;
 
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Dev Privilege", objDevBaseInfo._objDevFlagsFromVMS.LoginHandle, objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Dev Privilege", objDevBaseInfo._objDevFlagsFromVMS.LoginHandle, objDevBaseInfo._objDevFlagsFromVMS._nLoginedPrivilege);
                 }
             }
             catch (Exception error)

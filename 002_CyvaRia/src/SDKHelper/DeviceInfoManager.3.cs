@@ -33,7 +33,7 @@ namespace CyvaRia.SDKHelper
                 string strRespParams = string.Empty;
                 nRet = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, 22025u, bytesParam,
                     ref strRespParams);
-                CynoNia.Model.Log.DordaNix.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
+                CynoNia.Model.Log.LogHelper.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
 
                 // nRet keeps the command's error code; if a later step throws, the catch block
                 // returns nRet when it is nonzero and the initial failure value 1 otherwise.
@@ -226,7 +226,7 @@ namespace CyvaRia.SDKHelper
                 UpdateDevInfoToDatabase(bIsAddView, nLoginUsageType, ref objDevBaseInfo);
                 objRefDevFlagsFromVMS._bHasInitDeviceInfo = true;
 
-                CynoNia.Model.Log.DordaNix.WriteDebugLog(0,
+                CynoNia.Model.Log.LogHelper.WriteDebugLog(0,
                     CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "Get Device Infos OK", objViewDevInfoInDb.DevOperateUniqueKey);
             }
             catch (System.Exception ex)

@@ -88,7 +88,7 @@ namespace CyvaRia.SDKHelper
                 string strCmdResp = string.Empty;
 
                 nResult = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, nBaseCmd, bytesSetData, ref strCmdResp);
-                DordaNix.WriteDebugLog((int)DebugLogDefine.LOG_HEAD_CLIENTLIB_DEBUG, LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objInfoInDb.DevOperateUniqueKey, "|GET_DEVABILITY");
+                LogHelper.WriteDebugLog((int)DebugLogDefine.LOG_HEAD_CLIENTLIB_DEBUG, LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objInfoInDb.DevOperateUniqueKey, "|GET_DEVABILITY");
                 // On a command or parse failure the method returns before any field of
                 // objDevAbilities is touched.
                 if ((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS != nResult)

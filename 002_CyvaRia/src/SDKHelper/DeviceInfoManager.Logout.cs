@@ -220,7 +220,7 @@ namespace CyvaRia.SDKHelper
 
                 SdkProtocolCaller.ALVOVIA_Destroy(sDevUniqueKey, nDevType, nLoginHandle);
                 objDevFlagsFromVMS?._dicLoginedHandleFlags.TryRemove(nLoginHandle, out _);
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Destroy handle:", sDevUniqueKey, nLoginHandle,
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "Destroy handle:", sDevUniqueKey, nLoginHandle,
                     bIsLoginHandle ? "login" : "publish", nLoginUsageType);
                 nLoginHandle = DevFlagsFromVMS._nEmptyLoginHandle;
             }
@@ -245,7 +245,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 objDevFlagsFromVMS._nLoginResult = (int)ALVOVIA_RESULT.IVY_RESULT_REACH_MAX;
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nDevInfoDebugLog, "Login max users:",
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nDevInfoDebugLog, "Login max users:",
                     objDevBaseInfo._objInfoInDb?.DevOperateUniqueKey, nLoginMode);
             }
             catch (Exception ex)

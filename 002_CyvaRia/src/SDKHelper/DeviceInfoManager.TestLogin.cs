@@ -67,7 +67,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 bIsNeedRefreshDevType = nDevTypeBefore != objDevInfoInDb.DevType;
-                DordaNix.WriteLog(nResult, LogWriteFilter._nSdkDebugLog, "TestLogin:", objDevInfoInDb.DevOperateUniqueKey,
+                LogHelper.WriteLog(nResult, LogWriteFilter._nSdkDebugLog, "TestLogin:", objDevInfoInDb.DevOperateUniqueKey,
                     bIsDevTypeNotConfirmed, bIsNeedRefreshDevType);
                 if (!bIsExistingDevice)
                 {

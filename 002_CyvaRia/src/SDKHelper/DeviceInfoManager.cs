@@ -825,12 +825,12 @@ namespace CyvaRia.SDKHelper
                         sUserName = sUserName + "_" + sPwd;
                     }
 
-                    DordaNix.WriteLog(nResult, sOperation, objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, sUserName,
+                    LogHelper.WriteLog(nResult, sOperation, objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, sUserName,
                         nOriginalLoginHandle);
                 }
                 else
                 {
-                    DordaNix.WriteLog(nResult, sOperation, nOriginalLoginHandle);
+                    LogHelper.WriteLog(nResult, sOperation, nOriginalLoginHandle);
                 }
             }
             catch (Exception ex)
@@ -873,7 +873,7 @@ namespace CyvaRia.SDKHelper
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("Exception2", ex);
+                LogHelper.WriteLog("Exception2", ex);
             }
         }
 

@@ -106,7 +106,7 @@ namespace CyvaRia.SDKHelper
                 ret = SdkProtocolCaller.ALVOVIA_ManualAllocLiveMemory(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType,
                                                                     operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
 
-                DordaNix.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualAllocLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualAllocLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
@@ -137,7 +137,7 @@ namespace CyvaRia.SDKHelper
 
                 ret = SdkProtocolCaller.ALVOVIA_ManualFreeLiveMemory(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
 
-                DordaNix.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualFreeLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteDebugLog(ret, LogWriteFilter._nVideoDebugLog, "ManualFreeLiveMemory:", operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
@@ -173,7 +173,7 @@ namespace CyvaRia.SDKHelper
                 {
                     objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.NoPlaying, objPlayKey._nDevChannel);
                 }
-                DordaNix.WriteLog(ret, "########## CloseVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteLog(ret, "########## CloseVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
@@ -237,7 +237,7 @@ namespace CyvaRia.SDKHelper
                     objDeviceInfo._objDevUIStatus.UpdatePlayMode(PlayingMode.NoPlaying, objPlayKey._nDevChannel);
                 }
 
-                DordaNix.WriteLog(ret, "########## OpenVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteLog(ret, "########## OpenVideo:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
@@ -264,7 +264,7 @@ namespace CyvaRia.SDKHelper
                     return ret;
                 }
                 ret = SdkProtocolCaller.ALVOVIA_OpenTalk(sDevUniqueKey, nDevType, nLoginHandle, (int)FGDefines.TIMEOUT_LIVE, nChanne);
-                DordaNix.WriteLog(ret, "########## OpenTalk:", nLoginHandle);
+                LogHelper.WriteLog(ret, "########## OpenTalk:", nLoginHandle);
             }
             catch (Exception ex)
             {
@@ -285,7 +285,7 @@ namespace CyvaRia.SDKHelper
                     return ret;
                 }
                 ret = SdkProtocolCaller.ALVOVIA_CloseTalk(sDevUniqueKey, nDevType, nLoginHandle, (int)FGDefines.TIMEOUT_LIVE, nChannel);
-                DordaNix.WriteLog(ret, "########## CloseTalk:", nLoginHandle.ToString());
+                LogHelper.WriteLog(ret, "########## CloseTalk:", nLoginHandle.ToString());
             }
             catch (Exception ex)
             {
@@ -338,7 +338,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 ret = SdkProtocolCaller.ALVOVIA_CloseAudio(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, operatehandle, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
-                DordaNix.WriteLog(ret, "########## CloseAudio:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteLog(ret, "########## CloseAudio:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {
@@ -366,7 +366,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 ret = SdkProtocolCaller.ALVOVIA_OpenAudio(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, operatehandle, nAudioType, (int)FGDefines.TIMEOUT_LIVE, DevChannelsBits);
-                DordaNix.WriteLog(ret, "########## OpenAudio:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
+                LogHelper.WriteLog(ret, "########## OpenAudio:", objDevInfoInDb.Mac, operatehandle, "Channel", objPlayKey._nDevChannel);
             }
             catch (Exception ex)
             {

@@ -261,7 +261,7 @@ namespace CyvaRia.SDKHelper
                 if(dicPlaybackFiles == null ||
                    !dicPlaybackFiles.ContainsKey(objDevViewKeys))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                         "Get Playback Record List quit by enpty container");
 
                     return nResult;
@@ -282,7 +282,7 @@ namespace CyvaRia.SDKHelper
                     out BaseInfosFromDev _,
                     out DevFlagsFromCloud _))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                         "Get Playback Record List quit by empty deviceinfo after guard");
 
                     return (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
@@ -293,7 +293,7 @@ namespace CyvaRia.SDKHelper
                 var nVMSDevType = objDevFlagsFromVMS._nVMSDevType;
                 var nDevType = (SDKDefinedDevType) objDevInfoInDb.DevType;
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                     "Get Playback Record List begin", nDevType);
 
                 if (nVMSDevType == VMSDevType.NONE)
@@ -377,7 +377,7 @@ namespace CyvaRia.SDKHelper
                         break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog, 
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog, 
                     "Get Playback Record List has-excuted");
             }
             catch (Exception objException)
@@ -825,7 +825,7 @@ namespace CyvaRia.SDKHelper
                         
                         break;
                 }
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Pause:", objDevInfoInDb.DevOperateUniqueKey);
             }
             catch (Exception objException)
@@ -887,7 +887,7 @@ namespace CyvaRia.SDKHelper
 
                         break;
                 }
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Resume:", objDevInfoInDb.DevOperateUniqueKey);
             }
             catch (Exception objException)
@@ -984,7 +984,7 @@ namespace CyvaRia.SDKHelper
                         break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Seek:", objDevInfoInDb.DevOperateUniqueKey,
                     "Channel:", nPlayerChannel, "|Time:", objSeekToTime.ToString("yyyy-MM-dd HH:mm:ss"), "|Percent:",
                     nPlayAtPercent);
@@ -1249,7 +1249,7 @@ namespace CyvaRia.SDKHelper
                     }
                 }
                 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "OpenPlayback:", objDevInfoInDb.DevOperateUniqueKey, "|Chan:",
                     objPlayKey._nDevChannel, "|UniqueChan:", nPartNVRUniqueOperateChan.ToString(), "|Time:", objFormostTimeInRecord.ToString("yyyy-MM-dd HH:mm:ss"));
             }
@@ -1352,7 +1352,7 @@ namespace CyvaRia.SDKHelper
                     default: break;
                 }
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "ClosePlayback:", objDevInfoInDb.DevOperateUniqueKey, "Chan & ret:", objPlayKey._nDevChannel, nResult);
             }
             catch (Exception objException)
@@ -1451,7 +1451,7 @@ namespace CyvaRia.SDKHelper
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS.LoginHandle, ref arrDownloadArgs, ref downloadPathArrangs,
                     ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS, nCurrentChan);
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Download with path:", objDevInfoInDb.DevOperateUniqueKey,
                     Encoding.UTF8.GetString(downloadPathArrangs));
 
@@ -1528,7 +1528,7 @@ namespace CyvaRia.SDKHelper
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS.LoginHandle, ref sRecordNameInDev, ref pbArgs, ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS);
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Download with path:", objDevInfoInDb.DevOperateUniqueKey,
                     Encoding.UTF8.GetString(pbArgs));
             }
@@ -1571,7 +1571,7 @@ namespace CyvaRia.SDKHelper
                 nResult = SdkProtocolCaller.ALVOVIA_CancelDownload(objDevInfoInDb.DevMapUniqueKey,
                     objDevInfoInDb.DevType,
                     objDevFlagsFromVMS._nDevSDKType, objDevFlagsFromVMS.LoginHandle);
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-CancelDownload:",
                     objDevInfoInDb.DevOperateUniqueKey);
             }
@@ -2091,7 +2091,7 @@ namespace CyvaRia.SDKHelper
                         }
 
                         bIfAllRead += nCurrentReadCount;
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
+                        LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                             "Get PlaybackRecordList Jalvirex:", 
                             objDevInfoInDb.DevOperateUniqueKey,
                             nChanIndexWithOperatePrivChip,
@@ -2130,7 +2130,7 @@ namespace CyvaRia.SDKHelper
                                 var objStartTime = objDevFlagsFromVMS.CalcDevTimeToUTCTime(ref objRecordTime);
                                 objRecordTime = TimeHelper.Transform1970TicksToTime(arrRecordInfos[nIdx].tmEnd);
                                 var objEndTime = objDevFlagsFromVMS.CalcDevTimeToUTCTime(ref objRecordTime);
-                                DordaNix.WriteDebugLog(nResult,
+                                LogHelper.WriteDebugLog(nResult,
                                     LogWriteFilter._nPlaybackDebugLog,
                                     "Start:", objStartTime.ToString(),
                                     "End:", objEndTime.ToString(),

@@ -6,7 +6,7 @@ using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
 using System.Text;
-using static CynoNia.Model.Log.DordaNix;
+using static CynoNia.Model.Log.LogHelper;
 
 
 namespace CyvaRia.SDKHelper
@@ -151,7 +151,7 @@ namespace CyvaRia.SDKHelper
                 nRet = SdkProtocolCaller.ALVOVIA_StartRecord(
                     objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLivestreamHandle,
                     CalreTix._objRecordType, ref byRecordPath, 512, objDevUniqueKey._nDevChannel);
-                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
+                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
                     objDevUniqueKey._nDevChannel);
                 if (0 != nRet)
                 {
@@ -181,7 +181,7 @@ namespace CyvaRia.SDKHelper
             sFileFullPath = string.Empty;
             try
             {
-                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "Try to stop record", objDevUniqueKey._sDevUniqueKey, objDevUniqueKey._nDevChannel, nRecordType);
+                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "Try to stop record", objDevUniqueKey._sDevUniqueKey, objDevUniqueKey._nDevChannel, nRecordType);
                 CynoNia.SDK.DeviceInfo objDevInfoInCached = null;
                 if ((objDevInfoInCached = DeviceInfosModule.FindDevice(objDevUniqueKey._sDevUniqueKey)) == null)
                 {
@@ -199,7 +199,7 @@ namespace CyvaRia.SDKHelper
                 out bool bIsRecording_1, out CynoNia.SDK.RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord);
                 _ = bIsRecording_1;
                 nRet = SdkProtocolCaller.ALVOVIA_StopRecord(objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLiveHandle, objDevUniqueKey._nDevChannel);
-                DordaNix.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevUniqueKey._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
+                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevUniqueKey._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
 
                 //#2更新相应设备通道的录像状态
                 objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.SetRecordingFlag(bIsIPC, objDevUniqueKey._nDevChannel, RecordType.RECORD_NOEND, false, DateTime.Now, "");

@@ -22,7 +22,7 @@ namespace CyvaRia.StreamPlayer
             {
                 if (pFrame == null || pFrame->len <= 0)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "Frame without data, playback:", bIsPlaybackFrame);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "Frame without data, playback:", bIsPlaybackFrame);
                     return false;
                 }
 

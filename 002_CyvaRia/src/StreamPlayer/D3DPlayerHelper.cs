@@ -572,7 +572,7 @@ namespace CyvaRia.StreamPlayer
 
                 if (IntPtr.Zero == (IntPtr)pFrame)
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                                  1,
                                  LogWriteFilter._nFFmpegAndD3DDebugLog,
                                  "Switch AVCodec null params");
@@ -605,7 +605,7 @@ namespace CyvaRia.StreamPlayer
                 }
 
                 _bHasChooseAVCodecFormat = true;
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                             0,
                             LogWriteFilter._nFFmpegAndD3DDebugLog,
                             "Switch AVCodec OK");

@@ -335,7 +335,7 @@ namespace CyvaRia.StreamPlayer
 
 
 
-                DordaNix.WriteLog("### LivePlayerModule D3DPlayer Dispose:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType);
+                LogHelper.WriteLog("### LivePlayerModule D3DPlayer Dispose:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType);
             }
             catch (Exception ex)
             {
@@ -514,7 +514,7 @@ namespace CyvaRia.StreamPlayer
                     ResetD3DPlayerInLocker(true, ref _objMainScreenD3DHelper);
                     ResetD3DPlayerInLocker(false, ref _objSecondScreenD3DHelper);
 
-                    DordaNix.WriteLog("### LivePlayerModule D3DPlayer Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType);
+                    LogHelper.WriteLog("### LivePlayerModule D3DPlayer Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType);
                 }
             }
             catch (Exception ex)
@@ -1753,7 +1753,7 @@ namespace CyvaRia.StreamPlayer
                     {
                         _objAudioFrameShowTime = DateTime.Now.AddSeconds(0.5);
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog,
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog,
                             DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"),
                             "### Audio Frame___", nResult, nOperateHandle, _objInfoInDb.DevMapUniqueKey);
                     }
@@ -1930,7 +1930,7 @@ namespace CyvaRia.StreamPlayer
 
                         if (bIsTestLogUI)
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog, string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"), "###Audio___", pAudioFrameBuffer->pts));
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nVideoDebugLog, string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss_ffff"), "###Audio___", pAudioFrameBuffer->pts));
                         }
 
                         _nAudioFramePTS = pAudioFrameBuffer->pts;
@@ -2475,11 +2475,11 @@ namespace CyvaRia.StreamPlayer
 
                 if (_bIsNeedLiveThreadQuit)
                 {
-                    DordaNix.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Exit Live Task By-Flag ]");
+                    LogHelper.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Exit Live Task By-Flag ]");
                 }
                 else
                 {
-                    DordaNix.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Exit Live Task By-Worker-Or-Exception ]");
+                    LogHelper.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Exit Live Task By-Worker-Or-Exception ]");
                 }
 
                 // The publish tool logs out both primary and secondary sessions when the live task
@@ -2916,7 +2916,7 @@ namespace CyvaRia.StreamPlayer
                 bool bHasLiveStream = false;
                 uint nOperateHandle = 0;
 
-                DordaNix.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Begin Live Task ]", objDevKeysInPlayer._nDevChannel);
+                LogHelper.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Begin Live Task ]", objDevKeysInPlayer._nDevChannel);
                 var bPreHasNewLiveStarted = false;
                 bool bIsTestLogUI = CalreTix.IsUseTestLogUI();
 

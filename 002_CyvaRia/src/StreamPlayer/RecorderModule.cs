@@ -290,7 +290,7 @@ namespace CyvaRia.StreamPlayer
 
                 if ((nRetCode = StartRecord(nRecordType)) != ERROR_CODE_SUCCESS)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "[ StartRecord failed ]", _sDevUniqueKey, nRetCode);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "[ StartRecord failed ]", _sDevUniqueKey, nRetCode);
                     return nRetCode;
                 }
 
@@ -421,7 +421,7 @@ namespace CyvaRia.StreamPlayer
             bIsNeedClearCurrentThreadTasks = false;
             try
             {
-                DordaNix.WriteLog(0, "[ Start up Record Task ]", _sDevUniqueKey);
+                LogHelper.WriteLog(0, "[ Start up Record Task ]", _sDevUniqueKey);
                 bool bIsSelfRecording = false;
                 RecordType nRecordType = RecordType.NoneType;
                 while ((_bIsNeedTerminatedRecordTask == false) && (CalreTix._bIsMainProcessQuitFlag == false))
@@ -447,7 +447,7 @@ namespace CyvaRia.StreamPlayer
                         ExceptionHelper.ExceptionParser(false, ref ex, true);
                     }
                 }
-                DordaNix.WriteLog(0, "[ Exits Record Task ]", _sDevUniqueKey);
+                LogHelper.WriteLog(0, "[ Exits Record Task ]", _sDevUniqueKey);
             }
             catch (Exception ex)
             {

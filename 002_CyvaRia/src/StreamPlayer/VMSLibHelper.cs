@@ -102,13 +102,13 @@ namespace CyvaRia.StreamPlayer
                             // remain.
                             FilesManager.CleanDirectory(_sVLCLibASCIIPath);
                             FilesManager.DirectoryCopy(sSourceVLCLibDir, _sVLCLibASCIIPath, true);
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sVLCLibASCIIPath);
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sVLCLibASCIIPath);
                         }
                         if (bIsCallByLibLoadException || !Directory.Exists(_sFFmpegLibASCIIPath) || (FilesManager.GetDirectorySize(_sFFmpegLibASCIIPath) != lRecordMD5Sum2))
                         {
                             FilesManager.CleanDirectory(_sFFmpegLibASCIIPath);
                             FilesManager.DirectoryCopy(sSourceFFmpegDir, _sFFmpegLibASCIIPath, true);
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sFFmpegLibASCIIPath);
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sFFmpegLibASCIIPath);
                         }
                     }
 

@@ -169,7 +169,7 @@ namespace CynoNia.Defines
         {
             try
             {
-                return DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nVideoDebugLog);
+                return LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nVideoDebugLog);
             }
             catch (Exception ex)
             {

@@ -463,7 +463,7 @@ namespace CynoNia.SDK
                 // This must run before any callback is registered or any handle is created, as the
                 // summary above requires.
                 ALVOVIA_Init();
-                DordaNix.WriteLog(LogLevel.IVY_INFO, "SDK Log Level", bIsEnableLog, sLogPath);
+                LogHelper.WriteLog(LogLevel.IVY_INFO, "SDK Log Level", bIsEnableLog, sLogPath);
             }
             catch (Exception e)
             {

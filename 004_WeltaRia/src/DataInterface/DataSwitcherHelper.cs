@@ -96,7 +96,7 @@ namespace WeltaRia.DataInterface
                     case IVYHttpHeaderType.REQSQL:
                         _sInputCmd = StringHelper.EncodeUrlToString(sInputCmd);
                         _s = nameof(IVYHttpHeaderType.REQSQL);
-                        DordaNix.WriteDebugLog(
+                        LogHelper.WriteDebugLog(
                             (int)DebugLogType.Info, LogWriteFilter._nToolDebugLog, sInputCmd
                             );
                         break;

@@ -262,7 +262,7 @@ namespace WeltaRia.DatabaseHelper
                     if (funUnlockQuery == null || !funUnlockQuery()) return false;
                 }
                 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nToolDebugLog, sQuerySql);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nToolDebugLog, sQuerySql);
                 return objLocalOleDbHelper != null && objLocalOleDbHelper.QueryDataTableNameToValues(sQuerySql,
                     ref objTableColumnInfosNRowValues, out nConnectState, bIsNoLockNumToQueryAllRecords,
                     funUnlockQuery);

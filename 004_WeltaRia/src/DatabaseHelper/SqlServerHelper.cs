@@ -207,7 +207,7 @@ namespace WeltaRia.DatabaseHelper
                             {
                                 bRet = true;
                             }
-                            DordaNix.WriteDebugLog(0,
+                            LogHelper.WriteDebugLog(0,
                                 LogWriteFilter._nToolDebugLog,
                                 "SQL执行结果: " + nRowsCount);
                         }
@@ -229,11 +229,11 @@ namespace WeltaRia.DatabaseHelper
                             && !StringHelper.IsEmpty(ref sSQLNeedToExcute))
                         {
                             string sDataSource = new SqlConnectionStringBuilder(sSqlClientConnectionToServiceSQLServer).DataSource;
-                            DordaNix.WriteDebugLog(0,
+                            LogHelper.WriteDebugLog(0,
                                 LogWriteFilter._nToolDebugLog,
                                 "###### DataTableExcuteNoQuery ######",
                                 sDataSource, bRet);
-                            DordaNix.WriteDebugLog(0,
+                            LogHelper.WriteDebugLog(0,
                                 LogWriteFilter._nToolDebugLog,
                                 "###### DataTableExcuteNoQuery ######",
                                 sSQLNeedToExcute.Substring(0, sSQLNeedToExcute.Length / 2), bRet);
@@ -270,7 +270,7 @@ namespace WeltaRia.DatabaseHelper
                 {
                     return false;
                 }
-                DordaNix.WriteDebugLog(0,
+                LogHelper.WriteDebugLog(0,
                     LogWriteFilter._nToolDebugLog,
                     "###### BackupTableInfos ######", sProcedureName,
                     sTableName);

@@ -683,7 +683,7 @@ namespace WeltaRia.FactoryTable {
                     }
                 }
 
-                DordaNix.WriteLog($"UIDTA To TorroBex Query-Results总数:{dicUIDTAQueryResultModules.Count}");
+                LogHelper.WriteLog($"UIDTA To TorroBex Query-Results总数:{dicUIDTAQueryResultModules.Count}");
 
                 //第五步: 显示机型统计
                 foreach (var pair in dicBrand_ModelMapKey_vs_QueryNums) {

@@ -181,7 +181,7 @@ namespace EvraVia.Defines
                 LocalConfigHelper._ShowDebugLog = LocalConfigHelper._ShowDebugLog;
                 if(LocalConfigHelper._IsUseOtherLiveStyle==true)
                 {
-                    DordaNix.WriteDebugLog(LogLevel.DEBUG,LogWriteFilter._nLocalCfgDebugLog,"Is Use Other Live Style true");
+                    LogHelper.WriteDebugLog(LogLevel.DEBUG,LogWriteFilter._nLocalCfgDebugLog,"Is Use Other Live Style true");
                 }
                 IVYPublishDefines.RefreshPublishDefines();
                 _bIsInited = true;

@@ -317,7 +317,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckNEnsureDbSecurity())
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
                     }
                     #endregion
 
@@ -339,7 +339,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
                     }
                     #endregion
                     #region 账号表
@@ -347,7 +347,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(AccountDatabaseHelper._sAccountTable, ref AccountDatabaseHelper._dicAccountColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
                     }
                     #endregion
                     #region 日志表
@@ -355,7 +355,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(LogDatabaseHelper._sVMSLogTable, ref LogDatabaseHelper._dicVMSLogColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
                     }
                     #endregion
                     #region 监控组表
@@ -363,7 +363,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckOrCreateOneTable(DevGroupDatabaseHelper._sGroupTable, ref DevGroupDatabaseHelper._dicGroupColumnNames))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
                     }
                     #endregion
                     #region 云消息
@@ -375,7 +375,7 @@ namespace EvraVia.Model
                         if (false == objDatabaseHelper.CheckOrCreateOneTable(CloudMsgDatabaseHelper._sCloudMsgTable, ref CloudMsgDatabaseHelper._dicCloudMsgColumnNames))
                         {
                             bNeedRecheck = true;
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
                         }
                     }
                     #endregion
@@ -385,7 +385,7 @@ namespace EvraVia.Model
                     if (false == objDatabaseHelper.CheckAllTables(ref _listTablesToCheck))
                     {
                         bNeedRecheck = true;
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
                     }
                     #endregion
                     #endregion
@@ -436,7 +436,7 @@ namespace EvraVia.Model
                     // the store for rebuilding.
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckNEnsureDbSecurity())
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Create DataBase fail");
                     }
                     #endregion
 
@@ -456,28 +456,28 @@ namespace EvraVia.Model
                     _listTablesToCheck.Add(DevDatabaseHelper._sDeviceTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(DevDatabaseHelper._sDeviceTable, ref DevDatabaseHelper._dicDeviceColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Device table fail.");
                     }
                     #endregion
                     #region 账号表
                     _listTablesToCheck.Add(AccountDatabaseHelper._sAccountTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(AccountDatabaseHelper._sAccountTable, ref AccountDatabaseHelper._dicAccountColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check Account table fail.");
                     }
                     #endregion
                     #region 日志表
                     _listTablesToCheck.Add(LogDatabaseHelper._sVMSLogTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(LogDatabaseHelper._sVMSLogTable, ref LogDatabaseHelper._dicVMSLogColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Log table fail.");
                     }
                     #endregion
                     #region 监控组表
                     _listTablesToCheck.Add(DevGroupDatabaseHelper._sGroupTable);
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(DevGroupDatabaseHelper._sGroupTable, ref DevGroupDatabaseHelper._dicGroupColumnNames))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-Group table fail.");
                     }
                     #endregion
                     #region 云消息
@@ -486,14 +486,14 @@ namespace EvraVia.Model
                         _listTablesToCheck.Add(CloudMsgDatabaseHelper._sCloudMsgTable);
                         if (false == objDatabaseMicrosoftSqliteHelper.CheckOrCreateOneTable(CloudMsgDatabaseHelper._sCloudMsgTable, ref CloudMsgDatabaseHelper._dicCloudMsgColumnNames))
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check VMS-CloudMsg table fail.");
                         }
                     }
                     #endregion
 
                     if (false == objDatabaseMicrosoftSqliteHelper.CheckAllTables(ref _listTablesToCheck))
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Check ALL table fail.");
                     }
                     #endregion
                     #endregion

@@ -102,7 +102,7 @@ namespace EvraVia.Views
                 // auto close.
                 Loaded += ConfirmWindow_Loaded;
                 Closed += ConfirmWindow_Closed;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Init:", objNotifyData.OperateType, objNotifyData.ProcStartCmd);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Init:", objNotifyData.OperateType, objNotifyData.ProcStartCmd);
             }
             catch (Exception ex)
             {
@@ -363,7 +363,7 @@ namespace EvraVia.Views
                 // This flag is public so the code that opened the window can tell a confirm from a
                 // plain close.
                 _bIsUserClickConfirm = true;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Excute:", _objNotifyData.OperateType, _objNotifyData.ProcStartCmd);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Excute:", _objNotifyData.OperateType, _objNotifyData.ProcStartCmd);
                 switch (_objNotifyData.OperateType)
                 {
                     case VMSTaskType.DevDeleteTask:

@@ -40,7 +40,7 @@ namespace EvraVia.ViewsModule
                         ExceptionHelper.ExceptionParser(false, ref exFile);
                     }
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Old log files removed:", nDeleted);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Old log files removed:", nDeleted);
             }
             catch (Exception ex)
             {

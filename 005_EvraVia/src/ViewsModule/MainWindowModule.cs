@@ -107,7 +107,7 @@ namespace EvraVia.ViewsModule
                 }
 
                 UserLoginWindow.ShowPopUpWindow(bIsSwitchLogin, bIsJumpToLoginCloudFromLocal, objParentWindow, out bool bIsUserLogined);
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Login window closed, logined:", bIsUserLogined.ToString(), " forced:", bIsForceToSwitch.ToString());
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Login window closed, logined:", bIsUserLogined.ToString(), " forced:", bIsForceToSwitch.ToString());
                 if (!bIsUserLogined)
                 {
                     if (bIsKeepVMSIfNotLogined)
@@ -252,7 +252,7 @@ namespace EvraVia.ViewsModule
                 {
                     return;
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Refresh language, at login:", bIsRefreshAtLogin.ToString());
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nMainWndDebugLog, "Refresh language, at login:", bIsRefreshAtLogin.ToString());
                 objMainWindowModule.OnPropertyChanged(string.Empty);
             }
             catch (Exception ex)

@@ -312,7 +312,7 @@ namespace EvraVia.ViewsModule
                             if (0 > nResult && null != LanguageDefines._objDevFunctionNotSupport)
                             {
                                 sContent = LanguageDefines._objDevFunctionNotSupport.ToString() + "\n";
-                                DordaNix.WriteLog((int)nSDKResult, sContent);
+                                LogHelper.WriteLog((int)nSDKResult, sContent);
                             }
                             else if (null != LanguageDefines._objFail)
                             {

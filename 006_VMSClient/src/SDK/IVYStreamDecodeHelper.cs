@@ -378,7 +378,7 @@ namespace VMSClient.SDK
 				byte[] byteFrameData = null;
 				if (!objFFmpegConverters.StreamToYUVUsingLock(0 != pFrame->iKey, false, &pCodedData, nCodedLen, ref byteFrameData, ref objStreamFrameDatas, out bool bIsHardwareDecodeMode, out string sErrorCodeLine))
 				{
-					CynoNia.Model.Log.DordaNix.WriteDebugLog(1, CynoNia.Model.Log.LogWriteFilter._nFFmpegAndD3DDebugLog, "Child decode failed", sErrorCodeLine);
+					CynoNia.Model.Log.LogHelper.WriteDebugLog(1, CynoNia.Model.Log.LogWriteFilter._nFFmpegAndD3DDebugLog, "Child decode failed", sErrorCodeLine);
 					return false;
 				}
 

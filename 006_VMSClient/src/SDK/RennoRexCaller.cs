@@ -438,7 +438,7 @@ namespace VMSClient.SDK
                     #endregion
 
                     default:
-                        DordaNix.WriteDebugLog(1, LogWriteFilter._nChildCommDebugLog, "Unknown SDK call", objReqHead.nSdkCmdEx);
+                        LogHelper.WriteDebugLog(1, LogWriteFilter._nChildCommDebugLog, "Unknown SDK call", objReqHead.nSdkCmdEx);
                         break;
                 }
             }

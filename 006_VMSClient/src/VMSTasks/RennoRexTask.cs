@@ -289,7 +289,7 @@ namespace VMSClient.VMSTasks {
         }
 
         if (objVMSCmdConnection == null) {
-          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
+          LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
           return;
         }
 
@@ -306,7 +306,7 @@ namespace VMSClient.VMSTasks {
       DateTime ckLastPurgeTime = default(DateTime), ckLastFlushTime = default(DateTime), ckLastTransactionTime = default(DateTime);
       try {
         if (_objVMSCmdConnection == null) {
-          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
+          LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
           return;
         }
 
@@ -327,7 +327,7 @@ namespace VMSClient.VMSTasks {
 
         switch ((PrivProtocolCmd)(objReqHead.nCmd)) {
           case PrivProtocolCmd.ReqClientID:
-          DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
+          LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
           {
             RespClientID objClientIDResp = new RespClientID();
             {

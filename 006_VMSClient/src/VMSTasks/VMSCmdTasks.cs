@@ -52,7 +52,7 @@ namespace VMSClient.VMSTasks {
 
               case 4:
               _sVMSClientStartupDevFactory = szParamValueOrg;
-              DordaNix.WriteLog(_sVMSClientStartupDevFactory);
+              LogHelper.WriteLog(_sVMSClientStartupDevFactory);
 
               Int32 nFactoryVal = Convert.ToInt32(_sVMSClientStartupDevFactory);
               _objChildProcessParams.nSdkDevFactory = (SDKDefinedDevType)nFactoryVal;

@@ -44,7 +44,7 @@ namespace VMSWebBrowser
                 string[] szArgs = e.Args;
                 IVYTranslateProtocol.ReadFromParentProc(ref szArgs, out string sLanguageTypeFromVMS, out List<string> listChildProcessParams);
 
-                DordaNix.WriteLog("VMSCmdTasks");
+                LogHelper.WriteLog("VMSCmdTasks");
                 _objVMSCmdTasks = new VMSCmdTasks(ref listChildProcessParams);
 
                 Thread objExitWatchThread = new Thread(WatchExitedTask)
@@ -67,13 +67,13 @@ namespace VMSWebBrowser
         {
             try
             {
-                DordaNix.WriteLog("GetIsExitedTask");
+                LogHelper.WriteLog("GetIsExitedTask");
                 while (false == _objVMSCmdTasks.GetIsExitedTask())
                 {
                     Thread.Sleep(1000);
                 }
 
-                DordaNix.WriteLog("Exit Process");
+                LogHelper.WriteLog("Exit Process");
                 Dispatcher.BeginInvoke(new Action(() => Shutdown()));
             }
             catch (Exception ex)

@@ -87,7 +87,7 @@ namespace VMSWebBrowser
 
                 if (StringHelper.IsEmpty(sUrl))
                 {
-                    DordaNix.WriteLog("GotoUrl: no url, step " + _nLatestWebStep.ToString());
+                    LogHelper.WriteLog("GotoUrl: no url, step " + _nLatestWebStep.ToString());
                     return;
                 }
 
@@ -103,7 +103,7 @@ namespace VMSWebBrowser
                 Activate();
 
                 _objWebBrowser.Navigate(sUrl);
-                DordaNix.WriteLog("GotoUrl: step " + _nLatestWebStep.ToString());
+                LogHelper.WriteLog("GotoUrl: step " + _nLatestWebStep.ToString());
             }
             catch (Exception ex)
             {
@@ -147,7 +147,7 @@ namespace VMSWebBrowser
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, "NavigateError", StatusCode);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, "NavigateError", StatusCode);
             }
             catch (Exception ex)
             {

@@ -20,10 +20,10 @@ namespace VMS.Tests.CynoNiaJobs
     public class CynoNiaJobsTests
     {
         [Fact]
-        public void LogLineWrittenByDordaNixLandsInLogFile()
+        public void LogLineWrittenByLogHelperLandsInLogFile()
         {
             string sMarker = "log-check-" + Guid.NewGuid().ToString("N");
-            DordaNix.WriteLog(sMarker);
+            LogHelper.WriteLog(sMarker);
 
             string sLogDir = Path.Combine(CalreTix._sAppPath, "Log");
             Assert.Contains(Directory.GetFiles(sLogDir, "*.log"), sFile => File.ReadAllText(sFile).Contains(sMarker));

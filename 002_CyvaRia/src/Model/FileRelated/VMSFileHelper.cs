@@ -153,15 +153,15 @@ namespace CyvaRia.Model.FileRelated
             {
                 if (listPlaybackFiles == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null dic");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null dic");
                     return nRes;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList Begin");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList Begin");
                 DeviceInfo objInfo = DeviceInfosModule.FindDevice(objDevViewKeys._objDevKeysInPlayer._sDevUniqueKey);
                 if (objInfo == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null device");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList null device");
                     return nRes;
                 }
 
@@ -176,11 +176,11 @@ namespace CyvaRia.Model.FileRelated
                 // Only the begin date picks the folder, so a search spanning midnight lists only
                 // the first day.
                 sSearchRecordDirPath += objSearchBeginTime.ToString("yyyyMMdd") + "/";
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path", sSearchRecordDirPath);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path", sSearchRecordDirPath);
 
                 if (!Directory.Exists(sSearchRecordDirPath))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path not Exists", sSearchRecordDirPath);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList path not Exists", sSearchRecordDirPath);
                     // A missing day folder returns this code rather than IVYERROR_OK, so callers
                     // can tell "no folder" from "folder with no matches"; the other early exits
                     // return OK with the list untouched.
@@ -192,7 +192,7 @@ namespace CyvaRia.Model.FileRelated
                 // the same code as the check above.
                 if (!objDir.Exists)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList DirectoryInfo not Exists", sSearchRecordDirPath);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList DirectoryInfo not Exists", sSearchRecordDirPath);
                     return 267386882u;
                 }
 
@@ -232,7 +232,7 @@ namespace CyvaRia.Model.FileRelated
 
 
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList find objFile size", listPlaybackFiles.Count);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nLocalRecordDebugLog, "GetPlaybackRecordList find objFile size", listPlaybackFiles.Count);
             }
             catch (Exception ex)
             { ExceptionHelper.ExceptionParser(false, ref ex); }

@@ -42,7 +42,7 @@ namespace CyvaRia.Model.WinApi
                 if (!File.Exists(sVCDllInstallPath))
                     sVCDllInstallPath = "";
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCDllInstallPath);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCDllInstallPath);
             }
             catch (Exception ex)
             {
@@ -72,7 +72,7 @@ namespace CyvaRia.Model.WinApi
 
                 if (!bIsPCCanRunVMSVer)
                 {
-                    DordaNix.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "EnsurePCCanRunVMSVersion:", bIsX64OS, bOSIs64Bit);
+                    LogHelper.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "EnsurePCCanRunVMSVersion:", bIsX64OS, bOSIs64Bit);
                     if (PopupOperateConfirmWndFun != null)
                     {
                         string sNoticeContent = LanguageDefines._sAppErrBitVer.ToString();
@@ -103,7 +103,7 @@ namespace CyvaRia.Model.WinApi
 
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState Begin");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState Begin");
 
                 #region VC10 Install Check
                 bool bOSIs64Bit = Environment.Is64BitProcess;
@@ -126,7 +126,7 @@ namespace CyvaRia.Model.WinApi
                 }
                 #endregion
 
-                DordaNix.WriteDebugLog(nVC10EnvInstalled, LogWriteFilter._nCommonDebugLog, "VC10 Install Ret");
+                LogHelper.WriteDebugLog(nVC10EnvInstalled, LogWriteFilter._nCommonDebugLog, "VC10 Install Ret");
 
                 //检测是否安装
                 if (nVC10EnvInstalled != (int)WindowInfos.InstallState_Enum.INSTALLSTATE_DEFAULT)
@@ -134,7 +134,7 @@ namespace CyvaRia.Model.WinApi
 
                 if (!bIsVC10EnvInstalled)
                 {
-                    DordaNix.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState:", nVC10EnvInstalled);
+                    LogHelper.WriteDebugLog(-1, LogWriteFilter._nCommonDebugLog, "MsiQueryProductState:", nVC10EnvInstalled);
                     string sNoticeContent = LanguageDefines._sAppFindDLLMissing.ToString();
                     // The installer path matches the process bitness, not the OS bitness, so a
                     // 32-bit process on 64-bit Windows is offered the x86 package.
@@ -171,7 +171,7 @@ namespace CyvaRia.Model.WinApi
                     // Cleared only when construction succeeds, so any exception leaves the flag
                     // true and triggers the install in the finally block.
                     bIsD3DEnvInstalled = false;
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D OK");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D OK");
                 }
                 #endregion
             }
@@ -193,7 +193,7 @@ namespace CyvaRia.Model.WinApi
                         var sD3DMSIInstallPath = sD3DMSIInstallFolder;
                         sD3DMSIInstallPath += "\\SlimDX_Env.msi";
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D file path:", sD3DMSIInstallPath);
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "EnsureD3D file path:", sD3DMSIInstallPath);
 
                         if (!File.Exists(sD3DMSIInstallPath))
                             sD3DMSIInstallPath = "";

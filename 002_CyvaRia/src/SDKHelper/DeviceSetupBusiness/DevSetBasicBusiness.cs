@@ -49,7 +49,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 //1.4 检查是否支持云主机新设备Id
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nDevSetupDebugLog, "GetP2PInfos", ssRespon);
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nDevSetupDebugLog, "GetP2PInfos", ssRespon);
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
                 if (objDevFlagsFromVMS != null)

@@ -48,7 +48,7 @@ namespace CyvaRia.StreamPlayer.Audio
         {
             try
             {
-                if (!DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
+                if (!LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
                 {
                     return;
                 }
@@ -72,7 +72,7 @@ namespace CyvaRia.StreamPlayer.Audio
         {
             try
             {
-                if (!DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
+                if (!LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
                 {
                     return;
                 }
@@ -98,7 +98,7 @@ namespace CyvaRia.StreamPlayer.Audio
         {
             try
             {
-                if (!DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
+                if (!LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
                 {
                     return;
                 }
@@ -126,7 +126,7 @@ namespace CyvaRia.StreamPlayer.Audio
         {
             try
             {
-                if (!DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
+                if (!LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
                 {
                     return;
                 }
@@ -154,7 +154,7 @@ namespace CyvaRia.StreamPlayer.Audio
             {
                 // If the privilege is turned off after the files were opened, this returns early
                 // and leaves them open.
-                if (!DordaNix.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
+                if (!LogHelper.CheckIsDebugPrivilege(LogWriteFilter._nWriteVoiceDebugLog))
                 {
                     return;
                 }

@@ -239,7 +239,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
         {
             try
             {
-                DordaNix.WriteLog(0, LogWriteFilter._nVideoDebugLog, nVMSTaskType, sMessage);
+                LogHelper.WriteLog(0, LogWriteFilter._nVideoDebugLog, nVMSTaskType, sMessage);
                 HandlePushNotifyMessageFun?.Invoke(nVMSTaskType, ref objDevInfoInPlayer, sMessage);
             }
             catch (Exception ex)

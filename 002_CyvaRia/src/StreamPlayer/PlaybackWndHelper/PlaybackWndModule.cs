@@ -159,7 +159,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
             {
                 try
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsFocus");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsFocus");
                     if (_bIsFocus == value)
                     {
                         return;
@@ -182,7 +182,7 @@ namespace CyvaRia.StreamPlayer.PlaybackWndHelper
             {
                 try
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsWaitingStream");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "_IsWaitingStream");
                     if (_bIsWaitingStream == value)
                     {
                         return;

@@ -58,7 +58,7 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (!bIsDecoded)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "FFmpeg decode failed:", sErrorCodeLine, bIsLiveNotPlayback);
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "FFmpeg decode failed:", sErrorCodeLine, bIsLiveNotPlayback);
                     return false;
                 }
 

@@ -160,7 +160,7 @@ namespace CyvaRia.StreamPlayer.Video
                 // take effect at the next key frame.
                 RefreshRenderScaleRatio();
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######Rebuild FFmpeg begin");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######Rebuild FFmpeg begin");
                 // Writers wait up to 40000 ms and decode readers only 2000 ms. A rebuild waits for
                 // running decodes, and a decode gives up rather than stall behind a rebuild.
                 using(ReaderWriterLockSlimWriter objRWLock = new ReaderWriterLockSlimWriter(ref _objFFmpegReaderWriterLock, 40000))
@@ -186,7 +186,7 @@ namespace CyvaRia.StreamPlayer.Video
                     }
                 }
 
-                DordaNix.WriteLog("### FFmpeg Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
+                LogHelper.WriteLog("### FFmpeg Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
             }
             catch (Exception ex)
             {
@@ -246,7 +246,7 @@ namespace CyvaRia.StreamPlayer.Video
         {
             try
             {
-                DordaNix.WriteLog("### FFmpeg Dispose begin:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString() + sCallAtPosition + bIsCallAtDispose.ToString());
+                LogHelper.WriteLog("### FFmpeg Dispose begin:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString() + sCallAtPosition + bIsCallAtDispose.ToString());
                 using (ReaderWriterLockSlimWriter objRWLock = new ReaderWriterLockSlimWriter(ref _objFFmpegReaderWriterLock, 40000))
                 {
                     if (!objRWLock._bHasEnterLock)
@@ -280,7 +280,7 @@ namespace CyvaRia.StreamPlayer.Video
                     }
                 }
 
-                DordaNix.WriteLog("### FFmpeg Dispose end:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString() + sCallAtPosition + bIsCallAtDispose.ToString());
+                LogHelper.WriteLog("### FFmpeg Dispose end:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString() + sCallAtPosition + bIsCallAtDispose.ToString());
             }
             catch (Exception ex)
             {
@@ -325,7 +325,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D [0] SetPlayer", ImagePlayer);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D [0] SetPlayer", ImagePlayer);
             }
             catch (Exception ex)
             {
@@ -391,7 +391,7 @@ namespace CyvaRia.StreamPlayer.Video
                     }
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######FFmpeg Decode begin");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "#######FFmpeg Decode begin");
                 bool bIsVideoDataNotAvaiable = false;
                 int nDstRenderWidth = 0, nDstRenderHeight = 0;
                 IntPtr pDstRenderBuff = IntPtr.Zero;
@@ -415,7 +415,7 @@ namespace CyvaRia.StreamPlayer.Video
                         bIsRendered = RenderYUVToD3DImageSourceUsingLock(bIsVideoDataNotAvaiable, bIsNewVideoStream, nDstRenderWidth, nDstRenderHeight, in pDstRenderBuff, in pFrame);
                     }
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("#######FFmpeg Decode end with: [{0}]", bIsRendered));
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("#######FFmpeg Decode end with: [{0}]", bIsRendered));
             }
             catch (Exception ex)
             {
@@ -472,7 +472,7 @@ namespace CyvaRia.StreamPlayer.Video
         {
             try
             {
-                DordaNix.WriteLog("### Release D3D ImageSource at 0");
+                LogHelper.WriteLog("### Release D3D ImageSource at 0");
                 // The image source and Image belong to the UI thread. Calls from other threads are
                 // queued at idle priority and return at once, so the release finishes later, after
                 // this method returns.
@@ -480,14 +480,14 @@ namespace CyvaRia.StreamPlayer.Video
                 {
                     ImagePlayer.Dispatcher.BeginInvoke(new Action(()=>
                     {
-                        DordaNix.WriteLog("### Release D3D ImageSource at 0/1");
+                        LogHelper.WriteLog("### Release D3D ImageSource at 0/1");
                         ReleaseD3DImageSourceUsingLock(bIsCallAtDispose);
                     }), DispatcherPriority.ApplicationIdle);
                     return;
                 }
                 using(ReaderWriterLockSlimWriter objRWLock = new ReaderWriterLockSlimWriter(ref _objD3DImageReaderWriterLock, 40000))
                 {
-                    DordaNix.WriteLog("### Release D3D ImageSource at 1");
+                    LogHelper.WriteLog("### Release D3D ImageSource at 1");
                     if (!objRWLock._bHasEnterLock)
                     {
                         return;
@@ -497,7 +497,7 @@ namespace CyvaRia.StreamPlayer.Video
                     // shortcut can be used again.
                     _bHasSetD3DImageSource = false;
 
-                    DordaNix.WriteLog("### Release D3D ImageSource at 2");
+                    LogHelper.WriteLog("### Release D3D ImageSource at 2");
                     if (null != ImagePlayer)
                     {
                         SafeClearImage(ImagePlayer);
@@ -507,11 +507,11 @@ namespace CyvaRia.StreamPlayer.Video
                     // for reuse.
                     if (bIsCallAtDispose)
                     {
-                        DordaNix.WriteLog("### Release D3D ImageSource at 3");
+                        LogHelper.WriteLog("### Release D3D ImageSource at 3");
                         _objD3DImageSource?.Dispose();
                         _objD3DImageSource = null;
                     }
-                    DordaNix.WriteLog("### Release D3D ImageSource at 4");
+                    LogHelper.WriteLog("### Release D3D ImageSource at 4");
                 }
             }
             catch (Exception ex)
@@ -584,7 +584,7 @@ namespace CyvaRia.StreamPlayer.Video
                     // _bNeedCreateNewSurfaceFlag set, so the next frame tries again.
                     if (_objD3DImageSource?.SetupSurface(bIsHardwareDecode, nVideoWidth, nVideoHeight, DecodeRelatedConfigs._nDstFrameFormat, out strUnsupportedD3DFormatFlags) == false)
                     {
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup Unsupport " + strUnsupportedD3DFormatFlags);
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup Unsupport " + strUnsupportedD3DFormatFlags);
                         return false;
                     }
                 }
@@ -632,7 +632,7 @@ namespace CyvaRia.StreamPlayer.Video
                 // Cleared only after both binding and surface setup succeed. Until then rendering
                 // is refused.
                 _bNeedCreateNewSurfaceFlag = false;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup OK");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D-FFmpeg D3DSetup OK");
                 return true;
             }
             catch(Exception ex)

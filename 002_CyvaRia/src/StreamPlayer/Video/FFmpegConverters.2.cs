@@ -56,7 +56,7 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (!InitSoftCodecContextUsingLock(CyvaRia.Defines.SoftDecInitType.StreamCodec, nWidth, nHeight, nRenderScaleWidth, nRenderScaleHeight))
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-StreamCodec failed");
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-StreamCodec failed");
                     return false;
                 }
 
@@ -64,14 +64,14 @@ namespace CyvaRia.StreamPlayer.Video
                 {
                     if (!InitSoftCodecContextUsingLock(CyvaRia.Defines.SoftDecInitType.ScaleRenderStream, nWidth, nHeight, nRenderScaleWidth, nRenderScaleHeight))
                     {
-                        DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-ScaleRenderStream failed");
+                        LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-ScaleRenderStream failed");
                     }
                 }
 
                 // The soft path counts as initialised even without the render scaler, so IsInited
                 // stays true and no retry happens.
                 _bIsSoftDecoderInited = bRet = true;
-                DordaNix.WriteLog("FFmpegConverters use soft codec:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
+                LogHelper.WriteLog("FFmpegConverters use soft codec:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
             }
             catch (Exception objEx)
             {

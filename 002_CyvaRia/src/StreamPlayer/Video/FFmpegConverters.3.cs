@@ -146,7 +146,7 @@ namespace CyvaRia.StreamPlayer.Video
                 {
                     _pAVCodecContexInUse = pAVCodecContexInUse;
                 }
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
                     string.Format("Decode recved frame, w:{0} _ h:{1}", _pReceivedFrame->width, _pReceivedFrame->height));
                 return true;
             }
@@ -294,7 +294,7 @@ namespace CyvaRia.StreamPlayer.Video
                         objStreamFrameDatas._nStreamY1Width = int_array8DstLinesize[(uint)3];
                     }
                 }
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
                     string.Format("HW Mode, data3:{0} _ w:{1} _ h:{2}", nHardwareDecodeSurfaceSize, objStreamFrameDatas._nStreamWidth, objStreamFrameDatas._nStreamHeight),
                     string.Format(" _ y:{0} _ u:{1} _ v:{2}", objStreamFrameDatas._nStreamY0Width, objStreamFrameDatas._nStreamUWidth, objStreamFrameDatas._nStreamVWidth));
             }
@@ -334,7 +334,7 @@ namespace CyvaRia.StreamPlayer.Video
                     objStreamFrameDatas._nStreamVWidth = nVWidth;
                 }
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
                    string.Format("SW Mode, w:{0} _ h:{1}", objStreamFrameDatas._nStreamWidth, objStreamFrameDatas._nStreamHeight),
                    string.Format("_ y:{0} _ u:{1} _ v:{2}", objStreamFrameDatas._nStreamY0Width, objStreamFrameDatas._nStreamUWidth, objStreamFrameDatas._nStreamVWidth));
             }
@@ -363,7 +363,7 @@ namespace CyvaRia.StreamPlayer.Video
                     // lock, and the writer wrapper cannot be taken from inside it.
                     if (!InitSoftCodecContextInLock(CyvaRia.Defines.SoftDecInitType.CaptureSnapshot, nWidth, nHeight, nWidth, nHeight))
                     {
-                        DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-CaptureSnapshot failed");
+                        LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init-CaptureSnapshot failed");
                     }
                     return;
                 }

@@ -47,7 +47,7 @@ namespace CyvaRia.StreamPlayer.Video
                     _nHardwareFailCountAtInitAVCodecContextPtr = 0;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg reset source:", nWidth, nHeight, bIsCallAtDecoding);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg reset source:", nWidth, nHeight, bIsCallAtDecoding);
             }
             catch (Exception objEx)
             {
@@ -98,7 +98,7 @@ namespace CyvaRia.StreamPlayer.Video
                 AVBufferRef* pHwDeviceCtx = null;
                 if (ffmpeg.av_hwdevice_ctx_create(&pHwDeviceCtx, _nHwDeviceType, null, null, 0) < 0 || pHwDeviceCtx == null)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] hw device failed");
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] hw device failed");
                     return false;
                 }
 
@@ -123,7 +123,7 @@ namespace CyvaRia.StreamPlayer.Video
                 }
 
                 _bIsHardwareDecoderInited = true;
-                DordaNix.WriteLog("FFmpegConverters use hardware codec:" + _nHwPixFmt.ToString());
+                LogHelper.WriteLog("FFmpegConverters use hardware codec:" + _nHwPixFmt.ToString());
                 return true;
             }
             catch (Exception objEx)

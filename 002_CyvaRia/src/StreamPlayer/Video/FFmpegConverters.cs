@@ -255,7 +255,7 @@ namespace CyvaRia.StreamPlayer.Video
                         ffmpeg.av_parser_close(_objAVCodecParserContext);
                     }
 
-                    DordaNix.WriteLog("### FFmpegConverters Dispose:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
+                    LogHelper.WriteLog("### FFmpegConverters Dispose:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
                 }
             }
             catch (Exception objEx)
@@ -416,7 +416,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return true;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init Begin:", nWidth, nHeight);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] init Begin:", nWidth, nHeight);
 
                 _objD3DImage = objD3DImage;
                 ResetAVStreamSource(bIsCallAtDecoding, nWidth, nHeight);
@@ -449,8 +449,8 @@ namespace CyvaRia.StreamPlayer.Video
                 _nRenderScaleHeight = nRenderScaleHeight;
                 _bIsUseRenderScale = bIsUseRenderScale;
 
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("D3D FFmpeg [1] init OK, w:{0} _ h:{1}", _nWidth, _nHeight));
-                DordaNix.WriteLog("### FFmpegConverters Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, string.Format("D3D FFmpeg [1] init OK, w:{0} _ h:{1}", _nWidth, _nHeight));
+                LogHelper.WriteLog("### FFmpegConverters Init:" + DecodeRelatedConfigs._nFFmpegDstSoftCodecType.ToString());
                 return true;
             }
             catch (Exception objEx)
@@ -478,7 +478,7 @@ namespace CyvaRia.StreamPlayer.Video
                     return true;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder Begin");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder Begin");
                 bool bNeedInit = true;
                 _nSourceAVCodecId = nSourceAVCodecId;
                 try
@@ -509,11 +509,11 @@ namespace CyvaRia.StreamPlayer.Video
 
                 if (_objAVCodec == null)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder fail");
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder fail");
                     return false;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder OK");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "D3D FFmpeg [1] Switch Decoder OK");
                 _bIsHardwareDecoderInited = false;
                 _bIsSoftDecoderInited = false;
                 return true;
@@ -548,7 +548,7 @@ namespace CyvaRia.StreamPlayer.Video
             {
                 if (pFrame == null)
                 {
-                    DordaNix.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec null params");
+                    LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec null params");
                     return;
                 }
 
@@ -583,7 +583,7 @@ namespace CyvaRia.StreamPlayer.Video
                     _nSourceAVCodecId = (AVCodecID)204;
                 }
                 _bHasChooseAVCodecFormat = true;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec OK");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, "Switch AVCodec OK");
             }
             catch (Exception objEx)
             {

@@ -134,7 +134,7 @@ namespace CyvaRia.StreamPlayer.Video
                         // lets dependent DLLs resolve from the same folder.
                         ffmpeg.RootPath = sPath;
                         SetDllDirectory(sPath);
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, $"{nameof(RegisterLibrariesSearchPath)}: ffmpeg root: '{sPath}'");
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nFFmpegAndD3DDebugLog, $"{nameof(RegisterLibrariesSearchPath)}: ffmpeg root: '{sPath}'");
                         break;
                     case PlatformID.Unix:
                     case PlatformID.MacOSX:

@@ -119,7 +119,7 @@ namespace CynoNia.Model.Log
     }
 
     /// <summary>
-    /// Result values passed as the first argument of DordaNix.WriteLog for plain notes.
+    /// Result values passed as the first argument of LogHelper.WriteLog for plain notes.
     /// </summary>
     public static class LogLevel
     {

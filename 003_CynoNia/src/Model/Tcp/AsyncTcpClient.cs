@@ -48,7 +48,7 @@ namespace CynoNia.Model.Tcp
                 // Only an IP address is dialled: an empty or other text resolves to nothing here.
                 if (!IPAddress.TryParse(sServerIPAddress ?? string.Empty, out _))
                 {
-                    DordaNix.WriteLog("AsyncTcpClient: not an IP address: " + sServerIPAddress);
+                    LogHelper.WriteLog("AsyncTcpClient: not an IP address: " + sServerIPAddress);
                     return false;
                 }
                 return await OpenSocketAsync();
@@ -90,7 +90,7 @@ namespace CynoNia.Model.Tcp
                 }
                 catch (Exception ex)
                 {
-                    DordaNix.WriteLog("AsyncTcpClient send failed: " + _sOperateKey, ex);
+                    LogHelper.WriteLog("AsyncTcpClient send failed: " + _sOperateKey, ex);
                     CloseSocket();
                 }
                 finally
@@ -162,7 +162,7 @@ namespace CynoNia.Model.Tcp
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("AsyncTcpClient connect failed: " + _sServerIPAddress + ":" + _nServerPort, ex);
+                LogHelper.WriteLog("AsyncTcpClient connect failed: " + _sServerIPAddress + ":" + _nServerPort, ex);
             }
             return false;
         }

@@ -64,7 +64,7 @@ namespace CynoNia.Model.Tcp
                 // 检查连接数是否超过限制
                 if (_dicAsyncTcpClients.Count >= MAX_CONNECTIONS)
                 {
-                    DordaNix.WriteLog(string.Format("Connection limit reached. Max connections: {0}", MAX_CONNECTIONS));
+                    LogHelper.WriteLog(string.Format("Connection limit reached. Max connections: {0}", MAX_CONNECTIONS));
                     return string.Empty;
                 }
                 
@@ -75,7 +75,7 @@ namespace CynoNia.Model.Tcp
                     // 检查连接是否仍然有效
                     if (IsClientConnected(oldClient))
                     {
-                        DordaNix.WriteLog("Connection already exists and is active: " + sAsyncTcpClientOperateKey);
+                        LogHelper.WriteLog("Connection already exists and is active: " + sAsyncTcpClientOperateKey);
                         // 连接已存在并且有效，直接返回
                         return sAsyncTcpClientOperateKey;
                     }
@@ -115,11 +115,11 @@ namespace CynoNia.Model.Tcp
                         _dicAsyncTcpClients.TryRemove(sAsyncTcpClientOperateKey, out _); // 连接失败，从池中移除
                         newClient?.AutoCloseSocketThenReconnect();
                         sAsyncTcpClientOperateKey = string.Empty;
-                        DordaNix.WriteLog(string.Format("Failed to connect to {0}:{1}", sServerIPAddress, nServerPort));
+                        LogHelper.WriteLog(string.Format("Failed to connect to {0}:{1}", sServerIPAddress, nServerPort));
                     }
                     else
                     {
-                        DordaNix.WriteLog(string.Format("Successfully connected to {0}:{1}", sServerIPAddress, nServerPort));
+                        LogHelper.WriteLog(string.Format("Successfully connected to {0}:{1}", sServerIPAddress, nServerPort));
                     }
                 }
                 else
@@ -250,7 +250,7 @@ namespace CynoNia.Model.Tcp
                 // entry until it is gone.
                 objAsyncTcpClient.Shutdown();
                 _dicAsyncTcpClients?.TryRemove(sAsyncTcpClientOperateKey, out _);
-                DordaNix.WriteLog("Connection shutdown and removed: " + sAsyncTcpClientOperateKey);
+                LogHelper.WriteLog("Connection shutdown and removed: " + sAsyncTcpClientOperateKey);
             }
             catch (Exception ex)
             {
@@ -299,7 +299,7 @@ namespace CynoNia.Model.Tcp
                     Close(key);
                 }
                 
-                DordaNix.WriteLog($"All {keys.Length} connections have been closed.");
+                LogHelper.WriteLog($"All {keys.Length} connections have been closed.");
             }
             catch (Exception ex)
             {
@@ -345,7 +345,7 @@ namespace CynoNia.Model.Tcp
                 
                 if (invalidKeys.Count > 0)
                 {
-                    DordaNix.WriteLog($"Cleaned up {invalidKeys.Count} invalid connections.");
+                    LogHelper.WriteLog($"Cleaned up {invalidKeys.Count} invalid connections.");
                 }
             }
             catch (Exception ex)

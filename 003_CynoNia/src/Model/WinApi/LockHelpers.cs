@@ -79,7 +79,7 @@ namespace CynoNia.Model.WinApi
                 _bHasEnterLock = _objLock != null && _objLock.TryEnterWriteLock(nTimeoutMillSecs);
                 if (!_bHasEnterLock)
                 {
-                    DordaNix.WriteLog("Write lock not taken within " + nTimeoutMillSecs + " ms");
+                    LogHelper.WriteLog("Write lock not taken within " + nTimeoutMillSecs + " ms");
                 }
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace CynoNia.Model.WinApi
                 _bHasEnterLock = _objLock != null && _objLock.TryEnterReadLock(nTimeoutMillSecs);
                 if (!_bHasEnterLock)
                 {
-                    DordaNix.WriteLog("Read lock not taken within " + nTimeoutMillSecs + " ms");
+                    LogHelper.WriteLog("Read lock not taken within " + nTimeoutMillSecs + " ms");
                 }
             }
             catch (Exception ex)

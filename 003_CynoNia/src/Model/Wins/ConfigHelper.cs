@@ -54,7 +54,7 @@ namespace CynoNia.Model.Wins
                     {
                         if (bIsLogMissingKey)
                         {
-                            DordaNix.WriteLog("ConfigHelper: no value for " + sKey);
+                            LogHelper.WriteLog("ConfigHelper: no value for " + sKey);
                         }
                         return null;
                     }

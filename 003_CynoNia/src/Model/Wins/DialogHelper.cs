@@ -103,7 +103,7 @@ namespace CynoNia.Model.Wins
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("CaptureBitmap failed: " + sPicName, ex);
+                LogHelper.WriteLog("CaptureBitmap failed: " + sPicName, ex);
             }
             return bResult;
         }

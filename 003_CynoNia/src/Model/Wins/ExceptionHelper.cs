@@ -34,7 +34,7 @@ namespace CynoNia.Model.Wins
 
             try
             {
-                DordaNix.WriteLog($"## Exception Parser ## {sExtendLogs}", objException);
+                LogHelper.WriteLog($"## Exception Parser ## {sExtendLogs}", objException);
 
                 // Default path: log only and report Unparsed, even for a missing library.
                 if (bIsWriteLogOnly)
@@ -81,7 +81,7 @@ namespace CynoNia.Model.Wins
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("", ex);
+                LogHelper.WriteLog("", ex);
             }
 
             return eException;
@@ -103,7 +103,7 @@ namespace CynoNia.Model.Wins
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("", ex);
+                LogHelper.WriteLog("", ex);
             }
         }
 
@@ -158,7 +158,7 @@ namespace CynoNia.Model.Wins
                 }
                 catch (Exception ex)
                 {
-                    DordaNix.WriteLog("", ex);
+                    LogHelper.WriteLog("", ex);
                 }
                 finally
                 {
@@ -181,7 +181,7 @@ WRAP:
             }
             catch (Exception ex)
             {
-                DordaNix.WriteLog("", ex);
+                LogHelper.WriteLog("", ex);
             }
         }
 

@@ -573,7 +573,7 @@ namespace CynoNia.Model.Wins
             sFileNameNew = String.Empty;
             try
             {
-                DordaNix.WriteLog(0, "End RecordFile", objFileBeginTime.ToString(),
+                LogHelper.WriteLog(0, "End RecordFile", objFileBeginTime.ToString(),
                     objFileEndTime.ToString(), sRecordPath);
                 // All of these checks return the same error code. The method only ever returns 0
                 // otherwise, even when no file matched.

@@ -122,7 +122,7 @@ namespace CynoNia.Model.Wins
                             // Waits one second between attempts so the adapter scan is not
                             // repeated in a tight loop while no address is available.
                             Thread.Sleep(1000);
-                            DordaNix.WriteLog(1, new object[] { sLocalIP, "无法为本机开启服务适配IP。", DateTime.Now.ToString() });
+                            LogHelper.WriteLog(1, new object[] { sLocalIP, "无法为本机开启服务适配IP。", DateTime.Now.ToString() });
                             continue;
                         }
                         else

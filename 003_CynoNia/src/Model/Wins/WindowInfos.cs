@@ -503,10 +503,10 @@ namespace CynoNia.Model.Wins
                         nMaxTop = objItemScreen.Bounds.Bottom;
                     }
 
-                    DordaNix.WriteLog("Screen[" + nCurrentIndex.ToString() + "], Left:" + objItemScreen.Bounds.Left.ToString() + ", Right:" + objItemScreen.Bounds.Right.ToString() + ", Top:" + objItemScreen.Bounds.Top.ToString() + ", Bottom:" + objItemScreen.Bounds.Bottom.ToString());
+                    LogHelper.WriteLog("Screen[" + nCurrentIndex.ToString() + "], Left:" + objItemScreen.Bounds.Left.ToString() + ", Right:" + objItemScreen.Bounds.Right.ToString() + ", Top:" + objItemScreen.Bounds.Top.ToString() + ", Bottom:" + objItemScreen.Bounds.Bottom.ToString());
                 }
 
-                DordaNix.WriteLog("Current switched screen is:[" + nScreenPos.ToString() + "], Mouse.X[" + nXPos.ToString() + "], Mouse.Y[" + nYPos.ToString() + "], DeviceMartix.X[" + deviceDpi.X.ToString() + "], DeviceMartix.Y[" + deviceDpi.Y.ToString() + "]");
+                LogHelper.WriteLog("Current switched screen is:[" + nScreenPos.ToString() + "], Mouse.X[" + nXPos.ToString() + "], Mouse.Y[" + nYPos.ToString() + "], DeviceMartix.X[" + deviceDpi.X.ToString() + "], DeviceMartix.Y[" + deviceDpi.Y.ToString() + "]");
             }
             catch (Exception objErr)
             {

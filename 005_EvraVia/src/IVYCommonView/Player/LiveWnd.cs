@@ -148,7 +148,7 @@ namespace IVYCommonView.Player
                 SetDevConnectStatus(DevConnectStatus.IsConnecting);
                 int nRet = LivePlayerManager.StartLivePlayerRelated(PlayerOperateType.VideoPlay, ref _objDevInfoInPlayer,
                     ref _objMainScreenView, ref _objSecondScreenView, false);
-                DordaNix.WriteLog($"LiveWnd {_nPlayerChan} play {DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer)?.GetDevOperateKeyForLog()}: {nRet}");
+                LogHelper.WriteLog($"LiveWnd {_nPlayerChan} play {DevInfoInPlayer.GetDevKeysInPlayer(in _objDevInfoInPlayer)?.GetDevOperateKeyForLog()}: {nRet}");
             }
             catch (Exception ex)
             {
@@ -461,7 +461,7 @@ namespace IVYCommonView.Player
             {
                 _objLiveWndModule._IsShowUpgradeNotice = false;
                 _objLiveWndModule._IsUpgrading = true;
-                DordaNix.WriteLog($"LiveWnd {_nPlayerChan} upgrade requested");
+                LogHelper.WriteLog($"LiveWnd {_nPlayerChan} upgrade requested");
             }
             catch (Exception ex)
             {

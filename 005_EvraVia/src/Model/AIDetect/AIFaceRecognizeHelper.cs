@@ -181,7 +181,7 @@ namespace EvraVia.Model.AIDetect
 
                 if (string.IsNullOrWhiteSpace(sAppId) || string.IsNullOrWhiteSpace(is64CPU ? sSDKKey64 : sSDKKey32))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nAIDetectDebugLog, "AI Face string null");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nAIDetectDebugLog, "AI Face string null");
                     return;
                 }
                 int result = 0;
@@ -194,7 +194,7 @@ namespace EvraVia.Model.AIDetect
                 catch (Exception ex)
                 {
                     strSDKInfo = "Activate-AI-SDK Result:" + ex.Message;
-                    DordaNix.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, strSDKInfo);
+                    LogHelper.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, strSDKInfo);
                     return;
                 }
                 int detectMode;
@@ -211,7 +211,7 @@ namespace EvraVia.Model.AIDetect
                 result = ASFFunctions.ASFInitEngine((uint)detectMode, detectFaceOrientPriority, detectFaceScaleVal, detectFaceMaxNum, combinedMask, ref _objVideoCommEngine);
 
                 strSDKInfo += "\nASF Init Engine Result:" + result;
-                DordaNix.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, "ASF Init Engine Result:");
+                LogHelper.WriteDebugLog(result, LogWriteFilter._nAIDetectDebugLog, "ASF Init Engine Result:");
                 if (result != 0)
                 {
                     LiveCtrlViewModule objLiveCtrlModel;

@@ -47,7 +47,7 @@ namespace EvraVia.Model.WinApi
                     sVCredistCmd = "";
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCredistCmd);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Ensure VCRedist:", sVCredistCmd);
                 #endregion
                 #endregion
             }

@@ -120,7 +120,7 @@ namespace EvraVia.Model.Wins
                 window.MaxWidth = bottomRight.X - topLeft.X + 6;
                 window.MaxHeight = bottomRight.Y - topLeft.Y + 6;
 
-                DordaNix.WriteLog($"AdjustMaximizedBounds, MaxWidth:{window.MaxWidth}, MaxHeight:{window.MaxHeight}, " +
+                LogHelper.WriteLog($"AdjustMaximizedBounds, MaxWidth:{window.MaxWidth}, MaxHeight:{window.MaxHeight}, " +
                     $"Screen.Left:{screen.Bounds.Left}, Screen.Right:{screen.Bounds.Right}, Screen.Top:{screen.Bounds.Top}, Screen.Bottom:{screen.Bounds.Bottom}");
             }
             catch (Exception objException)

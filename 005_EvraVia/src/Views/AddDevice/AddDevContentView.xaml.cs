@@ -205,7 +205,7 @@ namespace EvraVia.Views.AddDevice
                 // Returns early while the next check time is still in the future. For example, if
                 // the next check was set to 10:00:05 and it is now 10:00:03, nothing is done.
                 if (_objNextTimeToCheckDevInUI.CompareTo(DateTime.Now) > 0) return;
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("Interval Check If Is Added begin"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("Interval Check If Is Added begin"));
                 _objNextTimeToCheckDevInUI = DateTime.Now.AddSeconds(5);
                 nSelectedIndex = 0;
                 UIForDispatchItem?.Dispatcher.Invoke(() =>
@@ -263,7 +263,7 @@ namespace EvraVia.Views.AddDevice
                         }
                     }
                 });
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("Interval Check If Is Added end"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("Interval Check If Is Added end"));
             }
             catch (Exception ex)
             {
@@ -320,7 +320,7 @@ namespace EvraVia.Views.AddDevice
             try
             {
                 if (_dicOnShownDevUniqueKeyToUI == null || listKeys == null) return;
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("PutDevUIListInOrder begin"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("PutDevUIListInOrder begin"));
                 // The loop is bounded by the current map size, which shrinks as entries are
                 // removed, and by listKeys.Count. Keys near the end of the snapshot may therefore
                 // wait until a later round.
@@ -351,7 +351,7 @@ namespace EvraVia.Views.AddDevice
                 // Applies the IPC/NVR radio filter after the offline removal, so that rows already
                 // shown but of the wrong type are removed as well.
                 DeleteNotEqualTypeForShow();
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("PutDevUIListInOrder end"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("PutDevUIListInOrder end"));
 
             }
             catch (Exception ex)
@@ -507,7 +507,7 @@ namespace EvraVia.Views.AddDevice
                 // Fixed buffer of 128 nodes for the search results. GetSearchedDevice writes into
                 // it and reports how many were found in _nSearchCount.
                 _szDevNodes = new ALVOVIA_DEV_NODE[128];
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("SearchDeviceWork Begin"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("SearchDeviceWork Begin"));
                 while (_objSearchTaskWorker != null && _objSearchTaskWorker.CancellationPending == false && _nSearchDevException != ExceptionSequence.Exception_Sequence_Final)
                 {
                     try
@@ -530,7 +530,7 @@ namespace EvraVia.Views.AddDevice
                     }
                     try
                     {
-                        DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, "SearchDeviceWork FindDev-Count", _nSearchCount);
+                        LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, "SearchDeviceWork FindDev-Count", _nSearchCount);
                         // The key list is copied before every shown entry's miss counter is
                         // increased. The merge below is expected to reset the counters of devices
                         // found again, so only missing devices keep counting up.
@@ -554,7 +554,7 @@ namespace EvraVia.Views.AddDevice
                     }
 
                 }
-                DordaNix.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("SearchDeviceWork End"));
+                LogHelper.WriteDebugLog(0, (CynoNia.Model.Log.LogWriteFilter)16032, ("SearchDeviceWork End"));
             }
             catch (Exception ex)
             {

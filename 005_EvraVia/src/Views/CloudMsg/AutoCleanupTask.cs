@@ -79,7 +79,7 @@ namespace EvraVia.Views.CloudMsg
                             ExceptionHelper.ExceptionParser(false, ref ex);
                         }
                     }
-                    DordaNix.WriteLog(0, "AutoCleanupTask:", sPath, "deleted", nDeletedCount);
+                    LogHelper.WriteLog(0, "AutoCleanupTask:", sPath, "deleted", nDeletedCount);
                 }
                 catch (Exception ex)
                 {

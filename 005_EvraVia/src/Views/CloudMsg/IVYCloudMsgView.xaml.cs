@@ -1296,7 +1296,7 @@ namespace EvraVia.Views.CloudMsg
                         }
 
                         DateTime objTimeStamp = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset((ulong)Convert.ToInt64(objCloudMsgInfoInDb.TimeStamp));
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, time{1}", nMsgId, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss")));
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, time{1}", nMsgId, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss")));
                         objTimeStamp = objTimeStamp.Date;
                         if (!_dicDateToMsgId.ContainsKey(objTimeStamp))
                         {
@@ -1973,13 +1973,13 @@ namespace EvraVia.Views.CloudMsg
                         DateTime objTimeStamp = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(Convert.ToUInt32(objValue.TimeStamp));
                         if(objValue.IsDeleted || _dicMsgIdToCloudMessageInfos.ContainsKey(nKey))
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg1{0}-{1}, time{2}, isDeleted{3}", nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg1{0}-{1}, time{2}, isDeleted{3}", nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
                             continue;
                         }
 
                         Interlocked.Increment(ref nRefreshTotalCount);
 
-                        DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg2{0}-{1}, time{2}, isDeleted{3}",nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
+                        LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("+++New Msg2{0}-{1}, time{2}, isDeleted{3}",nMsgId, nKey, objTimeStamp.ToString("yyyy-MM-dd__HH_mm_ss"), objValue.IsDeleted));
                         this.UIForDispatchItem.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             bool bIsSelected = SelectAllMsgBtn.IsChecked.GetValueOrDefault();
@@ -2180,7 +2180,7 @@ namespace EvraVia.Views.CloudMsg
                     return;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("###New Msg: {0}", sCloudMsg));
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("###New Msg: {0}", sCloudMsg));
                 if (!CloudHostUrlHelper._bHasAnalysisToUseForeignNet
                     || this._nLocalLanguage == LocalLanguage.kr_ko
                     || this._nLocalLanguage == LocalLanguage.Language_ZhCHS
@@ -2204,13 +2204,13 @@ namespace EvraVia.Views.CloudMsg
                     sCloudMsg = StringHelper.ToUTF8String(true, sCloudMsg, arrStrNames);
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, "== Push-CloudMsg ==", sCloudMsg);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, "== Push-CloudMsg ==", sCloudMsg);
                 VMSDatabase.Model.Database.CloudMsgInfoInDb objCloudMsgInfoInDb = null;
                 bool bOk = CloudMsgUIModule.SavePushCloudMsg(sCloudMsg, out objCloudMsgInfoInDb);
                 int nMsgType = objCloudMsgInfoInDb.MsgType;
                 if (nMsgType == 60)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, nMsgType{1}", objCloudMsgInfoInDb.MsgId, nMsgType));
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nCloudMsgDebugLog, string.Format("@@@@New Msg{0}, nMsgType{1}", objCloudMsgInfoInDb.MsgId, nMsgType));
                 }
 
                 if (!bOk)

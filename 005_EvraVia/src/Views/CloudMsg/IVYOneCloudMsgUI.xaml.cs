@@ -421,7 +421,7 @@ namespace EvraVia.Views.CloudMsg
                     CloudHostUrlHelper._objCloudSrvSignInfo.subsign);
                 // 一定要使用同步的方式读取
                 bIsPicSourceReqFail = !HttpWebSockHelper.RequestToFile(false, ref sRichMediaUrlReqTemp, ref sRichMediaDataFile);
-                DordaNix.WriteDebugLog(0,
+                LogHelper.WriteDebugLog(0,
                   LogWriteFilter._nCloudMsgDebugLog,
                   $"@@@@@@ PicSourceNetLoad msg_id[{_nMsgId}], id[{_objDevRichMediaReqInfoHere?.id}] is_fail_flag[{bIsPicSourceReqFail}]");
                 return true;
@@ -538,7 +538,7 @@ namespace EvraVia.Views.CloudMsg
                     // only the log line is skipped.
                     DateTime objMsgTime = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(
                        Convert.ToUInt32(_objCloudMsgInfoInDb.TimeStamp));
-                    DordaNix.WriteDebugLog(0,
+                    LogHelper.WriteDebugLog(0,
                        LogWriteFilter._nCloudMsgDebugLog,
                       $"+++New Msg3{nMsgId}-{_objDevRichMediaReqInfoHere?.id}, time{objMsgTime.ToString("yyyy-MM-dd__HH_mm_ss")}, isDeleted{_objCloudMsgInfoInDb.IsDeleted}");
                 }
@@ -569,7 +569,7 @@ namespace EvraVia.Views.CloudMsg
                         IVYCloudMsgView._dicMsgIdToCloudMessageInfos[nMsgId]._sRichId = _objDevRichMediaReqInfoHere?.id;
                     }
                 }
-                DordaNix.WriteDebugLog(0,
+                LogHelper.WriteDebugLog(0,
                         LogWriteFilter._nCloudMsgDebugLog,
                        nMsgId, sRichMediaDataPath);
             }

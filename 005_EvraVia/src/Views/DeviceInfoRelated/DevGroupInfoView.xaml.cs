@@ -325,7 +325,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 DeviceInfo objDeviceInfo = CyvaRia.SDKHelper.DeviceInfosModule.FindDevice(sDevUniqueKey);
                 if (objDeviceInfo?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
                 {
-                    DordaNix.WriteLog(1, new object[] { "DevGroupInfoView: device not found to Gen-UI ", sDevUniqueKey });
+                    LogHelper.WriteLog(1, new object[] { "DevGroupInfoView: device not found to Gen-UI ", sDevUniqueKey });
                     return objTile;
                 }
 

@@ -827,7 +827,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 					// entry depends on the user confirming.
 					if (DialogHelperEx.PopupOperateConfirmWnd(objDevKeysInPlayer._sDevUniqueKey, VMSTaskType.DevDeleteTask, sTarget, "", "", true))
 					{
-						CynoNia.Model.Log.DordaNix.WriteLog("Device " + objDevKeysInPlayer.GetDevOperateKey() + " about to be deleted");
+						CynoNia.Model.Log.LogHelper.WriteLog("Device " + objDevKeysInPlayer.GetDevOperateKey() + " about to be deleted");
 					}
 				}
 			}

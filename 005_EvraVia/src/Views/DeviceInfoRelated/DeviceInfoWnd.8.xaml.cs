@@ -58,7 +58,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     return;
                 }
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nNVRStatusDebugLog, "NVR Channel List:", sMessage);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nNVRStatusDebugLog, "NVR Channel List:", sMessage);
                 string sIPCListMsgMD5 = string.Empty;
                 string sNewIpcListMsg = string.Empty;
                 bool bHasMsgChange;
@@ -204,7 +204,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     RefreshDevStatusUI(DevConnectStatus.IsLogouted);
                     if (objDevKeysInPlayer != null)
                     {
-                        DordaNix.WriteLog(0, "== Exit Device Info Worker ==", objDevKeysInPlayer.GetDevOperateKeyForLog());
+                        LogHelper.WriteLog(0, "== Exit Device Info Worker ==", objDevKeysInPlayer.GetDevOperateKeyForLog());
                     }
                 }
                 catch (Exception ex)

@@ -31,7 +31,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "NVR Event-ability List:", sMessage);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog, "NVR Event-ability List:", sMessage);
 
                 // This check runs before parsing, so a message is dropped, not queued, when it
                 // returns false.

@@ -602,7 +602,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
                     "SetNVRAllChanOffline", bIsAllChanOffLine, bNVRHasChildNoMatterOnline,
                     bIsEventNVROnline);
 
@@ -637,7 +637,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevInfoDebugLog,
                     "SetNVROffline", bIsNVROffLine);
 
                 // 这种分支就是该方法主要依据参数:bIsNVROffLine来决定UI的样式

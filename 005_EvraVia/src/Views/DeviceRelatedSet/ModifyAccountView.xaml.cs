@@ -103,7 +103,7 @@ namespace EvraVia.Views.DeviceRelatedSet
         {
             try
             {
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Popup Wnd Open");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Popup Wnd Open");
                 Task.Factory.StartNew(() =>
                 {
                     try
@@ -198,7 +198,7 @@ namespace EvraVia.Views.DeviceRelatedSet
             {
                 _sDeviceUser = sUserInputDevUser;
                 _sDevicePassword = sUserInputDevPwd;
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Close Popup Wnd");
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "Close Popup Wnd");
                 // Set before closing so the auto-close loop ends without closing a second time.
                 _bIsWndExit = true;
                 Dispatcher.Invoke(new Action(() =>

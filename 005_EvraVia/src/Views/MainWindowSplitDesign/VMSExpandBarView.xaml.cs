@@ -508,7 +508,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
             // queued devices are created in parallel.
             try
             {
-                DordaNix.WriteLog("Preaparing the device list.");
+                LogHelper.WriteLog("Preaparing the device list.");
                 ThreadQueueCommonLazyInstance.StartTask(5, StartupChildProcessSync, ref _objStartupChildProcessTask);
                 if (_dicAccountDevsUseAtLoadOnly != null && _dicAccountDevsUseAtLoadOnly.Count > 0)
                 {
@@ -529,7 +529,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 else
                     DeviceInfosModule.ClearOwnedDevList();
 
-                DordaNix.WriteLog("Device list built.");
+                LogHelper.WriteLog("Device list built.");
             }
             catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
         }

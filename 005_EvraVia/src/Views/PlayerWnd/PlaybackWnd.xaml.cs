@@ -278,7 +278,7 @@ namespace EvraVia.Views.PlayerWnd
                     CynoNia.SDK.ALVOVIA_FRAME* pFrame = (CynoNia.SDK.ALVOVIA_FRAME*)pData;
                     if (bIsTestLogUI)
                     {
-                        DordaNix.WriteDebugLog(
+                        LogHelper.WriteDebugLog(
                              1,
                              LogWriteFilter._nPlaybackDebugLog,
                               "***Playback" + _objDevParams._nOperateChannel.ToString() + " Audio___" + (*pFrame).pts.ToString());
@@ -296,7 +296,7 @@ namespace EvraVia.Views.PlayerWnd
 
                     if (bIsTestLogUI)
                     {
-                        DordaNix.WriteDebugLog(
+                        LogHelper.WriteDebugLog(
                             1, LogWriteFilter._nPlaybackDebugLog,
                             "_Playback_Video *** " + _objDevParams._nOperateChannel.ToString() +
                             "_key:" + (*pFrame).iKey.ToString() +
@@ -617,7 +617,7 @@ namespace EvraVia.Views.PlayerWnd
         {
             try
             {
-                DordaNix.WriteDebugLog(1, LogWriteFilter._nPlaybackDebugLog, "++++++ FFmpeg Stop AVStream Play Task");
+                LogHelper.WriteDebugLog(1, LogWriteFilter._nPlaybackDebugLog, "++++++ FFmpeg Stop AVStream Play Task");
                 // Each play-sync queue runs its pending work once more so its loop can see the
                 // quit flags and return.
                 ThreadQueueCommonLazyInstance.ExecExternTask(ThreadExecType.ExecTask, ref _objVideoPlaySyncTask);
@@ -1074,7 +1074,7 @@ namespace EvraVia.Views.PlayerWnd
                 DevicePlaybackManager.ClosePlayback(_objDeviceViewKeys._objDevKeysInPlayer, _objPlayingCtrlFlags._nNVRUniquePlayChan, bIsNeedSetDeviceToQuitPlay);
                 if (!bIsNeedSetDeviceToQuitPlay)
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                     0,
                     LogWriteFilter._nPlaybackDebugLog,
                     "Extend After Playback Close",
@@ -2294,7 +2294,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 bool bShow2Times = false;
                 RefreshStreamWaittingUI(false, bShow2Times);
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                           0,
                           LogWriteFilter._nPlaybackDebugLog,
                           "InitPlayWnd",
@@ -2363,7 +2363,7 @@ namespace EvraVia.Views.PlayerWnd
             try
             {
                 _objPlaybackWndModule._IsMouseEnter = bShowFocus;
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                     0,
                     LogWriteFilter._nPlaybackDebugLog,
                      "RefreshFocusStyle",
@@ -2607,7 +2607,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 _objPlaybackState._bIsManualSetQuit = bIsQuitFlag;
                 _objPlaybackState._bIsQuitPbFlag = bIsQuit;
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                     0,
                    LogWriteFilter._nPlaybackDebugLog,
                     "Set Playback-Quit Flag",
@@ -2860,7 +2860,7 @@ namespace EvraVia.Views.PlayerWnd
                 WriteMainLogicDebugLog("== Exit Playback-Task ==");
                 if (_objPlaybackState == null)
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                      0,
 
                     LogWriteFilter._nPlaybackDebugLog,
@@ -2871,7 +2871,7 @@ namespace EvraVia.Views.PlayerWnd
 
                 if (_threadPlaybackWorker == null)
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                      0,
 
                      LogWriteFilter._nPlaybackDebugLog,
@@ -2880,7 +2880,7 @@ namespace EvraVia.Views.PlayerWnd
                     return;
                 }
 
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                     0,
                      LogWriteFilter._nPlaybackDebugLog,
                      "Playback Exit Reason 3",
@@ -3118,7 +3118,7 @@ namespace EvraVia.Views.PlayerWnd
                 // The record keyed by the begin time is marked played so later searches skip it.
                 SetRecordFilePlayed(objBeginTime);
 #pragma warning disable CA2000 // Dispose objects before losing scope
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                      0,
                     LogWriteFilter._nPlaybackDebugLog,
                     "About To Play",
@@ -3377,7 +3377,7 @@ namespace EvraVia.Views.PlayerWnd
                 {
                     nChan = _objDevParams._nOperateChannel;
                 }
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                     0,
                     LogWriteFilter._nPlaybackDebugLog,
                     sMainLogicLog,
@@ -3569,7 +3569,7 @@ namespace EvraVia.Views.PlayerWnd
 
                             bool bIsRewindPlayback, bIsNaturalPlaybackOrFalseBlackPlayback;
                             _nPlaySpeedRate = PlaybackUICtrlModule.GetPlaybackSpeedRate(out bIsRewindPlayback, out bIsNaturalPlaybackOrFalseBlackPlayback);
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog,
                               "_Playback_Speed *** " + nStartChan.ToString(),
                                "_speed:" + this._nPlaySpeedRate.ToString());
 

@@ -59,7 +59,7 @@ namespace EvraVia.Views.PlayerWnd
                     objVLCPlayerModule._ptrBufferingFun = ptrBufferingFun;
                     objVLCPlayerModule._objMediaPlayer.Buffering += ptrBufferingFun;
                 }
-                DordaNix.WriteLog("VLC player created at " + sVLCLibPath);
+                LogHelper.WriteLog("VLC player created at " + sVLCLibPath);
             }
             catch (Exception ex)
             {

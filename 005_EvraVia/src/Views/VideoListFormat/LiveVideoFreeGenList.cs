@@ -468,7 +468,7 @@ namespace EvraVia.Views.VideoListFormat
                 {
                     _objLiveVideoFreeGenList.GetOrCreateLiveWnd(nChan).PlayLive(ref objToPlay);
                 }));
-                DordaNix.WriteLog($"Live play at window {nPlayerChan} ({nVMSTaskType})");
+                LogHelper.WriteLog($"Live play at window {nPlayerChan} ({nVMSTaskType})");
             }
             catch (Exception ex)
             {
@@ -500,7 +500,7 @@ namespace EvraVia.Views.VideoListFormat
                 int nRet = bIsStopOnly
                     ? DeviceRecordManager.StopRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC, out _, out _)
                     : DeviceRecordManager.StartRecord(ref objDevKeysInPlayer, nRecordType, bIsIPC);
-                DordaNix.WriteLog($"Live {(bIsStopOnly ? "stop" : "start")} {nRecordType} record (auto {bIsAutoRecordMode}): {nRet}");
+                LogHelper.WriteLog($"Live {(bIsStopOnly ? "stop" : "start")} {nRecordType} record (auto {bIsAutoRecordMode}): {nRet}");
             }
             catch (Exception ex)
             {

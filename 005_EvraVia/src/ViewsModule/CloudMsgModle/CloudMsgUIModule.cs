@@ -245,7 +245,7 @@ namespace EvraVia.ViewsModule.CloudMsgModle
                     if (!CloudMsgBusiness.QueryDevOrDevsLatestCloudMsg(nStoredMaxMsgId, sUpperMac, ref nMinMsgId, ref nMaxMsgId,
                         ref listLatestMsgs, out int nResult, out string sErrorMsg, out int nCurrentQueryCount))
                     {
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "Query latest cloud msg fail", sErrorMsg);
+                        LogHelper.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "Query latest cloud msg fail", sErrorMsg);
                         break;
                     }
                     if (listLatestMsgs != null && listLatestMsgs.Count > 0)

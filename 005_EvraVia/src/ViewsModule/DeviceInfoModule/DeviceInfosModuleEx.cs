@@ -260,7 +260,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
             bool bNeedToAdd = false;
             try
             {
-                DordaNix.WriteDebugLog(0
+                LogHelper.WriteDebugLog(0
                     , LogWriteFilter._nDevInfoDebugLog
                     , "GenSearchedDevToUIList begin");
 
@@ -342,7 +342,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                         ExceptionHelper.ExceptionParser(false, ref exception);
                     }
                 }
-                DordaNix.WriteDebugLog(0
+                LogHelper.WriteDebugLog(0
                     , LogWriteFilter._nDevInfoDebugLog
                     , "Add Searched Device To List end");
             }

@@ -550,7 +550,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 }
 
                 // This log line is written whether the snapshot succeeded or not.
-                DordaNix.WriteDebugLog(0,
+                LogHelper.WriteDebugLog(0,
                     LogWriteFilter._nDevInfoDebugLog,"NetSnapPicture:",tmpDevConfig.DevOperateUniqueKey);
             }
             catch (Exception ex)

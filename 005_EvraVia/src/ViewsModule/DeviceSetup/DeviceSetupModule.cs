@@ -1265,7 +1265,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                 }
                 objModule._nUpgradeProgress = nProgress;
                 objModule._SetupWindowUpgradeStatus = nStatus;
-                DordaNix.WriteLog(nProgress, "Setup upgrade progress:", nStatus);
+                LogHelper.WriteLog(nProgress, "Setup upgrade progress:", nStatus);
             }
             catch (Exception ex)
             {
@@ -1379,7 +1379,7 @@ namespace EvraVia.ViewsModule.DeviceSetup
                     {
                         nResult = (int)ALVOVIA_RESULT.IVY_RESULT_TIMEOUT;
                     }
-                    DordaNix.WriteLog(nResult, "Upgrade ended at", objModule._nUpgradeProgress, objModule._SetupWindowUpgradeStatus);
+                    LogHelper.WriteLog(nResult, "Upgrade ended at", objModule._nUpgradeProgress, objModule._SetupWindowUpgradeStatus);
                 }
 
                 objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.CheckCloudAfterUpgrade);

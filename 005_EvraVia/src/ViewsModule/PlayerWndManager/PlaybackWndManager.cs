@@ -178,7 +178,7 @@ namespace EvraVia.ViewsModule.PlayerWndManager
                     }
                     nPlayerChan++;
                 }
-                DordaNix.WriteLog("Playback started in " + _dicWndDevKeys.Count + " windows at " + objBeginTime);
+                LogHelper.WriteLog("Playback started in " + _dicWndDevKeys.Count + " windows at " + objBeginTime);
             }
             catch (Exception ex)
             {
@@ -354,7 +354,7 @@ namespace EvraVia.ViewsModule.PlayerWndManager
         {
             try
             {
-                DordaNix.WriteLog("Playback window " + nPlayerChan + " ended, path " + nLastPlaybackPath + ", by user " + bIsManualSetQuit);
+                LogHelper.WriteLog("Playback window " + nPlayerChan + " ended, path " + nLastPlaybackPath + ", by user " + bIsManualSetQuit);
                 if (bIsManualSetQuit || _bIsStoppingAll || IsPlaybackStarted())
                 {
                     return;

@@ -269,7 +269,7 @@ namespace EvraVia.ViewsModule.WebModule
                     "application/x-www-form-urlencoded;charset=utf-8", out Exception _, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sReply))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateFreeService none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateFreeService none response");
                     return false;
                 }
                 object objReply = JsonConvert.DeserializeObject<dynamic>(sReply);
@@ -431,7 +431,7 @@ namespace EvraVia.ViewsModule.WebModule
                 if (objReply == null)
                 {
                     nResult = -1;
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud reply empty:", sCloudApi);
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud reply empty:", sCloudApi);
                     return;
                 }
                 if (objReply.errorCode == null)
@@ -452,7 +452,7 @@ namespace EvraVia.ViewsModule.WebModule
                 }
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud reply error:", sCloudApi, sErrorMsg);
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud reply error:", sCloudApi, sErrorMsg);
                 }
             }
             catch (Exception ex)

@@ -56,7 +56,7 @@ namespace EvraVia.ViewsModule.WebModule
                             out Exception outHttpException, out String _);
                         if (StringHelper.IsEmpty(ref sRetString))
                         {
-                            DordaNix.WriteLog(nErrorCode, $"Cloud-call VMS-UseInfo none response");
+                            LogHelper.WriteLog(nErrorCode, $"Cloud-call VMS-UseInfo none response");
                             return;
                         }
                         dynamic dynamicRetMsg = JsonConvert.DeserializeObject<dynamic>(sRetString);
@@ -69,10 +69,10 @@ namespace EvraVia.ViewsModule.WebModule
                         }
                         if (nErrorCode != 0)
                         {
-                            DordaNix.WriteLog(nErrorCode, $"VMS-UseInfo error");
+                            LogHelper.WriteLog(nErrorCode, $"VMS-UseInfo error");
                             return;
                         }
-                        DordaNix.WriteLog(nErrorCode, $"VMS-UseInfo end");
+                        LogHelper.WriteLog(nErrorCode, $"VMS-UseInfo end");
                     }
                     catch (Exception e)
                     {
@@ -122,7 +122,7 @@ namespace EvraVia.ViewsModule.WebModule
                     out Exception outHttpException, out String _);
                 if (StringHelper.IsEmpty(ref sRetString))
                 {
-                    DordaNix.WriteLog(nErrorCode, $"Cloud-call UID Interface error");
+                    LogHelper.WriteLog(nErrorCode, $"Cloud-call UID Interface error");
                     return;
                 }
                 bIsCloudReturn = true;
@@ -137,7 +137,7 @@ namespace EvraVia.ViewsModule.WebModule
                     String sTmp = dynamicRetMsg.failureDetails ?? "";
                     // An empty errorCode string is read as 0, meaning success.
                     nErrorCode = sErrorCode.Length > 0 ? Convert.ToInt32(sErrorCode) : 0;
-                    DordaNix.WriteLog(nErrorCode, "Upgrade UID: ", sTmp);
+                    LogHelper.WriteLog(nErrorCode, "Upgrade UID: ", sTmp);
                 }
                 if (nErrorCode != 0 || dynamicRetMsg.data == null)
                 {
@@ -163,7 +163,7 @@ namespace EvraVia.ViewsModule.WebModule
                 {
                     bIsDetectedNewUID = true;
                 }
-                DordaNix.WriteLog(nErrorCode, "status:", nStatus, "New UID: ", sNewUID);
+                LogHelper.WriteLog(nErrorCode, "status:", nStatus, "New UID: ", sNewUID);
             }
             catch (Exception e)
             {
@@ -219,7 +219,7 @@ namespace EvraVia.ViewsModule.WebModule
                     out Exception outHttpException, out String _);
                 if (StringHelper.IsEmpty(ref sRetString))
                 {
-                    DordaNix.WriteLog(nErrorCode, $"Cloud-call VMS-Version none response");
+                    LogHelper.WriteLog(nErrorCode, $"Cloud-call VMS-Version none response");
                     return false;
                 }
                 dynamic dynamicRetMsg = JsonConvert.DeserializeObject<dynamic>(sRetString);

@@ -379,7 +379,7 @@ namespace VMSClient.VMSTasks
 
                 if (objVMSCmdConnection == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
                     return;
                 }
 
@@ -399,7 +399,7 @@ namespace VMSClient.VMSTasks
             {                
                 if (_objVMSCmdConnection == null)
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "NULL VMS-Cmd Connection");
                     return;
                 }
 
@@ -425,7 +425,7 @@ namespace VMSClient.VMSTasks
                 {
                     case PrivProtocolCmd.ReqClientID:// 客户端VMS标识ID字符串及数量
                         {
-                            DordaNix.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
+                            LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, "ReqClientID");
                             var objRespClientID = new RespClientID
                             {
                                 nProcType = (int)_nProcType,

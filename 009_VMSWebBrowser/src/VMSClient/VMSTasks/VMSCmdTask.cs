@@ -73,7 +73,7 @@ namespace VMSClient.VMSTasks
         {
             try
             {
-                DordaNix.WriteLog("InitTasks");
+                LogHelper.WriteLog("InitTasks");
 
                 // ReDispatch
                 if (_dicTasksForParentJob != null)
@@ -92,7 +92,7 @@ namespace VMSClient.VMSTasks
                     GenerateNewTask(i);
                 }
 
-                DordaNix.WriteLog("InitTasks:" + nMinThreadsStart.ToString());
+                LogHelper.WriteLog("InitTasks:" + nMinThreadsStart.ToString());
             }
             catch (Exception e)
             {
@@ -380,7 +380,7 @@ namespace VMSClient.VMSTasks
                 _objExitedSignal.Release();
 
                 
-                DordaNix.WriteLog("Client Set Quit");
+                LogHelper.WriteLog("Client Set Quit");
             }
             catch (Exception e)
             {

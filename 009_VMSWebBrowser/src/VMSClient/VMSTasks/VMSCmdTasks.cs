@@ -109,7 +109,7 @@ namespace VMSClient.VMSTasks
                                 {
                                     _sVMSClientStartupDevFactory    = sValue;
 
-                                    DordaNix.WriteLog(_sVMSClientStartupDevFactory);
+                                    LogHelper.WriteLog(_sVMSClientStartupDevFactory);
 
                                     int nParamsValue                = System.Convert.ToInt32(_sVMSClientStartupDevFactory);
                                     _objChildProcessParams.nSdkDevFactory = (SDKDefinedDevType)nParamsValue;

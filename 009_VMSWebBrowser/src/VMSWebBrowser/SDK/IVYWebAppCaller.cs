@@ -24,7 +24,7 @@ namespace VMSWebBrowser.SDK
                 LogWriteFilter nLocalParentDebugLogFilter = (LogWriteFilter)((int)nLocalCfgDebugLogFilter + 15000);
                 // The first argument is true only when the configured filter plus 15000 lands
                 // exactly on the common debug filter.
-                DordaNix.SetDebugFliterFromLocalCfg(nLocalParentDebugLogFilter == LogWriteFilter._nCommonDebugLog, nLocalCfgDebugLogFilter);
+                LogHelper.SetDebugFliterFromLocalCfg(nLocalParentDebugLogFilter == LogWriteFilter._nCommonDebugLog, nLocalCfgDebugLogFilter);
             }
             catch (Exception ex)                
             {

@@ -71,7 +71,7 @@ namespace EvraVia.Views.DIYViews.DeviceRelated
                 foreach (string sDevUniqueKey in listDevUniqueKeys)
                 {
                     int nResult = DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, sDevUniqueKey, false, true);
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nMainWndDebugLog, "Logout at account switch:", sDevUniqueKey);
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nMainWndDebugLog, "Logout at account switch:", sDevUniqueKey);
                 }
             }
             catch (Exception ex)

@@ -242,7 +242,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
 
                 PlaybackExpandView.SetSdRecordPlayIndex(nFirstFindPlayIndex);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "About To Play-Index", nFirstFindPlayIndex);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, "About To Play-Index", nFirstFindPlayIndex);
             }
 
             catch (Exception objException)
@@ -330,7 +330,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackActionCtrler
                 double nRate = _nPlaybackSetSeekPos / SdPlaybackPlayPercent.Maximum;
                 PlaybackWndManager.PlaybackSeekToTime(nRate);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, nRate);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nPlaybackDebugLog, nRate);
             }
 
             catch (Exception objException)

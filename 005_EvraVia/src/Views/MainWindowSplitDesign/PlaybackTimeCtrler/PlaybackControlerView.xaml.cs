@@ -1486,7 +1486,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 			int nResult = 1;
 			try
 			{
-				DordaNix.WriteDebugLog(
+				LogHelper.WriteDebugLog(
 					0,
 					LogWriteFilter._nPlaybackDebugLog,
 					"Search Playback Begin");
@@ -1497,7 +1497,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				{
 					nResult = 267386882;
 
-					DordaNix.WriteDebugLog(
+					LogHelper.WriteDebugLog(
 						1,
 						LogWriteFilter._nPlaybackDebugLog,
 						"Search Playback params error");
@@ -1509,7 +1509,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 
 				if (_dicDevViewKeysForSearch == null || _dicDevViewKeysForSearch.Count <= 0)
 				{
-					DordaNix.WriteDebugLog(
+					LogHelper.WriteDebugLog(
 						1,
 						LogWriteFilter._nPlaybackDebugLog,
 						"Search Playback params error 1");
@@ -1528,7 +1528,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				// 搜索结束，则进行相关刷新工作
 				DoAfterSearchPlayback();
 
-				DordaNix.WriteDebugLog(
+				LogHelper.WriteDebugLog(
 					0,
 					LogWriteFilter._nPlaybackDebugLog,
 					"Search Playback End");
@@ -1610,7 +1610,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 					// Only the date is kept, so the play time restarts at 00:00:00 of that day.
 					SetFormostPlayingTime(objPlaybackStartTime.Date);
 
-					DordaNix.WriteDebugLog(
+					LogHelper.WriteDebugLog(
 						0,
 						LogWriteFilter._nPlaybackDebugLog,
 						string.Format("###### Set Record Play Start Date{0}", _objFormostPlayingTime));
@@ -1701,7 +1701,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				{
 					SetFormostPlayingTime(new DateTime(nDateTimeSecs * TimeSpan.TicksPerSecond));
 
-					DordaNix.WriteDebugLog(
+					LogHelper.WriteDebugLog(
 						0,
 						LogWriteFilter._nPlaybackDebugLog,
 						string.Format("###### Set formost playing time{0}, {1}", _objFormostPlayingTime, nDateTimeSecs));
@@ -1743,7 +1743,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				{
 					SetNextMovingTimerUpdateInterval();
 
-					DordaNix.WriteDebugLog(
+					LogHelper.WriteDebugLog(
 						0,
 						LogWriteFilter._nPlaybackDebugLog,
 						"###### Calc Time Secs To Point At CALL.");
@@ -1807,7 +1807,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 						// begin hour is added back to get the real clock time.
 						SetFormostPlayingTime(objTime.AddHours(_objTimeContainerInfos.nBeginHour));
 
-						DordaNix.WriteDebugLog(
+						LogHelper.WriteDebugLog(
 							0,
 							LogWriteFilter._nPlaybackDebugLog,
 							string.Format("###### Calc Point At To Timer Secs{0}", _objFormostPlayingTime));

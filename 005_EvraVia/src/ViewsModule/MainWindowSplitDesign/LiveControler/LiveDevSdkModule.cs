@@ -49,7 +49,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
         /// </summary>
         public static int HandleGoToTask(IVY_PTZ_CMD nPTZCmd, bool bIsCruise, string sName)
         {
-            DordaNix.WriteLog($"Live PTZ {(bIsCruise ? "cruise" : "goto")} {nPTZCmd}");
+            LogHelper.WriteLog($"Live PTZ {(bIsCruise ? "cruise" : "goto")} {nPTZCmd}");
             return SendPTZCommand(nPTZCmd, sName);
         }
 
@@ -58,7 +58,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
         /// </summary>
         public static int HandleNewOrDelPresetTask(IVY_PTZ_CMD nPTZCmd, bool bIsNew, string sPresetName)
         {
-            DordaNix.WriteLog($"Live PTZ {(bIsNew ? "add" : "delete")} preset {nPTZCmd}");
+            LogHelper.WriteLog($"Live PTZ {(bIsNew ? "add" : "delete")} preset {nPTZCmd}");
             return SendPTZCommand(nPTZCmd, sPresetName);
         }
 

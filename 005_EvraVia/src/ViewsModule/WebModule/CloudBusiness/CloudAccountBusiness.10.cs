@@ -311,7 +311,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // An empty reply is treated as failure, and nResult is still 0 at that point.
                 if (StringHelper.IsEmpty(ref sRespContent))
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "Cloud-call VMS-DeleteBounded none response");
+                    CynoNia.Model.Log.LogHelper.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "Cloud-call VMS-DeleteBounded none response");
                     return bResult;
                 }
 
@@ -323,14 +323,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // makes those replies fail the delete.
                 if (nResult != 0 && nResult != 20041 && nResult != 20046)
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded error");
+                    CynoNia.Model.Log.LogHelper.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded error");
                     return bResult;
                 }
 
                 //Success
                 bResult = true;
 
-                CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded end");
+                CynoNia.Model.Log.LogHelper.WriteDebugLog(nResult, CynoNia.Model.Log.LogWriteFilter._nWebDebugLog, "VMS-DeleteBounded end");
             }
             catch (Exception outException)
             {

@@ -73,7 +73,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // parse JSON.
                 if(StringHelper.IsEmpty(ref sRespContent))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-CloudLogin none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-CloudLogin none response");
                     return bResult;
                 }
                 dynamic dynamicContent = JsonConvert.DeserializeObject<dynamic>(sRespContent);
@@ -82,7 +82,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 CloudBusinessModule.AnalysisErrorCode(sRouteURI, ref dynamicContent, ref nResult, ref sErrorMsg);
                 if(nResult != 0 || dynamicContent.data == null)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin error");
                     return bResult;
                 }
                 dynamic objDynamicData = dynamicContent.data;
@@ -116,7 +116,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     objDstAccountInfo.NeedBind = objDynamicData.needBind;
                 }
                 bResult = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-CloudLogin end");
             }
             catch(Exception ex)
             {

@@ -52,7 +52,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				// tell it apart from an inaccessible cloud by the code alone.
 				if (StringHelper.IsEmpty(ref response))
 				{
-					DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfUserSupport24HStore none response");
+					LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfUserSupport24HStore none response");
 					return bIsSuccess;
 				}
 
@@ -62,7 +62,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				// the method returning false.
 				if (0 != nResult)
 				{
-					DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore error");
+					LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore error");
 					return bIsSuccess;
 				}
 
@@ -75,7 +75,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 					CloudAccountBusiness._bUserSupport24HStore = (1 == Convert.ToInt32(((dynamic)responseJson).data.ToString()));
 				}
 				bIsSuccess = true;
-				DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore end");
+				LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryIfUserSupport24HStore end");
 			}
 			catch (Exception exp)
 			{

@@ -67,7 +67,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // already holds whatever the HTTP helper reported.
                 if (StringHelper.IsEmpty(ref sResponseMsg))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-AccountInfo none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-AccountInfo none response");
                     return bRtnValue;
                 }
 
@@ -81,7 +81,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 //检查http命令行是否执行成功
                 if (nResult != 0 || objResponseMsg.data == null)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfo error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfo error");
                     return bRtnValue;
                 }
 
@@ -185,7 +185,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // Success is set only after every field has been copied, so true always comes with
                 // a fully processed record.
                 bRtnValue = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfo end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfo end");
             }
             catch (Exception ex)
             {

@@ -95,7 +95,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // still 0. Callers have to look at the return value, not only nResult.
                 if (StringHelper.IsEmpty(ref httpContent))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-AccountInfoM none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-AccountInfoM none response");
                     return aOutVal;
                 }
                 #endregion E:super node response
@@ -107,14 +107,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 CloudBusinessModule.AnalysisErrorCode(servicePoint, ref resultObj, ref nResult, ref sErrorMsg);
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfoM error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfoM error");
                     return aOutVal;
                 }
                 #endregion E:analysis the http response data
 
                 aOutVal = true;
 
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfoM end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-AccountInfoM end");
             }
             catch (Exception ex)
             {

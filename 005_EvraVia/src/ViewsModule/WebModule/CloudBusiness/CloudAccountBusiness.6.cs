@@ -63,7 +63,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     "application/x-www-form-urlencoded;charset=utf-8", out exHttp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sHttpResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                         new object[] { "Cloud-call VMS-PAccount none response" });
                     return bRet;
                 }
@@ -71,7 +71,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 CloudBusinessModule.AnalysisErrorCode(url, ref jsonRetObj, ref nResult, ref sErrorMsg);
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                            new object[] { "VMS-PAccount error" });
                     return bRet;
                 }
@@ -86,7 +86,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 currentAccount.Password = sNewPwd;
                 UserAccessUniqueModule.UpdateDbAfterCloudModifyPwd(ref currentAccount);
                 bRet = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog,
                     new object[] { "VMS-PAccount end" });
             }
             catch (Exception exp)

@@ -109,7 +109,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     }
                     if (StringHelper.IsEmpty(ref strGetResult))
                     {
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-BoundedDevs none response");
+                        LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-BoundedDevs none response");
                         return bRet;
                     }
                     recvJson = JsonConvert.DeserializeObject(strGetResult);
@@ -123,7 +123,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                     recvJson.data.bpiBaseList == null &&
                                     recvJson.data.nvrList == null))
                     {
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs error");
+                        LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs error");
                         return bRet;
                     }
                     #endregion
@@ -204,7 +204,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 #endregion
 
                 bRet = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs end");
                 #endregion
             }
             catch (Exception ex)

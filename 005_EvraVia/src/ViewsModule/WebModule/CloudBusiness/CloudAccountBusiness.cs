@@ -71,7 +71,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResponseData))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryCloudZone none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryCloudZone none response");
                     return result;
                 }
 
@@ -82,7 +82,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 bool bRefreshScc = (nResult != 0);
                 if (bRefreshScc || (null == ((dynamic)jsonObj).data))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryCloudZone error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryCloudZone error");
                     return result;
                 }
 

@@ -146,7 +146,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref sGlobalThirdInfoJson))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLSwitchStatus none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLSwitchStatus none response");
                     return bResult;
                 }
                 //2.DESERIALIZE THIRD INFOS//
@@ -237,7 +237,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref pResponseResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLCertificateInfos none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetSSLCertificateInfos none response");
                     return bResult;
                 }
 

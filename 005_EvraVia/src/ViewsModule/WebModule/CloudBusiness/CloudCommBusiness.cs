@@ -78,7 +78,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // helper reported.
                 if (StringHelper.IsEmpty(ref content))
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                         nResult,
                         LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetPushSrvInfo none response");
@@ -93,7 +93,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (nResult != 0
                     || cloudData.data == null)
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                         nResult,
                         LogWriteFilter._nWebDebugLog,
                         "VMS-GetPushSrvInfo error");
@@ -137,7 +137,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     sPushTag);
 
                 bRet = true;
-                DordaNix.WriteDebugLog(
+                LogHelper.WriteDebugLog(
                     nResult,
                     LogWriteFilter._nWebDebugLog,
                     "VMS-GetPushSrvInfo end");
@@ -211,7 +211,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref content))
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                         nResult,
                         LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvSignInfo none response");
@@ -298,7 +298,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref content))
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                         nResult,
                         LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvInfo none response");
@@ -416,7 +416,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref content))
                 {
-                    DordaNix.WriteDebugLog(
+                    LogHelper.WriteDebugLog(
                         nResult,
                         LogWriteFilter._nWebDebugLog,
                         "Cloud-call VMS-GetSecureSrvInfo none response");

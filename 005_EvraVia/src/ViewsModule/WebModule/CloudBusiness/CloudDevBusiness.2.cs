@@ -27,7 +27,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLanguage = string.Empty;
                 if (!CloudBusinessModule.TranslateToCloudLanguage(ref sLanguage))
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, new object[]{ "GetDevStoreSrvExpireTime, Error CloudLanguage" });
+                    CynoNia.Model.Log.LogHelper.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, new object[]{ "GetDevStoreSrvExpireTime, Error CloudLanguage" });
                     return bIsSuccess;
                 }
                 #endregion
@@ -54,7 +54,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sRequestResult = CynoNia.Model.Http.HttpWebSockHelper.HttpRequestContent(bClusterIsHttps, requestType, sClusterUrl, objRequestHeader, objRequestForm, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception exceptRequest, out sErrorMsg);
                 if(CynoNia.Model.WinApi.StringHelper.IsEmpty(ref sRequestResult))
                 {
-                    CynoNia.Model.Log.DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, new object[] { "Cloud-call VMS-GetDevStoreSrvExpireTime none response" });
+                    CynoNia.Model.Log.LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, new object[] { "Cloud-call VMS-GetDevStoreSrvExpireTime none response" });
                     return bIsSuccess;
                 }
 

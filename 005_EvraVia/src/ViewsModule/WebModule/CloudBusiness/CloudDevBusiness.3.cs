@@ -74,7 +74,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // caller must rely on the false return rather than the code.
                 if (StringHelper.IsEmpty(ref  sHttpRsp))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSupportedSrvInfos none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSupportedSrvInfos none response");
                     return false;
                 }
 
@@ -180,7 +180,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // mapped, the call fails without contacting the server.
                 if (!CloudBusinessModule.TranslateToCloudLanguage(ref refServLanguage))
                 {
-                    DordaNix.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, "GetDevMultiSupportedSrvInfos, Error CloudLanguage");
+                    LogHelper.WriteDebugLog(0, LogWriteFilter._nWebDebugLog, "GetDevMultiSupportedSrvInfos, Error CloudLanguage");
                     return false;
                 }
 
@@ -206,7 +206,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref  sHttpRsp))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSupportedSrvInfos none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSupportedSrvInfos none response");
                     return false;
                 }
 

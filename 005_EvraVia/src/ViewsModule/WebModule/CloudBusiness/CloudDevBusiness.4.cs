@@ -70,7 +70,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref strGetRslt))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryAllCloudStorageNPushAuthRecords none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryAllCloudStorageNPushAuthRecords none response");
                     return bRet;
                 }
                 else
@@ -215,7 +215,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 if (StringHelper.IsEmpty(ref strGetRslt))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevNameToCloud none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog | LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevNameToCloud none response");
                     return bRet;
                 }
                 else

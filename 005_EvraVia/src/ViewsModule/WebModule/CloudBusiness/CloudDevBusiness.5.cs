@@ -72,7 +72,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string resultJson = HttpWebSockHelper.HttpRequestContent(isHttps, requestType, sUrlBody, headersD, parametersD, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref resultJson))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-BoundedDevs none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-BoundedDevs none response");
                     return bRet;
                 }
 
@@ -83,7 +83,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // the identifier and server settings are left unchanged.
                 if (nResult != 0 || jsonResult.data == null || jsonResult.data.devServerInfo == null)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-BoundedDevs error");
                     return bRet;
                 }
 

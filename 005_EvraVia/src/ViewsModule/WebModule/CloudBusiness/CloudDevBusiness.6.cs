@@ -69,7 +69,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // false return rather than the code.
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
                     return bRet;
                 }
 
@@ -154,7 +154,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryDevPedestrianStatus none response");
                     return bRet;
                 }
 
@@ -215,7 +215,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevPedestrianLicense none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-UpdateDevPedestrianLicense none response");
                     return bRet;
                 }
 
@@ -278,7 +278,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
                     return bRet;
                 }
 
@@ -358,7 +358,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfNVRHasNewUpgradeVersion none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfNVRHasNewUpgradeVersion none response");
                     return bRet;
                 }
 
@@ -512,7 +512,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 string sLatestRequestResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, enCurrCloudHttpRequestType, sCloudHostUrl, objHeaderParamters, objBodyParamters, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out Exception ex, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sLatestRequestResult)) 
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-QueryIfIOTDevIsAddedToCloud none response");
                     return bRet;
                 }
 

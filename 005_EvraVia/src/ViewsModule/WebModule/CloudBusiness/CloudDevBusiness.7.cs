@@ -214,7 +214,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // must check the return value, not only nResult.
                 if (StringHelper.IsEmpty(ref sRequstResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "Cloud-call VMS-UploadNewBoundedDevToAccount none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "Cloud-call VMS-UploadNewBoundedDevToAccount none response");
                     return bRes;
                 }
 
@@ -226,7 +226,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // when the error code is 0.
                 if (nResult != 0 || !(objApi2.data != null))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound error");
                     return bRes;
                 }
 
@@ -237,7 +237,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
                 
                 bRes = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound end");
             }
             catch (Exception ex)
             {
@@ -367,7 +367,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // An empty response leaves nResult at 0 but returns false.
                 if (StringHelper.IsEmpty(ref sRequstResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ModifyDevAccount none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ModifyDevAccount none response");
                     return bRes;
                 }
 
@@ -377,12 +377,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // success.
                 if (nResult != 0)
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount error");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount error");
                     return bRes;
                 }
 
                 bRes = true;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-ModifyDevAccount end");
             }
             catch (Exception ex)
             {

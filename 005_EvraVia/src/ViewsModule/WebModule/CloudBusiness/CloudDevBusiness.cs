@@ -81,7 +81,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIIniteStatus none response");
                     return isSucceeded;
                 }
@@ -334,7 +334,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
@@ -412,7 +412,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetDevSmartAIStatus none response");
                     return isSucceeded;
                 }
@@ -485,7 +485,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -551,7 +551,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -620,7 +620,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-SetDevRTMPConfig none response");
                     return isSucceeded;
                 }
@@ -795,7 +795,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-WakeupLowPowerDeviceBusiness none response");
                     return isSucceeded;
                 }
@@ -856,7 +856,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                           out string sErrorMessage);
                 if (StringHelper.IsEmpty(ref sHttpReturn))
                 {
-                    DordaNix.WriteDebugLog(LogLevel.IVY_INFO,
+                    LogHelper.WriteDebugLog(LogLevel.IVY_INFO,
                                                LogWriteFilter._nWebDebugLog, "Cloud-call VMS-ActivateDevCloudBusiness none response");
                     return isSucceeded;
                 }

@@ -121,7 +121,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     // lookup left in it, and the log line reports that value.
                     if (StringHelper.IsEmpty(ref sHttpResult))
                     {
-                        DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "Cloud-call VMS-DevsLatestMsg none response");
+                        LogHelper.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "Cloud-call VMS-DevsLatestMsg none response");
 
                         return false;
                     }
@@ -135,7 +135,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                         if (!bResult || d!.data == null)
                         {
-                            DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg error");
+                            LogHelper.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg error");
                             return false;
                         }
                     }
@@ -192,7 +192,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                     bOk = true;
 
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg end");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nCloudMsgDebugLog, "VMS-DevsLatestMsg end");
                 }
             }
             catch (Exception ex)

@@ -124,7 +124,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordDateList none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordDateList none response");
                     return bResult;
                 }
 
@@ -305,7 +305,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordList none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordList none response");
                     return bResult;
                 }
 
@@ -531,7 +531,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                                 out objExp, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sResult))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordPlayUrl none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRecordPlayUrl none response");
                     return bResult;
                 }
 

@@ -56,7 +56,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     "application/x-www-form-urlencoded;charset=utf-8", out Exception objHttpException, out sErrorMsg);
                 if (StringHelper.IsEmpty(ref sContent))
                 {
-                    DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRichMediaSrvInfo none response");
+                    LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "Cloud-call VMS-GetRichMediaSrvInfo none response");
                     return bRet;
                 }
 
@@ -68,7 +68,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
                 CloudHostUrlHelper._objRichMediaSrvInfo = JsonConvert.DeserializeObject<CloudDefines.RichMediaSrvInfo>(sContent);
                 bRet = CloudHostUrlHelper._objRichMediaSrvInfo != null;
-                DordaNix.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-GetRichMediaSrvInfo end");
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-GetRichMediaSrvInfo end");
             }
             catch (Exception ex)
             {

@@ -367,7 +367,7 @@ public partial class ColorAdjust
             // Queues the colour set. Any other control sharing these handlers falls into the else
             // branch and sends nothing.
             VideoSettingsView.DoTaskManagePatcher(DeviceSetupMenu.ColorAdjustmentEx);
-            DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, nameof(HandleChgColorAdjustValue),
+            LogHelper.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, nameof(HandleChgColorAdjustValue),
                 objThisSlider.Name,
                 nValue);
         }

@@ -373,7 +373,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 _objDevSetupParams._nOperateType = SetupOperateType.SaveConfig;
                 ApplicationSettingsView.DoTaskManagePatcher(DeviceSetupMenu.NVRChanColorAdjust, true);
 
-                DordaNix.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "HandleChgColorAdjustValue", sldr.Name, nValue);
+                LogHelper.WriteDebugLog(0, LogWriteFilter._nDevSetupDebugLog, "HandleChgColorAdjustValue", sldr.Name, nValue);
             }
             catch (Exception ex)
             {

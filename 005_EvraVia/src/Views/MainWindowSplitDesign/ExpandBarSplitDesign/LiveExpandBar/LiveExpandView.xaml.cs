@@ -713,7 +713,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                         }
                         else
                         {
-                            DordaNix.WriteLog(1,
+                            LogHelper.WriteLog(1,
                                 new object[] { "Localtocloud-dev do not find group to Gen-UI1" });
                         }
 
@@ -730,7 +730,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                     {
                         if (bIsFromLocalToCloudGroup == true)
                         {
-                            DordaNix.WriteLog(1,
+                            LogHelper.WriteLog(1,
                                 new object[] { "Localtocloud-dev trying to Gen-UI at default group" });
                             return;
                         }

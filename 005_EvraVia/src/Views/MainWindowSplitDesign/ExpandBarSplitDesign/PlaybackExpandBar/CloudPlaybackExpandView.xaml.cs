@@ -1593,12 +1593,12 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 // bIsOK stays false when the list was empty or the user cancelled the save dialog.
                 if (!bIsOK)
                 {
-                    Model.Log.DordaNix.WriteLog("User deny download record");
+                    Model.Log.LogHelper.WriteLog("User deny download record");
                     return;
                 }
 
                 // get download url
-                Model.Log.DordaNix.WriteLog("== Get record download Url ==");
+                Model.Log.LogHelper.WriteLog("== Get record download Url ==");
                 bHasShowNotice = true;
                 if (!ViewsModule.WebModule.CloudBusiness.CloudRecordBusiness.GetRecordPlayUrl(false, objDevKeys._sDevMac, nRecordStartTime.ToString(), out int nResult, out string sResponse, out string sDownloadUrl))
                 {
@@ -1607,7 +1607,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 }
 
                 #region 获取到了URL，告知下载录像
-                Model.Log.DordaNix.WriteLog("== Begin download record ==");
+                Model.Log.LogHelper.WriteLog("== Begin download record ==");
                 bIsOK = Model.Http.HttpWebSockHelper.RequestToFile(false, ref sDownloadUrl, ref sLocalFileFullName, true);
                 if (bIsOK)
                 {
@@ -1617,7 +1617,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     sNotification = LanguageDefines._objFail.ToString();
                 }
-                Model.Log.DordaNix.WriteLog("== Finish download record ==");
+                Model.Log.LogHelper.WriteLog("== Finish download record ==");
                 #endregion 获取到了URL，告知下载录像
             }
             catch (Exception ex)

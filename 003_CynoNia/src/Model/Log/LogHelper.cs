@@ -7,7 +7,7 @@ namespace CynoNia.Model.Log
     /// Forwards logging calls to NLogHelper. Any exception is reported and never reaches the
     /// caller.
     /// </summary>
-    public class DordaNix
+    public class LogHelper
     {
         public static void WriteLog(string sLogContents)
         {
