@@ -286,7 +286,7 @@ namespace WeltaRia
             try
             {
                 //登录类型默认设置登录类型变量 供系统界面调用
-                CalreTix._nFactoryLoginType = nFactoryLoginType;
+                GlobalDefines._nFactoryLoginType = nFactoryLoginType;
 
                 // On failure nOleDbStatus keeps whatever the helper set. If an exception is
                 // thrown, it stays Closed and objUIDTCTableValue stays null.

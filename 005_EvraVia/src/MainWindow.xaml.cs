@@ -593,7 +593,7 @@ namespace EvraVia
             try
             {
                 _bIsDraggingUI = true;
-                string sCursorPath = CalreTix._sAppPath + @"/Resources/Image/mouse_drag.png";
+                string sCursorPath = GlobalDefines._sAppPath + @"/Resources/Image/mouse_drag.png";
                 // The drag cursor is loaded once from the image file and reused; without the file
                 // the current cursor stays while the drag flag is still set.
                 if (_objDragVideoCursor == null && File.Exists(sCursorPath))

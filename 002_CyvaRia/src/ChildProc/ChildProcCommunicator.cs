@@ -234,7 +234,7 @@ namespace CyvaRia.ChildProc
         {
             try
             {
-                if (CalreTix._bIsMainProcessQuitFlag)
+                if (GlobalDefines._bIsMainProcessQuitFlag)
                 {
                     return;
                 }
@@ -265,7 +265,7 @@ namespace CyvaRia.ChildProc
             try
             {
                 DateTime objCircleLogCheckTime = DateTime.Now;
-                while (!CalreTix._bIsMainProcessQuitFlag)
+                while (!GlobalDefines._bIsMainProcessQuitFlag)
                 {
                     try
                     {

@@ -177,7 +177,7 @@ namespace CyvaRia.ChildProc
         {
             try
             {
-                if (CalreTix._bIsMainProcessQuitFlag)
+                if (GlobalDefines._bIsMainProcessQuitFlag)
                     return false;
 
                 bool bHasWait = false;
@@ -351,7 +351,7 @@ namespace CyvaRia.ChildProc
                 if (!_dicIsProcRunningOK.ContainsKey(objChildProcess)) return false;
                 // During main-process shutdown, tracked processes are reported as running so
                 // callers don't restart them.
-                if (CalreTix._bIsMainProcessQuitFlag) return true;
+                if (GlobalDefines._bIsMainProcessQuitFlag) return true;
 
                 // A false flag is returned once and the entry is removed at the same time, so a
                 // later call for that process returns false because it is no longer tracked.
@@ -369,7 +369,7 @@ namespace CyvaRia.ChildProc
                 DateTime timeNext = DateTime.Now;
                 while (true)
                 {
-                    if (CalreTix._bIsMainProcessQuitFlag) return;
+                    if (GlobalDefines._bIsMainProcessQuitFlag) return;
                     try
                     {
                         try
@@ -529,7 +529,7 @@ namespace CyvaRia.ChildProc
                         sr.WriteLine(sAESB64Content);
                         WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
-                        int nLogFilter = CalreTix._nDebugLogWriteFilter;
+                        int nLogFilter = GlobalDefines._nDebugLogWriteFilter;
                         sContent = nLogFilter.ToString();
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
@@ -663,7 +663,7 @@ namespace CyvaRia.ChildProc
                     LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog, "Child-Create should wait for inited", sChildProcName);
                     return bResp;
                 }
-                sFullPathName = CalreTix._sAppPath + sChildProcName;
+                sFullPathName = GlobalDefines._sAppPath + sChildProcName;
                 if (File.Exists(sFullPathName) == false)
                 {
                     LogHelper.WriteDebugLog(0, LogWriteFilter._nChildInterfaceDebugLog,

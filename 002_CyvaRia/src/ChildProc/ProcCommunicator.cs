@@ -1136,7 +1136,7 @@ namespace CyvaRia.ChildProc
                 {
                     //启动多进程，实例化依赖exe进程（比如依赖exe是vms，这个过程是实时提供video来播放直播视频）
                     //等待直播画面连接vms的时候，如果vms挂了，就得退出sdk结束该方法，不然依赖进程会卡死
-                    if (CalreTix._bIsMainProcessQuitFlag)
+                    if (GlobalDefines._bIsMainProcessQuitFlag)
                     {
                         //停止录像 和下载SD的结束回放回话不退出
                         if (!IsCanDelayQuitVMSCmdType(ref nCmdType))
@@ -1186,7 +1186,7 @@ namespace CyvaRia.ChildProc
                     {
                         //启动多进程，实例化依赖exe进程（比如依赖exe是vms，这个过程是实时提供video来播放直播视频）
                         //等待直播画面连接vms的时候，如果vms挂了，就得退出sdk结束该方法，不然依赖进程会卡死
-                        if (CalreTix._bIsMainProcessQuitFlag)
+                        if (GlobalDefines._bIsMainProcessQuitFlag)
                         {
                             // On quit, only the closing commands keep waiting.
                             if (!IsCanDelayQuitVMSCmdType(ref nCmdType))
@@ -1211,7 +1211,7 @@ namespace CyvaRia.ChildProc
                     {
                         //启动多进程，实例化依赖exe进程（比如依赖exe是vms，这个过程是实时提供video来播放直播视频）
                         //等待直播画面连接vms的时候，如果vms挂了，就得退出sdk结束该方法，不然依赖进程会卡死
-                        if (CalreTix._bIsMainProcessQuitFlag)
+                        if (GlobalDefines._bIsMainProcessQuitFlag)
                         {
                             // On quit, only the closing commands keep waiting.
                             if (!IsCanDelayQuitVMSCmdType(ref nCmdType))
@@ -1276,7 +1276,7 @@ namespace CyvaRia.ChildProc
 
                     //启动多进程，实例化依赖exe进程（比如依赖exe是vms，这个过程是实时提供video来播放直播视频）
                     //等待直播画面连接vms的时候，如果vms挂了，就得退出sdk结束该方法，不然依赖进程会卡死
-                    if (CalreTix._bIsMainProcessQuitFlag)
+                    if (GlobalDefines._bIsMainProcessQuitFlag)
                     {
                         //停止录像 和下载SD的结束回放回话不退出
                         if (!IsCanDelayQuitVMSCmdType(ref nCmdType))

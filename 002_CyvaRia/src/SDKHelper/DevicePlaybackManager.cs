@@ -1887,11 +1887,11 @@ namespace CyvaRia.SDKHelper
                             _nPlaybackPathType = PlaybackPathType.RecordFilesUsingPositiveFilePath,
                             _objBeginTime = DateTime.ParseExact(sRecordTimeStart,
                                 "yyyyMMdd_HHmmss",
-                                CalreTix._objUSCultureInfo),
+                                GlobalDefines._objUSCultureInfo),
                             _objEndTime =
                                 DateTime.ParseExact(sRecordTimeEnd,
                                     "yyyyMMdd_HHmmss",
-                                    CalreTix._objUSCultureInfo),
+                                    GlobalDefines._objUSCultureInfo),
                         };
                         objPlaybackFileInfos._nBeginTimeTicks =
                             TimeHelper.TransformTimeTo1970Secs(objPlaybackFileInfos._objBeginTime);

@@ -150,7 +150,7 @@ namespace CyvaRia.SDKHelper
                 //udpate record path to SDK
                 nRet = SdkProtocolCaller.ALVOVIA_StartRecord(
                     objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLivestreamHandle,
-                    CalreTix._objRecordType, ref byRecordPath, 512, objDevUniqueKey._nDevChannel);
+                    GlobalDefines._objRecordType, ref byRecordPath, 512, objDevUniqueKey._nDevChannel);
                 LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
                     objDevUniqueKey._nDevChannel);
                 if (0 != nRet)

@@ -294,7 +294,7 @@ namespace CyvaRia.StreamPlayer
             {
                 // Writes only audio, and only when the test URL is enabled and the debug log value
                 // is 1033. Otherwise it does nothing.
-                if (!bIsAudioNotVideo || !CalreTix._bIsTestUrl || LocalConfigHelper._ShowDebugLog != 1033)
+                if (!bIsAudioNotVideo || !GlobalDefines._bIsTestUrl || LocalConfigHelper._ShowDebugLog != 1033)
                 {
                     return;
                 }

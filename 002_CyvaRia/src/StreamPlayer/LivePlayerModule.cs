@@ -394,10 +394,10 @@ namespace CyvaRia.StreamPlayer
                 // Stream choice in priority order: factory tool defaults to the sub stream, then
                 // model ranges 6000 to 7000 use the main stream, C2M uses the sub stream, then the
                 // UI setting decides.
-                if (_bIsFactoryToolMode && !CalreTix._bIsFactoryToolMainStreamType) { _nVideoStreamType = 1; } //工具拉子码流
+                if (_bIsFactoryToolMode && !GlobalDefines._bIsFactoryToolMainStreamType) { _nVideoStreamType = 1; } //工具拉子码流
                 else if (_objDevBaseInfos.IsModel6000To7000()) { _nVideoStreamType = 0; } //Mode 6000~7000 都是拉主码流
                 else if (_objDevBaseInfos.IsNorvenixC2M()) { _nVideoStreamType = 1; } //C2M 拉子码流
-                else if (CalreTix._nVMSVideoUIStreamType == VMSVideoStreamType.SubStream) { _nVideoStreamType = 1; }
+                else if (GlobalDefines._nVMSVideoUIStreamType == VMSVideoStreamType.SubStream) { _nVideoStreamType = 1; }
                 else { _nVideoStreamType = 0; }
 
                 // Uses the database record without a null check. The catch block absorbs a missing
@@ -899,7 +899,7 @@ namespace CyvaRia.StreamPlayer
             {
                 // Flags are raised only when the configured stream type differs from the one
                 // opened last. Each open clears its own flag.
-                if (_nVMSVideoStreamType != CalreTix._nVMSVideoUIStreamType)
+                if (_nVMSVideoStreamType != GlobalDefines._nVMSVideoUIStreamType)
                 {
                     _bIsNeedSwitchAudioStreamMode = true;
 
@@ -1243,7 +1243,7 @@ namespace CyvaRia.StreamPlayer
 
                         _bIsSDKLiveOpenSucceed = nResult == 0;
                         _bIsNeedSwitchVideoStreamMode = false;
-                        _nVMSVideoStreamType = CalreTix._nVMSVideoUIStreamType;
+                        _nVMSVideoStreamType = GlobalDefines._nVMSVideoUIStreamType;
                     }
                     catch (Exception ex)
                     {
@@ -1745,7 +1745,7 @@ namespace CyvaRia.StreamPlayer
         {
             try
             {
-                if (CalreTix._nIsEnableDebugLog == 1)
+                if (GlobalDefines._nIsEnableDebugLog == 1)
                 {
                     // Debug output at most every half second, so the log is not flooded by
                     // per-frame lines.
@@ -1770,7 +1770,7 @@ namespace CyvaRia.StreamPlayer
         {
             try
             {
-                if (CalreTix._nIsEnableDebugLog == 1)
+                if (GlobalDefines._nIsEnableDebugLog == 1)
                 {
                     if (_objAudioShowTime.CompareTo(DateTime.Now) <= 0)
                     {
@@ -1850,7 +1850,7 @@ namespace CyvaRia.StreamPlayer
 
                 _objMainScreenD3DHelper?.OpenAudioPlayer();
 
-                bool bIsTestLogUI = CalreTix.IsUseTestLogUI();
+                bool bIsTestLogUI = GlobalDefines.IsUseTestLogUI();
                 char* pAudioFrameBufferChar = null;
 
                 while (!_bIsDisposed)
@@ -2918,7 +2918,7 @@ namespace CyvaRia.StreamPlayer
 
                 LogHelper.WriteLog(0, _objInfoInDb?.DevOperateUniqueKey, "[ Begin Live Task ]", objDevKeysInPlayer._nDevChannel);
                 var bPreHasNewLiveStarted = false;
-                bool bIsTestLogUI = CalreTix.IsUseTestLogUI();
+                bool bIsTestLogUI = GlobalDefines.IsUseTestLogUI();
 
                 // The quit flag and a null worker both end the loop. The cleanup in finally then
                 // closes video and audio and sets the task-quit marker that the start and stop

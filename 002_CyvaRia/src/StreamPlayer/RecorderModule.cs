@@ -297,7 +297,7 @@ namespace CyvaRia.StreamPlayer
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 // Polls until the split time, a task stop or process quit. The loop itself never
                 // sleeps, so any pacing comes from the calls inside CheckIfNeedRecord.
-                while ((DateTime.Now.CompareTo(_objRecordNextSplitAtTime) < 0) && (!_bIsNeedTerminatedRecordTask) && (!CalreTix._bIsMainProcessQuitFlag))
+                while ((DateTime.Now.CompareTo(_objRecordNextSplitAtTime) < 0) && (!_bIsNeedTerminatedRecordTask) && (!GlobalDefines._bIsMainProcessQuitFlag))
                 {
                     try
                     {
@@ -424,7 +424,7 @@ namespace CyvaRia.StreamPlayer
                 LogHelper.WriteLog(0, "[ Start up Record Task ]", _sDevUniqueKey);
                 bool bIsSelfRecording = false;
                 RecordType nRecordType = RecordType.NoneType;
-                while ((_bIsNeedTerminatedRecordTask == false) && (CalreTix._bIsMainProcessQuitFlag == false))
+                while ((_bIsNeedTerminatedRecordTask == false) && (GlobalDefines._bIsMainProcessQuitFlag == false))
                 {
                     try
                     {

@@ -74,13 +74,13 @@ namespace CyvaRia.StreamPlayer
                     // callers get the current values, possibly empty.
                     if (!objMutexHelper.WaitOne(5000))
                         return;
-                    string sSourceVLCLibDir = Path.Combine(CalreTix._sAppPath, "libvlc_v3.0.12.0", Environment.Is64BitProcess ? "win-x64" : "win-x86");
-                    string sSourceFFmpegDir = Path.Combine(CalreTix._sAppPath, "FFmpeg", Environment.Is64BitProcess ? "x64" : "x86");
+                    string sSourceVLCLibDir = Path.Combine(GlobalDefines._sAppPath, "libvlc_v3.0.12.0", Environment.Is64BitProcess ? "win-x64" : "win-x86");
+                    string sSourceFFmpegDir = Path.Combine(GlobalDefines._sAppPath, "FFmpeg", Environment.Is64BitProcess ? "x64" : "x86");
                     // The setup only gives up when both source folders are missing. If just one
                     // exists, copying from the missing one is still attempted.
                     if (!Directory.Exists(sSourceVLCLibDir) && !Directory.Exists(sSourceFFmpegDir))
                         return;
-                    else if (!StringHelper.IsDoubleByteString(CalreTix._sAppPath))
+                    else if (!StringHelper.IsDoubleByteString(GlobalDefines._sAppPath))
                     {
                         _sVLCLibASCIIPath = sSourceVLCLibDir;
                         _sFFmpegLibASCIIPath = sSourceFFmpegDir;

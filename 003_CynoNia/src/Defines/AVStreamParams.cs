@@ -248,13 +248,13 @@ namespace CynoNia.Defines
     public class LastPlaybackInfos
     {
         /// <summary>
-        /// Holds playback times; the three time fields start at CalreTix._obj1970Time.
+        /// Holds playback times; the three time fields start at GlobalDefines._obj1970Time.
         /// </summary>
         public Double _nLocalbackLength = 0;
 
         public UInt64 _nLastPlaySecs = 0;
-        public DateTime _objPlayingBeginTime = CalreTix._obj1970Time;
-        public DateTime _objPlayingSeekTime = CalreTix._obj1970Time;
-        public DateTime _objPlayingEndTime = CalreTix._obj1970Time;
+        public DateTime _objPlayingBeginTime = GlobalDefines._obj1970Time;
+        public DateTime _objPlayingSeekTime = GlobalDefines._obj1970Time;
+        public DateTime _objPlayingEndTime = GlobalDefines._obj1970Time;
     }
 }

@@ -791,14 +791,14 @@ namespace CynoNia.Defines
         }
     }
 
-    public sealed class CalreTixSingleton
+    public sealed class GlobalDefinesSingleton
     {
         /// <summary>
         /// Shared by every user of Instance, since only one singleton is ever created.
         /// </summary>
-        public CalreTix _objCalreTix = new CalreTix();
+        public GlobalDefines _objGlobalDefines = new GlobalDefines();
 
-        public static CalreTixSingleton Instance
+        public static GlobalDefinesSingleton Instance
         {
             get
             {
@@ -806,9 +806,9 @@ namespace CynoNia.Defines
                 {
                     // A Lazy value built from a constructor is never null, so this returns the
                     // single instance.
-                    return lazyCalreTixSingleton == null
-                || lazyCalreTixSingleton.Value == null
-                ? null : lazyCalreTixSingleton.Value;
+                    return lazyGlobalDefinesSingleton == null
+                || lazyGlobalDefinesSingleton.Value == null
+                ? null : lazyGlobalDefinesSingleton.Value;
                 }
                 catch (Exception ex)
                 {
@@ -818,17 +818,17 @@ namespace CynoNia.Defines
             }
         }
 
-        private CalreTixSingleton() { }
+        private GlobalDefinesSingleton() { }
 
         /// <summary>
         /// The true flag makes creation thread safe, so concurrent first calls get the same
         /// instance.
         /// </summary>
-        private static readonly Lazy<CalreTixSingleton> lazyCalreTixSingleton =
-        new Lazy<CalreTixSingleton>        (
+        private static readonly Lazy<GlobalDefinesSingleton> lazyGlobalDefinesSingleton =
+        new Lazy<GlobalDefinesSingleton>        (
         () =>
         {
-            return new CalreTixSingleton();
+            return new GlobalDefinesSingleton();
         },
             true);
     }

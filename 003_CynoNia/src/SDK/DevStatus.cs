@@ -610,7 +610,7 @@ namespace CynoNia.SDK
         /// The 1970 time marks "not recording yet"; RecordBeginTime with AllRecord relies on this
         /// exact value to skip unset entries.
         /// </summary>
-        public DateTime _objRecordBeginTime                        = Defines.CalreTix._obj1970Time;
+        public DateTime _objRecordBeginTime                        = Defines.GlobalDefines._obj1970Time;
         public string   _sRecordPath                               = string.Empty;
     }
 
@@ -985,12 +985,12 @@ namespace CynoNia.SDK
                                 // The 1970 value is the unset marker from DevRecordInfo, so a get
                                 // falls through schedule, alarm, manual to the first time that was
                                 // set, and returns 1970 if none was.
-                                if (objRecordBeginTime == Defines.CalreTix._obj1970Time)
+                                if (objRecordBeginTime == Defines.GlobalDefines._obj1970Time)
                                 {
                                     objRecordBeginTime = _szAlarmRecordInfos[nChannel]._objRecordBeginTime;
                                 }
 
-                                if (objRecordBeginTime == Defines.CalreTix._obj1970Time)
+                                if (objRecordBeginTime == Defines.GlobalDefines._obj1970Time)
                                 {
                                     objRecordBeginTime = _szManualRecordInfos[nChannel]._objRecordBeginTime;
                                 }

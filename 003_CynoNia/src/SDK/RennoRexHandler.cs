@@ -451,7 +451,7 @@ namespace CynoNia.SDK
                 // The log path and the log call go to the SDK before ALVOVIA_Init, so logging is
                 // configured before the core starts. Level 3 is used when logging is enabled, and
                 // 0 when it is disabled. In both cases the size limit is 500.
-                string sLogPath = Path.Combine(CalreTix._sAppPath, "Log");
+                string sLogPath = Path.Combine(GlobalDefines._sAppPath, "Log");
                 // Encoding.Default is the system ANSI code page. A path with characters outside
                 // that code page is turned into '?' in the bytes the SDK receives. The array has
                 // no trailing zero, so the native side gets only the bytes of the path.

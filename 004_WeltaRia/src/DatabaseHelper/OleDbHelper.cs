@@ -329,7 +329,7 @@ namespace WeltaRia.DatabaseHelper
                                 // entry refuses that case before reaching here.
                                 if (!bIsNoLockNumToQueryAllRecords)
                                 {
-                                    if (CalreTix._nFactoryLoginType != FactoryLoginType.IVY_UserDefine)
+                                    if (GlobalDefines._nFactoryLoginType != FactoryLoginType.IVY_UserDefine)
                                     {
                                         if ((nCount = nCount + 1) > 2000) break;
                                     }

@@ -77,7 +77,7 @@ namespace WeltaRia.DatabaseHelper
                                 {
                                     if (bIsNoLockNumToQueryAllRecords == false)
                                     {
-                                        if (CalreTix._nFactoryLoginType != FactoryLoginType.FACTORY_LOGIN_TYPE_SUPER_ADMIN
+                                        if (GlobalDefines._nFactoryLoginType != FactoryLoginType.FACTORY_LOGIN_TYPE_SUPER_ADMIN
                                             && ++nTableRowsCount > 2000)
                                         {
                                             break;

@@ -400,8 +400,8 @@ namespace WeltaRia.Defines
         {
             try
             {
-                // The login type is owned by CalreTix and only read here.
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.OfflineMode);
+                // The login type is owned by GlobalDefines and only read here.
+                return (GlobalDefines._nFactoryLoginType == FactoryLoginType.OfflineMode);
             }
             catch (Exception ex)
             {
@@ -414,8 +414,8 @@ namespace WeltaRia.Defines
         {
             try
             {
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixFactoryTool ||
-                    CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixAgeingTool);
+                return (GlobalDefines._nFactoryLoginType == FactoryLoginType.NorvenixFactoryTool ||
+                    GlobalDefines._nFactoryLoginType == FactoryLoginType.NorvenixAgeingTool);
             }
             catch (Exception ex)
             {
@@ -428,7 +428,7 @@ namespace WeltaRia.Defines
         {
             try
             {
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.AgentService);
+                return (GlobalDefines._nFactoryLoginType == FactoryLoginType.AgentService);
             }
             catch (Exception ex)
             {
@@ -441,7 +441,7 @@ namespace WeltaRia.Defines
         {
             try
             {
-                return (CalreTix._nFactoryLoginType == FactoryLoginType.IVYClient);
+                return (GlobalDefines._nFactoryLoginType == FactoryLoginType.IVYClient);
             }
             catch (Exception ex)
             {

@@ -94,7 +94,7 @@ namespace WeltaRia.FactoryTable
             try
             {
                 // Test and Base share one database, so any purpose maps to the same helper.
-                if(CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixTest || CalreTix._nFactoryLoginType == FactoryLoginType.NorvenixBase)
+                if(GlobalDefines._nFactoryLoginType == FactoryLoginType.NorvenixTest || GlobalDefines._nFactoryLoginType == FactoryLoginType.NorvenixBase)
                 {
                     objOleDbHelper = _objNorvenixOleDbHelper;
                     result = objOleDbHelper.EnsureDatabaseConnection();
@@ -108,7 +108,7 @@ namespace WeltaRia.FactoryTable
                     string sErrorMsgs;
                     // Result and error text are dropped here. This call only rebuilds state for
                     // the next attempt.
-                    InitFactoryDatabase(CalreTix._nFactoryLoginType, out sErrorMsgs);
+                    InitFactoryDatabase(GlobalDefines._nFactoryLoginType, out sErrorMsgs);
 
                     return result;
                 }
@@ -521,7 +521,7 @@ namespace WeltaRia.FactoryTable
             sErrorMsgs = string.Empty;
             try
             {
-                CalreTix._nFactoryLoginType = nFactoryLoginType;
+                GlobalDefines._nFactoryLoginType = nFactoryLoginType;
                 switch (nFactoryLoginType)
                 {
                     case FactoryLoginType.NorvenixTest:

@@ -177,7 +177,7 @@ namespace EvraVia.Defines
             {
                 if(_bIsInited==true)
                     return;
-                CalreTix.InitCommonDefines();
+                GlobalDefines.InitCommonDefines();
                 LocalConfigHelper._ShowDebugLog = LocalConfigHelper._ShowDebugLog;
                 if(LocalConfigHelper._IsUseOtherLiveStyle==true)
                 {

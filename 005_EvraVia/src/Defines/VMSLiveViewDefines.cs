@@ -65,15 +65,15 @@ namespace EvraVia.Defines
                 nSeekToPercent = objSrcParams.nSeekToPercent;
                 // Only times after the 1970 reference are copied, so an unset source time (such as
                 // default DateTime) keeps the target's current value.
-                if(objSrcParams.objPlayBeginTime.CompareTo(CalreTix._obj1970Time)>0)
+                if(objSrcParams.objPlayBeginTime.CompareTo(GlobalDefines._obj1970Time)>0)
                 {
                     objPlayBeginTime = objSrcParams.objPlayBeginTime;
                 }
-                if(objSrcParams.objSeekToTime.CompareTo(CalreTix._obj1970Time)>0)
+                if(objSrcParams.objSeekToTime.CompareTo(GlobalDefines._obj1970Time)>0)
                 {
                     objSeekToTime = objSrcParams.objSeekToTime;
                 }
-                if(objSrcParams.objPlaybackEndTime.CompareTo(CalreTix._obj1970Time)>0)
+                if(objSrcParams.objPlaybackEndTime.CompareTo(GlobalDefines._obj1970Time)>0)
                 {
                     objPlaybackEndTime = objSrcParams.objPlaybackEndTime;
                 }

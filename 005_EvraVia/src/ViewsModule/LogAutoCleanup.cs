@@ -18,7 +18,7 @@ namespace EvraVia.ViewsModule
         {
             try
             {
-                string sLogDir = Path.Combine(CalreTix._sAppPath, "Log");
+                string sLogDir = Path.Combine(GlobalDefines._sAppPath, "Log");
                 if (!Directory.Exists(sLogDir))
                 {
                     return;

@@ -84,7 +84,7 @@ namespace EvraVia.ViewsModule
                     { ExceptionHelper.ExceptionParser(false, ref oEx); }
                     try
                     {
-                        if (CalreTix._bIsHighCPUReminder)
+                        if (GlobalDefines._bIsHighCPUReminder)
                         {
                             IntervalRefreshMachineUsage(ref nHighCpuDurationCounter, ref nOneDetectCounter, ref cpuCounter, ref ramCounter, ref objNextNoticeTime, ref objMainWindowModule);
                             Thread.Sleep(1000);
@@ -238,7 +238,7 @@ namespace EvraVia.ViewsModule
                 {
                     if (File.Exists(_sVMSUpgradeDownloadFullPath))
                     {
-                        string sCommandOption = string.Format("INSTALLDIR=\"{0}\"", CalreTix._sAppPath);
+                        string sCommandOption = string.Format("INSTALLDIR=\"{0}\"", GlobalDefines._sAppPath);
                         if (!SystemHelper.InstallMsiSource(_sVMSUpgradeDownloadFullPath, sCommandOption))
                         {
                             SystemHelper.RunCMDCommandInShell(string.Format("msiexec /i \"{0}\" /qn /l*v \"install.log\" {1}", _sVMSUpgradeDownloadFullPath, sCommandOption));

@@ -25,7 +25,7 @@ namespace VMS.Tests.CynoNiaJobs
             string sMarker = "log-check-" + Guid.NewGuid().ToString("N");
             LogHelper.WriteLog(sMarker);
 
-            string sLogDir = Path.Combine(CalreTix._sAppPath, "Log");
+            string sLogDir = Path.Combine(GlobalDefines._sAppPath, "Log");
             Assert.Contains(Directory.GetFiles(sLogDir, "*.log"), sFile => File.ReadAllText(sFile).Contains(sMarker));
         }
 
@@ -105,7 +105,7 @@ namespace VMS.Tests.CynoNiaJobs
                 LocalConfigHelper._LiveCruiseTime = 45;
 
                 // Restart: forget the cached value and reopen the store from its file.
-                CalreTix._nLiveCruiseTimeOut = 0;
+                GlobalDefines._nLiveCruiseTimeOut = 0;
                 ConfigHelper._ConfigFilePath = sConfigFile;
 
                 Assert.Equal(45, LocalConfigHelper._LiveCruiseTime);

@@ -119,12 +119,12 @@ namespace VMS.Tests.SdkClient
         }
 
         /// <summary>
-        /// ChildProcessManager starts CalreTix._sAppPath + "VMSClient.exe"; under the xunit runner the
+        /// ChildProcessManager starts GlobalDefines._sAppPath + "VMSClient.exe"; under the xunit runner the
         /// base directory comes without its trailing separator, so the setting is pointed at this folder.
         /// </summary>
         private static void UseTestFolderAsAppPath()
         {
-            CynoNia.Defines.CalreTix._sAppPath = System.IO.Path.GetDirectoryName(typeof(VMSClientTests).Assembly.Location) + System.IO.Path.DirectorySeparatorChar;
+            CynoNia.Defines.GlobalDefines._sAppPath = System.IO.Path.GetDirectoryName(typeof(VMSClientTests).Assembly.Location) + System.IO.Path.DirectorySeparatorChar;
         }
     }
 }

@@ -67,7 +67,7 @@ namespace VMS.Tests.WeltaRia
             string sOldConfigFile = ConfigHelper._ConfigFilePath;
             ConfigHelper._ConfigFilePath = Path.Combine(Path.GetTempPath(), "weltaria-" + Guid.NewGuid().ToString("N") + ".exe.config");
             ConfigHelper.UpdateShortcutConfig(IVYPublisherDefines._sMainAgentServiceAddressKey, "127.0.0.1");
-            FactoryLoginType nSavedLoginType = CalreTix._nFactoryLoginType;
+            FactoryLoginType nSavedLoginType = GlobalDefines._nFactoryLoginType;
             TcpListener objTcpAgent = new TcpListener(IPAddress.Loopback, 9015);
             HttpListener objHttpAgent = new HttpListener();
             objHttpAgent.Prefixes.Add("http://127.0.0.1:9017/");
@@ -97,7 +97,7 @@ namespace VMS.Tests.WeltaRia
                 Assert.True(IVYFactoryDatabaseHelper.ConnectToAgentService(true, false, false, "127.0.0.1", "127.0.0.1", "", "", null,
                     out string sNotice, out bool bIsNewIP), sNotice);
 
-                CalreTix._nFactoryLoginType = FactoryLoginType.IVYClient;
+                GlobalDefines._nFactoryLoginType = FactoryLoginType.IVYClient;
                 UIDTATableValue objDepends = new UIDTATableValue { _sTA001Value = "SN0001" };
                 UIDTATableValue objDeny = new UIDTATableValue();
                 IVYFactoryDatabaseHelper.QueryUIDTAInfos(false, ref objDepends, ref objDeny, out ConnectionState nState, out ConcurrentQueue<UIDTATableValue> queueRows);
@@ -111,7 +111,7 @@ namespace VMS.Tests.WeltaRia
             }
             finally
             {
-                CalreTix._nFactoryLoginType = nSavedLoginType;
+                GlobalDefines._nFactoryLoginType = nSavedLoginType;
                 File.Delete(ConfigHelper._ConfigFilePath);
                 ConfigHelper._ConfigFilePath = sOldConfigFile;
                 objHttpAgent.Close();

@@ -103,8 +103,8 @@ namespace CyvaRia.Model.FileRelated
                     return;
 
                 string sDateEnd = sFileNameNoDateMask.Split('+')[1];
-                objFileBeginTime = DateTime.ParseExact(sDateBegin, "yyyy-MM-dd__HH_mm_ss", CalreTix._objLocalCultureInfo);
-                DateTime objFileEndTime = DateTime.ParseExact(sDateEnd, "yyyy-MM-dd__HH_mm_ss", CalreTix._objLocalCultureInfo);
+                objFileBeginTime = DateTime.ParseExact(sDateBegin, "yyyy-MM-dd__HH_mm_ss", GlobalDefines._objLocalCultureInfo);
+                DateTime objFileEndTime = DateTime.ParseExact(sDateEnd, "yyyy-MM-dd__HH_mm_ss", GlobalDefines._objLocalCultureInfo);
 
 
                 // Only the day of the month is compared, so the search day must match the folder,
@@ -272,7 +272,7 @@ namespace CyvaRia.Model.FileRelated
                 else if (nRecordType == RecordType.AlarmRecord)
                     sTempRecordFullName += "#A";
 
-                if (CalreTix._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
+                if (GlobalDefines._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
                     sTempRecordFullName += ".avi";
                 else
                     sTempRecordFullName += ".mp4";
@@ -468,13 +468,13 @@ namespace CyvaRia.Model.FileRelated
             {
                 // The "|| true" makes this guard always return, so nothing below it runs whatever
                 // the config flag says.
-                if (!CalreTix._bFFMpegTestWriteYUV || true)
+                if (!GlobalDefines._bFFMpegTestWriteYUV || true)
                     return;
 
                 if (null == pPicFrame || 0 >= pPicFrame->width || 0 >= pPicFrame->height)
                     return;
                 nFFMpegLocalWFrameCount++;
-                string sFullName = CalreTix._sAppPath;
+                string sFullName = GlobalDefines._sAppPath;
                 sFullName += objFFMpegUniqueTime.ToString("yyyyMMdd_HHmmss_ffff") + "_" + pPicFrame->width + "_" + pPicFrame->height + ".yuv";
                 int nSize = 0;
                 byte[] arrayTemp = null;

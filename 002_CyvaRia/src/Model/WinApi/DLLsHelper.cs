@@ -228,13 +228,13 @@ namespace CyvaRia.Model.WinApi
                 string sDLLPath = string.Empty;
                 // _sAppPath is used as a prefix with no separator added, so it must already end
                 // with a backslash.
-                string sBackupPath = CalreTix._sAppPath + $"backup\\";
+                string sBackupPath = GlobalDefines._sAppPath + $"backup\\";
 
                 bool isDLLXPlatform64 = Environment.Is64BitProcess;
                 if (isDLLXPlatform64)
-                    sIvyPath = CalreTix._sAppPath + "SDK_X64\\AlvoViaSdkDll.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X64\\AlvoViaSdkDll.dll";
                 else
-                    sIvyPath = CalreTix._sAppPath + "SDK_X86\\AlvoViaSdkDll.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X86\\AlvoViaSdkDll.dll";
                 // Both bitness folders are restored from the same backup file name, so the backup
                 // must hold the build that matches the running process.
                 sDLLPath = sBackupPath + "AlvoViaSdkDll.dll";
@@ -245,31 +245,31 @@ namespace CyvaRia.Model.WinApi
 
                 if (isDLLXPlatform64)
                 {
-                    sIvyPath = CalreTix._sAppPath + "SDK_X64\\JalvirexSdk64.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X64\\JalvirexSdk64.dll";
                     sDLLPath = sBackupPath + "JalvirexSdk64.dll";
                 }
                 else
                 {
-                    sIvyPath = CalreTix._sAppPath + "SDK_X86\\JalvirexSdk.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X86\\JalvirexSdk.dll";
                     sDLLPath = sBackupPath + "JalvirexSdk.dll";
                 }
                 FilesManager.CopyFile(sDLLPath, sIvyPath, out bool bResult2);
                 if (!bResult2) bOK = false;
 
                 if (isDLLXPlatform64)
-                    sIvyPath = CalreTix._sAppPath + "SDK_X64\\IvyCryptoRtl.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X64\\IvyCryptoRtl.dll";
                 else
-                    sIvyPath = CalreTix._sAppPath + "SDK_X86\\IvyCryptoRtl.dll";
+                    sIvyPath = GlobalDefines._sAppPath + "SDK_X86\\IvyCryptoRtl.dll";
                 sDLLPath = sBackupPath + "IvyCryptoRtl.dll";
                 FilesManager.CopyFile(sDLLPath, sIvyPath, out bool bResult3);
                 if (!bResult3) bOK = false;
 
-                sIvyPath = CalreTix._sAppPath + "Renderer.Core.dll";
+                sIvyPath = GlobalDefines._sAppPath + "Renderer.Core.dll";
                 sDLLPath = sBackupPath + "Renderer.Core.dll";
                 FilesManager.CopyFile(sDLLPath, sIvyPath, out bool bResult4);
                 if (!bResult4) bOK = false;
 
-                sIvyPath = CalreTix._sAppPath + "FFmpeg.AutoGen.dll";
+                sIvyPath = GlobalDefines._sAppPath + "FFmpeg.AutoGen.dll";
                 sDLLPath = sBackupPath + "FFmpeg.AutoGen.dll";
                 FilesManager.CopyFile(sDLLPath, sIvyPath, out bool bResult6);
                 if (!bResult6) bOK = false;

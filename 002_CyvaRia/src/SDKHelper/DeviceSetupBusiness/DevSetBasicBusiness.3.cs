@@ -93,7 +93,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                             nTimeSecs = Convert.ToInt32(strOneLogArray[0]);
                             // The time is in seconds since 1970. It is scaled to 100 ns ticks and
                             // offset by the 1970 tick base.
-                            DateTime dtTime = new DateTime(10000000L * nTimeSecs + CynoNia.Defines.CalreTix._n1970TimeTicks);
+                            DateTime dtTime = new DateTime(10000000L * nTimeSecs + CynoNia.Defines.GlobalDefines._n1970TimeTicks);
                             sOneLog.Time = dtTime.ToString();
 
                             sOneLog.User = strOneLogArray[1];

@@ -55,7 +55,7 @@ namespace CyvaRia.StreamPlayer.Audio
               
                 // The name has one-second resolution. A second writer created in the same second
                 // uses the same path, and WaveFileWriter replaces that file.
-                this._sWaveFileName = CalreTix._sAppPath + DateTime.Now.ToString("yyyy-MM-dd__HH_mm_ss") + ".wav";
+                this._sWaveFileName = GlobalDefines._sAppPath + DateTime.Now.ToString("yyyy-MM-dd__HH_mm_ss") + ".wav";
                 this._waveFileWriter = new WaveFileWriter(this._sWaveFileName, objWaveFormat);
                 
             }
@@ -79,7 +79,7 @@ namespace CyvaRia.StreamPlayer.Audio
                 
                 // sPCMHeadName is placed into the path as given, so it must contain no invalid
                 // path characters. FileMode.Create truncates any existing file with the same name.
-                this._sPCMFileName = CalreTix._sAppPath +
+                this._sPCMFileName = GlobalDefines._sAppPath +
                                         sPCMHeadName + "_" +
                                         DateTime.Now.ToString("yyyy-MM-dd__HH_mm_ss") + ".pcm";
                 this._objPCMFileStream = new FileStream(this._sPCMFileName, FileMode.Create);

@@ -448,7 +448,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
             int nTotalPages = 1;
             try
             {
-                CalreTix.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
+                GlobalDefines.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
                 if (nOnePageWndNums > 0)
                 {
                     nTotalPages = (IVYPublishDefines._nMaxLiveWnds + nOnePageWndNums - 1) / nOnePageWndNums;

@@ -88,7 +88,7 @@ namespace CyvaRia.StreamPlayer.LiveWndHelper
             try
             {
                 LocalConfigHelper._LiveVideoListStyle = nVideoListStyle;
-                CalreTix.CalcLiveShownPageInfos(nVideoListStyle, out int nOnePageWndNums);
+                GlobalDefines.CalcLiveShownPageInfos(nVideoListStyle, out int nOnePageWndNums);
                 if (GetFreeGenListInfoInstance(out FreeGenVideoListInfo objFreeGenVideoListInfo))
                 {
                     objFreeGenVideoListInfo._nOnePageWndNums = nOnePageWndNums;

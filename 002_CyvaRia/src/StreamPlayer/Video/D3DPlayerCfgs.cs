@@ -122,13 +122,13 @@ namespace CyvaRia.StreamPlayer.Video
                 // LOW_BIT_RECORD with any layout at or after CRUISE_SPLIT_1 forces ratio 2.
                 // HIGH_BIT_RECORD forces 2 only for the five cruise layouts listed. Every other
                 // case uses the ratio last passed to SetPlayer, for example 1 by default.
-                if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.SubStream && IVYPublishDefines._nLiveVideoListStyle >= VideoListStyle.CRUISE_SPLIT_1)
+                if (GlobalDefines._nVMSVideoSavedStreamType == VMSVideoStreamType.SubStream && IVYPublishDefines._nLiveVideoListStyle >= VideoListStyle.CRUISE_SPLIT_1)
                 {
                     _nRenderScaleRatio = 2;
                 }
                 else
                 {
-                    if (CalreTix._nVMSVideoSavedStreamType == VMSVideoStreamType.MainStream)
+                    if (GlobalDefines._nVMSVideoSavedStreamType == VMSVideoStreamType.MainStream)
                     {
                         if (IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_1 || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_2
                             || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_SPLIT_3 || IVYPublishDefines._nLiveVideoListStyle == VideoListStyle.CRUISE_WITH_HISTORY_1

@@ -168,7 +168,7 @@ namespace CyvaRia.StreamPlayer.Video
 
                 // The file name reuses the init timestamp, e.g. 20240101_120000_1234.yuv.len, so
                 // it pairs with the dump from the same session.
-                FileStream objFFMpegLenWriter = new System.IO.FileStream(CalreTix._sAppPath + 
+                FileStream objFFMpegLenWriter = new System.IO.FileStream(GlobalDefines._sAppPath + 
                     _objFFMpegUniqueTime.ToString("yyyyMMdd_HHmmss_ffff") + ".yuv.len", 
                     System.IO.FileMode.Create);
                 byte[] byteLenData = System.Text.Encoding.Default.GetBytes(
@@ -390,7 +390,7 @@ namespace CyvaRia.StreamPlayer.Video
             {
                 // Hardware mode needs both the global setting and this instance's flag, and that
                 // flag is cleared once hardware decoding gives up.
-                return CalreTix._bIsHardwareDecode && _bIsHardwareDecode;
+                return GlobalDefines._bIsHardwareDecode && _bIsHardwareDecode;
             }
             catch (Exception objEx)
             {

@@ -19,7 +19,7 @@ namespace CynoNia.Model.Log
         private static NLog.Logger _objLogger;
         /// <summary>
         /// Debug filter set by SetDebugFliterFromLocalCfg; None means the local setting
-        /// (CalreTix._nDebugLogWriteFilter) decides.
+        /// (GlobalDefines._nDebugLogWriteFilter) decides.
         /// </summary>
         private static LogWriteFilter _nDebugFilter = LogWriteFilter.None;
         #endregion
@@ -38,7 +38,7 @@ namespace CynoNia.Model.Log
                     var objConfig = new LoggingConfiguration();
                     var objFileTarget = new FileTarget("VMSLogFile")
                     {
-                        FileName = Path.Combine(CalreTix._sAppPath, "Log", "${processname}_${shortdate}.log"),
+                        FileName = Path.Combine(GlobalDefines._sAppPath, "Log", "${processname}_${shortdate}.log"),
                         Layout = "${longdate} [${threadid}] ${level:uppercase=true} ${message}${onexception:${newline}${exception:format=tostring}}",
                         Encoding = Encoding.UTF8,
                         KeepFileOpen = false,
@@ -80,7 +80,7 @@ namespace CynoNia.Model.Log
         /// </summary>
         public static bool CheckIsDebugPrivilege(LogWriteFilter nDebugFilter)
         {
-            LogWriteFilter nFilterInForce = _nDebugFilter != LogWriteFilter.None ? _nDebugFilter : (LogWriteFilter)CalreTix._nDebugLogWriteFilter;
+            LogWriteFilter nFilterInForce = _nDebugFilter != LogWriteFilter.None ? _nDebugFilter : (LogWriteFilter)GlobalDefines._nDebugLogWriteFilter;
             if (nFilterInForce == LogWriteFilter.None || nDebugFilter == LogWriteFilter.None)
             {
                 return false;

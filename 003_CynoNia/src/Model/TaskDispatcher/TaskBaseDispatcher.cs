@@ -103,7 +103,7 @@ namespace CynoNia.Model.TaskDispatcher
 
                 // Waits in 10 s slices so the owner-disposed and process-quit flags are rechecked
                 // even when no job starts.
-                while (!_bIsTaskOwnerDisposed && !CalreTix._bIsMainProcessQuitFlag)
+                while (!_bIsTaskOwnerDisposed && !GlobalDefines._bIsMainProcessQuitFlag)
                 {
                     try
                     {
@@ -445,7 +445,7 @@ namespace CynoNia.Model.TaskDispatcher
                 var nCountDown = DateTime.Now.AddMilliseconds(5000);
                 // The guard may be signalled before StartNew assigns the task, so it polls every
                 // 500 ms for up to 5 s to see it.
-                while (_objCommThreadTask == null && !_bIsTaskOwnerDisposed && !CalreTix._bIsMainProcessQuitFlag)
+                while (_objCommThreadTask == null && !_bIsTaskOwnerDisposed && !GlobalDefines._bIsMainProcessQuitFlag)
                 {
                     if (DateTime.Now.CompareTo(nCountDown)  >= 0)
                     {

@@ -75,7 +75,7 @@ namespace CynoNia.Model.TaskDispatcher
                 {
                     return;
                 }
-                while (!_bIsTaskOwnerDisposed && !CalreTix._bIsMainProcessQuitFlag)
+                while (!_bIsTaskOwnerDisposed && !GlobalDefines._bIsMainProcessQuitFlag)
                 {
                     try
                     {

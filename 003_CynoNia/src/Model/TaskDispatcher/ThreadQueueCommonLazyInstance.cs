@@ -147,7 +147,7 @@ namespace CynoNia.Model.TaskDispatcher
 
         private void HandleWorkThread()
         {
-            while (!_bIsStopped && !CalreTix._bIsMainProcessQuitFlag)
+            while (!_bIsStopped && !GlobalDefines._bIsMainProcessQuitFlag)
             {
                 try
                 {

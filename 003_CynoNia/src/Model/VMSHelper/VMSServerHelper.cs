@@ -29,7 +29,7 @@ public class VMSServerHelper
 
         try
         {
-            _sServiceFullPath = CalreTix._sAppPath + _sServiceName + ".exe";
+            _sServiceFullPath = GlobalDefines._sAppPath + _sServiceName + ".exe";
         }
         catch (Exception e)
         {

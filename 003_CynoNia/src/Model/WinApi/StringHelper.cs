@@ -1907,7 +1907,7 @@ namespace CynoNia.Model.WinApi
                 // {1,2,3} gives "1|2|3".
                 if (szScheduleTimes == null)
                 {
-                    for (int i = 0; i < CalreTix._szRecordScheduleTime.Length; i++)
+                    for (int i = 0; i < GlobalDefines._szRecordScheduleTime.Length; i++)
                     {
                         if (sRetString.Length > 0)
                         {

@@ -225,7 +225,7 @@ public class SystemHelper
     {
         try
         {
-            var sSoundPath = CalreTix._sAppPath + "Resources/Sound/alarm.wav";
+            var sSoundPath = GlobalDefines._sAppPath + "Resources/Sound/alarm.wav";
             if (!File.Exists(sSoundPath))
             {
                 return;
@@ -504,7 +504,7 @@ public class SystemHelper
     {
         try
         {
-            var sSoundPath = CalreTix._sAppPath + "Resources/Sound/snapshot.wav";
+            var sSoundPath = GlobalDefines._sAppPath + "Resources/Sound/snapshot.wav";
             if (!File.Exists(sSoundPath))
             {
                 return;
@@ -521,7 +521,7 @@ public class SystemHelper
     {
         try
         {
-            var sSoundPath = CalreTix._sAppPath + "Resources/Sound/humanface.wav";
+            var sSoundPath = GlobalDefines._sAppPath + "Resources/Sound/humanface.wav";
             if (!File.Exists(sSoundPath))
             {
                 return;

@@ -414,7 +414,7 @@ namespace CynoNia.Model.WinApi
             {
                 // A time before the 1970 base gives a negative value, which the ulong cast wraps
                 // to a very large number.
-                nRet = (ulong)((objTime.Ticks - CalreTix._n1970TimeTicks) / TimeSpan.TicksPerMillisecond);
+                nRet = (ulong)((objTime.Ticks - GlobalDefines._n1970TimeTicks) / TimeSpan.TicksPerMillisecond);
             }
             catch (Exception exception)
             {
@@ -433,7 +433,7 @@ namespace CynoNia.Model.WinApi
             {
                 // A time before the 1970 base gives a negative value, which the ulong cast wraps
                 // to a very large number.
-                nRet = (ulong)((objTime.Ticks - CalreTix._n1970TimeTicks) / TimeSpan.TicksPerSecond);
+                nRet = (ulong)((objTime.Ticks - GlobalDefines._n1970TimeTicks) / TimeSpan.TicksPerSecond);
             }
             catch (Exception exception)
             {
@@ -635,7 +635,7 @@ namespace CynoNia.Model.WinApi
             DateTime objDstTime = DateTime.MinValue;
             try
             {
-                CalcPCTimeToUTCTime(CalreTix._obj1970Time.AddSeconds(nUTCBetweenDstN1970Ticks), out objDstTime);
+                CalcPCTimeToUTCTime(GlobalDefines._obj1970Time.AddSeconds(nUTCBetweenDstN1970Ticks), out objDstTime);
             }
             catch (Exception exception)
             {
@@ -645,7 +645,7 @@ namespace CynoNia.Model.WinApi
         }
         public static DateTime Transform1970TicksToTime(ulong nBetweenDstN1970Ticks)
         {
-            DateTime objDstTime = CalreTix._obj1970Time;
+            DateTime objDstTime = GlobalDefines._obj1970Time;
             try
             {
                 // The value is treated as seconds, so an overflow past DateTime.MaxValue leaves

@@ -222,7 +222,7 @@ WRAP:
                     // Any non-startup call clears both the counter and the stored date, so the
                     // next startup is treated as a new day.
                     LocalConfigHelper._HasTriggerException = 0;
-                    LocalConfigHelper._ExceptionTime = CalreTix._obj1970Time.ToString("yyyyMMdd");
+                    LocalConfigHelper._ExceptionTime = GlobalDefines._obj1970Time.ToString("yyyyMMdd");
                 }
 
 WRAP:

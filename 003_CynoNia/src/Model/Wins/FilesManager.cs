@@ -672,7 +672,7 @@ namespace CynoNia.Model.Wins
                 // The name must be exactly in the pattern yyyy-MM-dd__HH_mm_ss. Any other name
                 // throws here and is reported, and the file is left as it is.
                 DateTime objRecordBeginTime = DateTime.ParseExact(sFileNameRaw,
-                    @"yyyy-MM-dd__HH_mm_ss", CalreTix._objLocalCultureInfo);
+                    @"yyyy-MM-dd__HH_mm_ss", GlobalDefines._objLocalCultureInfo);
                 DateTime objRecordBeginTimeOld = objFileBeginTime;
 
                 int nCompareStart = DateTime.Compare(objRecordBeginTime, objRecordBeginTimeOld);
@@ -731,7 +731,7 @@ namespace CynoNia.Model.Wins
                 }
                 // The extension follows the configured record type, not the extension of the
                 // original file.
-                if (CalreTix._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
+                if (GlobalDefines._objRecordType == ALVOVIA_RECORD_TYPE.ALVOVIA_RECORD_AVI)
                 {
                     sFileNameNew += @".avi";
                 }
@@ -763,7 +763,7 @@ namespace CynoNia.Model.Wins
                 pSaveFileDialog.RestoreDirectory = true;
                 if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
-                    pSaveFileDialog.InitialDirectory = CalreTix._sAppPath;
+                    pSaveFileDialog.InitialDirectory = GlobalDefines._sAppPath;
                 }
                 if (!StringHelper.IsEmpty(sDstSavedFileName))
                 {
@@ -798,7 +798,7 @@ namespace CynoNia.Model.Wins
                 pOpenFileDialog.RestoreDirectory = true;
                 if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
-                    pOpenFileDialog.InitialDirectory = CalreTix._sAppPath;
+                    pOpenFileDialog.InitialDirectory = GlobalDefines._sAppPath;
                 }
                 // An existing folder passed in is used as the start folder only when it can be
                 // read.
@@ -862,12 +862,12 @@ namespace CynoNia.Model.Wins
                     }
                     else if (IVYPublishDefines._bIsUseOtherLiveStyle)
                     {
-                        pFolderBrowserDialog.SelectedPath = CalreTix._sAppPath;
+                        pFolderBrowserDialog.SelectedPath = GlobalDefines._sAppPath;
                     }
                 }
                 else if (IVYPublishDefines._bIsUseOtherLiveStyle)
                 {
-                    pFolderBrowserDialog.SelectedPath = CalreTix._sAppPath;
+                    pFolderBrowserDialog.SelectedPath = GlobalDefines._sAppPath;
                 }
                 if (pFolderBrowserDialog.ShowDialog() != DialogResult.OK)
                 {

@@ -11,7 +11,7 @@ namespace CynoNia.Model.Wins
 {
     /// <summary>
     /// Static facade over ConfigHelper's shortcut store. Each property keeps a static in-memory
-    /// copy, usually in CalreTix or VMSViewDefines, in step with one string key. Getters
+    /// copy, usually in GlobalDefines or VMSViewDefines, in step with one string key. Getters
     /// reload from the store on every call, and a missing key generally keeps the in-memory value.
     /// Setters update the cache and then write the key. Every accessor catches and logs its own
     /// exceptions, so a bad or missing entry never propagates to the caller.
@@ -260,14 +260,14 @@ namespace CynoNia.Model.Wins
                     string sTime = ConfigHelper.GetShortcutConfig(_sLiveCruiseTimeKey);
                     if (sTime != null && sTime.Length > 0)
                     {
-                        CalreTix._nLiveCruiseTimeOut = Convert.ToInt32(sTime);
+                        GlobalDefines._nLiveCruiseTimeOut = Convert.ToInt32(sTime);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nLiveCruiseTimeOut;
+                return GlobalDefines._nLiveCruiseTimeOut;
             }
             set
             {
@@ -275,7 +275,7 @@ namespace CynoNia.Model.Wins
                 {
                     // The cache is updated before the store write, so a failed write still leaves
                     // the new value live for this session.
-                    CalreTix._nLiveCruiseTimeOut = value;
+                    GlobalDefines._nLiveCruiseTimeOut = value;
                     ConfigHelper.UpdateShortcutConfig(_sLiveCruiseTimeKey, value.ToString());
                 }
                 catch (Exception ex)
@@ -294,20 +294,20 @@ namespace CynoNia.Model.Wins
                     string sIsEnableLog = ConfigHelper.GetShortcutConfig(_sIsEnableDebugLogKey);
                     if (sIsEnableLog != null && sIsEnableLog.Length > 0)
                     {
-                        CalreTix._nIsEnableDebugLog = Convert.ToInt32(sIsEnableLog);
+                        GlobalDefines._nIsEnableDebugLog = Convert.ToInt32(sIsEnableLog);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nIsEnableDebugLog;
+                return GlobalDefines._nIsEnableDebugLog;
             }
             set
             {
                 try
                 {
-                    CalreTix._nIsEnableDebugLog = value;
+                    GlobalDefines._nIsEnableDebugLog = value;
                     ConfigHelper.UpdateShortcutConfig(_sIsEnableDebugLogKey, value.ToString());
                 }
                 catch (Exception ex)
@@ -326,14 +326,14 @@ namespace CynoNia.Model.Wins
                     string sIsShowLog = ConfigHelper.GetShortcutConfig(_sIsShowDebugLogKey);
                     if (sIsShowLog != null && sIsShowLog.Length > 0)
                     {
-                        CalreTix._nDebugLogWriteFilter = Convert.ToInt32(sIsShowLog);
+                        GlobalDefines._nDebugLogWriteFilter = Convert.ToInt32(sIsShowLog);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nDebugLogWriteFilter;
+                return GlobalDefines._nDebugLogWriteFilter;
             }
             // Writing the log filter is gated by a marker value kept under the DebugLog.Other key.
             // If that marker is missing or is not 15000, the requested value is replaced by 0. The
@@ -354,7 +354,7 @@ namespace CynoNia.Model.Wins
                     {
                         value = 0;
                     }
-                    CalreTix._nDebugLogWriteFilter = value;
+                    GlobalDefines._nDebugLogWriteFilter = value;
                     ConfigHelper.UpdateShortcutConfig(_sIsShowDebugLogKey, value.ToString());
                     // The marker is written after the filter value, so the very first write in a
                     // store always records 0, whatever the caller passed.
@@ -441,20 +441,20 @@ namespace CynoNia.Model.Wins
                     {
                         // The stored integer is cast to the enum without a range check, so an
                         // unknown number is cached as-is.
-                        CalreTix._nVMSVideoSavedStreamType = (VMSVideoStreamType)Convert.ToInt32(sStreamType);
+                        GlobalDefines._nVMSVideoSavedStreamType = (VMSVideoStreamType)Convert.ToInt32(sStreamType);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nVMSVideoSavedStreamType;
+                return GlobalDefines._nVMSVideoSavedStreamType;
             }
             set
             {
                 try
                 {
-                    CalreTix._nVMSVideoSavedStreamType = value;
+                    GlobalDefines._nVMSVideoSavedStreamType = value;
                     ConfigHelper.UpdateShortcutConfig(_sPreviewStreamKey, ((int)value).ToString());
                 }
                 catch (Exception ex)
@@ -471,19 +471,19 @@ namespace CynoNia.Model.Wins
                 try
                 {
                     // The high-CPU reminder defaults to on when the key is absent.
-                    CalreTix._bIsHighCPUReminder=ConfigHelper.GetBooleanShortcutConfig(_sHighCPUReminderKey, true);
+                    GlobalDefines._bIsHighCPUReminder=ConfigHelper.GetBooleanShortcutConfig(_sHighCPUReminderKey, true);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsHighCPUReminder;
+                return GlobalDefines._bIsHighCPUReminder;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsHighCPUReminder = value;
+                    GlobalDefines._bIsHighCPUReminder = value;
                     ConfigHelper.UpdateShortcutConfig(_sHighCPUReminderKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -506,7 +506,7 @@ namespace CynoNia.Model.Wins
             {
                 // The chained assignment sets the in-memory flag first, then runs the property
                 // setter, which stores the same flag and persists it.
-                _IsHardwareDecode = CalreTix._bIsHardwareDecode =ConfigHelper.GetBooleanShortcutConfig(_sHardwareDecodeKey, !bIsDefaultUseSoftwareDecodeAtFactoryToolMode);
+                _IsHardwareDecode = GlobalDefines._bIsHardwareDecode =ConfigHelper.GetBooleanShortcutConfig(_sHardwareDecodeKey, !bIsDefaultUseSoftwareDecodeAtFactoryToolMode);
             }
             catch (Exception ex)
             {
@@ -529,13 +529,13 @@ namespace CynoNia.Model.Wins
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsHardwareDecode;
+                return GlobalDefines._bIsHardwareDecode;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsHardwareDecode = value;
+                    GlobalDefines._bIsHardwareDecode = value;
                     ConfigHelper.UpdateShortcutConfig(_sHardwareDecodeKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -554,20 +554,20 @@ namespace CynoNia.Model.Wins
                     string sIsSoftwareDecode = ConfigHelper.GetShortcutConfig(_sSoftwareDecodeKey);
                     if (sIsSoftwareDecode != null && sIsSoftwareDecode.Length > 0)
                     {
-                        CalreTix._nSoftwareType =Convert.ToInt32(sIsSoftwareDecode);
+                        GlobalDefines._nSoftwareType =Convert.ToInt32(sIsSoftwareDecode);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nSoftwareType;
+                return GlobalDefines._nSoftwareType;
             }
             set
             {
                 try
                 {
-                    CalreTix._nSoftwareType = value;
+                    GlobalDefines._nSoftwareType = value;
                     ConfigHelper.UpdateShortcutConfig(_sSoftwareDecodeKey, value.ToString());
                 }
                 catch (Exception ex)
@@ -586,19 +586,19 @@ namespace CynoNia.Model.Wins
                     // The unified flag defaults to whatever GetBooleanShortcutConfig returns for
                     // an absent key. RefreshRecordLocalRules reads it each time to pick global or
                     // per-device rules.
-                    CalreTix._bIsUnifiedRecord=ConfigHelper.GetBooleanShortcutConfig(_sUnifiedRecordKey);
+                    GlobalDefines._bIsUnifiedRecord=ConfigHelper.GetBooleanShortcutConfig(_sUnifiedRecordKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsUnifiedRecord;
+                return GlobalDefines._bIsUnifiedRecord;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsUnifiedRecord = value;
+                    GlobalDefines._bIsUnifiedRecord = value;
                     ConfigHelper.UpdateShortcutConfig(_sUnifiedRecordKey, value?"true":"false");
                 }
                 catch (Exception ex)
@@ -859,19 +859,19 @@ namespace CynoNia.Model.Wins
                     string sUsetestCloud = ConfigHelper.GetShortcutConfig(_sUseTestCloudKey);
                     // An absent or empty key resets the test-cloud flag to false. It does not keep
                     // the previous in-memory value, unlike most readers here.
-                    CalreTix._bIsTestUrl  = (sUsetestCloud != null && sUsetestCloud.Length > 0) ?StringHelper.IsValueTrue(sUsetestCloud):false;
+                    GlobalDefines._bIsTestUrl  = (sUsetestCloud != null && sUsetestCloud.Length > 0) ?StringHelper.IsValueTrue(sUsetestCloud):false;
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsTestUrl;
+                return GlobalDefines._bIsTestUrl;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsTestUrl = value;
+                    GlobalDefines._bIsTestUrl = value;
                     ConfigHelper.UpdateShortcutConfig(_sUseTestCloudKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -892,20 +892,20 @@ namespace CynoNia.Model.Wins
                     if (sLoginMode != null && sLoginMode.Length > 0)
                     {
                         // The stored number is cast to FactoryLoginType with no validation.
-                        CalreTix._nFactoryLoginType = (CynoNia.Defines.FactoryLoginType)Convert.ToInt32(sLoginMode.ToString());
+                        GlobalDefines._nFactoryLoginType = (CynoNia.Defines.FactoryLoginType)Convert.ToInt32(sLoginMode.ToString());
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._nFactoryLoginType;
+                return GlobalDefines._nFactoryLoginType;
             }
             set
             {
                 try
                 {
-                    CalreTix._nFactoryLoginType = value;
+                    GlobalDefines._nFactoryLoginType = value;
                     ConfigHelper.UpdateShortcutConfig(_sFactoryLoginKey, ((int)value).ToString());
                 }
                 catch (Exception ex)
@@ -928,14 +928,14 @@ namespace CynoNia.Model.Wins
                     string sUseSecuirtyCloud = ConfigHelper.GetShortcutConfig(_sUseSeucrityCloudKey);
                     if (sUseSecuirtyCloud != null && sUseSecuirtyCloud.Length > 0)
                     {
-                        CalreTix._bIsUseSecurityUrl = StringHelper.IsValueTrue(sUseSecuirtyCloud);
+                        GlobalDefines._bIsUseSecurityUrl = StringHelper.IsValueTrue(sUseSecuirtyCloud);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsUseSecurityUrl;
+                return GlobalDefines._bIsUseSecurityUrl;
             }
         }
 
@@ -1281,19 +1281,19 @@ namespace CynoNia.Model.Wins
                 {
                     // Alarm recording is cached in the field named _bIsManualRecord.
                     // _IsEnableLocalRecord checks that same field before cascading.
-                    CalreTix._bIsManualRecord = ConfigHelper.GetBooleanShortcutConfig(_sAlarmRecordKey);
+                    GlobalDefines._bIsManualRecord = ConfigHelper.GetBooleanShortcutConfig(_sAlarmRecordKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsManualRecord;
+                return GlobalDefines._bIsManualRecord;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsManualRecord = value;
+                    GlobalDefines._bIsManualRecord = value;
                     ConfigHelper.UpdateShortcutConfig(_sAlarmRecordKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -1311,19 +1311,19 @@ namespace CynoNia.Model.Wins
                 {
                     // The factory-tool stream flag defaults to false, meaning not the main stream,
                     // when the key is absent.
-                    CalreTix._bIsFactoryToolMainStreamType = ConfigHelper.GetBooleanShortcutConfig(_sFactoryToolStreamTypeKey, false);
+                    GlobalDefines._bIsFactoryToolMainStreamType = ConfigHelper.GetBooleanShortcutConfig(_sFactoryToolStreamTypeKey, false);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsFactoryToolMainStreamType;
+                return GlobalDefines._bIsFactoryToolMainStreamType;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsFactoryToolMainStreamType = value;
+                    GlobalDefines._bIsFactoryToolMainStreamType = value;
                     ConfigHelper.UpdateShortcutConfig(_sFactoryToolStreamTypeKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -1339,19 +1339,19 @@ namespace CynoNia.Model.Wins
             {
                 try
                 {
-                    CalreTix._bIsAlarmCapture = ConfigHelper.GetBooleanShortcutConfig(_sAlarmCaptureKey);
+                    GlobalDefines._bIsAlarmCapture = ConfigHelper.GetBooleanShortcutConfig(_sAlarmCaptureKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsAlarmCapture;
+                return GlobalDefines._bIsAlarmCapture;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsAlarmCapture = value;
+                    GlobalDefines._bIsAlarmCapture = value;
                     ConfigHelper.UpdateShortcutConfig(_sAlarmCaptureKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -1373,16 +1373,16 @@ namespace CynoNia.Model.Wins
                         // The stored string is parsed by TranslateRecordSchedulesToArray. A parse
                         // exception leaves the previously cached array in place and logs the
                         // error.
-                        CalreTix._szRecordScheduleTime = IVYCommonFunction.TranslateRecordSchedulesToArray(sValue);
+                        GlobalDefines._szRecordScheduleTime = IVYCommonFunction.TranslateRecordSchedulesToArray(sValue);
                     }
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._szRecordScheduleTime;
+                return GlobalDefines._szRecordScheduleTime;
             }
-            // The schedule setter only writes the store. The cached array in CalreTix is
+            // The schedule setter only writes the store. The cached array in GlobalDefines is
             // refreshed on the next get.
             set
             {
@@ -1504,19 +1504,19 @@ namespace CynoNia.Model.Wins
             {
                 try
                 { 
-                    CalreTix._bIsEnableScheduleRecord = ConfigHelper.GetBooleanShortcutConfig(_sEnableScheduleKey);
+                    GlobalDefines._bIsEnableScheduleRecord = ConfigHelper.GetBooleanShortcutConfig(_sEnableScheduleKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsEnableScheduleRecord;
+                return GlobalDefines._bIsEnableScheduleRecord;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsEnableScheduleRecord = value;
+                    GlobalDefines._bIsEnableScheduleRecord = value;
                     ConfigHelper.UpdateShortcutConfig(_sEnableScheduleKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -1532,19 +1532,19 @@ namespace CynoNia.Model.Wins
             {
                 try
                 {
-                    CalreTix._bIsEnableAlarmSound = ConfigHelper.GetBooleanShortcutConfig(_sAlarmSoundKey);
+                    GlobalDefines._bIsEnableAlarmSound = ConfigHelper.GetBooleanShortcutConfig(_sAlarmSoundKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsEnableAlarmSound;
+                return GlobalDefines._bIsEnableAlarmSound;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsEnableAlarmSound = value;
+                    GlobalDefines._bIsEnableAlarmSound = value;
                     ConfigHelper.UpdateShortcutConfig(_sAlarmSoundKey, value ? "true" : "false");
                 }
                 catch (Exception ex)
@@ -1560,19 +1560,19 @@ namespace CynoNia.Model.Wins
             {
                 try
                 {
-                    CalreTix._bIsEnableLocalRecord = ConfigHelper.GetBooleanShortcutConfig(_sRecordEnableKey);
+                    GlobalDefines._bIsEnableLocalRecord = ConfigHelper.GetBooleanShortcutConfig(_sRecordEnableKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsEnableLocalRecord;
+                return GlobalDefines._bIsEnableLocalRecord;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsEnableLocalRecord = value;
+                    GlobalDefines._bIsEnableLocalRecord = value;
                     // Turning local recording off cascades. Schedule recording and alarm recording
                     // are switched off through their own setters, so both are persisted as false
                     // too. Turning it on does not re-enable them.
@@ -1581,11 +1581,11 @@ namespace CynoNia.Model.Wins
                         // The cascade tests the in-memory flags. If the schedule or alarm getters
                         // have never been read, a stale false here skips the write and leaves the
                         // stored true in place.
-                        if (CalreTix._bIsEnableScheduleRecord)
+                        if (GlobalDefines._bIsEnableScheduleRecord)
                         {
                             _IsEnableScheduleRecord = false;
                         }
-                        if(CalreTix._bIsManualRecord)
+                        if(GlobalDefines._bIsManualRecord)
                         {
                             _IsAlarmRecord = false;
                         }
@@ -1609,19 +1609,19 @@ namespace CynoNia.Model.Wins
             {
                 try
                 {
-                    CalreTix._bIsUseAccountToLoginVMS = ConfigHelper.GetBooleanShortcutConfig(_sUseAccountToLoginKey);
+                    GlobalDefines._bIsUseAccountToLoginVMS = ConfigHelper.GetBooleanShortcutConfig(_sUseAccountToLoginKey);
                 }
                 catch (Exception ex)
                 {
                     ExceptionHelper.ExceptionParser(false, ex, true);
                 }
-                return CalreTix._bIsUseAccountToLoginVMS;
+                return GlobalDefines._bIsUseAccountToLoginVMS;
             }
             set
             {
                 try
                 {
-                    CalreTix._bIsUseAccountToLoginVMS = value;
+                    GlobalDefines._bIsUseAccountToLoginVMS = value;
                     ConfigHelper.UpdateShortcutConfig(_sUseAccountToLoginKey, value ? "true" : "false");
                 }
                 catch (Exception ex)

@@ -105,7 +105,7 @@ namespace CynoNia.Model.Wins
                 int nCompareResult = -1;
                 while (true)
                 {
-                    if(CalreTix._bIsMainProcessQuitFlag)
+                    if(GlobalDefines._bIsMainProcessQuitFlag)
                     {
                         break;
                     }

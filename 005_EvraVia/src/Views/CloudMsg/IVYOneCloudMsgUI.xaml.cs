@@ -456,7 +456,7 @@ namespace EvraVia.Views.CloudMsg
                 {
                     return;
                 }
-                string sTempBasePath = CalreTix._sAppPath + @"Temp\";
+                string sTempBasePath = GlobalDefines._sAppPath + @"Temp\";
                 // The folder layout is Temp\<DevMac>\<yyyyMMdd of the local message time>\<media
                 // id>\. Two messages with the same media id on the same device and day share this
                 // folder.
@@ -822,7 +822,7 @@ namespace EvraVia.Views.CloudMsg
                     return;
                 }
                 // 后续语音提示播报！
-                string sHumanFaceAudio = Path.Combine(CalreTix._sAppPath, "Resources/Sound/humanface.wav");
+                string sHumanFaceAudio = Path.Combine(GlobalDefines._sAppPath, "Resources/Sound/humanface.wav");
                 if (!File.Exists(sHumanFaceAudio))
                 {
                     return;

@@ -346,7 +346,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 // Only the per-page window count returned through the out parameter is used here;
                 // it depends on the current live grid style, so it must be read on every page
                 // switch.
-                CalreTix.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out nDummy);
+                GlobalDefines.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out nDummy);
 
                 // Pages are 1-based and hold nDummy windows each, so the first channel of page n
                 // is (n - 1) * nDummy + 1; with 4 windows per page, page 3 focuses channel 9.

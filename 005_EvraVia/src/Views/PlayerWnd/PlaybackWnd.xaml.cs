@@ -183,7 +183,7 @@ namespace EvraVia.Views.PlayerWnd
                 {
                     return;
                 }
-                bool IsTestLogUI = CynoNia.Defines.CalreTix.IsUseTestLogUI();
+                bool IsTestLogUI = CynoNia.Defines.GlobalDefines.IsUseTestLogUI();
                 while (IsAVThreadCanProceed(ref objMainWindowModule))
                 {
                     try
@@ -1687,7 +1687,7 @@ namespace EvraVia.Views.PlayerWnd
                     return;//exit
                 }
 
-                CynoNia.Defines.CalreTix.IsUseTestLogUI();
+                CynoNia.Defines.GlobalDefines.IsUseTestLogUI();
                 UInt64 nLastAudioPTS = 0;
                 nLastFrameFinishAtTick = DateTime.Now.Ticks;
 
@@ -1808,7 +1808,7 @@ namespace EvraVia.Views.PlayerWnd
                 UInt64 nTimeSpans = TimeHelper.GetTwoTimeContainMillSecs(_objLastPlaybackInfos._objPlayingBeginTime, _objLastPlaybackInfos._objPlayingEndTime);
                 // A span of more than one day is treated as invalid and gives 0, so every
                 // percentage seeks to the begin time.
-                if (nTimeSpans > (UInt64)CalreTix._nOneDayMillSecTicks)
+                if (nTimeSpans > (UInt64)GlobalDefines._nOneDayMillSecTicks)
                 {
                     nTimeSpans = 0;
                 }
@@ -3165,7 +3165,7 @@ namespace EvraVia.Views.PlayerWnd
             int nSearchResult = 0;
             objLastPlayedRecord = null;
             objRecordAboutToPlay = null;
-            objAboutToPlayTime = CalreTix._obj1970Time;
+            objAboutToPlayTime = GlobalDefines._obj1970Time;
             nAboutToPlayAtListIndex = 0;
             try
             {

@@ -148,7 +148,7 @@ namespace EvraVia.Views.VideoListFormat
                     return;
                 }
 
-                CalreTix.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
+                GlobalDefines.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
                 GetTotalPages(nOnePageWndNums, out int nTotalPages);
                 _nCurrentPageNo = Math.Max(1, Math.Min(nShowPageNo, nTotalPages));
                 _nFullScreenChan = 0;
@@ -194,7 +194,7 @@ namespace EvraVia.Views.VideoListFormat
                 int nFocusChan = LiveWndManager.GetLastFocusChan();
                 if (nFocusChan <= 0)
                 {
-                    CalreTix.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
+                    GlobalDefines.CalcLiveShownPageInfos(IVYPublishDefines._nLiveVideoListStyle, out int nOnePageWndNums);
                     nFocusChan = (_nCurrentPageNo - 1) * nOnePageWndNums + 1;
                 }
                 SwitchFullOrNormalScreen(nFocusChan);

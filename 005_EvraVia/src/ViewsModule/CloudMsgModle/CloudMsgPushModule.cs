@@ -345,7 +345,7 @@ namespace EvraVia.ViewsModule.CloudMsgModle
                     string strCurAppLogFile = AppDomain.CurrentDomain.BaseDirectory + "Log\\MSGPUSH_Log.log";
                     byte[] btCurAppLogFile = Encoding.Default.GetBytes(strCurAppLogFile);
                     // The native client writes its log file only when _bIsTestUrl is set.
-                    if (CalreTix._bIsTestUrl == true)
+                    if (GlobalDefines._bIsTestUrl == true)
                     {
                         RennoRexHandler.MSGPUSH_SetLog(btCurAppLogFile, 3);
                     }

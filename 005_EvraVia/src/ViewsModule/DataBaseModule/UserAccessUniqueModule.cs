@@ -1356,7 +1356,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 if (StringHelper.IsEmpty(ref sNextAccessTime))
                     return true;
                 DateTime objNextAccessTime;
-                objNextAccessTime = DateTime.ParseExact(objAccountInfoInDb.NextAccessTime, "yyyy-MM-dd HH:mm:ss", CalreTix._objLocalCultureInfo);
+                objNextAccessTime = DateTime.ParseExact(objAccountInfoInDb.NextAccessTime, "yyyy-MM-dd HH:mm:ss", GlobalDefines._objLocalCultureInfo);
                 if (DateTime.Compare(objNextAccessTime, DateTime.Now) <= 0)
                 {
                     bCanAccessNow = true;
@@ -1402,7 +1402,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                     // if it has been an hour since last access, the FailAccessCounter should be cleared.
                     if (objDstAccountInfo.LastAccessTime != null && objDstAccountInfo.LastAccessTime.Length > 0)
                     {
-                        DateTime objTimeToConsulte = DateTime.ParseExact(objDstAccountInfo.LastAccessTime, "yyyy-MM-dd HH:mm:ss", CalreTix._objLocalCultureInfo);
+                        DateTime objTimeToConsulte = DateTime.ParseExact(objDstAccountInfo.LastAccessTime, "yyyy-MM-dd HH:mm:ss", GlobalDefines._objLocalCultureInfo);
                         if ((DateTime.Now - objTimeToConsulte).TotalSeconds >= 3600)
                             objDstAccountInfo.FailAccessCounter = 0;
                     }

@@ -124,7 +124,7 @@ namespace VMS.Tests.EvraVia.DeviceSetup
             Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
             try
             {
-                CalreTix._sAppPath = Path.GetDirectoryName(typeof(DeviceSetupMenusTests).Assembly.Location) + Path.DirectorySeparatorChar;
+                GlobalDefines._sAppPath = Path.GetDirectoryName(typeof(DeviceSetupMenusTests).Assembly.Location) + Path.DirectorySeparatorChar;
                 DevBaseInfos objBaseInfos = new DevBaseInfos();
                 objBaseInfos._objInfoInDb.DevType = (uint)nDevType;
                 objBaseInfos._objInfoInDb.Mac = sMac;

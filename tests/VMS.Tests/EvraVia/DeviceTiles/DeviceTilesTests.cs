@@ -58,14 +58,14 @@ namespace VMS.Tests.EvraVia.DeviceTiles
 
         /// <summary>
         /// Points the camera stand-in at a new settings file, one camera at 127.0.0.1:18800 (user
-        /// admin, no UID: only its address answers), and CalreTix._sAppPath at VMSClient.exe's folder.
+        /// admin, no UID: only its address answers), and GlobalDefines._sAppPath at VMSClient.exe's folder.
         /// </summary>
         private static string UseCamera(string sPassword)
         {
             string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-devtile-camera-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"" + sPassword + "\" }");
             Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
-            CalreTix._sAppPath = Path.GetDirectoryName(typeof(DeviceTilesTests).Assembly.Location) + Path.DirectorySeparatorChar;
+            GlobalDefines._sAppPath = Path.GetDirectoryName(typeof(DeviceTilesTests).Assembly.Location) + Path.DirectorySeparatorChar;
             return sSettingsFile;
         }
 

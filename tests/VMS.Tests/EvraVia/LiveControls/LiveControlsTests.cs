@@ -56,7 +56,7 @@ namespace VMS.Tests.EvraVia.LiveControls
             Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
             try
             {
-                CalreTix._sAppPath = sAppPath;
+                GlobalDefines._sAppPath = sAppPath;
                 string sKey = StandInCameraDevice.Add("LOCALCAM000000000011");
                 // The first login starts the device's child, which may not answer at once.
                 int nResult = 1;

@@ -24,7 +24,7 @@ namespace VMS.Tests.EvraVia.Playback
             Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
             try
             {
-                CalreTix._sAppPath = Path.GetDirectoryName(typeof(SdCardPlaybackTests).Assembly.Location) + Path.DirectorySeparatorChar;
+                GlobalDefines._sAppPath = Path.GetDirectoryName(typeof(SdCardPlaybackTests).Assembly.Location) + Path.DirectorySeparatorChar;
                 string sKey = StandInCameraDevice.Add("LOCALCAM000000000010");
 
                 DeviceViewKeys objKeys = new DeviceViewKeys { _nSDKDefinedDevType = SDKDefinedDevType.ALVOVIA_DEV_IPC };

@@ -101,8 +101,8 @@ namespace CyvaRia.Model.Device.Child
 				if (objLastPlaybackInfos != null)
 				{
 					objLastPlaybackInfos._nLastPlaySecs = 0;
-					objLastPlaybackInfos._objPlayingBeginTime = CynoNia.Defines.CalreTix._obj1970Time;
-					objLastPlaybackInfos._objPlayingEndTime = CynoNia.Defines.CalreTix._obj1970Time;
+					objLastPlaybackInfos._objPlayingBeginTime = CynoNia.Defines.GlobalDefines._obj1970Time;
+					objLastPlaybackInfos._objPlayingEndTime = CynoNia.Defines.GlobalDefines._obj1970Time;
 				}
 			}
 			catch (Exception ex)
@@ -137,7 +137,7 @@ namespace CyvaRia.Model.Device.Child
 			// 0.
 			int nPBFileIndex = 0;
 			nAboutToPlayAtListIndex = -1;
-			objAboutToPlayTime = CynoNia.Defines.CalreTix._obj1970Time;
+			objAboutToPlayTime = CynoNia.Defines.GlobalDefines._obj1970Time;
 			objAboutToPlayRecord = null;
 			objLastPlayedRecord = null;
 			try

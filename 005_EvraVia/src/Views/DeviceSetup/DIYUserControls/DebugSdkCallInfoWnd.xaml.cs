@@ -10,7 +10,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
 {
     /// <summary>
     /// Window listing the device SDK calls of the setup pages (DevSetSystemBusiness test log). Shown
-    /// only while the test log UI is on (CalreTix.IsUseTestLogUI); closing it only hides it.
+    /// only while the test log UI is on (GlobalDefines.IsUseTestLogUI); closing it only hides it.
     /// </summary>
     public partial class DebugSdkCallInfoWnd : IVYSimpleWindow
     {
@@ -40,7 +40,7 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
         {
             try
             {
-                if (!CalreTix.IsUseTestLogUI())
+                if (!GlobalDefines.IsUseTestLogUI())
                 {
                     return;
                 }

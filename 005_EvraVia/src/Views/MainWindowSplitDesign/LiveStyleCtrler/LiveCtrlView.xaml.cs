@@ -294,7 +294,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
                 int nFocusChan = LiveWndManager.GetLastFocusChan();
 
                 int nOnePageWndNums = 0;
-                CalreTix.CalcLiveShownPageInfos(objSetStyle, out nOnePageWndNums);
+                GlobalDefines.CalcLiveShownPageInfos(objSetStyle, out nOnePageWndNums);
 
                 FreeGenVideoListInfo objFreeGenVideoListInfo = null;
                 if(LiveWndManager.GetFreeGenListInfoInstance(out objFreeGenVideoListInfo))

@@ -33,9 +33,9 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 		static PlaybackControlerView _objPlaybackControler = null;
 
 		/// <summary>滑块时间刷新时间</summary>
-		private static DateTime _objFormostPlayingTime = CalreTix._objNowZeroClockTime;
+		private static DateTime _objFormostPlayingTime = GlobalDefines._objNowZeroClockTime;
 		/// <summary>滑块时间段刷新时间点</summary>
-		private static DateTime _objRfTimeBlockInterval = CalreTix._objNowZeroClockTime;
+		private static DateTime _objRfTimeBlockInterval = GlobalDefines._objNowZeroClockTime;
 		/// <summary>读写锁</summary>
 		static ReaderWriterLockSlim _objPlayingTimeReaderWriterLock = new ReaderWriterLockSlim();
 		/// <summary>当前允许自动移动时间滑块的时间点，暂停，设置，拖动和播放时要强制设置此值</summary>
@@ -95,8 +95,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.PlaybackTimeCtrler
 				_objPlaybackControler = this;
 
 				// 初始化时间记录
-				_objFormostPlayingTime = CalreTix._objNowZeroClockTime;
-				_objRfTimeBlockInterval = CalreTix._objNowZeroClockTime;
+				_objFormostPlayingTime = GlobalDefines._objNowZeroClockTime;
+				_objRfTimeBlockInterval = GlobalDefines._objNowZeroClockTime;
 
 				GenerateTimeSliderList();
 				SwitchCloudColorNoticeUI(objPlaybackUICtrlModule._PlaybackPathTypeForShow);

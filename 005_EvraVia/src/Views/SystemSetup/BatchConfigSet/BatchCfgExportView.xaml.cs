@@ -210,7 +210,7 @@ namespace EvraVia.Views.SystemSetup.BatchConfigSet
 
                 // The DB unique key is passed as the suggested file name. If the DB record is
                 // missing, null is passed instead.
-                FilesManager.GetSaveFilePath(CalreTix._sChooseBinFile,
+                FilesManager.GetSaveFilePath(GlobalDefines._sChooseBinFile,
                     objSelectedDevInDB?.DevOperateUniqueKey,
                     ref bIsChooseOk,
                     ref sFilePath);

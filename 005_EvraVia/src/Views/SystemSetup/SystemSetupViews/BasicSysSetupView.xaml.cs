@@ -224,9 +224,9 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
 
                 // The old live style is recalculated from the stream type saved before this page
                 // changes it, so this step must stay ahead of the stream type update.
-                VMSVideoStreamType oldPreviewStreamType = CalreTix._nVMSVideoSavedStreamType;
+                VMSVideoStreamType oldPreviewStreamType = GlobalDefines._nVMSVideoSavedStreamType;
                 VideoListStyle oldListStyle = LocalConfigHelper._LiveVideoListStyle;
-                CalreTix.CalcNewLiveStyle(oldListStyle, oldListStyle, oldPreviewStreamType);
+                GlobalDefines.CalcNewLiveStyle(oldListStyle, oldListStyle, oldPreviewStreamType);
 
                 //实时视频的流类型（主子码流或自动）
                 bool needUpdateVideoStyle = false;

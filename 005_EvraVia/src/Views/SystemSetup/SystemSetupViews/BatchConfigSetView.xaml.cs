@@ -43,7 +43,7 @@ namespace EvraVia.Views.SystemSetup.SystemSetupViews
             {
                 bool bExisted = false;
                 string sDstFileFullPath = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref bExisted, ref sDstFileFullPath);
+                FilesManager.GetDstExistedFile(GlobalDefines._sChooseBinFile, ref bExisted, ref sDstFileFullPath);
                 if (bExisted == false)
                     return;
 

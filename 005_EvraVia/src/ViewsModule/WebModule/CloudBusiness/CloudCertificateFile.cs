@@ -33,7 +33,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
             try
             {
                 if (StringHelper.IsEmpty(ref _sSSLFullPath))
-                    _sSSLFullPath = Path.Combine(CalreTix._sAppPath, _sLocalSSLFileName);
+                    _sSSLFullPath = Path.Combine(GlobalDefines._sAppPath, _sLocalSSLFileName);
 
                 if (StringHelper.IsEmpty(ref _sSSLFullPath))
                     return false;

@@ -11,7 +11,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using CynoNia.Model.WinApi;
-using static CynoNia.Defines.CalreTix;
+using static CynoNia.Defines.GlobalDefines;
 using System.Text;
 
 namespace EvraVia.ViewsModule.WebModule.CloudBusiness
@@ -148,7 +148,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                             DateTime objTime;
                             TimeHelper.CalcPCTimeToUTCTime(DateTime.ParseExact(element.ToString(),
                                                                 "yyyyMMddTHHmmss",
-                                                                CalreTix._objUSCultureInfo), out objTime);
+                                                                GlobalDefines._objUSCultureInfo), out objTime);
 
                             /* 更新最后一个录像日期
                              */

@@ -117,7 +117,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     // gets a null suggested name through the ?. operator.
                     DevInfoInDb s_objDevInfo = null;
                     _objDevParams.GetDevInfoInDb(ref s_objDevInfo);
-                    CynoNia.Model.Wins.FilesManager.GetSaveFilePath(CynoNia.Defines.CalreTix._sChooseBinFile,
+                    CynoNia.Model.Wins.FilesManager.GetSaveFilePath(CynoNia.Defines.GlobalDefines._sChooseBinFile,
                     s_objDevInfo?.DevOperateUniqueKey,ref bIsOK,ref sSavePath);
                     // The user cancelled the save dialog, so no operation is queued.
                     if (!bIsOK)
@@ -162,7 +162,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 bool bIsOK = false;
                 string sChooseFile = System.String.Empty;
-                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.CalreTix._sChooseBinFile, ref bIsOK, ref sChooseFile);
+                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.GlobalDefines._sChooseBinFile, ref bIsOK, ref sChooseFile);
                 if (!bIsOK) { return; }
                 if (!sChooseFile.Contains(".bin"))
                 {

@@ -163,7 +163,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 bool bIsOK = false;
                 string sChooseFile = System.String.Empty;
-                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.CalreTix._sChooseBinFile, ref bIsOK, ref sChooseFile);
+                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.GlobalDefines._sChooseBinFile, ref bIsOK, ref sChooseFile);
                 if (!bIsOK) { return; }
                 // Unlike Restore, this check ignores case, so ".BIN" is accepted; it is still a
                 // substring test, not an extension test.

@@ -175,7 +175,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
                     VMSDatabase.Model.Database.DevInfoInDb objDevInfoInDb = null;
                     _objDevParams.GetDevInfoInDb(ref objDevInfoInDb);
                     FilesManager.GetSaveFilePath(
-                        CalreTix._sChooseZipFile, objDevInfoInDb?.DevOperateUniqueKey,
+                        GlobalDefines._sChooseZipFile, objDevInfoInDb?.DevOperateUniqueKey,
                         ref bIsSelectOK, ref sSelectedFile);
                     // Cancelling the save dialog leaves the operation type and target file
                     // unchanged.
@@ -266,7 +266,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.SystemChildViews
             {
                 bool bIsGetFile = false;
                 string sSelectedFile = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref bIsGetFile, ref sSelectedFile);
+                FilesManager.GetDstExistedFile(GlobalDefines._sChooseBinFile, ref bIsGetFile, ref sSelectedFile);
                 if (!bIsGetFile) { return; }
 
                 // A case-insensitive ".bin" anywhere in the path is accepted, not only as the

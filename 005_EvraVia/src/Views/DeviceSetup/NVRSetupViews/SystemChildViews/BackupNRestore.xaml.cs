@@ -104,7 +104,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
                     // devInfo may stay null; the null-conditional then passes a null suggested
                     // name to the save dialog.
                     _objDevParams.GetDevInfoInDb(ref devInfo);
-                    FilesManager.GetSaveFilePath(CalreTix._sChooseBinFile,
+                    FilesManager.GetSaveFilePath(GlobalDefines._sChooseBinFile,
                         devInfo?.DevOperateUniqueKey, ref isSuccess, ref filePath);
                     // The user cancelled the save dialog, so no operation type is recorded and
                     // nothing runs.
@@ -157,7 +157,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
             {
                 bool isSuccess = false;
                 string filePath = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref isSuccess, ref filePath);
+                FilesManager.GetDstExistedFile(GlobalDefines._sChooseBinFile, ref isSuccess, ref filePath);
                 if (!isSuccess)
                 {
                     return;

@@ -159,7 +159,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
             {
                 bool isSuccess = false;
                 string filePath = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref isSuccess, ref filePath);
+                FilesManager.GetDstExistedFile(GlobalDefines._sChooseBinFile, ref isSuccess, ref filePath);
                 if (!isSuccess)
                 {
                     return;
@@ -318,7 +318,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
             {
                 bool isSuccess = false;
                 string filePath = "";
-                string sFileDir = CalreTix._sChooseBinFile;
+                string sFileDir = GlobalDefines._sChooseBinFile;
                 DevInfoInDb devInfo = null;
                 _objDevParams.GetDevInfoInDb(ref devInfo);
                 // The user picks where the downloaded firmware will be saved; cancelling stops

@@ -158,7 +158,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
             {
                 bool delbRet = false;
                 string delsChooseFile = "";
-                FilesManager.GetDstExistedFile(CalreTix._sChooseBinFile, ref delbRet, ref delsChooseFile);
+                FilesManager.GetDstExistedFile(GlobalDefines._sChooseBinFile, ref delbRet, ref delsChooseFile);
 
                 // A cancelled or failed selection keeps the previously chosen path.
                 if (!delbRet)

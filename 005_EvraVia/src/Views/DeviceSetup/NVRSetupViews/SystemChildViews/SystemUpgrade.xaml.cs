@@ -142,7 +142,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                 string sDstDir = "";
 
-                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.CalreTix._sChooseBinFile, ref bCanShow, ref sDstDir);
+                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CynoNia.Defines.GlobalDefines._sChooseBinFile, ref bCanShow, ref sDstDir);
 
                 if (!bCanShow)
                 {
@@ -173,7 +173,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                 string sDstDir = "";
 
-                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(CalreTix._sChooseUpdateFile, ref bCanShow, ref sDstDir);
+                CynoNia.Model.Wins.FilesManager.GetDstExistedFile(GlobalDefines._sChooseUpdateFile, ref bCanShow, ref sDstDir);
 
                 if (!bCanShow)
                 {
@@ -230,12 +230,12 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.SystemChildViews
 
                     string sDstDir = "";
 
-                    string _sFilter = CalreTix._sChooseZipFile;
+                    string _sFilter = GlobalDefines._sChooseZipFile;
                     // The IVY SDK type saves downloads with the update-file filter; every other
                     // type uses the zip filter.
                     if (_objDevSetupParams._nDevSDKType == DevSDKType.RENNOREXType)
                     {
-                        _sFilter = CalreTix._sChooseUpdateFile;
+                        _sFilter = GlobalDefines._sChooseUpdateFile;
                     }
 
                     DevInfoInDb objDevInDb = null;

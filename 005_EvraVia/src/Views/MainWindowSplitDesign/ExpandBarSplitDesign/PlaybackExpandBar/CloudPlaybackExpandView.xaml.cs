@@ -561,7 +561,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
             // configs
             bool bSwitchUICalandar = false;
             bool bHasBeginThread = false;
-            DateTime objCloudTimePicker = CalreTix._obj1970Time;
+            DateTime objCloudTimePicker = GlobalDefines._obj1970Time;
 
             try
             {
@@ -919,7 +919,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 string sUpperMac = sDevMac.ToUpper();
                 if (!_dicUpperMacToRecordDateInfos.ContainsKey(sUpperMac))
                 {
-                    _dicUpperMacToRecordDateInfos.TryAdd(sUpperMac, new CloudDefines.CloudRecordDateInfos() { _objLatestDate = CalreTix._obj1970Time });
+                    _dicUpperMacToRecordDateInfos.TryAdd(sUpperMac, new CloudDefines.CloudRecordDateInfos() { _objLatestDate = GlobalDefines._obj1970Time });
                 }
 
                 // ablilities flag
@@ -1167,7 +1167,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 }
 
                 // when call from application init
-                if (objCloudTimePicker.Equals(CalreTix._obj1970Time))
+                if (objCloudTimePicker.Equals(GlobalDefines._obj1970Time))
                 {
                     objCloudTimePicker = DateTime.Now.Date;
                 }
@@ -1549,7 +1549,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 }
 
                 // local record begin time
-                DateTime objRecordBeginTime = CalreTix._obj1970Time;
+                DateTime objRecordBeginTime = GlobalDefines._obj1970Time;
                 DeviceViewKeys objDevKeys = _listDevKeysToSearchRecords[0];
                 ulong nRecordStartTime = 0;
                 string sDstFileName = objDevKeys._sDevShowName + "_";

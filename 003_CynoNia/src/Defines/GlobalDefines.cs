@@ -10,7 +10,7 @@ namespace CynoNia.Defines
     /// Process-wide state shared by the parts: the program folder, fixed times, and the cached
     /// values of the local settings that LocalConfigHelper reads and writes.
     /// </summary>
-    public class CalreTix
+    public class GlobalDefines
     {
         #region paths and filters
         /// <summary>
