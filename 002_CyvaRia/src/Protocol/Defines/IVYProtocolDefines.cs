@@ -107,15 +107,13 @@ namespace CyvaRia.Protocol.Defines
         /// <summary>
         /// 计算子进程间执行截至时间（秒）
         /// </summary>
-        public static ulong CalcChildProcExcuteBeforeSeconds(int nTimeoutSeconds)
+        public static ulong CalcChildProcExcuteBeforeSeconds(int nTimeoutMilliseconds)
         {
             ulong ulDatetime = 0;
             try
             {
                 DateTime dt = DateTime.Now;
-                // The argument is added as milliseconds even though the name says seconds, so 30
-                // moves the deadline by 30 ms.
-                dt = dt.AddMilliseconds(nTimeoutSeconds);
+                dt = dt.AddMilliseconds(nTimeoutMilliseconds);
                 // Result is the deadline in whole seconds since DateTime's zero point, computed
                 // from local time.
                 ulDatetime = (ulong)(dt.Ticks / _nDateTimeToSecondTicks);
