@@ -305,9 +305,7 @@ namespace VMSClient.SDK
 				// The frame lands after the first nProtocolHeaderLen bytes, leaving room for the
 				// caller to write the protocol header in front; e.g. a 16-byte header and a
 				// 1000-byte frame fill 1016 bytes.
-				int nOffset = nProtocolHeaderLen;
-
-				System.Runtime.InteropServices.Marshal.Copy((IntPtr)pStreamFrame, byteResponseProtocol, nOffset, nStreamLen);
+				System.Runtime.InteropServices.Marshal.Copy((IntPtr)pStreamFrame, byteResponseProtocol, nProtocolHeaderLen, nStreamLen);
 
 				// Reports the filled length, header plus frame, which can be shorter than the
 				// buffer when AllocBufferInClient hands back a larger reusable array.

@@ -83,8 +83,7 @@ public class SystemHelper
             // The fraction is in units of 1/2^32 s; for example a fraction of 0x80000000 adds 500
             // ms. The result counts from the NTP epoch of 1900-01-01 and is UTC.
             var milliseconds = intPart * 1000 + fractPart * 1000 / 0x100000000UL;
-            var networkDateTime = new DateTime(1900, 1, 1).AddMilliseconds((long)milliseconds);
-            return networkDateTime;
+            return new DateTime(1900, 1, 1).AddMilliseconds((long)milliseconds);
         }
         catch (Exception e)
         {
@@ -464,8 +463,7 @@ public class SystemHelper
         var sProductGuid = string.Empty;
         try
         {
-            var sUninstallRegPath = _sSystemUninstallX64RegPath;
-            var objUninstallKey = Registry.LocalMachine.OpenSubKey(sUninstallRegPath, true);
+            var objUninstallKey = Registry.LocalMachine.OpenSubKey(_sSystemUninstallX64RegPath, true);
             foreach (var sSubKeyName in objUninstallKey.GetSubKeyNames())
             {
                 var objSubKey = objUninstallKey.OpenSubKey(sSubKeyName);

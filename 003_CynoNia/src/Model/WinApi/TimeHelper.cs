@@ -199,13 +199,11 @@ namespace CynoNia.Model.WinApi
                 }
                 if (nWeekStart == 1)
                 {
-                    int nWeekNum = (objTime.Date.Day + objFirstDayOfWeekNum - 2) / 7 + 1;
-                    return nWeekNum;
+                    return (objTime.Date.Day + objFirstDayOfWeekNum - 2) / 7 + 1;
                 }
                 else if (nWeekStart == 2)
                 {
-                    int nWeekNum = (objTime.Date.Day + objFirstDayOfWeekNum - 1) / 7 + 0;
-                    return nWeekNum;
+                    return (objTime.Date.Day + objFirstDayOfWeekNum - 1) / 7 + 0;
                 }
             }
             catch (Exception exception)
@@ -314,8 +312,7 @@ namespace CynoNia.Model.WinApi
             {
                 DateTime date = new DateTime(year, month, day, hour, minite, second, DateTimeKind.Unspecified);
 
-                DateTimeOffset dt1 = new DateTimeOffset(date, ts);
-                dst = dt1.UtcDateTime;
+                dst = new DateTimeOffset(date, ts).UtcDateTime;
                 return dst;
             }
             catch (Exception exception)
@@ -336,8 +333,7 @@ namespace CynoNia.Model.WinApi
             {
                 DateTime date = new DateTime(year, month, day, hour, minite, second, DateTimeKind.Utc);
 
-                DateTime dt1 = date.Add(ts);
-                dst = dt1;
+                dst = date.Add(ts);
                 return dst;
             }
             catch (Exception exception)

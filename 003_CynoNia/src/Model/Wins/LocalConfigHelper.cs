@@ -827,7 +827,7 @@ namespace CynoNia.Model.Wins
                         // Stores a count of exceptions for the new day, despite the
                         // boolean-sounding property name. Paired with _ExceptionTime, which keeps
                         // the day it refers to.
-                        VMSViewDefines._nNewDayOccouredExceptionNum = Convert.ToInt32(sNoException.ToString());
+                        VMSViewDefines._nNewDayOccouredExceptionNum = Convert.ToInt32(sNoException);
                     }
                 }
                 catch (Exception ex)
@@ -892,7 +892,7 @@ namespace CynoNia.Model.Wins
                     if (sLoginMode != null && sLoginMode.Length > 0)
                     {
                         // The stored number is cast to FactoryLoginType with no validation.
-                        GlobalDefines._nFactoryLoginType = (CynoNia.Defines.FactoryLoginType)Convert.ToInt32(sLoginMode.ToString());
+                        GlobalDefines._nFactoryLoginType = (CynoNia.Defines.FactoryLoginType)Convert.ToInt32(sLoginMode);
                     }
                 }
                 catch (Exception ex)
@@ -4139,8 +4139,7 @@ namespace CynoNia.Model.Wins
                         devFlags._bIsEnableAlarmRecord = _IsAlarmRecord;
                         devFlags._bIsEnableAlarmCapture = _IsAlarmCapture;                       
                         
-                        long[] szGlobalSchedule=_RecordSchedules;
-                        devFlags._szRecordScheduleTimes = szGlobalSchedule;
+                        devFlags._szRecordScheduleTimes = _RecordSchedules;
                     }
                     else
                     {
@@ -4149,8 +4148,7 @@ namespace CynoNia.Model.Wins
                         devFlags._bIsEnableAlarmCapture = objRefDevBaseInfos.GetLocalAbility(LocalAbilityType.AlarmSnapShotAbility);                        
 
 
-                        long[] szTimes = IVYCommonFunction.TranslateRecordSchedulesToArray(objRefDevBaseInfos._objInfoInDb.RecordSchedule);
-                        devFlags._szRecordScheduleTimes = szTimes;
+                        devFlags._szRecordScheduleTimes = IVYCommonFunction.TranslateRecordSchedulesToArray(objRefDevBaseInfos._objInfoInDb.RecordSchedule);
                     }
                     // The in-task-time flag is only recomputed when alarm or schedule recording is
                     // on. Otherwise it keeps whatever value the device already had, unless the

@@ -181,8 +181,7 @@ namespace VMSClient.VMSTasks
             {
                 // Handle Recved Data
                 IVYPrivProtocolHead objReqHead      = new IVYPrivProtocolHead();
-                byte[] byteRecvedCmdData            = byteRecvedCmd;
-                object objReqInnerHead              = IVYTranslateProtocol.TransReqArrayToProtocol(in byteRecvedCmdData, ref objReqHead, out bytesReqDataEx);
+                object objReqInnerHead              = IVYTranslateProtocol.TransReqArrayToProtocol(in byteRecvedCmd, ref objReqHead, out bytesReqDataEx);
 
                 bool bIsFindTask                    = false;
                 int nCurrentDispatchIndex           = 0;

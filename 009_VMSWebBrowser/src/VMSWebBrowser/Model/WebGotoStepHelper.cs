@@ -22,7 +22,6 @@ namespace VMSWebBrowser.Model
             {
                 string sUrlHead = objWebReq.szCloudUrlHead;
                 nLatestWebStep = objWebReq.nWebGotoStep;
-                IVYWebGotoStep nWebGotoStep = objWebReq.nWebGotoStep;
 
                 // Placeholders {0}-{7} must stay in step with the argument array below. A missing
                 // argument makes string.Format throw, which returns false with sUrl still empty.

@@ -46,7 +46,7 @@ namespace VMSWebBrowser.Model.Wins
                 {
                     // The cache changes before the config write, so a failed write still leaves
                     // the new value in memory.
-                    _nDebugLogWriteFilter = System.Convert.ToInt32(value);
+                    _nDebugLogWriteFilter = value;
                     ConfigHelper.UpdateShortcutConfig(_sIsShowDebugLogKey, _nDebugLogWriteFilter.ToString());
                 }
                 catch (Exception)
