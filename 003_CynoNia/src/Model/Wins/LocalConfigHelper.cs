@@ -350,7 +350,7 @@ namespace CynoNia.Model.Wins
                     {
                         value = 0;
                     }
-                    else if (Convert.ToInt32(sDebugLogOffset) != 15000)
+                    else if (Convert.ToInt32(sDebugLogOffset) != (int)CynoNia.Model.Log.LogWriteFilter.OffSet)
                     {
                         value = 0;
                     }
@@ -358,7 +358,7 @@ namespace CynoNia.Model.Wins
                     ConfigHelper.UpdateShortcutConfig(_sIsShowDebugLogKey, value.ToString());
                     // The marker is written after the filter value, so the very first write in a
                     // store always records 0, whatever the caller passed.
-                    ConfigHelper.UpdateShortcutConfig(_sIsDebugLogOffSetKey, 15000.ToString());
+                    ConfigHelper.UpdateShortcutConfig(_sIsDebugLogOffSetKey, ((int)CynoNia.Model.Log.LogWriteFilter.OffSet).ToString());
                 }
                 catch (Exception ex)
                 {

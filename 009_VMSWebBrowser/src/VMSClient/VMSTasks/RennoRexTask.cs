@@ -410,7 +410,7 @@ namespace VMSClient.VMSTasks
                 // Current ticks in whole seconds (10,000,000 ticks each), counted from year 1.
                 // nExcuteBeforeSec must use the same base, and requests past that deadline are
                 // dropped with no reply.
-                ulong nTimeStampCur = (ulong)(DateTime.Now.Ticks / 10000000);
+                ulong nTimeStampCur = (ulong)(DateTime.Now.Ticks / IVYProtocolDefines._nDateTimeToSecondTicks);
                 if (objReqHead.nExcuteBeforeSec < nTimeStampCur)
                 {// 执行时间过了
                     return;

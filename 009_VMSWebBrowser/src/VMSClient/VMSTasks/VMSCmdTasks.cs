@@ -276,17 +276,17 @@ namespace VMSClient.VMSTasks
 
                 // All three connections are attempted even after one fails. The result is true
                 // only if all three succeed.
-                if (!ConnectToNamePipe(szNamedPipes[0], ref _objCmdTask))
+                if (!ConnectToNamePipe(szNamedPipes[(int)PipeType.CmdPipe], ref _objCmdTask))
                 {
                     bIsSomeFail = true;
                 }
 
-                if (!ConnectToNamePipe(szNamedPipes[1], ref _objLiveTask))
+                if (!ConnectToNamePipe(szNamedPipes[(int)PipeType.LivePipe], ref _objLiveTask))
                 {
                     bIsSomeFail = true;
                 }
 
-                if (!ConnectToNamePipe(szNamedPipes[2], ref _objPlaybackTask))
+                if (!ConnectToNamePipe(szNamedPipes[(int)PipeType.PlaybackPipe], ref _objPlaybackTask))
                 {
                     bIsSomeFail = true;
                 }

@@ -21,7 +21,7 @@ namespace VMSWebBrowser.SDK
             try
             {
                 // 父进程日志过滤消息=子进程日志过滤消息 + 15000
-                LogWriteFilter nLocalParentDebugLogFilter = (LogWriteFilter)((int)nLocalCfgDebugLogFilter + 15000);
+                LogWriteFilter nLocalParentDebugLogFilter = (LogWriteFilter)((int)nLocalCfgDebugLogFilter + (int)LogWriteFilter.OffSet);
                 // The first argument is true only when the configured filter plus 15000 lands
                 // exactly on the common debug filter.
                 LogHelper.SetDebugFliterFromLocalCfg(nLocalParentDebugLogFilter == LogWriteFilter._nCommonDebugLog, nLocalCfgDebugLogFilter);
