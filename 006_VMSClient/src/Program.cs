@@ -9,9 +9,9 @@ namespace VMSClient {
   class Program {
     static void Main(string[] args){
       try{
-        string orgTranslateParams;
+        string sLanguageTypeFromVMS;
         List<string> childProcessParams;
-        CyvaRia.Protocol.Translate.IVYTranslateProtocol.ReadFromParentProc(ref args, out orgTranslateParams, out childProcessParams);
+        CyvaRia.Protocol.Translate.IVYTranslateProtocol.ReadFromParentProc(ref args, out sLanguageTypeFromVMS, out childProcessParams);
 
         CynoNia.Model.Log.LogHelper.WriteLog("VMSCmdTasks");
         VMSTasks.VMSCmdTasks objVMSCmdTasks = new VMSTasks.VMSCmdTasks(ref childProcessParams);

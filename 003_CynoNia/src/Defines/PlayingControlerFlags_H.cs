@@ -104,7 +104,7 @@ namespace CynoNia.Defines
         }
         public bool WaitStartPlayMaxTimeOut()
         {
-            bool nIsTimeOutFlag = false;
+            bool bIsTimeOutFlag = false;
             try
             {
                 // True only once the deadline has passed. Because ResetTimesBeforePlay sets the
@@ -112,7 +112,7 @@ namespace CynoNia.Defines
                 // unless the caller pushes the deadline out first.
                 if (_objWaitStartPlayMaxTimeOut.CompareTo(DateTime.Now) < 0)
                 {
-                    nIsTimeOutFlag = true;
+                    bIsTimeOutFlag = true;
                     // Moves the deadline forward by 15 s from its old value, not from now, so a
                     // deadline already far in the past can report a timeout on several calls in a
                     // row.
@@ -123,7 +123,7 @@ namespace CynoNia.Defines
             {
                 ExceptionHelper.ExceptionParser(false, except, true);
             }
-            return nIsTimeOutFlag;
+            return bIsTimeOutFlag;
         }
     }
     public class PlayingControlerFlags

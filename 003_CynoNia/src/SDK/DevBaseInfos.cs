@@ -296,9 +296,9 @@ namespace CynoNia.SDK
                     byte[] Jalvirex_Dev_Password_Buf = new byte[128];
                     // Encoding.Default is the system ANSI code page, so non-ASCII passwords depend
                     // on the machine's locale. GetJalvirexEncodedPwd must use the same encoding.
-                    byte[] aa = System.Text.Encoding.Default.GetBytes(Password);
+                    byte[] bytePassword = System.Text.Encoding.Default.GetBytes(Password);
 
-                    int nRetLen = RennoRexHandler.JalvirexCrypt_DesDe_VMS(ref aa, ref Jalvirex_Dev_Password_Buf);
+                    int nRetLen = RennoRexHandler.JalvirexCrypt_DesDe_VMS(ref bytePassword, ref Jalvirex_Dev_Password_Buf);
                     if (nRetLen > 0)
                     {
                         Password = System.Text.Encoding.Default.GetString(Jalvirex_Dev_Password_Buf, 0, nRetLen);
@@ -399,28 +399,28 @@ namespace CynoNia.SDK
         /// </summary>
         public string GetJalvirexEncodedPwd()
         {
-            string skStrDefaultValue = "";
+            string skEncodedPwd = "";
             byte[] Jalvirex_Dev_Password_Buf;
-            byte[] aa;
+            byte[] bytePassword;
             int nRetLen;
-            string skPwdToReturn;
+            string skStoredPwd;
 
             try
             {
-                skPwdToReturn = _objInfoInDb.Password;
+                skStoredPwd = _objInfoInDb.Password;
 
-                if (StringHelper.IsEmpty(in skPwdToReturn))
+                if (StringHelper.IsEmpty(in skStoredPwd))
                 {
-                    return skStrDefaultValue;
+                    return skEncodedPwd;
                 }
                 //--
                 Jalvirex_Dev_Password_Buf = new byte[128];
-                aa = System.Text.Encoding.Default.GetBytes(_objInfoInDb.Password);
+                bytePassword = System.Text.Encoding.Default.GetBytes(_objInfoInDb.Password);
 
-                nRetLen = RennoRexHandler.JalvirexCrypt_DesEn_VMS(ref aa, ref Jalvirex_Dev_Password_Buf);
+                nRetLen = RennoRexHandler.JalvirexCrypt_DesEn_VMS(ref bytePassword, ref Jalvirex_Dev_Password_Buf);
                 if (nRetLen > 0)
                 {
-                    skStrDefaultValue = System.Text.Encoding.Default.GetString(Jalvirex_Dev_Password_Buf, 0, nRetLen);
+                    skEncodedPwd = System.Text.Encoding.Default.GetString(Jalvirex_Dev_Password_Buf, 0, nRetLen);
                 }
                 //--
             }
@@ -429,7 +429,7 @@ namespace CynoNia.SDK
                 ExceptionHelper.ExceptionParser(false, in ex, true);
             }
 
-            return skStrDefaultValue;
+            return skEncodedPwd;
         }
 
         /// <summary>
@@ -1044,13 +1044,13 @@ namespace CynoNia.SDK
                 bool bHasMac, bIsFindAsUniqueKeyNotOperateKey = true;
                 bool bIsFoundSpecialKey = AnalysisDevSpecialKey(bIsFindAsUniqueKeyNotOperateKey, out bHasMac, out sSpecialFrontKey, out sSpecialLastKey);
 
-                var skTypeMark = _objInfoInDb.DevMapUniqueKey;
+                var skMapKey = _objInfoInDb.DevMapUniqueKey;
 
                 // A device that already has a map key, has no Mac or Uid, and is not being
                 // refreshed for search or GetDevInfo keeps its stored map key unchanged. This
                 // stops an IP-only device from getting a new key on every list refresh.
                 if (!bIsGenDevKeyForSearchFun && !bIsCallFromGetDevInfo && 
-                    !StringHelper.IsEmpty(in skTypeMark) && !bHasMac)
+                    !StringHelper.IsEmpty(in skMapKey) && !bHasMac)
                 {
                     //back from dev list only..
                 }
@@ -1076,8 +1076,8 @@ namespace CynoNia.SDK
                     }
                     else
                     {
-                        skTypeMark = _objInfoInDb.DevMapUniqueKey;
-                        if (StringHelper.IsEmpty(in skTypeMark))
+                        skMapKey = _objInfoInDb.DevMapUniqueKey;
+                        if (StringHelper.IsEmpty(in skMapKey))
                         {
                             // This fallback key depends on the time. Two unidentifiable devices
                             // created in the same minute get the same key, and a later call gives

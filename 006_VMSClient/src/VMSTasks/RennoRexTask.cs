@@ -34,7 +34,7 @@ namespace VMSClient.VMSTasks {
         _nProcType = nProcType;
 
         _sVMSClientStartupID = sClientID;
-        _sVMSClientSequence = nClientSequence;
+        _nVMSClientSequence = nClientSequence;
         _sVMSClientStartupTime = sClientTime;
         _sPipeFullName = sNamedPipe;
        
@@ -69,7 +69,7 @@ namespace VMSClient.VMSTasks {
     #region DataMembers
     private bool _bIsOccouredExitWorker;
     private DateTime _objLastSdkHandleTime = DateTime.Now;
-    private readonly int _sVMSClientSequence;
+    private readonly int _nVMSClientSequence;
     private readonly LogWriteFilter _nLocalCfgDebugLogFilter;
     private readonly ChildProcessParams _objChildProcessParams = new ChildProcessParams();
     private readonly PrivChildProcType _nProcType;
@@ -260,8 +260,8 @@ namespace VMSClient.VMSTasks {
           return szLastOperateDevKey;
         }
 
-        DateTime ckLastHandleTime = DateTime.Now.AddMinutes(-1);
-        if (_objLastSdkHandleTime.CompareTo(ckLastHandleTime) < 0) {
+        DateTime objOneMinuteAgo = DateTime.Now.AddMinutes(-1);
+        if (_objLastSdkHandleTime.CompareTo(objOneMinuteAgo) < 0) {
           return szLastOperateDevKey;
         }
 
@@ -334,7 +334,7 @@ namespace VMSClient.VMSTasks {
               objClientIDResp.nProcType = (Int32)(_nProcType);
               // Fixed protocol version reported to the parent.
               objClientIDResp.szProtocolVersion = "1.0.0.1";
-              objClientIDResp.nChildProcSequence = _sVMSClientSequence;
+              objClientIDResp.nChildProcSequence = _nVMSClientSequence;
               objClientIDResp.szClientID = _sVMSClientStartupID;
               objClientIDResp.szClientTime = _sVMSClientStartupTime;
               objClientIDResp.szDevManufactory = _sVMSClientStartupDevFactory;

@@ -136,8 +136,8 @@ namespace VMSClient.VMSTasks {
 
           case PrivChildProcType.LocalPbProc:
           if (!StringHelper.IsEmpty<string>(ref szNamedPipes)) {
-            string szWndClassName = szNamedPipes[0];
-            isConnectOK = ConnectToNamePipe(szWndClassName, ref _objPbWndTask);
+            string szNamedPipeName = szNamedPipes[0];
+            isConnectOK = ConnectToNamePipe(szNamedPipeName, ref _objPbWndTask);
           }
           break;
 

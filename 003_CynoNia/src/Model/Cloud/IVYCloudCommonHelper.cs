@@ -262,8 +262,8 @@ namespace CynoNia.Model.Cloud
                     try
                     {
                         // Skips records with an empty source uid.
-                        string sSMacInCloud = item.Value.suid;
-                        if (StringHelper.IsEmpty(in sSMacInCloud))
+                        string sSUidInCloud = item.Value.suid;
+                        if (StringHelper.IsEmpty(in sSUidInCloud))
                         {
                             continue;
                         }

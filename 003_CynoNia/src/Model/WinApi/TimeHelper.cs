@@ -28,12 +28,12 @@ namespace CynoNia.Model.WinApi
         /// </summary>
         public static string GetEnUSDatabaseTimeString(string sTime, string sTimeFormat)
         {
-            bool bNotChn = true;
+            bool bIsParseFailed = true;
             string str = string.Empty;
             try
             {
                 str = GetEnUSDatabaseTimeStringEx(sTime, sTimeFormat);
-                bNotChn = false;
+                bIsParseFailed = false;
             }
             catch (Exception exception)
             {
@@ -43,7 +43,7 @@ namespace CynoNia.Model.WinApi
             {
                 try
                 {
-                    if (bNotChn)
+                    if (bIsParseFailed)
                     {
                         str = GetEnUSTimeString(DateTime.Now, "yyyy-MM-dd HH:mm:ss");
                     }
@@ -68,23 +68,23 @@ namespace CynoNia.Model.WinApi
             {
                 int nIdx = 0;
                 string sFinalDstTime = string.Empty;
-                string sPf_1 = string.Empty;
-                string sPf_2 = string.Empty;
+                string sBeforeWeek = string.Empty;
+                string sAfterWeek = string.Empty;
                 if (sDstTimeString.Contains("星期"))
                 {
                     string sSrcTime = sDstTimeString;
                     nIdx = sSrcTime.IndexOf("星期");
-                    sPf_1 = sSrcTime.Substring(0, nIdx - 1);
-                    sPf_2 = sSrcTime.Substring(nIdx + "星期一".Length);
-                    sDstTimeString = sPf_1 + sPf_2;
+                    sBeforeWeek = sSrcTime.Substring(0, nIdx - 1);
+                    sAfterWeek = sSrcTime.Substring(nIdx + "星期一".Length);
+                    sDstTimeString = sBeforeWeek + sAfterWeek;
                 }
                 else if (sDstTimeString.Contains("周"))
                 {
                     string sSrcTime = sDstTimeString;
                     nIdx = sSrcTime.IndexOf("周");
-                    sPf_1 = sSrcTime.Substring(0, nIdx - 1);
-                    sPf_2 = sSrcTime.Substring(nIdx + "周一".Length);
-                    sDstTimeString = sPf_1 + sPf_2;
+                    sBeforeWeek = sSrcTime.Substring(0, nIdx - 1);
+                    sAfterWeek = sSrcTime.Substring(nIdx + "周一".Length);
+                    sDstTimeString = sBeforeWeek + sAfterWeek;
                 }
             }
             catch (Exception exception)
@@ -192,18 +192,18 @@ namespace CynoNia.Model.WinApi
             {
                 // The string is built as year-month-1 and parsed with the current culture.
                 DateTime objFirstDayTime = Convert.ToDateTime(objTime.Date.Year.ToString() + "-" + objTime.Date.Month + "-" + "1");
-                int objFirstDayOfWeekNum = (int)objFirstDayTime.Date.DayOfWeek;
-                if (objFirstDayOfWeekNum == 0)
+                int nFirstDayOfWeekNum = (int)objFirstDayTime.Date.DayOfWeek;
+                if (nFirstDayOfWeekNum == 0)
                 {
-                    objFirstDayOfWeekNum = 7;
+                    nFirstDayOfWeekNum = 7;
                 }
                 if (nWeekStart == 1)
                 {
-                    return (objTime.Date.Day + objFirstDayOfWeekNum - 2) / 7 + 1;
+                    return (objTime.Date.Day + nFirstDayOfWeekNum - 2) / 7 + 1;
                 }
                 else if (nWeekStart == 2)
                 {
-                    return (objTime.Date.Day + objFirstDayOfWeekNum - 1) / 7 + 0;
+                    return (objTime.Date.Day + nFirstDayOfWeekNum - 1) / 7 + 0;
                 }
             }
             catch (Exception exception)
@@ -490,8 +490,8 @@ namespace CynoNia.Model.WinApi
             objUTCTime = DateTime.UtcNow;
             try
             {
-                TimeSpan nDevTimeZoneTimeSpan = GetPCTimeZoneUTCOffsetTimeSpan();
-                objUTCTime = objBaseUtcOffset.AddMinutes(-1 * nDevTimeZoneTimeSpan.TotalMinutes);
+                TimeSpan nPCTimeZoneTimeSpan = GetPCTimeZoneUTCOffsetTimeSpan();
+                objUTCTime = objBaseUtcOffset.AddMinutes(-1 * nPCTimeZoneTimeSpan.TotalMinutes);
             }
             catch (Exception exception)
             {
@@ -623,15 +623,15 @@ namespace CynoNia.Model.WinApi
         }
 
         /// <summary>
-        /// Despite the parameter name, the value is read as seconds and then shifted by the PC
+        /// Despite the method name, the value is read as seconds and then shifted by the PC
         /// offset, which includes daylight saving.
         /// </summary>
-        public static DateTime Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(ulong nUTCBetweenDstN1970Ticks)
+        public static DateTime Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset(ulong nUTCBetweenDstN1970Secs)
         {
             DateTime objDstTime = DateTime.MinValue;
             try
             {
-                CalcPCTimeToUTCTime(GlobalDefines._obj1970Time.AddSeconds(nUTCBetweenDstN1970Ticks), out objDstTime);
+                CalcPCTimeToUTCTime(GlobalDefines._obj1970Time.AddSeconds(nUTCBetweenDstN1970Secs), out objDstTime);
             }
             catch (Exception exception)
             {
@@ -639,14 +639,14 @@ namespace CynoNia.Model.WinApi
             }
             return objDstTime;
         }
-        public static DateTime Transform1970TicksToTime(ulong nBetweenDstN1970Ticks)
+        public static DateTime Transform1970TicksToTime(ulong nBetweenDstN1970Secs)
         {
             DateTime objDstTime = GlobalDefines._obj1970Time;
             try
             {
                 // The value is treated as seconds, so an overflow past DateTime.MaxValue leaves
                 // the 1970 base as the result.
-                objDstTime = objDstTime.AddSeconds(nBetweenDstN1970Ticks);
+                objDstTime = objDstTime.AddSeconds(nBetweenDstN1970Secs);
             }
             catch (Exception exception)
             {

@@ -453,19 +453,19 @@ namespace CynoNia.Model.Wins
         /// ping注网关
         /// </summary>
         /// <param name="sIPAddress"></param>
-        /// <param name="nSleepInterval"></param>
+        /// <param name="nTimeoutMillSecs"></param>
         /// <returns></returns>
-        public static bool IsPingIP(string sIPAddress, int nSleepInterval = 1000)
+        public static bool IsPingIP(string sIPAddress, int nTimeoutMillSecs = 1000)
         {
             try
             {
                 Ping ping = new Ping();
-                // Pre-decrement means four attempts, not five, each waiting up to nSleepInterval
+                // Pre-decrement means four attempts, not five, each waiting up to nTimeoutMillSecs
                 // milliseconds, so an unreachable host costs about four seconds by default.
                 int nRetry = 5;
                 while (--nRetry > 0)
                 {
-                    PingReply pingReply = ping.Send(sIPAddress, nSleepInterval);
+                    PingReply pingReply = ping.Send(sIPAddress, nTimeoutMillSecs);
                     if (pingReply.Status == IPStatus.Success)
                     {
                         return true;

@@ -45,7 +45,7 @@ namespace VMSClient.VMSTasks
         private bool _bIsOccouredExitWorker = false;
 
         // 子进程序号
-        private readonly int _sVMSClientSequence;
+        private readonly int _nVMSClientSequence;
 
         // 本地配置的日志过滤级别
         private readonly LogWriteFilter _nLocalCfgDebugLogFilter;
@@ -101,7 +101,7 @@ namespace VMSClient.VMSTasks
                 _nProcType = nProcType;
 
                 _sVMSClientStartupID = sClientID;
-                _sVMSClientSequence = nClientSequence;
+                _nVMSClientSequence = nClientSequence;
                 _sVMSClientStartupTime = sClientTime;
                 _sPipeFullName = sNamedPipe;
                 if (null != objChildProcessParams)
@@ -430,7 +430,7 @@ namespace VMSClient.VMSTasks
                             {
                                 nProcType = (int)_nProcType,
                                 szProtocolVersion = "1.0.0.1",
-                                nChildProcSequence = _sVMSClientSequence,
+                                nChildProcSequence = _nVMSClientSequence,
                                 szClientID = _sVMSClientStartupID,
                                 szClientTime = _sVMSClientStartupTime,
                                 szDevManufactory = _sVMSClientStartupDevFactory,

@@ -47,7 +47,7 @@ namespace VMSClient.VMSTasks
 
                 _nProcType               = nProcType;
 
-                _sVMSClientSequence      = nClientSequence;
+                _nVMSClientSequence      = nClientSequence;
                 _sVMSClientStartupID     = sClientID;
                 _sVMSClientStartupTime   = sClientTime;
                 _sPipeFullName           = sNamedPipe;
@@ -277,7 +277,7 @@ namespace VMSClient.VMSTasks
                     return;
                 }
 
-                RennoRexTask objSdkTask = new RennoRexTask(_nProcType, _nLocalCfgDebugLogFilter, _sVMSClientStartupID, _sVMSClientSequence, _sVMSClientStartupTime, _sPipeFullName, ref _objChildProcessParams);
+                RennoRexTask objSdkTask = new RennoRexTask(_nProcType, _nLocalCfgDebugLogFilter, _sVMSClientStartupID, _nVMSClientSequence, _sVMSClientStartupTime, _sPipeFullName, ref _objChildProcessParams);
 
                 // Keeps keys contiguous: an index below Count is moved to Count, so an existing
                 // task is never replaced. For example, with 6 tasks, asking for index 2 adds the
@@ -329,7 +329,7 @@ namespace VMSClient.VMSTasks
                 // The sender task is created on first use and kept outside the dispatch pool.
                 if(_objTaskForNotifyMsgToParent == null)
                 {
-                    _objTaskForNotifyMsgToParent = new RennoRexTask(_nProcType, _nLocalCfgDebugLogFilter, _sVMSClientStartupID, _sVMSClientSequence, _sVMSClientStartupTime, _sPipeFullName, ref _objChildProcessParams);
+                    _objTaskForNotifyMsgToParent = new RennoRexTask(_nProcType, _nLocalCfgDebugLogFilter, _sVMSClientStartupID, _nVMSClientSequence, _sVMSClientStartupTime, _sPipeFullName, ref _objChildProcessParams);
                 }
 
                 _objTaskForNotifyMsgToParent?.NotifyParentMsg(ref _objVMSCmdConnection, ref byteMsgToNotifyParent);
@@ -420,7 +420,7 @@ namespace VMSClient.VMSTasks
         // For VMSClientTask
         private          NamedPipeConnection<byte[], byte[]> _objVMSCmdConnection;
         private readonly PrivChildProcType               _nProcType;
-        private readonly int                             _sVMSClientSequence;
+        private readonly int                             _nVMSClientSequence;
         private readonly LogWriteFilter                  _nLocalCfgDebugLogFilter;
 
         private ConcurrentDictionary<int, RennoRexTask>    _dicTasksForParentJob;

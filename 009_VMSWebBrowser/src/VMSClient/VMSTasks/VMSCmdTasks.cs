@@ -79,14 +79,14 @@ namespace VMSClient.VMSTasks
                 #region Get Startup Params
                 int nIndex                  = 0;
                 string sValue               = string.Empty;
-                string sValueTmpForEncrypt  = string.Empty;
+                string sDecryptedBase64     = string.Empty;
                 foreach (string sParam in listSatrtupParamsFromParent)
                 {
                     try
                     {
-                        sValueTmpForEncrypt = AESHelper.Decrypt(sParam, IVYProtocolDefines.GetFVStringA());
+                        sDecryptedBase64 = AESHelper.Decrypt(sParam, IVYProtocolDefines.GetFVStringA());
                         // Encoding.Default is the system ANSI code page.
-                        sValue              = System.Text.Encoding.Default.GetString(StringHelper.FromBase64String(sValueTmpForEncrypt));
+                        sValue              = System.Text.Encoding.Default.GetString(StringHelper.FromBase64String(sDecryptedBase64));
 
                         switch(nIndex)
                         {
@@ -196,8 +196,8 @@ namespace VMSClient.VMSTasks
                         {
                              if(!StringHelper.IsEmpty(ref szNamedPipes))
                             {
-                                string sWebAppPipeName      = szNamedPipes[0];
-                                bRes                        = ConnectToNamePipe(sWebAppPipeName, ref _objDataAgentAppTask);
+                                string sDataAgentPipeName   = szNamedPipes[0];
+                                bRes                        = ConnectToNamePipe(sDataAgentPipeName, ref _objDataAgentAppTask);
                             }
 
                         }
