@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Configuration.Install;
 using System.ComponentModel;
 using System.Collections;
-using System.Globalization;
 using System.Net.NetworkInformation;
 using System.Text;
 using Microsoft.Win32;
@@ -340,8 +339,8 @@ public class MyInstallerClass : Installer
                 // through to the later checks.
                 if (sVersionArray.Length > 1)
                 {
-                    var n10NumberX = Convert.ToInt32(sVersionArray[0].ToString(CultureInfo.InvariantCulture));
-                    var n10NumberY = Convert.ToInt32(sVersionArray[1].ToString(CultureInfo.InvariantCulture));
+                    var n10NumberX = Convert.ToInt32(sVersionArray[0]);
+                    var n10NumberY = Convert.ToInt32(sVersionArray[1]);
                     // Any major number of 10 or more counts as present, so no install is needed.
                     if (n10NumberX >= 10 || (n10NumberX == 10 && n10NumberY >= 1))
                     {
@@ -362,8 +361,8 @@ public class MyInstallerClass : Installer
                 var sVersionArray = s64Version.Split('.');
                 if (sVersionArray.Length > 1)
                 {
-                    var n49NumberX = Convert.ToInt32(sVersionArray[0].ToString(CultureInfo.InvariantCulture));
-                    var n49NumberY = Convert.ToInt32(sVersionArray[1].ToString(CultureInfo.InvariantCulture));
+                    var n49NumberX = Convert.ToInt32(sVersionArray[0]);
+                    var n49NumberY = Convert.ToInt32(sVersionArray[1]);
                     // A major number of 4 or more counts as present.
                     if (n49NumberX >= 4 || (n49NumberX == 4 && n49NumberY >= 9))
                     {

@@ -52,8 +52,7 @@ namespace WeltaRia.DataInterface
                     {
                         return;
                     }
-                    string _sTemp = AESHelper.Decrypt(sDataValues);
-                    sDataValues = Encoding.Default.GetString(StringHelper.FromBase64String(_sTemp));
+                    sDataValues = Encoding.Default.GetString(StringHelper.FromBase64String(AESHelper.Decrypt(sDataValues)));
                     #endregion
                 }
                 else

@@ -88,10 +88,9 @@ namespace WeltaRia.Defines
                 this.sDevUIDTTValue3 = sDevUIDTTValue3;
 
                 {
-                    string sPCIPAddressValueTemp = sPCIPAddress;
                     // The remote address fills in only when no address was parsed or set before.
                     // Earlier values are never cleared here.
-                    if (StringHelper.IsEmpty(sPCIPAddressValueTemp) && !StringHelper.IsEmpty(sRemoteIpAddress)) sPCIPAddress = sRemoteIpAddress;
+                    if (StringHelper.IsEmpty(sPCIPAddress) && !StringHelper.IsEmpty(sRemoteIpAddress)) sPCIPAddress = sRemoteIpAddress;
                     // The value id is checked only when the caller asks for it.
                     bIsValid = IVYBaseDefines.IsDevicePublishValidValue(SelfUniqueCheckKeyId) &&
                         (!bIsNeedCheckUniqueKeyToValue || IVYBaseDefines.IsDevicePublishValidValue(SelfUniqueCheckValueId));

@@ -455,8 +455,7 @@ namespace VMSDatabase.Model.Database
                 // When passwords are off, a successful open alone counts as success.
                 if (objSQLiteConnection.State == ConnectionState.Open && this._bIsDatabaseNeedPwd)
                 {
-                    string strPwdNew = sNeedUsePassword;
-                    objSQLiteConnection.ChangePassword(strPwdNew);
+                    objSQLiteConnection.ChangePassword(sNeedUsePassword);
                 }
 
                 bRet = true;
@@ -578,8 +577,7 @@ namespace VMSDatabase.Model.Database
                     // Names are compared exactly, including case.
                     string sTableNameInRealTableNameFound = listRealTableNames.Find(sTableNameTmp =>
                     {
-                        bool bRetTmp = sTableNameTmp.Equals(sTableName);
-                        return bRetTmp;
+                        return sTableNameTmp.Equals(sTableName);
                     });
 
                     // The first missing table ends the search. The result only tells whether all

@@ -391,11 +391,10 @@ namespace VMSDatabase.Model.Database
                 // both adapter1. A test build without a password is never rekeyed either.
                 if (objSQLiteConnection.State == ConnectionState.Open && _bIsDatabaseNeedPwd && DbAdaptType.Type4 != nDbAdaptType)
                 {
-                    string sNewPassword = sDatabasePassword;
                     using (var cmd = objSQLiteConnection.CreateCommand())
                     {
                         cmd.CommandText = "SELECT quote($newPassword);";
-                        cmd.Parameters.AddWithValue("$newPassword", sNewPassword);
+                        cmd.Parameters.AddWithValue("$newPassword", sDatabasePassword);
                         var quotedNewPassword = (string)cmd.ExecuteScalar();
 
                         cmd.CommandText = "PRAGMA rekey = " + quotedNewPassword;

@@ -178,7 +178,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
         {
             try
             {
-                string sSql = _sCloudMsgDeleteSql + "'" + EscapeSqlText(Convert.ToString(objCloudMsgInfoInDb.MsgId), "'") + "'";
+                string sSql = _sCloudMsgDeleteSql + "'" + EscapeSqlText(objCloudMsgInfoInDb.MsgId, "'") + "'";
                 if (sCloudAccountUniqueKey != null)
                 {
                     sSql += _sANDLimitByUserId + @"""" + EscapeSqlText(sCloudAccountUniqueKey, "\"") + @"""";
