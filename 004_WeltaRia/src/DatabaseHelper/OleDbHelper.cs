@@ -331,14 +331,14 @@ namespace WeltaRia.DatabaseHelper
                                 {
                                     if (GlobalDefines._nFactoryLoginType != FactoryLoginType.IVY_UserDefine)
                                     {
-                                        if ((nCount = nCount + 1) > 2000) break;
+                                        if ((nCount = nCount + 1) > WeltaRiaDefines._nOnceReadMaxNums) break;
                                     }
                                 }
                                 else
                                 {
                                     if (funUnlockQuery == null)
                                     {
-                                        if ((nCount = nCount + 1) > 2000) break;
+                                        if ((nCount = nCount + 1) > WeltaRiaDefines._nOnceReadMaxNums) break;
                                     }
                                 }
 

@@ -78,14 +78,14 @@ namespace WeltaRia.DatabaseHelper
                                     if (bIsNoLockNumToQueryAllRecords == false)
                                     {
                                         if (GlobalDefines._nFactoryLoginType != FactoryLoginType.FACTORY_LOGIN_TYPE_SUPER_ADMIN
-                                            && ++nTableRowsCount > 2000)
+                                            && ++nTableRowsCount > WeltaRiaDefines._nOnceReadMaxNums)
                                         {
                                             break;
                                         }
                                     }
                                     else if (funUnlockQuery == null)
                                     {
-                                        if (++nTableRowsCount > 2000)
+                                        if (++nTableRowsCount > WeltaRiaDefines._nOnceReadMaxNums)
                                         {
                                             break;
                                         }
