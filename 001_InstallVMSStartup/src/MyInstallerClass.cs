@@ -286,7 +286,7 @@ public class MyInstallerClass : Installer
             // The old build is removed silently. Start does not wait, so that removal may still be
             // running when this install continues.
             var argumentsString = "/x {" + productGuid + "} /quiet /norestart";
-            var myprocessinfo = new Process
+            var objUninstallProcess = new Process
                                     {
                                         StartInfo =
                                             {
@@ -294,7 +294,7 @@ public class MyInstallerClass : Installer
                                                 Arguments = argumentsString
                                             }
                                     };
-            myprocessinfo.Start();
+            objUninstallProcess.Start();
 
             // 生成install文件
             var sInstallContent = productGuid + "|" + productName + "|" + guid + "@" + sourcePath + "@" +
@@ -318,53 +318,53 @@ public class MyInstallerClass : Installer
     {
         try
         {
-            var bx86AppInstalled = false;
-            var bx64AppInstalled = false;
+            var bIsSdkInstalled = false;
+            var bIsDirectXInstalled = false;
 
-            var regRoothKeyClassesRoot = Registry.ClassesRoot;
+            var regRootKeyClassesRoot = Registry.ClassesRoot;
             var regRootKeyLocalMachine = Registry.LocalMachine;
 
-            string sx86Version = null;
+            string sSdkVersion = null;
             // The SDK dependency is looked up under the x86 key first, then under the x64 key.
-            // Both results go into sx86Version.
-            bx86AppInstalled = CheckRegeditVersions(_sDirectX86RegPath, ref regRoothKeyClassesRoot, ref sx86Version);
-            if ((!bx86AppInstalled) || (sx86Version == null))
+            // Both results go into sSdkVersion.
+            bIsSdkInstalled = CheckRegeditVersions(_sDirectX86RegPath, ref regRootKeyClassesRoot, ref sSdkVersion);
+            if ((!bIsSdkInstalled) || (sSdkVersion == null))
             {
-                bx86AppInstalled = CheckRegeditVersions(_sDirectX64RegPath, ref regRoothKeyClassesRoot, ref sx86Version);
+                bIsSdkInstalled = CheckRegeditVersions(_sDirectX64RegPath, ref regRootKeyClassesRoot, ref sSdkVersion);
             }
-            if (bx86AppInstalled && (sx86Version != null))
+            if (bIsSdkInstalled && (sSdkVersion != null))
             {
-                var sVersionArray = sx86Version.Split('.');
+                var sVersionArray = sSdkVersion.Split('.');
                 // A version needs at least "major.minor" to be compared. A single part falls
                 // through to the later checks.
                 if (sVersionArray.Length > 1)
                 {
-                    var n10NumberX = Convert.ToInt32(sVersionArray[0]);
-                    var n10NumberY = Convert.ToInt32(sVersionArray[1]);
+                    var nSdkMajor = Convert.ToInt32(sVersionArray[0]);
+                    var nSdkMinor = Convert.ToInt32(sVersionArray[1]);
                     // Any major number of 10 or more counts as present, so no install is needed.
-                    if (n10NumberX >= 10 || (n10NumberX == 10 && n10NumberY >= 1))
+                    if (nSdkMajor >= 10 || (nSdkMajor == 10 && nSdkMinor >= 1))
                     {
                         return;
                     }
                 }
             }
 
-            string s64Version = null;
+            string sDirectXVersion = null;
             // The legacy DirectX key under LocalMachine is checked only when neither SDK
             // dependency key exists.
-            if (!bx86AppInstalled)
+            if (!bIsSdkInstalled)
             {
-                bx64AppInstalled = CheckRegeditVersions(_sDirectXWin7RegPath, ref regRootKeyLocalMachine, ref s64Version);
+                bIsDirectXInstalled = CheckRegeditVersions(_sDirectXWin7RegPath, ref regRootKeyLocalMachine, ref sDirectXVersion);
             }
-            if (bx64AppInstalled && (s64Version != null))
+            if (bIsDirectXInstalled && (sDirectXVersion != null))
             {
-                var sVersionArray = s64Version.Split('.');
+                var sVersionArray = sDirectXVersion.Split('.');
                 if (sVersionArray.Length > 1)
                 {
-                    var n49NumberX = Convert.ToInt32(sVersionArray[0]);
-                    var n49NumberY = Convert.ToInt32(sVersionArray[1]);
+                    var nDirectXMajor = Convert.ToInt32(sVersionArray[0]);
+                    var nDirectXMinor = Convert.ToInt32(sVersionArray[1]);
                     // A major number of 4 or more counts as present.
-                    if (n49NumberX >= 4 || (n49NumberX == 4 && n49NumberY >= 9))
+                    if (nDirectXMajor >= 4 || (nDirectXMajor == 4 && nDirectXMinor >= 9))
                     {
                         return;
                     }

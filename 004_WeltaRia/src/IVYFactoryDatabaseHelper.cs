@@ -483,13 +483,13 @@ namespace WeltaRia
                             }
 
                             //写入数据
-                            foreach (T objUIDTATableValue in queueTableValues)
+                            foreach (T objTableValue in queueTableValues)
                             {
                                 if (nFactoryTableType == FactoryTableType.UIDCA)
                                 {
                                     // Entries that are not UIDCATableValue are skipped silently
                                     // when exporting UIDCA.
-                                    UIDCATableValue objUIDCATableValue = objUIDTATableValue as UIDCATableValue;
+                                    UIDCATableValue objUIDCATableValue = objTableValue as UIDCATableValue;
                                     if (null != objUIDCATableValue)//BOM
                                     {
                                         UIDCAImportBasicTableDatas objUIDCAImportBasicTableDatas = new UIDCAImportBasicTableDatas();
@@ -503,7 +503,7 @@ namespace WeltaRia
                                     // For IVYTA and UIDTA the record type T is written directly.
                                     // Its members must line up with the header type written above,
                                     // or the columns will be shifted.
-                                    csvWriter.WriteRecord<T>(objUIDTATableValue);
+                                    csvWriter.WriteRecord<T>(objTableValue);
                                     csvWriter.NextRecord();
                                 }
                             }

@@ -28,32 +28,32 @@ namespace WeltaRia.DataInterface
                 }
 
                 bool isEmptyValue = StringHelper.IsEmpty(in sTableColumnValue);
-                string segment0 = bIsUpdateSetPartSql ? "," : " and ";
+                string sConditionJoiner = bIsUpdateSetPartSql ? "," : " and ";
 
                 bool isLike = false;
-                string segment = string.Empty;
+                string sCompareOperator = string.Empty;
                 // Only TA005 in a WHERE part, not negated, non-empty and without "@", gets a
                 // prefix match; for example "ABC" becomes TA005 like 'ABC%'.
                 if (!isEmptyValue && !bIsDenyDepend && !bIsUpdateSetPartSql && sTableColumnName == "TA005" && !sTableColumnValue.Contains("@"))
                 {
                     isLike = true;
-                    segment = " like '";
+                    sCompareOperator = " like '";
                 }
                 else
                 {
-                    segment = bIsDenyDepend ? "!='" : "='";
+                    sCompareOperator = bIsDenyDepend ? "!='" : "='";
                 }
 
                 // Separator is "," for update SET lists and " and " for conditions, and is added
                 // only once sSqlEx already has text.
                 if (sSqlEx != null && sSqlEx.Length > 0)
                 {
-                    sSqlEx += segment0;
+                    sSqlEx += sConditionJoiner;
                 }
 
-                string segment1 = isLike && !isEmptyValue ? "%'" : "'";
+                string sValueEnd = isLike && !isEmptyValue ? "%'" : "'";
                 // Single quotes are doubled so that, for example, O'Neil becomes 'O''Neil'.
-                sSqlEx += sTableColumnName + segment + sTableColumnValue.Replace("'", "''") + segment1;
+                sSqlEx += sTableColumnName + sCompareOperator + sTableColumnValue.Replace("'", "''") + sValueEnd;
 
                 bRunValue = true;
             }

@@ -88,22 +88,22 @@ namespace WeltaRia.DataInterface
                 {
                     return _blRet;
                 }
-                string _s = string.Empty;
+                string sHeaderKey = string.Empty;
                 string _sInputCmd = sInputCmd;
                 switch (nIVYHttpHeaderType)
                 {
                     case IVYHttpHeaderType.REQSQL:
                         _sInputCmd = StringHelper.EncodeUrlToString(sInputCmd);
-                        _s = nameof(IVYHttpHeaderType.REQSQL);
+                        sHeaderKey = nameof(IVYHttpHeaderType.REQSQL);
                         LogHelper.WriteDebugLog(
                             (int)DebugLogType.Info, LogWriteFilter._nToolDebugLog, sInputCmd
                             );
                         break;
                     case IVYHttpHeaderType.REQCMD:
-                        _s = nameof(IVYHttpHeaderType.REQCMD);
+                        sHeaderKey = nameof(IVYHttpHeaderType.REQCMD);
                         break;
                     case IVYHttpHeaderType.REQCLOUDCMD://工具端請求雲端服務
-                        _s = nameof(IVYHttpHeaderType.REQCLOUDCMD);
+                        sHeaderKey = nameof(IVYHttpHeaderType.REQCLOUDCMD);
                         break;
                     default:
                         return _blRet;
@@ -112,7 +112,7 @@ namespace WeltaRia.DataInterface
 
                 _blRet = IVYCloudCommonHelper.QueryHttpInfos(
                     string.Format("{0}?{1}={2}&{3}={4}", strIVYFactoryHttpServerUrl,
-                    "PCMAC", WindowInfos.GetMacByNetworkInterface(), _s, _sInputCmd), out string _sResponse
+                    "PCMAC", WindowInfos.GetMacByNetworkInterface(), sHeaderKey, _sInputCmd), out string _sResponse
                     );
                 if (!_blRet)
                 {

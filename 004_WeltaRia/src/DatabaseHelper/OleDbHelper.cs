@@ -48,12 +48,12 @@ namespace WeltaRia.DatabaseHelper
                 // The state is checked before the lock, so another caller may have reopened the
                 // connection meanwhile; Open on a connection that is already open throws, and that
                 // exception is logged and gives false.
-                using (ReaderWriterLockSlimWriter TimeWriteWins =
+                using (ReaderWriterLockSlimWriter objWriteLock =
                     new ReaderWriterLockSlimWriter(ref _objDatabaseReaderWriterLockSlim, 60000))
                 {
                     // A lock that times out after 60000 ms is reported as failure, and the
                     // connection is not touched.
-                    if (!TimeWriteWins._bHasEnterLock) return bResult;
+                    if (!objWriteLock._bHasEnterLock) return bResult;
                     try
                     {
                         _objOleDbConnection.Open();
@@ -88,10 +88,10 @@ namespace WeltaRia.DatabaseHelper
                     return bResult;
                 }
 
-                using (ReaderWriterLockSlimWriter TimeWriteWins =
+                using (ReaderWriterLockSlimWriter objWriteLock =
                     new ReaderWriterLockSlimWriter(ref _objDatabaseReaderWriterLockSlim, 60000))
                 {
-                    if (!TimeWriteWins._bHasEnterLock) return bResult;
+                    if (!objWriteLock._bHasEnterLock) return bResult;
                     try
                     {
                         // An empty connection string leaves any earlier connection object in
@@ -138,7 +138,7 @@ namespace WeltaRia.DatabaseHelper
                 if (_objOleDbConnection == null) return;
                 // Close runs even when the lock was not entered, because the lock result is never
                 // checked here.
-                using (ReaderWriterLockSlimWriter TimeWriteWins =
+                using (ReaderWriterLockSlimWriter objWriteLock =
                     new ReaderWriterLockSlimWriter(ref _objDatabaseReaderWriterLockSlim, 60000))
                 {
                     _objOleDbConnection.Close();
@@ -320,7 +320,7 @@ namespace WeltaRia.DatabaseHelper
                                 queueTableOneRowValues.TryDequeue(out TableOneRowValue objTableOneRowValueNull);
 
                             int nCount = 0;
-                            string objColumnName = string.Empty;
+                            string sColumnName = string.Empty;
                             while (reader.Read())
                             {
                                 // The cap stops the query after 2000 rows. For a normal query the
@@ -347,20 +347,20 @@ namespace WeltaRia.DatabaseHelper
                                 {
                                     try
                                     {
-                                        objColumnName = objTableColumnInfosNRowValues._dicTableColumnIndexToNames[i];
+                                        sColumnName = objTableColumnInfosNRowValues._dicTableColumnIndexToNames[i];
 
                                         // Columns with an empty name, or with a name already added
                                         // to this row, are skipped, so only the first of any
                                         // duplicate column names is kept.
-                                        if (StringHelper.IsEmpty(ref objColumnName)) continue;
-                                        if (objTableOneRowValue._dicOneRowValues.ContainsKey(objColumnName)) continue;
+                                        if (StringHelper.IsEmpty(ref sColumnName)) continue;
+                                        if (objTableOneRowValue._dicOneRowValues.ContainsKey(sColumnName)) continue;
 
                                         string sColumnDataType = string.Empty;
                                         if (objTableColumnInfosNRowValues._dicTableColumnInfos.ContainsKey(
-                                                objColumnName))
+                                                sColumnName))
                                         {
                                             sColumnDataType = objTableColumnInfosNRowValues
-                                                ._dicTableColumnInfos[objColumnName]._DataType;
+                                                ._dicTableColumnInfos[sColumnName]._DataType;
                                         }
 
                                         // DateTime columns are written in en-US form as
@@ -375,12 +375,12 @@ namespace WeltaRia.DatabaseHelper
                                             string sDateTimeEnUS =
                                                 TimeHelper.GetEnUSTimeString(reader.GetDateTime(i),
                                                     "yyyy-MM-dd HH:mm:ss");
-                                            objTableOneRowValue._dicOneRowValues.TryAdd(objColumnName,
+                                            objTableOneRowValue._dicOneRowValues.TryAdd(sColumnName,
                                                 sDateTimeEnUS);
                                         }
                                         else
                                         {
-                                            objTableOneRowValue._dicOneRowValues.TryAdd(objColumnName,
+                                            objTableOneRowValue._dicOneRowValues.TryAdd(sColumnName,
                                                 reader.GetValue(i).ToString());
                                         }
                                     }

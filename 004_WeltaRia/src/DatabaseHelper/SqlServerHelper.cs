@@ -104,12 +104,12 @@ namespace WeltaRia.DatabaseHelper
                                             {
                                                 continue;
                                             }
-                                            string sDataName = String.Empty;
+                                            string sColumnDataType = String.Empty;
                                             if (dicTableColumnInfos.ContainsKey(sColumnName))
                                             {
-                                                sDataName = dicTableColumnInfos[sColumnName]._DataType;
+                                                sColumnDataType = dicTableColumnInfos[sColumnName]._DataType;
                                             }
-                                            if (sDataName.IndexOf("DateTime", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                                            if (sColumnDataType.IndexOf("DateTime", StringComparison.CurrentCultureIgnoreCase) >= 0)
                                             {
                                                 string sColumnValue = TimeHelper.GetEnUSTimeString(reader.GetDateTime(i), "yyyy-MM-dd HH:mm:ss");
                                                 objOneRowValue._dicOneRowValues.TryAdd(sColumnName, sColumnValue);

@@ -671,10 +671,10 @@ namespace WeltaRia.FactoryTable
         {
             try
             {
-                string sErrorMsgs;
-                ConnectionState query;
+                string sResponse;
+                ConnectionState nConnectState;
                 OleDbHelper.DataTableExcuteNoQuery(@"Alter Table UIDCA Alter Column CA007 Varchar(100);"
-                        , ref objOledbHelper, out sErrorMsgs, out query);
+                        , ref objOledbHelper, out sResponse, out nConnectState);
             }
             catch(Exception ex)
             {

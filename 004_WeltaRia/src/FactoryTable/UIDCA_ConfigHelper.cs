@@ -188,10 +188,10 @@ namespace WeltaRia.FactoryTable
                 /*--------------------Start 查詢重複項目的時候有特殊的信息---------------------*/
                 if (bIsNoLockNumToQueryAllRecords)
                 {
-                    string sUUIOut = string.Empty;
+                    string sAndSqlEx = string.Empty;
                     string sConditionAdd = _sDuplicatedQueryCondiction;
-                    sUUIOut = (sSqlEx != null && sSqlEx.Length > 0) ? " and " + sSqlEx : "";
-                    sConditionAdd = sConditionAdd.Replace("REPLACE_CONDICTION", sUUIOut);
+                    sAndSqlEx = (sSqlEx != null && sSqlEx.Length > 0) ? " and " + sSqlEx : "";
+                    sConditionAdd = sConditionAdd.Replace("REPLACE_CONDICTION", sAndSqlEx);
                     sQueryTableDataSql += sConditionAdd;
                 }
                 else

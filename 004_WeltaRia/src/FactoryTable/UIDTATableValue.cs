@@ -285,17 +285,16 @@ namespace WeltaRia.FactoryTable {
                     return bRet;
                 }
 
-                // The flag names do not match the columns they track; each flag is true when the
-                // column checked just below it is empty.
-                bool bUidEmpty = false;
+                // Each flag is true when the column checked just below it is empty.
+                bool bSnEmpty = false;
                 bool bMacEmpty = false;
-                bool bUUid = false;
-                bool bIV001 = false;
+                bool bUidEmpty = false;
+                bool bUUidEmpty = false;
 
                 //先检查SN
                 string sValue = objQueryDepends._sTA001Value;
                 if (StringHelper.IsEmpty(ref sValue)) {
-                    bUidEmpty = true;
+                    bSnEmpty = true;
                 }
 
                 //再检查MAC
@@ -307,17 +306,17 @@ namespace WeltaRia.FactoryTable {
                 //检查UID
                 sValue = objQueryDepends._sTA005Value;
                 if (StringHelper.IsEmpty(ref sValue)) {
-                    bUUid = true;
+                    bUidEmpty = true;
                 }
 
                 //检查UUid
                 sValue = objQueryDepends._sTA020Value;
                 if (StringHelper.IsEmpty(ref sValue)) {
-                    bIV001 = true;
+                    bUUidEmpty = true;
                 }
                     
                 //如果都为空, 则报错并返回
-                if (bUidEmpty && bMacEmpty && bUUid && bIV001) {
+                if (bSnEmpty && bMacEmpty && bUidEmpty && bUUidEmpty) {
                     return bRet;
                 }
 
@@ -343,15 +342,15 @@ namespace WeltaRia.FactoryTable {
                     return bRet;
                 }
 
-                bool bSn = false;
+                bool bSnEmpty = false;
 
                 //先检查SN
                 string sSnValue = objQueryDepends._sTA001Value;
                 if (StringHelper.IsEmpty(ref sSnValue)) {
-                    bSn = true;
+                    bSnEmpty = true;
                 }
 
-                if (bSn) {
+                if (bSnEmpty) {
                     return bRet;
                 }
 
@@ -651,9 +650,9 @@ namespace WeltaRia.FactoryTable {
                         TorroBexDeviceInfos MappedTORROBEXDevice = null;
                         // Lookup key combines TA018 and TA009 the same way as the catalog keys
                         // above, so a record only maps to a device when both parts match exactly.
-                        string CurrentMerchantMildKey = TorroBexDeviceInfos.GetDeviceIOTModalMapKey(pair._sTA018Value, pair._sTA009Value);
-                        if (dicBrand_ModelMapKey_vs_TORROBEX_Dev.ContainsKey(CurrentMerchantMildKey)) {
-                            MappedTORROBEXDevice = dicBrand_ModelMapKey_vs_TORROBEX_Dev[CurrentMerchantMildKey];
+                        string CurrentMerchantModalKey = TorroBexDeviceInfos.GetDeviceIOTModalMapKey(pair._sTA018Value, pair._sTA009Value);
+                        if (dicBrand_ModelMapKey_vs_TORROBEX_Dev.ContainsKey(CurrentMerchantModalKey)) {
+                            MappedTORROBEXDevice = dicBrand_ModelMapKey_vs_TORROBEX_Dev[CurrentMerchantModalKey];
                         }
 
                         //第四步：准备数据
@@ -673,10 +672,10 @@ namespace WeltaRia.FactoryTable {
                         dicUIDTAQueryResultModules.Add(objUidtaTorroBex);
 
                         //计算查询数量
-                        if (!dicBrand_ModelMapKey_vs_QueryNums.ContainsKey(CurrentMerchantMildKey)) {
-                            dicBrand_ModelMapKey_vs_QueryNums.Add(CurrentMerchantMildKey, 1);
+                        if (!dicBrand_ModelMapKey_vs_QueryNums.ContainsKey(CurrentMerchantModalKey)) {
+                            dicBrand_ModelMapKey_vs_QueryNums.Add(CurrentMerchantModalKey, 1);
                         } else {
-                            dicBrand_ModelMapKey_vs_QueryNums[CurrentMerchantMildKey]++;
+                            dicBrand_ModelMapKey_vs_QueryNums[CurrentMerchantModalKey]++;
                         }
                     } catch(Exception ex) {
                         ExceptionHelper.ExceptionParser(false, ref ex, true);

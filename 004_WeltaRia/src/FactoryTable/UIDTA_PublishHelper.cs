@@ -337,10 +337,10 @@ namespace WeltaRia.FactoryTable
                 string sSql = "select Top 5000 *  from UIDTA";
                 if (bIsNoLockNumToQueryAllRecords)
                 {
-                    string sTempEx = string.Empty;
+                    string sAndSqlEx = string.Empty;
                     string sTempSpecifyQueryCondiction = _sDuplicatedQueryCondiction;
-                    sTempEx = (sSqlEx != null && sSqlEx.Length > 0) ? (" and " + sSqlEx) : "";
-                    sTempSpecifyQueryCondiction = sTempSpecifyQueryCondiction.Replace("REPLACE_CONDICTION", sTempEx);
+                    sAndSqlEx = (sSqlEx != null && sSqlEx.Length > 0) ? (" and " + sSqlEx) : "";
+                    sTempSpecifyQueryCondiction = sTempSpecifyQueryCondiction.Replace("REPLACE_CONDICTION", sAndSqlEx);
 
                     sSql = sSql + sTempSpecifyQueryCondiction;
                 }

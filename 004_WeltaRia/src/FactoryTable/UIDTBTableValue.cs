@@ -530,7 +530,7 @@ namespace WeltaRia.FactoryTable
                     // Column TBnnn goes to _ResultValuen, keeping column n in display slot n. The
                     // display columns rely on this order, for example TB001 goes to _ResultValue1
                     // and TB014 goes to _ResultValue14.
-                    QueryResultModule objTemp = new QueryResultModule()
+                    QueryResultModule objQueryResultModule = new QueryResultModule()
                     {
                         _ResultValue1 = objItem._sTA001Value,
                         _ResultValue2 = objItem._sTA002Value,
@@ -554,7 +554,7 @@ namespace WeltaRia.FactoryTable
                         _ResultValue20 = objItem._sTA020Value,
                     };
 
-                    dicUIDTBQueryResultModules.Add(objTemp);
+                    dicUIDTBQueryResultModules.Add(objQueryResultModule);
                 }
 
                 // Reached only after every row was added. An exception part-way leaves the rows

@@ -232,7 +232,7 @@ namespace WeltaRia.FactoryTable
                 string sFieldName = string.Empty;
                 foreach (var objTableOneRowValues in queueTableOneRowValues)
                 {
-                    UIDTCTableValue objUIDTDRTableValue = new UIDTCTableValue();
+                    UIDTCTableValue objUIDTCTableValue = new UIDTCTableValue();
                     foreach (KeyValuePair<string, string> objKeyValuePair in objTableOneRowValues._dicOneRowValues)
                     {
                         sFieldName = objKeyValuePair.Key;
@@ -240,27 +240,27 @@ namespace WeltaRia.FactoryTable
                         {
                             if (string.Compare(sFieldName, UIDTCTableValue._sTC001, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC001Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC001Value = objKeyValuePair.Value;
                             }
                             else if (string.Compare(sFieldName, UIDTCTableValue._sTC002, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC002Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC002Value = objKeyValuePair.Value;
                             }
                             else if (string.Compare(sFieldName, UIDTCTableValue._sTC003, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC003Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC003Value = objKeyValuePair.Value;
                             }
                             else if (string.Compare(sFieldName, UIDTCTableValue._sTC004, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC004Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC004Value = objKeyValuePair.Value;
                             }
                             else if (string.Compare(sFieldName, UIDTCTableValue._sTC005, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC005Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC005Value = objKeyValuePair.Value;
                             }
                             else if (string.Compare(sFieldName, UIDTCTableValue._sTC006, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                objUIDTDRTableValue._sTC006Value = objKeyValuePair.Value;
+                                objUIDTCTableValue._sTC006Value = objKeyValuePair.Value;
                             }
                         }
                         catch (Exception err)
@@ -272,7 +272,7 @@ namespace WeltaRia.FactoryTable
                     {
                         queueUIDTCTableValues = new ConcurrentQueue<UIDTCTableValue>();
                     }
-                    queueUIDTCTableValues.Enqueue(objUIDTDRTableValue);
+                    queueUIDTCTableValues.Enqueue(objUIDTCTableValue);
                 }
             }
             catch (Exception err)

@@ -231,7 +231,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends == null)
 					return;
 
-				var sSqlAssert = bIsUpdateSetPartSql ? @"," : @" and ";
+				var sConditionJoiner = bIsUpdateSetPartSql ? @"," : @" and ";
 				var sInsertExOper = bIsDenyDepend ? @"!='" : @"='";
 
 				//---使用者自定義欄位---
@@ -239,7 +239,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sNUMIDValue != null && objQueryDepends._sNUMIDValue.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sNUMIDValue == @" ")
 						objQueryDepends._sNUMIDValue = @"";
 					sSqlEx += @"NUMID" + sInsertExOper + objQueryDepends._sNUMIDValue.Replace("'", "''") + @"'";
@@ -248,7 +248,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL001Value != null && objQueryDepends._sTL001Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL001Value == @" ")
 						objQueryDepends._sTL001Value = @"";
 					sSqlEx += @"TL001" + sInsertExOper + objQueryDepends._sTL001Value.Replace("'", "''") + @"'";
@@ -257,7 +257,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL002Value != null && objQueryDepends._sTL002Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL002Value == @" ")
 						objQueryDepends._sTL002Value = @"";
 					sSqlEx += @"TL002" + sInsertExOper + objQueryDepends._sTL002Value.Replace("'", "''") + @"'";
@@ -266,7 +266,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL003Value != null && objQueryDepends._sTL003Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL003Value == @" ")
 						objQueryDepends._sTL003Value = @"";
 					sSqlEx += @"TL003" + sInsertExOper + objQueryDepends._sTL003Value.Replace("'", "''") + @"'";
@@ -275,7 +275,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL004Value != null && objQueryDepends._sTL004Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL004Value == @" ")
 						objQueryDepends._sTL004Value = @"";
 					sSqlEx += @"TL004" + sInsertExOper + objQueryDepends._sTL004Value.Replace("'", "''") + @"'";
@@ -284,7 +284,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL005Value != null && objQueryDepends._sTL005Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL005Value == @" ")
 						objQueryDepends._sTL005Value = @"";
 					sSqlEx += @"TL005" + sInsertExOper + objQueryDepends._sTL005Value.Replace("'", "''") + @"'";
@@ -293,7 +293,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL006Value != null && objQueryDepends._sTL006Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL006Value == @" ")
 						objQueryDepends._sTL006Value = @"";
 					sSqlEx += @"TL006" + sInsertExOper + objQueryDepends._sTL006Value.Replace("'", "''") + @"'";
@@ -302,7 +302,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTL007Value != null && objQueryDepends._sTL007Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTL007Value == @" ")
 						objQueryDepends._sTL007Value = @"";
 					sSqlEx += @"TL007" + sInsertExOper + objQueryDepends._sTL007Value.Replace("'", "''") + @"'";

@@ -214,7 +214,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends == null)
 					return;
 
-				var sSqlAssert = bIsUpdateSetPartSql ? @"," : @" and ";
+				var sConditionJoiner = bIsUpdateSetPartSql ? @"," : @" and ";
 				var sInsertExOper = bIsDenyDepend ? @"!='" : @"='";
 
 				//---使用者自定義欄位---
@@ -222,7 +222,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTO001Value != null && objQueryDepends._sTO001Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTO001Value == @" ")
 						objQueryDepends._sTO001Value = @"";
 					sSqlEx += @"TO001" + sInsertExOper + objQueryDepends._sTO001Value.Replace("'", "''") + @"'";
@@ -231,7 +231,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTO002Value != null && objQueryDepends._sTO002Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTO002Value == @" ")
 						objQueryDepends._sTO002Value = @"";
 					sSqlEx += @"TO002" + sInsertExOper + objQueryDepends._sTO002Value.Replace("'", "''") + @"'";

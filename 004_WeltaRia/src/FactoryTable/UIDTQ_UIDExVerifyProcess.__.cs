@@ -213,7 +213,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends == null)
 					return;
 
-				var sSqlAssert = bIsUpdateSetPartSql ? @"," : @" and ";
+				var sConditionJoiner = bIsUpdateSetPartSql ? @"," : @" and ";
 				var sInsertExOper = bIsDenyDepend ? @"!='" : @"='";
 
 				//---使用者自定義欄位---
@@ -221,7 +221,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTQ001Value != null && objQueryDepends._sTQ001Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTQ001Value == @" ")
 						objQueryDepends._sTQ001Value = @"";
 					sSqlEx += @"TQ001" + sInsertExOper + objQueryDepends._sTQ001Value.Replace("'", "''") + @"'";
@@ -230,7 +230,7 @@ namespace WeltaRia.FactoryTable
 				if (objQueryDepends._sTQ002Value != null && objQueryDepends._sTQ002Value.Length > 0)
 				{
 					if (sSqlEx != null && sSqlEx.Length > 0)
-						sSqlEx += sSqlAssert;
+						sSqlEx += sConditionJoiner;
 					if (objQueryDepends._sTQ002Value == @" ")
 						objQueryDepends._sTQ002Value = @"";
 					sSqlEx += @"TQ002" + sInsertExOper + objQueryDepends._sTQ002Value.Replace("'", "''") + @"'";

@@ -197,7 +197,7 @@ namespace VMSDatabase.Model.Database
                 SQLiteDataReader objReader = objSQLiteCmd.ExecuteReader();
                 try
                 {
-                    int iCulomnIndex = 0;
+                    int nColumnCount = 0;
 
                     if (!objReader.HasRows)
                     {
@@ -217,7 +217,7 @@ namespace VMSDatabase.Model.Database
                         // duplicate name would throw here; the catch below would then leave the
                         // lists partly filled and the status still OK.
                         dicColumnNames.Add(objReader[1].ToString(), objReader[2].ToString());
-                        ++iCulomnIndex;
+                        ++nColumnCount;
                     }
 
                     bool bNeedModify = false;
@@ -570,7 +570,7 @@ namespace VMSDatabase.Model.Database
                     return false;
                 }
 
-                bool bShouldDoorCreateTable = false;
+                bool bHasMissingTable = false;
 
                 foreach (string sTableName in listTableToCheck)
                 {
@@ -584,12 +584,12 @@ namespace VMSDatabase.Model.Database
                     // tables exist, not which ones are missing.
                     if (sTableNameInRealTableNameFound == null)
                     {
-                        bShouldDoorCreateTable = true;
+                        bHasMissingTable = true;
                         break;
                     }
                 }
 
-                if (!bShouldDoorCreateTable)
+                if (!bHasMissingTable)
                 {
                     bRet = true;
                 }

@@ -138,7 +138,7 @@ namespace VMSDatabase.Model.Database
                 listLackOfColumnNames = new List<string>();
                 listNeedRebuildColumnNames = new List<string>();
                 listNeedDelColumnNames = new List<string>();
-                Dictionary<string, string> dicTmp = new Dictionary<string, string>();
+                Dictionary<string, string> dicColumnNames = new Dictionary<string, string>();
 
                 objConnection = GetSQLiteConnectionEx(DbAdaptType.Type4);
                 if (objConnection == null)
@@ -161,7 +161,7 @@ namespace VMSDatabase.Model.Database
                         nCheckDBTableStatus = DatabaseDefines.CheckDBTableStatus.TableNotExist;
                         return;
                     }
-                    int nLogIndex = 0;
+                    int nColumnCount = 0;
                     while (objSQLiteDataReader.Read())
                     {
                         if (objSQLiteDataReader.FieldCount <= 0)
@@ -172,8 +172,8 @@ namespace VMSDatabase.Model.Database
                         // In a table_info row, column 1 is the column name and column 2 is its
                         // declared type. A duplicate name would throw here, and the catch below
                         // would leave the lists partly filled.
-                        dicTmp.Add(objSQLiteDataReader[1].ToString(), objSQLiteDataReader[2].ToString());
-                        nLogIndex++;
+                        dicColumnNames.Add(objSQLiteDataReader[1].ToString(), objSQLiteDataReader[2].ToString());
+                        nColumnCount++;
                     }
                     bool bIsModify = false;
                     string sNewType, sOldType;
@@ -185,7 +185,7 @@ namespace VMSDatabase.Model.Database
                     foreach (var itemColumn in dicColumnNameNTypesAboutToEnsure)
                     {
                         //逐个判断值，不管类型是否相同的都不需要添加，只添加缺失的列名值
-                        if (!dicTmp.ContainsKey(itemColumn.Key))
+                        if (!dicColumnNames.ContainsKey(itemColumn.Key))
                         {
                             nCheckDBTableStatus = DatabaseDefines.CheckDBTableStatus.LackColumn;
                             listLackOfColumnNames.Add(itemColumn.Key);
@@ -193,7 +193,7 @@ namespace VMSDatabase.Model.Database
                         }
                         //剩下就是列名相同
                         bIsModify = false;
-                        sOldType = dicTmp[itemColumn.Key];
+                        sOldType = dicColumnNames[itemColumn.Key];
                         sNewType = itemColumn.Value;
                         // An empty wanted type never asks for a rebuild.
                         if (sNewType != null && sNewType.Length > 0)//只有在sqlite数据库列类型存在时才进行相关判断
@@ -228,7 +228,7 @@ namespace VMSDatabase.Model.Database
                         }
                     }
                     //根据判断，是否需要删除
-                    foreach (var itemColumn in dicTmp)
+                    foreach (var itemColumn in dicColumnNames)
                     {
                         if (!dicColumnNameNTypesAboutToEnsure.ContainsKey(itemColumn.Key))
                         {
@@ -380,8 +380,8 @@ namespace VMSDatabase.Model.Database
             objSQLiteConnection = null;
             try
             {
-                string sDatabasePassword;
-                objSQLiteConnection = CheckSQLiteConnection(nDbAdaptType, out sDatabasePassword);
+                string sNewPassword;
+                objSQLiteConnection = CheckSQLiteConnection(nDbAdaptType, out sNewPassword);
                 if (objSQLiteConnection == null)
                 {
                     return false;
@@ -394,7 +394,7 @@ namespace VMSDatabase.Model.Database
                     using (var cmd = objSQLiteConnection.CreateCommand())
                     {
                         cmd.CommandText = "SELECT quote($newPassword);";
-                        cmd.Parameters.AddWithValue("$newPassword", sDatabasePassword);
+                        cmd.Parameters.AddWithValue("$newPassword", sNewPassword);
                         var quotedNewPassword = (string)cmd.ExecuteScalar();
 
                         cmd.CommandText = "PRAGMA rekey = " + quotedNewPassword;
@@ -1004,18 +1004,18 @@ namespace VMSDatabase.Model.Database
                 // VALUES lists no column names, so the order of T's properties must match the
                 // table's column order. REPLACE overwrites any row that collides on a unique key.
                 string sSQLCmdTmp = @"REPLACE INTO " + sTableName + " VALUES(" + paramAppend + ")";
-                using (var objSQQLiteCmd = new Microsoft.Data.Sqlite.SqliteCommand(sSQLCmdTmp, objConnection))
+                using (var objSQLiteCmd = new Microsoft.Data.Sqlite.SqliteCommand(sSQLCmdTmp, objConnection))
                 {
                     using (Microsoft.Data.Sqlite.SqliteTransaction objSQLiteTransaction = objConnection.BeginTransaction())
                     {
                         try
                         {
-                            objSQQLiteCmd.Transaction = objSQLiteTransaction;
-                            objSQQLiteCmd.CommandText = sSQLCmdTmp;
+                            objSQLiteCmd.Transaction = objSQLiteTransaction;
+                            objSQLiteCmd.CommandText = sSQLCmdTmp;
                             //只把值一个值一个进着装进去
                             foreach (T objItemData in listDatas)
                             {
-                                objSQQLiteCmd.Parameters.Clear();
+                                objSQLiteCmd.Parameters.Clear();
                                 for (int i = 0; i < listProperties.Count; i++)
                                 {
                                     //参数化插入数据
@@ -1026,9 +1026,9 @@ namespace VMSDatabase.Model.Database
                                         // as NULL.
                                         objValue = string.Empty;
                                     }
-                                    objSQQLiteCmd.Parameters.AddWithValue("@" + listProperties[i], objValue);
+                                    objSQLiteCmd.Parameters.AddWithValue("@" + listProperties[i], objValue);
                                 }
-                                objSQQLiteCmd.ExecuteNonQuery();
+                                objSQLiteCmd.ExecuteNonQuery();
                             }
                         }
                         catch (System.Exception /*ex*/)

@@ -11,8 +11,8 @@ namespace VMSDatabase.Model.Database
     public class SQLiteDataContext : DataContext
     {
         //创建类时构造函数必须采用以参数形式传入的数据库地址
-        public SQLiteDataContext(string objConnection, MappingSource mappingSource)
-            : base(objConnection, mappingSource)
+        public SQLiteDataContext(string sConnectionString, MappingSource mappingSource)
+            : base(sConnectionString, mappingSource)
         {
 
         }

@@ -603,23 +603,23 @@ namespace VMSDatabase.Model.DatabaseBusiness
                             // Ties go to the current row: only a strictly larger byte sum keeps
                             // the current row and deletes the earlier one. For "AB" (65+66=131)
                             // against "BA" (also 131), the current row's key is deleted.
-                            byte[] stmp = System.Text.Encoding.Default.GetBytes(sExistsDevUniqueKey);
-                            byte[] dTmp = System.Text.Encoding.Default.GetBytes(rhs.DevMapUniqueKey);
-                            int nsTmp = 0;
-                            foreach (byte btry in stmp)
+                            byte[] byteExistsKey = System.Text.Encoding.Default.GetBytes(sExistsDevUniqueKey);
+                            byte[] byteCurrentKey = System.Text.Encoding.Default.GetBytes(rhs.DevMapUniqueKey);
+                            int nExistsKeySum = 0;
+                            foreach (byte byKey in byteExistsKey)
                             {
-                                nsTmp = nsTmp + btry;
+                                nExistsKeySum = nExistsKeySum + byKey;
                             }
-                            int ndTmp = 0;
-                            foreach (byte btry in dTmp)
+                            int nCurrentKeySum = 0;
+                            foreach (byte byKey in byteCurrentKey)
                             {
-                                ndTmp = ndTmp + btry;
+                                nCurrentKeySum = nCurrentKeySum + byKey;
                             }
 
                             // The key whose bytes sum higher survives and the other row is deleted
                             // from both stores. Either row can be dropped, so the survivor does
                             // not depend on list order alone.
-                            sDstDevUniqueKey = (nsTmp > ndTmp ? sExistsDevUniqueKey : rhs.DevMapUniqueKey);
+                            sDstDevUniqueKey = (nExistsKeySum > nCurrentKeySum ? sExistsDevUniqueKey : rhs.DevMapUniqueKey);
 
                             bHasSameItem = true;
                             DeleteDBDeviceByKey(ref objDatabaseHelper, ref objDatabaseHelperEx, sDstDevUniqueKey);
@@ -651,8 +651,8 @@ namespace VMSDatabase.Model.DatabaseBusiness
 
                 string sDbDevUid = "";
                 string sDbDevMac = "";
-                string sDuidInDb = "";
-                string sMacInDb = "";
+                string sNewDevUid = "";
+                string sNewDevMac = "";
                 foreach (DevInfoInDb rhs in listDeviceInfos)
                 {
                     if (rhs.Mac == null && rhs.Uid == null)
@@ -660,8 +660,8 @@ namespace VMSDatabase.Model.DatabaseBusiness
                         continue;
                     }
 
-                    sDuidInDb = rhs.Uid;
-                    sMacInDb = rhs.Mac;
+                    sNewDevUid = rhs.Uid;
+                    sNewDevMac = rhs.Mac;
                     bool bHasSameMacDev = false;
                     foreach (DevInfoInDb devInfoInDb in list)
                     {
@@ -675,7 +675,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
                             bHasSameMacDev = false;
                             sDbDevUid = devInfoInDb.Uid;
                             sDbDevMac = devInfoInDb.Mac;
-                            CheckSameUidOrMac(sDuidInDb, sMacInDb, sDbDevUid, sDbDevMac, ref bHasSameMacDev);
+                            CheckSameUidOrMac(sNewDevUid, sNewDevMac, sDbDevUid, sDbDevMac, ref bHasSameMacDev);
 
                             if (!bHasSameMacDev)
                             {

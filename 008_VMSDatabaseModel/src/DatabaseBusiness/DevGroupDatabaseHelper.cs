@@ -58,7 +58,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
 
         public static int IsExistsGroup(bool bIsCloudAccount, long nGroupId, string sAccountUniqueKey, ref DatabaseHelper objDatabaseHelper)
         {
-            int IsExistsGroup = 0;
+            int nGroupCount = 0;
             try
             {
                 string sSQLEx = " WHERE CreateTimeTicks=";
@@ -68,16 +68,16 @@ namespace VMSDatabase.Model.DatabaseBusiness
                     sSQL += @" AND CloudUserID=" + @"""" + EscapeSqlText(sAccountUniqueKey, "\"") + @"""";
                 }
 
-                List<GroupInfosInDb> TableData= DatabaseHelper.GetTableDataEx<GroupInfosInDb>(ref objDatabaseHelper, sSQL);
-                if(TableData!=null&& TableData.Count>0)
+                List<GroupInfosInDb> listGroups= DatabaseHelper.GetTableDataEx<GroupInfosInDb>(ref objDatabaseHelper, sSQL);
+                if(listGroups!=null&& listGroups.Count>0)
                 {
-                    IsExistsGroup = TableData.Count;
+                    nGroupCount = listGroups.Count;
                 }
             }
             catch (Exception ex)
             {
             }
-            return IsExistsGroup;
+            return nGroupCount;
         }
 
         public static List<GroupInfosInDb> GetGroupRecordsOrderByUIIndex(bool bIsCloudAccount, string sAccountUniqueKey, ref DatabaseHelper objDatabaseHelper)
@@ -123,11 +123,11 @@ namespace VMSDatabase.Model.DatabaseBusiness
 
         public static bool InsertNUpdateGroupRecords(ref DatabaseHelper objDatabaseHelper, ref DatabaseMicrosoftSqliteHelper objDatabaseHelperEx, ref GroupInfosInDb objGroupInfosInDb)
         {
-            List<GroupInfosInDb> lstAllTableData = null;
+            List<GroupInfosInDb> listGroupInfos = null;
             try
             {
-                lstAllTableData = new List<GroupInfosInDb>() { objGroupInfosInDb };
-                return DatabaseHelper.BatchInsert<GroupInfosInDb>(ref objDatabaseHelper, _sGroupTable, lstAllTableData);
+                listGroupInfos = new List<GroupInfosInDb>() { objGroupInfosInDb };
+                return DatabaseHelper.BatchInsert<GroupInfosInDb>(ref objDatabaseHelper, _sGroupTable, listGroupInfos);
             }
             catch (Exception ex)
             {
@@ -136,7 +136,7 @@ namespace VMSDatabase.Model.DatabaseBusiness
             {
                 try
                 {
-                    DatabaseMicrosoftSqliteHelper.BatchInsert<GroupInfosInDb>(ref objDatabaseHelperEx, _sGroupTable, lstAllTableData);
+                    DatabaseMicrosoftSqliteHelper.BatchInsert<GroupInfosInDb>(ref objDatabaseHelperEx, _sGroupTable, listGroupInfos);
                 }
                 catch (Exception ex)
                 {

@@ -47,7 +47,7 @@ namespace VMS.Tests.EvraVia.Accounts
         }
 
         /// <summary>
-        /// Job 2: the local login of the login window, the language switch beside it and the log out
+        /// The local login of the login window, the language switch beside it and the log out
         /// of a switch of account.
         /// </summary>
         [Fact]
@@ -72,7 +72,7 @@ namespace VMS.Tests.EvraVia.Accounts
         }
 
         /// <summary>
-        /// Job 4: locking the client drops the admin rights; unlocking (AdminAccessWindow) takes an
+        /// Locking the client drops the admin rights; unlocking (AdminAccessWindow) takes an
         /// admin's password, not an operator's, and gives them back; the admin then manages users.
         /// </summary>
         [Fact]

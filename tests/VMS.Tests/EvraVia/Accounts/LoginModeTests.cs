@@ -7,7 +7,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.Accounts
 {
     /// <summary>
-    /// Job 2: the login window's choice of a cloud or a local login (LoginUIModule) sets both the
+    /// The login window's choice of a cloud or a local login (LoginUIModule) sets both the
     /// database the login goes to and the login type the account panel (UserAccountSetupView) reads.
     /// </summary>
     public class LoginModeTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.AddDevice
 {
     /// <summary>
-    /// Job 5 after the SDK login: AddDevContentView.HandleGenDevToAddedList hands the device to
+    /// Adding a device, after the SDK login: AddDevContentView.HandleGenDevToAddedList hands the device to
     /// DeviceInfosModule.AddOneDevice, VMSExpandBarView picks it up through HasNewDevice and
     /// GenerateNewAddedDeviceToUISync stores it through DevDatabaseManager (local account).
     /// </summary>

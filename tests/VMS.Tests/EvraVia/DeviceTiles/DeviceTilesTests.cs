@@ -11,7 +11,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.DeviceTiles
 {
     /// <summary>
-    /// Job 7, change login on a device tile: after the test login, CreateAccountView (or the login
+    /// Change login on a device tile: after the test login, CreateAccountView (or the login
     /// check) hands the new account to DeviceInfosModule.FindNModifyDevice, and the client's store
     /// (VMSSdkHelper.HandleUpdateDevInfoToDb -> DevDatabaseManager) rewrites the device's one record.
     /// </summary>
@@ -92,7 +92,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
-        /// Job 7, reconnect (DeviceInfoManager.LogoutDevice, then a new login): the logout clears
+        /// Reconnect (DeviceInfoManager.LogoutDevice, then a new login): the logout clears
         /// what the last login learnt, so the next one reads the privilege again and an upgrade
         /// is not taken as done from an earlier one.
         /// </summary>
@@ -122,7 +122,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
-        /// Job 7, change login at a default account (CreateAccountView, through the VMSClient child):
+        /// Change login at a default account (CreateAccountView, through the VMSClient child):
         /// after a try that failed other than by the account, the retry logs in anew and reaches
         /// the camera again (which has no account change: -9 both times).
         /// </summary>
@@ -146,7 +146,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
-        /// Job 7, a tile whose camera refuses its password: the tile's login leaves the result that
+        /// A tile whose camera refuses its password: the tile's login leaves the result that
         /// DeviceInfoWnd.8 reads as "change password" (3), and the add view as "ask for the account".
         /// </summary>
         [Fact]
@@ -173,7 +173,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
         }
 
         /// <summary>
-        /// Job 7, the tile's login (CheckIsLoginedByIntervalRefresh, through the VMSClient child) of
+        /// The tile's login (CheckIsLoginedByIntervalRefresh, through the VMSClient child) of
         /// a device added by IP: it goes to the address the add view stored, though a UID is known.
         /// </summary>
         [Fact]

@@ -17,7 +17,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.LiveControls
 {
     /// <summary>
-    /// Job 9, the live control panels.
+    /// The live control panels.
     /// </summary>
     public class LiveControlsTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.LiveView
 {
     /// <summary>
-    /// Job 8, the live grid's pages as LiveCtrlView turns them (page buttons and the page cruise
+    /// The live grid's pages as LiveCtrlView turns them (page buttons and the page cruise
     /// loop, LiveCtrlView.HandleLiveCruiseLoopTask): the page count follows the layout, the pages
     /// wrap around, and the cruise runs only while its loop holds more than one page.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace VMS.Tests.EvraVia.Playback
 {
     /// <summary>
-    /// Job 10, SD card playback search (PlaybackExpandView -> VMSLiveViewDefines.DoSearchPlayback ->
+    /// SD card playback search (PlaybackExpandView -> VMSLiveViewDefines.DoSearchPlayback ->
     /// DevicePlaybackManager.GetPlaybackRecordList) of an IP camera the client holds, through the
     /// VMSClient child down to the camera stand-in.
     /// </summary>
