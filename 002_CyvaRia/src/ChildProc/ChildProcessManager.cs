@@ -529,8 +529,7 @@ namespace CyvaRia.ChildProc
                         sr.WriteLine(sAESB64Content);
                         WaitForPipeDrainEx(focusItem._objNewPipeServer);
 
-                        int nLogFilter = GlobalDefines._nDebugLogWriteFilter;
-                        sContent = nLogFilter.ToString();
+                        sContent = GlobalDefines._nDebugLogWriteFilter.ToString();
                         sAESB64Content = AESHelper.Encrypt(StringHelper.ToBase64String(Encoding.Default.GetBytes(sContent)), IVYProtocolDefines.GetFVStringA());
                         sr.WriteLine(sAESB64Content);
                         WaitForPipeDrainEx(focusItem._objNewPipeServer);

@@ -67,8 +67,7 @@ namespace CyvaRia.StreamPlayer
                 }
                 else
                 {
-                    string sRealStpKey = objDevKeysInPlayer.GetDevOperateKey();
-                    listNeedDelChanKey.Add(sRealStpKey);
+                    listNeedDelChanKey.Add(objDevKeysInPlayer.GetDevOperateKey());
                 }
             }
             catch (Exception ex)

@@ -330,8 +330,7 @@ namespace CyvaRia.StreamPlayer.Video
                 if (byte_ptrArray8DstDatas[(uint)2] != null && int_array8DstLinesize[(uint)2] > 0)
                 {
                     objStreamFrameDatas._ptrVBuffer = new IntPtr(byte_ptrArray8DstDatas[(uint)2]);
-                    int nVWidth = int_array8DstLinesize[(uint)2];
-                    objStreamFrameDatas._nStreamVWidth = nVWidth;
+                    objStreamFrameDatas._nStreamVWidth = int_array8DstLinesize[(uint)2];
                 }
 
                 LogHelper.WriteDebugLog(1, LogWriteFilter._nFFmpegAndD3DDebugLog,
