@@ -121,7 +121,7 @@ namespace CyvaRia.ChildProc
             try
             {
                 // not found dev to procId binary map
-                if (nDevToProcSequence == -1)
+                if (nDevToProcSequence == ChildProcessManager._nErrorProcIndex)
                 {
                     return bIsSendOK;
                 }

@@ -829,7 +829,7 @@ namespace CyvaRia.ChildProc
                 if (_dicProcAccessVMSKeys == null) return;
                 // Each key is valid for 30 seconds from when it was issued. Issuing the same key
                 // again moves its expiry forward and does not add a second entry.
-                DateTime timeExpire = DateTime.Now.AddSeconds(30);
+                DateTime timeExpire = DateTime.Now.AddSeconds(ChildProcDefines._nChildKeyValidTimeoutSec);
                 if (_dicProcAccessVMSKeys.ContainsKey(sChildKeyToAccessVMS))
                 {
                     _dicProcAccessVMSKeys[sChildKeyToAccessVMS] = timeExpire;

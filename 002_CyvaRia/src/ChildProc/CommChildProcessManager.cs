@@ -364,7 +364,7 @@ namespace CyvaRia.ChildProc
         /// <returns></returns>
         public static int GetChildProcessIndex(string sChildProcId)
         {
-            int nRet = -1;
+            int nRet = ChildProcessManager._nErrorProcIndex;
 
             try
             {

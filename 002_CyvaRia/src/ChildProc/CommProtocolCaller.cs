@@ -124,7 +124,7 @@ namespace CyvaRia.ChildProc
                 objReqCmd.nHeight = nWebHeight;
 
                 // 构造请求的头部信息
-                int nCommonWebIndex = 4;
+                int nCommonWebIndex = (int)CommonChildProcType.WebWnd;
                 // The web child is always addressed with serial id "4" and channel 0, whatever the
                 // request contains.
                 string sSerialChildID = nCommonWebIndex.ToString();

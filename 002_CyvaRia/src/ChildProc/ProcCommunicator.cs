@@ -915,7 +915,7 @@ namespace CyvaRia.ChildProc
                 {
                     //不存在管道key
                     //新增管道key的最大无连接超时时间
-                    _dicPipeMaxNoConnTimeout.TryAdd(sPipeConnKey, DateTime.Now.AddMinutes(1));
+                    _dicPipeMaxNoConnTimeout.TryAdd(sPipeConnKey, DateTime.Now.AddMinutes(ChildProcDefines._nNoChildConnPipeMaxMins));
                 }
 
                 // TryAdd just ran, so the key is normally present here.

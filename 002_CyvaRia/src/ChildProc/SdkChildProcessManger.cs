@@ -722,7 +722,7 @@ namespace CyvaRia.ChildProc
         public static int GetChildProcessIndex(string sDevUniqueKey)
         {
             //默认异常子进程索引= -1
-            int nRetChildSequence = -1;
+            int nRetChildSequence = ChildProcessManager._nErrorProcIndex;
             try
             {
                 // Returns -1 for an unknown device, before the maps exist, or after the device has

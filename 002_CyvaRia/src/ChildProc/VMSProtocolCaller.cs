@@ -84,7 +84,7 @@ namespace CyvaRia.ChildProc
                 var strOperateKey = nChannel + "_" + sDevUniqueKey;
                 // szOperateKey is marshalled into 64 chars, so longer keys are cut to their first
                 // 64 characters.
-                if (strOperateKey.Length > 64) strOperateKey = strOperateKey.Substring(0, 64);
+                if (strOperateKey.Length > IVYProtocolDefines._nOperateKeyLen) strOperateKey = strOperateKey.Substring(0, IVYProtocolDefines._nOperateKeyLen);
                 objReqHead.nDevType =(SDKDefinedDevType)nDevType;
                 objReqHead.szOperateKey = strOperateKey;
             }
@@ -109,7 +109,7 @@ namespace CyvaRia.ChildProc
         /// </summary>
         static public object SendProtocolMsg<TProtocolContent>(PrivChildProcType nChildType,PrivProtocolSdkCmdEx nCmdType, SDKDefinedDevType nDevType, string sChildProcId, int nCmdTimeOut, ref IVYPrivProtocolHead objReqHead, in TProtocolContent objReqParams, ref byte[] byteReqParamEx, out int nDevToProcSequence)
         {
-            nDevToProcSequence = -1;
+            nDevToProcSequence = ChildProcessManager._nErrorProcIndex;
 
             try
             {
@@ -127,7 +127,7 @@ namespace CyvaRia.ChildProc
                 }
 
                 //当找不到对应进程实例时,直接返回错误
-                if (nDevToProcSequence == -1) return 1;
+                if (nDevToProcSequence == ChildProcessManager._nErrorProcIndex) return 1;
                 // Stored in the head so the child can match its reply to this process index.
                 objReqHead.nChildProcSequence = nDevToProcSequence;
 

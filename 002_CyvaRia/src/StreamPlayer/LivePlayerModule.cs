@@ -72,7 +72,7 @@ namespace CyvaRia.StreamPlayer
 
         private const int _nMaxAudioTryCount = 3;
 
-        private int _nAudioOpenTryCount = 3;
+        private int _nAudioOpenTryCount = _nMaxAudioTryCount;
 
 
 
@@ -1889,7 +1889,7 @@ namespace CyvaRia.StreamPlayer
 
                         //拉流
                         nResult = SdkProtocolCaller.ALVOVIA_GetStreamData(_objInfoInDb.DevMapUniqueKey, _objInfoInDb.DevType, nOperateHandle,
-                            ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_AUDIO, 8 * 1024 * 1024,
+                            ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_AUDIO, ALVOVIA_CommDefines._nOneFrameMaxLen,
                             ref _objAVStreamParams._objAudioFrame, ref nLastFrameSize, ref nSentTime, nSendMediaFrameType, objDevKeysInPlayer._nDevChannel);
 
                         WriteAudioFrameDebugLog(nResult, nOperateHandle);
@@ -2592,7 +2592,7 @@ namespace CyvaRia.StreamPlayer
             {
                 //拉流
                 int nResult = SdkProtocolCaller.ALVOVIA_GetRawStreamData(_objInfoInDb.DevMapUniqueKey, _objInfoInDb.DevType, nOperateHandle,
-                    ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_VIDEO, ref _objAVStreamParams._objVideoFrame, 8 * 1024 * 1024, ref _objAVStreamParams._nAVLength, ref _objAVStreamParams._nAVSpeed, nPlayChannel);
+                    ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_VIDEO, ref _objAVStreamParams._objVideoFrame, ALVOVIA_CommDefines._nOneFrameMaxLen, ref _objAVStreamParams._nAVLength, ref _objAVStreamParams._nAVSpeed, nPlayChannel);
 
                 bool bIsNeedContinueWhileElement = false;
 

@@ -452,7 +452,7 @@ namespace CyvaRia.Protocol.Translate
                         string sIncomingDataLines = string.Empty;
                         // There is one 30 second deadline, set from local time, covering both the
                         // search for the "Params+" marker and the reading of the lines after it.
-                        DateTime objUtcDateTime = DateTime.Now.AddSeconds(30);
+                        DateTime objUtcDateTime = DateTime.Now.AddSeconds(CynoNia.Defines.ChildProcDefines._nWaitChildReadAnonymousPipeSec);
                         do
                         {
                             // When the deadline passes the loop exits with the last line read. If

@@ -12,11 +12,6 @@ namespace CyvaRia.StreamPlayer.Video
     /// </summary>
     public unsafe partial class FFmpegConverters
     {
-        /// <summary>
-        /// AV_CODEC_HW_CONFIG_METHOD_HW_DEVICE_CTX of libavcodec; FFmpeg.AutoGen 7.1.1 does not carry it.
-        /// </summary>
-        private const int _nHWConfigMethodHWDeviceCtx = 0x01;
-
         #region Set-up
         /// <summary>
         /// Allocates the frames and packet the decode path reuses; a fresh set-up (not a fallback
@@ -83,7 +78,7 @@ namespace CyvaRia.StreamPlayer.Video
                         break;
                     }
 
-                    if ((pHWConfig->methods & _nHWConfigMethodHWDeviceCtx) != 0 && pHWConfig->device_type == _nHwDeviceType)
+                    if ((pHWConfig->methods & DecodeRelatedConfigs.AV_CODEC_HW_CONFIG_METHOD_HW_DEVICE_CTX) != 0 && pHWConfig->device_type == _nHwDeviceType)
                     {
                         _nHwPixFmt = pHWConfig->pix_fmt;
                         break;
