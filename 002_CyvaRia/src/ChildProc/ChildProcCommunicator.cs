@@ -55,8 +55,8 @@ namespace CyvaRia.ChildProc
                 this._objPipeStartupTime = objPipeStartupTime;
                 // Ticks % 100 is 0..99, so the sequence is 1..166 and never 0. For example, 47
                 // gives 47*5/3+1 = 79, using integer division.
-                ulong nConnBuildRuleMillsecOrier = (ulong) ((objPipeStartupTime.Ticks) % 100L);
-                this._nConnBuildRuleTimeToSeq = ((nConnBuildRuleMillsecOrier * 5)/3) + 1;
+                ulong nStartupTicksMod100 = (ulong) ((objPipeStartupTime.Ticks) % 100L);
+                this._nConnBuildRuleTimeToSeq = ((nStartupTicksMod100 * 5)/3) + 1;
                 LogHelper.WriteDebugLog(0, LogWriteFilter._nChildCommDebugLog, new object[] { "ProcC, build time:", _nConnBuildRuleTimeToSeq == 0 ? "empty" : "value" });
 
                 // pipe name

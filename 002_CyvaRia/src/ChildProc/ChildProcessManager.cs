@@ -577,10 +577,10 @@ namespace CyvaRia.ChildProc
                 }
                 // The child gets 30 seconds, checked once per second, to read its parameters.
                 // After that the caller kills it.
-                DateTime timeStart = DateTime.Now.AddSeconds(30);
+                DateTime timeReadDeadline = DateTime.Now.AddSeconds(30);
                 while (!_dicChildReadPipeFlag[nChildProcSequence])
                 {
-                    if (timeStart.CompareTo(DateTime.Now) > 0)
+                    if (timeReadDeadline.CompareTo(DateTime.Now) > 0)
                     {
                         Thread.Sleep(1000);
                         continue;

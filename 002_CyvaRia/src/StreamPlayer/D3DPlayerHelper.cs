@@ -229,17 +229,17 @@ namespace CyvaRia.StreamPlayer
                     // The pts span since the last queued chunk, shared evenly across the new
                     // chunks.
                     ulong nAudioFramePTSDiff = nRecordPTS - _objD3DPlayerCfgs?._nAudioLastPTS ?? 0;
-                    int ans = (int)nAudioFramePTSDiff / nFrameCount;
+                    int nChunkPTSStep = (int)nAudioFramePTSDiff / nFrameCount;
 
                     // With no earlier pts, or a per-chunk step outside 1..199, the step falls back
                     // to 60.
                     if (null != _objD3DPlayerCfgs && _objD3DPlayerCfgs._nAudioLastPTS == 0)
                     {
-                        ans = 60;
+                        nChunkPTSStep = 60;
                     }
-                    else if (ans <= 0 || ans >= 200)
+                    else if (nChunkPTSStep <= 0 || nChunkPTSStep >= 200)
                     {
-                        ans = 60;
+                        nChunkPTSStep = 60;
                     }
                     #region
                     for (int i = 0; i < nFrameCount; i++)
@@ -248,9 +248,9 @@ namespace CyvaRia.StreamPlayer
                         Array.Copy(_byteCurrentCombinedData, i * 960, byteDatas960, 0, 960);
 
                         // The last chunk gets the frame's own pts, and earlier chunks step back by
-                        // ans. Example: with 3 chunks, pts 1000 and ans 60, the chunks get 880,
-                        // 940 and 1000.
-                        ulong nNewFramePTS = nRecordPTS - (ulong)((nFrameCount - i - 1) * (ans));
+                        // nChunkPTSStep. Example: with 3 chunks, pts 1000 and a step of 60, the
+                        // chunks get 880, 940 and 1000.
+                        ulong nNewFramePTS = nRecordPTS - (ulong)((nFrameCount - i - 1) * (nChunkPTSStep));
 
                         PlaybackAVData objPbData = new PlaybackAVData
                         {

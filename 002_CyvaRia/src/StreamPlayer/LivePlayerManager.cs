@@ -43,18 +43,18 @@ namespace CyvaRia.StreamPlayer
         {
             try
             {
-                bool bCnt1IPCntIndexMode = true;
+                bool bIsGetLiveNotPlayback = true;
                 if (bIsDeleteDevice && objDeviceInfo._objBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType._DVR)
                 {
                     bool bIsChanPlaying = false;
-                    bool blMatch = false;
+                    bool bHasStream = false;
                     for (int nCnt = 0; nCnt < objDeviceInfo._objBaseInfos.GetDevChannels(); nCnt++)
                     {
                         // Both flags are reset on every pass so a channel that is neither playing
-                        // nor matched is not added because of the previous channel's result.
-                        bIsChanPlaying = blMatch = false;
-                        objDeviceInfo._objDevUIStatus.IsChannelPlaying(nCnt, bCnt1IPCntIndexMode, out bIsChanPlaying, out blMatch);
-                        if (bIsChanPlaying || blMatch)
+                        // nor streaming is not added because of the previous channel's result.
+                        bIsChanPlaying = bHasStream = false;
+                        objDeviceInfo._objDevUIStatus.IsChannelPlaying(nCnt, bIsGetLiveNotPlayback, out bIsChanPlaying, out bHasStream);
+                        if (bIsChanPlaying || bHasStream)
                         {
                             DevKeysInPlayer objNewDevKeysInPlayer = new DevKeysInPlayer();
                             // Each channel key is built on a copy, so the caller's DevKeysInPlayer

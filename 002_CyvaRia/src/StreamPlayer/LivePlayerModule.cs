@@ -3047,21 +3047,21 @@ namespace CyvaRia.StreamPlayer
                     return bIsCanPlay;
                 }
 
-                bool bIsIVOLSubIPCV2SubCh0 = false;
+                bool bIsNeedRecreateDecoder = false;
                 // Sub stream frames of XP2P devices go to the second view decoder. Everything else
                 // goes to the main view.
                 if (_nSDKDefinedDevType != SDKDefinedDevType.XP2P || (*pFrame).type != ALVOVIA_STREAM_TYPE.ALVOVIA_STREAM_TYPE_VIDEO_SUB)
                 {
-                    bIsCanPlay = _objMainScreenD3DHelper?.HandleVideoStream(bIsNewVideoStream, in pFrame, out bIsIVOLSubIPCV2SubCh0) ?? false;
+                    bIsCanPlay = _objMainScreenD3DHelper?.HandleVideoStream(bIsNewVideoStream, in pFrame, out bIsNeedRecreateDecoder) ?? false;
                 }
                 else
                 {
-                    bIsCanPlay = _objSecondScreenD3DHelper?.HandleVideoStream(bIsNewVideoStream, in pFrame, out bIsIVOLSubIPCV2SubCh0) ?? false;
+                    bIsCanPlay = _objSecondScreenD3DHelper?.HandleVideoStream(bIsNewVideoStream, in pFrame, out bIsNeedRecreateDecoder) ?? false;
                 }
 
                 // The decoder asks for a new encode on this channel, and
                 // CheckIfCanPlayAfterGetStream acts on it for later frames.
-                if (bIsIVOLSubIPCV2SubCh0 && _objDevBaseInfos != null)
+                if (bIsNeedRecreateDecoder && _objDevBaseInfos != null)
                 {
                     _objDevBaseInfos.SetLiveNewEncodeFlag(nPlayChannel);
                 }

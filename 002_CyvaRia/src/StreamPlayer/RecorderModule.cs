@@ -170,12 +170,12 @@ namespace CyvaRia.StreamPlayer
                     return ERROR_COMM_WITH_SERVER_TIMEOUT;
                 objDevBaseInfos.CheckIfCanBeginRecord(_bIsIPC, _objDevKeysInPlayer._nDevChannel, nRecordType, out var bIsSelfRecording, out var nBackupRecordType, out var objBeginTimeOfRecord);
                 bool bIsIPC = (objDevBaseInfos._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC);
-                string sAliseID = string.Empty;
+                string sRecordFileFullPath = string.Empty;
 
                 // Cleared before the device call, so the flag reads false even when StopRecord
                 // fails.
                 _bIsRecording = false;
-                nRetCode = DeviceRecordManager.StopRecord(ref _objDevKeysInPlayer, nRecordType, bIsIPC, out sAliseID, out _);
+                nRetCode = DeviceRecordManager.StopRecord(ref _objDevKeysInPlayer, nRecordType, bIsIPC, out sRecordFileFullPath, out _);
                 if (nRetCode != ERROR_CODE_SUCCESS)
                     return nRetCode;
 

@@ -91,12 +91,12 @@ namespace CyvaRia.StreamPlayer
                         _sFFmpegLibASCIIPath = Path.Combine("C:\\Documents and Settings\\All Users\\VMS\\FFmpeg", Environment.Is64BitProcess ? "x64" : "x86");
                         // Compares total directory sizes rather than hashes, so a changed file of
                         // equal size is not recopied.
-                        var lRecordMD5Sum = FilesManager.GetDirectorySize(sSourceVLCLibDir);
-                        var lRecordMD5Sum2 = FilesManager.GetDirectorySize(sSourceFFmpegDir);
+                        var lSourceVLCLibDirSize = FilesManager.GetDirectorySize(sSourceVLCLibDir);
+                        var lSourceFFmpegDirSize = FilesManager.GetDirectorySize(sSourceFFmpegDir);
 
                         // After a library load failure, the copy is always redone, even when the
                         // sizes match.
-                        if (bIsCallByLibLoadException || !Directory.Exists(_sVLCLibASCIIPath) || (FilesManager.GetDirectorySize(_sVLCLibASCIIPath) != lRecordMD5Sum))
+                        if (bIsCallByLibLoadException || !Directory.Exists(_sVLCLibASCIIPath) || (FilesManager.GetDirectorySize(_sVLCLibASCIIPath) != lSourceVLCLibDirSize))
                         {
                             // The target is emptied first so stale files from an older copy do not
                             // remain.
@@ -104,7 +104,7 @@ namespace CyvaRia.StreamPlayer
                             FilesManager.DirectoryCopy(sSourceVLCLibDir, _sVLCLibASCIIPath, true);
                             LogHelper.WriteDebugLog(0, LogWriteFilter._nCommonDebugLog, "Copy At Not Exists", _sVLCLibASCIIPath);
                         }
-                        if (bIsCallByLibLoadException || !Directory.Exists(_sFFmpegLibASCIIPath) || (FilesManager.GetDirectorySize(_sFFmpegLibASCIIPath) != lRecordMD5Sum2))
+                        if (bIsCallByLibLoadException || !Directory.Exists(_sFFmpegLibASCIIPath) || (FilesManager.GetDirectorySize(_sFFmpegLibASCIIPath) != lSourceFFmpegDirSize))
                         {
                             FilesManager.CleanDirectory(_sFFmpegLibASCIIPath);
                             FilesManager.DirectoryCopy(sSourceFFmpegDir, _sFFmpegLibASCIIPath, true);

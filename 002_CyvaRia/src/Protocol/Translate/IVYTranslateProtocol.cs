@@ -50,19 +50,19 @@ namespace CyvaRia.Protocol.Translate
         /// <summary>
         /// Example: sequence 3 gives "3CCK".
         /// </summary>
-        public static string GetChildConnKey(int nChildProrSequence)
+        public static string GetChildConnKey(int nChildProcSequence)
         {
-            string sDevUtxCommandKey = string.Empty;
+            string sChildConnKey = string.Empty;
             try
             {
-                sDevUtxCommandKey = nChildProrSequence.ToString() + "CCK";
+                sChildConnKey = nChildProcSequence.ToString() + "CCK";
             }
             catch (Exception ex)
             {
                 ExceptionHelper.ExceptionParser(false, ref ex);
             }
 
-            return sDevUtxCommandKey;
+            return sChildConnKey;
         }
 
         /// <summary>
@@ -452,13 +452,13 @@ namespace CyvaRia.Protocol.Translate
                         string sIncomingDataLines = string.Empty;
                         // There is one 30 second deadline, set from local time, covering both the
                         // search for the "Params+" marker and the reading of the lines after it.
-                        DateTime objUtcDateTime = DateTime.Now.AddSeconds(CynoNia.Defines.ChildProcDefines._nWaitChildReadAnonymousPipeSec);
+                        DateTime objReadDeadline = DateTime.Now.AddSeconds(CynoNia.Defines.ChildProcDefines._nWaitChildReadAnonymousPipeSec);
                         do
                         {
                             // When the deadline passes the loop exits with the last line read. If
                             // ReadLine returned null at end of stream, StartsWith throws and the
                             // parameter list stays null.
-                            if (objUtcDateTime.CompareTo(DateTime.Now) <= 0) break;
+                            if (objReadDeadline.CompareTo(DateTime.Now) <= 0) break;
                             sIncomingDataLines = objSR.ReadLine();
                         }
                         while (!sIncomingDataLines.StartsWith("Params+"));
@@ -469,7 +469,7 @@ namespace CyvaRia.Protocol.Translate
                         listSatrtupParamsFromParent = new List<string>();
                         while ((sIncomingDataLines = objSR.ReadLine()) != null)
                         {
-                            if (objUtcDateTime.CompareTo(DateTime.Now) <= 0) break;
+                            if (objReadDeadline.CompareTo(DateTime.Now) <= 0) break;
                             listSatrtupParamsFromParent.Add(sIncomingDataLines);
                         }
                     }

@@ -111,7 +111,7 @@ namespace CyvaRia.StreamPlayer.Video
             try
             {
                 int nRet = -1;
-                int nTimeOutMilliSec = 1000;
+                int nDrainLoopsLeft = 1000;
                 // Any non-zero result, including EAGAIN when output is pending, drops this packet
                 // without draining.
                 if ((nRet = ffmpeg.avcodec_send_packet(pAVCodecContexInUse, _pAVSendPacket)) != 0)
@@ -126,7 +126,7 @@ namespace CyvaRia.StreamPlayer.Video
                     ffmpeg.avcodec_send_packet(pAVCodecContexInUse, null);
                     // The drain loop is capped at 999 iterations, so a decoder that never reports
                     // EOF cannot hang this thread.
-                    while (nRet != ffmpeg.AVERROR_EOF && (--nTimeOutMilliSec) > 0)
+                    while (nRet != ffmpeg.AVERROR_EOF && (--nDrainLoopsLeft) > 0)
                     {
                         nRet = ffmpeg.avcodec_receive_frame(pAVCodecContexInUse, null);
 

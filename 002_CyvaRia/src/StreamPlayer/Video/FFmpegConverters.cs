@@ -424,20 +424,20 @@ namespace CyvaRia.StreamPlayer.Video
                 // Any previous hardware context and device are released before setup, so a failed
                 // hardware attempt cannot leave a stale device behind.
                 ReleaseHardwareCodexSource();
-                bool bIsHardwareInitSuccess0 = false;
+                bool bIsDecoderSetupSuccess = false;
                 if (IsHardwareDecodeMode())
                 {
-                    if (!(bIsHardwareInitSuccess0 = SetupHardwareDecoding(nWidth, nHeight))) 
+                    if (!(bIsDecoderSetupSuccess = SetupHardwareDecoding(nWidth, nHeight))) 
                     {
-                        bIsHardwareInitSuccess0 = SetupSoftwareDecoding(nWidth, nHeight, bIsUseRenderScale, nRenderScaleWidth, nRenderScaleHeight);
+                        bIsDecoderSetupSuccess = SetupSoftwareDecoding(nWidth, nHeight, bIsUseRenderScale, nRenderScaleWidth, nRenderScaleHeight);
                     }                        
                 }
                 else
                 {
-                    bIsHardwareInitSuccess0 = SetupSoftwareDecoding(nWidth, nHeight, bIsUseRenderScale, nRenderScaleWidth, nRenderScaleHeight);
+                    bIsDecoderSetupSuccess = SetupSoftwareDecoding(nWidth, nHeight, bIsUseRenderScale, nRenderScaleWidth, nRenderScaleHeight);
                 }
 
-                if (!bIsHardwareInitSuccess0)
+                if (!bIsDecoderSetupSuccess)
                 {
                     return false;
                 }

@@ -147,12 +147,12 @@ namespace CyvaRia.Model.Device.Child
 				// 若列表为空直接退出
 				if (listPlaybackFileInfos == null || listPlaybackFileInfos.Count <= 0)
 					return nRet;
-				bool bIsPausePlay = false;
-				bool bIsAccelerateSpeet = false;
-				bool bIsNormalSpeed = false;
+				bool bIsOpenOnly = false;
+				bool bHasStream = false;
+				bool bIsGetLiveNotPlayback = false;
 
-				// Only the playing flag is used; pause and speed outputs are ignored.
-				bool bPlayingFlag = objDevUIStatus.IsChannelPlaying(nPlayChan, bIsNormalSpeed, out bIsPausePlay, out bIsAccelerateSpeet);
+				// Only the playing flag is used; the open-only and stream outputs are ignored.
+				bool bPlayingFlag = objDevUIStatus.IsChannelPlaying(nPlayChan, bIsGetLiveNotPlayback, out bIsOpenOnly, out bHasStream);
 
 				foreach (KeyValuePair<DateTime, CynoNia.Defines.DevPlaybackInfos> objPair in listPlaybackFileInfos)
 				{
