@@ -45,7 +45,7 @@ namespace CyvaRia.SDKHelper
             {
                 // This is the default result for every early return below, including a device that
                 // cannot be found.
-                nResult = (int)CynoNia.ErrorHead.X_CallSdkApiFailedHead;
+                nResult = CynoNia.ErrorHead.X_CallSdkApiFailedHead;
 
                 objOriginalDev = DeviceInfosModule.FindDevice(sDevUniqueKey);
                 if (objOriginalDev == null)
@@ -764,7 +764,7 @@ namespace CyvaRia.SDKHelper
 
                 if (objDevFlagsFromVMS is not null)
                 {
-                    int nDummyUsedNTPValue = (int)CynoNia.ErrorHead.X_ResultSucceedHead;
+                    int nDummyUsedNTPValue = CynoNia.ErrorHead.X_ResultSucceedHead;
                     DeviceCmdManager.HandleGetDeviceTime(ref nDummyUsedNTPValue, ref sDateTimeString, in objDevBaseInfo, ref objDevFlagsFromVMS._objDeviceSystemTime);
                 }
 
@@ -796,7 +796,7 @@ namespace CyvaRia.SDKHelper
                         nLoginUsageType == LoginUsageType.GuardLogin)
                     {
                         // 如果要将ResultCode给到外部 ，该处置为0
-                        nResult = (int)CynoNia.ErrorHead.X_ResultSucceedHead;
+                        nResult = CynoNia.ErrorHead.X_ResultSucceedHead;
                     }
                 }
                 catch (Exception ex)

@@ -1204,7 +1204,7 @@ namespace CyvaRia.SDKHelper
 
                                 arrPlaybackFilesrrangs =
                                     // ReSharper disable once RedundantCast
-                                    StructHelper.StructToBytes((object) objOpenPlaybackInIVY);
+                                    StructHelper.StructToBytes(objOpenPlaybackInIVY);
 
                                 break;
                             default: return nResult;
@@ -1226,7 +1226,7 @@ namespace CyvaRia.SDKHelper
                 {
                     var  objOpenTypeInfo =
                         // ReSharper disable once RedundantCast
-                        (JALVIREX_OpenPlaybackInfo)(object) StructHelper.BytesToStruct(ref arrPlaybackOutArrangs,
+                        (JALVIREX_OpenPlaybackInfo) StructHelper.BytesToStruct(ref arrPlaybackOutArrangs,
                             typeof(JALVIREX_OpenPlaybackInfo));
                     objDeviceInfo._objDynValues.bIsNewIPCPlaybackTime = true;
                     if (objOpenTypeInfo.totalFrame > 0)
@@ -2582,7 +2582,7 @@ namespace CyvaRia.SDKHelper
                         break;
                     }
 
-                    objRecordList = (ALVOVIA_RECORD_LIST_ARGS_TYPE2) (object) StructHelper.BytesToStruct(
+                    objRecordList = (ALVOVIA_RECORD_LIST_ARGS_TYPE2) StructHelper.BytesToStruct(
                         ref arrTmpResultBytes, objRecordList.GetType());
                     if (objRecordList.curCnt == 0)
                     {

@@ -32,11 +32,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
           return nResult;
         }
         string confResult = "";
-        string s = JsonConvert.SerializeObject((object) objNVRLogReqParams);
+        string s = JsonConvert.SerializeObject(objNVRLogReqParams);
         byte[] bytes = System.Text.Encoding.Default.GetBytes(s);
         uint cgi = 26083;
         // The command waits up to 15000 ms for the recorder to answer.
-        nResult = (int) DeviceCmdManager.SetDevCommand(in objDevParams, cgi, bytes, ref confResult, 15000, true, false, default (LoginMode));
+        nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cgi, bytes, ref confResult, 15000, true, false, default (LoginMode));
         dynamic Response;
         DeviceCmdManager.ParseCmdRespToResult(ref confResult, ref nResult, out Response);
         if (nResult != 0)
@@ -57,7 +57,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         if (bIsFirstPage && objNVRLogs.totalCount > 10 && objNVRLogReqParams.count > 10 && nCurCount <= 10)
         {
           bIsNewVersionIVYNVRForMergePlaybackInfos = true;
-          DevFlagsFromVMS devFlags = (DevFlagsFromVMS) null;
+          DevFlagsFromVMS devFlags = null;
           objDevParams.GetDevFlagsFromVMS(ref devFlags);
           if (devFlags != null)
             devFlags._bIsIVYNVRPlaybackSpeedFlag = false;

@@ -98,7 +98,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                             sOneLog.User = strOneLogArray[1];
 
-                            IPAddress ipAddr = new IPAddress((long)Convert.ToInt64(strOneLogArray[2]));
+                            IPAddress ipAddr = new IPAddress(Convert.ToInt64(strOneLogArray[2]));
                             sOneLog.IP = ipAddr.ToString();
 
                             sOneLog.Log = SetupWindowHelper.TransToLogContent(Convert.ToInt32(strOneLogArray[3]));

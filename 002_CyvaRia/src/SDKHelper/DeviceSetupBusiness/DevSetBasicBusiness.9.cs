@@ -41,7 +41,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevFlagsFromVMS objDevFlagsFromVms = null;
                 // If the device flags cannot be read, the method returns the command result,
                 // usually 0, with nothing added to objDisk.
-                if ((object)objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVms) == null)
+                if (objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVms) == null)
                     return nResult;
                 if ((int)objDevFlagsFromVms._nSDKDefinedDevType == (int)SDKDefinedDevType.ALVOVIA_DEV_NVR)
                 {

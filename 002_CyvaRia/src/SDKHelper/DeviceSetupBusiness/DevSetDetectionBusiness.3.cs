@@ -184,7 +184,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string strCmdResp = "";
                 // The request body holds only the channel, built for this device model.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byInBuffer);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, (uint)nCmdID, byInBuffer, ref strCmdResp, 15 * 1000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, byInBuffer, ref strCmdResp, 15 * 1000);
                 DeviceCmdManager.ParseCmdRespToResult(ref strCmdResp, ref nResult, out object objFromJson);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {

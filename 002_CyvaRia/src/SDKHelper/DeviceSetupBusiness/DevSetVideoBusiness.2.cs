@@ -181,7 +181,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] arySendData;
                 // The returned JSON string is kept so the NVR wrapper below can rewrite it;
                 // arySendData is then rebuilt from the rewritten text.
-                sSendData = DevSetBusinessHelper.GetJsonChanModelCmd((int)objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
+                sSendData = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
                 if (objDevParams._IsOperatingIPC == false && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                 {
                     CynoNia.SDK.JsonNVRChanCGI objJsonNVRChanCGI;
@@ -264,7 +264,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ALEXA_ENABLE;
                 string sRetData = "";
                 byte[] arySendData;
-                DevSetBusinessHelper.GetJsonChanModelCmd((int)objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
@@ -335,7 +335,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRetData = "";
 
                 byte[] arySendData;
-                DevSetBusinessHelper.GetJsonChanModelCmd((int)objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arySendData);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRetData, ref nResult, out objTemp);
