@@ -55,7 +55,7 @@ namespace CyvaRia.SDKHelper
             objJsonNVRChanCGI = null;
             // Callers get this command ID even when building the JSON below throws, because it is
             // assigned before the try.
-            nCommandId        = 26189u; // default cmd
+            nCommandId        = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEND_NORVENIX_CGI; // default cmd
 
             // Any exception is logged and swallowed. objJsonNVRChanCGI may then still be null, and
             // sJson keeps its input value.
@@ -113,7 +113,7 @@ namespace CyvaRia.SDKHelper
                     return nResult;
                 }
                 //--------------
-                uint nCommand     = 26087u; // get device ports info
+                uint nCommand     = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PORT_INFO; // get device ports info
                 string sResponse  = "";
                 // The request body carries only the operate channel. For example, channel 2 gives
                 // {"channel":2}.
@@ -172,7 +172,7 @@ namespace CyvaRia.SDKHelper
                 objDevParams.GetDevFlagsFromVMS(ref objDevFlags);
 
                 //--------------
-                uint nCommand     = 30021; // get device ip config
+                uint nCommand     = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NET_PARAM; // get device ip config
                 string sResponse  = "";
 
                 //
@@ -371,7 +371,7 @@ namespace CyvaRia.SDKHelper
             string sDevUniqueKey,
             byte[] szCommand,
             ref string sResponse,
-            int nTimeOut = 15000
+            int nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS
         ) {
             //--------------
             int nResult = 1; // other error
@@ -518,7 +518,7 @@ namespace CyvaRia.SDKHelper
             uint           nCommand,
             byte[]         szCommand,
         ref string       sResponse,
-            int            nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+            int            nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                             // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
             bool           bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
             bool           bIsCallAtUpgrade = false // for control viewbase login behavior
@@ -558,7 +558,7 @@ namespace CyvaRia.SDKHelper
                uint                       nCommand,
                byte[]                     szCommand,
                ref string                    sResponse,
-               int                         nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+               int                         nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                                            // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
                bool                        bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
                bool                        bIsCallAtUpgrade = false // for control viewbase login behavior
@@ -602,10 +602,10 @@ namespace CyvaRia.SDKHelper
                     // A null device returns the handle-not-found code without any SDK call.
                     return nResult;
                 }
-                // This is not 26021, so the sleep-timer pre-step inside SetDevCommandInFinalEx
+                // This is not IVY_CTRL_MSG_GET_SYSTEM_TIME, so the sleep-timer pre-step inside SetDevCommandInFinalEx
                 // does not fire again for this command. That keeps the two methods from calling
                 // each other in a loop.
-                uint nCommand=34073u; // set sleep timer
+                uint nCommand=(uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SLEEP_TIMER; // set sleep timer
                 // The reply is not read, and only the result code is logged and returned.
                 string sResponse=string.Empty;
 
@@ -692,7 +692,7 @@ namespace CyvaRia.SDKHelper
             uint                   nCommand,
             byte[]                 szCommand,
         ref string               sResponse,
-            int                    nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+            int                    nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                                     // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
             bool                   bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
             bool                   bIsCallAtUpgrade=false, // for control viewbase login behavior
@@ -743,8 +743,8 @@ namespace CyvaRia.SDKHelper
                 ALVOVIA_COMMAND_ID nApiCommand = (ALVOVIA_COMMAND_ID)nCommand;
 
                 //@ for DVR/NVR's sleep control
-                if (1001 == (int)objDevFlags._nDevKitType && 26021 == (int)nApiCommand) {
-                    // For kit type 1001 and command 26021 the sleep timer command is sent first.
+                if (DevKitType.LowPower == objDevFlags._nDevKitType && ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME == nApiCommand) {
+                    // For a LowPower kit and IVY_CTRL_MSG_GET_SYSTEM_TIME the sleep timer command is sent first.
                     // Its result is not used, so a failure there does not stop the main command.
                     SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause bug267386707 will make no video at the first time ater enter this page.
                 }
@@ -802,7 +802,7 @@ namespace CyvaRia.SDKHelper
             uint           nCommand,
             byte[]         szCommand,
         ref string       sResponse,
-            int            nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+            int            nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                             // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
             bool           bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
             bool           bIsCallAtUpgrade=false, // for control viewbase login behavior
@@ -858,10 +858,10 @@ namespace CyvaRia.SDKHelper
 
                 //@ for DVR/NVR's sleep control
                 ALVOVIA_COMMAND_ID nApiCommand = (ALVOVIA_COMMAND_ID)nCommand;
-                // The same kit 1001 and command 26021 pre-step runs here, and its result is
+                // The same LowPower-kit and IVY_CTRL_MSG_GET_SYSTEM_TIME pre-step runs here, and its result is
                 // ignored.
-                if (1001 == (int)objDevFlags._nDevKitType && 26021 == (int)nApiCommand) {
-                    // The timer command uses 34073, so this call does not re-enter this branch.
+                if (DevKitType.LowPower == objDevFlags._nDevKitType && ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME == nApiCommand) {
+                    // The timer command is IVY_CTRL_MSG_SET_SLEEP_TIMER, so this call does not re-enter this branch.
                     SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause bug267386707 will make no video at the first time ater enter this page.
                 }
 
@@ -981,15 +981,15 @@ namespace CyvaRia.SDKHelper
                 switch (nCommand)
                 {
                     // commands carrying account data: only lengths are written.
-                    case 22019:
-                    // These command IDs carry account data, such as 22019 in AddDeviceAccount.
+                    case (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ADD_ACCOUNT:
+                    // These command IDs carry account data, such as IVY_CTRL_MSG_ADD_ACCOUNT in AddDeviceAccount.
                     // Only lengths are written for them, never the body or reply.
-                    case 36019:
+                    case (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ADD_IPC:
                     // A new ID that carries credentials must be added to this list. Otherwise its
                     // body and reply are written in full.
-                    case 22023:
+                    case (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_CHANGE_USER_INFO:
                     // This is the last of the commands logged by length only.
-                    case 36067:
+                    case (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ACCOUNTS_INFORMATION:
 
                         // sResponse is used by length here and by value below. Both assume it is
                         // non-null, which the callers' initial values provide.
@@ -1043,7 +1043,7 @@ namespace CyvaRia.SDKHelper
             uint                    nCommand,
             byte[]                  szCommand,
             ref string              sResponse,
-            int                     nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+            int                     nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                                      // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
             bool                    bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
             bool                    bIsCallAtUpgrade = false, // for control viewbase login behavior
@@ -1119,7 +1119,7 @@ namespace CyvaRia.SDKHelper
                     uint           nCommand,
                     byte[]         szCommand,
                     ref string     sResponse,
-                    int            nTimeOut = 15000,// 15000 for self-service in TimeSyncPage.
+                    int            nTimeOut = (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS,// 15000 for self-service in TimeSyncPage.
                                                     // Update@2021.11.11 cause answer of long time process like format SD card need to be tested by QA.
                     bool           bIsCallFromSetup = true, // default.For changing iris&gain default limitation when it's true. so that it will be choosed as default value when user to control the device.
                     bool           bIsCallAtUpgrade = false, // for control viewbase login behavior
@@ -1308,14 +1308,14 @@ namespace CyvaRia.SDKHelper
                 // The channel field is the device's channel count from GetDevChannels, not the
                 // operate channel.
                 string sUserInfoJson= "{\"channel\":"+objDevBaseInfos.GetDevChannels().ToString()+",\"name\":\""+ sUserEncoded + "\",\"password\":\"" + sPasswordEncoded + "\",\"privilege\":" + nPrivilege.ToString() + "}";
-                // Command 22019 is in the length-only debug list, so this body is never logged in
+                // IVY_CTRL_MSG_ADD_ACCOUNT is in the length-only debug list, so this body is never logged in
                 // full.
                 byte[] szCommand=Encoding.Default.GetBytes(sUserInfoJson);
 
                 //@ add user
                 nResult=SetDevCommand(
                             in objDevParams,
-                            22019u,
+                            (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ADD_ACCOUNT,
                             szCommand,
                             ref sResponse,
                             25000
@@ -1358,14 +1358,14 @@ namespace CyvaRia.SDKHelper
                 // The name is encoded the same way as in AddDeviceAccount, so both commands refer
                 // to the same account text.
                 string sDelUserJson= "{\"channel\":"+objDevBaseInfos.GetDevChannels().ToString()+",\"name\":\""+ sUserEncoded + "\"}";
-                // Command 22021 is not in the length-only debug list, so this body is logged in
+                // IVY_CTRL_MSG_DEL_ACCOUNT is not in the length-only debug list, so this body is logged in
                 // full when a sink is set.
                 byte[] szCommand=Encoding.Default.GetBytes(sDelUserJson);
 
                 //@ delete user
                 nResult=SetDevCommand(
                             in objDevParams,
-                            22021u,
+                            (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_DEL_ACCOUNT,
                             szCommand,
                             ref sResponse,
                             25000
@@ -1454,7 +1454,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 ///========= step.1 mount SD Card as Final login
-                uint nCommand     = 30057u; // storage mount
+                uint nCommand     = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FTP_START_SERVER; // storage mount
                 // The reply string is reset before each command so that a stale reply is not
                 // reparsed.
                 sResponse         = String.Empty;
@@ -1470,7 +1470,7 @@ namespace CyvaRia.SDKHelper
                                      nCommand,
                                      szBytes,
                                      ref sResponse,
-                                     15000
+                                     (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS
                 );
                 // Success with an empty reply also returns here, because the else branch covers
                 // it.
@@ -1495,7 +1495,7 @@ namespace CyvaRia.SDKHelper
                 }
 
                 ///======  step.2 get device ip
-                nCommand = (uint)30021; // get device ip config
+                nCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NET_PARAM; // get device ip config
                 // The reply is cleared so the mount reply is not read as the IP reply.
                 sResponse = String.Empty;
                 // These bytes come from the same channel JSON as the mount command.
@@ -1506,7 +1506,7 @@ namespace CyvaRia.SDKHelper
                               nCommand,
                               szBytes_ByNetCfg,
                               ref sResponse,
-                              15000
+                              (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS
                           );
 
                 //@2020.3.7 get device ip and update it as following if success.

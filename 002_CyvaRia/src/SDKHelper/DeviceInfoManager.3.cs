@@ -31,7 +31,7 @@ namespace CyvaRia.SDKHelper
                 string strParam = "";
                 byte[] bytesParam = System.Text.Encoding.Default.GetBytes(strParam);
                 string strRespParams = string.Empty;
-                nRet = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, 22025u, bytesParam,
+                nRet = DeviceCmdManager.SetDevCommandInFinalEx(ref objDevBaseInfo, (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO, bytesParam,
                     ref strRespParams);
                 CynoNia.Model.Log.LogHelper.WriteDebugLog(0, CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog | CynoNia.Model.Log.LogWriteFilter._nDevInfoDebugLog, "SendCommand:", objViewDevInfoInDb.DevOperateUniqueKey, "|GET_DEVINFO");
 
@@ -213,7 +213,7 @@ namespace CyvaRia.SDKHelper
                 {
                     //Get max channel num
                     int iMaxCh = 0;
-                    if (ChildProc.SdkProtocolCaller.ALVOVIA_GetModel(objViewDevInfoInDb.DevMapUniqueKey, objViewDevInfoInDb.DevType, objRefDevFlagsFromVMS.LoginHandle, ref iMaxCh, 15000) == 0 && iMaxCh > 0)
+                    if (ChildProc.SdkProtocolCaller.ALVOVIA_GetModel(objViewDevInfoInDb.DevMapUniqueKey, objViewDevInfoInDb.DevType, objRefDevFlagsFromVMS.LoginHandle, ref iMaxCh, CynoNia.SDK.ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS) == 0 && iMaxCh > 0)
                     {
                         objViewDevInfoInDb.Model = iMaxCh;
                     }

@@ -72,9 +72,9 @@ namespace CyvaRia.SDKHelper
 
                     JsonChanStandardization objSet = new JsonChanStandardization();
                     objSet.standardization = 1;
-                    // A device type value of 1001 forces channel 0xff here instead of the caller's
+                    // An ALVOVIA_DEV_JALVIREX_NVR device type forces channel 0xff here instead of the caller's
                     // channel.
-                    objSet.channel = (1001 == (int)objFlagsFromVMS._nSDKDefinedDevType) ? 0xff : nNVRChannel;
+                    objSet.channel = (SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR == objFlagsFromVMS._nSDKDefinedDevType) ? 0xff : nNVRChannel;
                     strSetData = JsonConvert.SerializeObject(objSet);
                 }
                 else

@@ -521,7 +521,7 @@ namespace CyvaRia.SDKHelper
                     string sDispatchServer = LocalConfigHelper._P2PDispatchSrv;
                     if (sDispatchServer != null && sDispatchServer.Length > 0)
                     {
-                        SdkProtocolCaller.ALVOVIA_SetNorvenixDispatchServer(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, nLoginHandle, sDispatchServer, 15000);
+                        SdkProtocolCaller.ALVOVIA_SetNorvenixDispatchServer(objDevInfoInDb.DevMapUniqueKey, objDevInfoInDb.DevType, nLoginHandle, sDispatchServer, ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS);
                     }
                 }
 
@@ -691,10 +691,10 @@ namespace CyvaRia.SDKHelper
                         HandleMaximumUserError(nLoginMode, ref objDevBaseInfo);
                     }
                     // The handle is kept open only when all of these hold: the result is
-                    // in-upgrading, the publish flag is set, the kit type is 1001, and the usage
+                    // in-upgrading, the publish flag is set, the kit type is LowPower, and the usage
                     // is play or normal. Every other failed result destroys the handle that was
                     // created.
-                    bool bShouldCloseUpdatingHandle = IVYPublishDefines._bIsNoLogoutAfterCreateAccount && (int)objDevFlagsFromVMS._nDevKitType is 1001  && (nLoginUsageType is LoginUsageType.LoginForPlay or LoginUsageType.GuardLogin)
+                    bool bShouldCloseUpdatingHandle = IVYPublishDefines._bIsNoLogoutAfterCreateAccount && objDevFlagsFromVMS._nDevKitType is DevKitType.LowPower  && (nLoginUsageType is LoginUsageType.LoginForPlay or LoginUsageType.GuardLogin)
                         && (nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING);
                     if (!(nResult is (int)ALVOVIA_RESULT.IVY_RESULT_SYSTEM_UPGRADING && bShouldCloseUpdatingHandle))
                     {

@@ -13,7 +13,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         #region Hard Disk
 
         /// <summary>
-        /// Sends the disk settings as JSON with command 28045. Returns 267386882 if the view check
+        /// Sends the disk settings as JSON with IVY_CTRL_MSG_SET_STROGE_CONFIG. Returns 267386882 if the view check
         /// fails. Otherwise returns the device result after the response is parsed, where 0 means
         /// success. An exception is logged and leaves nResult as it was at that point.
         /// </summary>
@@ -31,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Encoding.Default is the system ANSI code page, so non-ASCII text in the JSON
                 // depends on the machine's locale.
                 byte[] bData = System.Text.Encoding.Default.GetBytes(jsonString);
-                uint cmdID = 28045;
+                uint cmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_STROGE_CONFIG;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdID, bData, ref sCmdRespContent);
                 DeviceCmdManager.ParseCmdRespToResult(ref sCmdRespContent, ref nResult, out object _);
                 if (nResult != 0)
@@ -53,7 +53,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         #region Format Disk
 
         /// <summary>
-        /// Formats one storage unit using command 26033. The JSON is built by hand from the
+        /// Formats one storage unit using IVY_CTRL_MSG_DISK_FORMAT. The JSON is built by hand from the
         /// channel, the sequence number and the type. The timeout is 15 s.
         /// </summary>
         public static int HandleFormatDisk(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams,
@@ -66,7 +66,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         nResult = 267386882;
                         return nResult;
                 }
-                uint cmdID = 26033;
+                uint cmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_DISK_FORMAT;
                 string sCmdRespContent = string.Empty;
                 string parameterStr = "{" +
                                       "\"channel\":" + objDevParams._nOperateChannel +
@@ -79,7 +79,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                
                 // The send result is translated first. The response is parsed only when the send
                 // succeeded, and the parsed result is translated again.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdID, bData, ref sCmdRespContent, 15*1000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdID, bData, ref sCmdRespContent, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 TranslateFormatError(ref nResult, ref sNotification);
 
@@ -100,7 +100,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         }
 
         /// <summary>
-        /// Formats using the serialized NVRFormatDisk with the same command, 26033. The timeout is
+        /// Formats using the serialized NVRFormatDisk with the same command, IVY_CTRL_MSG_DISK_FORMAT. The timeout is
         /// 120 s here, compared with 15 s for the storage overload.
         /// </summary>
         public static int HandleFormatDisk(ref int nResult, ref string sNotification, in SetupViewDevParams objDevParams,
@@ -116,7 +116,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string  sCmdRespContent = string.Empty;
                 string jsonString = JsonConvert.SerializeObject(objNVRFormatDisk);
                 byte[] bData = System.Text.Encoding.Default.GetBytes(jsonString);
-                uint cmdID = 26033;
+                uint cmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_DISK_FORMAT;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, cmdID, bData, ref sCmdRespContent, 120*1000);
 
                 TranslateFormatError(ref nResult, ref sNotification);

@@ -34,9 +34,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         string confResult = "";
         string s = JsonConvert.SerializeObject(objNVRLogReqParams);
         byte[] bytes = System.Text.Encoding.Default.GetBytes(s);
-        uint cgi = 26083;
+        uint cgi = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LOG;
         // The command waits up to 15000 ms for the recorder to answer.
-        nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cgi, bytes, ref confResult, 15000, true, false, default (LoginMode));
+        nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cgi, bytes, ref confResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default (LoginMode));
         dynamic Response;
         DeviceCmdManager.ParseCmdRespToResult(ref confResult, ref nResult, out Response);
         if (nResult != 0)

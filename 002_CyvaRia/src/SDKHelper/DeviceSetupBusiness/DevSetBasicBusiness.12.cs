@@ -35,7 +35,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 var jMsg = "";
                 // The command takes no body, so an empty payload is sent.
                 var jMsgBytes = Encoding.Default.GetBytes(jMsg);
-                var sCmd = 36073u;
+                var sCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEARCH_DEVS_BY_NVR;
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, sCmd, jMsgBytes, ref sResult);
 
                 dynamic resultJson;

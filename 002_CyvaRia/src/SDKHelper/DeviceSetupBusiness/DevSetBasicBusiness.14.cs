@@ -37,7 +37,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sDataForTransfer = "";
                 // This command sends an empty payload, so arrSendData is a zero-length array.
                 byte[] arrSendData = System.Text.Encoding.Default.GetBytes(sDataForTransfer);
-                UInt32 nCmdTag = 36023;
+                UInt32 nCmdTag = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IPC_LIST_INFO;
                 // Listing can be slow on the recorder, so the timeout is 120000 ms, far longer
                 // than the 15000 ms used by add and delete.
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 120000);
@@ -122,10 +122,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     sDataForTransfer = JsonConvert.SerializeObject(new IVYNVRChildNode(ref objIPCNode));
                     arrSendData = System.Text.Encoding.Default.GetBytes(sDataForTransfer);
                 }
-                UInt32 nCmdTag = 36019;
+                UInt32 nCmdTag = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ADD_IPC;
                 // Only the transport result is checked. The reply text is not parsed, so a
                 // command-level error reported by the device is not seen.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;
@@ -155,7 +155,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRespValueEntityToParse = "";
                 string sDataForTransfer = JsonConvert.SerializeObject(objChanAboutToAdd);
                 byte[] arrSendData = System.Text.Encoding.Default.GetBytes(sDataForTransfer);
-                UInt32 nCmdTag = 26145;
+                UInt32 nCmdTag = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_BEGIN_NVR_IPC_PAIRING;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 60000);
                 Object objRespVal;
 
@@ -186,8 +186,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRespValueEntityToParse = "";
                 string sDataForTransfer = JsonConvert.SerializeObject(objChanAboutToDelete);
                 byte[] arrSendData = System.Text.Encoding.Default.GetBytes(sDataForTransfer);
-                UInt32 nCmdTag = 36021;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, 15000);
+                UInt32 nCmdTag = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_DEL_IPC;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdTag, arrSendData, ref sRespValueEntityToParse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;

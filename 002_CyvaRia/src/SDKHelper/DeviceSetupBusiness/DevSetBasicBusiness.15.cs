@@ -28,8 +28,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				string sParams = "";
                                     // Convert string into byte[] array
 				Byte[] arrGuild = System.Text.Encoding.Default.GetBytes(sParams);
-				uint cmdId = 36039u;
-				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, 15000);
+				uint cmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_AUTO_ADD_DEVICES;
+				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 				// Parsing may turn a transport success into a device error code, so nResult is
 				// checked only after this call.
 				DeviceCmdManager.ParseCmdRespToResult(ref sRemoteResponse, ref nResult, out dynamic objData);
@@ -67,8 +67,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				// decides whether auto-add is switched on or off.
 				string sParams = JsonConvert.SerializeObject(objJsonChanEnable);
 				byte[] arrGuild = System.Text.Encoding.Default.GetBytes(sParams);
-				uint cmdId = 36037u;
-				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, 15000);
+				uint cmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_AUTO_ADD_DEVICES;
+				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 				if (nResult != 0)
 				{
 					return nResult;

@@ -47,7 +47,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCommand = 0x5E3A;
+                uint nCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_MUTE;
                 string sJsonResp = "";
 
                 byte[] getData;
@@ -109,7 +109,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
 
-                uint nCommand = 0x5E38;
+                uint nCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_MUTE;
                 string sJsonResp = "";
 
                 byte[] setData;
@@ -156,7 +156,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // is guaranteed to be ASCII.
                 byte[] input = Encoding.Default.GetBytes(sCmd);
                 string sResult = "";
-                uint command = 0x560B;
+                uint command = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEVINFO;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, input, ref sResult);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResult, ref nResult, out dynamic jsResult);
                 if (0 != nResult)
@@ -185,7 +185,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
 
-                uint nCommand = 0x65E1;
+                uint nCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SESSION_LIST;
                 string sJsonResp = "";
 
                 byte[] getData;

@@ -53,7 +53,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     string uniqueID = "";
                     string queryParam = "{\"start\":" + nStartPos.ToString() + ",\"count\":" + nReadCount.ToString() + "}";
                     byte[] requestBytes = System.Text.ASCIIEncoding.Default.GetBytes(queryParam);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref uniqueID, 15000, true, false, LoginMode.Final);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref uniqueID, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
                     DeviceCmdManager.ParseCmdRespToResult(ref uniqueID, ref nResult, out jsResult);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {

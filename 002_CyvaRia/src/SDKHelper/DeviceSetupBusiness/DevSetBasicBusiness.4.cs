@@ -38,7 +38,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 // Command for the JSON status query; the reply fields below are read by name from
                 // its response.
-                uint commandID = 0x6603;
+                uint commandID = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVICE_STATUS;
 
                 //组织设置命令
                 byte[] cmdSet;

@@ -113,7 +113,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byteJsonCmdRequest);
                 // Waits up to 15000 ms for the disk query, unlike the format call, which uses the
                 // default wait.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, uCmdType, byteJsonCmdRequest, ref sJsonCmdResponse, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, uCmdType, byteJsonCmdRequest, ref sJsonCmdResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 // Parsing may replace nResult with a code from the reply, so the check below
                 // covers both transport and device errors.
                 DeviceCmdManager.ParseCmdRespToResult(ref sJsonCmdResponse, ref nResult, out dynamic objResult);

@@ -40,7 +40,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 listStorageInfos.Clear();
 
                 #region 发送获取指令
-                uint nCmdId = 26031u;
+                uint nCmdId = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DISK_INFO;
                 string sRetMsg = ""; // 返回的JSON消息
                 byte[] szExtraData = null;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out szExtraData);

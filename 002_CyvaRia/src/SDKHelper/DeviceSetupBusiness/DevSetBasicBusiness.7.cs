@@ -47,12 +47,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 //dst.x2
-                nSetCmdType = 26127;//CGI_IBD_DST_X2;
+                nSetCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DST;//CGI_IBD_DST_X2;
                 byte[] jCmd = null;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out jCmd);
                 // The request is scoped to the model and the channel being configured, with a
                 // 15000 timeout.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nSetCmdType, jCmd, ref sSendBuffer, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nSetCmdType, jCmd, ref sSendBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic jResult = null;
                 // Parsing can turn a transport success into a failure code, so nResult is checked

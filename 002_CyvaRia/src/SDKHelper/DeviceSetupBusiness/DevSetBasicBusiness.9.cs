@@ -30,7 +30,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sSendContent = "";
                 string sRecBuf = "";
                 byte[] bySendBuf = Encoding.Default.GetBytes(sSendContent);
-                uint nSubCmd = 26031;
+                uint nSubCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DISK_INFO;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nSubCmd, bySendBuf, ref sRecBuf);
                 // The parse can turn a device error in sRecBuf into a non-zero nResult, so the
                 // check below must come after it.

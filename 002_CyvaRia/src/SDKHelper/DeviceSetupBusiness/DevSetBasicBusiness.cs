@@ -29,7 +29,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdId = 30039;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_P2P_INFO;
                 string ssRespon = "";
 
                 //1.1 构建命令
@@ -117,7 +117,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The channel is always 0 here, not _nOperateChannel.
                 var objSetStatusDefine = new JsonChanCmd() { channel = 0 };
                 string sObjContent = Newtonsoft.Json.JsonConvert.SerializeObject(objSetStatusDefine);
-                uint nCmdId = 26169;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVICE_PRODUCT_CONFIG;
                 // Encoding.Default is the machine's ANSI code page, so non-ASCII text would be
                 // encoded differently from one locale to another.
                 byte[] byteArrayRequest = System.Text.Encoding.Default.GetBytes(sObjContent);
@@ -214,7 +214,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdId = 26059;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_BPI_BATTERY_STATUS;
                 string sResponse = "";
 
                 //1.1 构建命令
@@ -257,7 +257,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdId = 26065;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VOICE_STATE;
                 string ssRespon = "";
 
                 //1.1 构建命令
@@ -300,7 +300,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdId = 26067;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VOICE_STATE;
                 string ssRespon = "";
 
                 //1.1 构建命令

@@ -116,7 +116,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = 267386882;
                     return nResult;
                 }
-                uint nCmd = 24031u;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_MOTION_DETECT_CONFIG;
                 string sCmdResult = "";
                 var sendStr = Newtonsoft.Json.JsonConvert.SerializeObject(objEvriRelMDetectionInfos);
 				// Only NVR channels whose camera has the needed abilities get the payload
@@ -160,7 +160,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = 267386882;
                     return nResult;
                 }
-                uint nCmd = 24031u;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_MOTION_DETECT_CONFIG;
                 string sCmdResult = "";
                 var sendStr = Newtonsoft.Json.JsonConvert.SerializeObject(objOtherMDetection);
 				if (!objDevParams._IsOperatingIPC)
@@ -258,7 +258,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         {
             try
             {
-                uint nCmd = 24031u;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_MOTION_DETECT_CONFIG;
                 string sCmdResult = "";
                 var sendStr = Newtonsoft.Json.JsonConvert.SerializeObject(objMDetection);
 				if (!objDevParams._IsOperatingIPC)

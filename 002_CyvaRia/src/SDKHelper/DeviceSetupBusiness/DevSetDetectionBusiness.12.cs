@@ -31,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 var cmdBytes = Encoding.Default.GetBytes("cmd=getPolygonAreaConfig");
                 // The call blocks for up to 15000 (the last argument), and its result code is kept
                 // in nResult so an empty or unparsable reply still returns it.
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, cmdBytes, ref sRespBody, 15000);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, cmdBytes, ref sRespBody, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic objPolyArea;
                 DeviceCmdManager.ParseCGIRespToResult(ref sRespBody, ref nResult, out objPolyArea);

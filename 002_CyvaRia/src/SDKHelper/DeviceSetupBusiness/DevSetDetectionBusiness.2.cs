@@ -39,7 +39,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     Byte[] tempBuffer = System.Text.Encoding.Default.GetBytes(str);
                     // Waits up to 15000 ms for the device; bIsCallFromSetup is passed through,
                     // whereas the other setters always pass true.
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, bIsCallFromSetup, false, LoginMode.Final);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, bIsCallFromSetup, false, LoginMode.Final);
                     object objData;
                     // Turns the raw device reply into a result code, which may overwrite the code
                     // returned by SetDevCommand.
@@ -79,7 +79,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     uint     nCmdMsg = (uint)DeviceConst.GET_SET_DEV_CMD_TYPE.GET_SET_CMD_TYPE_NEW_ALARM_PUSH;
                     
                     string sJsonGeneral = "";
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
                     object objData;
                     DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
                     if (0 != nResult) { return nResult; }
@@ -115,7 +115,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The request body names only the device model and the channel being operated on.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] bJsonGeneral);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, bJsonGeneral, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, bJsonGeneral, ref sJsonGeneral, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
                 object objData;
                 DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
@@ -225,7 +225,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     uint    nCmdMsg = (uint)DeviceConst.GET_SET_DEV_CMD_TYPE.GET_SET_CMD_TYPE_LINKAGE_PARA;
                     
                     string sJsonGeneral = "";
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, 15000, true, false, LoginMode.Final);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdMsg, tempBuffer, ref sJsonGeneral, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
                     object objData;
                     DeviceCmdManager.ParseCmdRespToResult(ref sJsonGeneral, ref nResult, out objData);
                     if (0 != nResult) { return nResult; }

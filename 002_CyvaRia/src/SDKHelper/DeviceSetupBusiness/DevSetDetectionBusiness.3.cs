@@ -38,7 +38,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     var senddata = System.Text.Encoding.Default.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(item));
                     // Fifteen-second timeout; the response text is then converted into a result
                     // code and a parsed object by the next call.
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, senddata, ref sResponse, 15 * 1000);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, senddata, ref sResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                     object sObject;
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -65,7 +65,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     uint nCmdID = (uint)SDKInterfaceDefine.HI_NET_DEV_COMMAND.HI_NET_DEV_GET_ADVANCE_LINK_INFOS;
                     string sResponse = "";
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, null, ref sResponse, 15 * 1000);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, null, ref sResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                     object sObject;
                     DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -184,7 +184,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string strCmdResp = "";
                 // The request body holds only the channel, built for this device model.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byInBuffer);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, byInBuffer, ref strCmdResp, 15 * 1000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, byInBuffer, ref strCmdResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 DeviceCmdManager.ParseCmdRespToResult(ref strCmdResp, ref nResult, out object objFromJson);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {

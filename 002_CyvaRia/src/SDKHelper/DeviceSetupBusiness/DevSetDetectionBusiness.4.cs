@@ -42,7 +42,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     objDetectionParams._szDetectScheduleTimeUI = new long[7];
                 }
 
-                uint cmdID = 32023;
+                uint cmdID = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IO_ALARM_CONFIG;
                 string sResultBody = "";
 
                 // The JSON is built by hand, so every field must be a plain number and commas must

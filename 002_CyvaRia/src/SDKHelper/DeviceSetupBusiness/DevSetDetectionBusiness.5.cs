@@ -42,7 +42,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // reflects only the detection query.
                 string sErrorInfo = @"";
 
-                uint nCmdID = 32025u;//入侵检测
+                uint nCmdID = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IO_ALARM_CONFIG;//入侵检测
                 byte[] btSend = null;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out btSend);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams,

@@ -41,7 +41,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                nCmdNo = 32041u;
+                nCmdNo = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PEDESTRIAN_DECTECT_CONFIG;
                 szCmdResp = string.Empty;
                 szCmdContent = '{' + "\"isEnable\":" + (objDevDetectAreaStyle._bIsHumanDetectEnable ? "1" : "0") + ',';
                 szCmdContent += "\"channel\":" + objDevParams._nOperateChannel + ',';
@@ -52,7 +52,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 szCmdContent += "\"snapInterval\":" + objDetectionParams._nSnapInterval + ',';
                 // The UI trigger interval is sent reduced by 5 when that stays non-negative;
                 // values below 5 are sent unchanged, so 12 goes out as 7 and 3 goes out as 3.
-                szCmdContent += "\"triggerInterval\":" + ((objDetectionParams._nTriggerInterval - 5 >= 0) ? (objDetectionParams._nTriggerInterval - 5) : (objDetectionParams._nTriggerInterval)) + ',';
+                szCmdContent += "\"triggerInterval\":" + ((objDetectionParams._nTriggerInterval - LightAreaCtrlDefines.MIN_DELAY_SECONDs >= 0) ? (objDetectionParams._nTriggerInterval - LightAreaCtrlDefines.MIN_DELAY_SECONDs) : (objDetectionParams._nTriggerInterval)) + ',';
 
                 // Each schedule entry is appended as raw JSON text, so entries must already be
                 // valid JSON values; a null array yields an empty list "[]".
@@ -90,11 +90,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     }
                     else if (objDevParams._objDeviceRootAbilities._bIVYNewHumanDetectFlag)
                     {
-                        // Newer NVRs keep the same JSON body but take it under command 32121
-                        // instead of 32041; the style flag records which mode was used for later
+                        // Newer NVRs keep the same JSON body but take it under IVY_CTRL_MSG_SET_HUMAN_DECTECT_EX_CONFIG
+                        // instead of IVY_CTRL_MSG_SET_PEDESTRIAN_DECTECT_CONFIG; the style flag records which mode was used for later
                         // reads.
                         objDevDetectAreaStyle._bIsNewIVYHumanDetectMode = true;
-                        nCmdNo = 32121u;
+                        nCmdNo = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_HUMAN_DECTECT_EX_CONFIG;
                     }
                 }
 

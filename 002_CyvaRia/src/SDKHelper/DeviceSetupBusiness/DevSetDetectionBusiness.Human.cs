@@ -51,7 +51,7 @@ public partial class DevSetDetectionBusiness
 
             // The 15000 timeout passed here is the same value every device request in this class
             // uses.
-            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sResp, 15000);
+            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
             //解析返回的结果
             DeviceCmdManager.ParseCGIRespToResult(ref sResp, ref nResult, out var errMsg);
         }
@@ -100,7 +100,7 @@ public partial class DevSetDetectionBusiness
             sVectorRes = "";
             sResp = "cmd=getFaceDetectConfig";
             b = System.Text.Encoding.Default.GetBytes(sResp);
-            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sVectorRes, 15000);
+            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sVectorRes, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
             // An empty reply with a zero result counts as success while leaving objOMLFaceParams
             // null.
             if (nResult == 0 && sVectorRes.Length > 0)
@@ -171,7 +171,7 @@ public partial class DevSetDetectionBusiness
             sResp += "&isEnable=" + objOMLFaceParams.isEnable + "&isTrackEnable=" + objOMLFaceParams.isTrackEnable + "&linkage=" + objOMLFaceParams.linkage + "&snapInterval=" + objOMLFaceParams.snapInterval + "&sensitivity=" + objOMLFaceParams.sensitivity + "&triggerInterval=" + objOMLFaceParams.triggerInterval;
 
             b = System.Text.Encoding.Default.GetBytes(sResp);
-            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sVectorRes, 15000);
+            nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, b, ref sVectorRes, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
             if (nResult == 0 && sVectorRes.Length > 0)
             {
                 DeviceCmdManager.ParseCGIRespToResult(ref sVectorRes, ref nResult, out dynamic dlgResult);
@@ -213,21 +213,21 @@ public partial class DevSetDetectionBusiness
             {
                 // Every alarm is sent even after an earlier one fails; nResult keeps the last
                 // nonzero code, so one failure among five still shows up.
-                SetOtherAlarm(ref nRetCode, in objDevParams, 36043, objOtherAlarm.objHDDLost);
+                SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_HDD_LOST, objOtherAlarm.objHDDLost);
 
                 if (nRetCode != 0)
                 {
                     nResult = nRetCode;
                 }
 
-                SetOtherAlarm(ref nRetCode, in objDevParams, 36047, objOtherAlarm.objHDDFull);
+                SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_HDD_FULL, objOtherAlarm.objHDDFull);
 
                 if (nRetCode != 0)
                 {
                     nResult = nRetCode;
                 }
 
-                SetOtherAlarm(ref nRetCode, in objDevParams, 36051, objOtherAlarm.objHDDError);
+                SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_HDD_ERROR, objOtherAlarm.objHDDError);
 
                 if (nRetCode != 0)
                 {
@@ -245,10 +245,10 @@ public partial class DevSetDetectionBusiness
             }
 
             // Video-loss and network-fault alarms are sent either from the SB alarm menu or for
-            // any device whose SDK type is 1001, whatever the menu.
-            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || (int)devSBFlags._nSDKDefinedDevType == 1001)
+            // any ALVOVIA_DEV_JALVIREX_NVR device, whatever the menu.
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || devSBFlags._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
             {
-                SetOtherAlarm(ref nRetCode, in objDevParams, 36055, objOtherAlarm.objVideoLost);
+                SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_VIDEO_LOST, objOtherAlarm.objVideoLost);
 
                 if (nRetCode != 0)
                 {
@@ -256,10 +256,10 @@ public partial class DevSetDetectionBusiness
                 }
 
                 // From the SB alarm menu only video loss is sent; the network-fault alarm goes out
-                // only when the type-1001 flag brought us here.
+                // only when the ALVOVIA_DEV_JALVIREX_NVR type brought us here.
                 if (nCallAtMenu != DeviceSetupMenu.NVRVideoAlarm)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
                 {
-                    SetOtherAlarm(ref nRetCode, in objDevParams, 36059, objOtherAlarm.objNetError);
+                    SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_NET_ERROR, objOtherAlarm.objNetError);
 
                     if (nRetCode != 0)
                     {
@@ -295,7 +295,7 @@ public partial class DevSetDetectionBusiness
 
             if (nCallAtMenu == DeviceSetupMenu.NVRHDDAlarm || nCallAtMenu == DeviceSetupMenu.NVROtherAlarm)
             {
-                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36045, ref objOtherAlarm.objHDDLost);
+                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_HDD_LOST, ref objOtherAlarm.objHDDLost);
 
                 // A capacity of zero or less read back from the device is forced to 1, and this
                 // runs even when the read failed; GetOtherAlarm already resets capacity to 1
@@ -310,14 +310,14 @@ public partial class DevSetDetectionBusiness
                     nResult = nRetCode;
                 }
 
-                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36049, ref objOtherAlarm.objHDDFull);
+                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_HDD_FULL, ref objOtherAlarm.objHDDFull);
 
                 if (nRetCode != 0)
                 {
                     nResult = nRetCode;
                 }
 
-                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36053, ref objOtherAlarm.objHDDError);
+                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_HDD_ERROR, ref objOtherAlarm.objHDDError);
 
                 if (nRetCode != 0)
                 {
@@ -334,9 +334,9 @@ public partial class DevSetDetectionBusiness
 
             // Reading follows the same menu and device-type rules as HandleSetOtherAlarm, so a
             // read and a later write touch the same set of alarms.
-            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || (int)devSBFlags._nSDKDefinedDevType == 1001)  //仅该类型(1001)NVR设备才读取网络视频异常。
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || devSBFlags._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)  //仅该类型(1001)NVR设备才读取网络视频异常。
             {
-                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36057, ref objOtherAlarm.objVideoLost);
+                GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_VIDEO_LOST, ref objOtherAlarm.objVideoLost);
 
                 if (nRetCode != 0)
                 {
@@ -345,7 +345,7 @@ public partial class DevSetDetectionBusiness
 
                 if (nCallAtMenu != DeviceSetupMenu.NVRVideoAlarm)  //该类NVR的网络视频故障与视频丢失为同一个命令分别控制。
                 {
-                    GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, 36061, ref objOtherAlarm.objNetError);
+                    GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_NET_ERROR, ref objOtherAlarm.objNetError);
 
                     if (nRetCode != 0)
                     {
@@ -392,7 +392,7 @@ public partial class DevSetDetectionBusiness
             // The request body is JSON holding only the channel.
             var b = System.Text.Encoding.Default.GetBytes(JsonConvert.SerializeObject(objJsonChanStandardization));
 
-            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.Final);
+            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
             //解析返回的结果
             DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out var errMsg);
             if (nResult != 0)
@@ -427,7 +427,7 @@ public partial class DevSetDetectionBusiness
             var sPostbody = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRAlarmStatus);
             var b = System.Text.Encoding.Default.GetBytes(sPostbody);
 
-            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, 15000, true, false, LoginMode.Final);
+            nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, b, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
             //解析返回的结果
             DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out var errMsg);
             // A nonzero result after parsing returns early, and the record is not changed apart

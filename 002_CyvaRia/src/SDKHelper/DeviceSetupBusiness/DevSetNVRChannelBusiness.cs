@@ -308,12 +308,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
 				// The request body carries only model and operating channel; the reply holds
 				// enable plus a list of rectangles.
-				uint nCmdType = 36065u;
+				uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_VIDEO_MASK;
 				string sOutputJson = "";
 
 				DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel,(uint)objDevParams._nOperateChannel, out var outputBuff);
 
-				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, outputBuff, ref sOutputJson, 15000);
+				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, outputBuff, ref sOutputJson, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
 				DeviceCmdManager.ParseCmdRespToResult(ref sOutputJson, ref nResult, out dynamic objResponseValue);
 				if (nResult != 0)
@@ -363,12 +363,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				string sOutputJson = "";
 				// The whole mask object, including every rectangle, is sent as one JSON body.
 				string sCmdJson = JsonConvert.SerializeObject(objVideoMask);
-				uint nCmdType = 36063u;
+				uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_VIDEO_MASK;
 				// Encoding.Default is the system ANSI code page on .NET Framework, so non-ASCII
 				// text in the JSON depends on the machine's locale.
 				var inputBuff = Encoding.Default.GetBytes(sCmdJson);
 
-				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff, ref sOutputJson, 15000);
+				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff, ref sOutputJson, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
 				DeviceCmdManager.ParseCmdRespToResult(ref sOutputJson, ref nResult, out object _);
 				if (nResult != 0)
@@ -396,10 +396,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				// The query is sent with an empty body; the device reply alone supplies channel
 				// and enable.
 				string pInputJson = "";
-				uint nCmdType = 36029u;
+				uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WIFI_CHANNEL;
 				var inputBuff1 = Encoding.Default.GetBytes(pInputJson);
 				
-				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff1, ref sOutputJson, 15000);
+				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff1, ref sOutputJson, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 				
 				DeviceCmdManager.ParseCmdRespToResult(ref sOutputJson, ref nResult, out dynamic objResponseValue);
 				if (nResult != 0)
@@ -439,10 +439,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				// The caller's channel and enable values are serialised as given; no range is
 				// checked before sending.
 				string sCmdJson = JsonConvert.SerializeObject(objJsonChanEnable);
-				uint nCmdType = 36031u;
+				uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_WIFI_CHANNEL;
 				var inputBuff1 = Encoding.Default.GetBytes(sCmdJson);
 
-				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff1, ref sOutputJson, 15000);
+				nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdType, inputBuff1, ref sOutputJson, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
 				DeviceCmdManager.ParseCmdRespToResult(ref sOutputJson, ref nResult, out object _);
 				if (nResult != 0)

@@ -42,9 +42,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out buffer);
                 string strResp = "";
                 //发送查询无线配置命令
-                uint command = 30025;
+                uint command = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WIFI_PARAM;
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
-                    ref strResp, 15000, true, false, LoginMode.Final);
+                    ref strResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
                 dynamic strResp2;
                 DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
@@ -92,9 +92,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     !objDevBaseInfo.IsModelBetween(1000, 3000, true) && objDevBaseInfo._objInfoInDb.Model != 5094)
                 {
                     //如果是NVR相关设备，再发送一条命令查询网络模式
-                    command = 30060;
+                    command = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NET_MODE;
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
-                        ref strResp, 15000, true, false, LoginMode.Final);
+                        ref strResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
                     DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
                     if (nResult != 0)

@@ -19,11 +19,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = 267386882;
                     return nResult;
                 }
-                uint nCommand = 26087u;
+                uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PORT_INFO;
                 string sResult = "";
                 byte[] sRequest;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sRequest);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, sRequest, ref sResult, 15000, bIsCallFromSetup);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, sRequest, ref sResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, bIsCallFromSetup);
                 // The reply must be parsed before nResult is tested, since this call can change
                 // nResult from the reply's content.
                 DeviceCmdManager.ParseCmdRespToResult(ref sResult, ref nResult, out object _);

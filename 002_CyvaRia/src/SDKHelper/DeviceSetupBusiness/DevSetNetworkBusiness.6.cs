@@ -32,7 +32,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 #region Get
                 {
-                    uint nCommand = 30035u;
+                    uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DDNS_CONFIG;
                     var bSendBuf = default(byte[]);
                     DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out bSendBuf);
                     string sRecvBuf = "";

@@ -52,7 +52,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The device gets 15000 ms to reply; ParseCmdRespToResult may turn a transport
                 // success into an error from the reply body, so nResult is checked only after
                 // parsing.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -84,7 +84,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] byParam;
                 // The GET request carries only the model and channel as JSON.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byParam);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -123,7 +123,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // UPnP is sent as 1 or 0 rather than true or false.
                 sStrCmd = sStrCmd + "\"enable\":" + (bIsEnableUpnp? "1" : "0") + "}";
                 byte[] byCmd = Encoding.Default.GetBytes(sStrCmd);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byCmd, ref sRespBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -155,7 +155,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //生成json格式参数
                 byte[] byParam;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byParam);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nOperateAPI, byParam, ref sRespBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objJsonResult;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out objJsonResult);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)

@@ -43,7 +43,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // The save and the test use different command ids, and the JSON field names below
                 // differ between the two commands.
-                nCmdId = objFtpParams._bIsSaveNotTestClick ? 30051u : 30055u;
+                nCmdId = objFtpParams._bIsSaveNotTestClick ? (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_FTP_CONFIG : (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FTP_TEST;
                 sInput = "{\"ftpPort\":" + objFtpParams._nFTPPort.ToString() + ",";
                 sInput += "\"mode\":" + objFtpParams._nFTPMode.ToString() + ",";
                 // Credentials are sent as Base64 of the bytes in the system default code page, not
@@ -127,7 +127,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmdId = 30047u;
+                uint nCmdId = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SMTP_CONFIG;
                 string sRetJsonString = "";
 
                 byte[] byInput;
@@ -266,7 +266,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 // Unlike the FTP command, the server field is not encoded here.
-                uint nCmdId = bTrueIsSaveMailFalseIsTest ? 30045u : 30049u;
+                uint nCmdId = bTrueIsSaveMailFalseIsTest ? (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG : (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
                 string sInput = JsonConvert.SerializeObject(objMailConfigInSet);
                 if (!bTrueIsSaveMailFalseIsTest)
                 {

@@ -71,9 +71,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     }
                 }
 
-                // 30045 saves and 30049 tests. HandleSetMail and HandleTestMail use the same
+                // IVY_CTRL_MSG_SET_SMTP_CONFIG saves and IVY_CTRL_MSG_SMTP_TEST tests. HandleSetMail and HandleTestMail use the same
                 // codes.
-                uint nConfigCheck = (uint)(bTrueIsSaveMailFalseIsTest ? 30045 : 30049);
+                uint nConfigCheck = bTrueIsSaveMailFalseIsTest ? (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG : (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objMail);
                 if (!bTrueIsSaveMailFalseIsTest)
                 {
@@ -234,14 +234,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 SDKDefinedDevType nDevtype = objFlags._nSDKDefinedDevType;
                 string sResp = "";
-                uint nConfigCheck = 30047;
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SMTP_CONFIG;
                 byte[] Json;
                 // The request body holds only the model and channel, so the device returns the
                 // settings for that channel.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out Json);
-                // The explicit 15000 timeout is passed here and in the handlers below. The Auth2
+                // The explicit COMMAND_TIMEOUT_MS (15000) is passed here and in the handlers below. The Auth2
                 // path above uses the call's default.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -291,8 +291,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The payload is encoded with the ANSI code page, as in the mail handlers, so
                 // non-ASCII fields depend on the system locale.
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = 30045;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, 15000);
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -331,8 +331,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objEmailInfo);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = 30049;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, 15000);
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -378,10 +378,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string sResp = "";
-                uint nConfigCheck = 30053;
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_FTP_CONFIG;
                 byte[] Json;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out Json);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -427,9 +427,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRFtp);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                // 30051 saves, 30053 reads and 30055 tests the FTP settings.
-                uint nConfigCheck = 30051;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, 15000);
+                // SET_FTP_CONFIG saves, GET_FTP_CONFIG reads and FTP_TEST tests the FTP settings.
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_FTP_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -468,8 +468,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRFtp);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = 30055;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, 15000);
+                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FTP_TEST;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);

@@ -42,7 +42,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The self-test always requests zero minutes. No caller value reaches this field.
                 int minites = 0;
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "";
 
@@ -65,7 +65,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
                 // The timeout is 15000, the same for every command in this class.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -106,7 +106,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 dynamic objConfigResp = null;
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_GET_PRESET_PTINT_INFO).ToString() + "}";
@@ -120,7 +120,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 // An empty reply with a zero transport result skips parsing, so the method returns
                 // 0 with a null array.
@@ -231,7 +231,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
 
                 // The value is sent as "time" exactly as given. No range check is applied here.
@@ -250,7 +250,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -283,7 +283,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "";
 
@@ -300,7 +300,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -333,7 +333,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
 
                 string sSetPTZCommand = "";
@@ -349,7 +349,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -382,7 +382,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
 
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_CRUISE_CTRL_MODE).ToString() + ",";
@@ -397,7 +397,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -433,7 +433,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_GET_CRUISE_CTRL_MODE).ToString() + "}";
 
@@ -445,7 +445,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object objConfigResp;
 
@@ -488,7 +488,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_GET_CRUISE_LOOP_TIME).ToString() + "}";
 
@@ -501,7 +501,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object objConfigResp;
 
@@ -546,7 +546,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_GET_CRUISE_CUSTOM_TIME).ToString() + "}";
 
@@ -559,7 +559,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object objConfigResp;
 
@@ -607,7 +607,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_CRUISE_GET_LOOP_COUNT).ToString() + "}";
 
@@ -620,7 +620,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object objConfigResp;
 
@@ -663,7 +663,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // fall through to the default body, which carries only the cmd field.
                 IVY_PTZ_CMD eCmd = (IVY_PTZ_CMD)nPTZCmd;
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
 
                 string sResp = "";
                 string sSetPTZCommand = "";
@@ -717,7 +717,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
 
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object do_obj;
 
@@ -752,7 +752,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uiCommand = 26029;
+                uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
 
                 // A cruise route takes two commands, sent in order. The first sends the ordered
@@ -789,7 +789,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 byte[] sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
                 object objConfigResp;
 
@@ -845,7 +845,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 sCommand = System.Text.Encoding.Default.GetBytes(sSetPTZCommand);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
 
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);

@@ -43,11 +43,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The offline command always targets channel 0, the device itself, whatever
                 // channel is selected.
                 objJsonChan.channel = 0; //设置设备脱机时间,只能设备自己
-                uint nCmd = 34075;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SLEEP_IMMEDIATELY;
                 string sRespParam = "";
                 string sParam = Newtonsoft.Json.JsonConvert.SerializeObject(objJsonChan);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParam);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -76,11 +76,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Channel is fixed at 0, so this always restarts the device and never a single
                 // channel.
                 objJsonChan.channel = 0;
-                uint nCmd = 26023;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_REBOOT_SYSTEM;
                 string sRespParam = "";
                 string sParam = Newtonsoft.Json.JsonConvert.SerializeObject(objJsonChan);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParam);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -106,7 +106,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCmd = 26113;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_TIMING_REBOOT;
                 string sRespParam = "";
                 // The JSON is built by hand. intervalDay is written as the integer value and
                 // isEnable as 1 or 0, not as true or false. For example, 7 days, enabled gives
@@ -114,7 +114,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sParam = "{\"intervalDay\":" + objRebootScheduleInfos.nIntervalRebootTime + ",";
                 sParam += "\"isEnable\":" + ((true == objRebootScheduleInfos.bIsTimingReboot)?"1":"0") + "}";
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParam);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -140,11 +140,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCmd = 26111;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_TIMING_REBOOT;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -185,11 +185,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 CynoNia.SDK.JsonChanModel objJsonChan = new CynoNia.SDK.JsonChanModel();
                 // A factory reset always targets channel 0; a single channel cannot be reset.
                 objJsonChan.channel = 0; //恢复出厂,只能设备自己
-                uint nCmd = 26027;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FACTORY_RESET;
                 string sRespParam = "";
                 string sParam = Newtonsoft.Json.JsonConvert.SerializeObject(objJsonChan);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParam);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -245,13 +245,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 //先前预操作
                 PreJobForUpgrading(false, in objDevParams);
-                uint nCmd = 26109;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_REMOVE_PATCH;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
                 // The two trailing flags match those used by the firmware commands. Patch removal
                 // goes through the same upgrade path, after PreJobForUpgrading.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000, true, true);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, true);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -276,13 +276,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCmd = 22025;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEVINFO;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 // The caller's nNVRChan is sent in place of the operating channel, so any NVR
                 // channel can be queried without switching channels.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)nNVRChan, out arrSetParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -333,7 +333,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objUpgradeInfos.type = 1;
                 objUpgradeInfos.bitCh = nBitChans;
                 string sRespParam = "";
-                uint nCmd = 26035;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ONLINE_UPGRADE;
                 string sParams = Newtonsoft.Json.JsonConvert.SerializeObject(objUpgradeInfos);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParams);
                 // The 600000 ms timeout (10 min) covers the device downloading the package itself.
@@ -405,7 +405,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The file name is sent as Base64 of its bytes in the default code page. Base64
                 // contains no quote or backslash, so the hand-built JSON below needs no escaping.
                 string sDownloadFile = CynoNia.Model.WinApi.StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(sDevSysRestoreFile));
-                uint nCmd = 26107;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_UPGRADE_BY_FILE;
                 string sRespParam = "";
                 string sParams = "{\"fileName\":\"" + sDownloadFile + "\"}";
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParams);
@@ -435,7 +435,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
                 string sDownloadFile = CynoNia.Model.WinApi.StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(sDevSysRestoreFile));
-                uint nCmd = 26129;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_UPGRADE_IPC_BY_FILE;
                 string sRespParam = "";
                 // nCombinedChan is written as a raw JSON number. The name suggests the channels
                 // are combined into one value.
@@ -527,11 +527,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The local file path is sent as Base64 in the url field. The device must be able
                 // to reach that location for the import to work.
                 string sDownloadFile = CynoNia.Model.WinApi.StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(sImportFile));
-                uint nCmd = 26103;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_IMPORT_CONFIG_FILE;
                 string sRespParam = "";
                 string sParams = "{\"url\":\"" + sDownloadFile + "\"}";
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -569,11 +569,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // from the database are current. The result of this call is overwritten by the
                 // command below.
                 nResult = DeviceInfoManager.UpdateDevNetInfos(ref objDevBaseInfos, true); //需要，更新网络信息
-                uint nCmd = 26105;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_CONFIG_FILE_NAME;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -643,8 +643,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                uint nCmd = 26051;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_MAINTAIN_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -695,8 +695,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // device reads. They mirror the keys read back in HandleGetAutoReboot.
                 string sAutoRebootInfos = Newtonsoft.Json.JsonConvert.SerializeObject(objAutoRebootInfos);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sAutoRebootInfos);
-                uint nCmd = 26049;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_MAINTAIN_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -722,11 +722,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCmd = 36067;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ACCOUNTS_INFORMATION;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -844,11 +844,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = (int)ALVOVIA_RESULT.IVY_RESULT_BAD_PARAMS;
                     return nResult;
                 }
-                uint nCmd = 26085;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_USER_LIST;
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -968,8 +968,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRespParam = "";
                 byte[] arrSetParams;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrSetParams);
-                uint nCmd = 36067;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ACCOUNTS_INFORMATION;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)
@@ -1009,7 +1009,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         }
         
         /// <summary>
-        /// Writes the full account list back to the device with command 36069.
+        /// Writes the full account list back to the device with IVY_CTRL_MSG_SET_ACCOUNTS_INFORMATION.
         /// </summary>
         public static int HandleSetAccounts(ref int nResult, ref string sNotification, in Defines.SetupViewDevParams objDevParams, 
             ref CynoNia.Defines.DeviceDefines.NVRAccountInfoss objNVRAccounts)
@@ -1055,8 +1055,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sRespParam = "";
                 string sAccounts = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRRevAccounts);
                 byte[] arrSetParams = System.Text.Encoding.Default.GetBytes(sAccounts);
-                uint nCmd = 36069;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, 15000);
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ACCOUNTS_INFORMATION;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, arrSetParams, ref sRespParam, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
                 dynamic objResJsonResults;
                 DeviceCmdManager.ParseCmdRespToResult(ref sRespParam, ref nResult, out objResJsonResults);
                 if (nResult != 0)

@@ -35,12 +35,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 JsonChanModel objVideoColor = new JsonChanModel();
                 objVideoColor.channel = objDevParams._objDeviceInfo._objBaseInfos.GetDevChannels();
 
-                uint nCmdType = 26135u;
+                uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IMAGE_COLOR;
                 string strParam = "";
                 string strRequest = JsonConvert.SerializeObject(objVideoColor);
 
                 byte[] baSend = Encoding.Default.GetBytes(strRequest);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdType, baSend, ref strParam, 15000, true, false, default(LoginMode));
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdType, baSend, ref strParam, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default(LoginMode));
 
                 // Parsing can replace a successful send code with an error from the reply, so
                 // nResult is checked only after this call.

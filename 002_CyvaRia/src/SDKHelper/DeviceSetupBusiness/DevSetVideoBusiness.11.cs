@@ -34,7 +34,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uCmdType = 24041;
+                uint uCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENVIRONMENT;
                 string strResp = "";
                 // The request carries only the model and channel, so every channel is queried with
                 // its own command.
@@ -82,7 +82,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint uCmdType = 24045;
+                uint uCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_OSD_PARAM;
                 string strResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel,
                     (uint)objDevParams._nOperateChannel,
@@ -126,7 +126,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string strResp = "";
                 //1. 设置协议
-                uint uCmdType = 24043;
+                uint uCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_OSD_PARAM;
 
                 // The caller's object is sent as is, so its channel and other fields must already
                 // be filled in before the call.
@@ -179,11 +179,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nDispaySetFlag += objDevOSDInfos.bIsDisplayTime ? 1 : 0;    // 1：OSD上显示日期 
                 nDispaySetFlag += objDevOSDInfos.bIsDisplayName ? 2 : 0;    // 2：OSD上显示名称
                 //1. 设置协议
-                uint uCmdType = 24043;
+                uint uCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_OSD_PARAM;
                 string strResp = "";
 
                 // The body is built by hand, so the field names and the channel number must match
-                // what command 24043 expects; the values are plain integers and need no quoting.
+                // what IVY_CTRL_MSG_SET_OSD_PARAM expects; the values are plain integers and need no quoting.
                 string strJosnCmd = "{\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 strJosnCmd += "\"osdType\":" + nDispaySetFlag.ToString() + ",";
                 strJosnCmd += "\"dispPos\":" + objDevOSDInfos.nDisplayPosition.ToString() + "}";

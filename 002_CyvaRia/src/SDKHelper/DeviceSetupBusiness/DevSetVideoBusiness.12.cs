@@ -27,14 +27,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
                 
-                uint unCmdId = 24045u;
+                uint unCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_OSD_PARAM;
 
                 string sPayload = "";
 
                 byte[] sMessageCmd;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sMessageCmd);
                
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
 
@@ -91,7 +91,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint unCmdId = 30041u;
+                uint unCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_NETWORK_ADAPTATION;
 
                 string sPayload = "";
 
@@ -99,7 +99,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Sends the caller's flag as 1 or 0 for the operating channel.
                 DevSetBusinessHelper.GetJsonChanEnableCmd(bIsNAASet ? 1 : 0, (uint)objDevParams._nOperateChannel, out sMessageCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCmdRespToResult(ref sPayload, ref nResult, out objBack);
@@ -127,14 +127,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint unCmdId = 30043u;
+                uint unCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NETWORK_ADAPTATION;
 
                 string sPayload = "";
 
                 byte[] sMessageCmd;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sMessageCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, 15000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCmdRespToResult(ref sPayload, ref nResult, out objBack);
@@ -173,7 +173,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sCgi = "cmd=getHdrMode";
                 byte[] sCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
            
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, 15000);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCGIRespToResult(ref sPayload, ref nResult, out objBack);
@@ -222,7 +222,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] sCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
                 string sPayload = string.Empty;
                 
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, 15000);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 // The reply body is not parsed here, so a zero result with a non-empty payload is
                 // taken as success.

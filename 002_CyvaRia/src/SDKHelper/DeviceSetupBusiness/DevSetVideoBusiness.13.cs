@@ -31,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 //****************************************** 1. 构造设备指令参数 ******************************************//
                 String sCmdResponse = "";
                 byte[] BTSendCmd;
-                uint nCommandCode = 26133;
+                uint nCommandCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WDR;
 
                 string sPostParam = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out BTSendCmd);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommandCode, BTSendCmd, ref sCmdResponse);
@@ -82,7 +82,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The set request carries no channel field, unlike the day/night set command, so
                 // the command goes to whichever target objDevParams addresses.
                 sCmdResponse = "";
-                nCommandCode = 26079;
+                nCommandCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_WDR;
 
                 sCmdResponse = "";
                 // Body is fixed JSON with mode 1 when WDR is on and 0 when off, e.g. {"mode":1}.
@@ -117,7 +117,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCommandCode = 26063;
+                uint nCommandCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LED_STATE;
                 String sRSString = "";
 
                 byte[] BTSendCmd;
@@ -158,7 +158,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 //****************************************** 1. 构造设备指令参数 ******************************************//
                 String sCmdResponse = "";
-                uint nCommandCode = 24055;
+                uint nCommandCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DAY_NIGHT_MODE;
                 //注意：1. 此指令会使用设备IP和对应查询的通道传参数
                 String sJsonPostParam = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] BTSendCmd);// 构造命令执行内容
 
@@ -222,7 +222,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] BTSendCmd = null;
 
 
-                nCommandCode = 24053;
+                nCommandCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DAY_NIGHT_MODE;
                 // Builds e.g. {"channel":2,"mode":1,"onoff":1}; nLedMode is passed through
                 // unchecked, and the device reports invalid values through the result code.
                 sCmdBehavior = "{\"channel\":" + objDevParams._nOperateChannel + ",";

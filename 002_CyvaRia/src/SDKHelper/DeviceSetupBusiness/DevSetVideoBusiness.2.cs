@@ -437,9 +437,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 byte[] sSendCGI = Encoding.Default.GetBytes(sCGI);
 
-                // Unlike the open call, this uses a literal 15000 ms timeout, and the reply is not
+                // Unlike the open call, this uses the 15000 ms COMMAND_TIMEOUT_MS, and the reply is not
                 // parsed, so only the transport result is returned.
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, 15000);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
             }
             catch (Exception e)
             {

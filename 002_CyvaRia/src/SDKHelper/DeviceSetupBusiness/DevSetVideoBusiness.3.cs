@@ -32,7 +32,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                 {
                     JsonNVRChanCGI nvrChanCGIType;
-                    uint cmdtype = 26189;
+                    uint cmdtype = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEND_NORVENIX_CGI;
                     string strJsonReqCmd = DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] reqData);
                     DeviceCmdManager.GetJsonNVRChanCGICmd(objDevParams._objNVRChannelInfo.model, IVY_NVR_CGITYPE.IVY_NVR_GET_WHITELAMP_CONFIG,
                       in objDevParams, ref strJsonReqCmd, out cmdtype, out nvrChanCGIType);
@@ -94,7 +94,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                 {
                     // NVR的通道IPC接入
-                    uint cmdtype = 26189;
+                    uint cmdtype = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEND_NORVENIX_CGI;
 
                     // The NVR body is built as raw JSON text; mode and Lightmode both carry the
                     // same value, since the response side may report either field.
@@ -103,7 +103,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                     JsonNVRChanCGI nvrChanCGIType;
 
-                    // This can rewrite nvrfmt and replaces cmdtype, so the 26189 default is kept
+                    // This can rewrite nvrfmt and replaces cmdtype, so the IVY_CTRL_MSG_SEND_NORVENIX_CGI default is kept
                     // only if the call leaves it as is.
                     DeviceCmdManager.GetJsonNVRChanCGICmd(objDevParams._objNVRChannelInfo.model, IVY_NVR_CGITYPE.IVY_NVR_SET_WHITELAMP_CONFIG,
                        in objDevParams, ref nvrfmt, out cmdtype, out nvrChanCGIType);

@@ -31,7 +31,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 /* 发送获取数据请求 */
-                uint ncmd = 24095;
+                uint ncmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SNAPSHOT_CONFIG;
                 string strResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd( objDevParams._nModel,
                                                           ( uint )objDevParams._nOperateChannel,

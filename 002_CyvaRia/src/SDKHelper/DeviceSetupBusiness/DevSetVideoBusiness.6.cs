@@ -39,7 +39,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Every device command waits up to 15000 ms. Each command's raw result is then
                 // replaced by the result parsed from the response text, so a device-side error in
                 // the body also counts as failure.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 // The parsed response object is not used; only the updated result code matters.
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
@@ -74,7 +74,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strVideoStreamModeQuery);
                 string dynamicOutput = "";
                 uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_MODE;
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -120,7 +120,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     setCmd, 
                     InInfo, 
                     ref dynamicOutput, 
-                    15000 , true);
+                    (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS , true);
                 dynamic objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -163,7 +163,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string dynamicOutput = "";
                 uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEFRAME_ENABLE;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(strstrVideoStreamModeInfos);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -203,7 +203,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string dynamicOutput = "";
                 string strTemp2 = JsonConvert.SerializeObject(objVideoEncodeType);
                 byte[] byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -214,7 +214,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     dynamicOutput = "";
                     strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSubType);
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                     DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
@@ -269,7 +269,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
                 byte[] byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -291,7 +291,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     dynamicOutput = "";
                     strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, 15000, true);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                     DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
@@ -338,7 +338,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string dynamicOutput = String.Empty;
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -356,7 +356,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
                 strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
@@ -402,7 +402,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string dynamicOutput = "";
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -441,7 +441,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string json = JsonConvert.SerializeObject(videoEncoder);
                 uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(json);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -488,7 +488,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string dynamicOutput = string.Empty;
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -510,7 +510,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
                 strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
@@ -548,7 +548,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE_ENABLE;
                 string dynamicOutput = "";
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsEnablePrivacyZone, objDevParams._nOperateChannel, out byte[] bData);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, bData, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, bData, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
@@ -599,7 +599,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 strTemp2 += "]}";
 
                 byte[] byteTemp = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp, ref dynamicOutput, 15000, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp2;
                 DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp2);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)

@@ -36,7 +36,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // isEnable leaves masking reported as off.
                 bIsEnablePrivacyZone = false;
 
-                uint nCmdID = 24087u;
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PRIVACY_ZONE_ENABLE;
                 string szCmdRespJson = "";         
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out var reqJsonBytes);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, reqJsonBytes, ref szCmdRespJson);
@@ -53,7 +53,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     return nResult;
                 }
-                nCmdID = 24089u;
+                nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PRIVACY_ZONE;
                 szCmdRespJson = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out reqJsonBytes);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdID, reqJsonBytes, ref szCmdRespJson);
@@ -110,7 +110,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 // Set device
-                uint nCmdID = 24027u;
+                uint nCmdID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IMAGE_PARAM;
                 string szCmdRespJson = "";
                 // The JSON is built by concatenating the values' ToString() output. For example,
                 // channel 2 and brightness 50 give {"channel":2,"brightness":50,...}.

@@ -20,13 +20,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCmd = 24029u;
+                uint nCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IMAGE_PARAM;
                 string jsonResult = "";
                 byte[] pInbuf;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out pInbuf);
                 // Waits up to 15000 ms. The result is stored in nResult too, so the caller sees
                 // the same code through the ref parameter and the return value.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, pInbuf, ref jsonResult, 15000, true, false, (LoginMode)0);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmd, pInbuf, ref jsonResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
                 // 业务逻辑, 从设备获取的数据组织到config, 设置界面使用
                 DeviceCmdManager.ParseCmdRespToResult(ref jsonResult, ref nResult, out dynamic deserializedResult);

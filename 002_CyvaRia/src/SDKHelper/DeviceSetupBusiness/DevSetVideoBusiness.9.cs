@@ -37,7 +37,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string result = "";
-                uint nCommand_SetMirrorFlip = 24035;
+                uint nCommand_SetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEO_MIRROR_FLIP;
                 // The JSON is built by string concatenation. Only integers and 0/1 flags are
                 // inserted, so no escaping is needed. For channel 2 with mirror on and flip off,
                 // the payload is {"channel":2,"mirror":1,"flip":0}.
@@ -75,7 +75,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string result = "";
-                uint nCommand_SetMirrorFlip = 24039;
+                uint nCommand_SetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENVIRONMENT;
                 string StrSendCmd = "{\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 // nPowerMode is written as its numeric value without range checking. For channel 1
                 // and mode 3, the payload is {"channel":1,"mode":3}.
@@ -138,7 +138,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string result = "";
-                uint nCommand_SetMirrorFlip = 26077;
+                uint nCommand_SetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IMAGE_COLOR;
                 string StrSendCmd = "{\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 // colorBit carries the enum's underlying integer, so reordering or renumbering
                 // ColorAdjustType changes what the device is asked to adjust.
@@ -177,7 +177,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nCommand_GetMirrorFlip = 24037;
+                uint nCommand_GetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEO_MIRROR_FLIP;
                 string result = "";
 
                 // The get request is built by the shared helper from model and channel, unlike the

@@ -36,7 +36,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // Encoding.Default is the system ANSI code page under .NET Framework, so
                 // characters outside it, for example in a stream URL, may not survive.
                 Byte[] bCmdText = System.Text.Encoding.Default.GetBytes(sJson);
-                uint nCmdCode = 24124;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_LIVECAMERA_RTMP;
                 String sResponse = "";
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 // The transport result is refined with the code from the device's reply, so a
@@ -67,7 +67,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = Int32.Parse("0FF00002", System.Globalization.NumberStyles.HexNumber);
                     return nResult;
                 }
-                uint nCmdCode = 24126;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LIVECAMERA_RTMP;
                 String sResponse = "";
                 Byte[] bCmdText;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out bCmdText);
@@ -103,7 +103,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 String sJson = JsonConvert.SerializeObject(objRTMPLiveBroadcastInfo);
                 Byte[] bCmdText = System.Text.Encoding.Default.GetBytes(sJson);
-                uint nCmdCode = 24128;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_LIVECAMERA_START_RTMP;
                 String sResponse = "";
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdCode, bCmdText, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out _);
@@ -129,7 +129,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = Int32.Parse("0FF00002", System.Globalization.NumberStyles.HexNumber);
                     return nResult;
                 }
-                uint nCmdCode = 24130;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_LIVECAMERA_STOP_RTMP;
                 String sResponse = "";
                 Byte[] bCmdText;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out bCmdText);
@@ -162,11 +162,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = Int32.Parse("0FF00002", System.Globalization.NumberStyles.HexNumber);
                     return nResult;
                 }
-                uint nCmdCode = 26177;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LIGHT_VISION_SWITCH_MODE_CONFIG;
                 String sResponse = "";
                 Byte[] bCmdText;
                 // A recorder channel with abilities replaces both the command text and the command
-                // code, so the default body and 26177 apply only when the device is addressed
+                // code, so the default body and IVY_CTRL_MSG_GET_LIGHT_VISION_SWITCH_MODE_CONFIG apply only when the device is addressed
                 // directly.
                 string sCmd = DevSetBusinessHelper.GetJsonChanEnableCmd(1, (uint)objDevParams._nOperateChannel, out bCmdText);
                 if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
@@ -191,7 +191,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
         /// <summary>
         /// The config is serialized as is. For a recorder channel it is wrapped into that channel's
-        /// command, which also replaces code 26175.
+        /// command, which also replaces IVY_CTRL_MSG_SET_LIGHT_VISION_SWITCH_MODE_CONFIG.
         /// </summary>
         public static Int32 HandleSetIVYLightVisionMode(ref Int32 nResult, ref String sNotification, in SetupViewDevParams objDevParams, ref IVYLightVisionModeConfig objIVYLightVisionModeConfig)
         {
@@ -202,7 +202,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = Int32.Parse("0FF00002", System.Globalization.NumberStyles.HexNumber);
                     return nResult;
                 }
-                uint nCmdCode = 26175;
+                uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_LIGHT_VISION_SWITCH_MODE_CONFIG;
                 String sResponse = "";
                 String sCmd = JsonConvert.SerializeObject(objIVYLightVisionModeConfig);
                 if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
@@ -264,8 +264,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                     || nSDKType == DevSDKType.IVY_CGI_ABLE)
                 {
-                    uint nCmdCode = 26161;
-                    // Direct CGI-capable devices send an empty command body with code 26161; only
+                    uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_FILL_LIGHT_CONFIG;
+                    // Direct CGI-capable devices send an empty command body with IVY_CTRL_MSG_GET_FILL_LIGHT_CONFIG; only
                     // the recorder-channel branch fills sCommonCmd and replaces nCmdCode.
                     String sCommonCmd = "";
                     Byte[] bCmdText;
@@ -353,7 +353,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                     || nSDKType == DevSDKType.IVY_CGI_ABLE)
                 {
-                    uint nCmdCode = 26159;
+                    uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_FILL_LIGHT_CONFIG;
                     String sCmd = String.Empty;
                     Byte[] bCmdText;
                     if (!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
@@ -421,7 +421,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((!objDevParams._IsOperatingIPC && objDevParams.IsNVRChanNorvenixIPCNHasAbilities())
                     || nSDKType == DevSDKType.IVY_CGI_ABLE)
                 {
-                    uint nCmdCode = 32081;
+                    uint nCmdCode = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SIREN_KEY_CALL_CONFIG;
                     // The default command always asks for channel 0; on a recorder channel it is
                     // replaced by the command GetJsonNVRChanCGICmd builds for the operated
                     // channel.
