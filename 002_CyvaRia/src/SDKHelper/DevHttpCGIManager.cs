@@ -407,7 +407,7 @@ namespace CyvaRia.SDKHelper
                 Dictionary<string, string> dicParametersDict = new Dictionary<string, string>();
                 #region 按4个字节转换。
                 var gbkCode = System.Text.Encoding.GetEncoding(936).GetBytes(sDevName);
-                string sunval = "";
+                string sGbkHexName = "";
                 var len = gbkCode.Length;
 
                 for (int i = 0; i < (len / 2); i++)
@@ -415,11 +415,11 @@ namespace CyvaRia.SDKHelper
                     #region 2个字节合并转换。
                     int val = gbkCode[i * 2] << 8;
                     val = val + (gbkCode[i * 2 + 1]);
-                    sunval += string.Format("{0,4:X4}", val);
+                    sGbkHexName += string.Format("{0,4:X4}", val);
                     #endregion  2个字节合并转换。
                 }
                 #endregion 按4个字节转换。
-                dicParametersDict.Add("devNameGbk", sunval);
+                dicParametersDict.Add("devNameGbk", sGbkHexName);
 
                 bRet = HandleSendCmdToDevice(bIsPublishSetCmd, sDevUniqueKey, "setDevName", ref dicParametersDict, out nResult, out _, out sHttpRequestUrlForLog);
             }

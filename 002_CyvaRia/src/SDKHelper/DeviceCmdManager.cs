@@ -589,7 +589,7 @@ namespace CyvaRia.SDKHelper
             return nResult;
         }
 
-        //-------  @2020.12.24 with IVY_PLAYFLAG_SLEEP_TIMER cause bug267386707 will make no video at the first time ater enter this page.
+        //-------  @2020.12.24 with IVY_PLAYFLAG_SLEEP_TIMER cause a bug that will make no video at the first time ater enter this page.
         public static int SetDevResetDormantTimer(ref DevBaseInfos objDevBaseInfos) {
             //--------------
             int nResult  = 267386882; // device handle not found
@@ -746,7 +746,7 @@ namespace CyvaRia.SDKHelper
                 if (DevKitType.LowPower == objDevFlags._nDevKitType && ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME == nApiCommand) {
                     // For a LowPower kit and IVY_CTRL_MSG_GET_SYSTEM_TIME the sleep timer command is sent first.
                     // Its result is not used, so a failure there does not stop the main command.
-                    SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause bug267386707 will make no video at the first time ater enter this page.
+                    SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause a bug that will make no video at the first time ater enter this page.
                 }
                 // The length passed is taken from szCommand, so a null command array throws here
                 // and is logged as an exception.
@@ -862,7 +862,7 @@ namespace CyvaRia.SDKHelper
                 // ignored.
                 if (DevKitType.LowPower == objDevFlags._nDevKitType && ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SYSTEM_TIME == nApiCommand) {
                     // The timer command is IVY_CTRL_MSG_SET_SLEEP_TIMER, so this call does not re-enter this branch.
-                    SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause bug267386707 will make no video at the first time ater enter this page.
+                    SetDevResetDormantTimer(ref objDevBaseInfos); // @2020.12.24 it's useless.JUST cause a bug that will make no video at the first time ater enter this page.
                 }
 
                 //------

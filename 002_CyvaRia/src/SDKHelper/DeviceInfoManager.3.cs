@@ -234,7 +234,7 @@ namespace CyvaRia.SDKHelper
                 CynoNia.Model.Wins.ExceptionHelper.ExceptionParser(false, ref ex);
                 return nRet != 0 ? nRet : 1;
             }
-            //feature_393 Here we should try to get the real Mac from SessionId (if available),
+            //Here we should try to get the real Mac from SessionId (if available),
             //as cloud mode here could not know the real device mac as general UID mode not support GET_MAC(0x22069) command.
             finally
             {
@@ -245,7 +245,7 @@ namespace CyvaRia.SDKHelper
                 {
                     //only in the remote mode we'll retrieve P2P info by sdk command
                     int nAsyncStateCode = 0;
-                    string nAsyncStateMessage = string.Empty;
+                    string sAsyncStateMessage = string.Empty;
                     if (objRefDevFlagsFromVMS != null && nLoginUsageType == CynoNia.SDK.LoginUsageType.RemoteConfig)
                     {
                         // P2P details are requested at most until _bHasGetP2PInfo is set; the
@@ -255,7 +255,7 @@ namespace CyvaRia.SDKHelper
                             CyvaRia.Defines.SetupViewDevParams objViewSetupViewDevParams;
                             CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBusinessHelper.CreateSetupViewDevParamsEx(objDevBaseInfo._objInfoInDb.DevMapUniqueKey,
                                 ref objDevBaseInfo, out objViewSetupViewDevParams);
-                            CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBasicBusiness.HandleGetP2PInfos(ref nAsyncStateCode, ref nAsyncStateMessage, in objViewSetupViewDevParams);
+                            CyvaRia.SDKHelper.DeviceSetupBusiness.DevSetBasicBusiness.HandleGetP2PInfos(ref nAsyncStateCode, ref sAsyncStateMessage, in objViewSetupViewDevParams);
                         }
                         string strUid = objDevBaseInfo._objInfoInDb.Uid;
                         // The MAC is derived from the UID only when the device supports the new

@@ -102,7 +102,7 @@ namespace CyvaRia.SDKHelper
                     {
                         // The cached channel abilities are used unless the channel has not been
                         // refreshed yet; only then are they fetched from the device.
-                        if (!objBaseInfosFromDev.IsNVRChanHasRefreshedAbility(nSelectedChannel, out bool _bNVRChanAbilitiesIstmp,
+                        if (!objBaseInfosFromDev.IsNVRChanHasRefreshedAbility(nSelectedChannel, out bool bIsNVRChanHasIPC,
                                 out objNVRChanAbilities))
                         {
                             if (objNVRChanAbilities == null)

@@ -775,9 +775,9 @@ namespace CyvaRia.SDKHelper
                     SetupViewDevParams objSetupViewDevInfos;
                     DevSetBusinessHelper.CreateSetupViewDevParamsEx(objDevBaseInfo._objInfoInDb.DevMapUniqueKey, ref objDevBaseInfo, out objSetupViewDevInfos);
 
-                    string _dummyDwStackBuff;
+                    string _dummyResponse;
                     IVYPTZConfigParamEx _dummyPtzConfig;
-                    DevSetBasicBusiness.ExcuteGetDevPublishConfig(objDevFlagsFromVMS._nDevSDKType, in objSetupViewDevInfos, out _dummyDwStackBuff, out _dummyPtzConfig);
+                    DevSetBasicBusiness.ExcuteGetDevPublishConfig(objDevFlagsFromVMS._nDevSDKType, in objSetupViewDevInfos, out _dummyResponse, out _dummyPtzConfig);
 
                 }
             }

@@ -251,7 +251,7 @@ namespace CyvaRia.SDKHelper
         /// The talk calls take the key, type, login handle and channel straight from the caller and
         /// skip the gate. The channel reaches the SDK as given and is not turned into a bit mask.
         /// </summary>
-        public static int OpenTalk(string sDevUniqueKey, uint nDevType, uint nLoginHandle, int nChanne)
+        public static int OpenTalk(string sDevUniqueKey, uint nDevType, uint nLoginHandle, int nChannel)
         {
             int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
@@ -263,7 +263,7 @@ namespace CyvaRia.SDKHelper
                 {
                     return ret;
                 }
-                ret = SdkProtocolCaller.ALVOVIA_OpenTalk(sDevUniqueKey, nDevType, nLoginHandle, (int)FGDefines.TIMEOUT_LIVE, nChanne);
+                ret = SdkProtocolCaller.ALVOVIA_OpenTalk(sDevUniqueKey, nDevType, nLoginHandle, (int)FGDefines.TIMEOUT_LIVE, nChannel);
                 LogHelper.WriteLog(ret, "########## OpenTalk:", nLoginHandle);
             }
             catch (Exception ex)
@@ -300,7 +300,7 @@ namespace CyvaRia.SDKHelper
         /// for each send, unlike the other operations. The buffer is passed by ref straight to the
         /// SDK call.
         /// </summary>
-        public static int SendTalkDatas(string sDevUniqueKey, uint nDevType, uint nLoginHandle, ref byte[] byteTalkDatas, int nChanne)
+        public static int SendTalkDatas(string sDevUniqueKey, uint nDevType, uint nLoginHandle, ref byte[] byteTalkDatas, int nChannel)
         {
             int ret = (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
             try
@@ -310,7 +310,7 @@ namespace CyvaRia.SDKHelper
                 {
                     return ret;
                 }
-                ret = SdkProtocolCaller.ALVOVIA_SendTalkData(sDevUniqueKey, nDevType, nLoginHandle, ref byteTalkDatas, nChanne);
+                ret = SdkProtocolCaller.ALVOVIA_SendTalkData(sDevUniqueKey, nDevType, nLoginHandle, ref byteTalkDatas, nChannel);
             }
             catch (Exception ex)
             {

@@ -1126,12 +1126,12 @@ namespace CyvaRia.SDKHelper
                 int nIVYPlaybackHandle = 0;
                 var nChannelIndex = 1 << objPlayKey._nDevChannel;
                 DateTime objFormostTimeInRecord = objPlaybackFileInfos._objBeginTime;
-                byte[] arrPlaybackFilesrrangs = null;
-                byte[] arrPlaybackOutArrangs = null;
+                byte[] arrPlaybackFilesArgs = null;
+                byte[] arrPlaybackOutArgs = null;
                 if (objDevFlagsFromVMS._nVMSDevType == VMSDevType.NONE)
                 {
                     // For non-VMS devices the handle starts as the size of JALVIREX_OpenPlaybackInfo.
-                    // The open call returns that structure in arrPlaybackOutArrangs, and it is
+                    // The open call returns that structure in arrPlaybackOutArgs, and it is
                     // read back below.
                     nIVYPlaybackHandle = Marshal.SizeOf(typeof(JALVIREX_OpenPlaybackInfo));
                 }
@@ -1159,7 +1159,7 @@ namespace CyvaRia.SDKHelper
                             var ullonOffsetTime = TimeHelper.TransformTimeTo1970Secs(objOffsetTime);
                             var ullonForTime = TimeHelper.TransformTimeTo1970Secs(objForTime);
                             var ullonEndTime = TimeHelper.TransformTimeTo1970Secs(objEndTime);
-                            arrPlaybackFilesrrangs = StructHelper.StructToBytes(new ALVOVIA_OPEN_PLAY_BACK_ARGS_TYPE2()
+                            arrPlaybackFilesArgs = StructHelper.StructToBytes(new ALVOVIA_OPEN_PLAY_BACK_ARGS_TYPE2()
                             {
                                 offsetTime = (UInt32) ullonOffsetTime,
                                 sTime = (UInt32) ullonForTime,
@@ -1171,7 +1171,7 @@ namespace CyvaRia.SDKHelper
                             objFormostTimeInRecord = objPlaybackFileInfos._objBeginTime;
                         } else
                         {
-                            arrPlaybackFilesrrangs =
+                            arrPlaybackFilesArgs =
                                 Encoding.Default.GetBytes(objPlaybackFileInfos
                                     ._sFileFullName);
                         }
@@ -1202,7 +1202,7 @@ namespace CyvaRia.SDKHelper
                                         (uint) (objOpenPlaybackInIVY.eTime - objOpenPlaybackInIVY.sTime) * 1000;
                                 }
 
-                                arrPlaybackFilesrrangs =
+                                arrPlaybackFilesArgs =
                                     // ReSharper disable once RedundantCast
                                     StructHelper.StructToBytes(objOpenPlaybackInIVY);
 
@@ -1218,15 +1218,15 @@ namespace CyvaRia.SDKHelper
                 //ALVOVIA SDK Call
                 nResult = SdkProtocolCaller.ALVOVIA_OpenPlaybackEx(objDevInfoInDb.DevMapUniqueKey,
                     objDevInfoInDb.DevType,
-                    objDevFlagsFromVMS.LoginHandle, ref arrPlaybackFilesrrangs, ref arrPlaybackOutArrangs,
+                    objDevFlagsFromVMS.LoginHandle, ref arrPlaybackFilesArgs, ref arrPlaybackOutArgs,
                     ref nIVYPlaybackHandle, ALVOVIA_DEFINE.DEFAULT_OPEN_RECORD_TIMEOUT_MILLSECS, nChannelIndex);
 
-                if (arrPlaybackOutArrangs != null && 
+                if (arrPlaybackOutArgs != null && 
                     objDevFlagsFromVMS._nVMSDevType == VMSDevType.NONE)
                 {
                     var  objOpenTypeInfo =
                         // ReSharper disable once RedundantCast
-                        (JALVIREX_OpenPlaybackInfo) StructHelper.BytesToStruct(ref arrPlaybackOutArrangs,
+                        (JALVIREX_OpenPlaybackInfo) StructHelper.BytesToStruct(ref arrPlaybackOutArgs,
                             typeof(JALVIREX_OpenPlaybackInfo));
                     objDeviceInfo._objDynValues.bIsNewIPCPlaybackTime = true;
                     if (objOpenTypeInfo.totalFrame > 0)
@@ -1446,14 +1446,14 @@ namespace CyvaRia.SDKHelper
                     recordType = (UInt32) objPlaybackFileInfos._nSDKRecordType,
                 };
                 
-                var downloadPathArrangs = Encoding.UTF8.GetBytes(sDownloadPath);
+                var arrDownloadPath = Encoding.UTF8.GetBytes(sDownloadPath);
                 nResult = SdkProtocolCaller.ALVOVIA_DownloadPlayback(objDevInfoInDb.DevMapUniqueKey,
                     objDevInfoInDb.DevType,
-                    objDevFlagsFromVMS.LoginHandle, ref arrDownloadArgs, ref downloadPathArrangs,
+                    objDevFlagsFromVMS.LoginHandle, ref arrDownloadArgs, ref arrDownloadPath,
                     ALVOVIA_DEFINE.DEFAULT_CMD_TIMEOUT_MILLSECS, nCurrentChan);
                 LogHelper.WriteDebugLog(nResult, LogWriteFilter._nPlaybackDebugLog,
                     "PlaybackCmd-Download with path:", objDevInfoInDb.DevOperateUniqueKey,
-                    Encoding.UTF8.GetString(downloadPathArrangs));
+                    Encoding.UTF8.GetString(arrDownloadPath));
 
 
             }

@@ -36,7 +36,7 @@ namespace CyvaRia.SDKHelper
 
 
         //手动开始录像
-        public static int StartRecord(ref DevKeysInPlayer objDevUniqueKey, RecordType nRecordType, bool bIsIPC = true)
+        public static int StartRecord(ref DevKeysInPlayer objDevKeysInPlayer, RecordType nRecordType, bool bIsIPC = true)
         {
             CynoNia.SDK.DeviceInfo objDevInfoInCached = null;
 
@@ -45,13 +45,13 @@ namespace CyvaRia.SDKHelper
             try
             {
                 //#1取得设备信息
-                objDevInfoInCached = DeviceInfosModule.FindDevice(objDevUniqueKey._sDevUniqueKey);
+                objDevInfoInCached = DeviceInfosModule.FindDevice(objDevKeysInPlayer._sDevUniqueKey);
                 if (objDevInfoInCached == null)
                 {
                     return nRet;
                 }
                 //#8-1 先登录设备
-                objDevInfoInCached = DeviceInfoManager.GuardDeviceLogin(objDevUniqueKey._sDevUniqueKey, ref nRet);
+                objDevInfoInCached = DeviceInfoManager.GuardDeviceLogin(objDevKeysInPlayer._sDevUniqueKey, ref nRet);
                 if (!(0 == nRet))
                 {
                     return nRet;
@@ -67,7 +67,7 @@ namespace CyvaRia.SDKHelper
                 ref readonly var objDevInfo = ref objDevInfoInCached._objBaseInfos._objInfoInDb;
                 // Channels are indexed below 32; any higher channel is rejected before any state
                 // is read.
-                if (!(objDevUniqueKey._nDevChannel < 32))
+                if (!(objDevKeysInPlayer._nDevChannel < 32))
                 {
                     return 0xFF00002;
                 }
@@ -77,7 +77,7 @@ namespace CyvaRia.SDKHelper
                 // If _objDevUIStatus is null the call is skipped and bCanSeek stays false, so
                 // recording is refused for a device without UI status.
                 objDevInfoInCached._objDevUIStatus?.IsChannelPlaying(
-                    objDevUniqueKey._nDevChannel, bCanLocalSeek, out bool _, out bCanSeek);
+                    objDevKeysInPlayer._nDevChannel, bCanLocalSeek, out bool _, out bCanSeek);
                 if (!bCanSeek)
                 {
                     return 0xFF00002;
@@ -90,7 +90,7 @@ namespace CyvaRia.SDKHelper
                 // in the first call, so here it reports a not-online playback; either a real-time
                 // or a not-online playback blocks recording.
                 objDevInfoInCached._objDevUIStatus?.IsChannelPlaying(
-                    objDevUniqueKey._nDevChannel, bCanLocalSeek, out bIsPlayingRealTime, out bIsPlayingNotOnline);
+                    objDevKeysInPlayer._nDevChannel, bCanLocalSeek, out bIsPlayingRealTime, out bIsPlayingNotOnline);
                 if (bIsPlayingRealTime || bIsPlayingNotOnline)
                 {
                     return 0xFF00002;
@@ -98,7 +98,7 @@ namespace CyvaRia.SDKHelper
 
                 //开始录像
                 var nTempLivestreamHandle = DeviceInfoManager.GetLiveRelatedHandle(false, ref objDevInfoInCached._objBaseInfos);
-                if (!objDevInfoInCached._objBaseInfos.CheckIfCanBeginRecord(bIsIPC, objDevUniqueKey._nDevChannel, nRecordType,
+                if (!objDevInfoInCached._objBaseInfos.CheckIfCanBeginRecord(bIsIPC, objDevKeysInPlayer._nDevChannel, nRecordType,
                     out bool bIsRecording, out RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord))
                 {
                     return 1;
@@ -112,11 +112,11 @@ namespace CyvaRia.SDKHelper
                 }
 
                 //存储空间不足，无法录像 不足256M
-                long free = FilesManager.GetDriverFreeSpace(LocalConfigHelper._RecordPath);
+                long nFreeSpace = FilesManager.GetDriverFreeSpace(LocalConfigHelper._RecordPath);
                 // 268435456 bytes is 256 * 1024 * 1024, the 256 MB floor for the record disk;
                 // below it recording is refused and the host is told the disk is full, otherwise
                 // the flag is cleared.
-                if (free < 268435456)
+                if (nFreeSpace < 268435456)
                 {
                     HandleSetRecordDiskNoFreeSpaceFun?.Invoke(true);
                     return 0xFF00001;
@@ -135,7 +135,7 @@ namespace CyvaRia.SDKHelper
                     sRecordFileFullPath = HandleGetRecordFileFullNameFun(objDevInfo.DevOperateUniqueKey, ref
                         sOldFileNameHaveNoEventKeyWord, ref
                         beginTimeFromSdk,
-                        nRecordType, objDevUniqueKey._nDevChannel, bIsIPC);
+                        nRecordType, objDevKeysInPlayer._nDevChannel, bIsIPC);
                 }
 
                 // With no host callback set, or a callback that returns an empty path, recording
@@ -150,9 +150,9 @@ namespace CyvaRia.SDKHelper
                 //udpate record path to SDK
                 nRet = SdkProtocolCaller.ALVOVIA_StartRecord(
                     objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLivestreamHandle,
-                    GlobalDefines._objRecordType, ref byRecordPath, 512, objDevUniqueKey._nDevChannel);
+                    GlobalDefines._objRecordType, ref byRecordPath, 512, objDevKeysInPlayer._nDevChannel);
                 LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StartRecord:", objDevInfo.DevOperateUniqueKey, sRecordFileFullPath, "Channel",
-                    objDevUniqueKey._nDevChannel);
+                    objDevKeysInPlayer._nDevChannel);
                 if (0 != nRet)
                 {
                     return nRet;
@@ -160,7 +160,7 @@ namespace CyvaRia.SDKHelper
 
                 //#2更新相应设备通道的录像状态
                 objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.SetRecordingFlag(
-                    bIsIPC, objDevUniqueKey._nDevChannel, nRecordType, true, beginTimeFromSdk, sOldFileNameHaveNoEventKeyWord);
+                    bIsIPC, objDevKeysInPlayer._nDevChannel, nRecordType, true, beginTimeFromSdk, sOldFileNameHaveNoEventKeyWord);
             }
             catch (Exception ex)
             {
@@ -174,20 +174,20 @@ namespace CyvaRia.SDKHelper
         }
 
         //停止录像
-        public static int StopRecord(ref DevKeysInPlayer objDevUniqueKey, RecordType nRecordType, bool bIsIPC, out string sFileFullPath, out string sFileNameNew)
+        public static int StopRecord(ref DevKeysInPlayer objDevKeysInPlayer, RecordType nRecordType, bool bIsIPC, out string sFileFullPath, out string sFileNameNew)
         {
             int nRet = 1;
             sFileNameNew = string.Empty;
             sFileFullPath = string.Empty;
             try
             {
-                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "Try to stop record", objDevUniqueKey._sDevUniqueKey, objDevUniqueKey._nDevChannel, nRecordType);
+                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "Try to stop record", objDevKeysInPlayer._sDevUniqueKey, objDevKeysInPlayer._nDevChannel, nRecordType);
                 CynoNia.SDK.DeviceInfo objDevInfoInCached = null;
-                if ((objDevInfoInCached = DeviceInfosModule.FindDevice(objDevUniqueKey._sDevUniqueKey)) == null)
+                if ((objDevInfoInCached = DeviceInfosModule.FindDevice(objDevKeysInPlayer._sDevUniqueKey)) == null)
                 {
                     return 14;
                 }
-                if (!(objDevUniqueKey._nDevChannel < 32))
+                if (!(objDevKeysInPlayer._nDevChannel < 32))
                 {
                     return 0xFF00002;
                 }
@@ -195,20 +195,20 @@ namespace CyvaRia.SDKHelper
                 var nTempLiveHandle = DeviceInfoManager.GetLiveRelatedHandle(false, ref objDevInfoInCached._objBaseInfos);
                 // Called here only to read the begin time of the running recording; its result and
                 // recording flag are ignored.
-                objDevInfoInCached._objBaseInfos.CheckIfCanBeginRecord(bIsIPC, objDevUniqueKey._nDevChannel, nRecordType,
-                out bool bIsRecording_1, out CynoNia.SDK.RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord);
-                _ = bIsRecording_1;
-                nRet = SdkProtocolCaller.ALVOVIA_StopRecord(objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLiveHandle, objDevUniqueKey._nDevChannel);
-                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevUniqueKey._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
+                objDevInfoInCached._objBaseInfos.CheckIfCanBeginRecord(bIsIPC, objDevKeysInPlayer._nDevChannel, nRecordType,
+                out bool bIsRecording, out CynoNia.SDK.RecordType nCachedRecordType, out DateTime dtBeginTimeOfRecord);
+                _ = bIsRecording;
+                nRet = SdkProtocolCaller.ALVOVIA_StopRecord(objDevInfo.DevMapUniqueKey, objDevInfo.DevType, nTempLiveHandle, objDevKeysInPlayer._nDevChannel);
+                LogHelper.WriteDebugLog(nRet, LogWriteFilter._nLocalRecordDebugLog, "StopRecord:", objDevInfo.DevOperateUniqueKey, "Channel:", objDevKeysInPlayer._nDevChannel, "Handle & Result:", nTempLiveHandle, nRet);
 
                 //#2更新相应设备通道的录像状态
-                objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.SetRecordingFlag(bIsIPC, objDevUniqueKey._nDevChannel, RecordType.RECORD_NOEND, false, DateTime.Now, "");
+                objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.SetRecordingFlag(bIsIPC, objDevKeysInPlayer._nDevChannel, RecordType.RECORD_NOEND, false, DateTime.Now, "");
 
                 var dtEnd = DateTime.Now;
 
                 // The path is read after the flag is cleared, so SetRecordingFlag with an empty
                 // name must leave the stored path intact for the rename below.
-                sFileFullPath = objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.GetRecordPath(bIsIPC, objDevUniqueKey._nDevChannel);
+                sFileFullPath = objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS.GetRecordPath(bIsIPC, objDevKeysInPlayer._nDevChannel);
                 FilesManager.RenameOrDeleteRecordFiles(dtBeginTimeOfRecord, dtEnd, objDevInfoInCached._objBaseInfos._objDevFlagsFromVMS._nVideoStreamType,
                     sFileFullPath, out sFileNameNew);
                 // Only manual recordings are logged; other record types are renamed or deleted

@@ -179,10 +179,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         #region Log
 
         /// <summary>
-        /// Reads the logs for a time range page by page and always fills dicIPCLogInfos in the
+        /// Reads the logs for a time range page by page and always fills listIPCLogInfos in the
         /// finally block, even after a failure or an exception, with whatever pages were fetched
         /// before that point. Returns 267386882 when the view check fails, and leaves
-        /// dicIPCLogInfos null in that case.
+        /// listIPCLogInfos null in that case.
         /// </summary>
         public static int HandleGetAllNVRLogsForMergePlaybackInfos(
             CynoNia.SDK.SDKDefinedDevType nDevType,
@@ -190,9 +190,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
             CynoNia.Defines.DeviceDefines.NVRLogSearchType nNVRLogSearchType, long nDstUTCBeginTimeTicks,
             long nDstUTCEndTimeTicks,
             ref int nResult, ref string sNotification,
-            in SetupViewDevParams objDevParams, out ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos> dicIPCLogInfos)
+            in SetupViewDevParams objDevParams, out ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos> listIPCLogInfos)
         {
-            dicIPCLogInfos = null;
+            listIPCLogInfos = null;
             CynoNia.Defines.DeviceDefines.NVRLogInfos objNVRLogInfos = null;
 
             try
@@ -268,7 +268,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     {
                         // Page index 0 and a page size of 100 are passed here, so rows are
                         // numbered 1 to N across everything that was fetched.
-                        FillNVRLogsToUISource(nDevType, 0,100, in objDevParams, ref objNVRLogInfos, ref dicIPCLogInfos);
+                        FillNVRLogsToUISource(nDevType, 0,100, in objDevParams, ref objNVRLogInfos, ref listIPCLogInfos);
                     }
                 }
                 catch (Exception ex)
@@ -287,18 +287,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
         /// </summary>
         public static void FillNVRLogsToUISource(CynoNia.SDK.SDKDefinedDevType nDevType, int nPageIndex, int nOnceQueryLogMaxNum, in SetupViewDevParams objDevParams,
             ref CynoNia.Defines.DeviceDefines.NVRLogInfos objNVRLogInfos,
-            ref ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos> dicIPCLogInfos)
+            ref ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos> listIPCLogInfos)
         {
             try {
                
 
-                if (dicIPCLogInfos == null)
+                if (listIPCLogInfos == null)
                 {
-                    dicIPCLogInfos = new ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos>();
+                    listIPCLogInfos = new ObservableCollection<CynoNia.Defines.DeviceDefines.IPCLogInfos>();
                 }
                 else
                 {
-                    dicIPCLogInfos.Clear();
+                    listIPCLogInfos.Clear();
                 }
 
                 CynoNia.SDK.DevFlagsFromVMS flagsFromVms = null; 
@@ -318,15 +318,15 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         // Each entry is split on '+' into fields: [0] channel, [1] time in seconds
                         // since 1970, [3] user, [4] address as a number, [5] type. An entry with
                         // too few fields throws and is skipped.
-                        string[] bLog = logInfo.Split('+');
-                        if (bLog == null)
+                        string[] arrLogFields = logInfo.Split('+');
+                        if (arrLogFields == null)
                         {
                             continue;
                         }
 
-                        int nChannel = Convert.ToInt32(bLog[0]);
-                        string sUserName = bLog[3];
-                        int nType = Convert.ToInt32(bLog[5]);
+                        int nChannel = Convert.ToInt32(arrLogFields[0]);
+                        string sUserName = arrLogFields[3];
+                        int nType = Convert.ToInt32(arrLogFields[5]);
 
                         // Entries whose type is not in _dicLogType are left out, but the row
                         // number for each kept row still comes from its original index i.
@@ -337,15 +337,15 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                         // IPAddress(long) reads the number in network byte order, so the value is
                         // passed through as the device sent it.
-                        string sIPAddress = new System.Net.IPAddress((long)Convert.ToUInt64(bLog[4])).ToString();
-                        var beforeCalcTime = TimeHelper.Transform1970TicksToTime(Convert.ToUInt32(bLog[1]));
-                        var bTime = flagsFromVms.CalcDevTimeToUTCTime(ref beforeCalcTime);
+                        string sIPAddress = new System.Net.IPAddress((long)Convert.ToUInt64(arrLogFields[4])).ToString();
+                        var beforeCalcTime = TimeHelper.Transform1970TicksToTime(Convert.ToUInt32(arrLogFields[1]));
+                        var dtLogTime = flagsFromVms.CalcDevTimeToUTCTime(ref beforeCalcTime);
 
                         var  itemIpcLogInfo = new CynoNia.Defines.DeviceDefines.IPCLogInfos()
                         {
                             Type = nType,
-                            StartTime = bTime,
-                            Time = bTime.ToString("yyyy-MM-dd HH:mm:ss"),
+                            StartTime = dtLogTime,
+                            Time = dtLogTime.ToString("yyyy-MM-dd HH:mm:ss"),
                             IP = sIPAddress,
                             Number = i + nOnceQueryLogMaxNum * nPageIndex + 1,
                             User = sUserName,
@@ -369,7 +369,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         }
 
                         itemIpcLogInfo.Log = CynoNia.Defines.CommonDictionary._dicLogType[nType];
-                        dicIPCLogInfos.Add(itemIpcLogInfo);
+                        listIPCLogInfos.Add(itemIpcLogInfo);
                     }
                     catch (Exception ex)
                     {

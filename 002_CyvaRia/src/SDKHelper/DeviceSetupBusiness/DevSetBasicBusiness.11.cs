@@ -32,11 +32,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
           return nResult;
         }
         string confResult = "";
-        string s = JsonConvert.SerializeObject(objNVRLogReqParams);
-        byte[] bytes = System.Text.Encoding.Default.GetBytes(s);
-        uint cgi = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LOG;
+        string sRequestJson = JsonConvert.SerializeObject(objNVRLogReqParams);
+        byte[] bytes = System.Text.Encoding.Default.GetBytes(sRequestJson);
+        uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LOG;
         // The command waits up to 15000 ms for the recorder to answer.
-        nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cgi, bytes, ref confResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default (LoginMode));
+        nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, bytes, ref confResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default (LoginMode));
         dynamic Response;
         DeviceCmdManager.ParseCmdRespToResult(ref confResult, ref nResult, out Response);
         if (nResult != 0)
@@ -80,20 +80,20 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
           if (Response.loginfo != null && !StringHelper.ParseDynamicToJArray(Response.loginfo, out jarray))
             return nResult;
         }
-        string base64 = string.Empty;
+        string sLogEntry = string.Empty;
         // When none of the three fields is present, jarray stays null, and the exception from
         // enumerating it goes to the catch below.
         foreach (JToken jtoken in jarray)
         {
-          base64 = jtoken.ToString();
+          sLogEntry = jtoken.ToString();
           if (isBase64)
           {
-            byte[] logBytes = StringHelper.FromBase64String(base64);
-            base64 = System.Text.Encoding.GetEncoding("utf-8").GetString(logBytes);
+            byte[] logBytes = StringHelper.FromBase64String(sLogEntry);
+            sLogEntry = System.Text.Encoding.GetEncoding("utf-8").GetString(logBytes);
           }
           else
-            base64 = StringHelper.DecodeUrlToString(base64);
-          objNVRLogs.log.Add(base64);
+            sLogEntry = StringHelper.DecodeUrlToString(sLogEntry);
+          objNVRLogs.log.Add(sLogEntry);
         }
       }
       catch (Exception ex)

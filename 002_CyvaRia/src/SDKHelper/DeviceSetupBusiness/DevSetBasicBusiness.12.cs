@@ -35,8 +35,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 var jMsg = "";
                 // The command takes no body, so an empty payload is sent.
                 var jMsgBytes = Encoding.Default.GetBytes(jMsg);
-                var sCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEARCH_DEVS_BY_NVR;
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, sCmd, jMsgBytes, ref sResult);
+                var nCmdId = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SEARCH_DEVS_BY_NVR;
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmdId, jMsgBytes, ref sResult);
 
                 dynamic resultJson;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResult, ref nResult, out resultJson);

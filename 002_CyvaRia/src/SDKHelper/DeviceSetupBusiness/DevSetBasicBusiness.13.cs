@@ -57,15 +57,15 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // devName and usr arrive Base64-encoded and are decoded to UTF-8 text.
                 if (objIPCInfo.devName != null)
                 {
-                    string value = objIPCInfo.devName.ToString();
-                    byte[] bytes = StringHelper.FromBase64String(value);
-                    norvenixNVRChildNode.devName = Encoding.GetEncoding("utf-8").GetString(bytes);
+                    string sDevNameBase64 = objIPCInfo.devName.ToString();
+                    byte[] arrDevNameBytes = StringHelper.FromBase64String(sDevNameBase64);
+                    norvenixNVRChildNode.devName = Encoding.GetEncoding("utf-8").GetString(arrDevNameBytes);
                 }
                 if (objIPCInfo.usr != null)
                 {
-                    string value2 = objIPCInfo.usr.ToString();
-                    byte[] bytes2 = StringHelper.FromBase64String(value2);
-                    norvenixNVRChildNode.usr = Encoding.GetEncoding("utf-8").GetString(bytes2);
+                    string sUserBase64 = objIPCInfo.usr.ToString();
+                    byte[] arrUserBytes = StringHelper.FromBase64String(sUserBase64);
+                    norvenixNVRChildNode.usr = Encoding.GetEncoding("utf-8").GetString(arrUserBytes);
                 }
                 // An IPC-triggered search puts every camera into the added list, whatever its
                 // online state, and skips the manufacturer and MAC steps.
@@ -74,19 +74,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     objSearchedAddedList.list.Add(norvenixNVRChildNode);
                     return;
                 }
-                string text = string.Empty;
+                string sManufacturer = string.Empty;
                 if (objIPCInfo.manufacturer != null)
                 {
-                    text = objIPCInfo.manufacturer.ToString();
+                    sManufacturer = objIPCInfo.manufacturer.ToString();
                 }
                 // A "hankvision" manufacturer, compared ignoring case, forces both productType and
                 // protocol to 16, replacing the values read above.
-                if (text != null && text.Length > 0)
+                if (sManufacturer != null && sManufacturer.Length > 0)
                 {
-                    byte[] bytes3 = StringHelper.FromBase64String(text);
+                    byte[] arrManufacturerBytes = StringHelper.FromBase64String(sManufacturer);
                     // The manufacturer is decoded with the system default encoding, while devName
                     // and usr are decoded as UTF-8.
-                    if (StringHelper.Compare(Encoding.Default.GetString(bytes3), "hankvision", true))
+                    if (StringHelper.Compare(Encoding.Default.GetString(arrManufacturerBytes), "hankvision", true))
                     {
                         norvenixNVRChildNode.productType = 16;
                         norvenixNVRChildNode.protocol = 16;
@@ -94,10 +94,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 // Online here reads only the "isOnLine" spelling, unlike the node fields above,
                 // which also fall back to "isOnline".
-                bool flag = false;
+                bool bIsOnLine = false;
                 if (objIPCInfo.isOnLine != null && Convert.ToInt32(objIPCInfo.isOnLine) == 1)
                 {
-                    flag = true;
+                    bIsOnLine = true;
                 }
                 if (objIPCInfo.macAddr != null)
                 {
@@ -105,9 +105,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 // A negative channel keeps an online camera out of the added list; an offline
                 // camera goes into neither list.
-                if (channel < 0 || !flag)
+                if (channel < 0 || !bIsOnLine)
                 {
-                    if (flag)
+                    if (bIsOnLine)
                     {
                         objSearchedOnlineList.list.Add(norvenixNVRChildNode);
                     }

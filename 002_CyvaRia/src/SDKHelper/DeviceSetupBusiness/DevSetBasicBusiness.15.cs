@@ -27,9 +27,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				string sRemoteResponse = "";
 				string sParams = "";
                                     // Convert string into byte[] array
-				Byte[] arrGuild = System.Text.Encoding.Default.GetBytes(sParams);
+				Byte[] arrParams = System.Text.Encoding.Default.GetBytes(sParams);
 				uint cmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_AUTO_ADD_DEVICES;
-				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrParams, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 				// Parsing may turn a transport success into a device error code, so nResult is
 				// checked only after this call.
 				DeviceCmdManager.ParseCmdRespToResult(ref sRemoteResponse, ref nResult, out dynamic objData);
@@ -66,9 +66,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				// The caller's objJsonChanEnable is sent as the JSON body, so its enable value
 				// decides whether auto-add is switched on or off.
 				string sParams = JsonConvert.SerializeObject(objJsonChanEnable);
-				byte[] arrGuild = System.Text.Encoding.Default.GetBytes(sParams);
+				byte[] arrParams = System.Text.Encoding.Default.GetBytes(sParams);
 				uint cmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_AUTO_ADD_DEVICES;
-				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrGuild, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+				nResult = DeviceCmdManager.SetDevCommand(in objDevParams, cmdId, arrParams, ref sRemoteResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 				if (nResult != 0)
 				{
 					return nResult;

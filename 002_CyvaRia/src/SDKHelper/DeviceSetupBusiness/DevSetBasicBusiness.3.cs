@@ -50,11 +50,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 while (nReadCount > 0)
                 {
                     uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_LOG;
-                    string uniqueID = "";
+                    string sResponse = "";
                     string queryParam = "{\"start\":" + nStartPos.ToString() + ",\"count\":" + nReadCount.ToString() + "}";
                     byte[] requestBytes = System.Text.ASCIIEncoding.Default.GetBytes(queryParam);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref uniqueID, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
-                    DeviceCmdManager.ParseCmdRespToResult(ref uniqueID, ref nResult, out jsResult);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, requestBytes, ref sResponse, (int)Defines.SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
+                    DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out jsResult);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
@@ -87,25 +87,25 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         // Entries that do not split into exactly four parts are dropped.
                         strOneLogArray = StringHelper.DecodeUrlToString(jsLogArray[nIndex].ToString()).Split('+');
 
-                        DeviceDefines.IPCLogInfos sOneLog = new DeviceDefines.IPCLogInfos();
+                        DeviceDefines.IPCLogInfos objOneLog = new DeviceDefines.IPCLogInfos();
                         if (4 == strOneLogArray.Length)
                         {
                             nTimeSecs = Convert.ToInt32(strOneLogArray[0]);
                             // The time is in seconds since 1970. It is scaled to 100 ns ticks and
                             // offset by the 1970 tick base.
                             DateTime dtTime = new DateTime(10000000L * nTimeSecs + CynoNia.Defines.GlobalDefines._n1970TimeTicks);
-                            sOneLog.Time = dtTime.ToString();
+                            objOneLog.Time = dtTime.ToString();
 
-                            sOneLog.User = strOneLogArray[1];
+                            objOneLog.User = strOneLogArray[1];
 
                             IPAddress ipAddr = new IPAddress(Convert.ToInt64(strOneLogArray[2]));
-                            sOneLog.IP = ipAddr.ToString();
+                            objOneLog.IP = ipAddr.ToString();
 
-                            sOneLog.Log = SetupWindowHelper.TransToLogContent(Convert.ToInt32(strOneLogArray[3]));
+                            objOneLog.Log = SetupWindowHelper.TransToLogContent(Convert.ToInt32(strOneLogArray[3]));
 
                             // Row numbers continue from the page start, so page 2 begins at 21.
-                            sOneLog.Number = (int)++nStartPos;
-                            objDevLogs.listLogs.Add(sOneLog);
+                            objOneLog.Number = (int)++nStartPos;
+                            objDevLogs.listLogs.Add(objOneLog);
                         }
                     }
                 }

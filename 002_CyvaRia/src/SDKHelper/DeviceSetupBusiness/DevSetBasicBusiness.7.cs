@@ -36,8 +36,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint nSetCmdType = 0;
-                string sSendBuffer = "";
+                uint nCmdType = 0;
+                string sRespBuffer = "";
 
                 if (SetupWindowHelper.IsNorvenixX2Model(in objDevParams))
                 {
@@ -47,17 +47,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 //dst.x2
-                nSetCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DST;//CGI_IBD_DST_X2;
+                nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DST;//CGI_IBD_DST_X2;
                 byte[] jCmd = null;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out jCmd);
                 // The request is scoped to the model and the channel being configured, with a
                 // 15000 timeout.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nSetCmdType, jCmd, ref sSendBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdType, jCmd, ref sRespBuffer, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic jResult = null;
                 // Parsing can turn a transport success into a failure code, so nResult is checked
                 // only after this call.
-                DeviceCmdManager.ParseCmdRespToResult(ref sSendBuffer, ref nResult, out jResult);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespBuffer, ref nResult, out jResult);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
                     return nResult;

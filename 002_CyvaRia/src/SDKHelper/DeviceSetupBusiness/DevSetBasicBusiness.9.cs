@@ -30,8 +30,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sSendContent = "";
                 string sRecBuf = "";
                 byte[] bySendBuf = Encoding.Default.GetBytes(sSendContent);
-                uint nSubCmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DISK_INFO;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nSubCmd, bySendBuf, ref sRecBuf);
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DISK_INFO;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, bySendBuf, ref sRecBuf);
                 // The parse can turn a device error in sRecBuf into a non-zero nResult, so the
                 // check below must come after it.
                 DeviceCmdManager.ParseCmdRespToResult(ref sRecBuf, ref nResult, out dynamic objResp);

@@ -30,16 +30,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_P2P_INFO;
-                string ssRespon = "";
+                string sRespJson = "";
 
                 //1.1 构建命令
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byteArrayRequest);
 
                 //1.2 发送命令
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref ssRespon);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref sRespJson);
 
                 //1.3 解析命令响应
-                DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out dynamic objResponse);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespJson, ref nResult, out dynamic objResponse);
 
                 // A failed send or a failed response skips every cache update below, so the flags
                 // keep whatever they held before.
@@ -49,7 +49,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 //1.4 检查是否支持云主机新设备Id
-                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nDevSetupDebugLog, "GetP2PInfos", ssRespon);
+                LogHelper.WriteDebugLog(nResult, LogWriteFilter._nDevSetupDebugLog, "GetP2PInfos", sRespJson);
                 DevFlagsFromVMS objDevFlagsFromVMS = null;
                 objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
                 if (objDevFlagsFromVMS != null)
@@ -66,7 +66,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                     // The raw response is deserialized a second time into the typed model. If this
                     // throws, the catch swallows it and the method still returns success.
-                    objDevFlagsFromVMS._objJsonChanUid = JsonConvert.DeserializeObject<JsonChanUid>(ssRespon);
+                    objDevFlagsFromVMS._objJsonChanUid = JsonConvert.DeserializeObject<JsonChanUid>(sRespJson);
                     if (objDevFlagsFromVMS._objJsonChanUid != null)
                     {
                         // isEnable is forced to 1 whenever a typed result exists, regardless of
@@ -175,13 +175,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 DevSetBusinessHelper.GetJsonChanCmdCmd(nSubCmdId, (uint)objDevParams._nOperateChannel, out byte[] byteArrayRequest);
 
                 //1.2 发送命令
-                string ssRespon = "";
+                string sRespJson = "";
                 // This is the only call that passes an explicit 50000 timeout; the others use the
                 // default.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, (uint)nMainCmdId, byteArrayRequest, ref ssRespon, 50000);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, (uint)nMainCmdId, byteArrayRequest, ref sRespJson, 50000);
 
                 //1.3 解析命令响应
-                DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out objDynamicResponse);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespJson, ref nResult, out objDynamicResponse);
 
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
@@ -258,16 +258,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VOICE_STATE;
-                string ssRespon = "";
+                string sRespJson = "";
 
                 //1.1 构建命令
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsVoiceEnable, objDevParams._nOperateChannel, out byte[] byteArrayRequest);
 
                 //1.2 发送命令
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref ssRespon);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref sRespJson);
 
                 //1.3 解析命令响应
-                DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out object objResponse);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespJson, ref nResult, out object objResponse);
 
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {
@@ -301,16 +301,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VOICE_STATE;
-                string ssRespon = "";
+                string sRespJson = "";
 
                 //1.1 构建命令
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out byte[] byteArrayRequest);
 
                 //1.2 发送命令
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref ssRespon);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, byteArrayRequest, ref sRespJson);
 
                 //1.3 解析命令响应
-                DeviceCmdManager.ParseCmdRespToResult(ref ssRespon, ref nResult, out dynamic objResponse);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespJson, ref nResult, out dynamic objResponse);
 
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                 {

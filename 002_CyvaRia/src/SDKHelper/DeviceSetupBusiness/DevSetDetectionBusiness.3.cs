@@ -39,8 +39,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // Fifteen-second timeout; the response text is then converted into a result
                     // code and a parsed object by the next call.
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, senddata, ref sResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
-                    object sObject;
-                    DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
+                    object objResponse;
+                    DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out objResponse);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;
@@ -49,11 +49,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // If the device reports any per-type URL field at all, even an empty one, it
                     // keeps separate addresses per detection type, so the shared-address mode is
                     // turned off.
-                    if (((dynamic)sObject).mdLinkUrl != null
-                        || ((dynamic)sObject).sdLinkUrl != null
-                        || ((dynamic)sObject).humanLinkUrl != null
-                        || ((dynamic)sObject).bkLinkUrl != null
-                        || ((dynamic)sObject).faceLinkUrl != null)
+                    if (((dynamic)objResponse).mdLinkUrl != null
+                        || ((dynamic)objResponse).sdLinkUrl != null
+                        || ((dynamic)objResponse).humanLinkUrl != null
+                        || ((dynamic)objResponse).bkLinkUrl != null
+                        || ((dynamic)objResponse).faceLinkUrl != null)
                     {
                         isOneUrlMode = false;
                     }
@@ -66,8 +66,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     uint nCmdID = (uint)SDKInterfaceDefine.HI_NET_DEV_COMMAND.HI_NET_DEV_GET_ADVANCE_LINK_INFOS;
                     string sResponse = "";
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdID, null, ref sResponse, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
-                    object sObject;
-                    DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out sObject);
+                    object objResponse;
+                    DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out objResponse);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
                         return nResult;

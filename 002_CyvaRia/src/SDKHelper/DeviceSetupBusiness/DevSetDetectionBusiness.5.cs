@@ -40,18 +40,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 GetPCAudioAlarmConfig(2, ref nResult, ref sNotification, in objDevParams, ref objPCAudioAlarmInfos);
                 // The PC audio result is overwritten by the device command below, so nResult
                 // reflects only the detection query.
-                string sErrorInfo = @"";
+                string sResponse = @"";
 
                 uint nCmdID = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IO_ALARM_CONFIG;//入侵检测
                 byte[] btSend = null;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out btSend);
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams,
-               nCmdID, btSend, ref sErrorInfo, (int)SDKLocalSetTuple.TIME_OUT_GENERAL,
+               nCmdID, btSend, ref sResponse, (int)SDKLocalSetTuple.TIME_OUT_GENERAL,
                true, false, LoginMode.Final);
 
 
                 dynamic objValue = null;
-                DeviceCmdManager.ParseCmdRespToResult(ref sErrorInfo, ref nResult, out objValue);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out objValue);
                 // A failed command or unparseable reply returns here before any detection field is
                 // touched, so the caller's values stay as they were.
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)

@@ -176,10 +176,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // overwritten with that siren state so the view shows it.
                 if (objDevFlagsFromVMS != null && (int)objDevFlagsFromVMS._nDevKitType == IVY_KIT_TYPE.IVY_DEV_TYPE_EE3000)
                 {
-                    int nOperateChannel = 0;
-                    string szStock = string.Empty;
-                    HandleGetSirenLinkageInfos(ref nOperateChannel,
-                             ref szStock, objDevParams, ref bIsEnableSirenOutput);
+                    int nSirenResult = 0;
+                    string sSirenNotification = string.Empty;
+                    HandleGetSirenLinkageInfos(ref nSirenResult,
+                             ref sSirenNotification, objDevParams, ref bIsEnableSirenOutput);
                 }
 
                 DevSDKType nDevSDKType = objDevFlagsFromVMS._nDevSDKType;

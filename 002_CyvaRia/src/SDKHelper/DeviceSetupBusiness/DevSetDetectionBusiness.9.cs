@@ -43,7 +43,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     model = nModel
                 });
 
-                uint fnHost = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_MOTION_DETECT_CONFIG;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_MOTION_DETECT_CONFIG;
                 JsonNVRChanCGI objJsonNVRChanCGI;
                 #region 通道,如果不是IPC
                 // Only an NVR channel whose camera has the abilities flag swaps to the per-channel
@@ -53,12 +53,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     if (bNVRChanIsNorvenixIPCNHasAbilities)
                     {
-                        DeviceCmdManager.GetJsonNVRChanCGICmd(nModel, IVY_NVR_CGITYPE.MotionAlarm, in objDevParams, ref sParam, out fnHost, out objJsonNVRChanCGI);
+                        DeviceCmdManager.GetJsonNVRChanCGICmd(nModel, IVY_NVR_CGITYPE.MotionAlarm, in objDevParams, ref sParam, out nCmdId, out objJsonNVRChanCGI);
                     }
                 }
                 #endregion
                 byte[] bCmd = Encoding.Default.GetBytes(sParam);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, fnHost, bCmd, ref sResponse);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, bCmd, ref sResponse);
                 DeviceCmdManager.ParseCmdRespToResult(ref sResponse, ref nResult, out dynamic objResult);
 
                 // A failed send or parse returns here with the area style left untouched; nResult
@@ -97,15 +97,15 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
 
                 #region 设备类型
-                DevFlagsFromVMS objDevice = null;
+                DevFlagsFromVMS objDevFlagsFromVMS = null;
                 // Without VMS device flags the device-type layout step is skipped but the areas
                 // parsed above are kept.
-                if (objDevParams.GetDevFlagsFromVMS(ref objDevice) == null)
+                if (objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
                 {
                     return nResult;
                 }
 
-                AnalysisMDAreaToMDStyleEx(objDevice._nDevSDKType, ref objResult, ref objDevDetectAreaStyle);
+                AnalysisMDAreaToMDStyleEx(objDevFlagsFromVMS._nDevSDKType, ref objResult, ref objDevDetectAreaStyle);
                 #endregion
             }
             catch (Exception ex)

@@ -235,18 +235,18 @@ public partial class DevSetDetectionBusiness
                 }
             }
 
-            DevFlagsFromVMS devSBFlags = null;
+            DevFlagsFromVMS objDevFlagsFromVMS = null;
 
             // Without the device flags the video-loss and network-fault alarms are skipped, but
             // any error from the disk alarms already sent is still returned.
-            if (null == objDevParams.GetDevFlagsFromVMS(ref devSBFlags))
+            if (null == objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS))
             {
                 return nResult;
             }
 
             // Video-loss and network-fault alarms are sent either from the SB alarm menu or for
             // any ALVOVIA_DEV_JALVIREX_NVR device, whatever the menu.
-            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || devSBFlags._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || objDevFlagsFromVMS._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
             {
                 SetOtherAlarm(ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENABLE_BUZZER_VIDEO_LOST, objOtherAlarm.objVideoLost);
 
@@ -325,16 +325,16 @@ public partial class DevSetDetectionBusiness
                 }
             }
 
-            DevFlagsFromVMS devSBFlags = null;
+            DevFlagsFromVMS objDevFlagsFromVMS = null;
 
-            if (null == objDevParams.GetDevFlagsFromVMS(ref devSBFlags))
+            if (null == objDevParams.GetDevFlagsFromVMS(ref objDevFlagsFromVMS))
             {
                 return nResult;
             }
 
             // Reading follows the same menu and device-type rules as HandleSetOtherAlarm, so a
             // read and a later write touch the same set of alarms.
-            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || devSBFlags._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)  //仅该类型(1001)NVR设备才读取网络视频异常。
+            if (nCallAtMenu == DeviceSetupMenu.NVRVideoAlarm || objDevFlagsFromVMS._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)  //仅该类型(1001)NVR设备才读取网络视频异常。
             {
                 GetOtherAlarm(nChannel, ref nRetCode, in objDevParams, (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_ENABLE_BUZZER_VIDEO_LOST, ref objOtherAlarm.objVideoLost);
 

@@ -28,14 +28,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 				string sCmdResp = "";
 				uint unCmd = RESV_VENDOR_GET_CLIENT_WIFI_PING_CMD_ID;
 
-				string temp = StringHelper.ToBase64String(Encoding.UTF8.GetBytes(objNetworkWiFiConfigs._sWiFiSSID));
+				string sSSIDBase64 = StringHelper.ToBase64String(Encoding.UTF8.GetBytes(objNetworkWiFiConfigs._sWiFiSSID));
 				// The SSID is encoded as UTF-8 but the password with the system code page, so the
 				// same non-ASCII text can yield different bytes in the two fields.
-				string temp1 = StringHelper.ToBase64String(Encoding.Default.GetBytes(objNetworkWiFiConfigs._sWiFiWPAExPassword));
+				string sPasswordBase64 = StringHelper.ToBase64String(Encoding.Default.GetBytes(objNetworkWiFiConfigs._sWiFiWPAExPassword));
 				// Both values are Base64 text, so no quoting or escaping is needed inside the
 				// JSON; mode, encType and authMode are written as bare numbers.
-				string sCmd = "{\"ssid\":\"" + temp + "\",";
-                sCmd += "\"password\":\"" + temp1 + "\",";
+				string sCmd = "{\"ssid\":\"" + sSSIDBase64 + "\",";
+                sCmd += "\"password\":\"" + sPasswordBase64 + "\",";
                 sCmd += "\"mode\":" + objNetworkWiFiConfigs._nMode + ",";
                 sCmd += "\"encType\":" + objNetworkWiFiConfigs._nWiFiEncryptType + ",";
                 sCmd += "\"authMode\":" + objNetworkWiFiConfigs._nWiFiAuthMode + "}";
@@ -80,10 +80,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sCmdResp = "";
                 uint unCmd = RESV_VENDOR_GET_SET_WIFI_CONFIG_CMD_ID;
 
-                string temp = StringHelper.ToBase64String(Encoding.UTF8.GetBytes(objNetworkWiFiConfigs._sWiFiSSID));
-                string temp1 = StringHelper.ToBase64String(Encoding.Default.GetBytes(objNetworkWiFiConfigs._sWiFiWPAExPassword));
-                string sCmd = "{\"ssid\":\"" + temp + "\",";
-                sCmd += "\"password\":\"" + temp1 + "\",";
+                string sSSIDBase64 = StringHelper.ToBase64String(Encoding.UTF8.GetBytes(objNetworkWiFiConfigs._sWiFiSSID));
+                string sPasswordBase64 = StringHelper.ToBase64String(Encoding.Default.GetBytes(objNetworkWiFiConfigs._sWiFiWPAExPassword));
+                string sCmd = "{\"ssid\":\"" + sSSIDBase64 + "\",";
+                sCmd += "\"password\":\"" + sPasswordBase64 + "\",";
                 sCmd += "\"mode\":" + objNetworkWiFiConfigs._nMode + ",";
                 sCmd += "\"encType\":" + objNetworkWiFiConfigs._nWiFiEncryptType + ",";
                 sCmd += "\"authMode\":" + objNetworkWiFiConfigs._nWiFiAuthMode + "}";

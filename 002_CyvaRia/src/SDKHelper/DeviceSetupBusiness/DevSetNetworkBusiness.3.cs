@@ -46,44 +46,44 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
                     ref strResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
-                dynamic strResp2;
-                DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
+                dynamic objResp;
+                DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out objResp);
                 if (nResult != 0) { return nResult; }
                 // A response without authMode is treated as having no wireless settings: nResult
                 // is still 0, yet nothing is written to the configs object.
-                if (strResp2.authMode == null)
+                if (objResp.authMode == null)
                 {
                     return nResult;
                 }
-                if (strResp2.mode != null)
+                if (objResp.mode != null)
                 {
-                    objNetworkWiFiConfigs._nMode = (int)strResp2.mode;
+                    objNetworkWiFiConfigs._nMode = (int)objResp.mode;
                 }
-                if (strResp2.authMode != null)
+                if (objResp.authMode != null)
                 {
-                    objNetworkWiFiConfigs._nWiFiAuthMode = (int)strResp2.authMode;
+                    objNetworkWiFiConfigs._nWiFiAuthMode = (int)objResp.authMode;
                 }
-                if (strResp2.encType != null)
+                if (objResp.encType != null)
                 {
-                    objNetworkWiFiConfigs._nWiFiEncryptType = (int)strResp2.encType;
+                    objNetworkWiFiConfigs._nWiFiEncryptType = (int)objResp.encType;
                 }
 
-                string nonceKey = "";
+                string sFieldText = "";
                 byte[] data = null;
-                if (strResp2.password != null)
+                if (objResp.password != null)
                 {
-                    nonceKey = (string)strResp2.password;
-                    data = StringHelper.FromBase64String(nonceKey);
-                    nonceKey = Encoding.UTF8.GetString(data);
-                    objNetworkWiFiConfigs._sWiFiWPAExPassword = nonceKey;
+                    sFieldText = (string)objResp.password;
+                    data = StringHelper.FromBase64String(sFieldText);
+                    sFieldText = Encoding.UTF8.GetString(data);
+                    objNetworkWiFiConfigs._sWiFiWPAExPassword = sFieldText;
                 }
 
-                if (strResp2.ssid != null)
+                if (objResp.ssid != null)
                 {
-                    nonceKey = (string)strResp2.ssid;
-                    data = StringHelper.FromBase64String(nonceKey);
-                    nonceKey = Encoding.UTF8.GetString(data);
-                    objNetworkWiFiConfigs._sWiFiSSID = nonceKey;
+                    sFieldText = (string)objResp.ssid;
+                    data = StringHelper.FromBase64String(sFieldText);
+                    sFieldText = Encoding.UTF8.GetString(data);
+                    objNetworkWiFiConfigs._sWiFiSSID = sFieldText;
                 }
 
                 // For recorder-type devices outside models 1000 to 3000 and other than model 5094,
@@ -96,16 +96,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     nResult = DeviceCmdManager.SetDevCommand(in objDevParams, command, buffer,
                         ref strResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, LoginMode.Final);
 
-                    DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out strResp2);
+                    DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out objResp);
                     if (nResult != 0)
                     {
                         return nResult;
                     }
                     // netMode overwrites the mode taken from the first reply whenever it is
                     // present.
-                    if (strResp2.netMode != null)
+                    if (objResp.netMode != null)
                     {
-                        objNetworkWiFiConfigs._nMode = (int)strResp2.netMode;
+                        objNetworkWiFiConfigs._nMode = (int)objResp.netMode;
                     }
                 }
             }

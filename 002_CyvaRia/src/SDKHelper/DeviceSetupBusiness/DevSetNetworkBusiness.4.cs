@@ -38,13 +38,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
                 //2.构建指令 只能读取 不能下发设置
-                string sDevTransSN = "";
+                string sDevResponse = "";
                 // This first command requests the access point list. Its result gates the paging
                 // loop: if it is nonzero, no pages are read.
                 uint nCommandID = (uint)(CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WIFI_AP_LIST);//获取路由列表信息
                 byte[] arrCmdToDev;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrCmdToDev);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevResponse);
                 int index = 0;
                 uint nStartNo = 0, nRecordNeed = 5;
                 // This is only an initial bound so the first page is requested. The first reply
@@ -67,9 +67,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         sCommand += "\"cnt\":5}";
                         arrCmdToDev = Encoding.Default.GetBytes(sCommand);
                         //3.2 发送指令
-                        nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, nTimeOut: 25000);
+                        nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevResponse, nTimeOut: 25000);
                         //3.3 解析数据
-                        DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
+                        DeviceCmdManager.ParseCmdRespToResult(ref sDevResponse, ref nResult, out objRespFromDevJson);
                         if (nResult != 0)
                         {
                             return nResult;
@@ -245,19 +245,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 byte[] arrCmdToDev;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrCmdToDev);
                 uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_NET_PARAM;//获取设备基础信息ip,port包含子命令  
-                string sDevTransSN = "";
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, bIsCallFromSetup: bIsCallFromSetup);
+                string sDevResponse = "";
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevResponse, bIsCallFromSetup: bIsCallFromSetup);
                 //3.解析返回数据
 
                 object objRespFromDevJson;
-                DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
+                DeviceCmdManager.ParseCmdRespToResult(ref sDevResponse, ref nResult, out objRespFromDevJson);
                 if (nResult != 0)
                 {
                     return nResult;
                 }
-                // The DevIPSetParams are read from sDevTransSN after parsing, not from
+                // The DevIPSetParams are read from sDevResponse after parsing, not from
                 // objRespFromDevJson.
-                objNVRIPParams = JsonConvert.DeserializeObject<DevIPSetParams>(sDevTransSN);
+                objNVRIPParams = JsonConvert.DeserializeObject<DevIPSetParams>(sDevResponse);
             }
             catch (Exception ex)
             {
@@ -286,16 +286,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
                 
-                string sDevTransSN = "";
+                string sDevResponse = "";
                 string sCmdToDev = JsonConvert.SerializeObject(objIPSetting);
                 byte[] arrCmdToDev = Encoding.Default.GetBytes(sCmdToDev);
                 uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_NET_PARAM; //设置设备基础信息ip,port包含子命令
                 // The longer timeout of 40000 ms allows for the device applying new network
                 // settings.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN, nTimeOut: 40000);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevResponse, nTimeOut: 40000);
 
                 object objRespFromDevJson;
-                DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
+                DeviceCmdManager.ParseCmdRespToResult(ref sDevResponse, ref nResult, out objRespFromDevJson);
                 //修改后，更新设备信息并登出设备
                 if (objIPSetting.ip != null || objIPSetting.httpPort > 0)
                 {
@@ -327,14 +327,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
                 uint nCommandID = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PORT_INFO; //设置设备端口
-                string sDevTransSN = "";
+                string sDevResponse = "";
                 // The port settings are sent exactly as serialized from objPortParams, using the
                 // default encoding.
                 string sCmdToDev = JsonConvert.SerializeObject(objPortParams);
                 byte[] arrCmdToDev = Encoding.Default.GetBytes(sCmdToDev);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevTransSN);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCommandID, arrCmdToDev, ref sDevResponse);
                 object objRespFromDevJson;
-                DeviceCmdManager.ParseCmdRespToResult(ref sDevTransSN, ref nResult, out objRespFromDevJson);
+                DeviceCmdManager.ParseCmdRespToResult(ref sDevResponse, ref nResult, out objRespFromDevJson);
                 if (nResult != 0)
                 {
                     return nResult;

@@ -21,9 +21,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 uint nCommand = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PORT_INFO;
                 string sResult = "";
-                byte[] sRequest;
-                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sRequest);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, sRequest, ref sResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, bIsCallFromSetup);
+                byte[] arrRequest;
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out arrRequest);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arrRequest, ref sResult, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, bIsCallFromSetup);
                 // The reply must be parsed before nResult is tested, since this call can change
                 // nResult from the reply's content.
                 DeviceCmdManager.ParseCmdRespToResult(ref sResult, ref nResult, out object _);

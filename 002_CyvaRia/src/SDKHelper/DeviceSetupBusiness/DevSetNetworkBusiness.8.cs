@@ -37,7 +37,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 uint nCmdId = 0;
-                string sJsonString = "";
+                string sBase64Field = "";
                 string sRetJsonString = "";
                 string sInput = "";
 
@@ -48,11 +48,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 sInput += "\"mode\":" + objFtpParams._nFTPMode.ToString() + ",";
                 // Credentials are sent as Base64 of the bytes in the system default code page, not
                 // UTF-8, so the device must decode them with the same encoding.
-                sJsonString = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPAddress));
+                sBase64Field = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPAddress));
                 if (objFtpParams._bIsSaveNotTestClick)
                 {
                     // On save the address goes as a quoted Base64 string.
-                    sInput += "\"ftpAddr\":\"" + sJsonString + "\",";
+                    sInput += "\"ftpAddr\":\"" + sBase64Field + "\",";
                 }
                 else
                 {
@@ -61,26 +61,26 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // JSON valid.
                     sInput += "\"ftpAddr\":" + JsonConvert.ToString(objFtpParams._sFTPAddress) + ",";
                 }
-                sJsonString = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPUser));
+                sBase64Field = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPUser));
                 if (objFtpParams._bIsSaveNotTestClick)
                 {
-                    sInput += "\"userName\":\"" + sJsonString + "\",";
+                    sInput += "\"userName\":\"" + sBase64Field + "\",";
                 }
                 else
                 {
                     // On test the key is spelled "fptUserName", and it must stay spelled as the
                     // device expects.
-                    sInput += "\"fptUserName\":\"" + sJsonString + "\",";
+                    sInput += "\"fptUserName\":\"" + sBase64Field + "\",";
                 }
-                sJsonString = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPPassword));
+                sBase64Field = StringHelper.ToBase64String(System.Text.Encoding.Default.GetBytes(objFtpParams._sFTPPassword));
                 if (objFtpParams._bIsSaveNotTestClick)
                 {
                     // This field closes the JSON object, so it has to stay the last one appended.
-                    sInput += "\"password\":\"" + sJsonString + "\"}";
+                    sInput += "\"password\":\"" + sBase64Field + "\"}";
                 }
                 else
                 {
-                    sInput += "\"ftpPassword\":\"" + sJsonString + "\"}";
+                    sInput += "\"ftpPassword\":\"" + sBase64Field + "\"}";
                 }
                 var pCommand = System.Text.Encoding.Default.GetBytes(sInput);
 

@@ -73,7 +73,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // IVY_CTRL_MSG_SET_SMTP_CONFIG saves and IVY_CTRL_MSG_SMTP_TEST tests. HandleSetMail and HandleTestMail use the same
                 // codes.
-                uint nConfigCheck = bTrueIsSaveMailFalseIsTest ? (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG : (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
+                uint nCmdId = bTrueIsSaveMailFalseIsTest ? (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG : (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objMail);
                 if (!bTrueIsSaveMailFalseIsTest)
                 {
@@ -85,7 +85,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string sResp = string.Empty;   
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, arr, ref sResp);
 
                 object objResp;
                 // Parsing may turn a transport success into an error code taken from the response,
@@ -101,14 +101,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 if ((objResp as dynamic).testRet != null)
                 {
                     int testResult = (int)(objResp as dynamic).testRet;
-                    string sectxt = (objResp as dynamic).errMsg != null ? (objResp as dynamic).errMsg : "";
-                    if (!StringHelper.IsEmpty(ref sectxt))
+                    string sErrMsg = (objResp as dynamic).errMsg != null ? (objResp as dynamic).errMsg : "";
+                    if (!StringHelper.IsEmpty(ref sErrMsg))
                     {
                         // errMsg arrives base64-encoded and URL-encoded, so it is decoded in that
                         // order. Reversing the two steps would garble the message.
-                        sectxt = StringHelper.FromBase64StringEx(sectxt);
-                        sectxt = StringHelper.DecodeUrlToString(sectxt);
-                        sNotification = sectxt;
+                        sErrMsg = StringHelper.FromBase64StringEx(sErrMsg);
+                        sErrMsg = StringHelper.DecodeUrlToString(sErrMsg);
+                        sNotification = sErrMsg;
                     }
 
                     // testRet= 正确返回 0 
@@ -165,7 +165,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 {
                     case 1:
                         // objMailConfigs.isNeedOAuth2 等于 1 , 使用新接口用法
-                        MailConfigsInSetMethodAuth2 obDev100The = new MailConfigsInSetMethodAuth2(ref objMailConfigs);
+                        MailConfigsInSetMethodAuth2 objMailConfigsAuth2 = new MailConfigsInSetMethodAuth2(ref objMailConfigs);
 
                         // 测试前先保存
                         if (!bTrueIsSaveMailFalseIsTest)
@@ -176,26 +176,26 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                             // replaced by the test's.
                             bool bTrueIsSaveMailTestproc = true;
                             nResult = HandleSetOrTestMailInfos(bTrueIsSaveMailTestproc, 
-                                ref nResult, ref sNotification, in objDevParams, ref obDev100The);
+                                ref nResult, ref sNotification, in objDevParams, ref objMailConfigsAuth2);
                         }
                
                         nResult = HandleSetOrTestMailInfos(bTrueIsSaveMailFalseIsTest, 
-                            ref nResult, ref sNotification, in objDevParams, ref obDev100The); 
+                            ref nResult, ref sNotification, in objDevParams, ref objMailConfigsAuth2); 
                         break;
                     case 0:
                     default:
                         // 其他情况使用旧接口
-                        MailConfigsInSetMethodOld objDev3535 = new MailConfigsInSetMethodOld(ref objMailConfigs);
+                        MailConfigsInSetMethodOld objMailConfigsOld = new MailConfigsInSetMethodOld(ref objMailConfigs);
                         // 测试前先保存
                         if (!bTrueIsSaveMailFalseIsTest)
                         {
                             bool bTrueIsSaveMailTestproc = true;
                             nResult = HandleSetOrTestMailInfos(bTrueIsSaveMailTestproc, 
-                                ref nResult, ref sNotification, in objDevParams, ref objDev3535);
+                                ref nResult, ref sNotification, in objDevParams, ref objMailConfigsOld);
                         }
                
                         nResult = HandleSetOrTestMailInfos(bTrueIsSaveMailFalseIsTest, 
-                            ref nResult, ref sNotification, in objDevParams, ref objDev3535); 
+                            ref nResult, ref sNotification, in objDevParams, ref objMailConfigsOld); 
                         break;
                 }                            
             }
@@ -234,14 +234,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 SDKDefinedDevType nDevtype = objFlags._nSDKDefinedDevType;
                 string sResp = "";
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SMTP_CONFIG;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_SMTP_CONFIG;
                 byte[] Json;
                 // The request body holds only the model and channel, so the device returns the
                 // settings for that channel.
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out Json);
                 // The explicit COMMAND_TIMEOUT_MS (15000) is passed here and in the handlers below. The Auth2
                 // path above uses the call's default.
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -291,8 +291,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The payload is encoded with the ANSI code page, as in the mail handlers, so
                 // non-ASCII fields depend on the system locale.
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_SMTP_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -331,8 +331,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objEmailInfo);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SMTP_TEST;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -378,10 +378,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string sResp = "";
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_FTP_CONFIG;
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_FTP_CONFIG;
                 byte[] Json;
                 DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out Json);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, Json, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -428,8 +428,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRFtp);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
                 // SET_FTP_CONFIG saves, GET_FTP_CONFIG reads and FTP_TEST tests the FTP settings.
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_FTP_CONFIG;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_FTP_CONFIG;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);
@@ -468,8 +468,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sResp = "";
                 string sJson = Newtonsoft.Json.JsonConvert.SerializeObject(objNVRFtp);
                 byte[] arr = Encoding.Default.GetBytes(sJson);
-                uint nConfigCheck = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FTP_TEST;
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nConfigCheck, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                uint nCmdId = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_FTP_TEST;
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdId, arr, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 object objResp;
                 DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objResp);

@@ -40,14 +40,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 // The self-test always requests zero minutes. No caller value reaches this field.
-                int minites = 0;
+                int nMinutes = 0;
 
                 uint uiCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
                 string sResp = "";
                 string sSetPTZCommand = "";
 
                 sSetPTZCommand = "{\"cmd\":" + ((int)IVY_PTZ_CMD.IVY_CUSTOM_SELFTEST).ToString() + ",";
-                sSetPTZCommand = sSetPTZCommand + "\"minutes\":" + minites.ToString() + "}";
+                sSetPTZCommand = sSetPTZCommand + "\"minutes\":" + nMinutes.ToString() + "}";
 
                 // The rewrite runs only after the whole JSON body is built. It takes the body by
                 // ref and can replace both the body and uiCommand. Adding fields after this point
@@ -67,11 +67,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The timeout is 15000, the same for every command in this class.
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
                 // The parse step can overwrite nResult with an error code taken from the reply. A
                 // transport success can therefore still come back non-zero.
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -252,9 +252,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -302,9 +302,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -351,9 +351,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -399,9 +399,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;
@@ -719,9 +719,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, uiCommand, sCommand, ref sResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
 
-                object do_obj;
+                object objConfigResp;
 
-                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out do_obj);
+                DeviceCmdManager.ParseCmdRespToResult(ref sResp, ref nResult, out objConfigResp);
                 if (nResult != 0)
                 {
                     return nResult;

@@ -36,15 +36,15 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoColor.channel = objDevParams._objDeviceInfo._objBaseInfos.GetDevChannels();
 
                 uint nCmdType = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_IMAGE_COLOR;
-                string strParam = "";
+                string strResp = "";
                 string strRequest = JsonConvert.SerializeObject(objVideoColor);
 
                 byte[] baSend = Encoding.Default.GetBytes(strRequest);
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdType, baSend, ref strParam, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default(LoginMode));
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCmdType, baSend, ref strResp, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true, false, default(LoginMode));
 
                 // Parsing can replace a successful send code with an error from the reply, so
                 // nResult is checked only after this call.
-                DeviceCmdManager.ParseCmdRespToResult(ref strParam, ref nResult, out dynamic outVideoColors);
+                DeviceCmdManager.ParseCmdRespToResult(ref strResp, ref nResult, out dynamic outVideoColors);
                 if (nResult != 0)
                 {
                     return nResult;

@@ -31,10 +31,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string sPayload = "";
 
-                byte[] sMessageCmd;
-                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sMessageCmd);
+                byte[] aryMessageCmd;
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out aryMessageCmd);
                
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, aryMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
 
@@ -95,11 +95,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string sPayload = "";
 
-                byte[] sMessageCmd;
+                byte[] aryMessageCmd;
                 // Sends the caller's flag as 1 or 0 for the operating channel.
-                DevSetBusinessHelper.GetJsonChanEnableCmd(bIsNAASet ? 1 : 0, (uint)objDevParams._nOperateChannel, out sMessageCmd);
+                DevSetBusinessHelper.GetJsonChanEnableCmd(bIsNAASet ? 1 : 0, (uint)objDevParams._nOperateChannel, out aryMessageCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, aryMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCmdRespToResult(ref sPayload, ref nResult, out objBack);
@@ -131,10 +131,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string sPayload = "";
 
-                byte[] sMessageCmd;
-                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out sMessageCmd);
+                byte[] aryMessageCmd;
+                DevSetBusinessHelper.GetJsonChanModelCmd(objDevParams._nModel, (uint)objDevParams._nOperateChannel, out aryMessageCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, sMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, unCmdId, aryMessageCmd, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCmdRespToResult(ref sPayload, ref nResult, out objBack);
@@ -171,9 +171,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // HDR goes through the CGI path keyed by the device's unique key rather than
                 // through a numeric command ID.
                 string sCgi = "cmd=getHdrMode";
-                byte[] sCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
+                byte[] aryCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
            
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, aryCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 dynamic? objBack;
                 DeviceCmdManager.ParseCGIRespToResult(ref sPayload, ref nResult, out objBack);
@@ -219,10 +219,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // The flag is sent as the literal "1" or "0"; for example turning HDR on sends
                 // "cmd=setHdrMode&mode=1".
                 string sCgi = "cmd=setHdrMode&mode=" + (objDevLEDState.bIsHdrOn ? "1" : "0");
-                byte[] sCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
+                byte[] aryCgiBytes = System.Text.Encoding.Default.GetBytes(sCgi);
                 string sPayload = string.Empty;
                 
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, aryCgiBytes, ref sPayload, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
 
                 // The reply body is not parsed here, so a zero result with a non-empty payload is
                 // taken as success.

@@ -54,8 +54,8 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                         // this payload.
                         sSendJsonInfo = JsonConvert.SerializeObject(new JsonChanIsEnable() { isEnable = objSirenParams.sirenEnable });
                     }
-                    byte[] sSendData = Encoding.Default.GetBytes(sSendJsonInfo);
-                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, sSendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_QUICK_TIMEOUT_MS, true);
+                    byte[] arySendData = Encoding.Default.GetBytes(sSendJsonInfo);
+                    nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand, arySendData, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_QUICK_TIMEOUT_MS, true);
                     object objTemp;
                     // ParseCmdRespToResult may change nResult from the device reply, so the value
                     // returned reflects the device's answer, not just the transport result.
@@ -66,9 +66,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     // Values are joined with ToString and no URL encoding, so they must not
                     // contain '&' or '='.
                     string sCGI = @"cmd=setSirenConfig&sirenEnable="+ objSirenParams.sirenEnable.ToString()+ "&sirenvolume="+ objSirenParams.sirenvolume.ToString()+ "&reserved="+ objSirenParams.reserved.ToString();
-                    byte[] sSendCGI = Encoding.Default.GetBytes(sCGI);
+                    byte[] arySendCGI = Encoding.Default.GetBytes(sCGI);
 
-                    nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, (int)SetDevCommandTimeOut.CGI_QUICK_TIMEOUT_MS);
+                    nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, arySendCGI, ref sRetData, (int)SetDevCommandTimeOut.CGI_QUICK_TIMEOUT_MS);
                     // An empty reply is treated as an early exit but nResult is returned
                     // unchanged, so an empty body with COMMON_ERR_NONE still reports success.
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS ||
@@ -409,9 +409,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 string sCGI = @"cmd=openWhiteLight";
                 string sRetData = string.Empty;
-                byte[] sSendCGI = Encoding.Default.GetBytes(sCGI);
+                byte[] arySendCGI = Encoding.Default.GetBytes(sCGI);
 
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, (int)SetDevCommandTimeOut.CGI_QUICK_TIMEOUT_MS);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, arySendCGI, ref sRetData, (int)SetDevCommandTimeOut.CGI_QUICK_TIMEOUT_MS);
                 object objTemp;
                 DeviceCmdManager.ParseCGIRespToResult(ref sRetData, ref nResult, out objTemp);
             }
@@ -435,11 +435,11 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string sCGI = @"cmd=closeWhiteLight";
                 string sRetData = string.Empty;
 
-                byte[] sSendCGI = Encoding.Default.GetBytes(sCGI);
+                byte[] arySendCGI = Encoding.Default.GetBytes(sCGI);
 
                 // Unlike the open call, this uses the 15000 ms COMMAND_TIMEOUT_MS, and the reply is not
                 // parsed, so only the transport result is returned.
-                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, sSendCGI, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
+                nResult = DeviceCmdManager.DoCGI(objDevParams._sDevUniqueKey, arySendCGI, ref sRetData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS);
             }
             catch (Exception e)
             {

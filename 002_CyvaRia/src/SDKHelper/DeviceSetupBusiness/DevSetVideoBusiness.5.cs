@@ -35,10 +35,10 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 string strResp = "";
                 DevSetBusinessHelper.GetJsonChanModelCmd( objDevParams._nModel,
                                                           ( uint )objDevParams._nOperateChannel,
-                                                          out byte[] sCmdString );
+                                                          out byte[] aryCmd );
                 nResult = DeviceCmdManager.SetDevCommand( objDevParams,
                                                           ncmd,
-                                                          sCmdString,
+                                                          aryCmd,
                                                           ref strResp );
 
                 /* 解析设备返回数据 */

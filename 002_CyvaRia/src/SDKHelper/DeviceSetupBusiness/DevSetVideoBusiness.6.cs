@@ -30,19 +30,19 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                string strstrVideoStreamModeInfos = JsonConvert.SerializeObject(objVideoStreamModeInfos);
+                string strVideoStreamModeInfos = JsonConvert.SerializeObject(objVideoStreamModeInfos);
                 // Encoding.Default is the system ANSI code page on .NET Framework, so any
                 // non-ASCII text in the JSON depends on the machine's locale.
-                byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strstrVideoStreamModeInfos);
-                string dynamicOutput = "";
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_MODE;
+                byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strVideoStreamModeInfos);
+                string sRespData = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_MODE;
                 // Every device command waits up to 15000 ms. Each command's raw result is then
                 // replaced by the result parsed from the response text, so a device-side error in
                 // the body also counts as failure.
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, Inbufs, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
                 // The parsed response object is not used; only the updated result code matters.
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
@@ -72,17 +72,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 string strVideoStreamModeQuery = JsonConvert.SerializeObject(objVideoStreamModeQueryInputs);
                 byte[] Inbufs = System.Text.Encoding.Default.GetBytes(strVideoStreamModeQuery);
-                string dynamicOutput = "";
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_MODE;
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, Inbufs, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                string sRespData = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_MODE;
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, Inbufs, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
                 // A null deserialisation result is reported as an unknown error instead of
                 // success, although the out object has already been overwritten with null.
-                objVideoStreamModeInfos = JsonConvert.DeserializeObject<VideoStreamModeInfos>(dynamicOutput);
+                objVideoStreamModeInfos = JsonConvert.DeserializeObject<VideoStreamModeInfos>(sRespData);
                 if (objVideoStreamModeInfos == null)
                 {
                     return (int)ALVOVIA_RESULT.IVY_RESULT_FAILED;
@@ -112,17 +112,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 // The DE status query takes no parameters, so an empty body is sent.
-                string intbuf = "";
-                string dynamicOutput = "";
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEFRAME_ENABLE;
-                byte[] InInfo = System.Text.Encoding.Default.GetBytes(intbuf);
+                string strRequest = "";
+                string sRespData = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_DEFRAME_ENABLE;
+                byte[] InInfo = System.Text.Encoding.Default.GetBytes(strRequest);
                 nResult = DeviceCmdManager.SetDevCommand(objDevParams, 
-                    setCmd, 
+                    nCmd, 
                     InInfo, 
-                    ref dynamicOutput, 
+                    ref sRespData, 
                     (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS , true);
                 dynamic objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
@@ -156,16 +156,16 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 // The DE state is wrapped in a JsonChanIsEnable object; only isEnable is set here.
-                JsonChanIsEnable jsonStreamWater = new JsonChanIsEnable();
-                jsonStreamWater.isEnable = enable;
+                JsonChanIsEnable objDeFrameEnable = new JsonChanIsEnable();
+                objDeFrameEnable.isEnable = enable;
 
-                string strstrVideoStreamModeInfos = JsonConvert.SerializeObject(jsonStreamWater);
-                string dynamicOutput = "";
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEFRAME_ENABLE;
-                byte[] InInfo = System.Text.Encoding.Default.GetBytes(strstrVideoStreamModeInfos);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                string strDeFrameEnable = JsonConvert.SerializeObject(objDeFrameEnable);
+                string sRespData = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_DEFRAME_ENABLE;
+                byte[] InInfo = System.Text.Encoding.Default.GetBytes(strDeFrameEnable);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, InInfo, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
@@ -199,23 +199,23 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                uint setCmd = (uint)SMCNetClient.CommandType.SET_CAM_ENCODE_MODE_CMD;
-                string dynamicOutput = "";
+                uint nCmd = (uint)SMCNetClient.CommandType.SET_CAM_ENCODE_MODE_CMD;
+                string sRespData = "";
                 string strTemp2 = JsonConvert.SerializeObject(objVideoEncodeType);
                 byte[] byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp2, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
                 if (bDisplaySubStream)
                 {
-                    setCmd = (uint)SMCNetClient.CommandType.SET_CAM_ENCODE_MODE_CMD;
-                    dynamicOutput = "";
+                    nCmd = (uint)SMCNetClient.CommandType.SET_CAM_ENCODE_MODE_CMD;
+                    sRespData = "";
                     strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSubType);
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
-                    DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp2, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                    DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
                 }
@@ -264,14 +264,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 objVideoEncodeSet.isVBR = objVideoEncodeParam.param[objVideoEncodeType.streamType].isVBR;
                 objVideoEncodeSet.lbrRatio = objVideoEncodeParam.param[objVideoEncodeType.streamType].lbrRatio ;
                 objVideoEncodeSet.resolution = objVideoEncodeParam.param[objVideoEncodeType.streamType].resolution ;
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
-                string dynamicOutput = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
+                string sRespData = "";
 
                 string strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
                 byte[] byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp2, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
@@ -287,12 +287,12 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     objVideoEncodeSet.isVBR = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].isVBR;
                     objVideoEncodeSet.lbrRatio = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].lbrRatio;
                     objVideoEncodeSet.resolution = objVideoEncodeSubParam.param[objVideoEncodeSubType.streamType].resolution;
-                    setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
-                    dynamicOutput = "";
+                    nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
+                    sRespData = "";
                     strTemp2 = JsonConvert.SerializeObject(objVideoEncodeSet);
                     byteTemp2 = System.Text.Encoding.Default.GetBytes(strTemp2);
-                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp2, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
-                    DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                    nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp2, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                    DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                     if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                         return nResult;
                 }
@@ -334,34 +334,34 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 queryInputs.channel = objDevParams._nOperateChannel;
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MAIN;
                 queryInputs.standardization = (int)STANDARD_TYPE.AUTO;
-                uint setCmd = (uint)SMCNetClient.CommandType.GET_CAM_ENCODE_MODE_CMD;
-                string dynamicOutput = String.Empty;
+                uint nCmd = (uint)SMCNetClient.CommandType.GET_CAM_ENCODE_MODE_CMD;
+                string sRespData = String.Empty;
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp1, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
-                objVideoEncodeType = JsonConvert.DeserializeObject<VideoEncodeType>(dynamicOutput);
+                objVideoEncodeType = JsonConvert.DeserializeObject<VideoEncodeType>(sRespData);
                 // The stream field is set locally after parsing so the object records which stream
                 // it came from, regardless of what the response holds. If the response
                 // deserialises to null, this line throws and the exception handler runs.
                 objVideoEncodeType.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MAIN;
 
-                setCmd = (uint)SMCNetClient.CommandType.GET_CAM_ENCODE_MODE_CMD;
+                nCmd = (uint)SMCNetClient.CommandType.GET_CAM_ENCODE_MODE_CMD;
                 // The second query reuses the channel and standardization already set, so only the
                 // stream selector needs to change.
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
                 strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp1, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
-                objVideoEncodeSubType = JsonConvert.DeserializeObject<VideoEncodeType>(dynamicOutput);
+                objVideoEncodeSubType = JsonConvert.DeserializeObject<VideoEncodeType>(sRespData);
                 objVideoEncodeSubType.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
             }
             catch (Exception ex)
@@ -398,17 +398,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 VideoEncodeQueryInputs queryInputs = new VideoEncodeQueryInputs();
                 queryInputs.channel = objDevParams._nOperateChannel;
                 queryInputs.stream = nStreamType;
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;                
-                string dynamicOutput = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;                
+                string sRespData = "";
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp1, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
-                objVideoEncodeParams = JsonConvert.DeserializeObject<VideoEncodeParams>(dynamicOutput);
+                objVideoEncodeParams = JsonConvert.DeserializeObject<VideoEncodeParams>(sRespData);
                 if (objVideoEncodeParams != null && objVideoEncodeParams.resolutions != null 
                     && objVideoEncodeParams.resolutions.Count > 0)
                 {
@@ -437,13 +437,13 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                     return nResult;
                 }
 
-                string dynamicOutput = "";
+                string sRespData = "";
                 string json = JsonConvert.SerializeObject(videoEncoder);
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_VIDEOSTREAM_PARAM;
                 byte[] InInfo = System.Text.Encoding.Default.GetBytes(json);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, InInfo, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, InInfo, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
             }
@@ -484,17 +484,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 queryInputs.channel = objDevParams._nOperateChannel;
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MAIN;
                 queryInputs.standardization = (int)STANDARD_TYPE.AUTO;
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
-                string dynamicOutput = string.Empty;
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
+                string sRespData = string.Empty;
                 string strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byte[] byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp1, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
-                objVideoEncodeParam = JsonConvert.DeserializeObject<VideoEncodeParam>(dynamicOutput);
+                objVideoEncodeParam = JsonConvert.DeserializeObject<VideoEncodeParam>(sRespData);
                 objVideoEncodeParam.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MAIN;
                 // When sub-stream info is not displayed, the call returns success with the sub
                 // parameters left as an empty instance, not null.
@@ -505,17 +505,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
                 // The output buffer is cleared so the sub stream response is not mixed up with the
                 // main stream text.
-                dynamicOutput = string.Empty;
-                setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
+                sRespData = string.Empty;
+                nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_VIDEOSTREAM_PARAM;
                 queryInputs.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
                 strTemp1 = JsonConvert.SerializeObject(queryInputs);
                 byteTemp1 = System.Text.Encoding.Default.GetBytes(strTemp1);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp1, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp1, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 
-                objVideoEncodeSubParam = JsonConvert.DeserializeObject<VideoEncodeParam>(dynamicOutput);
+                objVideoEncodeSubParam = JsonConvert.DeserializeObject<VideoEncodeParam>(sRespData);
                 objVideoEncodeSubParam.stream = (int)VIDEO_ENCODE_TYPE.STREAM_MINOR;
             }
             catch (Exception ex)
@@ -545,17 +545,17 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 // Enabling or disabling masking is sent first; if the device rejects it, the areas
                 // are not sent at all.
-                uint setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE_ENABLE;
-                string dynamicOutput = "";
+                uint nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE_ENABLE;
+                string sRespData = "";
                 DevSetBusinessHelper.GetJsonChanIsEnableCmd(bIsEnablePrivacyZone, objDevParams._nOperateChannel, out byte[] bData);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, bData, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, bData, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
                 string strPrivacyZoneInfo = "";
-                setCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE;
-                dynamicOutput = "";
+                nCmd = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PRIVACY_ZONE;
+                sRespData = "";
                 // The masking command JSON is assembled by hand; the channel and isEnable flag are
                 // repeated here even though the enable command was already sent, so the device
                 // gets both fields in one body.
@@ -599,9 +599,9 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 strTemp2 += "]}";
 
                 byte[] byteTemp = System.Text.Encoding.Default.GetBytes(strTemp2);
-                nResult = DeviceCmdManager.SetDevCommand(objDevParams, setCmd, byteTemp, ref dynamicOutput, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
+                nResult = DeviceCmdManager.SetDevCommand(objDevParams, nCmd, byteTemp, ref sRespData, (int)SetDevCommandTimeOut.COMMAND_TIMEOUT_MS, true);
                 object objTemp2;
-                DeviceCmdManager.ParseCmdRespToResult(ref dynamicOutput, ref nResult, out objTemp2);
+                DeviceCmdManager.ParseCmdRespToResult(ref sRespData, ref nResult, out objTemp2);
                 if (nResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     return nResult;
 

@@ -75,14 +75,14 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string result = "";
-                uint nCommand_SetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENVIRONMENT;
+                uint nCommand_SetPowerMode = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_ENVIRONMENT;
                 string StrSendCmd = "{\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 // nPowerMode is written as its numeric value without range checking. For channel 1
                 // and mode 3, the payload is {"channel":1,"mode":3}.
                 StrSendCmd += "\"mode\":" + objVideoColorParam.nPowerMode + "}" ;
                 byte[] bytesSendCmd = Encoding.Default.GetBytes(StrSendCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand_SetMirrorFlip, bytesSendCmd, ref result);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand_SetPowerMode, bytesSendCmd, ref result);
 
                 DeviceCmdManager.ParseCmdRespToResult(ref result, ref nResult, out _);
                 if (nResult != 0)
@@ -138,7 +138,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 }
 
                 string result = "";
-                uint nCommand_SetMirrorFlip = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IMAGE_COLOR;
+                uint nCommand_SetColorAdjust = (uint)CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IMAGE_COLOR;
                 string StrSendCmd = "{\"channel\":" + objDevParams._nOperateChannel.ToString() + ",";
                 // colorBit carries the enum's underlying integer, so reordering or renumbering
                 // ColorAdjustType changes what the device is asked to adjust.
@@ -146,7 +146,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 StrSendCmd += "\"value\":" + nValue.ToString() + "}";
                 byte[] bytesSendCmd = Encoding.Default.GetBytes(StrSendCmd);
 
-                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand_SetMirrorFlip, bytesSendCmd, ref result);
+                nResult = DeviceCmdManager.SetDevCommand(in objDevParams, nCommand_SetColorAdjust, bytesSendCmd, ref result);
 
                 DeviceCmdManager.ParseCmdRespToResult(ref result, ref nResult, out _);
                 if (nResult != 0)
