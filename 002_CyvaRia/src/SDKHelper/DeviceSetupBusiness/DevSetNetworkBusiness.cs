@@ -4,9 +4,15 @@ using CynoNia.Defines.DeviceDefines;
 using CynoNia.Model.Wins;
 using CynoNia.SDK;
 using System;
+using System.Windows;
+using System.Windows.Controls;
+using Newtonsoft.Json.Linq;
 
 namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 {
+    /// <summary>
+    /// DevSetNetworkBusiness
+    /// </summary>
     public partial class DevSetNetworkBusiness
     {
         /// <summary>
