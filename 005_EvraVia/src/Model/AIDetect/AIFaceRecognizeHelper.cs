@@ -317,7 +317,7 @@ namespace EvraVia.Model.AIDetect
                 if (objSrcBitmap == null || listDetectedTags == null || listDetectedFaceRect == null)
                     return;
 
-                System.Drawing.Image objImage = (System.Drawing.Image)objSrcBitmap;
+                System.Drawing.Image objImage = objSrcBitmap;
                 if (objImage == null)
                     return;
 
@@ -454,7 +454,7 @@ namespace EvraVia.Model.AIDetect
                 ASF_SingleFaceInfo singleFaceInfo = new ASF_SingleFaceInfo();
                 int nWidth = objFaceMrect.right - objFaceMrect.left;
                 int nHeight = objFaceMrect.bottom - objFaceMrect.top;
-                var feature3 = (IntPtr)FaceUtil.ExtractFeature(_objVideoCommEngine, objSrcImage, out singleFaceInfo);
+                var feature3 = FaceUtil.ExtractFeature(_objVideoCommEngine, objSrcImage, out singleFaceInfo);
 
                 float nSimilarity = 0;//人脸相似度比对分值
                 int nCurrIndex = CompareFeature(feature3, out nSimilarity);
