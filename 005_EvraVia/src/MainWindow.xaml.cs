@@ -268,7 +268,7 @@ namespace EvraVia
                 }
                 else
                 {
-                    objLogInfosInDb.Privilege = 3;
+                    objLogInfosInDb.Privilege = (int)VMSLoginPrivilege.Privilege_Tourist;
                     objLogInfosInDb.User = objLogInfosInDb.Privilege.ToString() + "+" +
                         objLogInfosInDb.Privilege.ToString();
                 }

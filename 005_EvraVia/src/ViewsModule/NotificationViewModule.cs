@@ -424,7 +424,7 @@ namespace EvraVia.ViewsModule
             string sValue = string.Empty;
             try
             {
-                if (76 <= nMsgOperateType && 89 >= nMsgOperateType)
+                if ((int)VMSTaskType.Operate_CloudBegin <= nMsgOperateType && (int)VMSTaskType.Operate_CloudEnd >= nMsgOperateType)
                 {
                     sValue = LanguageDefines._objMyCloudService.ToString();//MyCloud Service
                 }

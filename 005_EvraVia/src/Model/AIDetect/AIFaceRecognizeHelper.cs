@@ -200,13 +200,13 @@ namespace EvraVia.Model.AIDetect
                 int detectMode;
                 detectMode = -1;
                 int detectFaceOrientPriority;//检测脸部的角度优先值
-                detectFaceOrientPriority = 1;
+                detectFaceOrientPriority = ASF_OrientPriority.ASF_OP_0_ONLY;
                 int detectFaceScaleVal;//人脸最小尺寸
                 detectFaceScaleVal = 2;
                 int detectFaceMaxNum;//最大需要检测的人脸个数
                 detectFaceMaxNum = 15;
                 int combinedMask;//引擎需要初始化的功能组合
-                combinedMask = 25;
+                combinedMask = FaceEngineMask.ASF_FACE_DETECT | FaceEngineMask.ASF_AGE | FaceEngineMask.ASF_GENDER;
 
                 result = ASFFunctions.ASFInitEngine((uint)detectMode, detectFaceOrientPriority, detectFaceScaleVal, detectFaceMaxNum, combinedMask, ref _objVideoCommEngine);
 

@@ -275,7 +275,7 @@ namespace EvraVia.Model.VMSHelper
 						{
 							// The device recheck is handed to the delayed cloud dispatcher rather
 							// than run on this worker.
-							ThreadQueueDispatcher.PushCloudDelayBusinessTask(87, CloudBusinessModule.RecheckDevCloudSrvInfoUseUniqueThread);
+							ThreadQueueDispatcher.PushCloudDelayBusinessTask((int)VMSTaskType.CloudRefSrvInfosTask, CloudBusinessModule.RecheckDevCloudSrvInfoUseUniqueThread);
 						}
 						break;
 					case IVYWebGotoStep.UPGRADE_TO_PAYPAL_OR_BALANCESTEP2:

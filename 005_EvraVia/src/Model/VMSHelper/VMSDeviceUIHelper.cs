@@ -234,7 +234,7 @@ namespace EvraVia.Model.VMSHelper
                 // snapshot command first. Every other device goes straight to a video-frame
                 // capture.
                 if (objBaseInfo._objDevFlagsFromVMS._nVMSDevType == VMSDevType.VMS_DEV_IPC ||
-                    (int)objBaseInfo._objDevFlagsFromVMS._nSDKDefinedDevType == 1001)
+                    objBaseInfo._objDevFlagsFromVMS._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                 {
                     //先尝试设备截图
                     bNormalSnap = false;

@@ -145,7 +145,7 @@ namespace EvraVia.Model.VMSHelper
 
                 // Only kit type 1001 takes the ping path; every other type is allowed to log in at
                 // once.
-                if (1001 != (int)objDevFlagsFromVMS._nDevKitType)
+                if (CynoNia.SDK.DevKitType.LowPower != objDevFlagsFromVMS._nDevKitType)
                 {
                     bCanDoLogin = true;
                     return bCanDoLogin;

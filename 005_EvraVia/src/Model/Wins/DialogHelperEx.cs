@@ -351,12 +351,12 @@ namespace EvraVia.Model.Wins
                 // Ticks count 100 ns units, so dividing by 10,000,000 gives whole seconds since
                 // 0001-01-01. Example: HourMode6 with block 3 covers hours 8 to 11 and ends at
                 // 11:59:59.
-                objTimeContainerInfos.nBeginTimeSecs /= 10000000L;
+                objTimeContainerInfos.nBeginTimeSecs /= CyvaRia.Protocol.Defines.IVYProtocolDefines._nDateTimeToSecondTicks;
                 // 当前时间块的边界时间
                 long nEndTimeSecs = objNewEndTime.Ticks;
                 // The total is end minus start, one second short of the block. A 4-hour block
                 // gives 14399, and a full day gives 86399.
-                nEndTimeSecs /= 10000000L;
+                nEndTimeSecs /= CyvaRia.Protocol.Defines.IVYProtocolDefines._nDateTimeToSecondTicks;
                 // 当前时间块的总长度
                 objTimeContainerInfos.nTotalTimeSecs = nEndTimeSecs - objTimeContainerInfos.nBeginTimeSecs;
             }

@@ -364,7 +364,7 @@ namespace EvraVia.ViewsModule.CloudMsgModle
                     strPCUUIDInfo = StringHelper.ToBase64String(btPCUUIDInfo);
                     btPCUUIDInfo = Encoding.Default.GetBytes(strPCUUIDInfo);
                     byte[] btPushToken = Encoding.Default.GetBytes(strPushToken);
-                    RennoRexHandler.MSGPUSH_Start(btServerAddr, 443, btPCUUIDInfo, btPushToken);
+                    RennoRexHandler.MSGPUSH_Start(btServerAddr, CloudHostUrlHelper._nCloudUrlPort, btPCUUIDInfo, btPushToken);
 
                     bResult = true;
                 }

@@ -140,7 +140,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                 }
 
                 // Matches the 128-node capacity that GetSearchedDevice reports to the SDK.
-                ALVOVIA_DEV_NODE[] SearchDevNodes = new ALVOVIA_DEV_NODE[128];
+                ALVOVIA_DEV_NODE[] SearchDevNodes = new ALVOVIA_DEV_NODE[ALVOVIA_CommDefines._nDevSearchMaxSupportedNums];
                 bool bIsDevOffline = false;
                 int nSearchCount = 0;
                 CynoNia.SDK.DevBaseInfos objDevBaseInfo = new CynoNia.SDK.DevBaseInfos();
@@ -267,7 +267,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                 // Capped at 128 and at the array length, so a count above either one reported by
                 // the SDK cannot read past the buffer.
                 for (int nCount = 0;
-                    nCount < nSearchCount && nCount < 128;
+                    nCount < nSearchCount && nCount < ALVOVIA_CommDefines._nDevSearchMaxSupportedNums;
                     ++nCount)
                 {
                     try
@@ -366,7 +366,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                     return false;
                 }
 
-                nSearchCount = 128;
+                nSearchCount = ALVOVIA_CommDefines._nDevSearchMaxSupportedNums;
 
                 unsafe
                 {
@@ -420,7 +420,7 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                 {
                     // The fixed-size byte fields (64 for name, 32 for MAC, 64 for UID) are decoded
                     // in full, and the text is cut at the first NUL.
-                    sName = Encoding.Default.GetString(pPtr, 64);
+                    sName = Encoding.Default.GetString(pPtr, ALVOVIA_Device_LenDefine._nSdkNameLen);
                 }
                 sName = sName != null ? sName.Split('\0')[0] : string.Empty;
                 if (StringHelper.IsEmpty(ref sName))
@@ -429,12 +429,12 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                 }
                 fixed (byte* pPtr = objDevNode.szMac)
                 {
-                    sMac = Encoding.Default.GetString(pPtr, 32);
+                    sMac = Encoding.Default.GetString(pPtr, ALVOVIA_Device_LenDefine._nSdkMacLen);
                 }
                 sMac = sMac != null ? sMac.Split('\0')[0] : string.Empty;
                 fixed (byte* pPtr = objDevNode.szUid)
                 {
-                    sUid = Encoding.Default.GetString(pPtr, 64);
+                    sUid = Encoding.Default.GetString(pPtr, ALVOVIA_Device_LenDefine._nSdkUIDLen);
                 }
                 sUid = sUid != null ? sUid.Split('\0')[0] : string.Empty;
                 // uIP is passed to the IPAddress(long) constructor, which reads it as network byte

@@ -98,13 +98,13 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 {
                     // The storage portals are always given port 443, the same port the push config
                     // uses.
-                    sApiServerUrl = $@"{sApiHostUrl}:{443}";
+                    sApiServerUrl = $@"{sApiHostUrl}:{CloudHostUrlHelper._nCloudUrlPort}";
                 }
 
                 var sCdnServerUrl = string.Empty;
                 if (!string.IsNullOrEmpty(sCdnHostUrl))
                 {
-                    sCdnServerUrl = $@"{sCdnHostUrl}:{443}";
+                    sCdnServerUrl = $@"{sCdnHostUrl}:{CloudHostUrlHelper._nCloudUrlPort}";
                 }
 
                 CloudDefines.DevPushConfig objDevPushConfig = null;
@@ -142,7 +142,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                             }
                             else
                             {
-                                if (objDevPushConfig.port == 443)
+                                if (objDevPushConfig.port == CloudHostUrlHelper._nCloudUrlPort)
                                 {
                                     // The host is compared both URL-encoded and raw, and without
                                     // regard to case. A device that stores either form still
@@ -162,7 +162,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                             }
                             else
                             {
-                                if (objDevPushConfig.securityPort == 443)
+                                if (objDevPushConfig.securityPort == CloudHostUrlHelper._nCloudUrlPort)
                                 {
                                     if (StringHelper.Compare(sNowPushSecurityServer,
                                             StringHelper.EncodeUrlToString(sCdnHostUrl), true)||
@@ -313,7 +313,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                             var sTmp = JsonConvert.SerializeObject(objForDevPushConfig);
                             aAbyInput = Encoding.Default.GetBytes(sTmp);
                             var nRet = DeviceCmdManager.SetDevCommand(in objDevParams, 
-                                34021u,
+                                (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_PUSH_CONFIG,
                                 aAbyInput,
                                 ref sValueOutput, 15000, true, false, default(LoginMode));
                             if (nRet == 0 && sValueOutput != null && sValueOutput.Length > 0)
@@ -400,9 +400,9 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 objDevPushConfig.richMediaEnable = 1;
                 objDevPushConfig.richMediaType = 1;
                 objDevPushConfig.server = sUrl;
-                objDevPushConfig.port = 443;
+                objDevPushConfig.port = CloudHostUrlHelper._nCloudUrlPort;
                 objDevPushConfig.securityServer = sSecurityUrl;
-                objDevPushConfig.securityPort = 443;
+                objDevPushConfig.securityPort = CloudHostUrlHelper._nCloudUrlPort;
                 objDevPushConfig.supportRichMedia = 1;
                 var sTmp = JsonConvert.SerializeObject(objDevPushConfig);
                 // Encoding.Default is the system ANSI code page on .NET Framework. Characters it
@@ -410,7 +410,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                 var aAbyInput = Encoding.Default.GetBytes(sTmp);
                 var sValueOutput = string.Empty;
                 var nRet = DeviceCmdManager.SetDevCommand(in objDevParams,
-                    34019u,
+                    (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_PUSH_CONFIG,
                     aAbyInput,
                     ref sValueOutput, 15000, true, false, default(LoginMode));
                 if (nRet != 0 || StringHelper.IsEmpty(ref sValueOutput))

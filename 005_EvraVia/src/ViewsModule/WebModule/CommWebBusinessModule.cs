@@ -22,7 +22,7 @@ namespace EvraVia.ViewsModule.WebModule
         {
             try
             {
-                ThreadQueueDispatcher.PushCloudDelayBusinessTask(88, (out Boolean bIsNeedClearCurrentThreadTasks) =>
+                ThreadQueueDispatcher.PushCloudDelayBusinessTask((int)VMSTaskType.CloudUploadVMSInfoTask, (out Boolean bIsNeedClearCurrentThreadTasks) =>
                 {
                     bIsNeedClearCurrentThreadTasks = false;
                     try

@@ -25,7 +25,7 @@ namespace EvraVia.ViewsModule.MainWindowSplitDesign.LiveControler
         /// <summary>
         /// Device command number of the PTZ JSON requests.
         /// </summary>
-        private const uint _nPTZCommand = 26029;
+        private const uint _nPTZCommand = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PTZ_CONTROL_CMD;
 
         /// <summary>
         /// Returned while no operating device can take commands.

@@ -194,9 +194,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         // Cameras get DevType 1000 and everything else gets 1001, based only on
                         // which list the caller is reading.
                         if (bIsIPCNotNVR)
-                            objDevInfoInDb.DevType = 1000;
+                            objDevInfoInDb.DevType = (uint)CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC;
                         else
-                            objDevInfoInDb.DevType = 1001;
+                            objDevInfoInDb.DevType = (uint)CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR;
 
                         SaveOneDevFromCloudToList(bIsIPCNotNVR, sUserOpenId, ref objDevInfoInDb, ref listDevInfoFromCloud);
                     }

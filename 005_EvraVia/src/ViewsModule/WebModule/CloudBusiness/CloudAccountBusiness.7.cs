@@ -225,7 +225,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         {
                             try
                             {
-                                if (pItem.DevType == 1000u || pItem.DevType == 0u)
+                                if (pItem.DevType == (uint)CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC || pItem.DevType == (uint)CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_IPC)
                                 {
                                     if (pItem.SharedTypeInCloud == 2)//分享出来的不要处理
                                     {

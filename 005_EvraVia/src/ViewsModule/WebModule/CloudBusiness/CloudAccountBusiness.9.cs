@@ -17,7 +17,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 			// set before it keep their new values.
 			try
 			{
-				objDevInfoInDb.DevType = 1000u;
+				objDevInfoInDb.DevType = (uint)CynoNia.SDK.SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC;
 				if (objBizProperties["hasusertag"] != null)
 				{
 					objDevInfoInDb.HasUserTagInCloud = StringHelper.IsTrueOrNumber1(objBizProperties["hasusertag"].ToString());

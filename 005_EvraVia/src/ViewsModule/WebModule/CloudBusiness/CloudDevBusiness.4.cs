@@ -300,7 +300,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     string sCallEventRslt = string.Empty;
                     string strCallDatas = objIOTDevConfig.ToString();
                     byte[] szCallDatas = Encoding.Default.GetBytes(strCallDatas);
-                    uint cmd = 22033u;
+                    uint cmd = (uint)ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_SET_IOT_OPENID;
                     // The IoT config is sent twice: once as the binary command and once below as a
                     // CGI string. The result of this binary command is not checked, so only the
                     // CGI call below decides whether to go on polling.

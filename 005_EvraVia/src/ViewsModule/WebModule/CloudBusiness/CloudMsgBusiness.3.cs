@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using CynoNia.Defines;
+using CynoNia.Defines.CloudDefines;
 using CynoNia.Model.Wins;
 using CynoNia.Model.WinApi;
 using Newtonsoft.Json.Linq;
@@ -156,21 +157,21 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (_dicModelIdToMsgType == null)
                 {
                     _dicModelIdToMsgType = new ConcurrentDictionary<string, int>();
-                    _dicModelIdToMsgType.TryAdd("motion_detec", 1);
-                    _dicModelIdToMsgType.TryAdd("sound_detec", 2);
-                    _dicModelIdToMsgType.TryAdd("temperature_detec", 3);
-                    _dicModelIdToMsgType.TryAdd("humidity_detec", 4);
-                    _dicModelIdToMsgType.TryAdd("io_detec", 5);
-                    _dicModelIdToMsgType.TryAdd("human_detec", 7);
-                    _dicModelIdToMsgType.TryAdd("low_battery_alarm", 8);
-                    _dicModelIdToMsgType.TryAdd("video_call", 18);
-                    _dicModelIdToMsgType.TryAdd("video_message", 20);
-                    _dicModelIdToMsgType.TryAdd("device_face_detec", 21);
-                    _dicModelIdToMsgType.TryAdd("linkage_alarm", 24);
-                    _dicModelIdToMsgType.TryAdd("animal_detec", 26);
-                    _dicModelIdToMsgType.TryAdd("vehicle_detec", 27);
-                    _dicModelIdToMsgType.TryAdd("package_detec", 28);
-                    _dicModelIdToMsgType.TryAdd("device_vehicle_detec", 30);
+                    _dicModelIdToMsgType.TryAdd("motion_detec", (int)CloudMsgType.MotionAlarm);
+                    _dicModelIdToMsgType.TryAdd("sound_detec", (int)CloudMsgType.SoundAlarm);
+                    _dicModelIdToMsgType.TryAdd("temperature_detec", (int)CloudMsgType.TemperatureAlarm);
+                    _dicModelIdToMsgType.TryAdd("humidity_detec", (int)CloudMsgType.HumidityAlarm);
+                    _dicModelIdToMsgType.TryAdd("io_detec", (int)CloudMsgType.IOAlarm);
+                    _dicModelIdToMsgType.TryAdd("human_detec", (int)CloudMsgType.HumanAlarm);
+                    _dicModelIdToMsgType.TryAdd("low_battery_alarm", (int)CloudMsgType.BPIBatteryMsg);
+                    _dicModelIdToMsgType.TryAdd("video_call", (int)CloudMsgType.DoorbellRingMsg);
+                    _dicModelIdToMsgType.TryAdd("video_message", (int)CloudMsgType.DoorbellMsg);
+                    _dicModelIdToMsgType.TryAdd("device_face_detec", (int)CloudMsgType.DevAIFaceAlarm);
+                    _dicModelIdToMsgType.TryAdd("linkage_alarm", (int)CloudMsgType.LinkageAlarm);
+                    _dicModelIdToMsgType.TryAdd("animal_detec", (int)CloudMsgType.SmartAIAnimalAlarm);
+                    _dicModelIdToMsgType.TryAdd("vehicle_detec", (int)CloudMsgType.SmartAIVehicleAlarm);
+                    _dicModelIdToMsgType.TryAdd("package_detec", (int)CloudMsgType.SmartAIPackageAlarm);
+                    _dicModelIdToMsgType.TryAdd("device_vehicle_detec", (int)CloudMsgType.DevVehicleAlarm);
                 }
 
                 if (StringHelper.IsEmpty(ref sModelId))
