@@ -261,7 +261,7 @@ namespace EvraVia
                 AccountInfoInDb objAccountInfoInDb = null;
                 LogInfosInDb objLogInfosInDb = new LogInfosInDb();
                 objLogInfosInDb.OperateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                if (UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfoInDb, out bool bIsIgnorePassword))
+                if (UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfoInDb, out bool bHasAccountFromDb))
                 {
                     objLogInfosInDb.User = objAccountInfoInDb.OperateKey;
                     objLogInfosInDb.Privilege = objAccountInfoInDb.Privilege;
@@ -818,8 +818,8 @@ namespace EvraVia
                 // Screen bounds are in device pixels; TransformFromDevice turns them into WPF
                 // units. For example, at 150% scaling a 1920 by 1080 screen becomes 1280 by 720.
                 // With no presentation source the identity matrix keeps the pixel values.
-                var ss = PresentationSource.FromVisual(this)?.CompositionTarget?.TransformFromDevice;
-                var dpiTransform = ss.HasValue ? ss.GetValueOrDefault() : Matrix.Identity;
+                var objTransformFromDevice = PresentationSource.FromVisual(this)?.CompositionTarget?.TransformFromDevice;
+                var dpiTransform = objTransformFromDevice.HasValue ? objTransformFromDevice.GetValueOrDefault() : Matrix.Identity;
                 System.Drawing.Rectangle bounds = screen.Bounds;                
                 var physicalTopLeft = dpiTransform.Transform(new Point(bounds.Left, bounds.Top));
                 var physicalBottomRight = dpiTransform.Transform(new Point(bounds.Right, bounds.Bottom));

@@ -345,8 +345,8 @@ namespace IVYCommonHelper
                     // rows with an empty TA009 are still kept.
                     if (!StringHelper.IsEmpty(ref sSelectedTA009))
                     {
-                        var x = vTATableValue._sTA009Value;
-                        if (!StringHelper.IsEmpty(ref x) && !StringHelper.Compare(sSelectedTA009, vTATableValue._sTA009Value))
+                        var sTA009Value = vTATableValue._sTA009Value;
+                        if (!StringHelper.IsEmpty(ref sTA009Value) && !StringHelper.Compare(sSelectedTA009, vTATableValue._sTA009Value))
                         {
                             continue;
                         }

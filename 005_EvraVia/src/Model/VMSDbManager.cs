@@ -179,31 +179,30 @@ namespace EvraVia.Model
                 }
                 // Seeded from the store's bad-database flag, so a store already marked bad enters
                 // CheckCreateDatabaseFile as deleted or to be rebuilt.
-                bool bIsDataBaseFileDeleted = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
+                bool bIsBadDatabase = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
 
-                bool b1Times = false;
+                bool bIsDataBaseFileDeleted = false;
                 // The first create attempt may delete a damaged file and report failure through
-                // b1Times. In that case exactly one more attempt is made, so a file removed on the
-                // first pass is recreated. There is never a third attempt.
-                if (false == objDatabaseHelper.CheckCreateDatabaseFile(ref bIsDataBaseFileDeleted, ref b1Times))
+                // bIsDataBaseFileDeleted. In that case exactly one more attempt is made, so a file
+                // removed on the first pass is recreated. There is never a third attempt.
+                if (false == objDatabaseHelper.CheckCreateDatabaseFile(ref bIsBadDatabase, ref bIsDataBaseFileDeleted))
                 {
-                    if (b1Times)
+                    if (bIsDataBaseFileDeleted)
                     {
                         // 通知上层异常的删除 ，以导致继续重新创建 数据库文件
-                        b1Times = false;
+                        bIsDataBaseFileDeleted = false;
 
-                        objDatabaseHelper.CheckCreateDatabaseFile(ref bIsDataBaseFileDeleted, ref b1Times);
+                        objDatabaseHelper.CheckCreateDatabaseFile(ref bIsBadDatabase, ref bIsDataBaseFileDeleted);
                     }
                 }
 
                 // This writes back whatever the helper decided. It can clear the flag as well as
                 // set it, unlike CheckDatabaseTables, which only ever sets it.
-                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsDataBaseFileDeleted);
+                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsBadDatabase);
 
-                // b1Times is passed into the parameter named bIsDataBaseFileDeleted. After the
-                // retry branch it is false unless the second attempt set it again.
-                // CheckDatabaseTables does not read it.
-                CheckDatabaseTables(bIsInitLocalDbNotCloud, ref objDatabaseHelper, ref b1Times);
+                // After the retry branch bIsDataBaseFileDeleted is false unless the second
+                // attempt set it again. CheckDatabaseTables does not read it.
+                CheckDatabaseTables(bIsInitLocalDbNotCloud, ref objDatabaseHelper, ref bIsDataBaseFileDeleted);
             }
             catch (Exception ex)
             {
@@ -233,23 +232,23 @@ namespace EvraVia.Model
                     objDatabaseMicrosoftSqliteHelper.InitDbHelper(true, _sCloudDatabaseFileEx, _sCloudSqliteConnStringEx, _sCloudDatabaseOriginal, _sCloudDatabaseAdapter, _sCloudDatabaseAdapter1, _sCloudTestDatabaseFileEx, _sCloudTestSqliteConnStringEx);
                 }
 
-                bool bIsDataBaseFileDeleted = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
+                bool bIsBadDatabase = bIsInitLocalDbNotCloud ? LocalConfigHelper._IsBadDatabase : LocalConfigHelper._IsBadCloudDatabase;
 
-                bool b1Times = false;
-                if (false == objDatabaseMicrosoftSqliteHelper.CheckCreateDatabaseFile(ref bIsDataBaseFileDeleted, ref b1Times))
+                bool bIsDataBaseFileDeleted = false;
+                if (false == objDatabaseMicrosoftSqliteHelper.CheckCreateDatabaseFile(ref bIsBadDatabase, ref bIsDataBaseFileDeleted))
                 {
-                    if (b1Times)
+                    if (bIsDataBaseFileDeleted)
                     {
                         // 通知上层异常的删除 ，以导致继续重新创建 数据库文件
-                        b1Times = false;
+                        bIsDataBaseFileDeleted = false;
 
-                        objDatabaseMicrosoftSqliteHelper.CheckCreateDatabaseFile(ref bIsDataBaseFileDeleted, ref b1Times);
+                        objDatabaseMicrosoftSqliteHelper.CheckCreateDatabaseFile(ref bIsBadDatabase, ref bIsDataBaseFileDeleted);
                     }
                 }
 
-                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsDataBaseFileDeleted);
+                SetIsBadDatabase(bIsInitLocalDbNotCloud, bIsBadDatabase);
 
-                CheckDatabaseTablesEx(bIsInitLocalDbNotCloud, ref objDatabaseMicrosoftSqliteHelper, ref b1Times);
+                CheckDatabaseTablesEx(bIsInitLocalDbNotCloud, ref objDatabaseMicrosoftSqliteHelper, ref bIsDataBaseFileDeleted);
             }
             catch (Exception ex)
             {

@@ -454,12 +454,12 @@ namespace EvraVia.Model.AIDetect
                 ASF_SingleFaceInfo singleFaceInfo = new ASF_SingleFaceInfo();
                 int nWidth = objFaceMrect.right - objFaceMrect.left;
                 int nHeight = objFaceMrect.bottom - objFaceMrect.top;
-                var feature3 = FaceUtil.ExtractFeature(_objVideoCommEngine, objSrcImage, out singleFaceInfo);
+                var ptrFeature = FaceUtil.ExtractFeature(_objVideoCommEngine, objSrcImage, out singleFaceInfo);
 
                 float nSimilarity = 0;//人脸相似度比对分值
-                int nCurrIndex = CompareFeature(feature3, out nSimilarity);
+                int nCurrIndex = CompareFeature(ptrFeature, out nSimilarity);
 
-                MemoryUtil.Free(feature3);
+                MemoryUtil.Free(ptrFeature);
                 if (nSimilarity > 0.6f && _dicTrainedImageNames.ContainsKey(nCurrIndex))
                 {
                     sTags += _dicTrainedImageNames[nCurrIndex] + " Similar:" + Math.Round(nSimilarity,2).ToString();

@@ -23,8 +23,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return nMaxMsgId;
 
                 nMaxMsgId = CloudMsgDatabaseHelper.QueryMaxMagIdInAccount(ref VMSDbManager._objCloudDbHelper, sLoginedAccountUniqueKey);
@@ -44,8 +44,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return ;
 
                  CloudMsgDatabaseHelper.BatchSetMsgToReaded(ref VMSDbManager._objCloudDbHelper, sLoginedAccountUniqueKey);
@@ -66,8 +66,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return;
 
                 CloudMsgDatabaseHelper.GetCloudMsgsLatestTime(sLoginedAccountUniqueKey, ref VMSDbManager._objCloudDbHelper, out sLatestMsgDate);
@@ -88,8 +88,8 @@ namespace EvraVia.Model.DataBase
                     return null;
 
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return null;
 
                return CloudMsgDatabaseHelper.GetCloudMsgsOrderByMsgId( nQueryNums,sLoginedAccountUniqueKey,ref VMSDbManager._objCloudDbHelper);
@@ -113,8 +113,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return null;
 
                 return CloudMsgDatabaseHelper.GetCloudMsgById(sMsgId, sLoginedAccountUniqueKey, ref VMSDbManager._objCloudDbHelper);
@@ -139,8 +139,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return false;
 
                 foreach (var objMsgItem in listCloudMsgs)
@@ -166,8 +166,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return false;
 
                 objCloudMsgInfoInDb.CloudUserID = sLoginedAccountUniqueKey;
@@ -193,8 +193,8 @@ namespace EvraVia.Model.DataBase
 
                 string sLoginedAccountUniqueKey = string.Empty;
                 string sLoginedAccount = string.Empty;
-                bool bVMSRLoginUsingCloudAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bVMSRLoginUsingCloudAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginedAccountUniqueKey, out sLoginedAccount, out bHasAccountFromDb))
                     return false;
 
                 return CloudMsgDatabaseHelper.DeleteOneCloudMsgRecord(sLoginedAccountUniqueKey, ref objCloudMsgInfoInDb, ref VMSDbManager._objCloudDbHelper);

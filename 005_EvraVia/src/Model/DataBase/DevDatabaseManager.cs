@@ -38,11 +38,11 @@ namespace EvraVia.Model.Database
                 {
                     //如果是云账户登录模式，需要获取已经登录的云账户唯一标识
                     string sLoginAccountUnique;
-                    string sLoginAccountSecPwd;
-                    bool bIsAutoLogined;
+                    string sLoginAccountOperateKey;
+                    bool bHasAccountFromDb;
                     // The password and auto-login outputs are not used. Only the account id
                     // matters here.
-                    bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginAccountUnique, out sLoginAccountSecPwd, out bIsAutoLogined);
+                    bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sLoginAccountUnique, out sLoginAccountOperateKey, out bHasAccountFromDb);
                     // If no cloud account is signed in, nothing is queried and listResult stays
                     // null.
                     if (bHasGetAccountUnique)
@@ -142,9 +142,9 @@ namespace EvraVia.Model.Database
                 if (!bIsInLocalMod)
                 {
                     //如果是云账户登录模式，需要获取已经登录的云账户唯一标识
-                    string sLoginAccountSecPwd;
-                    bool bIsAutoLogined;
-                    bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginAccountUnique, out sLoginAccountSecPwd, out bIsAutoLogined);
+                    string sLoginAccountOperateKey;
+                    bool bHasAccountFromDb;
+                    bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginAccountUnique, out sLoginAccountOperateKey, out bHasAccountFromDb);
                     if (!bHasGetAccountUnique)
                     {
                         // With no signed-in cloud account, the device is reported as not existing,
@@ -192,11 +192,11 @@ namespace EvraVia.Model.Database
                     if (!bIsInLocalMod)
                     {
                         //如果是云账户登录模式，需要获取已经登录的云账户唯一标识
-                        string sLoginAccountSecPwd;
-                        bool bIsAutoLogined;
+                        string sLoginAccountOperateKey;
+                        bool bHasAccountFromDb;
                         // The returned success flag is not checked. If the lookup fails, the
                         // account id stays empty.
-                        bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginAccountUnique, out sLoginAccountSecPwd, out bIsAutoLogined);
+                        bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginAccountUnique, out sLoginAccountOperateKey, out bHasAccountFromDb);
                     }
                     // The loop walks backwards so that removing an entry does not shift the
                     // indices still to be visited.
@@ -257,11 +257,11 @@ namespace EvraVia.Model.Database
             {
                 //如果是云账户登录模式，需要获取已经登录的云账户唯一标识
                 string sTmpLoginedAccountUnique;
-                string sLoginAccountSecPwd;
-                bool bIsAutoLogined;
+                string sLoginAccountOperateKey;
+                bool bHasAccountFromDb;
                 // The result of the lookup is ignored, and the account id may stay empty. In cloud
                 // mode, the ownership check below then rejects the save.
-                UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountUnique, out sLoginAccountSecPwd, out bIsAutoLogined);
+                UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountUnique, out sLoginAccountOperateKey, out bHasAccountFromDb);
                 if (bIsUpdateAtAddDevToPlayList)
                 {
                     //当前操作为云账户登录模式下添加设备，将添加的设备归属到当前已登录账户
@@ -364,9 +364,9 @@ namespace EvraVia.Model.Database
             try
             {
                 string sTmpLoginedAccountUnique;
-                string sLoginAccountSecPwd;
-                bool bIsAutoLogined;
-                bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountUnique, out sLoginAccountSecPwd, out bIsAutoLogined);
+                string sLoginAccountOperateKey;
+                bool bHasAccountFromDb;
+                bool bHasGetAccountUnique = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountUnique, out sLoginAccountOperateKey, out bHasAccountFromDb);
                 if (!bHasGetAccountUnique)
                 {
                     return bResult;

@@ -30,11 +30,11 @@ namespace EvraVia.Model.Database
                 {
                     //获取云账户信息,获取信息时需要传递查询用户id
                     string sTmpLoginedAccountSecure;
-                    string sTmpPwd;
-                    bool bTmpAutoLogin;
+                    string sTmpLoginedAccountOperateKey;
+                    bool bHasAccountFromDb;
                     // The success flag is ignored, so the query may run with whatever account id
                     // the lookup left behind.
-                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpPwd, out bTmpAutoLogin);
+                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpLoginedAccountOperateKey, out bHasAccountFromDb);
                     return DevGroupDatabaseHelper.GetGroupRecordsByTime(true, sTmpLoginedAccountSecure, sCreateTime, ref VMSDbManager._objCloudDbHelper);
                 }
             }
@@ -60,9 +60,9 @@ namespace EvraVia.Model.Database
                 else
                 {
                     string sTmpLoginedAccountSecure;
-                    string sTmpPwd;
-                    bool bTmpAutoLogin;
-                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpPwd, out bTmpAutoLogin);
+                    string sTmpLoginedAccountOperateKey;
+                    bool bHasAccountFromDb;
+                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpLoginedAccountOperateKey, out bHasAccountFromDb);
                     nRetValue = DevGroupDatabaseHelper.IsExistsGroup(true, nGroupId, sTmpLoginedAccountSecure, ref VMSDbManager._objCloudDbHelper);
                 }
                 return nRetValue;
@@ -90,9 +90,9 @@ namespace EvraVia.Model.Database
                 {
                     //获取云账户信息,获取信息时需要传递查询用户id
                     string sTmpLoginedAccountSecure;
-                    string sTmpPwd;
-                    bool bTmpAutoLogin;
-                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpPwd, out bTmpAutoLogin);
+                    string sTmpLoginedAccountOperateKey;
+                    bool bHasAccountFromDb;
+                    UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpLoginedAccountOperateKey, out bHasAccountFromDb);
                     return DevGroupDatabaseHelper.GetGroupRecordsOrderByUIIndex(true, sTmpLoginedAccountSecure, ref VMSDbManager._objCloudDbHelper);
                 }
             }
@@ -146,12 +146,12 @@ namespace EvraVia.Model.Database
                 {
                     //通过云账户进行添加
                     string sTmpLoginedAccountSecure;
-                    string sTmpPwd;
-                    bool bTmpAutoLogin;
+                    string sTmpLoginedAccountOperateKey;
+                    bool bHasAccountFromDb;
                     if (bIsCallAtCreate)
                     {
                         //创建时需要将组的CloudUserID设置为当前账户
-                        bool bGetLogInedAccountSuccess = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpPwd, out bTmpAutoLogin);
+                        bool bGetLogInedAccountSuccess = UserAccessUniqueModule.GetAlreadyLoginedAccount(out sTmpLoginedAccountSecure, out sTmpLoginedAccountOperateKey, out bHasAccountFromDb);
                         // If the lookup fails, the group keeps the CloudUserID it already had and
                         // is still written.
                         if (bGetLogInedAccountSuccess)

@@ -568,10 +568,10 @@ namespace EvraVia.Model.Wins
                 }
                 else if (sender is System.Windows.Controls.CheckBox)
                 {
-                    System.Windows.Controls.CheckBox obj = sender as System.Windows.Controls.CheckBox;
+                    System.Windows.Controls.CheckBox objCheckBox = sender as System.Windows.Controls.CheckBox;
                     // An indeterminate (null) check state counts as false. Sender types other than
                     // these two also give false.
-                    return obj.IsChecked == true;
+                    return objCheckBox.IsChecked == true;
                 }
             }
             catch (Exception objException)

@@ -311,9 +311,9 @@ namespace EvraVia.ViewsModule.CloudMsgModle
                     }
 
                     string strCurAppLoginAccount = string.Empty;
-                    string strCurAppLoginPwdHash = string.Empty;
-                    bool bIsPwdMd5 = false;
-                    if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out strCurAppLoginAccount, out strCurAppLoginPwdHash, out bIsPwdMd5))
+                    string strCurAppLoginOperateKey = string.Empty;
+                    bool bHasAccountFromDb = false;
+                    if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(out strCurAppLoginAccount, out strCurAppLoginOperateKey, out bHasAccountFromDb))
                     {
                         return bResult;
                     }

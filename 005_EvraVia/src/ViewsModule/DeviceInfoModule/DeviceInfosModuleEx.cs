@@ -374,9 +374,9 @@ namespace EvraVia.ViewsModule.DeviceInfoModule
                     // moving it.
                     fixed (ALVOVIA_DEV_NODE* pData = szDevNodes)
                     {
-                        ALVOVIA_DEV_NODE* pTwist = pData;
+                        ALVOVIA_DEV_NODE* pDevNodes = pData;
                         // Send Get cmd
-                        SdkProtocolCaller.ALVOVIA_Discovery(ref pTwist, ref nSearchCount);
+                        SdkProtocolCaller.ALVOVIA_Discovery(ref pDevNodes, ref nSearchCount);
                     }
                 }
 

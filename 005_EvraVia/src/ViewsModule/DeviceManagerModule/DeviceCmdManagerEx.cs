@@ -131,14 +131,14 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                         {
                             var sNowPushServer = objDevPushConfig.server;
                             var sNowPushSecurityServer = objDevPushConfig.securityServer;
-                            var bCanDont1 = false;
-                            var bCanDont2 = false;
+                            var bIsApiHostMatched = false;
+                            var bIsCdnHostMatched = false;
 
                             // An empty cloud host counts as a match, so only the host that exists
                             // decides.
                             if (StringHelper.IsEmpty(ref sApiHostUrl))
                             {
-                                bCanDont1 = true;
+                                bIsApiHostMatched = true;
                             }
                             else
                             {
@@ -151,14 +151,14 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                                             StringHelper.EncodeUrlToString(sApiHostUrl), true) ||
                                         StringHelper.Compare(sNowPushServer,sApiHostUrl, true))
                                     {
-                                        bCanDont1 = true;
+                                        bIsApiHostMatched = true;
                                     }
                                 }
                             }
 
                             if (StringHelper.IsEmpty(ref sCdnHostUrl))
                             {
-                                bCanDont2 = true;
+                                bIsCdnHostMatched = true;
                             }
                             else
                             {
@@ -168,12 +168,12 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                                             StringHelper.EncodeUrlToString(sCdnHostUrl), true)||
                                             StringHelper.Compare(sNowPushSecurityServer,sCdnHostUrl,true))
                                     {
-                                        bCanDont2 = true;
+                                        bIsCdnHostMatched = true;
                                     }
                                 }
                             }
 
-                            if (bCanDont1 && bCanDont2)
+                            if (bIsApiHostMatched && bIsCdnHostMatched)
                             {
                                 // Setting the flag without writing to the device keeps later calls
                                 // from querying this device again.
@@ -224,8 +224,8 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                             {
                                 var sNowPortal = objDevStorageConfig.szPortal;
                                 var sNowSecurityPortal = objDevStorageConfig.szSecurityPortal;
-                                var bCanDont1 = false;
-                                var bCanDont2 = false;
+                                var bIsApiHostMatched = false;
+                                var bIsCdnHostMatched = false;
 
                                 // The portals are compared with the host:443 strings built above.
                                 // Storage keeps host and port in one string, unlike push, which
@@ -235,7 +235,7 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                                         StringHelper.EncodeUrlToString(sApiServerUrl), true) ||
                                     StringHelper.Compare(sNowPortal, sApiServerUrl, true))
                                 {
-                                    bCanDont1 = true;
+                                    bIsApiHostMatched = true;
                                 }
 
                                 if (StringHelper.IsEmpty(ref sCdnServerUrl) ||
@@ -243,10 +243,10 @@ namespace EvraVia.ViewsModule.DeviceManagerModule
                                         StringHelper.EncodeUrlToString(sCdnServerUrl), true) ||
                                     StringHelper.Compare(sNowSecurityPortal, sCdnServerUrl, true))
                                 {
-                                    bCanDont2 = true;
+                                    bIsCdnHostMatched = true;
                                 }
 
-                                if (bCanDont1 && bCanDont2)
+                                if (bIsApiHostMatched && bIsCdnHostMatched)
                                 {
                                     oDevBaseInfos._objDevFlagsFromCloud._bHasActivateStorageInCloudNDev = true;
                                     // This return leaves the whole method. That is only correct

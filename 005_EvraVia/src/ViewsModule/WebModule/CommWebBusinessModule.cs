@@ -30,8 +30,8 @@ namespace EvraVia.ViewsModule.WebModule
                         // This starts at 1, so a reply without an errorCode is logged as an error
                         // rather than as success.
                         Int32 nErrorCode = 1;
-                        Boolean bIsUsedIPCamHTTP = false;
-                        String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUsedIPCamHTTP, false, "/fcmall/vmsDataStatistics", out HttpRequestType httpRequestType);
+                        Boolean bIsUseHttps = false;
+                        String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, false, "/fcmall/vmsDataStatistics", out HttpRequestType httpRequestType);
                         Dictionary<String, String> dicHeaders = new Dictionary<String, String>();
                         Dictionary<String, String> dicBodyes = new Dictionary<String, String>
                         {
@@ -51,7 +51,7 @@ namespace EvraVia.ViewsModule.WebModule
                         {
                             dicBodyes.Add("signIn", "1");
                         }
-                        String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUsedIPCamHTTP,
+                        String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                             httpRequestType, sCloudApiHost, dicHeaders, dicBodyes, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8",
                             out Exception outHttpException, out String _);
                         if (StringHelper.IsEmpty(ref sRetString))
@@ -102,8 +102,8 @@ namespace EvraVia.ViewsModule.WebModule
                 // This starts at 1 so that a reply without an errorCode field counts as a failure
                 // and stops before data is read.
                 Int32 nErrorCode = 1;
-                Boolean bIsUsedIPCamHTTP = true;
-                String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUsedIPCamHTTP, true, "/gateway?service=tutkMigrate.getMigratedUidForVMS", out HttpRequestType httpRequestType);
+                Boolean bIsUseHttps = true;
+                String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, true, "/gateway?service=tutkMigrate.getMigratedUidForVMS", out HttpRequestType httpRequestType);
                 // The sign field is the MD5 of the old UID joined with the current UTC Unix
                 // seconds, and the same timestamp is sent alongside it. Example: UID "ABC" at
                 // 1700000000 is hashed as "ABC1700000000".
@@ -117,7 +117,7 @@ namespace EvraVia.ViewsModule.WebModule
                     { "sign", sSignKeys },
                     { "timestamp", nCurTimes1970Secs.ToString() }
                 };
-                String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUsedIPCamHTTP,
+                String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                     httpRequestType, sCloudApiHost, dicHeaders, dicBodyes, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8",
                     out Exception outHttpException, out String _);
                 if (StringHelper.IsEmpty(ref sRetString))
@@ -206,15 +206,15 @@ namespace EvraVia.ViewsModule.WebModule
                 {
                     return false;
                 }
-                Boolean bIsUsedIPCamHTTP = false;
-                String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUsedIPCamHTTP, true, "/gateway?service=software-version.getNewVersion", out HttpRequestType httpRequestType);
+                Boolean bIsUseHttps = false;
+                String sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, true, "/gateway?service=software-version.getNewVersion", out HttpRequestType httpRequestType);
                 Dictionary<String, String> dicHeaders = new Dictionary<String, String>();
                 Dictionary<String, String> dicBodyes = new Dictionary<String, String>
                 {
                     { "pkName", sVMSUpdateName },
                     { "platformId", "0" }
                 };
-                String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUsedIPCamHTTP,
+                String sRetString = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                     httpRequestType, sCloudApiHost, dicHeaders, dicBodyes, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8",
                     out Exception outHttpException, out String _);
                 if (StringHelper.IsEmpty(ref sRetString))

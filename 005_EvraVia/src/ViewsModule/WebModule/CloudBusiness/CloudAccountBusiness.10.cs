@@ -258,15 +258,15 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CynoNia.Defines.CloudUsageType.Device))
                     return bResult;
 
-                AccountInfoInDb objAFrontInDb = null;
-                bool bHasNoNetAccount = false;
-                if (!DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAFrontInDb, out bHasNoNetAccount))
+                AccountInfoInDb objLoginedAccountInfo = null;
+                bool bHasAccountFromDb = false;
+                if (!DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objLoginedAccountInfo, out bHasAccountFromDb))
                     return bResult;
 
                 // A device bound to a different cloud user than the signed-in account is not this
                 // account's to delete, so the method reports success without calling the cloud.
                 // Callers can then go on removing it locally.
-                if (objDevMInfo._objBaseInfos._objInfoInDb.CloudUserID != objAFrontInDb.UniqueKey)
+                if (objDevMInfo._objBaseInfos._objInfoInDb.CloudUserID != objLoginedAccountInfo.UniqueKey)
                     return true;
 
                 bool bIsIvidKey = false;
@@ -295,8 +295,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 Dictionary<string, string> childDataParams = new Dictionary<string, string>()
                 {
                     { "clientId", "YOUR_CLIENT_ID" },
-                    { "accessToken", objAFrontInDb.AccessToken },
-                    { "openId", objAFrontInDb.UniqueKey }
+                    { "accessToken", objLoginedAccountInfo.AccessToken },
+                    { "openId", objLoginedAccountInfo.UniqueKey }
                 };
                 
                 if(objDevMInfo._objBaseInfos._objDevFlagsFromCloud._bIsSharedDev == true)

@@ -49,10 +49,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 objDstAccountInfo.Password = sAccountPwd;
                 //======开始登录云账号======
                 //-----设置POST参数-----
-                bool bIsLanProtocol = false;
-                bool bIsForReLogin = false;
+                bool bIsUseHttps = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string sRouteURI = "/gateway?service=oauth.authorize";
-                string sReqApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsLanProtocol, bIsForReLogin, sRouteURI, out HttpRequestType objHttpReqType);
+                string sReqApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sRouteURI, out HttpRequestType objHttpReqType);
                 Dictionary<string, string> dicRequestHeaders = new Dictionary<string, string>();
                 Dictionary<string, string> dicDstParas = new Dictionary<string, string>
                     {
@@ -67,7 +67,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                         { "oemCode", IVYPublishDefines._sVMSOEMCodeForCloud }
                     };
-                string sRespContent = HttpWebSockHelper.HttpRequestContent(bIsLanProtocol, objHttpReqType, sReqApiHost, dicRequestHeaders,
+                string sRespContent = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, objHttpReqType, sReqApiHost, dicRequestHeaders,
                     dicDstParas, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out _, out sErrorMsg);
                 // An empty response is logged and treated as a failure, without any attempt to
                 // parse JSON.

@@ -35,10 +35,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 					return bIsSuccess;
 				}
 
-				bool bIsCloud = true;
-				bool bIsUser = true;
+				bool bIsUseHttps = true;
+				bool bIsUseGetApiNotPostApi = true;
 				string sPath = "/gateway?service=location.ip_location_check";
-				string requestUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsCloud, bIsUser, sPath, out HttpRequestType httpRequestType);
+				string requestUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sPath, out HttpRequestType httpRequestType);
 				var dictHeaders = new Dictionary<string, string>();
 				var dictParams = new Dictionary<string, string>()
 				{
@@ -46,7 +46,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 					{ "openId", objLoginedAccountInfo.UniqueKey },
 					{ "accessToken", objLoginedAccountInfo.AccessToken }
 				};
-				string response = HttpWebSockHelper.HttpRequestContent(bIsCloud, httpRequestType,
+				string response = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, httpRequestType,
 					requestUrl, dictHeaders, dictParams, Encoding.UTF8, "application/x-www-form-urlencoded;charset=utf-8", out System.Exception exception, out sErrorMsg);
 				// An empty response also returns false with nResult still 0, so callers cannot
 				// tell it apart from an inaccessible cloud by the code alone.

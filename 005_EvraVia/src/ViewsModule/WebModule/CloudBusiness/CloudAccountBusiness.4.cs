@@ -36,21 +36,21 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 //是否是正常登录账号
                 AccountInfoInDb objAccountInfoInDb = null;
-                bool bIsNewLogin = false;
+                bool bHasAccountFromDb = false;
                 // The profile query needs the openId and access token of the account already
                 // logged in, so there is nothing to send without one.
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfoInDb, out bIsNewLogin))
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfoInDb, out bHasAccountFromDb))
                 { return bRtnValue; }
 
                 //请求头设置为是否可以调测试环境
-                bool bIsCanTest = true;
+                bool bIsUseHttps = true;
                 //获取账户的云服务地址（主服务器）
-                bool bIsGateway = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sGatewayPath = @"/gateway?service=user.get_user_info";
                 HttpRequestType objManualCloudHttpRequestType;
-                // bIsCanTest is passed by ref and may be changed by the host lookup; the updated
+                // bIsUseHttps is passed by ref and may be changed by the host lookup; the updated
                 // value is the one the request below uses.
-                string sApiHostUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsCanTest, bIsGateway, sGatewayPath, out objManualCloudHttpRequestType);  //多域名访问---获取访问的Url地址
+                string sApiHostUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sGatewayPath, out objManualCloudHttpRequestType);  //多域名访问---获取访问的Url地址
 
                 //构造请求头
                 Dictionary<string, string> dicHttpHeader = new Dictionary<string, string>();
@@ -62,7 +62,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     { "accessToken", objAccountInfoInDb.AccessToken},
                 };
                 Exception objHandleException = null;
-                string sResponseMsg = HttpWebSockHelper.HttpRequestContent(bIsCanTest, objManualCloudHttpRequestType, sApiHostUrl, dicHttpHeader, dicHttpContent, Encoding.UTF8, @"application/x-www-form-urlencoded;charset=utf-8", out objHandleException, out sErrorMsg);
+                string sResponseMsg = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, objManualCloudHttpRequestType, sApiHostUrl, dicHttpHeader, dicHttpContent, Encoding.UTF8, @"application/x-www-form-urlencoded;charset=utf-8", out objHandleException, out sErrorMsg);
                 // An empty response means the request failed or returned nothing; sErrorMsg
                 // already holds whatever the HTTP helper reported.
                 if (StringHelper.IsEmpty(ref sResponseMsg))

@@ -36,10 +36,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 #region S:the conditions must be satisfied
                 VMSDatabase.Model.Database.AccountInfoInDb accountInfoInDb = null;
-                bool isHasValue;
+                bool bHasAccountFromDb;
                 // Both openId and accessToken come from the stored login record, so the update is
                 // refused unless a user is already logged in.
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref accountInfoInDb, out isHasValue))
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref accountInfoInDb, out bHasAccountFromDb))
                 {
                     return aOutVal;
                 }
@@ -49,13 +49,13 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // The helper may change this flag by reference, and the request must then use the
                 // value it sets, not the default.
                 bool isUseHttps = true;
-                bool isForceCloudApiHost = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string servicePoint = "/gateway?service=user.modify_user_info";
 
                 HttpRequestType httpRequestType;
                 string url = CloudHostUrlHelper.GetCloudApiHost(
                    ref isUseHttps,
-                    isForceCloudApiHost,
+                    bIsUseGetApiNotPostApi,
                     servicePoint,
                     out httpRequestType
                     );

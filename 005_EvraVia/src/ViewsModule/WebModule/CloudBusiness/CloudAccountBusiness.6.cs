@@ -37,16 +37,16 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bRet;
                 }
                 AccountInfoInDb currentAccount = null;
-                bool bLastLoginUserCache;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref currentAccount, out bLastLoginUserCache))
+                bool bHasAccountFromDb;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref currentAccount, out bHasAccountFromDb))
                 {
                     return bRet;
                 }
                 bool bHttps = true;
-                bool bPricateCloud = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string url = "/gateway?service=user.modify_password";
                 HttpRequestType urlRequestType;
-                string sRequestServerUrl = CloudHostUrlHelper.GetCloudApiHost(ref bHttps, bPricateCloud, url, out urlRequestType);
+                string sRequestServerUrl = CloudHostUrlHelper.GetCloudApiHost(ref bHttps, bIsUseGetApiNotPostApi, url, out urlRequestType);
 
                 Dictionary<string, string> dicHeaders = new Dictionary<string, string>();
                 Dictionary<string, string> dicParams = new Dictionary<string, string>()

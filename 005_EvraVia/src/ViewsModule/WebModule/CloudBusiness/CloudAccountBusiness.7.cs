@@ -39,12 +39,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     listDevInfoFromCloud = new List<DevInfoInDb>();
                 }
                 AccountInfoInDb CurrentUserInfo = null;
-                bool bGetAccountInfoOk = false;
-                if (false == UserAccessUniqueModule.GetAlreadyLoginedAccount(ref CurrentUserInfo, out bGetAccountInfoOk))
+                bool bHasAccountFromDb = false;
+                if (false == UserAccessUniqueModule.GetAlreadyLoginedAccount(ref CurrentUserInfo, out bHasAccountFromDb))
                 {
                     return bRet;
                 }
-                bool mIsInternational = true;
+                bool bIsUseGetApiNotPostApi = true;
 
                 #region OpenID
                 {
@@ -70,7 +70,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                      * needILksDevDetail,true
                      */
                     url = CloudHostUrlHelper.GetCloudApiHost(ref bUsingHttps,
-                        mIsInternational,
+                        bIsUseGetApiNotPostApi,
                         "/gateway?service=user_ipc_setting_v3_0.get_all_devices",
                         out nHttpRequestType);
                     requestParams = new System.Collections.Generic.Dictionary<string, string>();
@@ -95,7 +95,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         {
                             bUsingHttps = false;
                             url = CloudHostUrlHelper.GetCloudApiHost(ref bUsingHttps,
-                                    mIsInternational,
+                                    bIsUseGetApiNotPostApi,
                                     "/gateway?service=user_ipc_setting_v3_0.get_all_devices",
                                     out nHttpRequestType);
                             strGetResult = HttpWebSockHelper.HttpRequestContent(bUsingHttps,

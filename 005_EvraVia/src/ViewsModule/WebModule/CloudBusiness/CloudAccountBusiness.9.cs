@@ -40,19 +40,19 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				}
 				if (objBizProperties["ipcUid"] != null)
 				{
-					string text2 = objBizProperties["ipcUid"].ToString();
+					string sIpcUid = objBizProperties["ipcUid"].ToString();
 					// An empty UID or MAC never overwrites a value already stored.
-					if (!StringHelper.IsEmpty(ref text2))
+					if (!StringHelper.IsEmpty(ref sIpcUid))
 					{
-						objDevInfoInDb.Uid = text2;
+						objDevInfoInDb.Uid = sIpcUid;
 					}
 				}
 				if (objBizProperties["macAddr"] != null)
 				{
-					string text3 = objBizProperties["macAddr"].ToString();
-					if (!StringHelper.IsEmpty(ref text3))
+					string sMacAddr = objBizProperties["macAddr"].ToString();
+					if (!StringHelper.IsEmpty(ref sMacAddr))
 					{
-						objDevInfoInDb.Mac = text3;
+						objDevInfoInDb.Mac = sMacAddr;
 					}
 				}
 				if (objBizProperties["username"] != null)

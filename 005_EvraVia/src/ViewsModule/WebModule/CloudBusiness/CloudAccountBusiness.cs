@@ -37,14 +37,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return result;
                 }
 
-                bool bIsForceUseNoVerifySslCertificate = false;
+                bool bIsUseGetApiNotPostApi = false;
                 var eCloudType = bIsUseForeignNet
                     ? CloudDefines.LoginCloudType.ForeignNet
                     : CloudDefines.LoginCloudType.ChinaNet;
                 var sBizUriPath = "/gateway?service=user.get_user_zone_info";
                 var sBizFullUrl = CloudHostUrlHelper.GetCloudApiHostAtSwitchCloudZone(
                     false,
-                    bIsForceUseNoVerifySslCertificate,
+                    bIsUseGetApiNotPostApi,
                     eCloudType,
                     sBizUriPath,
                     out var eHttpMethod);
@@ -79,8 +79,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 // Fills nResult and sErrorMsg from the response body; a non-zero nResult stops
                 // processing before the data field is read.
                 CloudBusinessModule.AnalysisErrorCode(sBizUriPath, ref jsonObj, ref nResult, ref sErrorMsg);
-                bool bRefreshScc = (nResult != 0);
-                if (bRefreshScc || (null == ((dynamic)jsonObj).data))
+                bool bIsRequestFailed = (nResult != 0);
+                if (bIsRequestFailed || (null == ((dynamic)jsonObj).data))
                 {
                     LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, "VMS-QueryCloudZone error");
                     return result;

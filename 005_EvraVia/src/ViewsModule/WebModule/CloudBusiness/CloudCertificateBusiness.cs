@@ -119,15 +119,15 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bResult;
 
                 AccountInfoInDb cAcountInfo = null;
-                bool bIsOnlineAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref cAcountInfo, out bIsOnlineAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref cAcountInfo, out bHasAccountFromDb))
                     return bResult;
 
-                bool isGlobalHost = false;
-                bool bIsSSLPort = true;
+                bool bIsUseHttps = false;
+                bool bIsUseGetApiNotPostApi = true;
                 string sPostContenxt = "/gateway?service=function_switch.get_function_switch_status";
                 HttpRequestType eRequestType;
-                string sHttpPostFullUrl = CloudHostUrlHelper.GetCloudApiHost(ref isGlobalHost, bIsSSLPort, sPostContenxt, out eRequestType);
+                string sHttpPostFullUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sPostContenxt, out eRequestType);
 
                 Dictionary<string, string> cUrlPathArgs = new Dictionary<string, string>();
 
@@ -139,7 +139,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 };
 
                 Exception ex = null;
-                string sGlobalThirdInfoJson = HttpWebSockHelper.HttpRequestContent(isGlobalHost, eRequestType, sHttpPostFullUrl,
+                string sGlobalThirdInfoJson = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, eRequestType, sHttpPostFullUrl,
                                                                                           cUrlPathArgs, cPostArgs, System.Text.Encoding.UTF8,
                                                                                           @"application/x-www-form-urlencoded;charset=utf-8",
                                                                                           out ex, out sErrorMsg);
@@ -186,8 +186,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bResult;
 
                 AccountInfoInDb cAcountInfo = null;
-                bool bIsOnlineAccount = false;
-                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref cAcountInfo, out bIsOnlineAccount))
+                bool bHasAccountFromDb = false;
+                if (!UserAccessUniqueModule.GetAlreadyLoginedAccount(ref cAcountInfo, out bHasAccountFromDb))
                     return false;
 
                 //1.Generate Content//
@@ -195,11 +195,11 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 sPostContenxt = bIsGetSSLKeyNotDetail ? "/gateway?service=file_download.get_secret_key" : "/gateway?service=file_download.get_client_secret";
 
                 //2.Access Global Server//
-                bool isGlobalHost = false;
-                bool bIsSSLPort = true;
+                bool bIsUseHttps = false;
+                bool bIsUseGetApiNotPostApi = true;
                 //Access the same with SSL Server !//
                 HttpRequestType eRequestType;
-                string sHttpPostFullUrl = CloudHostUrlHelper.GetCloudApiHost(ref isGlobalHost, bIsSSLPort, sPostContenxt, out eRequestType);
+                string sHttpPostFullUrl = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sPostContenxt, out eRequestType);
 
                 // The SHA-256 of the currently stored secret is sent so the cloud can tell whether
                 // it is current. The call fails if the stored content cannot be decrypted with the
@@ -230,7 +230,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 //6.Start Requesting//
                 Exception ex = null;
-                string pResponseResult = HttpWebSockHelper.HttpRequestContent(isGlobalHost, eRequestType, sHttpPostFullUrl,
+                string pResponseResult = HttpWebSockHelper.HttpRequestContent(bIsUseHttps, eRequestType, sHttpPostFullUrl,
                                                                               cUrlPathArgs, cPostArgs,
                                                                               System.Text.Encoding.UTF8,@"application/x-www-form-urlencoded;charset=utf-8",
                                                                               out ex, out sErrorMsg);

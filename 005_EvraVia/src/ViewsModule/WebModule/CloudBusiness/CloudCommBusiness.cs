@@ -47,12 +47,12 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 var bUseHttps = true;
-                var bAddApiKey = true;
+                var bIsUseGetApiNotPostApi = true;
                 var sApiPath = "/gateway?service=push.getPushServerInfo";
                 var requestType = new HttpRequestType();
                 // bUseHttps is passed by ref and may be changed by the host helper. requestType
                 // comes from the helper, so the value created on the line above is replaced.
-                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bAddApiKey, sApiPath, out requestType);
+                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bIsUseGetApiNotPostApi, sApiPath, out requestType);
 
                 var headers = new Dictionary<string, string>();
 
@@ -183,10 +183,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 var bUseHttps = true;
-                var bAddApiKey = true;
+                var bIsUseGetApiNotPostApi = true;
                 var sApiPath = "/gateway?service=center.getSign";
                 var requestType = new HttpRequestType();
-                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bAddApiKey, sApiPath, out requestType);
+                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bIsUseGetApiNotPostApi, sApiPath, out requestType);
 
                 var headers = new Dictionary<string, string>();
 
@@ -270,10 +270,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 var bUseHttps = true;
-                var bAddApiKey = true;
+                var bIsUseGetApiNotPostApi = true;
                 var sApiPath = "/gateway?service=center.get_secure_serverInfo";
                 var requestType = new HttpRequestType();
-                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bAddApiKey, sApiPath, out requestType);
+                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bIsUseGetApiNotPostApi, sApiPath, out requestType);
 
                 var headers = new Dictionary<string, string>();
 
@@ -358,11 +358,11 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 var bUseHttps = true;
-                var bAddApiKey = true;
+                var bIsUseGetApiNotPostApi = true;
                 var sApiPath = "/repeatUID/records";
                 var requestType = new HttpRequestType();
 
-                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bAddApiKey, sApiPath, out requestType);
+                var sUrl = CloudHostUrlHelper.GetCloudApiHost(ref bUseHttps, bIsUseGetApiNotPostApi, sApiPath, out requestType);
 
                 var sTimeStamp = TimeHelper.TransformTimeTo1970Secs(DateTime.UtcNow);
                 // Signature input is the Unix timestamp in whole seconds followed by the client

@@ -35,9 +35,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 #region [云 | 请求(查询设备云存储服务到期时间)        ]
 
                 bool bClusterIsHttps = true;
-                bool bClusterIsOpenedCluster = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sPostfixService = "/gateway?service=permission.query_store_expire_time";
-                string sClusterUrl = EvraVia.Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bClusterIsHttps, bClusterIsOpenedCluster, sPostfixService, out CynoNia.Defines.HttpRequestType requestType);
+                string sClusterUrl = EvraVia.Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bClusterIsHttps, bIsUseGetApiNotPostApi, sPostfixService, out CynoNia.Defines.HttpRequestType requestType);
 
                 // 表头
                 var objRequestHeader = new Dictionary<string, string>{};

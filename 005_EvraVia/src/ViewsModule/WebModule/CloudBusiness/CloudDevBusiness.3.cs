@@ -41,20 +41,20 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 AccountInfoInDb refAccount;
                 // Access is checked before any request; the account returned supplies the openId
                 // and accessToken headers below.
-                Boolean bayCanAccess = CloudBusinessModule.IsCanAccess(CloudUsageType.FUNCTION_SRV_PACKS, out refAccount);
-                if (!bayCanAccess)
+                Boolean bCanAccess = CloudBusinessModule.IsCanAccess(CloudUsageType.FUNCTION_SRV_PACKS, out refAccount);
+                if (!bCanAccess)
                 {
                     return false;
                 }
 
                 Boolean bIsReqBySSL = true;
-                Boolean bIsStorageSrvReq = true;
+                Boolean bIsUseGetApiNotPostApi = true;
                 String httpNamePart = "/gateway?service=fcmall.get_current_service";
 
                 HttpRequestType refHttpRT;
                 // bIsReqBySSL is passed by ref because the host helper may change it, and the
                 // request below uses the returned value.
-                String sPostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsReqBySSL, bIsStorageSrvReq, httpNamePart, out refHttpRT);
+                String sPostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsReqBySSL, bIsUseGetApiNotPostApi, httpNamePart, out refHttpRT);
 
                 Dictionary<String, String> DataDic = new Dictionary<String, String>();
                 Dictionary<String, String> HeadDic = new Dictionary<string, string>() { 
@@ -169,8 +169,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 AccountInfoInDb refAccount;
-                Boolean bayCanAccess = CloudBusinessModule.IsCanAccess(CloudUsageType.FUNCTION_SRV_PACKS, out refAccount);
-                if (!bayCanAccess)
+                Boolean bCanAccess = CloudBusinessModule.IsCanAccess(CloudUsageType.FUNCTION_SRV_PACKS, out refAccount);
+                if (!bCanAccess)
                 {
                     return false;
                 }
@@ -185,10 +185,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 Boolean bIsReqBySSL = true;
-                Boolean bIsStorageSrvReq = true;
+                Boolean bIsUseGetApiNotPostApi = true;
                 String httpNamePart = "/gateway?service=fcmall.get_multi_current_service";
                 HttpRequestType refHttpRT;
-                String sPostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsReqBySSL, bIsStorageSrvReq, httpNamePart, out refHttpRT);
+                String sPostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsReqBySSL, bIsUseGetApiNotPostApi, httpNamePart, out refHttpRT);
 
                 Dictionary<String, String> DataDic = new Dictionary<String, String>();
                 Dictionary<String, String> HeadDic = new Dictionary<string, string>() { 
@@ -216,7 +216,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 Boolean bIsReqSuccess = (nResult == 0);
                 if (bIsReqSuccess && (jsonObj.data != null))
                 {
-                    Boolean bhSetNextFlag = false;
+                    Boolean bHasFreeOfferEntry = false;
                     objDevCloudMultiServiceInfo = JsonConvert.DeserializeObject<DevCloudMultiServiceInfo>(jsonObj.data.ToString());
                     // Each entry with a nonzero status overwrites the overall status, so the last
                     // nonzero entry wins, unless a free-activatable entry appears anywhere in the
@@ -238,7 +238,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                 // several entries qualify, the last one supplies them.
                                 if (oneItem.status == (Int64)(ERROR_CODE.ERROR_CODE_CAN_ACTIVITE_FREE_SRV))
                                 {
-                                    bhSetNextFlag = true;
+                                    bHasFreeOfferEntry = true;
                                     objDevCloudMultiServiceInfo.status = (Int64)(ERROR_CODE.ERROR_CODE_CAN_ACTIVITE_FREE_SRV);
                                     objDevCloudMultiServiceInfo.description = oneItem.description;
                                     objDevCloudMultiServiceInfo.validity = oneItem.validity;
@@ -262,7 +262,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                     // This reapplies the free status after the loop, because a later entry with
                     // another nonzero status may have overwritten it.
-                    if (bhSetNextFlag)
+                    if (bHasFreeOfferEntry)
                     {
                         objDevCloudMultiServiceInfo.status = (Int64)(ERROR_CODE.ERROR_CODE_CAN_ACTIVITE_FREE_SRV);
                     }

@@ -51,10 +51,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 
                 bool bIsHttps = true;
-                bool bIsJsonReqBody = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string strPartUrl = "/gateway?service=permission.query_user_ipcs_valid";
                 HttpRequestType requestType;
-                string strForestHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsHttps, bIsJsonReqBody, strPartUrl, out requestType);
+                string strForestHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsHttps, bIsUseGetApiNotPostApi, strPartUrl, out requestType);
                 Dictionary<string, string> dicHeaders = new Dictionary<string, string>();
                 Dictionary<string, string> dicPostDatas = new Dictionary<string, string>
                 {
@@ -183,7 +183,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
 
                 bool bIsHttps = true;
-                bool bIsJsonReqBody = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string strPartUrl = "/gateway?service=user_ipc_setting_v2_0.update_name";
                 if(!bIsIPCNotNVR)
                 {
@@ -191,7 +191,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 HttpRequestType requestType;
-                string strForestHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsHttps, bIsJsonReqBody, strPartUrl, out requestType);
+                string strForestHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsHttps, bIsUseGetApiNotPostApi, strPartUrl, out requestType);
                 Dictionary<string, string> dicHeaders = new Dictionary<string, string>();
                 Dictionary<string, string> dicPostDatas = new Dictionary<string, string>
                 {

@@ -49,10 +49,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool isHttps = true;
-                bool isGateway = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sApiComponent = "/gateway?service=iot_app.device_config"; 
                 HttpRequestType requestType;
-                string sUrlBody = CloudHostUrlHelper.GetCloudApiHost(ref isHttps, isGateway, sApiComponent, out requestType);
+                string sUrlBody = CloudHostUrlHelper.GetCloudApiHost(ref isHttps, bIsUseGetApiNotPostApi, sApiComponent, out requestType);
 
                 Dictionary<string, string> headersD = new Dictionary<string, string>();
                 Dictionary<string, string> parametersD = new Dictionary<string, string>

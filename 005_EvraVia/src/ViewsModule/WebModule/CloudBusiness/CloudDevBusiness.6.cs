@@ -49,11 +49,11 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sServiceReqFlag = "/gateway?service=pedestrian_detect.getLicenseStatus";
                 // The helper may change bIsUseHttps, so the value passed to the request below is
                 // the adjusted one, not always true.
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 Dictionary<string, string> objHeaderParamters = new Dictionary<string, string>();
                 Dictionary<string, string> objBodyParamters = new Dictionary<string, string>
@@ -124,9 +124,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string sServiceReqFlag = "/gateway?service=pedestrian_detect.license";
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 string sPedType = sDevPedType;
                 // The signature is the MD5 of mac + type + client secret, lowercased below; the
@@ -199,9 +199,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = false;
+                bool bIsUseGetApiNotPostApi = false;
                 string sServiceReqFlag = "/gateway?service=pedestrian_detect.updateLicenseStatus";
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 Dictionary<string, string> objHeaderParamters = new Dictionary<string, string>();
                 Dictionary<string, string> objBodyParamters = new Dictionary<string, string>
@@ -263,9 +263,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sServiceReqFlag = "/gateway?service=iot_app.query_add_iot_device_info";
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 Dictionary<string, string> objHeaderParamters = new Dictionary<string, string>();
                 Dictionary<string, string> objBodyParamters = new Dictionary<string, string>
@@ -341,9 +341,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sServiceReqFlag = "/gateway?service=firmware.nvr-upgrade";
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 Dictionary<string, string> objHeaderParamters = new Dictionary<string, string>();
                 Dictionary<string, string> objBodyParamters = new Dictionary<string, string>
@@ -486,9 +486,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 }
 
                 bool bIsUseHttps = true;
-                bool bIsPushing = true;
+                bool bIsUseGetApiNotPostApi = true;
                 string sServiceReqFlag = "/gateway?service=firmware.latest";
-                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsPushing, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
+                string sCloudHostUrl = Model.WebJobs.CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps, bIsUseGetApiNotPostApi, sServiceReqFlag, out HttpRequestType enCurrCloudHttpRequestType);
 
                 string[] asOnlineVersionFirmware = sFirmwareVersion?.Split('.');
                 string[] asOnlineVersionHard = sHardwareVersion?.Split('.');

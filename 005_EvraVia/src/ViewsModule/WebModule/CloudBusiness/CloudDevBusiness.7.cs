@@ -218,22 +218,22 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bRes;
                 }
 
-                dynamic objApi2 = JsonConvert.DeserializeObject(sRequstResult);
+                dynamic objReturnResult = JsonConvert.DeserializeObject(sRequstResult);
                 // This fills nResult and sErrorMsg from the parsed reply. A nonzero nResult means
                 // the cloud rejected the request.
-                CloudBusinessModule.AnalysisErrorCode(sService, ref objApi2, ref nResult, ref sErrorMsg);
+                CloudBusinessModule.AnalysisErrorCode(sService, ref objReturnResult, ref nResult, ref sErrorMsg);
                 // An add counts as failed unless the response also carries a data object, even
                 // when the error code is 0.
-                if (nResult != 0 || !(objApi2.data != null))
+                if (nResult != 0 || !(objReturnResult.data != null))
                 {
                     LogHelper.WriteDebugLog(nResult, LogWriteFilter._nWebDebugLog, objDevInfoInDb.DevMapUniqueKey, objDevFlagsFromVMS._nVMSDevType, "VMS-UploadNewBound error");
                     return bRes;
                 }
 
                 //
-                if((objApi2.data.id)!=null) 
+                if((objReturnResult.data.id)!=null) 
                 {
-                    objDevInfoInDb.DevIDInCloud = (int)(objApi2.data.id);
+                    objDevInfoInDb.DevIDInCloud = (int)(objReturnResult.data.id);
                 }
                 
                 bRes = true;
@@ -371,8 +371,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     return bRes;
                 }
 
-                dynamic objApi2 = JsonConvert.DeserializeObject(sRequstResult);
-                CloudBusinessModule.AnalysisErrorCode(sService, ref objApi2, ref nResult, ref sErrorMsg);
+                dynamic objReturnResult = JsonConvert.DeserializeObject(sRequstResult);
+                CloudBusinessModule.AnalysisErrorCode(sService, ref objReturnResult, ref nResult, ref sErrorMsg);
                 // The update needs no data object in the reply; only the error code decides
                 // success.
                 if (nResult != 0)

@@ -48,15 +48,15 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSSmartAIService, out objIVYCloudAccount))
                     return isSucceeded;
 
-                bool isSaasCloudHost = true;
-                bool isPublishSaasCloudHost = true;
+                bool bIsUseHttps = true;
+                bool bIsUseGetApiNotPostApi = true;
 
                 string sCloudApiTmpUrl = string.Format("/gateway?service={0}","function_switch.get_all_smart_switch");
 
                 HttpRequestType eHttpRequestType;
 
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -70,7 +70,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"appClientVersion",LocalConfigHelper._VMSVersion                }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -304,15 +304,15 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         return isSucceeded;
                 }
 
-                bool isSaasCloudHost = true;
-                bool isPublishSaasCloudHost = true;
+                bool bIsUseHttps = true;
+                bool bIsUseGetApiNotPostApi = true;
 
                 string sCloudApiTmpUrl = "/rekognition/smart_service/query_switch_status";
 
                 HttpRequestType eHttpRequestType;
 
-                string sCloudApiHost = CloudHostUrlHelper.GetSmartAIApiHost(ref isSaasCloudHost,
-                                                                            isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetSmartAIApiHost(ref bIsUseHttps,
+                                                                            bIsUseGetApiNotPostApi,
                                                                             sCloudApiTmpUrl,
                                                                             out eHttpRequestType);
 
@@ -323,7 +323,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"mac",         sDevMac               }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -376,17 +376,17 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         return isSucceeded;
                 }
 
-                bool isSaasCloudHost = true;
+                bool bIsUseHttps = true;
                 // The publish flag is false here but true in the query call, so the update and the
                 // query may go to different hosts depending on GetSmartAIApiHost.
-                bool isPublishSaasCloudHost = false;
+                bool bIsUseGetApiNotPostApi = false;
 
                 string sCloudApiTmpUrl = "/rekognition/smart_service/update_switch_status";
 
                 HttpRequestType eHttpRequestType;
 
-                string sCloudApiHost = CloudHostUrlHelper.GetSmartAIApiHost(ref isSaasCloudHost,
-                                                                            isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetSmartAIApiHost(ref bIsUseHttps,
+                                                                            bIsUseGetApiNotPostApi,
                                                                             sCloudApiTmpUrl,
                                                                             out eHttpRequestType);
 
@@ -401,7 +401,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"fromUser",    bIsCallByUser ?"1":"0"                 }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -443,14 +443,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSSmartAIService, out objIVYCloudAccount))
                     return isSucceeded;
 
-                bool isSaasCloudHost = true;
-                bool isPublishSaasCloudHost = false;
+                bool bIsUseHttps = true;
+                bool bIsUseGetApiNotPostApi = false;
 
                 string sCloudApiTmpUrl = "/gateway?service=user_ipc_setting_v2_0.RTMPSetting";
 
                 HttpRequestType eHttpRequestType;
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -474,7 +474,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 {
                     dicHttpContent.Add("id", sRTMPConfigId);
                 }
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -520,14 +520,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 
                 // The list and delete calls pass different host flags than the save call. Keep
                 // them as they are when changing one of them.
-                bool isSaasCloudHost = false;
-                bool isPublishSaasCloudHost = true;
+                bool bIsUseHttps = false;
+                bool bIsUseGetApiNotPostApi = true;
 
                 string sCloudApiTmpUrl = "/gateway?service=user_ipc_setting_v2_0.RTMPSettingList";
 
                 HttpRequestType eHttpRequestType;
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -540,7 +540,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"macAddr",         objDevBaseInfos._objInfoInDb.Mac       }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -589,14 +589,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSSmartAIService, out objIVYCloudAccount))
                     return isSucceeded;
 
-                bool isSaasCloudHost = false;
-                bool isPublishSaasCloudHost = false;
+                bool bIsUseHttps = false;
+                bool bIsUseGetApiNotPostApi = false;
 
                 string sCloudApiTmpUrl = "/gateway?service=user_ipc_setting_v2_0.delRTMPSetting";
 
                 HttpRequestType eHttpRequestType;
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -609,7 +609,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"id",              sRTMPConfigId                          }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -763,16 +763,16 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSCommService, out objIVYCloudAccount))
                     return isSucceeded;
 
-                bool isSaasCloudHost = true;
-                bool isPublishSaasCloudHost = false;
+                bool bIsUseHttps = true;
+                bool bIsUseGetApiNotPostApi = false;
 
                 // The Uid is placed into the path unescaped, so it must already be valid as a URL
                 // path segment.
                 string sCloudApiTmpUrl = string.Format("/ilks/device/{0}/invokeDevice", sDevUid);
 
                 HttpRequestType eHttpRequestType;
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -784,7 +784,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"openId",          objIVYCloudAccount.UniqueKey              }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,
@@ -822,14 +822,14 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 if (!CloudBusinessModule.IsCanAccess(CloudUsageType.VMSCommService, out objIVYCloudAccount))
                     return isSucceeded;
 
-                bool isSaasCloudHost = true;
-                bool isPublishSaasCloudHost = false;
+                bool bIsUseHttps = true;
+                bool bIsUseGetApiNotPostApi = false;
 
                 string sCloudApiTmpUrl = "/gateway?service=permission.active";
 
                 HttpRequestType eHttpRequestType;
-                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref isSaasCloudHost,
-                                                                          isPublishSaasCloudHost,
+                string sCloudApiHost = CloudHostUrlHelper.GetCloudApiHost(ref bIsUseHttps,
+                                                                          bIsUseGetApiNotPostApi,
                                                                           sCloudApiTmpUrl,
                                                                           out eHttpRequestType);
 
@@ -845,7 +845,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                                                 {"appClientVersion",LocalConfigHelper._VMSVersion                }
                                             };
 
-                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(isSaasCloudHost,
+                string sHttpReturn = HttpWebSockHelper.HttpRequestContent(bIsUseHttps,
                                                                           eHttpRequestType,
                                                                           sCloudApiHost,
                                                                           dicHttpHeader,

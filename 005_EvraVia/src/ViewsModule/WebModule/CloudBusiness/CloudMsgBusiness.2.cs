@@ -58,13 +58,13 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 AccountInfoInDb? accountInfoInDb = null;
                 // A logged-in account is required even in single-device mode; without one the
                 // method returns false before any request is built.
-                if(! UserAccessUniqueModule.GetAlreadyLoginedAccount(ref accountInfoInDb, out bool bExistLogined))
+                if(! UserAccessUniqueModule.GetAlreadyLoginedAccount(ref accountInfoInDb, out bool bHasAccountFromDb))
                 {
                     return false;
                 }
 
                 {
-                    bool bLogicalOK = true;
+                    bool bIsUseGetApiNotPostApi = true;
                     string sUrl = string.Empty;
                     bool bForOneDevQuery = false;
                     // A null or empty MAC selects the account-wide query; any non-empty MAC
@@ -80,9 +80,9 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                     bool bSsl = false;
 
                     string suffixUrl = sHttpRequestString;
-                    HttpRequestType eCloudHostUrlType;
+                    HttpRequestType eHttpRequestType;
                     {
-                        sUrl = CloudHostUrlHelper.GetCloudMsgHost(bLogicalOK, sHttpRequestString, out eCloudHostUrlType);
+                        sUrl = CloudHostUrlHelper.GetCloudMsgHost(bIsUseGetApiNotPostApi, sHttpRequestString, out eHttpRequestType);
                     }
 
                     Dictionary<string, string>? httpHeaders = new Dictionary<string, string>();
@@ -107,7 +107,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                    
 
                     string sHttpResult = HttpWebSockHelper.HttpRequestContent(bSsl,
-                        eCloudHostUrlType,
+                        eHttpRequestType,
                         sUrl,
                         httpHeaders,
                         httpPostDatas,

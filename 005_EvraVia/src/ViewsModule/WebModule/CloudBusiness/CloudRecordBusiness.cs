@@ -67,8 +67,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 /* 云安全服务信息
                  */
                 VMSDatabase.Model.Database.AccountInfoInDb objAccountInfo = null;
-                bool bIsLogined;
-                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bIsLogined))
+                bool bHasAccountFromDb;
+                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bHasAccountFromDb))
                 {
                     return bResult;
                 }
@@ -233,8 +233,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 /* 云安全服务信息
                  */
                 VMSDatabase.Model.Database.AccountInfoInDb objAccountInfo = null;
-                bool bIsLogined;
-                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bIsLogined))
+                bool bHasAccountFromDb;
+                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bHasAccountFromDb))
                 {
                     return bResult;
                 }
@@ -484,8 +484,8 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 /* 云安全服务信息
                  */
                 VMSDatabase.Model.Database.AccountInfoInDb objAccountInfo = null;
-                bool bIsLogined;
-                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bIsLogined))
+                bool bHasAccountFromDb;
+                if (!ViewsModule.DataBaseModule.UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objAccountInfo, out bHasAccountFromDb))
                 {
                     sErrorMsg = string.Format("No Account");
                     return bResult;
