@@ -308,7 +308,7 @@ namespace EvraVia.Views.CloudMsg
 
                 if(_objGenerateMsgToUISemaphore == null)
                 {
-                    _objGenerateMsgToUISemaphore = new Semaphore((int)0, 1);
+                    _objGenerateMsgToUISemaphore = new Semaphore(0, 1);
                 }
 
                 if(_dicAllMsgIdToInfos == null)
@@ -372,7 +372,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                         {
-                            if (!objMutex.WaitOne((int)5000))
+                            if (!objMutex.WaitOne(5000))
                             {
                                 return;
                             }
@@ -626,7 +626,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                         {
-                            if (!objMutex.WaitOne((int)5000))
+                            if (!objMutex.WaitOne(5000))
                             {
                                 return;
                             }
@@ -1305,7 +1305,7 @@ namespace EvraVia.Views.CloudMsg
                         _dicDateToMsgId[objTimeStamp].Add(nMsgId);
 
 
-                        int nMsgType = (int)objCloudMsgInfoInDb.MsgType;
+                        int nMsgType = objCloudMsgInfoInDb.MsgType;
 
                         sMsgInDatabaseTitle = objCloudMsgInfoInDb.Title;
 
@@ -1401,7 +1401,7 @@ namespace EvraVia.Views.CloudMsg
                 // 2.analysis for show
                 using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                 {
-                    if (!objMutex.WaitOne((int)5000))
+                    if (!objMutex.WaitOne(5000))
                     {
                         return;
                     }
@@ -1457,7 +1457,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                         {
-                            if (!objMutex.WaitOne((int)5000))
+                            if (!objMutex.WaitOne(5000))
                             {
                                 return;
                             }
@@ -1522,7 +1522,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                         {
-                            if (!objMutex.WaitOne((int)5000))
+                            if (!objMutex.WaitOne(5000))
                             {
                                 return;
                             }
@@ -2039,7 +2039,7 @@ namespace EvraVia.Views.CloudMsg
                     {
                         using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                         {
-                            if (!objMutex.WaitOne((int)5000))
+                            if (!objMutex.WaitOne(5000))
                             {
                                 return;
                             }
@@ -2318,7 +2318,7 @@ namespace EvraVia.Views.CloudMsg
 
                 using (MutexHelper objMutex = new MutexHelper(ref _objLockMsgMutex))
                 {
-                    if (!objMutex.WaitOne((int)5000))
+                    if (!objMutex.WaitOne(5000))
                     {
                         return;
                     }
@@ -2335,7 +2335,7 @@ namespace EvraVia.Views.CloudMsg
 
                 if(_objGenerateMsgToUISemaphore != null)
                 {
-                    _objGenerateMsgToUISemaphore.WaitOne((int)5000);
+                    _objGenerateMsgToUISemaphore.WaitOne(5000);
                 }
             }
             catch (Exception ex)

@@ -38,8 +38,7 @@ namespace EvraVia.Views.DeviceInfoRelated
           return;
         this._objActivateCloudInterval = DateTime.Now.AddSeconds(10.0);
         DevFlagsFromCloud objDevFlagsFromCloud = null;
-        object obj2 = this._objDevParams?.GetDevFlagsFromCloud(ref objDevFlagsFromCloud);
-        if (obj2 == null)
+        if (this._objDevParams?.GetDevFlagsFromCloud(ref objDevFlagsFromCloud) == null)
           return;
         if (!objDevFlagsFromCloud._bHasActivatePush || !objDevFlagsFromCloud._bHasActivateStorageInCloudNDev)
           DeviceCmdManagerEx.ActivatePushNStorageInfos(in this._objDevParams);
@@ -135,8 +134,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         else if (this._objDevConnectStatus._bIsNeedReconnect)
           nSDKErrorCount = 0U;
         DevFlagsFromVMS objDevFlagsFromVMS = null;
-        object obj = this._objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS);
-        if (obj == null)
+        if (this._objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
           return;
         flag = !objDevFlagsFromVMS._bIsLogout;
         if (this._objDevConnectStatus._nHasRefreshDevPrivilege == DevPrivilegeUIStatus.IniteStatus && objDevFlagsFromVMS._bHasGetPrivilege)

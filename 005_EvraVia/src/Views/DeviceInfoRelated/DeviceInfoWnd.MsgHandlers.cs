@@ -52,46 +52,39 @@ namespace EvraVia.Views.DeviceInfoRelated
 
                 if (m1.model != null)
                 {
-                    dynamic dmodel = m1.model;
-                    nVRInfo.model = Convert.ToInt32(dmodel);
+                    nVRInfo.model = Convert.ToInt32(m1.model);
                 }
 
                 if (m1.ability != null)
                 {
-                    dynamic dblitTime = m1.ability;
-                    nVRInfo.ability = Convert.ToInt32(dblitTime);
+                    nVRInfo.ability = Convert.ToInt32(m1.ability);
                 }
 
                 if (m1.devType != null)
                 {
-                    dynamic dblitTime = m1.devType;
-                    nVRInfo.devType = Convert.ToInt32(dblitTime);
+                    nVRInfo.devType = Convert.ToInt32(m1.devType);
                 }
 
                 if (m1.devName != null)
                 {
-                    dynamic dblitTime = m1.devName;
-                    nVRInfo.sDevName = dblitTime;
+                    nVRInfo.sDevName = m1.devName;
                 }
 
                 if (m1.sysVer != null)
                 {
-                    dynamic dblitTime = m1.sysVer;
-                    nVRInfo.sSystemVer = dblitTime;
+                    nVRInfo.sSystemVer = m1.sysVer;
                 }
 
                 if (m1.manufacturer != null)
                 {
-                    dynamic dblitTime = m1.manufacturer;
-                    nVRInfo.sManufacturer = dblitTime;
+                    nVRInfo.sManufacturer = m1.manufacturer;
                 }
 
                 // A message without "channel" is stored under channel 0, not skipped.
                 int nChannel = 0;
                 if (m1.channel != null)
                 {
-                    dynamic dblitTime = m1.channel;
-                    nChannel = Convert.ToInt32(dblitTime);
+                    nChannel = Convert.ToInt32(m1.channel);
                 }
                 nVRInfo.Channel = nChannel;
 

@@ -153,7 +153,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // confirmation. Declining switches back to On and saves as enabled.
                     if (IsDisableP2P.IsChecked == true)
                     {
-                        if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
+                        if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, LanguageDefines._objP2POffNotice.ToString()) == false)
                         {
                             IsEnableP2P.IsChecked = true;
                             _objNetworkP2PConfigs._bIsEnableP2P = true;
@@ -165,7 +165,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // An invalid port stops here with bIsOK still false, so nothing is sent. This
                     // check runs even when P2P is off, because the port is always written to the
                     // device.
-                    if (NumberValidationRule.CheckNetPortRegex(sPort, ((object)LanguageDefines._objP2PPort).ToString(), true) == false)
+                    if (NumberValidationRule.CheckNetPortRegex(sPort, LanguageDefines._objP2PPort.ToString(), true) == false)
                         return;
                     _objNetworkP2PConfigs._nP2PPort = Convert.ToInt32(sPort);
                     if (IsEnableP2P.IsChecked == true)
@@ -326,7 +326,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                     // Shown only after a successful save; on failure sNotification is left
                     // unchanged.
-                    sNotification = ((object)LanguageDefines._objP2PSetOkNReboot).ToString();
+                    sNotification = LanguageDefines._objP2PSetOkNReboot.ToString();
                 }
 
                 #endregion
@@ -369,7 +369,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
 
                 // Declining the confirmation turns On back on in both the UI and the config, so
                 // the two stay in step.
-                if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, ((object)LanguageDefines._objP2POffNotice).ToString()) == false)
+                if (DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.SetupTask, LanguageDefines._objP2POffNotice.ToString()) == false)
                 {
                     IsEnableP2P.IsChecked = true;
                     _objNetworkP2PConfigs._bIsEnableP2P = true;

@@ -187,7 +187,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
 
                     // The slider holds a position index, not seconds. The helper maps the device's
                     // seconds to that index, and HandleRecordTimeChg maps it back.
-                    AlarmRecordTime.Value = (int)SetupWindowHelper.AlarmRecordTimeTranslateToSlider(_objRecordPrerecords._nRecordSeconds);
+                    AlarmRecordTime.Value = SetupWindowHelper.AlarmRecordTimeTranslateToSlider(_objRecordPrerecords._nRecordSeconds);
                 };
 
                 // The device read may run off the UI thread, so control updates go through the
@@ -293,7 +293,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.RecordChildViews
                 }
 
                 // Slider index back to seconds, the reverse of the mapping used when reading.
-                _objRecordPrerecords._nRecordSeconds = (int)SetupWindowHelper.SliderTranslateToAlarmRecordTime((int)AlarmRecordTime.Value);
+                _objRecordPrerecords._nRecordSeconds = SetupWindowHelper.SliderTranslateToAlarmRecordTime((int)AlarmRecordTime.Value);
             }
             catch (Exception excp)
             {

@@ -688,8 +688,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.ApplicationChildViews
                 _objStreamEncodeParams._dicBitRateMode.Clear();
                 // The keys are bits per second. The largest, 4*1024*1024 = 4194304, fits in an
                 // int.
-                _objStreamEncodeParams._dicBitRateMode.Add((int)(4 * 1024 * 1024), "4M");
-                _objStreamEncodeParams._dicBitRateMode.Add((int)(2 * 1024 * 1024), "2M");
+                _objStreamEncodeParams._dicBitRateMode.Add(4 * 1024 * 1024, "4M");
+                _objStreamEncodeParams._dicBitRateMode.Add(2 * 1024 * 1024, "2M");
                 _objStreamEncodeParams._dicBitRateMode.Add(1024 * 1024, "1M");
                 _objStreamEncodeParams._dicBitRateMode.Add(512 * 1024, "512K");
                 _objStreamEncodeParams._dicBitRateMode.Add(200 * 1024, "200K");

@@ -505,8 +505,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                 List<string> listDevUniqueKeyMoved = new List<string>();
 
                 bool bIsExpandBoth = false;
-                var dicSeekKeyToDev = listDevDeleted;
-                foreach (KeyValuePair<string, string> objDev in dicSeekKeyToDev)
+                foreach (KeyValuePair<string, string> objDev in listDevDeleted)
                 {
                     listDevUniqueKeyMoved.Add(objDev.Key);
                 }
