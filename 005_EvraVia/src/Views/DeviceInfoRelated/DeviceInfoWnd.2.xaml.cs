@@ -42,13 +42,13 @@ namespace EvraVia.Views.DeviceInfoRelated
 				// Setting the change-password flag here does not trigger a reconnect.
 				// HandleReconnectOrAccountCheck reads the flag later and opens the account UI
 				// instead of reconnecting.
-				if (3 == nResult || 15 == nResult)
+				if ((int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR == nResult || 15 == nResult)
 				{
 					_objDevConnectStatus._bIsNeedChangePwd = true;
 				}
 				else if (12 != nResult)
 				{
-					if (0 == nResult)
+					if ((int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS == nResult)
 					{
 						_objDevConnectStatus._nDevInterfaceFailCount = 0;
 					}
@@ -921,7 +921,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 				{
 				// Login result 8 only adds a notice and still allows reconnecting. 267386886
 				// blocks reconnecting and shows its own notice.
-				case 8:
+				case (int)ALVOVIA_RESULT.IVY_RESULT_REACH_MAX:
 					sNotice += LanguageDefines._objAccountMax;
 					break;
 				case 267386886:

@@ -537,7 +537,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                     _objDevParams?.GetDevFlagsFromVMS(ref objDevFlags);
                     // A login result of 3 is treated as needing a password change, which pauses
                     // both loops.
-                    if (objDevFlags?._nLoginResult == 3)
+                    if (objDevFlags?._nLoginResult == (int)ALVOVIA_RESULT.IVY_RESULT_USER_ACCOUNT_ERR)
                     {
                         _objDevConnectStatus._bIsNeedChangePwd = true;
                     }

@@ -1120,7 +1120,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 if (_objDevParams != null && DeviceInfosModule.GetDevBaseInfoItems(
                     objDevKeysInPlayer._sDevUniqueKey, ref _objDevParams._objDeviceInfo,
                     out DevInfoInDb objDevInfoInDb, out _, out DevFlagsFromVMS objDevFlagsFromVMS,
-                    out _, out _, false) && objDevFlagsFromVMS._nLoginResult == 8)
+                    out _, out _, false) && objDevFlagsFromVMS._nLoginResult == (int)ALVOVIA_RESULT.IVY_RESULT_REACH_MAX)
                 {
                     sDevNVRMapUniqueKey = objDevInfoInDb.DevMapUniqueKey;
                     sDetailConnectFailReason += LanguageDefinesInCommon._objAccountMax?.ToString();

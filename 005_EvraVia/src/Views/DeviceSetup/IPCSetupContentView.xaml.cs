@@ -189,7 +189,7 @@ namespace EvraVia.Views.DeviceSetup
 
                 // Each call queues one delayed removal; several quick calls give several removals.
                 ThreadQueueCommonLazyInstance.StartTask(
-                    75,
+                    (int)VMSTaskType.VMSWaitAWhileMaskTask,
                     ThreadRemoveWaitAWhileMask,
                     ref _objUIDelayJobThread);
             }

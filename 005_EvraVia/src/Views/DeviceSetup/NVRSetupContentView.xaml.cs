@@ -201,7 +201,7 @@ namespace EvraVia.Views.DeviceSetup
                 // Every request queues a separate task; two quick calls give two removals, each
                 // with its own delay.
                 ThreadQueueCommonLazyInstance.StartTask(
-                    75,
+                    (int)VMSTaskType.VMSWaitAWhileMaskTask,
                     ThreadRemoveWaitAWhileMask,
                     ref _objUIDelayJobThread);
             }

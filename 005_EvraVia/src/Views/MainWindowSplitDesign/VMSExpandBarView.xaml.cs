@@ -1157,7 +1157,7 @@ namespace EvraVia.Views.MainWindowSplitDesign
                         if (objDevFlagsFromVms._nVMSDevType != VMSDevType.VMS_DEV_IPC)
                             continue;
 
-                        if ((int)objDevFlagsFromVms._nDevKitType == 1001)
+                        if (objDevFlagsFromVms._nDevKitType == DevKitType.LowPower)
                         {
                             CloudDevBusiness.WakeupLowPowerDeviceBusiness(false, ref objDevInfo._objBaseInfos, out bool _);
                             continue;

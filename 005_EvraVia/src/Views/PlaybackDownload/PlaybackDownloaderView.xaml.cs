@@ -624,7 +624,7 @@ namespace EvraVia.Views.PlaybackDownload
 						// Device type 1000 downloads by the record's full file name. All other
 						// types download by time range and stream type, and only that path reports
 						// a failure status.
-						if ((int)_objSelectDevKeys._nSDKDefinedDevType == 1000)
+						if (_objSelectDevKeys._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_IPC)
 						{
 							nResultFromSDK = DevicePlaybackManager.DownloadJalvirexIPCPlayback(objDownloadDetail._sRecordFullName, sCurrentDownloadPath, ref bDialogOk,
 							                                                              ref _objSelectDevKeys._objDevKeysInPlayer, out objDevFlagsFromVMS);

@@ -646,14 +646,14 @@ namespace EvraVia.Views.PlayerWnd
                 _bIsCanPlayAudio = false;
 
                 bVideoSync = ThreadQueueCommonLazyInstance.StartTask(
-                 25
+                 (int)VMSTaskType.VideoTask
                  , this.HandlePlayVideoStreamsSync
                  , ref _objVideoPlaySyncTask
                  , ThreadCallBackType.CallBackFun1
                  , null
                  , false);
                 bAudiioSync = ThreadQueueCommonLazyInstance.StartTask(
-                   26
+                   (int)VMSTaskType.AudioTask
                    , this.HandlePlayAudioStreamsSync
                    , ref _objAudioPlaySyncTask
                    , ThreadCallBackType.CallBackFun1

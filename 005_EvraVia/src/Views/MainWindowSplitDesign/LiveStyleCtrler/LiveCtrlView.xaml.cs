@@ -390,8 +390,8 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
             try
             {
                 // The cruise loop and the page jump task both start through the same
-                // _objLiveCtrlTask reference with the same code 61, so they share one task slot.
-                ThreadQueueCommonLazyInstance.StartTask(61, HandleLiveCruiseLoopTask, ref _objLiveCtrlTask);
+                // _objLiveCtrlTask reference with the same code, so they share one task slot.
+                ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.LiveCruiseTask, HandleLiveCruiseLoopTask, ref _objLiveCtrlTask);
             }
             catch (System.Exception ex)
             {
@@ -522,7 +522,7 @@ namespace EvraVia.Views.MainWindowSplitDesign.LiveStyleCtrler
                 _nNewestPageNo = LiveCurrentPageNoComboBox.SelectedIndex + 1;
                 if(_nCurrentPageNo != _nNewestPageNo)
                 {
-                    ThreadQueueCommonLazyInstance.StartTask(61, HandleSwitchToNewPageNoTask, ref _objLiveCtrlTask);
+                    ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.LiveCruiseTask, HandleSwitchToNewPageNoTask, ref _objLiveCtrlTask);
                 }
 
             }

@@ -75,7 +75,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews {
 
                 // Only kit type 1001 counts here. When the flags are missing, brIsShowUI stays
                 // false.
-                var brIsShowUI = (objDevFlags != null && ((int)objDevFlags._nDevKitType == 1001));
+                var brIsShowUI = (objDevFlags != null && (objDevFlags._nDevKitType == CynoNia.SDK.DevKitType.LowPower));
                 DialogHelper.RefreshUIVisibility(IPSetGrid,!brIsShowUI,false,0.4);
                 // For that kit type the panel starts on DHCP, so _objDevIPSetParams.dhcp and the
                 // radio buttons must agree before anything is saved.

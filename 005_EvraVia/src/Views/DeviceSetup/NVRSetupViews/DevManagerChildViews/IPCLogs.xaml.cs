@@ -382,7 +382,7 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
                 // Entry 0 of the channel list is the NVR or all-channels entry, so it maps to a
                 // sentinel: -1 when the SDK device type is 1001, otherwise 0. Any other entry N
                 // maps to ChannelBit(N - 1) because of that leading entry.
-                _objNVRLogParams.channel = DevLogsChannel.SelectedIndex == 0 ? (((int)_objDevSetupParams._nSDKDefinedDevType == 1001) ? -1 : 0) : DeviceHelper.ChannelBit(DevLogsChannel.SelectedIndex - 1);
+                _objNVRLogParams.channel = DevLogsChannel.SelectedIndex == 0 ? ((_objDevSetupParams._nSDKDefinedDevType == SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR) ? -1 : 0) : DeviceHelper.ChannelBit(DevLogsChannel.SelectedIndex - 1);
                 // With no date picked, .Value throws. The catch then leaves the result false, so
                 // no search task is started.
                 DateTime objSetDate = MonTimePicker.SelectedDate.Value.Date;

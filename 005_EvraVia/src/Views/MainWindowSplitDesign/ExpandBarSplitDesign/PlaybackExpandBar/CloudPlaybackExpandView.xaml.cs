@@ -239,27 +239,27 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.PlaybackExpan
                 {
                     case CloudPlaybackExpandView.SelectedDevTaskType.ActivateFree:
                         {
-                            // 79 and 80 are task ids passed to the shared queue created in the
+                            // The task ids are passed to the shared queue created in the
                             // constructor.
-                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask(79, ActivateFreeOfferServiceSync, ref _objCloudRelatedTask);
+                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudActivateFreeTask, ActivateFreeOfferServiceSync, ref _objCloudRelatedTask);
                             break;
                         }
 
                     case CloudPlaybackExpandView.SelectedDevTaskType.SwitchToNewDev:
                         {
-                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask(80, RefreshLatestCloudRecordDateSync, ref _objCloudRelatedTask);
+                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudRfhAbilityNRecordsTask, RefreshLatestCloudRecordDateSync, ref _objCloudRelatedTask);
                             break;
                         }
 
                     case CloudPlaybackExpandView.SelectedDevTaskType.RfhAbilityNDateNDateUI:
                         {
-                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask(80, RefCloudAbilityNRecordsSync, ref _objCloudRelatedTask);
+                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudRfhAbilityNRecordsTask, RefCloudAbilityNRecordsSync, ref _objCloudRelatedTask);
                             break;
                         }
 
                     case CloudPlaybackExpandView.SelectedDevTaskType.RfhAbilityNDateNNoDateUI:
                         {
-                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask(80, RefRecordAbilityNDatesNNoUISync, ref _objCloudRelatedTask);
+                            Model.TaskDispatcher.ThreadQueueCommonLazyInstance.StartTask((int)VMSTaskType.CloudRfhAbilityNRecordsTask, RefRecordAbilityNDatesNNoUISync, ref _objCloudRelatedTask);
                             break;
                         }
 

@@ -124,7 +124,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.CloudLogin
             {
                 // For this OEM code the sign-up and forgot-password links are hidden; this runs on
                 // every call, before the once-only guard.
-                if ( ( int ) IVYPublishDefines._nVMSOemCode == 7965 )
+                if ( IVYPublishDefines._nVMSOemCode == VMSOemCode.TopStudent )
                 {
                     //hide regist find account for this oem
                     DialogHelper.RefreshUIVisibility( JumpForgetOrRegistGrid , false );

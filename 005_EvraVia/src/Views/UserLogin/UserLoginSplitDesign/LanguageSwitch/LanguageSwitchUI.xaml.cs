@@ -77,7 +77,7 @@ namespace EvraVia.Views.UserLogin.UserLoginSplitDesign.LanguageSwitch
             try
             {
                 // For this OEM code the whole language switcher is hidden.
-                if((int)IVYPublishDefines._nVMSOemCode == 7965)
+                if(IVYPublishDefines._nVMSOemCode == VMSOemCode.TopStudent)
                 {
                     DialogHelper.RefreshUIVisibility(
                     this.SwitchLanGrid,
