@@ -397,8 +397,8 @@ namespace EvraVia.Views.AddDevice
                     if (_bNeedShowUserSearchResult)
                     {
                         _bNeedShowUserSearchResult = false;
-                        string nTip = LanguageDefines._objDevSearchResult1.ToString() + "  " + DevicesCountText.Text + " " + LanguageDefines._objDevSearchResult2.ToString();
-                        _= DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.DevSearchTask, nTip, "");
+                        string sTip = LanguageDefines._objDevSearchResult1.ToString() + "  " + DevicesCountText.Text + " " + LanguageDefines._objDevSearchResult2.ToString();
+                        _= DialogHelperEx.PopupOperateConfirmWnd("", VMSTaskType.DevSearchTask, sTip, "");
                     }
                 });
             }

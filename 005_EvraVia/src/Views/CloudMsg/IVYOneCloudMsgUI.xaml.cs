@@ -104,8 +104,8 @@ namespace EvraVia.Views.CloudMsg
                 // The timestamp string must parse as a whole number. Otherwise the exception is
                 // logged and the remaining fields keep their defaults: no message id, no row data,
                 // and the minimum time.
-                long ntimpTemp = Convert.ToInt64(sTimeStamp);
-                _objMsgTime = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset((ulong)ntimpTemp);
+                long nTimeStamp = Convert.ToInt64(sTimeStamp);
+                _objMsgTime = TimeHelper.Transform1970TicksFromUTC2CurrentTimeZoneUTCOffset((ulong)nTimeStamp);
 
                 _nMsgId = Convert.ToInt64(objCloudMsgInfoInDb.MsgId);
                 _sDevName = sDevName;

@@ -622,10 +622,10 @@ namespace EvraVia.Views.DeviceInfoRelated
 					// The once-only flag is set before the snapshot call, so a failed snapshot is
 					// not retried from here.
 					_objDevInfoWndDatas._bHasGetNewDevUI = true;
-					string objBuffer = string.Empty;
-					string sSnapPath = string.Empty;
-					string sSnapFileName = string.Empty;
-					if (EvraVia.ViewsModule.DeviceManagerModule.DeviceCmdManagerEx.SnapShot(false, objDevKeysInPlayer._sDevUniqueKey, ref objBuffer, ref sSnapPath, objDevKeysInPlayer._nDevChannel, out sSnapFileName, false) != 0)
+					string sPictureName = string.Empty;
+					string sThumbnailName = string.Empty;
+					string sPicPath = string.Empty;
+					if (EvraVia.ViewsModule.DeviceManagerModule.DeviceCmdManagerEx.SnapShot(false, objDevKeysInPlayer._sDevUniqueKey, ref sPictureName, ref sThumbnailName, objDevKeysInPlayer._nDevChannel, out sPicPath, false) != 0)
 					{
 						// When the direct snapshot returns non-zero, the fallback is a live-view
 						// snapshot with a maximum delay of 60000 ms.
@@ -880,12 +880,12 @@ namespace EvraVia.Views.DeviceInfoRelated
 		{
 			try
 			{
-				VMSDatabase.Model.Database.DevInfoInDb db = null;
-				if (_objDevParams?.GetDevInfoInDb(ref db) != null && _nVMSDevType == VMSDevType.VMS_DEV_IPC)
+				VMSDatabase.Model.Database.DevInfoInDb objDevInfoInDb = null;
+				if (_objDevParams?.GetDevInfoInDb(ref objDevInfoInDb) != null && _nVMSDevType == VMSDevType.VMS_DEV_IPC)
 				{
 					// Unlike RefreshDeviceName, this does not check for a null UI module or an
 					// empty name. The catch absorbs a null module.
-					_objDevWndUIModule._DeviceName = db.Name;
+					_objDevWndUIModule._DeviceName = objDevInfoInDb.Name;
 				}
 			}
 			catch (Exception ex)

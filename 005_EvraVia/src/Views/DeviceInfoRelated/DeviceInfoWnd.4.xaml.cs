@@ -36,9 +36,9 @@ namespace EvraVia.Views.DeviceInfoRelated
             try
             {
                 // Evaluated once before the switch so every case sees the same player-key check;
-                // objDtInfo is only relied on by cases that also test bCheckPlayerKeyOk or run
+                // objDevKeysInPlayer is only relied on by cases that also test bCheckPlayerKeyOk or run
                 // after the GetDevBaseInfos guard.
-                var bCheckPlayerKeyOk = CheckIfPlayerKeyInfoOK(out var objDtInfo);
+                var bCheckPlayerKeyOk = CheckIfPlayerKeyInfoOK(out var objDevKeysInPlayer);
                 switch ((ALVOVIA_COMMAND_ID)nEventId)
                 {
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_BATTERY_QUANTITY_CHG:
@@ -49,7 +49,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         break;
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_ALARM_CHG:
                         if (bCheckPlayerKeyOk)
-                            EventAlarmChange(objDtInfo, ref sResponse);
+                            EventAlarmChange(objDevKeysInPlayer, ref sResponse);
                         break;
                     case ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_PC_ALARM_CHG:
                         EventPCAlarmChange(ref sResponse);
@@ -76,7 +76,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                         // when the device is not a network camera; only a network camera gets its
                         // live encode flag reset and recording refreshed.
                         if (_objDevParams?.GetDevBaseInfos(ref objDevBaseInfos) == null || _nVMSDevType != VMSDevType.VMS_DEV_IPC) break;
-                        objDevBaseInfos.SetLiveNewEncodeFlag(objDtInfo._nDevChannel);
+                        objDevBaseInfos.SetLiveNewEncodeFlag(objDevKeysInPlayer._nDevChannel);
                         LiveWndManager.HandleRecord(ref _objDevInfoInPlayer, RecordType.ManualRecord, false, true);
                         break;
                     case ALVOVIA_COMMAND_ID.NET_STATE_DISCONNECT:
@@ -92,7 +92,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                                 // path knows to resume playback for this device.
                                 SetDevNeedReconnectNPlayFlag();
                                 if (_nVMSDevType == VMSDevType.VMS_DEV_IPC)
-                                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDtInfo._sDevUniqueKey, true, false, false);
+                                    DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevKeysInPlayer._sDevUniqueKey, true, false, false);
                             }
                         }
                         break;

@@ -106,9 +106,9 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
 
-                LowPowerDevBatteryQuantity objLast =
+                LowPowerDevBatteryQuantity objBatteryQuantity =
                     JsonConvert.DeserializeObject<LowPowerDevBatteryQuantity>(sJson);
-                AnalysisBatteryStatus(objLast);
+                AnalysisBatteryStatus(objBatteryQuantity);
             }
             catch (Exception ex)
             {

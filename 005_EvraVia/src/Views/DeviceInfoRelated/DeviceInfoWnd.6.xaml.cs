@@ -92,9 +92,9 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 // 这里处理设备回传上来的升级进度
-                dynamic obj = JsonConvert.DeserializeObject(sMessage);
+                dynamic objUpgradeReport = JsonConvert.DeserializeObject(sMessage);
 
-                if (null == obj)
+                if (null == objUpgradeReport)
                 {
                     return;
                 }
@@ -102,13 +102,13 @@ namespace EvraVia.Views.DeviceInfoRelated
                 // Device reports with state 2 are never treated as in progress. While upgrading,
                 // the device's progress is halved before it reaches the setup screen, so a
                 // reported 80 shows as 40.
-                if (obj.state != 2 && obj.Errno == 0)
+                if (objUpgradeReport.state != 2 && objUpgradeReport.Errno == 0)
                 {
-                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.LoadingProgress, ((int)obj.progress) / 2);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.LoadingProgress, ((int)objUpgradeReport.progress) / 2);
                 }
-                else if (obj.state == 2 || obj.Errno != 0)
+                else if (objUpgradeReport.state == 2 || objUpgradeReport.Errno != 0)
                 {
-                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.OKEnd, (int)obj.progress);
+                    ViewsModule.DeviceSetup.DeviceSetupModule.SetUpgradeProgress(devKeysInPlayer._sDevUniqueKey, SetupWindowUpgradeStatus.OKEnd, (int)objUpgradeReport.progress);
                 }
             }
             catch (Exception ex)

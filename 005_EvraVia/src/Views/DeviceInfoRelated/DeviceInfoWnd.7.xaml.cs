@@ -41,7 +41,7 @@ namespace EvraVia.Views.DeviceInfoRelated
             sMac = string.Empty;
             sChannelName = string.Empty;
             bool bResult = false;
-            DevKeysInPlayer _objPlayerKeysInfo = null;
+            DevKeysInPlayer objDevKeysInPlayer = null;
             try
 			{
                 // Without the shared name dictionary there is nowhere to merge results, so the
@@ -57,9 +57,9 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return bResult;
 				}
 
-                dynamic obj = JsonConvert.DeserializeObject<dynamic>(sMessage);
+                dynamic objRoot = JsonConvert.DeserializeObject<dynamic>(sMessage);
 
-                if (obj == null)
+                if (objRoot == null)
                 {
                     return bResult;
                 }
@@ -67,13 +67,13 @@ namespace EvraVia.Views.DeviceInfoRelated
                 JArray jaryList = null;
                 // The newer reply nests the rows under ipcListInfo. Older replies put rows at the
                 // top level, which the next branch handles.
-                if (obj.ipcListInfo != null)
+                if (objRoot.ipcListInfo != null)
                 {
-                    StringHelper.ParseDynamicToJArray(obj.ipcListInfo.rows,out jaryList);
+                    StringHelper.ParseDynamicToJArray(objRoot.ipcListInfo.rows,out jaryList);
                 }
 
                 //向下兼容对应老接口返回结果
-                else if (obj.rows != null && StringHelper.ParseDynamicToJArray(obj.rows, out jaryList))
+                else if (objRoot.rows != null && StringHelper.ParseDynamicToJArray(objRoot.rows, out jaryList))
                 {
                 }
                 else
@@ -82,7 +82,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 // Its out value is not used further in this method.
-                CheckIfPlayerKeyInfoOK(out _objPlayerKeysInfo);
+                CheckIfPlayerKeyInfoOK(out objDevKeysInPlayer);
 
                 //线程安全
                 if (_dicTempOnlineChansByNVRChanListEvent == null)
@@ -279,23 +279,23 @@ namespace EvraVia.Views.DeviceInfoRelated
                 //获取NVR通道列表时一次性比较
                 if (bIsCallFromNVRChanEvent)
 				{
-                    DevFlagsFromVMS _objDevFlagsFromVMS = null;
+                    DevFlagsFromVMS objDevFlagsFromVMS = null;
                     // Without the device flags, offline channels are not pruned.
-                    if (_objDevParams?.GetDevFlagsFromVMS(ref _objDevFlagsFromVMS) == null)
+                    if (_objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
 					{
                         return;
 					}
                     /// 是否为首次加载通道集合
-                    if (_objDevFlagsFromVMS?._nDevSDKType == DevSDKType.SDK_VER_NVR)
+                    if (objDevFlagsFromVMS?._nDevSDKType == DevSDKType.SDK_VER_NVR)
                     {
                         // For DSVSDK_NVR devices, pruning happens only on the first channel list
                         // load, and the flag is then cleared. Other SDK types prune on every
                         // event.
-                        if (!_objDevFlagsFromVMS?._bIsFirstLoadNVRChanList == true)
+                        if (!objDevFlagsFromVMS?._bIsFirstLoadNVRChanList == true)
                         {
                             return;
                         }
-                        _objDevFlagsFromVMS._bIsFirstLoadNVRChanList = false;
+                        objDevFlagsFromVMS._bIsFirstLoadNVRChanList = false;
                     }
 
                     listOfflineChans = new List<int>();

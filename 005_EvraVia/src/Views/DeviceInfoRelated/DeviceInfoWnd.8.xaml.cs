@@ -59,10 +59,10 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
                 LogHelper.WriteDebugLog(0, LogWriteFilter._nNVRStatusDebugLog, "NVR Channel List:", sMessage);
-                string sIPCListMsgMD5 = string.Empty;
-                string sNewIpcListMsg = string.Empty;
-                bool bHasMsgChange;
-                if (!HandleAnalysisIPCListMsg(ref sMessage, out sNewIpcListMsg, out sIPCListMsgMD5, out bHasMsgChange))
+                string sMac = string.Empty;
+                string sChannelName = string.Empty;
+                bool bIsOnline;
+                if (!HandleAnalysisIPCListMsg(ref sMessage, out sChannelName, out sMac, out bIsOnline))
                 {
                     return;
                 }
@@ -444,8 +444,8 @@ namespace EvraVia.Views.DeviceInfoRelated
                     // before that skip it.
                     if (bIsExecuteQueryDevTask)
                     {
-                        bool bIsShowDevConnectErr = true;
-                        AnalysisDevQueryResult(bIsShowDevConnectErr, nLoginedPrivilege, nResult);
+                        bool bIsCallFromQueryDevInfo = true;
+                        AnalysisDevQueryResult(bIsCallFromQueryDevInfo, nLoginedPrivilege, nResult);
                     }
 
                 }
@@ -498,7 +498,7 @@ namespace EvraVia.Views.DeviceInfoRelated
                 {
                     return nResult;
                 }
-                int nUpdateLoingResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
+                int nUpdateNetInfosResult = (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS;
                 // Alternates each 30-second cycle between a device status query and a network info
                 // update, so each one runs about once a minute.
                 _bSwitcherToRefreshDevFlags = !_bSwitcherToRefreshDevFlags;
@@ -508,15 +508,15 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
                 else
                 {
-                    nUpdateLoingResult = DeviceInfoManager.UpdateDevNetInfos(ref objDevBaseInfos,false);
-                    if (nUpdateLoingResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
+                    nUpdateNetInfosResult = DeviceInfoManager.UpdateDevNetInfos(ref objDevBaseInfos,false);
+                    if (nUpdateNetInfosResult != (int)ALVOVIA_RESULT.IVY_RESULT_SUCCESS)
                     {
-                        nResult = nUpdateLoingResult;
+                        nResult = nUpdateNetInfosResult;
                     }
                 }
-                bool bIsShowDevConnectErr = false;
+                bool bIsCallFromQueryDevInfo = false;
                 PrivilegeIndexValue nLoginedPrivilege = objDevFlags._nLoginedPrivilege;
-                AnalysisDevQueryResult(bIsShowDevConnectErr, nLoginedPrivilege, nResult);
+                AnalysisDevQueryResult(bIsCallFromQueryDevInfo, nLoginedPrivilege, nResult);
 
             }
             catch (Exception ex)
@@ -567,10 +567,10 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
             try
             {
-                bool nSubscribeStatus = false;
+                bool bSubscribeStatus = false;
                 int nEvents = 0;
                 byte[] bytEventInfo = null;
-                nResult = DeviceCmdManager.GetEvent2(_objDevParams?._sDevUniqueKey, ref _objDevParams, ref nEvents, ref bytEventInfo, ref nSubscribeStatus);
+                nResult = DeviceCmdManager.GetEvent2(_objDevParams?._sDevUniqueKey, ref _objDevParams, ref nEvents, ref bytEventInfo, ref bSubscribeStatus);
                 if (nResult == (int)ALVOVIA_RESULT.IVY_RESULT_API_ERR)
                 {
                     string sDLL = "'AlvoViaSdkDll.dll'";

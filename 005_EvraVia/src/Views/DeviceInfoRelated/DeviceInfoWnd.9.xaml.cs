@@ -57,7 +57,7 @@ namespace EvraVia.Views.DeviceInfoRelated
       in DevFlagsFromVMS objDevFlagsFromVMS,
       in DevInfoInDb objDevInfoInDb)
     {
-      bool flag1 = false;
+      bool bHasQueriedUpgradeVersion = false;
       int nCloudErrCode = 0;
       try
       {
@@ -73,7 +73,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         if (!StringHelper.Compare(this._sLastQueryCloudUpgradeVersion, sCurrentVersion, false) || objDevFlagsFromVMS._nDevUpgradeStatus == DevUpgradeStatus.CheckCloudAfterUpgrade || DateTime.Now.CompareTo(this._objCloudUpgradeDetectInterval) > 0)
         {
           this._sLastQueryCloudUpgradeVersion = sCurrentVersion;
-          flag1 = true;
+          bHasQueriedUpgradeVersion = true;
           string sDevNewUpgradeVersion;
           bool bIsDetectNewUpgradeVersion;
           bool bIsNVRChanRefreshUIFlag;
@@ -103,7 +103,7 @@ namespace EvraVia.Views.DeviceInfoRelated
       {
         try
         {
-          if (flag1)
+          if (bHasQueriedUpgradeVersion)
           {
             objDevFlagsFromVMS.SetDevUpgradeStatus(DevUpgradeStatus.None);
             if (nCloudErrCode == 1)
@@ -123,7 +123,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 
     private void CheckDevConnectStatus(ref uint nSDKErrorCount, ref DevConnectStatus nDevConnectStatus)
     {
-      bool flag = false;
+      bool bIsLogined = false;
       try
       {
         if (this._objDevConnectStatus._bIsNeedChangePwd)
@@ -136,7 +136,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         DevFlagsFromVMS objDevFlagsFromVMS = null;
         if (this._objDevParams?.GetDevFlagsFromVMS(ref objDevFlagsFromVMS) == null)
           return;
-        flag = !objDevFlagsFromVMS._bIsLogout;
+        bIsLogined = !objDevFlagsFromVMS._bIsLogout;
         if (this._objDevConnectStatus._nHasRefreshDevPrivilege == DevPrivilegeUIStatus.IniteStatus && objDevFlagsFromVMS._bHasGetPrivilege)
           this._objDevConnectStatus._nHasRefreshDevPrivilege = DevPrivilegeUIStatus.HasRefreshedStatus;
       }
@@ -148,7 +148,7 @@ namespace EvraVia.Views.DeviceInfoRelated
       {
         try
         {
-          if (flag)
+          if (bIsLogined)
             nDevConnectStatus = DevConnectStatus.IsOnline;
           else if (nDevConnectStatus == DevConnectStatus.NoneSet || nDevConnectStatus == DevConnectStatus.IsOnline)
             nDevConnectStatus = DevConnectStatus.IsDisconnected;
@@ -217,22 +217,22 @@ namespace EvraVia.Views.DeviceInfoRelated
         string sErrMsg = string.Empty;
         if (this._objDevStatusInfos == null)
           this._objDevStatusInfos = new DeviceDefines.DevStatusInfos();
-        bool flag1 = false;
-        int status = DeviceSetupBusiness.DevSetBasicBusiness.HandleGetDeviceStatus(ref nResult, ref sErrMsg, ref this._objDevParams, ref this._objDevStatusInfos);
-        if (status != 0)
-          nResult = status;
-        if (objDevFlagsFromVMS != null && this._objDevStatusInfos != null && status == 0)
+        bool bIsSDCardChanged = false;
+        int nStatusResult = DeviceSetupBusiness.DevSetBasicBusiness.HandleGetDeviceStatus(ref nResult, ref sErrMsg, ref this._objDevParams, ref this._objDevStatusInfos);
+        if (nStatusResult != 0)
+          nResult = nStatusResult;
+        if (objDevFlagsFromVMS != null && this._objDevStatusInfos != null && nStatusResult == 0)
         {
           DeviceDefines.DevStatusInfos objDevStatusInfos = this._objDevStatusInfos;
-          bool flag2;
+          bool bIsSDCardDiffer;
           if (objDevStatusInfos == null)
-            flag2 = true;
+            bIsSDCardDiffer = true;
           else
-            flag2 = objDevStatusInfos.bHasSDCard != bHasSDCard;
-          flag1 = flag2;
+            bIsSDCardDiffer = objDevStatusInfos.bHasSDCard != bHasSDCard;
+          bIsSDCardChanged = bIsSDCardDiffer;
           bHasSDCard = this._objDevStatusInfos.bHasSDCard;
         }
-        if (!flag1)
+        if (!bIsSDCardChanged)
           return;
         this.RefreshSharedDevAbilityUI(this._bDevUIIsConnectedFlag, ref objDevBaseInfos);
         this._objDevConnectStatus._bIsNeedUpdateUIStatus = true;
@@ -245,8 +245,8 @@ namespace EvraVia.Views.DeviceInfoRelated
 
     private void IntervalRefreshNVRChanInfos()
     {
-      bool flag = false;
-      List<int> intList1 = null;
+      bool bHasChanListChanged = false;
+      List<int> listChangedChans = null;
       BaseInfosFromDev objBaseInfosFromDev = null;
       try
       {
@@ -255,9 +255,9 @@ namespace EvraVia.Views.DeviceInfoRelated
         this._objRefreshNVRChanListInterval = DateTime.Now.AddMinutes(1.0);
         DevInfoInDb objDevInfoInDb = null;
         DevBaseInfos objDevBaseInfos = null;
-        object obj1 = this._objDevParams?.GetDevInfoInDb(ref objDevInfoInDb);
-        object obj2 = this._objDevParams?.GetDevBaseInfos(ref objDevBaseInfos);
-        if (obj1 == null || obj2 == null)
+        object objDevInfoInDbRet = this._objDevParams?.GetDevInfoInDb(ref objDevInfoInDb);
+        object objDevBaseInfosRet = this._objDevParams?.GetDevBaseInfos(ref objDevBaseInfos);
+        if (objDevInfoInDbRet == null || objDevBaseInfosRet == null)
           return;
         this._objDevParams?.GetBaseInfosFromDev(ref objBaseInfosFromDev);
         int nRequestResult = 267386882;
@@ -272,7 +272,7 @@ namespace EvraVia.Views.DeviceInfoRelated
         {
           if (this._dicNVROnlineChanToName != null && this._dicNVROnlineChanToName.Count > 0)
           {
-            flag = true;
+            bHasChanListChanged = true;
             this._dicNVROnlineChanToName.Clear();
           }
         }
@@ -282,9 +282,9 @@ namespace EvraVia.Views.DeviceInfoRelated
             this._dicTempOnlineChansByIntervalTask = new ConcurrentDictionary<int, string>();
           else
             this._dicTempOnlineChansByIntervalTask.Clear();
-          intList1 = new List<int>();
-          string str = string.Empty;
-          List<int> unReferenceChanList;
+          listChangedChans = new List<int>();
+          string sChanUIName = string.Empty;
+          List<int> listOfflineChans;
           foreach (DeviceDefines.NorvenixNVRChildNode norvenixNvrChildNode in objNVRSearchedIPCList.list)
           {
             try
@@ -298,19 +298,19 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
                 else if (norvenixNvrChildNode.isOnline != 1)
                   continue;
-                str = this.GetNVRChanUIName(norvenixNvrChildNode.channel);
+                sChanUIName = this.GetNVRChanUIName(norvenixNvrChildNode.channel);
                 if (this._nVMSDevType != VMSDevType.VMS_DEV_IPC)
-                  str = str + "(" + norvenixNvrChildNode.devName + ")";
-                this._dicTempOnlineChansByIntervalTask.TryAdd(norvenixNvrChildNode.channel, str);
+                  sChanUIName = sChanUIName + "(" + norvenixNvrChildNode.devName + ")";
+                this._dicTempOnlineChansByIntervalTask.TryAdd(norvenixNvrChildNode.channel, sChanUIName);
                 if (!this._dicNVROnlineChanToName.ContainsKey(norvenixNvrChildNode.channel))
                 {
-                  flag = true;
-                  intList1.Add(norvenixNvrChildNode.channel);
+                  bHasChanListChanged = true;
+                  listChangedChans.Add(norvenixNvrChildNode.channel);
                 }
-                else if (this._dicNVROnlineChanToName[norvenixNvrChildNode.channel] != str)
+                else if (this._dicNVROnlineChanToName[norvenixNvrChildNode.channel] != sChanUIName)
                 {
-                  flag = true;
-                  intList1.Add(norvenixNvrChildNode.channel);
+                  bHasChanListChanged = true;
+                  listChangedChans.Add(norvenixNvrChildNode.channel);
                 }
               }
             }
@@ -320,9 +320,9 @@ namespace EvraVia.Views.DeviceInfoRelated
             }
           }
           if (this._dicTempOnlineChansByIntervalTask.Count != this._dicNVROnlineChanToName.Count)
-            flag = true;
-          this.RefreshOnlineChanToDictionary(false, ref this._dicTempOnlineChansByIntervalTask, out unReferenceChanList);
-          intList1.AddRange(unReferenceChanList);
+            bHasChanListChanged = true;
+          this.RefreshOnlineChanToDictionary(false, ref this._dicTempOnlineChansByIntervalTask, out listOfflineChans);
+          listChangedChans.AddRange(listOfflineChans);
         }
       }
       catch (Exception ex)
@@ -333,12 +333,12 @@ namespace EvraVia.Views.DeviceInfoRelated
       {
         try
         {
-          if (flag)
+          if (bHasChanListChanged)
           {
             this._objNVRChanNewInfoSemaphore.Release();
-            if (intList1 != null)
+            if (listChangedChans != null)
             {
-              foreach (int chanNum in intList1)
+              foreach (int chanNum in listChangedChans)
               {
                 try
                 {

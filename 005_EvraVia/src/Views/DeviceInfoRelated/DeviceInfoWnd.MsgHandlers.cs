@@ -40,59 +40,59 @@ namespace EvraVia.Views.DeviceInfoRelated
                     return;
                 }
 
-                dynamic m1 = JsonConvert.DeserializeObject<dynamic>(sMessage);
-                if (m1 == null)
+                dynamic objRoot = JsonConvert.DeserializeObject<dynamic>(sMessage);
+                if (objRoot == null)
                 {
                     return;
                 }
 
                 // Each field is set only when present in the JSON. Absent fields keep the defaults
                 // of a new NVRChannelInfo.
-                NVRChannelInfo nVRInfo = new NVRChannelInfo();
+                NVRChannelInfo objNVRChanInfo = new NVRChannelInfo();
 
-                if (m1.model != null)
+                if (objRoot.model != null)
                 {
-                    nVRInfo.model = Convert.ToInt32(m1.model);
+                    objNVRChanInfo.model = Convert.ToInt32(objRoot.model);
                 }
 
-                if (m1.ability != null)
+                if (objRoot.ability != null)
                 {
-                    nVRInfo.ability = Convert.ToInt32(m1.ability);
+                    objNVRChanInfo.ability = Convert.ToInt32(objRoot.ability);
                 }
 
-                if (m1.devType != null)
+                if (objRoot.devType != null)
                 {
-                    nVRInfo.devType = Convert.ToInt32(m1.devType);
+                    objNVRChanInfo.devType = Convert.ToInt32(objRoot.devType);
                 }
 
-                if (m1.devName != null)
+                if (objRoot.devName != null)
                 {
-                    nVRInfo.sDevName = m1.devName;
+                    objNVRChanInfo.sDevName = objRoot.devName;
                 }
 
-                if (m1.sysVer != null)
+                if (objRoot.sysVer != null)
                 {
-                    nVRInfo.sSystemVer = m1.sysVer;
+                    objNVRChanInfo.sSystemVer = objRoot.sysVer;
                 }
 
-                if (m1.manufacturer != null)
+                if (objRoot.manufacturer != null)
                 {
-                    nVRInfo.sManufacturer = m1.manufacturer;
+                    objNVRChanInfo.sManufacturer = objRoot.manufacturer;
                 }
 
                 // A message without "channel" is stored under channel 0, not skipped.
                 int nChannel = 0;
-                if (m1.channel != null)
+                if (objRoot.channel != null)
                 {
-                    nChannel = Convert.ToInt32(m1.channel);
+                    nChannel = Convert.ToInt32(objRoot.channel);
                 }
-                nVRInfo.Channel = nChannel;
+                objNVRChanInfo.Channel = nChannel;
 
                 BaseInfosFromDev baseInfos = null;
                 _objDevParams?.GetBaseInfosFromDev(ref baseInfos);
                 // With no device params or no base infos, the parsed data is discarded without
                 // error.
-                baseInfos?.UpdateNVRChanInfos(false, nChannel, nVRInfo);
+                baseInfos?.UpdateNVRChanInfos(false, nChannel, objNVRChanInfo);
 
             }
             catch (Exception ex)

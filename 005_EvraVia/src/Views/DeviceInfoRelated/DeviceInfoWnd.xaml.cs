@@ -122,7 +122,7 @@ namespace EvraVia.Views.DeviceInfoRelated
 		internal ToggleButton SetupDeviceBtn;
 		internal ToggleButton UpgradeDeviceBtn;
         /// <summary>
-        /// Set once InitializeComponent has loaded the markup (read by the pasted part in DeviceInfoWnd.9).
+        /// Set once InitializeComponent has loaded the markup (read by the pasted part in DeviceInfoWnd.QueriesAndGenerated).
         /// </summary>
         private bool _contentLoaded;
 

@@ -1267,13 +1267,13 @@ namespace EvraVia.Views.DeviceInfoRelated
                 }
 
                 string sDevUniqueKey = (_objDevInfoInPlayer.GetDevKeysInPlayer())?._sDevUniqueKey;
-                long sDevOriginGroupID = objDevInfoInDB.DevGroupID;
+                long nDevOriginGroupID = objDevInfoInDB.DevGroupID;
                 // The target group is identified by the clicked menu item's header text.
-                string sDevTargetGroupType = (sender as MenuItem).Header.ToString();
+                string sDevTargetGroupName = (sender as MenuItem).Header.ToString();
 
                 // 内部会处理缩略图
                 DevGroupModule.HandleMoveDevBetweenGroupsUI(false, 0,
-                    sDevUniqueKey, sDevOriginGroupID, sDevTargetGroupType);
+                    sDevUniqueKey, nDevOriginGroupID, sDevTargetGroupName);
             }
             catch (Exception exc)
             {

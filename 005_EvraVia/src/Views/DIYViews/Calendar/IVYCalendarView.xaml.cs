@@ -128,7 +128,7 @@ namespace EvraVia.Views.DIYViews.Calendar
                     return;
                 }
                 _dicWhichDay = new ConcurrentDictionary<string, Calendar.IVYDateView>();
-                string nKeyOfWhichDay = string.Empty;
+                string sKeyOfWhichDay = string.Empty;
                 int nKey = 0;
                 for (int nIndex = 0; nIndex < 6; nIndex++)
                 {
@@ -138,8 +138,8 @@ namespace EvraVia.Views.DIYViews.Calendar
                         {
                             try
                             {
-                                nKeyOfWhichDay = this.GetKeyOfWhichDay(nIndex, nInIndex);
-                                this.AddOneDayToContainer(nKey, nKeyOfWhichDay);
+                                sKeyOfWhichDay = this.GetKeyOfWhichDay(nIndex, nInIndex);
+                                this.AddOneDayToContainer(nKey, sKeyOfWhichDay);
                             }
                             catch (Exception ex2)
                             {

@@ -258,8 +258,8 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                     return;
                 }
 
-                int nFHDResolution = RTMPConfig.TranslateUISolutionToIndex("1920*1080");
-                _objRTMPConfig.resolution = nFHDResolution;
+                int nHDResolution = RTMPConfig.TranslateUISolutionToIndex("1920*1080");
+                _objRTMPConfig.resolution = nHDResolution;
             }
             catch (Exception ex)
             {

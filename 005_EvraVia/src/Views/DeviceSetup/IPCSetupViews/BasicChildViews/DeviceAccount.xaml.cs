@@ -221,7 +221,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
         /// </summary>
         public bool GetUICfgs()
         {
-            bool nResult = false;
+            bool bResult = false;
 
             try
             {
@@ -229,10 +229,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                 Dictionary<string, bool> dicTmpUserAccount = new();
                 if (_dicUserAccounts == null)
                 {
-                    return nResult;
+                    return bResult;
                 }
 
-                nResult = true;
+                bResult = true;
                 foreach(DevUserAccounts objUserInfo in _dicUserAccounts)
                 {
                     PrivilegeIndexValue nPrivilege = (PrivilegeIndexValue)Convert.ToInt32(objUserInfo.Privilege);
@@ -241,7 +241,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                     // list is rejected and the remaining accounts are not checked.
                     if (nTmpNum == 0 && nPrivilege != PrivilegeIndexValue.Admin)
                     {
-                        nResult = false;
+                        bResult = false;
                         break;
                     }
 
@@ -261,7 +261,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
                     }
                     else
                     {
-                        nResult = false;
+                        bResult = false;
                         break;
                     }
 
@@ -276,7 +276,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.BasicChildViews
             {
                 ExceptionHelper.ExceptionParser(false, ref ex, true);
             }
-            return nResult;
+            return bResult;
         }
 
         /// <summary>

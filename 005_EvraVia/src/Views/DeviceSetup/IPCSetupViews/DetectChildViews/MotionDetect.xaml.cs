@@ -396,11 +396,11 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 
                 if (objDeviceAbilities is not null)
                 {
-                    bool objOMLFaceFlag = objDeviceAbilities._bOMLFaceFlag;
-                    IsEnableOMLFaceDetect.IsChecked = objOMLFaceFlag;
+                    bool bOMLFaceFlag = objDeviceAbilities._bOMLFaceFlag;
+                    IsEnableOMLFaceDetect.IsChecked = bOMLFaceFlag;
                     DialogHelper.RefreshUIVisibility(
                         OMLFaceDetectGrid,
-                        objOMLFaceFlag);
+                        bOMLFaceFlag);
 
                     DialogHelper.RefreshUIVisibility(
                         WhiteLightGrid,

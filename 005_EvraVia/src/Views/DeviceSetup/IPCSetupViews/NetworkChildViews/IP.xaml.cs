@@ -73,13 +73,13 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews {
                 CynoNia.SDK.DevFlagsFromVMS objDevFlags = null;
                 _objDevParams?.GetDevFlagsFromVMS(ref objDevFlags);
 
-                // Only kit type 1001 counts here. When the flags are missing, brIsShowUI stays
+                // Only kit type 1001 counts here. When the flags are missing, bIsLowPowerKit stays
                 // false.
-                var brIsShowUI = (objDevFlags != null && (objDevFlags._nDevKitType == CynoNia.SDK.DevKitType.LowPower));
-                DialogHelper.RefreshUIVisibility(IPSetGrid,!brIsShowUI,false,0.4);
+                var bIsLowPowerKit = (objDevFlags != null && (objDevFlags._nDevKitType == CynoNia.SDK.DevKitType.LowPower));
+                DialogHelper.RefreshUIVisibility(IPSetGrid,!bIsLowPowerKit,false,0.4);
                 // For that kit type the panel starts on DHCP, so _objDevIPSetParams.dhcp and the
                 // radio buttons must agree before anything is saved.
-                if(brIsShowUI){
+                if(bIsLowPowerKit){
                     IsDHCP1.IsChecked = true;
                     IsDHCP2.IsChecked = false;
                 }

@@ -174,8 +174,8 @@ namespace EvraVia.Views.DeviceSetup.NVRSetupViews.DevManagerChildViews
 
 				while (true)
 				{
-					int m_nCGI = 267386882;
-					DevSetBasicBusiness.HandleGetAddedIPCList(ref nResult, ref m_nCGI, ref sNotification, ref this._objDevParams, ref _objSetSearchParams,
+					int nSDKCmdResult = 267386882;
+					DevSetBasicBusiness.HandleGetAddedIPCList(ref nResult, ref nSDKCmdResult, ref sNotification, ref this._objDevParams, ref _objSetSearchParams,
 						ref objSearchedAddedList);
 
 					// A plain refresh, with neither flag set, queries once and keeps the SDK

@@ -498,14 +498,14 @@ namespace EvraVia.Views.MainWindowSplitDesign.ExpandBarSplitDesign.LiveExpandBar
                 }
 
                 //add to default group
-                ConcurrentDictionary<string, string> listDevDeleted = objGroupInfoView.GetDevList();
+                ConcurrentDictionary<string, string> dicDevDeleted = objGroupInfoView.GetDevList();
 
                 // The keys are copied into a list before the move, so the move can change the
                 // group's dictionary without affecting this enumeration.
                 List<string> listDevUniqueKeyMoved = new List<string>();
 
                 bool bIsExpandBoth = false;
-                foreach (KeyValuePair<string, string> objDev in listDevDeleted)
+                foreach (KeyValuePair<string, string> objDev in dicDevDeleted)
                 {
                     listDevUniqueKeyMoved.Add(objDev.Key);
                 }
