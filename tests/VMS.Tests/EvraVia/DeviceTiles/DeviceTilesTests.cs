@@ -147,7 +147,7 @@ namespace VMS.Tests.EvraVia.DeviceTiles
 
         /// <summary>
         /// A tile whose camera refuses its password: the tile's login leaves the result that
-        /// DeviceInfoWnd.8 reads as "change password" (3), and the add view as "ask for the account".
+        /// DeviceInfoWnd.GuardianTasks reads as "change password" (3), and the add view as "ask for the account".
         /// </summary>
         [Fact]
         public void TileLoginWithAWrongPasswordLeavesTheResultTheViewsAskForANewOneOn()
