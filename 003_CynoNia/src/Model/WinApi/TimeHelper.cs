@@ -485,7 +485,7 @@ namespace CynoNia.Model.WinApi
                 ExceptionHelper.ExceptionParser(false, exception);
             }
         }
-        public static void CalcUTCTimeToPCTime(DateTime objBaseUtcOffset, out DateTime objUTCTime)
+        public static void CalcPCTimeToUTCTime(DateTime objBaseUtcOffset, out DateTime objUTCTime)
         {
             objUTCTime = DateTime.UtcNow;
             try
@@ -523,7 +523,7 @@ namespace CynoNia.Model.WinApi
                 ExceptionHelper.ExceptionParser(false, exception);
             }
         }
-        public static void CalcPCTimeToUTCTime(DateTime objUTCTime, out DateTime objBaseUtcOffset)
+        public static void CalcUTCTimeToPCTime(DateTime objUTCTime, out DateTime objBaseUtcOffset)
         {
             objBaseUtcOffset = DateTime.Now;
             try
@@ -631,7 +631,7 @@ namespace CynoNia.Model.WinApi
             DateTime objDstTime = DateTime.MinValue;
             try
             {
-                CalcPCTimeToUTCTime(GlobalDefines._obj1970Time.AddSeconds(nUTCBetweenDstN1970Secs), out objDstTime);
+                CalcUTCTimeToPCTime(GlobalDefines._obj1970Time.AddSeconds(nUTCBetweenDstN1970Secs), out objDstTime);
             }
             catch (Exception exception)
             {

@@ -146,7 +146,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                         try
                         {
                             DateTime objTime;
-                            TimeHelper.CalcPCTimeToUTCTime(DateTime.ParseExact(element.ToString(),
+                            TimeHelper.CalcUTCTimeToPCTime(DateTime.ParseExact(element.ToString(),
                                                                 "yyyyMMddTHHmmss",
                                                                 GlobalDefines._objUSCultureInfo), out objTime);
 
@@ -273,10 +273,10 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
                 DateTime objDateEnd = objDateBegin.AddDays(1).AddSeconds(-1);
 
                 DateTime objDateBeginSDK;
-                TimeHelper.CalcUTCTimeToPCTime(objDateBegin, out objDateBeginSDK);
+                TimeHelper.CalcPCTimeToUTCTime(objDateBegin, out objDateBeginSDK);
 
                 DateTime objDateEndSDK;
-                TimeHelper.CalcUTCTimeToPCTime(objDateBegin.AddDays(1).AddSeconds(-1), out objDateEndSDK);
+                TimeHelper.CalcPCTimeToUTCTime(objDateBegin.AddDays(1).AddSeconds(-1), out objDateEndSDK);
 
                 ulong nBegintime = TimeHelper.TransformTimeTo1970Secs(objDateBeginSDK);
                 ulong nEndTime = TimeHelper.TransformTimeTo1970Secs(objDateEndSDK);
