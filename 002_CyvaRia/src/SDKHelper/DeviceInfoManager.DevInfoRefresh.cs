@@ -40,7 +40,7 @@ namespace CyvaRia.SDKHelper
                 DevSetBusinessHelper.CreateSetupViewDevParamsEx(objDevBaseInfo._objInfoInDb.DevMapUniqueKey, ref objDevBaseInfo, out tmpSetupViewDevParams);
 
                 // A non-positive port is replaced with 88. This only happens after the parameters
-                // in line 47 have already been built from the record.
+                // above have already been built from the record.
                 if (objDevBaseInfo._objInfoInDb.Port <= 0)
                 {
                     objDevBaseInfo._objInfoInDb.Port = 88;
