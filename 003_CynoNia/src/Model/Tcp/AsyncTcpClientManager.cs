@@ -34,7 +34,7 @@ namespace CynoNia.Model.Tcp
         /// <summary>
         /// Clients whose connect attempt has not yet completed.
         /// </summary>
-        private static readonly ConcurrentDictionary<AsyncTcpClient, byte> _connectingClients = new ConcurrentDictionary<AsyncTcpClient, byte>();
+        private static readonly ConcurrentDictionary<AsyncTcpClient, byte> _dicConnectingClients = new ConcurrentDictionary<AsyncTcpClient, byte>();
         
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace CynoNia.Model.Tcp
                         // 连接已存在并且有效，直接返回
                         return sAsyncTcpClientOperateKey;
                     }
-                    else if (oldClient != null && _connectingClients.ContainsKey(oldClient))
+                    else if (oldClient != null && _dicConnectingClients.ContainsKey(oldClient))
                     {
                         // Another caller is still connecting this client
                         return string.Empty;
@@ -96,7 +96,7 @@ namespace CynoNia.Model.Tcp
                 // same key fails its TryAdd and gets an empty string instead of opening a second
                 // socket.
                 var newClient = new AsyncTcpClient(onDataReceivedCallback);
-                _connectingClients.TryAdd(newClient, 0);
+                _dicConnectingClients.TryAdd(newClient, 0);
                 if( _dicAsyncTcpClients.TryAdd(sAsyncTcpClientOperateKey, newClient))
                 {
                     bool isConnected;
@@ -106,7 +106,7 @@ namespace CynoNia.Model.Tcp
                     }
                     finally
                     {
-                        _connectingClients.TryRemove(newClient, out _);
+                        _dicConnectingClients.TryRemove(newClient, out _);
                     }
                     // On a failed connect the entry is removed again and the empty string tells
                     // the caller there is no usable key.
@@ -126,7 +126,7 @@ namespace CynoNia.Model.Tcp
                 {
                     // Another caller won the TryAdd race for this key; this unused client is
                     // closed and the caller receives an empty string.
-                    _connectingClients.TryRemove(newClient, out _);
+                    _dicConnectingClients.TryRemove(newClient, out _);
                     newClient?.AutoCloseSocketThenReconnect();
                     sAsyncTcpClientOperateKey = string.Empty;
                 }
