@@ -95,6 +95,33 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void GuardKeepsNewerCommonJobRunningWhenOlderEnds()
+        {
+            var objDispatcher = new TaskBaseDispatcher(true);
+            var objOlderGate = new ManualResetEventSlim(false);
+            var objNewerStarted = new ManualResetEventSlim(false);
+            bool bNewerCancelled = true;
+
+            objDispatcher.HandleTaskManagePatcher(ct => { objOlderGate.Wait(15000); return 0; });
+            // Give the guard time to take up the older job.
+            Thread.Sleep(1500);
+            objDispatcher.HandleTaskManagePatcher(ct =>
+            {
+                objNewerStarted.Set();
+                bNewerCancelled = ct.WaitHandle.WaitOne(3000);
+                return 0;
+            });
+            Assert.True(objNewerStarted.Wait(15000));
+
+            objOlderGate.Set();
+            Thread.Sleep(1000);
+            Assert.True(objDispatcher.GetIfThreadHandling());
+            SpinWait.SpinUntil(() => !objDispatcher.GetIfThreadHandling(), 15000);
+            Assert.False(bNewerCancelled);
+            objDispatcher.SetTaskOwnerDisposed();
+        }
+
+        [Fact]
         public void LocalSettingIsReadBackAfterStoreRestart()
         {
             string sConfigFile = Path.Combine(Path.GetTempPath(), "vms-cfg-" + Guid.NewGuid().ToString("N") + ".exe.config");

@@ -454,11 +454,18 @@ namespace CynoNia.Model.TaskDispatcher
                     Thread.Sleep(500);
                 }
                 // Blocks the guard thread until the job ends, then clears it and cancels its
-                // token.
-                _objCommThreadTask?.Wait();
-                //结束任务线程
-                var bIsCallByGuardThread = true;
-                SetThreadQuitHandling(bIsCallByGuardThread);
+                // token, unless a newer job took its place meanwhile: that start signalled the
+                // guard again, so the next pass waits for the newer job.
+                Task<int> objGuardedTask = _objCommThreadTask;
+                objGuardedTask?.Wait();
+                WaitMutex();
+                if (objGuardedTask == _objCommThreadTask)
+                {
+                    //结束任务线程
+                    var bIsCallByGuardThread = true;
+                    SetThreadQuitHandling(bIsCallByGuardThread);
+                }
+                ReleaseMutex();
 
             }
             catch (Exception ex)
