@@ -257,11 +257,13 @@ namespace CynoNia.Model.TaskDispatcher
                     }
                 }
 
+                // The type is marked pending before the item is visible, so a consumer woken by a
+                // surplus signal cannot dequeue it and clear the type before the mark is set.
+                _dicTypeMapIfNotAllowDuplicate.TryAdd(objTaskQueueParams.nWorkType, true);
+
                 // The item is enqueued before the semaphore is released, so the consumer never
                 // wakes to a signal whose item is not yet visible.
                 _queueQueueTaskFuns.Enqueue(objTaskQueueParams);
-
-                _dicTypeMapIfNotAllowDuplicate.TryAdd(objTaskQueueParams.nWorkType, true);
 
                 _objTaskQueueSemaphore.Release();
                 bIsSuccess = true;
