@@ -176,6 +176,15 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void WeekdayOfSecondWeekRowIsThatWeekday()
+        {
+            // May 2024 starts on a Wednesday; its second Sunday-based row runs 5 to 11 May.
+            TimeHelper.GetDateTime(2024, 5, 2, (int)DayOfWeek.Wednesday, out DateTime objTime);
+
+            Assert.Equal(new DateTime(2024, 5, 8), objTime);
+        }
+
+        [Fact]
         public void CloudRuleEncryptDecryptRoundTrips()
         {
             byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");

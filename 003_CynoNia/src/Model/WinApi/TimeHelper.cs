@@ -214,8 +214,9 @@ namespace CynoNia.Model.WinApi
         }
         /// <summary>
         /// Builds a date from a week-of-month ordinal and a weekday, where nWhichDay uses 0 for
-        /// Sunday as in DayOfWeek. The result begins as the 1st of the month and each branch adds
-        /// whole weeks. If the month creation throws, objTime keeps DateTime.Now.
+        /// Sunday as in DayOfWeek. The result begins as the 1st of the month, each branch moves to
+        /// the Sunday of the asked week row and adds nWhichDay. If the month creation throws,
+        /// objTime keeps DateTime.Now.
         /// </summary>
         public static void GetDateTime(int nYear, int nWhichMonth, int nWhichWeek, int nWhichDay, out DateTime objTime)
         {
@@ -238,27 +239,27 @@ namespace CynoNia.Model.WinApi
                 objTime = objTime.AddDays(7 - nFDayOfWeek);
                 if (nWhichWeek <= 2)
                 {
-                    objTime = objTime.AddDays(7 - nFDayOfWeek);
+                    objTime = objTime.AddDays(nWhichDay);
                     return;
                 }
 
                 objTime = objTime.AddDays(7 * 1);
                 if (nWhichWeek <= 3)
                 {
-                    objTime = objTime.AddDays(7 - nFDayOfWeek);
+                    objTime = objTime.AddDays(nWhichDay);
                     return;
                 }
                 objTime = objTime.AddDays(7 * 1);
                 if (nWhichWeek <= 4)
                 {
-                    objTime = objTime.AddDays(7 - nFDayOfWeek);
+                    objTime = objTime.AddDays(nWhichDay);
                     return;
                 }
 
                 objTime = objTime.AddDays(7 * 1);
                 if (nTWeeks == 5)
                 {
-                    objTime = objTime.AddDays(7 - nFDayOfWeek);
+                    objTime = objTime.AddDays(nWhichDay);
                     return;
                 }
 
