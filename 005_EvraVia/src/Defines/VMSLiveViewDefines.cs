@@ -260,9 +260,8 @@ namespace EvraVia.Defines
                         ExceptionHelper.ExceptionParser(false,ref ex);
                     }
                 }
-                // The grouped type T search runs only on the VSSSV2 path. On LNSV2, type T devices
-                // are grouped but never searched.
-                if(_objPlaybackPathType==PlaybackPathType.NVRPath)
+                // The grouped type T search runs on both device paths that group them above.
+                if(_objPlaybackPathType==PlaybackPathType.SdPath||_objPlaybackPathType==PlaybackPathType.NVRPath)
                 {
                     foreach(KeyValuePair<string,List<DeviceViewKeys>> kvp in dicGroupDevs)
                     {
