@@ -226,7 +226,7 @@ namespace EvraVia.Defines
                                 {
                                     // Type T devices are not searched one by one. They are grouped
                                     // by operate key for the batched pass after the loop.
-                                    if(kvp.Value._nSDKDefinedDevType==SDKDefinedDevType.ALVOVIA_DEV_NVR)
+                                    if(kvp.Value._nSDKDefinedDevType==SDKDefinedDevType.ALVOVIA_DEV_JALVIREX_NVR)
                                     {
                                         if(!dicGroupDevs.ContainsKey(kvp.Value._sDevOperateKey))
                                         {
