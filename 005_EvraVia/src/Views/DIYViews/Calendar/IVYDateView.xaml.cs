@@ -45,10 +45,9 @@ namespace EvraVia.Views.DIYViews.Calendar
                 _objDateForThisUI = objDateForThisUI;
                 _nTagInCalendarView = Convert.ToInt32(sTagInCalendarView);
                 _sNameInCalendarView = sNameInCalendarView;
-                // SetDayUI runs before _objParentView is assigned, so on a cell's first fill the
-                // parent is still null and the checked state comes out false.
-                SetDayUI();
+                // The parent is set before SetDayUI, which reads it for the checked state.
                 _objParentView = objParentView;
+                SetDayUI();
             }
             catch (Exception ex)
             {
