@@ -42,13 +42,13 @@ namespace EvraVia.Views.DIYViews.SetupRelated
         {
             try
             {
-                // The saved mode is loaded here, so a caller reading _nConfirmRet after the dialog
-                // closes gets quit or hide only through OK.
-                _nConfirmRet                          = LocalConfigHelper._VMSQuitMode;
+                // The saved mode only presets the choice; _nConfirmRet stays cancel until OK, so
+                // a caller reading it after the dialog closes gets quit or hide only through OK.
+                VMSCloseMode nSavedQuitMode           = LocalConfigHelper._VMSQuitMode;
                 _nIsRememberQuitMode                  = LocalConfigHelper._RememberVMSQuitMode;
                 // Any saved mode other than quit leaves the XAML default selected, which is the
                 // tray option.
-                ConfirmQuitBtn.IsChecked              = (_nConfirmRet == VMSCloseMode.QuitVMS);
+                ConfirmQuitBtn.IsChecked              = (nSavedQuitMode == VMSCloseMode.QuitVMS);
                 IsRememberQuitModeBtn.IsChecked       = (_nIsRememberQuitMode == 1);
             }
             catch(Exception objErr)
