@@ -748,7 +748,9 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                     return;
                 }
 
-                _dicZoneInUsedStatus[nIndex] = true;
+                // The slot is reserved only when the cap check below will show the block, so a
+                // block refused at the cap leaves its index free.
+                _dicZoneInUsedStatus[nIndex] = _dicZoneAreas.Count < _nZoneDynamicMaxLimit;
 
                 // Cycles colours by nIndex modulo (Length - 1), so with four brushes only the
                 // first three are used: index 0 gets Red, 1 DodgerBlue, 2 Orange, 3 Red again.
@@ -777,9 +779,8 @@ namespace EvraVia.Views.DeviceSetup.DIYUserControls
                 Canvas.SetLeft(objNewFreeBlock, _objZoneDownPosition.X);
                 Canvas.SetTop(objNewFreeBlock, _objZoneDownPosition.Y);
 
-                // The slot is already marked in use before this cap check, so when the cap is
-                // reached the block is neither shown nor tracked while its index stays reserved
-                // until ClearAllZones resets it.
+                // When the cap is reached the block is neither shown nor tracked, and its slot
+                // was left free above.
                 if (_dicZoneAreas.Count < _nZoneDynamicMaxLimit)
                 {
                     Zone.Children.Add(objNewFreeBlock);
