@@ -161,6 +161,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                         // any task is queued. No mask is shown and nothing is sent.
                         if(CameraNameGrid.GetUICfgs() != true) { return; }
                         break;
+                    case DeviceSetupMenu.MasterTimeSettings:
                     case DeviceSetupMenu.DeviceTime:
                         if (DeviceTimeGrid.GetUICfgs() != true) { return; }
                         break;
@@ -199,6 +200,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews
                     case DeviceSetupMenu.CameraName:
                         CameraNameGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
+                    case DeviceSetupMenu.MasterTimeSettings:
                     case DeviceSetupMenu.DeviceTime:
                         DeviceTimeGrid.HandleSetting(ref nResult, ref sNotification);
                         break;
