@@ -353,7 +353,7 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.DetectChildViews
 
                 //灵敏度
                 int nPirSensitivityLevel = PirSensitivityGrid.GetSensitivity();
-                SetupWindowHelper.TranslatePirSensitivityToUI(nPirSensitivityLevel, ref _nPirSensitivity);
+                SetupWindowHelper.TranslateUISensitivityToPir(nPirSensitivityLevel, ref _nPirSensitivity);
 
                 //红外补光模式
                 int nSelectedIndex = PirTimeerForLight.SelectedIndex;
