@@ -710,6 +710,7 @@ namespace VMSDatabase.Model.Database
                 }
                 objConnection.Open();
                 PrepareCommand(objSQLiteCmd, objConnection, sSQLCmd, arrayParams);
+                ds.Load(objSQLiteCmd.ExecuteReader(), LoadOption.OverwriteChanges, "Table");
             }
             catch (System.Exception /*ex*/)
             {
