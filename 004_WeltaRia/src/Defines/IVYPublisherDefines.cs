@@ -470,9 +470,9 @@ namespace WeltaRia.Defines
         {
             try
             {
-                // True when the toolbar type is none of Aging, DestoryAgeingUpper and
+                // True when the toolbar type is one of Aging, DestoryAgeingUpper and
                 // AgeingLongStation.
-                bool bIsAgeingTool = !(_nFactoryToolBarType == FactoryToolBarType.Aging ||
+                bool bIsAgeingTool = (_nFactoryToolBarType == FactoryToolBarType.Aging ||
                                     _nFactoryToolBarType == FactoryToolBarType.DestoryAgeingUpper ||
                                     _nFactoryToolBarType == FactoryToolBarType.AgeingLongStation);
 

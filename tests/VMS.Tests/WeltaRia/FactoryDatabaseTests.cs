@@ -61,6 +61,29 @@ namespace VMS.Tests.WeltaRia
         }
 
         [Fact]
+        public void AgeingToolbarIsAnAgeingToolAndTheDefaultAPublishTestTool()
+        {
+            FactoryLoginType nSavedLoginType = GlobalDefines._nFactoryLoginType;
+            FactoryToolBarType nSavedToolBarType = IVYPublisherDefines._nFactoryToolBarType;
+            try
+            {
+                GlobalDefines._nFactoryLoginType = FactoryLoginType.IVYClient;
+                IVYPublisherDefines._nFactoryToolBarType = FactoryToolBarType.Aging;
+                Assert.True(IVYPublisherDefines.IsAgeingTool(false));
+                Assert.False(IVYPublisherDefines.IsPublishTestTool());
+
+                IVYPublisherDefines._nFactoryToolBarType = FactoryToolBarType.TotalButtons;
+                Assert.False(IVYPublisherDefines.IsAgeingTool(false));
+                Assert.True(IVYPublisherDefines.IsPublishTestTool());
+            }
+            finally
+            {
+                GlobalDefines._nFactoryLoginType = nSavedLoginType;
+                IVYPublisherDefines._nFactoryToolBarType = nSavedToolBarType;
+            }
+        }
+
+        [Fact]
         public void QueryReachesAgentServiceWithSqlAndPcMac()
         {
             // This machine is the agent, the main one too (the caller's setting): the fixed one is never dialled.
