@@ -356,11 +356,12 @@ namespace CyvaRia.SDKHelper
 
                 // This normalises the address routes to whichever address actually exists. For
                 // example, OnlyUseLAN with no IP but a DDNS address becomes OnlyUseDDNS, and with
-                // neither address it becomes NotDecided.
+                // neither address it becomes NotDecided. OnlyUseDDNS (chosen above only when a DDNS
+                // address exists) stays DDNS even when an IP is stored too.
                 if (nDevLoginMethod is DevLoginMethod.IPLogin or DevLoginMethod.DDNSLogin)
                 {
                     nDevLoginMethod = !bCanUseLan && !bCanUseDdns ?
-                        DevLoginMethod.FullInfo : (!bCanUseLan ? DevLoginMethod.DDNSLogin: DevLoginMethod.IPLogin);
+                        DevLoginMethod.FullInfo : (!bCanUseLan || nDevLoginMethod is DevLoginMethod.DDNSLogin ? DevLoginMethod.DDNSLogin: DevLoginMethod.IPLogin);
                 }
 
                 // UID logins clear the URL and address logins clear the UID, so the SDK receives

@@ -1,6 +1,8 @@
 using System;
 using System.Reflection;
 using CynoNia.SDK;
+using CyvaRia.Defines;
+using CyvaRia.SDKHelper;
 using CyvaRia.Protocol.Defines;
 using CyvaRia.Protocol.Translate;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
@@ -71,6 +73,31 @@ namespace VMS.Tests.CyvaRiaJobs
             // Firmware 2.1 has fewer components than the highest and lowest 2.1.5, and is lower.
             szBounds = RankChannel("1.0", "2.1.5", "1.0", "2.1.5", "1.0", "2.1");
             Assert.Equal(new[] { "1.0", "2.1.5", "1.0", "2.1" }, szBounds);
+        }
+
+        /// <summary>
+        /// After a failed UID login the route bits ask for DDNS (LoginDetailLogic sets both); a
+        /// device that also has a LAN IP stored is then reached by its DDNS address, not its IP.
+        /// </summary>
+        [Fact]
+        public void RetryRouteBitsForDdnsLogInByTheDdnsAddressThoughAnIpIsStored()
+        {
+            global::VMSDatabase.Model.Database.DevInfoInDb objInfoInDb = new global::VMSDatabase.Model.Database.DevInfoInDb
+            {
+                Uid = "LOCALCAM000000000001",
+                IP = "192.168.1.20",
+                Port = 80,
+                DdnsIP = "cam.example.net",
+                DdnsPort = 8080,
+                DevOtherAbility = (1u << (int)DevLoginMethodBit.PriorTryDdnsDomainOrIp) | (1u << (int)DevLoginMethodBit.DdnsRetryFlag),
+            };
+            object[] szArgs = { false, LoginUsageType.GuardLogin, objInfoInDb, new ALVOVIA_URL(), null, null, null, false };
+            object objOK = typeof(DeviceInfoManager).GetMethod("GetLoginMethod", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, szArgs);
+
+            Assert.True((bool)objOK);
+            Assert.Equal(DevLoginMethod.DDNSLogin, (DevLoginMethod)szArgs[4]);
+            Assert.Equal("cam.example.net", ((ALVOVIA_URL)szArgs[3]).szUrl);
+            Assert.Equal((ushort)8080, ((ALVOVIA_URL)szArgs[3]).usPort);
         }
 
         /// <summary>
