@@ -52,7 +52,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 nTotalWiFiNumber = 1024;
                 listWiFiInfos = new List<WirelessInfos>();
                 //3.分次请求数据
-                nCommandID = (uint)ISAPIDefines.ISAPI_CINFIGURATION.NET_DVR_GET_CHANNEL_STATUS;
+                nCommandID = (uint)(CynoNia.SDK.ALVOVIA_COMMAND_ID.IVY_CTRL_MSG_GET_WIFI_AP_LIST);
                 dynamic objRespFromDevJson = null;
                 // Paging stops on any of three conditions: the offset reaches totalCnt, the device
                 // reports a page of zero entries, or a command fails.
