@@ -390,10 +390,10 @@ namespace EvraVia.ViewsModule.DataBaseModule
 
                 if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
-                    AccountDatabaseManager.GetLocalAccountsOrderbyName();
+                    List<AccountInfoInDb> listLocalAccountInfoInDb = AccountDatabaseManager.GetLocalAccountsOrderbyName();
                     bool bCanAutoLoginUseLocalDbMode = false;
                     bool bIsCheckSuccessUseLocalDbMode = false;
-                    IsAvailableLocalAccountWithPCUid(false, ref bCanAutoLoginUseLocalDbMode, ref bIsCheckSuccessUseLocalDbMode, ref _objUserAccessUniqueModule._listAccountInfoInDb);
+                    IsAvailableLocalAccountWithPCUid(false, ref bCanAutoLoginUseLocalDbMode, ref bIsCheckSuccessUseLocalDbMode, ref listLocalAccountInfoInDb);
                     if (bIsCheckSuccessUseLocalDbMode == false)
                     {
                         _bCannotLoadDeviceFromLocalToCloud = true;
