@@ -645,8 +645,8 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                 UInt32 nCmd = 0x000065b5;
                 string sJsonResult = "";
                 // A save takes two commands in order: first the point list, then a time list of
-                // the same length and order. If the first command returns a non-zero "ret", the
-                // second is skipped.
+                // the same length and order. If the first command fails or returns a non-zero
+                // "ret", the second is skipped.
                 string sJsonConfig = "{\"cmd\":" + 29.ToString() + ",";
                 sJsonConfig += "\"name\":\"" + sSelectedName + "\",";
 
@@ -668,10 +668,10 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.PTZChildViews
                         return 1;
                     else if (objDynamicCruiseMapList.ret != null)
                         nResult = objDynamicCruiseMapList.ret;
-
-                    if (nResult != 0)
-                        return nResult;
                 }
+
+                if (nResult != 0)
+                    return nResult;
 
                 //保存预制点运行时间到摄像头
 
