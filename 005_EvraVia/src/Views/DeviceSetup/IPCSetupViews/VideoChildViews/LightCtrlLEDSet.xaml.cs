@@ -83,9 +83,6 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 _objDevParams = objDevParams;
                 _objDevSetupParams = objSetupViewCommonParams;
 
-                //Initialize View UI
-                InitViewUI();
-
                  //only do once a new session to prevent mix,because of text binding with mix.
                 if (!_bIsInitedView)
                 {
@@ -93,6 +90,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                     //初始化绑定下列列表框元素
                     ResetDictionaryBinding();
                 }
+
+                //Initialize View UI
+                InitViewUI();
             }
             catch (Exception ex)
             {

@@ -47,17 +47,18 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.VideoChildViews
                 _objDevParams = objDevParams;
                 _objDevSetupParams = objSetupViewCommonParams;
 
-                //根据设备信息，更新界面
-                InitViewUI();
-
-                // The hour and minute dictionaries are filled only on the first call. Later calls
-                // rebind the combo boxes to the same dictionaries without rebuilding them.
+                // The hour and minute dictionaries are filled only on the first call, before the
+                // combo boxes are bound to them. Later calls rebind the combo boxes to the same
+                // dictionaries without rebuilding them.
                 if (!_bIsInitedView)
                 {
                     _bIsInitedView = true;
 
                     ResetDictionaryBinding();
                 }
+
+                //根据设备信息，更新界面
+                InitViewUI();
             }
             catch (Exception ex)
             {
