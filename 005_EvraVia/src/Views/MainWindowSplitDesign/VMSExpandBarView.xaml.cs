@@ -803,11 +803,14 @@ namespace EvraVia.Views.MainWindowSplitDesign
                 {
                     string sErrorMsg;
                     CloudBusinessModule.QueryAllCloudStorageNPushAuthRecords(out int nRet, out sErrorMsg);
-                    CloudAccountBusiness.QueryBoundedDevsInAccount(out listCloudDevInfosInAccount, out nRet, out sErrorMsg);
+                    // A failed cloud query (no reply, an error code, no device data) loads the
+                    // devices stored for the account as in local mode, without the cloud merge.
+                    // This avoids deleting every local record, and removing every shown device,
+                    // because the cloud list came back empty.
+                    if (!CloudAccountBusiness.QueryBoundedDevsInAccount(out listCloudDevInfosInAccount, out nRet, out sErrorMsg))
+                        nLoginType = DbLoginType.LOGIN_TYPE_LOCAL;
 
-                    // A failed cloud query shows a notice and stops before local devices are
-                    // merged. This avoids deleting every local record because the cloud list came
-                    // back empty. The finally block still publishes whatever was loaded.
+                    // An error code with a message is also shown as a notice.
                     if (nRet != 0 && sErrorMsg != null && sErrorMsg.Length > 0)
                     {
                         try
@@ -816,7 +819,6 @@ namespace EvraVia.Views.MainWindowSplitDesign
                             {
                                 NotificationViewModule.TranslateMsgToNotify(VMSTaskType.CloudRefSrvInfosTask, sErrorMsg, 0);
                             });
-                            return;
                         }
                         catch (Exception ex) { ExceptionHelper.ExceptionParser(false, ref ex); }
                     }
