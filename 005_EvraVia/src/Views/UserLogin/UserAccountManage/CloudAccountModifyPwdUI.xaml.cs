@@ -155,12 +155,12 @@ namespace EvraVia.Views.UserLogin.UserAccountManage
                     string sErrMsg;
                     bIsOK = ViewsModule.WebModule.CloudBusiness.CloudAccountBusiness.ModifyAccountPwd(sCurrentPwd, sNewPwd, out retCode, out sErrMsg);
                     // An error text is shown only when both a nonzero code and a non-empty message
-                    // come back; a failure with no message falls through to the success notice.
+                    // come back; the success notice only when the cloud call succeeded.
                     if(retCode != 0 && sErrMsg != null && sErrMsg.Length > 0)
                     {
                         NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, sErrMsg);
                     }
-                    else
+                    else if (bIsOK)
                     {
                         NotificationViewModule.TranslateMsgToNotify(VMSTaskType.AccountTask, LanguageDefines._objChgPwdSuccess.ToString());
                     }
