@@ -146,11 +146,9 @@ namespace EvraVia.Views.DeviceSetup.IPCSetupViews.NetworkChildViews
                     // order.
                     bool bNoNeedAuth2 = !(_objMailConfigs.isNeedOAuth2 == 1);
                     //点击保存配置
-                    if (!_bTrueIsSaveMailFalseIsTest)
                     {
-                        // The field checks below run only when the flag is false (the test path)
-                        // and the mode is Other. A save, or any Outlook entry, copies the fields
-                        // without checking them.
+                        // The field checks below run on a save and on a test alike, when the mode
+                        // is Other. Any Outlook entry copies the fields without checking them.
                         if (bNoNeedAuth2)
                         {//不需要认证(邮箱账号) 需要验证邮箱参数信息 邮箱验证
                          //校验 端口
