@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using CynoNia.Defines;
-using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
@@ -102,49 +98,6 @@ namespace VMS.Tests.CyvaRiaJobs
             Assert.Equal(DevLoginMethod.DDNSLogin, (DevLoginMethod)szArgs[4]);
             Assert.Equal("cam.example.net", ((ALVOVIA_URL)szArgs[3]).szUrl);
             Assert.Equal((ushort)8080, ((ALVOVIA_URL)szArgs[3]).usPort);
-        }
-
-        /// <summary>
-        /// The wireless page lists the access points the camera reports: each page is asked for
-        /// with the access point list command and its APInfo, totalCnt and curCnt are read.
-        /// </summary>
-        [Fact]
-        public void WirelessListHoldsTheAccessPointsTheCameraReports()
-        {
-            // ssid "home" and "shop" in base64, as the camera sends them.
-            string sApList = "\"30029\": { \"ret\": 0, \"totalCnt\": 2, \"curCnt\": 2, \"APInfo\": [ { \"ssid\": \"aG9tZQ==\", \"encryption\": 1, \"encryptType\": 3, \"quality\": 80 }, { \"ssid\": \"c2hvcA==\", \"encryption\": 0, \"encryptType\": 0, \"quality\": 10 } ] }";
-            string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-cyvaria-camera-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"cam-pass-1\", \"commands\": { " + sApList + " } }");
-            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
-            try
-            {
-                GlobalDefines._sAppPath = Path.GetDirectoryName(typeof(CyvaRiaJobsTests).Assembly.Location) + Path.DirectorySeparatorChar;
-                DevBaseInfos objBaseInfos = new DevBaseInfos();
-                objBaseInfos._objInfoInDb.DevType = (uint)SDKDefinedDevType.ALVOVIA_DEV_IPC;
-                objBaseInfos._objInfoInDb.Mac = "02:00:00:00:02:05";
-                objBaseInfos._objInfoInDb.IP = "127.0.0.1";
-                objBaseInfos._objInfoInDb.Port = 18800;
-                objBaseInfos._objInfoInDb.User = "admin";
-                objBaseInfos._objInfoInDb.Password = "cam-pass-1";
-                DeviceAbilities objAbilities = null;
-                bool bIsDSTSupported = false;
-                DeviceInfo objDeviceInfo = DeviceInfosModule.AddOneDevice(false, true, ref objBaseInfos, ref objAbilities, ref bIsDSTSupported);
-                SetupViewDevParams objParams = new SetupViewDevParams { _sDevUniqueKey = objDeviceInfo._objBaseInfos._objInfoInDb.DevMapUniqueKey };
-
-                int nResult = 0;
-                string sNotification = "";
-                Assert.Equal(0, DevSetNetworkBusiness.HandleGetWirelessInfos(ref nResult, ref sNotification, in objParams, out int nTotal, out List<WirelessInfos> listWiFiInfos));
-                Assert.Equal(2, nTotal);
-                Assert.Equal(new[] { "home", "shop" }, listWiFiInfos.ConvertAll(objInfo => objInfo.SSID));
-                Assert.True(listWiFiInfos[0].IsEncryption);
-                Assert.Equal(4, listWiFiInfos[0].Quality);
-            }
-            finally
-            {
-                DeviceInfosModule.ClearOwnedDevList();
-                Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
-                File.Delete(sSettingsFile);
-            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using CynoNia.Defines;
 using CynoNia.Defines.DeviceDefines;
@@ -111,6 +112,24 @@ namespace VMS.Tests.EvraVia.DeviceSetup
                 string sNotification = "";
                 return DevSetDetectionBusiness.HandleSetMotionDetect(false, 0, ref nResult, ref sNotification, objParams, ref _objStyle, ref _objFree, ref _objRow, ref _objIvy);
             }
+        }
+
+        [Fact]
+        public void WirelessMenuListsTheAccessPointsTheCameraReports()
+        {
+            // Each page is asked for with the access point list command; ssid "home" and "shop"
+            // are in base64, as the camera sends them.
+            string sApList = "\"30029\": { \"ret\": 0, \"totalCnt\": 2, \"curCnt\": 2, \"APInfo\": [ { \"ssid\": \"aG9tZQ==\", \"encryption\": 1, \"encryptType\": 3, \"quality\": 80 }, { \"ssid\": \"c2hvcA==\", \"encryption\": 0, \"encryptType\": 0, \"quality\": 10 } ] }";
+            RunWithCamera("02:00:00:00:16:05", SDKDefinedDevType.ALVOVIA_DEV_IPC, sApList, objParams =>
+            {
+                int nResult = 0;
+                string sNotification = "";
+                Assert.Equal(0, DevSetNetworkBusiness.HandleGetWirelessInfos(ref nResult, ref sNotification, in objParams, out int nTotal, out List<WirelessInfos> listWiFiInfos));
+                Assert.Equal(2, nTotal);
+                Assert.Equal(new[] { "home", "shop" }, listWiFiInfos.ConvertAll(objInfo => objInfo.SSID));
+                Assert.True(listWiFiInfos[0].IsEncryption);
+                Assert.Equal(4, listWiFiInfos[0].Quality);
+            });
         }
 
         /// <summary>
