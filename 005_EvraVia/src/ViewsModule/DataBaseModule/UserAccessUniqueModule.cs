@@ -886,7 +886,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 objAccountInfoInDb.IsAutoLogin = false;
                 objAccountInfoInDb.IsRememberLogin = false;
 
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.LockAccount);
+                bIsLockAccountSuccess = UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.LockAccount);
             }
             catch (Exception exc)
             {
@@ -907,7 +907,7 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 objAccountInfoInDb.IsAutoLogin = bIsCfgSavedAutoLogin;
                 objAccountInfoInDb.IsRememberLogin = bIsCfgSavedRemeberLogin;
 
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.UnLockAccount);
+                bIsUnLockAccountSuccess = UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.UnLockAccount);
             }
             catch (Exception exc)
             {
