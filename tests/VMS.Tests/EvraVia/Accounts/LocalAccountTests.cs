@@ -85,13 +85,13 @@ namespace VMS.Tests.EvraVia.Accounts
             UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objLogined, out bool _);
             Assert.True(UserAccessUniqueModule.GetIfAdminAlreadyLogined());
 
-            UserAccessUniqueModule.LockCertification(ref objLogined, out bool bSavedAutoLogin, out bool bSavedRemeberLogin);
+            Assert.True(UserAccessUniqueModule.LockCertification(ref objLogined, out bool bSavedAutoLogin, out bool bSavedRemeberLogin));
             Assert.False(UserAccessUniqueModule.GetIfAdminAlreadyLogined());
             Assert.True(bSavedRemeberLogin);
             Assert.False(UserAccessUniqueModule.AuthenticateAccount(true, "clerk", "def456", out bool _, out DateTime _));
             Assert.True(UserAccessUniqueModule.AuthenticateAccount(true, "owner", "abc123", out bool _, out DateTime _));
 
-            UserAccessUniqueModule.UnLockCertification(ref objLogined, bSavedAutoLogin, bSavedRemeberLogin);
+            Assert.True(UserAccessUniqueModule.UnLockCertification(ref objLogined, bSavedAutoLogin, bSavedRemeberLogin));
             Assert.True(UserAccessUniqueModule.GetIfAdminAlreadyLogined());
 
             // The admin removes a local user (UserAccountWindow).
