@@ -949,12 +949,12 @@ namespace EvraVia.ViewsModule.DataBaseModule
                 }
 
                 objAccountInfoInDb.IsAutoLogin = false;
-                UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.Logout);
+                bIsLogoutSuccess = UpgradeCertification(ref objAccountInfoInDb, VMSLogContentType.Logout);
                 if (VMSDbManager._nDbLoginMode == DbLoginType.LOGIN_TYPE_CLOUD)
                 {
                     int nResult;
                     string sErrorMsg;
-                    bIsLogoutSuccess = CloudAccountBusiness.LogoutCertification(ref objAccountInfoInDb, out nResult, out sErrorMsg);
+                    bIsLogoutSuccess = CloudAccountBusiness.LogoutCertification(ref objAccountInfoInDb, out nResult, out sErrorMsg) && bIsLogoutSuccess;
                 }
             }
             catch (Exception exc)

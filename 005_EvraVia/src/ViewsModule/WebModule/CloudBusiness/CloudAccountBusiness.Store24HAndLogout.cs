@@ -95,6 +95,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 			{
 				{
 					CloudAccountBusiness._bUserSupport24HStore = false;
+					bIsSuccess = true;
 				}
 			}
 			catch (Exception exp)
@@ -116,7 +117,7 @@ namespace EvraVia.ViewsModule.WebModule.CloudBusiness
 				}
 			}
 
-			// This always returns false, because nothing sets bIsSuccess.
+			// Success once the flag is cleared; a failed stop of the push service is only logged.
 			return bIsSuccess;
 		}
 	}
