@@ -67,7 +67,7 @@ namespace VMS.Tests.EvraVia.Accounts
             UserAccessUniqueModule.SetLocalLanguageType(LanguageString.Language_Nl);
             Assert.Equal(LocalLanguage.Language_Nl, UserAccessModuleSingleton.Instance._objUserAccessModule._LocalLanguage);
 
-            UserAccessUniqueModule.LogoutCertification(ref objLogined);
+            Assert.True(UserAccessUniqueModule.LogoutCertification(ref objLogined));
             Assert.False(UserAccessUniqueModule.GetAlreadyLoginedAccount(ref objLogined, out bool _));
         }
 

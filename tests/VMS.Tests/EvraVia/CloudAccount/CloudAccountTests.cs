@@ -1,7 +1,10 @@
 using CynoNia.Defines;
 using CynoNia.Model.Others;
 using EvraVia.Model;
+using EvraVia.Model.Database;
+using EvraVia.ViewsModule.DataBaseModule;
 using EvraVia.ViewsModule.WebModule;
+using VMSDatabase.Model.Database;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -37,6 +40,30 @@ namespace VMS.Tests.EvraVia.CloudAccount
             objReply = JsonConvert.DeserializeObject<object>("{\"errorCode\":\"\",\"data\":{\"openId\":\"x\"}}");
             CloudBusinessModule.AnalysisErrorCode("/gateway?service=oauth.authorize", ref objReply, ref nResult, ref sErrorMsg);
             Assert.Equal(0, nResult);
+        }
+
+        /// <summary>
+        /// The switch of account (MainWindowModule.SwitchUserAccount) logs a stored cloud account
+        /// out: the account record is updated and the cloud side (CloudAccountBusiness) is left.
+        /// </summary>
+        [Fact]
+        public void CloudLogoutOfAStoredAccountReportsSuccess()
+        {
+            using (new ScratchClientFolder("vms-cloudacct"))
+            {
+                VMSDbManager._nDbLoginMode = DbLoginType.LOGIN_TYPE_CLOUD;
+                VMSDbManager.CheckInit();
+                AccountInfoInDb objCloudAccount = new AccountInfoInDb
+                {
+                    UniqueKey = "cloud-owner",
+                    OperateKey = "owner@example.com",
+                    IsAutoLogin = true
+                };
+                Assert.True(AccountDatabaseManager.InsertNUpdateAccountRecords(ref objCloudAccount));
+
+                Assert.True(UserAccessUniqueModule.LogoutCertification(ref objCloudAccount));
+                Assert.False(objCloudAccount.IsAutoLogin);
+            }
         }
 
         /// <summary>
