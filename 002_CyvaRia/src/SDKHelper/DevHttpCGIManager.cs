@@ -393,7 +393,7 @@ namespace CyvaRia.SDKHelper
         #region 修改设备名GBK方式
 
         /// <summary>
-        /// 修改设备名GBK方式：设备名按GBK编码后每2个字节转换为4位十六进制串。
+        /// 修改设备名GBK方式：设备名按GBK编码后每2个字节转换为4位十六进制串，末尾单个字节转换为2位十六进制串。
         /// </summary>
         public static bool SetDeviceNameGBK(string sDevUniqueKey, string sDevName, out int nResult, out string sHttpRequestUrlForLog)
         {
@@ -417,6 +417,10 @@ namespace CyvaRia.SDKHelper
                     val = val + (gbkCode[i * 2 + 1]);
                     sGbkHexName += string.Format("{0,4:X4}", val);
                     #endregion  2个字节合并转换。
+                }
+                if (len % 2 == 1)
+                {
+                    sGbkHexName += string.Format("{0,2:X2}", gbkCode[len - 1]);
                 }
                 #endregion 按4个字节转换。
                 dicParametersDict.Add("devNameGbk", sGbkHexName);
