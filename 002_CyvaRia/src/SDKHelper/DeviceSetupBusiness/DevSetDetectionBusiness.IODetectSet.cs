@@ -54,7 +54,7 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
                 // that minimum is sent unchanged rather than going negative. For example, with a
                 // minimum of 5, a UI value of 30 is sent as 25, while a value of 3 is sent as 3.
                 jsonstr += "\"triggerInterval\":" + (objDetectionParams._nTriggerInterval - LightAreaCtrlDefines.MIN_DELAY_SECONDs >= 0 ? objDetectionParams._nTriggerInterval - LightAreaCtrlDefines.MIN_DELAY_SECONDs : objDetectionParams._nTriggerInterval).ToString() + ",";
-                jsonstr += "\"alarmLevel\":" + objDetectionParams._nSenstivity.ToString() + ",";
+                jsonstr += "\"sensitivity\":" + objDetectionParams._nSenstivity.ToString() + ",";
                 jsonstr += "\"linkage\":" + objDetectionParams._nDetectLinkage.ToString() + ",";
                 string scheduleStr = "[";
                 if (null != objDetectionParams._szDetectScheduleTimeUI)
