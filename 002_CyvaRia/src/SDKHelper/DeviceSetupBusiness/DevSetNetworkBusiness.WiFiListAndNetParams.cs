@@ -296,14 +296,18 @@ namespace CyvaRia.SDKHelper.DeviceSetupBusiness
 
                 object objRespFromDevJson;
                 DeviceCmdManager.ParseCmdRespToResult(ref sDevResponse, ref nResult, out objRespFromDevJson);
+                if (nResult != 0)
+                {
+                    return nResult;
+                }
                 //修改后，更新设备信息并登出设备
                 if (objIPSetting.ip != null || objIPSetting.httpPort > 0)
                 {
                     DeviceInfosModule.FindNModifyDevice(false, ref objDevBaseInfos, objDevBaseInfos._objInfoInDb.User, 
                         objDevBaseInfos._objInfoInDb.Password, objIPSetting.ip, objIPSetting.httpPort);
                 }
-                // The device is always logged out, so the next access reconnects using the
-                // possibly changed address and port.
+                // Once the device accepts the settings it is logged out, so the next access
+                // reconnects using the possibly changed address and port.
                 DeviceInfoManager.LogoutDevice(LoginMode.LoginForPlay, objDevParams._sDevUniqueKey, true, false, false);
 
             }
