@@ -1,11 +1,18 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading.Tasks;
+using CynoNia.Defines;
+using CynoNia.Defines.DeviceDefines;
 using CynoNia.SDK;
 using CyvaRia.Defines;
 using CyvaRia.SDKHelper;
 using CyvaRia.Protocol.Defines;
 using CyvaRia.Protocol.Translate;
 using CyvaRia.SDKHelper.DeviceSetupBusiness;
+using VMS.Tests.EvraVia;
 using Xunit;
 
 namespace VMS.Tests.CyvaRiaJobs
@@ -98,6 +105,109 @@ namespace VMS.Tests.CyvaRiaJobs
             Assert.Equal(DevLoginMethod.DDNSLogin, (DevLoginMethod)szArgs[4]);
             Assert.Equal("cam.example.net", ((ALVOVIA_URL)szArgs[3]).szUrl);
             Assert.Equal((ushort)8080, ((ALVOVIA_URL)szArgs[3]).usPort);
+        }
+
+        /// <summary>
+        /// The GBK device name goes to the camera as hex text of every GBK byte: "Cam中" is five
+        /// bytes (43 61 6D D6 D0), the last of them unpaired.
+        /// </summary>
+        [Fact]
+        public void GbkDeviceNameOfOddByteLengthReachesTheCameraWhole()
+        {
+            TcpListener objPortFinder = new TcpListener(IPAddress.Loopback, 0);
+            objPortFinder.Start();
+            int nPort = ((IPEndPoint)objPortFinder.LocalEndpoint).Port;
+            objPortFinder.Stop();
+            HttpListener objListener = new HttpListener();
+            objListener.Prefixes.Add("http://127.0.0.1:" + nPort + "/cgi-bin/");
+            objListener.Start();
+            Task<string> objServer = Task.Run(() =>
+            {
+                HttpListenerContext objContext = objListener.GetContext();
+                string sName = objContext.Request.QueryString["devNameGbk"];
+                byte[] byteReply = System.Text.Encoding.UTF8.GetBytes("<CGI_Result><result>0</result></CGI_Result>");
+                objContext.Response.OutputStream.Write(byteReply, 0, byteReply.Length);
+                objContext.Response.Close();
+                return sName;
+            });
+            try
+            {
+                string sDevUniqueKey = StandInCameraDevice.Add("LOCALCAM000000000031");
+                DeviceInfosModule.FindDevice(sDevUniqueKey)._objBaseInfos._objInfoInDb.Port = nPort;
+
+                Assert.True(DevHttpCGIManager.SetDeviceNameGBK(sDevUniqueKey, "Cam中", out int nResult, out _));
+                Assert.True(objServer.Wait(15000));
+                Assert.Equal("43616DD6D0", objServer.Result);
+            }
+            finally
+            {
+                DeviceInfosModule.ClearOwnedDevList();
+                objListener.Stop();
+            }
+        }
+
+        /// <summary>
+        /// The IO alarm sensitivity saved on the detection page is the one read back from the camera.
+        /// </summary>
+        [Fact]
+        public void IoDetectionSensitivityReadsBackAsSaved()
+        {
+            string sIoAlarm = "\"32025\": { \"ret\": 0, \"channel\": 0, \"enable\": 1, \"snapInterval\": 1, \"triggerInterval\": 1, \"sensitivity\": 0, \"linkage\": 1, \"schedule\": [0, 0, 0, 0, 0, 0, 0] }, \"32023\": \"32025\"";
+            RunWithCamera("LOCALCAM000000000032", sIoAlarm, objParams =>
+            {
+                int nResult = 0;
+                string sNotification = "";
+                DetectionRelatedParam objDetection = new DetectionRelatedParam { _bIsEnableIODetect = true, _nSenstivity = 1, _nTriggerInterval = 6, _nDetectLinkage = 1 };
+                PCAudioAlarmInfos objPCAudio = new PCAudioAlarmInfos();
+                DevSetDetectionBusiness.HandleSetIODetectInfos(ref nResult, ref sNotification, in objParams, ref objDetection, ref objPCAudio);
+
+                objDetection = new DetectionRelatedParam();
+                Assert.Equal(0, DevSetDetectionBusiness.HandleGetIODetectInfos(ref nResult, ref sNotification, in objParams, ref objDetection, ref objPCAudio));
+                Assert.Equal(1, objDetection._nSenstivity);
+            });
+        }
+
+        /// <summary>
+        /// A camera that refuses the new address keeps its old one, and so does the stored device.
+        /// </summary>
+        [Fact]
+        public void RefusedNetworkSettingsLeaveTheStoredAddressAsItWas()
+        {
+            // The camera answers the network get but has no set (IVY_RESULT_NOT_SUPPORT).
+            string sNetParams = "\"30021\": { \"ret\": 0, \"dhcp\": 0, \"ip\": \"127.0.0.1\", \"httpPort\": 18800 }";
+            RunWithCamera("LOCALCAM000000000033", sNetParams, objParams =>
+            {
+                int nResult = 0;
+                string sNotification = "";
+                DevIPSetParams objIPSetting = new DevIPSetParams { ip = "127.0.0.2", mask = "255.0.0.0", httpPort = 18801 };
+                Assert.NotEqual(0, DevSetNetworkBusiness.HandleSetDevNetParams(ref nResult, ref sNotification, in objParams, ref objIPSetting));
+
+                global::VMSDatabase.Model.Database.DevInfoInDb objInfoInDb = DeviceInfosModule.FindDevice(objParams._sDevUniqueKey)._objBaseInfos._objInfoInDb;
+                Assert.Equal("127.0.0.1", objInfoInDb.IP);
+                Assert.Equal(18800, objInfoInDb.Port);
+            });
+        }
+
+        /// <summary>
+        /// Holds the stand-in camera (StandInCameraDevice) under sUid, answering sCommands, and runs
+        /// actSetup on its setup parameters.
+        /// </summary>
+        private static void RunWithCamera(string sUid, string sCommands, Action<SetupViewDevParams> actSetup)
+        {
+            string sSettingsFile = Path.Combine(Path.GetTempPath(), "vms-cyvaria-camera-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(sSettingsFile, "{ \"address\": \"127.0.0.1\", \"port\": 18800, \"user\": \"admin\", \"password\": \"cam-pass-1\", \"commands\": { " + sCommands + " } }");
+            Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", sSettingsFile);
+            try
+            {
+                GlobalDefines._sAppPath = Path.GetDirectoryName(typeof(CyvaRiaJobsTests).Assembly.Location) + Path.DirectorySeparatorChar;
+                actSetup(new SetupViewDevParams { _sDevUniqueKey = StandInCameraDevice.Add(sUid) });
+            }
+            finally
+            {
+                DeviceInfosModule.ClearOwnedDevList();
+                Environment.SetEnvironmentVariable("CAMERA_SDK_SETTINGS", null);
+                File.Delete(sSettingsFile);
+            }
         }
 
         /// <summary>
