@@ -1127,9 +1127,10 @@ namespace VMSDatabase.Model.Database
                 {
                     foreach (object parameter in arrayParams)
                     {
-                        // Parameters are added without names, so they bind by position to the
-                        // placeholders in the SQL text, in the order of arrayParams.
-                        objSQLiteCmd.Parameters.AddWithValue(string.Empty, parameter);
+                        // Parameters are named ?1, ?2... in the order of arrayParams, so they bind
+                        // by position to the ?1, ?2... placeholders in the SQL text (this driver
+                        // binds no parameter without a name, and no bare ?).
+                        objSQLiteCmd.Parameters.AddWithValue("?" + (objSQLiteCmd.Parameters.Count + 1), parameter);
                     }
                 }
             }
