@@ -66,11 +66,11 @@ public class SystemHelper
             var ntpData = new byte[48];
             ntpData[0] = 0x1B;
             var ipEndPoint = new IPEndPoint(Dns.GetHostEntry("time.windows.com").AddressList[0], 123);
-            // No receive timeout is set, so this blocks until a reply comes. On any failure the
-            // local UtcNow is returned instead, so callers cannot tell a network time from a
-            // fallback.
+            // A reply that does not come within 3 seconds throws. On any failure the local UtcNow
+            // is returned instead, so callers cannot tell a network time from a fallback.
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {
+                socket.ReceiveTimeout = 3000;
                 socket.Connect(ipEndPoint);
                 socket.Send(ntpData);
                 socket.Receive(ntpData);
