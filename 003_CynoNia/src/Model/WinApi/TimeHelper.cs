@@ -214,9 +214,10 @@ namespace CynoNia.Model.WinApi
         }
         /// <summary>
         /// Builds a date from a week-of-month ordinal and a weekday, where nWhichDay uses 0 for
-        /// Sunday as in DayOfWeek. The result begins as the 1st of the month, each branch moves to
-        /// the Sunday of the asked week row and adds nWhichDay. If the month creation throws,
-        /// objTime keeps DateTime.Now.
+        /// Sunday as in DayOfWeek. Week 1 is the first such weekday in the month and week 5 the
+        /// last one. The result begins as the 1st of the month, a week later when the weekday
+        /// comes before the 1st's weekday, each branch moves to the Sunday of the asked week row
+        /// and adds nWhichDay. If the month creation throws, objTime keeps DateTime.Now.
         /// </summary>
         public static void GetDateTime(int nYear, int nWhichMonth, int nWhichWeek, int nWhichDay, out DateTime objTime)
         {
@@ -225,11 +226,11 @@ namespace CynoNia.Model.WinApi
             {
                 objTime = new DateTime(nYear, nWhichMonth, 1, 0, 0, 0);
                 int nFDayOfWeek = (int)(objTime.DayOfWeek);
+                if (nWhichDay < nFDayOfWeek)
+                {
+                    objTime = objTime.AddDays(7);
+                }
 
-                DateTime objDay = new DateTime(nYear, nWhichMonth, 1, 0, 0, 0).AddMonths(1).AddDays(-1);
-                // nTWeeks is the Monday-based week number of the last day of the month, used for
-                // the fifth-week case.
-                int nTWeeks = GetWeekOfMonth(objDay);
                 if (nWhichWeek <= 1)
                 {
                     objTime = objTime.AddDays(nWhichDay - nFDayOfWeek);
@@ -256,11 +257,10 @@ namespace CynoNia.Model.WinApi
                     return;
                 }
 
-                objTime = objTime.AddDays(7 * 1);
-                if (nTWeeks == 5)
+                objTime = objTime.AddDays(7 * 1 + nWhichDay);
+                if (objTime.Month != nWhichMonth)
                 {
-                    objTime = objTime.AddDays(nWhichDay);
-                    return;
+                    objTime = objTime.AddDays(-7);
                 }
 
             }
