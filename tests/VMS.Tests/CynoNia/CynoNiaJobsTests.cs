@@ -185,6 +185,28 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void WeekdayBeforeFirstDayIsFirstSuchWeekdayOfMonth()
+        {
+            // May 2024 starts on a Wednesday; its first Sunday is the 5th and its second the 12th.
+            TimeHelper.GetDateTime(2024, 5, 1, (int)DayOfWeek.Sunday, out DateTime objFirst);
+            TimeHelper.GetDateTime(2024, 5, 2, (int)DayOfWeek.Sunday, out DateTime objSecond);
+
+            Assert.Equal(new DateTime(2024, 5, 5), objFirst);
+            Assert.Equal(new DateTime(2024, 5, 12), objSecond);
+        }
+
+        [Fact]
+        public void FifthWeekIsLastSuchWeekdayOfMonth()
+        {
+            // May 2024 has four Saturdays, the last on the 25th; September 2024 ends on Monday the 30th.
+            TimeHelper.GetDateTime(2024, 5, 5, (int)DayOfWeek.Saturday, out DateTime objMay);
+            TimeHelper.GetDateTime(2024, 9, 5, (int)DayOfWeek.Monday, out DateTime objSeptember);
+
+            Assert.Equal(new DateTime(2024, 5, 25), objMay);
+            Assert.Equal(new DateTime(2024, 9, 30), objSeptember);
+        }
+
+        [Fact]
         public void CloudRuleEncryptDecryptRoundTrips()
         {
             byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");
