@@ -273,8 +273,8 @@ namespace CynoNia.Model.WinApi
         #region 时区转换
         /// <summary>
         /// Parses "H:M" offsets such as "8:00" or "-5:30". Parts that cannot be read count as 0,
-        /// and seconds are always 0. Because the sign applies only to the hours part, "-5:30"
-        /// becomes -5h +30m, which is -4:30.
+        /// and seconds are always 0. The sign of the hours part applies to the minutes too, so
+        /// "-5:30" becomes -5h -30m.
         /// </summary>
         public static TimeSpan ParseTimeZone(string strTimeZone)
         {
@@ -291,6 +291,10 @@ namespace CynoNia.Model.WinApi
 
                 int.TryParse(ss[0], out nHours);
                 int.TryParse(ss[1], out nMinute);
+                if (ss[0].Trim().StartsWith("-"))
+                {
+                    nMinute = -nMinute;
+                }
 
                 return new TimeSpan(nHours, nMinute, nSeconds);
             }
