@@ -207,6 +207,13 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void NegativeZoneOffsetMinutesTakeHoursSign()
+        {
+            Assert.Equal(new TimeSpan(-3, -30, 0), TimeHelper.ParseTimeZone("-3:30"));
+            Assert.Equal(new TimeSpan(0, -30, 0), TimeHelper.ParseTimeZone("-0:30"));
+        }
+
+        [Fact]
         public void CloudRuleEncryptDecryptRoundTrips()
         {
             byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");
