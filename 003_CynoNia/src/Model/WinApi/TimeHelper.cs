@@ -542,9 +542,9 @@ namespace CynoNia.Model.WinApi
             }
         }
         /// <summary>
-        /// Reads the current floating daylight-saving rule of the local zone. Days are shifted to
-        /// 1-based, and ref values stay unchanged when no floating rule covers now. Week 5 in a
-        /// rule means the last week of the month.
+        /// Reads the current floating daylight-saving rule of the local zone. Days are the rule's
+        /// weekday with Sunday as 7, as the setup views send it, and ref values stay unchanged
+        /// when no floating rule covers now. Week 5 in a rule means the last week of the month.
         /// </summary>
         public static void CalcDstStartNEndRules(ref int nFromWhichMonth, ref int nToWhichMonth,
             ref int nFromWhichWeek, ref int nToWhichWeek,
@@ -566,8 +566,8 @@ namespace CynoNia.Model.WinApi
                                     nToWhichMonth = obj.DaylightTransitionEnd.Month;
                                     nFromWhichWeek = obj.DaylightTransitionStart.Week;
                                     nToWhichWeek = obj.DaylightTransitionEnd.Week;
-                                    nFWhichDay = obj.DaylightTransitionStart.Day - 1;
-                                    nTWhichDay = obj.DaylightTransitionEnd.Day - 1;
+                                    nFWhichDay = obj.DaylightTransitionStart.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)obj.DaylightTransitionStart.DayOfWeek;
+                                    nTWhichDay = obj.DaylightTransitionEnd.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)obj.DaylightTransitionEnd.DayOfWeek;
                                     nFWhichHour = obj.DaylightTransitionStart.TimeOfDay.Hour;
                                     nTWhichHour = obj.DaylightTransitionEnd.TimeOfDay.Hour;
                                     break;
