@@ -409,14 +409,15 @@ namespace CynoNia.Model.WinApi
                         if (nIndex > 0)
                         {
                             // A value starting with "{" is inserted as raw JSON, not quoted. All
-                            // other values are placed between quotes as given.
+                            // other values are written as JSON strings, with quotes, backslashes
+                            // and control characters escaped.
                             if (item.Value.StartsWith("{"))
                             {
                                 sTemp += string.Format(",\"{0}\":{1}", item.Key, item.Value);
                             }
                             else
                             {
-                                sTemp += string.Format(",\"{0}\":\"{1}\"", item.Key, item.Value);
+                                sTemp += string.Format(",\"{0}\":{1}", item.Key, JsonConvert.ToString(item.Value));
                             }
                         }
                         else
@@ -427,7 +428,7 @@ namespace CynoNia.Model.WinApi
                             }
                             else
                             {
-                                sTemp += string.Format("\"{0}\":\"{1}\"", item.Key, item.Value);
+                                sTemp += string.Format("\"{0}\":{1}", item.Key, JsonConvert.ToString(item.Value));
                             }
                         }
                     }
