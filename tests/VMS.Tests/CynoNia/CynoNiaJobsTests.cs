@@ -214,6 +214,16 @@ namespace VMS.Tests.CynoNiaJobs
         }
 
         [Fact]
+        public void JsonPostValueWithQuoteAndBackslashStaysThatValue()
+        {
+            var dicParams = new Dictionary<string, string> { { "name", "cam" }, { "path", "C:\\Rec\\\"Front\"" } };
+
+            byte[] byteBody = StringHelper.FormatPostParameters(dicParams, Encoding.UTF8, "application/json");
+
+            Assert.Equal("{\"name\":\"cam\",\"path\":\"C:\\\\Rec\\\\\\\"Front\\\"\"}", Encoding.UTF8.GetString(byteBody));
+        }
+
+        [Fact]
         public void CloudRuleEncryptDecryptRoundTrips()
         {
             byte[] byteOriginal = Encoding.UTF8.GetBytes("{\"uid\":\"TEST000001\",\"mac\":\"AA:BB:CC\"}");
